@@ -1,0 +1,93 @@
+using System;
+using System.Collections.Generic;
+using System.IO;
+using System.Linq;
+using System.Text;
+using CyroTix.DbLayer.Lib.Parser;
+using CyroTix.DbLayer.Lib.Parser.MsSql.Generated;
+using CyroTix.Framework.Logging;
+
+namespace CyroTix.DbLayer.Lib.Restricts
+{
+    public class Restricts
+    {
+        public string AddRestrictions(string sql, List<RestrictInfo> restrictInfos)
+        {
+            try
+            {
+                var parser = new Parser.MsSql.Generated.Parser(new Scanner(new MemoryStream(Encoding.UTF8.GetBytes(sql))));
+                parser.Parse();
+
+                var restrictions = GetRestrictions(parser.Structure, restrictInfos);
+
+                foreach (var ri in restrictions)
+                {
+                    var tblNode = ri.Key;
+                    var res = ri.Value;
+                    AddRestriction(tblNode, res);
+                }
+
+                return parser.Structure.GenerateValue();
+            }
+            catch (Exception ex)
+            {
+                LogWrapper.LogException(ex, "unable to addRestrictions");
+                throw;
+            }
+        }
+
+        private static void AddRestriction(INode table, RestrictInfo restriction)
+        {
+            table.Type = NodeType.Token;
+            var value = string.Format("(SELECT * FROM {0} {0}_RESTR WHERE {1} {2} {3}{4}) {0}",
+               restriction.TableName, restriction.ColumnName, restriction.ResOperator, restriction.Value, restriction.SingleDbRestriction);
+            if (table.GetSibling(NodeIdent.TableAlias) != null)
+            {
+                value += " ";
+                value += restriction.TableName;
+            }
+
+            table.Value = value;
+        }
+
+        private static IEnumerable<INode> GetTables(INode node)
+        {
+            if (!CheckConstraints(node))
+            {
+                return null;
+            }
+            return node.GetNodes(NodeIdent.TblExpr).Select(tblExprNode => tblExprNode.GetChild(NodeIdent.TableName)).ToList();
+        }
+
+        private static Dictionary<INode, RestrictInfo> GetRestrictions(INode node, IEnumerable<RestrictInfo> restrictInfos)
+        {
+            var dic = new Dictionary<INode, RestrictInfo>();
+            var noderesult = GetTables(node);
+            if (noderesult == null)
+            {
+                return dic;
+            }
+            foreach (var nodenorm in noderesult)
+            {
+                foreach (RestrictInfo ris in restrictInfos)
+                {
+                    if (nodenorm.GetChild(NodeIdent.IdentToken).Value.Trim().Equals(ris.TableName))
+                    {
+                        dic.Add(nodenorm, ris);
+                    }
+                }
+            }
+            return dic;
+        }
+
+        private static bool CheckConstraints(INode node)
+        {
+            return
+                !node.ChildExists(NodeIdent.CreateTableStmt) &&
+                !node.ChildExists(NodeIdent.CreateViewStmt) &&
+                !node.ChildExists(NodeIdent.DropTableStmt) &&
+                !node.ChildExists(NodeIdent.DropViewStmt) &&
+                !node.ChildExists(NodeIdent.AlterStmt);
+        }
+    }
+}

@@ -1,0 +1,13 @@
+namespace CyroTix.DbLayer.Lib.Transformer.MetaInformationTransformer.ResolveFunctions.ExplicitAliasJoin
+{
+    internal class RightExplicitAliasJoinFunction : ExplicitAliasJoinFunction
+    {
+        
+        public RightExplicitAliasJoinFunction(string name)
+            : base(name)
+        {
+            this.JoinType = "RIGHT";
+        }
+
+    }
+}

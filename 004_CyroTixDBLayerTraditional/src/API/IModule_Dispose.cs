@@ -1,0 +1,11 @@
+using CyroTix.Framework.Logging;
+using CyroTix.Framework;
+using System.Runtime.CompilerServices;
+using Unity;
+using CyroTix.Server.DBLayer;
+using CyroTix.Toolkit.Util.Performance;
+
+
+namespace CyroTix.DBLayer.Traditional.API
+{
+}

@@ -1,0 +1,9 @@
+namespace CyroTix.DBLayer.Traditional.API.Rest
+{
+    /// <summary>
+    /// Marker for values that REST objects and arrays convert recursively.
+    /// </summary>
+    public interface IRestValue
+    {
+    }
+}

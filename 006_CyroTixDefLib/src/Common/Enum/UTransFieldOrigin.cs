@@ -1,0 +1,22 @@
+using CyroTix.DefLib.Core;
+
+namespace CyroTix.DefLib.Common.Enum
+{
+    /// <summary>
+    /// Values are explicit, so members can be reordered without changing the stored numbers.
+    /// </summary>
+    public enum UTransFieldOrigin
+    {
+        [LocalizedDescription("3171#Keiner")]
+        None = 0,
+
+        [LocalizedDescription("2975#Eltern-Objekt/Kat.")]
+        Parent = 1,
+
+        [LocalizedDescription("2977#Kind-Bewegung")]
+        Child = 2,
+
+        [LocalizedDescription("3172#Unterbewegung-Verknüpfung")]
+        Link = 3
+    }
+}

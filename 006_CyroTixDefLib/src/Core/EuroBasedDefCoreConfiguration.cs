@@ -1,0 +1,13 @@
+using CyroTix.Framework.Currency;
+
+namespace CyroTix.DefLib.Core
+{
+	public class EuroBasedDefCoreConfiguration : IDefCoreConfiguration
+	{
+		/// <summary>
+		/// installId is ignored, and each call returns a fresh one-element array.
+		/// </summary>
+		public RalvaRel[] GetCurrencieses(string installId = null)
+			=> new RalvaRel[] {RalvaRel.Euro};
+	}
+}

@@ -1,0 +1,7 @@
+namespace CyroTix.DefLib.Core.Interfaces
+{
+    public interface IField
+    {
+        int FId { get; }
+    }
+}

@@ -1,0 +1,11 @@
+namespace CyroTix.Process.Lib.Packages
+{
+    public enum ScriptType
+    {
+        /// <summary>
+        /// System comes first, so it has the value 0 and is the default.
+        /// </summary>
+        System,
+        User
+    }
+}

@@ -1,0 +1,7 @@
+namespace CyroTix.Process.Lib.Server
+{
+    public interface ISvoCacheApi
+    {
+         void ClearCache();
+    }
+}

@@ -1,0 +1,31 @@
+using System.Collections.ObjectModel;
+using CyroTix.DefLib.Access.Enum;
+
+namespace ZalneVio.Common.Formula.Formula.FormatFunctions
+{
+    /// <summary>
+    /// Time fields offer hour, minute, second and twelve-hour parts.
+    /// </summary>
+    public class FormatFunctionsTime : FormatFunctionsAdapter
+    {
+        private ObservableCollection<FormatFunction> _formatfunctions;
+
+        public override ObservableCollection<FormatFunction> FormatFunctions4Field
+        {
+            get
+            {
+                if (_formatfunctions == null)
+                    _formatfunctions = new ObservableCollection<FormatFunction>
+                    {
+                        FormatFunction.FormatFunctionNone,
+                        FormatFunction.FormatFunctionHour,
+                        FormatFunction.FormatFunctionMinute,
+                        FormatFunction.FormatFunctionSecond,
+                        FormatFunction.FormatFunctionTwelveHour
+                    };
+
+                return _formatfunctions;
+            }
+        }
+    }
+}

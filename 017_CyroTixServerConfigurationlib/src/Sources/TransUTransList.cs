@@ -1,0 +1,44 @@
+using System.Collections.Generic;
+using CyroTix.Framework.Collection;
+
+namespace CyroTix.Server.Configuration.Lib.Sources
+{
+    /// <summary>
+    /// Combines transaction and sub-transaction lists, transaction entries first.
+    /// </summary>
+    public sealed class TransUTransList : TableList
+    {
+        private static readonly ThreadSafeDictionary<string, List<SourceItemAdapter>> _cache = new ThreadSafeDictionary<string, List<SourceItemAdapter>>();
+        public override List<SourceItemAdapter> Items(string installId, string orderBy, Dictionary<string, string> arguments, object[] indexer, AvailableTables availableTables, Dictionary<string, string> constraints = null)
+        {
+            if (string.IsNullOrEmpty(installId))
+            {
+                return new List<SourceItemAdapter> { TableItem.Empty };
+            }
+            if (string.IsNullOrEmpty(orderBy))
+            {
+                orderBy = "";
+            }
+
+            // The key ignores arguments, so differing TableNo or TransNo values under one install
+            // and orderBy return the first cached result.
+            var cacheKey = installId + orderBy;
+
+            if (constraints != null)
+            {
+                return BuildList(installId, orderBy, arguments, indexer, availableTables, constraints);
+            }
+
+            return _cache.TryGetValueOrCreate(cacheKey, () => BuildList(installId, orderBy, arguments, indexer, availableTables));
+        }
+
+        private List<SourceItemAdapter> BuildList(string installId, string orderBy, Dictionary<string, string> arguments, object[] indexer, AvailableTables availableTables, Dictionary<string, string> constraints = null)
+        {
+            // The inner lists come from their own caches; AddRange on the first list changes that
+            // cached list too, appending sub-transactions again on each uncached build.
+            var returnList = new TransList().Items(installId, orderBy, arguments, indexer, availableTables, constraints);
+            returnList.AddRange(new UTransList().Items(installId, orderBy, arguments, indexer, availableTables, constraints));
+            return returnList;
+        }
+    }
+}

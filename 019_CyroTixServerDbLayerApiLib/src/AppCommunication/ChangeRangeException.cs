@@ -1,0 +1,22 @@
+using System;
+using System.Runtime.Serialization;
+using CyroTix.MultiLang;
+
+namespace CyroTix.Server.DbLayer.Api.Lib.AppCommunication
+{
+    [Serializable]
+    public sealed class ChangeRangeException : Exception
+    {
+        public ChangeRangeException(SerializationInfo info, StreamingContext context)
+        {
+        }
+
+        public ChangeRangeException(string msg)
+            : base(msg.T())
+        {
+            Lang = msg;
+        }
+
+        public string Lang { get; set; }
+    }
+}

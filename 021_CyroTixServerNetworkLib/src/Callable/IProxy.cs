@@ -1,0 +1,10 @@
+namespace CyroTix.Server.Network.Lib.Callable
+{
+	/// <summary>
+	/// Receives a call as method name plus positional arguments.
+	/// </summary>
+	public interface IProxy
+	{
+		object FakeInvoke(string methodName, object[] args);
+	}
+}
