@@ -3,32 +3,13 @@ using System.Collections.Generic;
 using System.Reflection;
 using CyroTix.Framework.Collection;
 using CyroTix.Toolkit.Cache;
-using CyroTix.Toolkit.FileUtils.Units;
 using CyroTix.Toolkit.Serialization;
-using CyroTix.Toolkit.Tools;
-using ZalroNor.Api;
 using ZalroNor.Attr;
-using ZalroNor.Configuration.Api;
 
 namespace ZalroNor.Configuration.Static
 {
     public partial class BrickTable : IBrickTable, IApiResolver
     {
-        /// <summary>
-        /// Keyed by function unique id. Each value holds the API type, an optional cast
-        /// implementation type and the method to invoke. Being static, it is shared by every
-        /// BrickTable instance.
-        /// </summary>
-        private static readonly ThreadSafeDictionary<string, Tuple<System.Type, System.Type, MethodInfo>> ResolveCache = new ThreadSafeDictionary<string, Tuple<System.Type, System.Type, MethodInfo>>();
-
-        // Contains all unknown method signatures
-        private static readonly Dictionary<string, Tuple<string, string, string>> UnresolvedCache = new Dictionary<string, Tuple<string, string, string>>();
-
-        /// <summary>
-        /// Shared static instance. Nothing in this class assigns it.
-        /// </summary>
-        public static BrickTable Instance;
-        public static BrickApi[] StaticApis;
         /// <summary>
         /// Instance property over the static array, so every BrickTable sees the same list. Until
         /// StaticApis is assigned this is null, and ResolveInterfaceToType would throw on the loop.
