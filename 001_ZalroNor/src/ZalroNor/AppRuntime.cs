@@ -24,7 +24,6 @@ using CyroTix.Server.Network.Lib.Callable;
 using CyroTix.Toolkit.Cache;
 using CyroTix.Toolkit.Consts;
 using CyroTix.Toolkit.Exceptions;
-using CyroTix.Toolkit.Language;
 using CyroTix.Toolkit.Serialization;
 using CyroTix.Toolkit.Util.Performance;
 using CyroTix.Vfm.Common.Profiler;

@@ -46,7 +46,7 @@ namespace ZalroNor
             if (!match.Success)
                 return null;
 
-            LogWrapper.Write("trying to load brick dll: " + args.Name, LogCategories.DynamicAssemblyResolver);
+            LogWrapper.Write("trying to load brick dll: " + args.Name, LogCategories.Brick);
 
             var pkgId = int.Parse(match.Groups[1].Value);
 
@@ -54,7 +54,7 @@ namespace ZalroNor
             // The cache path uses InstallId. If that is still null when a load happens,
             // Path.Combine throws.
             var localFileName = GetLocalName(pkgId, fileName);
-            LogWrapper.Write("brick dll local path is: " + localFileName, LogCategories.DynamicAssemblyResolver);
+            LogWrapper.Write("brick dll local path is: " + localFileName, LogCategories.Brick);
             if (!File.Exists(localFileName))
             {
                 return CopyFromRemoteAndLoad(localFileName, fileName, pkgId);
@@ -65,21 +65,21 @@ namespace ZalroNor
                 // server's newer time wins.
                 var serverTime = CallableFactory.Call<IDynamicResolverApi>().GetLastChange(fileName, pkgId);
                 var localTime = File.GetLastWriteTime(localFileName);
-                LogWrapper.Write($"brick dll local path exists, compare local and servertime: {localTime} - {serverTime}", LogCategories.DynamicAssemblyResolver);
+                LogWrapper.Write($"brick dll local path exists, compare local and servertime: {localTime} - {serverTime}", LogCategories.Brick);
                 if (serverTime > localTime)
                 {
                     return CopyFromRemoteAndLoad(localFileName, fileName, pkgId);
                 }
                 else
                 {
-                    LogWrapper.Write("loading local version because it is up to date: " + localFileName, LogCategories.DynamicAssemblyResolver);
+                    LogWrapper.Write("loading local version because it is up to date: " + localFileName, LogCategories.Brick);
                     return Assembly.LoadFile(localFileName);
                 }
             }
         }
         private static Assembly CopyFromRemoteAndLoad(string localFileName, string fileName, int pkgId)
         {
-            LogWrapper.Write($"copying brick dll from server: {localFileName},{fileName},{pkgId}", LogCategories.DynamicAssemblyResolver);
+            LogWrapper.Write($"copying brick dll from server: {localFileName},{fileName},{pkgId}", LogCategories.Brick);
             var dll = CallableFactory.Call<IDynamicResolverApi>().LoadDll(fileName, pkgId);
 
             try
@@ -93,7 +93,7 @@ namespace ZalroNor
             }
             catch (IOException)
             {
-                LogWrapper.Write($"unable to write dll to local path: {localFileName} -> loading it from memory", LogCategories.DynamicAssemblyResolver);
+                LogWrapper.Write($"unable to write dll to local path: {localFileName} -> loading it from memory", LogCategories.Brick);
 
                 return Assembly.Load(dll);
             }

@@ -9,7 +9,6 @@ using System.Linq;
 using System.Threading;
 using CyroTix.AppStack.Util;
 using CyroTix.Framework.Collection;
-using CyroTix.Framework.Extensions;
 using CyroTix.Framework.Logging;
 using CyroTix.Framework.Session;
 using CyroTix.MultiLang;

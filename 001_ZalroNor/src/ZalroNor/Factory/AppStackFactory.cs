@@ -7,8 +7,6 @@ using CyroTix.Framework.Unity;
 using CyroTix.Toolkit.Cache;
 using CyroTix.Toolkit.Enums;
 using CyroTix.Toolkit.Server;
-using CyroTix.VFM;
-using CyroTix.VFM.Interfaces;
 using System;
 using System.Collections.Generic;
 using System.Linq;

@@ -5,7 +5,6 @@ using System.Text.RegularExpressions;
 using ZalroNor.Context;
 using ZalroNor.Debugger;
 using CyroTix.Framework.Session;
-using CyroTix.Framework.Wellknown;
 using CyroTix.Toolkit.Consts;
 using CyroTix.Toolkit.Serialization;
 

@@ -6,10 +6,8 @@ using System.Security.Permissions;
 using ZalroNor.Context;
 using ZalroNor.Debugger;
 using CyroTix.Framework.Session;
-using CyroTix.Toolkit.CompactLogger;
 using CyroTix.Toolkit.Consts;
 using CyroTix.Toolkit.Logging;
-using CyroTix.Toolkit.Reflection;
 using CyroTix.Toolkit.Serialization;
 
 namespace ZalroNor.Context.Impl

@@ -1,4 +1,4 @@
-namespace CyroTix.BrickSDK1.Attr
+namespace CyroTix.BrickSDK1
 {
     /// <summary>
     /// Marks an attribute that belongs to a function's metadata (ApiFunction, BrickDefinition); the
