@@ -5,9 +5,7 @@ using System.Collections.Generic;
 using System.Linq;
 using CyroTix.DefLib.Access.Db.Hierarchy;
 using CyroTix.DefLib.Access.Db.Impl;
-using CyroTix.DefLib.Access.DefProps;
 using CyroTix.DefLib.Access.View;
-using CyroTix.DefLib.Access.ViewFilters;
 using CyroTix.DefLib.Common.Enum;
 using CyroTix.DefLib.Core;
 using CyroTix.DefLib.Core.Db;
@@ -244,7 +242,7 @@ namespace CyroTix.DefLib.Access.Db {
                         var cur_fields = new List<Field>();
                         // The filter runs over Fields before any currency fields are added for
                         // this table, and the new fields are only added after the loop ends.
-                        foreach (var curField in defDb.Value.Fields.Where(f => f.FieldType == FieldType.Double)) {
+                        foreach (var curField in defDb.Value.Fields.Where(f => f.FieldType == FieldType.Decimal)) {
                             foreach (var cur in sideCurrencies) {
                                 if (defDb.Value is DefDbUTrans) {
                                     var systemField = new UTransField(defDb.Value, cur, curField);
@@ -412,20 +410,20 @@ namespace CyroTix.DefLib.Access.Db {
                 Name = new MultiLangString("T_TRANS_LINK", isLocalizable: true),
                 TableNo = 1,
                 Fields = new Core.Db.Field[] {
-                    new Core.Db.Field { ColumnName = "OUTDOR", FId = 2, FieldType = FieldType.Protocol, Length = 255, Name = MultiLangString.Empty },
+                    new Core.Db.Field { ColumnName = "OUTDOR", FId = 2, FieldType = FieldType.Memo, Length = 255, Name = MultiLangString.Empty },
                     new Core.Db.Field { ColumnName = "G", FId = 999, FieldType = FieldType.String, IsIndexed = true, IsNullable = false, IsPrimary = true, Name = MultiLangString.Empty },
                     new Core.Db.Field { ColumnName = "LTRG", FId = 20000, FieldType = FieldType.String, IsIndexed = true, IsNullable = false, Name = MultiLangString.Empty },
-                    new Core.Db.Field { ColumnName = "LTRTBL", FId = 20001, FieldType = FieldType.Int, IsNullable = false, Name = MultiLangString.Empty },
+                    new Core.Db.Field { ColumnName = "LTRTBL", FId = 20001, FieldType = FieldType.Number, IsNullable = false, Name = MultiLangString.Empty },
                     new Core.Db.Field { ColumnName = "LTRPARG", FId = 2156, FieldType = FieldType.String, IsIndexed = true, IsNullable = false, Name = MultiLangString.Empty },
-                    new Core.Db.Field { ColumnName = "LTRPARTBL", FId = 2155, FieldType = FieldType.Int, IsNullable = false, Name = MultiLangString.Empty },
-                    new Core.Db.Field { ColumnName = "LTRM", FId = 5502, FieldType = FieldType.Int, IsIndexed = true, IsNullable = false, Name = MultiLangString.Empty },
+                    new Core.Db.Field { ColumnName = "LTRPARTBL", FId = 2155, FieldType = FieldType.Number, IsNullable = false, Name = MultiLangString.Empty },
+                    new Core.Db.Field { ColumnName = "LTRM", FId = 5502, FieldType = FieldType.Number, IsIndexed = true, IsNullable = false, Name = MultiLangString.Empty },
                     new Core.Db.Field { ColumnName = "RTRG", FId = 20003, FieldType = FieldType.String, IsIndexed = true, IsNullable = false, Name = MultiLangString.Empty },
-                    new Core.Db.Field { ColumnName = "RTRTBL", FId = 20004, FieldType = FieldType.Int, IsNullable = false, Name = MultiLangString.Empty },
+                    new Core.Db.Field { ColumnName = "RTRTBL", FId = 20004, FieldType = FieldType.Number, IsNullable = false, Name = MultiLangString.Empty },
                     new Core.Db.Field { ColumnName = "RTRPARG", FId = 20005, FieldType = FieldType.String, IsIndexed = true, IsNullable = false, Name = MultiLangString.Empty },
-                    new Core.Db.Field { ColumnName = "RTRPARTBL", FId = 20006, FieldType = FieldType.Int, IsNullable = false, Name = MultiLangString.Empty },
-                    new Core.Db.Field { ColumnName = "RTRM", FId = 20007, FieldType = FieldType.Int, IsIndexed = true, IsNullable = false, Name = MultiLangString.Empty },
-                    new Core.Db.Field { ColumnName = "TIMESTEMP", FId = 7007, FieldType = FieldType.DateTime, Name = MultiLangString.Empty, IsNullable = true },
-                    new Core.Db.Field { ColumnName = "CRTIMESTAMP", FId = 20899, FieldType = FieldType.DateTime, Name = MultiLangString.Empty, IsNullable = true },
+                    new Core.Db.Field { ColumnName = "RTRPARTBL", FId = 20006, FieldType = FieldType.Number, IsNullable = false, Name = MultiLangString.Empty },
+                    new Core.Db.Field { ColumnName = "RTRM", FId = 20007, FieldType = FieldType.Number, IsIndexed = true, IsNullable = false, Name = MultiLangString.Empty },
+                    new Core.Db.Field { ColumnName = "TIMESTEMP", FId = 7007, FieldType = FieldType.Date, Name = MultiLangString.Empty, IsNullable = true },
+                    new Core.Db.Field { ColumnName = "CRTIMESTAMP", FId = 20899, FieldType = FieldType.Date, Name = MultiLangString.Empty, IsNullable = true },
                 }
             };
             var defT = baseDefT;
@@ -435,21 +433,21 @@ namespace CyroTix.DefLib.Access.Db {
                 Name = new MultiLangString("T_UTRANS_LINK", isLocalizable: true),
                 TableNo = 2,
                 Fields = new Core.Db.Field[] {
-                    new Core.Db.Field { ColumnName = "OUTDOR", FId = 2, FieldType = FieldType.Protocol, Length = 255, Name = MultiLangString.Empty },
+                    new Core.Db.Field { ColumnName = "OUTDOR", FId = 2, FieldType = FieldType.Memo, Length = 255, Name = MultiLangString.Empty },
                     new Core.Db.Field { ColumnName = "G", FId = 999, FieldType = FieldType.String, IsIndexed = true, IsNullable = false, IsPrimary = true, Name = MultiLangString.Empty },
                     new Core.Db.Field { ColumnName = "OTRANSGUID", FId = 20000, FieldType = FieldType.String, IsIndexed = true, IsNullable = false, Name = MultiLangString.Empty },
-                    new Core.Db.Field { ColumnName = "OTRANSTBLNO", FId = 20001, FieldType = FieldType.Int, IsNullable = false, Name = MultiLangString.Empty },
+                    new Core.Db.Field { ColumnName = "OTRANSTBLNO", FId = 20001, FieldType = FieldType.Number, IsNullable = false, Name = MultiLangString.Empty },
                     new Core.Db.Field { ColumnName = "OTRANSPARENTGUID", FId = 2156, FieldType = FieldType.String, IsIndexed = true, IsNullable = false, Name = MultiLangString.Empty },
-                    new Core.Db.Field { ColumnName = "OTRANSPARENTTBLNO", FId = 2155, FieldType = FieldType.Int, IsNullable = false, Name = MultiLangString.Empty },
-                    new Core.Db.Field { ColumnName = "OTRM", FId = 5502, FieldType = FieldType.Int, IsIndexed = true, IsNullable = false, Name = MultiLangString.Empty },
+                    new Core.Db.Field { ColumnName = "OTRANSPARENTTBLNO", FId = 2155, FieldType = FieldType.Number, IsNullable = false, Name = MultiLangString.Empty },
+                    new Core.Db.Field { ColumnName = "OTRM", FId = 5502, FieldType = FieldType.Number, IsIndexed = true, IsNullable = false, Name = MultiLangString.Empty },
                     new Core.Db.Field { ColumnName = "CHILDTRANSGUID", FId = 20003, FieldType = FieldType.String, IsIndexed = true, IsNullable = false, Name = MultiLangString.Empty },
-                    new Core.Db.Field { ColumnName = "CHILDTRANSTBLNO", FId = 20004, FieldType = FieldType.Int, IsNullable = false, Name = MultiLangString.Empty },
+                    new Core.Db.Field { ColumnName = "CHILDTRANSTBLNO", FId = 20004, FieldType = FieldType.Number, IsNullable = false, Name = MultiLangString.Empty },
                     new Core.Db.Field { ColumnName = "CHILDTRANSPARENTGUID", FId = 20005, FieldType = FieldType.String, IsIndexed = true, IsNullable = false, Name = MultiLangString.Empty },
-                    new Core.Db.Field { ColumnName = "CHILDTRANSPARENTTBLNO", FId = 20006, FieldType = FieldType.Int, IsNullable = false, Name = MultiLangString.Empty },
-                    new Core.Db.Field { ColumnName = "CHILDTRANSM", FId = 20007, FieldType = FieldType.Int, IsIndexed = true, IsNullable = false, Name = MultiLangString.Empty },
-                    new Core.Db.Field { ColumnName = "UTRSORT", FId = 2853, FieldType = FieldType.Int, IsIndexed = true, IsNullable = false, Name = MultiLangString.Empty },
-                    new Core.Db.Field { ColumnName = "TIMESTEMP", FId = 7007, FieldType = FieldType.DateTime, Name = MultiLangString.Empty, IsNullable = true },
-                    new Core.Db.Field { ColumnName = "CRTIMESTAMP", FId = 20899, FieldType = FieldType.DateTime, Name = MultiLangString.Empty, IsNullable = true },
+                    new Core.Db.Field { ColumnName = "CHILDTRANSPARENTTBLNO", FId = 20006, FieldType = FieldType.Number, IsNullable = false, Name = MultiLangString.Empty },
+                    new Core.Db.Field { ColumnName = "CHILDTRANSM", FId = 20007, FieldType = FieldType.Number, IsIndexed = true, IsNullable = false, Name = MultiLangString.Empty },
+                    new Core.Db.Field { ColumnName = "UTRSORT", FId = 2853, FieldType = FieldType.Number, IsIndexed = true, IsNullable = false, Name = MultiLangString.Empty },
+                    new Core.Db.Field { ColumnName = "TIMESTEMP", FId = 7007, FieldType = FieldType.Date, Name = MultiLangString.Empty, IsNullable = true },
+                    new Core.Db.Field { ColumnName = "CRTIMESTAMP", FId = 20899, FieldType = FieldType.Date, Name = MultiLangString.Empty, IsNullable = true },
 
                 }
             };

@@ -30,7 +30,7 @@ namespace CyroTix.DefLib.Access.Db {
         /// </summary>
         public int FId => _defField?.FId ?? 0;
 
-        public FieldType FieldType => _defField?.FieldType ?? FieldType.Text;
+        public FieldType FieldType => _defField?.FieldType ?? FieldType.String;
         public DefDb Table => _defField?.Table;
 
         public MultiLangString Name => _defField?.Name;

@@ -17,7 +17,7 @@ namespace CyroTix.DefLib.Access.Db {
 
         public int FId { get; }
 
-        public FieldType FieldType => FieldType.Text;
+        public FieldType FieldType => FieldType.String;
 
         public int CoreFId => FId;
 

@@ -624,7 +624,7 @@ namespace CyroTix.DefLib.Access.Db
                     // not be null on this path.
                     return Table.World.Tables.ContainsKey(BaseField.Catalog)
                         ? Table.World.Tables[BaseField.Catalog].CatalogPkField.FieldType
-                        : FieldType.AlphaNumeric;
+                        : FieldType.String;
                 }
                 return BaseField.FieldType;
             }
@@ -835,8 +835,8 @@ namespace CyroTix.DefLib.Access.Db
         /// </summary>
         /// <value><c>true</c> if this instance is numeric; otherwise, <c>false</c>.</value>
         [XmlIgnore]
-        public bool IsNumeric => FieldType == FieldType.Duration || FieldType == FieldType.Double ||
-                                 FieldType == FieldType.Integer || FieldType == FieldType.Currency || FieldType == FieldType.Decimal;
+        public bool IsNumeric => FieldType == FieldType.Duration || FieldType == FieldType.Decimal ||
+                                 FieldType == FieldType.Number || FieldType == FieldType.Currency || FieldType == FieldType.Decimal;
 
         /// <summary>
         /// Gets a value indicating whether this instance is numeric or duration or time.
@@ -845,7 +845,7 @@ namespace CyroTix.DefLib.Access.Db
         /// <c>true</c> if this instance is numeric or duration or time; otherwise, <c>false</c>.
         /// </value>
         [XmlIgnore]
-        public bool IsNumericOrDurationOrTime => IsNumeric || FieldType == FieldType.DateTime || FieldType == FieldType.TimeOfDay;
+        public bool IsNumericOrDurationOrTime => IsNumeric || FieldType == FieldType.Date || FieldType == FieldType.Time;
 
         /// <summary>
         /// Gets a value indicating whether this instance is numeric or duration or time or date.
@@ -854,17 +854,17 @@ namespace CyroTix.DefLib.Access.Db
         /// <c>true</c> if this instance is numeric or duration or time or date; otherwise, <c>false</c>.
         /// </value>
         [XmlIgnore]
-        public bool IsNumericOrDurationOrTimeOrDate => IsNumeric || FieldType == FieldType.DateTime ||
-                                                       FieldType == FieldType.TimeOfDay || FieldType == FieldType.Reference;
+        public bool IsNumericOrDurationOrTimeOrDate => IsNumeric || FieldType == FieldType.Date ||
+                                                       FieldType == FieldType.Time || FieldType == FieldType.Date;
 
         /// <summary>
         /// Gets a value indicating whether this instance is text.
         /// </summary>
         /// <value><c>true</c> if this instance is text; otherwise, <c>false</c>.</value>
         [XmlIgnore]
-        public bool IsText => FieldType == FieldType.AlphaNumeric || FieldType == FieldType.MultilineAlphaNumeric ||
-                              FieldType == FieldType.TextLink || FieldType == FieldType.CatalogPk || FieldType == FieldType.Html
-                              || FieldType == FieldType.MultilineText || FieldType == FieldType.ColorHtml;
+        public bool IsText => FieldType == FieldType.String || FieldType == FieldType.Memo ||
+                              FieldType == FieldType.Url || FieldType == FieldType.Catalog || FieldType == FieldType.Memo
+                              || FieldType == FieldType.Memo || FieldType == FieldType.String;
 
         /// <summary>
         /// Gets the HiRa. NULL is returned if this field is not populated in fields HiRa column.
@@ -1081,7 +1081,7 @@ namespace CyroTix.DefLib.Access.Db
         /// This property exists primarily to get a number like 12345.67 formatted as USD when related to TheCurrency.
         /// </summary>
         /// <value><c>true</c> if this instance is currency reference; otherwise, <c>false</c>.</value>
-        public bool IsCurrencyReference => FieldType == FieldType.Reference && BaseField != null && BaseField.IsCurrencyReference;
+        public bool IsCurrencyReference => FieldType == FieldType.Date && BaseField != null && BaseField.IsCurrencyReference;
 
         /// <summary>
         /// Gets the type of the display.
@@ -1181,39 +1181,27 @@ namespace CyroTix.DefLib.Access.Db
             FieldType fieldType = baseField.FieldType;
             switch (fieldType)
             {
-                case FieldType.Integer:
+                case FieldType.Number:
                 case FieldType.Decimal:
                 case FieldType.Currency:
-                case FieldType.Double:
                     return 25;
 
-                case FieldType.Reference:
+                case FieldType.Date:
                     return 10;
 
-                case FieldType.TimeOfDay:
+                case FieldType.Time:
                     return 5;
 
-                case FieldType.DateTime:
-                    return 20;
-
-                case FieldType.TextLink:
+                case FieldType.Url:
                     return 255;
 
-                case FieldType.UrlTextOrLink:
-                    return 255;
-
-                case FieldType.MultilineAlphaNumeric:
-                    // Multiline alphanumeric fields always report 65, whatever length the core
-                    // field declares.
-                    return 65;
-
-                case FieldType.MultilineText:
+                case FieldType.Memo:
                     // For these types a core length of 0 means "no length", so null is returned.
                     if (baseField.Length != 0)
                         return baseField.Length;
                     return null;
 
-                case FieldType.CatalogPk:
+                case FieldType.Catalog:
                     if (BaseField.Catalog > 0 && Table.World.Catalogs.ContainsKey(BaseField.Catalog))
                         return Table.World.Tables[BaseField.Catalog].CatalogPkField.Length;
 
@@ -1221,7 +1209,7 @@ namespace CyroTix.DefLib.Access.Db
                         return baseField.Length;
                     return null;
 
-                case FieldType.AlphaNumeric:
+                case FieldType.String:
                     // The length is clamped to 255 at most, and 0 or negative values become 255: 0
                     // gives 255, -5 gives 255, 300 gives 255, 40 gives 40.
                     int size = Math.Min(255, Math.Max(0, baseField.Length == 0 ? 255 : baseField.Length));

@@ -395,7 +395,7 @@ namespace CyroTix.DefLib.Access.FieldIdentifier
 			}
 
 			// Only Money fields have currency-specific ids.
-			if (field.FieldType != FieldType.Money)
+			if (field.FieldType != FieldType.Currency)
 			{
 				return Fid;
 			}
@@ -420,7 +420,7 @@ namespace CyroTix.DefLib.Access.FieldIdentifier
 		public string CurrencyForUi(Boolean withBrackets)
 		{
 			var result = Field();
-			if ( result == null || result.FieldType != FieldType.Money)
+			if ( result == null || result.FieldType != FieldType.Currency)
 			{
 				return null;
 			}

@@ -16,7 +16,7 @@ namespace CyroTix.DefLib.Access.View
 
         public FieldType FieldType
         {
-            get { return DbDrawnField?.FieldType ?? FieldType.Unknown; }
+            get { return DbDrawnField?.FieldType ?? FieldType.None; }
         }
 
         /// <summary>

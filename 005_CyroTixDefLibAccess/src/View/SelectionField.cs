@@ -104,8 +104,8 @@ namespace CyroTix.DefLib.Access.View
         {
             switch (fieldtype)
             {
-                case FieldType.FtIcon:
-                case FieldType.FtWaveLink:
+                case FieldType.Symbol:
+                case FieldType.Url:
                     return new List<SortDirection> { SortDirection.None };
                 default:
                     return new List<SortDirection> { SortDirection.None, SortDirection.Ascending, SortDirection.Descending };

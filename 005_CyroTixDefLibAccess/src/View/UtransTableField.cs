@@ -69,14 +69,14 @@ namespace CyroTix.DefLib.Access.View
                     {
                         switch (DbField.FieldType)
                         {
-                            case FieldType.FtInt:
-                            case FieldType.FtReal:
-                            case FieldType.FtCurrency:
-                            case FieldType.FtData:
+                            case FieldType.Number:
+                            case FieldType.Decimal:
+                            case FieldType.Currency:
+                            case FieldType.Date:
                                 _width = 80;
                                 break;
-                            case FieldType.FtBitmap:
-                            case FieldType.FtIcon:
+                            case FieldType.Image:
+                            case FieldType.Symbol:
                                 _width = 60;
                                 break;
                             default:

@@ -175,7 +175,7 @@ namespace CyroTix.DefLib.Access.Db.Impl
                     // The field id is 100000 plus the child table number, so table 42 gives id
                     // 100042 with column "SC42".
                     Insert(new Field(this, (FKenns)(100000 + baseTrans.Trans.TableNo), baseTrans.Name.LangDbEntry,
-                        "SC" + baseTrans.Trans.TableNo, FieldType.Bit, 0, false, true, false, false));
+                        "SC" + baseTrans.Trans.TableNo, FieldType.Bool, 0, false, true, false, false));
                 }
             }
             ResetCaches();

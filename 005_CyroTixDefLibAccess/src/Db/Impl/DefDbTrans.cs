@@ -2,11 +2,9 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using CyroTix.DefLib.Common.Enum;
-using CyroTix.DefLib.Common.Framework;
 using CyroTix.DefLib.Core;
 using CyroTix.DefLib.Core.Db;
 using CyroTix.DefLib.Core.Db.Impl;
-using CyroTix.DefLib.Core.Exceptions;
 using CyroTix.DefLib.Core.Interfaces;
 using CyroTix.Framework.Collection;
 using CyroTix.Framework.Serialization;
@@ -325,7 +323,7 @@ namespace CyroTix.DefLib.Access.Db.Impl
                                         uTrans.UTrans.Child.TableNo, World.InstallId)))
                 {
                     Insert(new Field(this, (FKenns)(100000 + uTrans.UTrans.TableNo), uTrans.Name.LangDbEntry,
-                                     "SC" + uTrans.UTrans.TableNo, FieldType.UTransTable, 0, false, true, false, false));
+                                     "SC" + uTrans.UTrans.TableNo, FieldType.TableSelector, 0, false, true, false, false));
                 }
             // Indexes are rebuilt and caches reset only after the id swap and the inserts above,
             // so lookups see the final ids.

@@ -116,6 +116,15 @@ namespace CyroTix.DefLib.Access.Db.Impl
             get { return FieldsFId((int) FKenns.RId); }
         }
 
+        /// <summary>
+        /// A sub-movement is never used as a catalog; like a movement, it answers with its own
+        /// key field.
+        /// </summary>
+        public override Field CatalogPkField
+        {
+            get { return PkField; }
+        }
+
         public override bool HasPhysicalTable
         {
             get { return false; }

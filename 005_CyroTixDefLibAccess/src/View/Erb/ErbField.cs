@@ -5,6 +5,7 @@ using CyroTix.DefLib.Core.Enum;
 using CyroTix.DefLib.Core.View;
 using CyroTix.MultiLang;
 using CyroTix.DefLib.Access.Db;
+using Field = CyroTix.DefLib.Access.Db.Field;
 
 namespace CyroTix.DefLib.Access.View.Erb
 {

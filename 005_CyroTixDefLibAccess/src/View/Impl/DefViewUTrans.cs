@@ -1,7 +1,6 @@
 using CyroTix.DefLib.Access.Db;
 using CyroTix.DefLib.Access.View.Selection;
 using CyroTix.DefLib.Core.View;
-using CyroTix.DefLib.Core.View.Overview;
 using CyroTix.Framework.Log;
 using System.Runtime.CompilerServices;
 using CyroTix.DefLib.Access.Db.Impl;

@@ -53,14 +53,13 @@ namespace CyroTix.DefLib.Access.View.Mobile
 					{
 						switch (DbField.FieldType)
 						{
-						case FieldType.Int:
-						case FieldType.Double:
+						case FieldType.Number:
+						case FieldType.Decimal:
 						case FieldType.String:
 						case FieldType.Time:
 							_width = 80;
 							break;
 						case FieldType.Date:
-						case FieldType.DateTime:
 							_width = 60;
 							break;
 						default:
