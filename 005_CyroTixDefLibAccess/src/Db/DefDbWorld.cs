@@ -16,7 +16,6 @@ using CyroTix.Framework.Currency;
 using CyroTix.Framework.Logging;
 using CyroTix.Framework.Session;
 using CyroTix.MultiLang;
-using CyroTix.Toolkit.Helper;
 using CyroTix.Toolkit.License;
 // ReSharper disable InvertIf
 

@@ -10,7 +10,6 @@ using CyroTix.DefLib.Core.View;
 using CyroTix.Framework.Serialization;
 using CyroTix.Framework.Serialization.Information;
 using CyroTix.MultiLang;
-using CyroTix.Toolkit.Diagnostics;
 
 namespace CyroTix.DefLib.Access.View
 {

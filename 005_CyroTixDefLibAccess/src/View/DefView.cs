@@ -6,6 +6,7 @@ using CyroTix.DefLib.Common;
 using CyroTix.DefLib.Common.Enum;
 using CyroTix.DefLib.Core.View;
 using CyroTix.MultiLang;
+using MobileView = CyroTix.DefLib.Access.View.Mobile.MobileView;
 
 namespace CyroTix.DefLib.Access.View
 {

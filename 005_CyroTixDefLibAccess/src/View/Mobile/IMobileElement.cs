@@ -1,6 +1,5 @@
 using CyroTix.DefLib.Access.FieldIdentifier;
 using CyroTix.DefLib.Common.Enum;
-using CyroTix.Framework.Enum;
 using CyroTix.MultiLang;
 
 namespace CyroTix.DefLib.Access.View.Mobile
