@@ -123,9 +123,9 @@ namespace CyroTix.DefLib.Access
 			{
 				foreach (var trans in kv.Value.Transes)
 				{
-					if (!(TransFromTypeCatalogMode.IsChildTrans == trans.TransFromTypeCatalog))
+					if (!(TransFromTypeCatalogMode.TypeCatalog == trans.TransFromTypeCatalog))
 						continue;
-					trans.BaseTransChild.TransFromTypeCatalog = TransFromTypeCatalogMode.No;
+					trans.BaseTransChild.TransFromTypeCatalog = TransFromTypeCatalogMode.Self;
 				}
 			}
 
@@ -133,11 +133,11 @@ namespace CyroTix.DefLib.Access
 			{
 				foreach (var objTrans in kv.Value.Transes)
 				{
-					if (!(TransFromTypeCatalogMode.IsChildTrans == objTrans.TransFromTypeCatalog))
+					if (!(TransFromTypeCatalogMode.TypeCatalog == objTrans.TransFromTypeCatalog))
 						continue;
 					defDbWorld.Catalogs.TryGetValue(kv.Value.BaseDbObject.TypeCat, out var typeObjCat);
 					if (null == typeObjCat || typeObjCat.Transes.All(tc => tc.Trans.TableNo != objTrans.Trans.TableNo))
-						objTrans.BaseTransChild.TransFromTypeCatalog = TransFromTypeCatalogMode.No;
+						objTrans.BaseTransChild.TransFromTypeCatalog = TransFromTypeCatalogMode.Self;
 				}
 			}
 
@@ -453,7 +453,7 @@ namespace CyroTix.DefLib.Access
 				else if (defTable is DefViewTrans defViewTrans)
 				{
 					//This is a trans.
-					foreach (var subTab in ((CardViewNormal)defViewTrans.CardView).CardRanges.Where(cr => cr.RangeType == CardRangeType.DetailTrans).ToArray())
+					foreach (var subTab in ((CardViewNormal)defViewTrans.CardView).CardRanges.Where(cr => cr.RangeType == CardRangeType.UTrans).ToArray())
 					{
 						if (!UTransAllowed(subTab.UTrans.Parent, subTab.UTrans.Child, InstallId))
 							((CardViewNormal)defViewTrans.CardView).CardRanges.Remove(subTab);

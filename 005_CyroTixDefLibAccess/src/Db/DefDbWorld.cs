@@ -181,7 +181,7 @@ namespace CyroTix.DefLib.Access.Db {
                         // A table counts as a multi-language catalog only when its TblDBCatFID
                         // field is itself multi-language; other tables are marked multi-language
                         // but not added to the catalog set.
-                        var fIdField = tablePair.Value.FieldsFId(FKenns.TblDBCatFID);
+                        var fIdField = tablePair.Value.FieldsFId(FKenns.ObjCatId);
                         if (fIdField == null || !fIdField.BaseField.IsMultiLang) continue;
                         tablePair.Value.IsMultiLang = true;
                         if (!isMlTables.ContainsKey(tablePair.Key)) {
@@ -406,7 +406,7 @@ namespace CyroTix.DefLib.Access.Db {
         private void BuildLinkDefDbs() {
             var baseDefT = new DefDbOtherBase {
                 DBTable = "T_TRANS_LINK",
-                Name = new MultiLangString("T_TRANS_LINK", isLocalizable: true),
+                Name = new MultiLangString("T_TRANS_LINK", setAll: true),
                 TableNo = 1,
                 Fields = new Core.Db.Field[] {
                     new Core.Db.Field { ColumnName = "OUTDOR", FId = 2, FieldType = FieldType.Memo, Length = 255, Name = MultiLangString.Empty },
@@ -429,7 +429,7 @@ namespace CyroTix.DefLib.Access.Db {
             Add(defT);
             var baseDefUT = new DefDbOtherBase {
                 DBTable = "T_UTRANS_LINK",
-                Name = new MultiLangString("T_UTRANS_LINK", isLocalizable: true),
+                Name = new MultiLangString("T_UTRANS_LINK", setAll: true),
                 TableNo = 2,
                 Fields = new Core.Db.Field[] {
                     new Core.Db.Field { ColumnName = "OUTDOR", FId = 2, FieldType = FieldType.Memo, Length = 255, Name = MultiLangString.Empty },
@@ -502,13 +502,13 @@ namespace CyroTix.DefLib.Access.Db {
                 if (defDbCat.IsTermCat || defDbCat.IsTypeCat) {
                     if (defDbCat.ObjTable == 0) {
                         if (defDbCat.Transes != null && defDbCat.Transes.Length > 0) {
-                            LogWrapper.Write("defcat tranes not shown because ObjTable is 0", LogCategories.Debug);
+                            LogWrapper.Write("defcat tranes not shown because ObjTable is 0", LogCategories.Info);
                         }
                         continue;
                     }
                     if (!LicenseGuard.IsCatalogLicensed(defDbCat.ObjTable, InstallId)) {
                         if (defDbCat.Transes != null && defDbCat.Transes.Length > 0) {
-                            LogWrapper.Write($"defcat tranes not shown because ObjTable {defDbCat.ObjTable} is not licenced", LogCategories.Debug);
+                            LogWrapper.Write($"defcat tranes not shown because ObjTable {defDbCat.ObjTable} is not licenced", LogCategories.Info);
                         }
                         continue;
                     }
@@ -552,7 +552,7 @@ namespace CyroTix.DefLib.Access.Db {
         /// Marks a transaction and its sub-transactions as used. Unknown or non-transaction table
         /// numbers are ignored, and a transaction already used is not handled again.
         /// </summary>
-        private void AddTrans(TransChild trans, Dictionary<int, Core.Db.DefDb> defDbs, Dictionary<int, string> usedTranses, Dictionary<int, string> usedUTranses) {
+        private void AddTrans(Core.TransChild trans, Dictionary<int, Core.Db.DefDb> defDbs, Dictionary<int, string> usedTranses, Dictionary<int, string> usedUTranses) {
             if (!defDbs.TryGetValue(trans.TableNo, out var transDef)) return;
             if (!(transDef is DefDbTransBase defDbTrans)) return;
             // A mirror transaction needs both sides licensed. When the parent takes this
@@ -564,7 +564,7 @@ namespace CyroTix.DefLib.Access.Db {
                     wParent = defDbs.FirstOrDefault(d => d.Key == defDbTrans.ParentObject).Value as DefDbObjCatBase;
                     if (wParent is DefDbObjectBase wParentObj && wParentObj.TypeCat != 0) {
                         var wTr = wParentObj.Transes.FirstOrDefault(t => t.TableNo == defDbTrans.TableNo);
-                        if (wTr != null && wTr.TransFromTypeCatalog == TransFromTypeCatalogMode.Yes) {
+                        if (wTr != null && wTr.TransFromTypeCatalog == TransFromTypeCatalogMode.TypeCatalog) {
                             wParent = defDbs.FirstOrDefault(d => d.Key == wParentObj.TypeCat).Value as DefDbObjCatBase;
                         }
                     }
@@ -574,7 +574,7 @@ namespace CyroTix.DefLib.Access.Db {
                     mirrorParent = defDbs.FirstOrDefault(d => d.Key == defDbTrans.MirrorParentObject).Value as DefDbObjCatBase;
                     if (mirrorParent is DefDbObjectBase wParentMirrorObj && wParentMirrorObj.TypeCat != 0) {
                         var wTr = wParentMirrorObj.Transes.FirstOrDefault(t => t.TableNo == defDbTrans.MirrorTrans);
-                        if (wTr != null && wTr.TransFromTypeCatalog == TransFromTypeCatalogMode.Yes) {
+                        if (wTr != null && wTr.TransFromTypeCatalog == TransFromTypeCatalogMode.TypeCatalog) {
                             mirrorParent = defDbs.FirstOrDefault(d => d.Key == wParentMirrorObj.TypeCat).Value as DefDbObjCatBase;
                         }
                     }

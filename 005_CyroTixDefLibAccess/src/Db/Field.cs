@@ -366,14 +366,14 @@ namespace CyroTix.DefLib.Access.Db
             if (FId == CoreFId)
                 return SecurityToken.FromThread().MainCurrency;
             // Only whole multiples of 1000000 that match a currency configured for this
-            // installation are recognised; any other difference gives RalvaRel.NONE.
+            // installation are recognised; any other difference gives default(RalvaRel), no currency.
             int delta = FId - CoreFId;
             foreach (var c in DataWorld.Configuration.GetInstallIdCurrencies(Table.World.InstallId))
             {
                 if ((((int)c)*1000000) == delta)
                     return c;
             }
-            return RalvaRel.NONE;
+            return default(RalvaRel);
         }
 
         /// <summary>
@@ -1069,7 +1069,7 @@ namespace CyroTix.DefLib.Access.Db
                     return true;
                 // Primary text
                 if (this.Catalog != null && this.Table != null && this.Catalog.TableNo != this.Table.TableNo &&
-                    this.Catalog.IsMultiLang && this.Catalog.FieldsFId(FKenns.Text) != null && this.Catalog.FieldsFId(FKenns.Text).IsMultiLang)
+                    this.Catalog.IsMultiLang && this.Catalog.FieldsFId(FKenns.ObjCatDescr) != null && this.Catalog.FieldsFId(FKenns.ObjCatDescr).IsMultiLang)
                     return true;
 
                 return false;
@@ -1091,12 +1091,12 @@ namespace CyroTix.DefLib.Access.Db
         {
             get
             {
-                // Only a value other than NA is cached, so NA is read from the core field again on
+                // Only a value other than Default is cached, so Default is read from the core field again on
                 // each call.
-                if (BaseField == null || _displayType != DisplayTypes.NA)
+                if (BaseField == null || _displayType != DisplayTypes.Default)
                     return _displayType;
-                if (BaseField.DisplayType == DisplayTypes.NA)
-                    return DisplayTypes.NA;
+                if (BaseField.DisplayType == DisplayTypes.Default)
+                    return DisplayTypes.Default;
                 return _displayType = BaseField.DisplayType;
             }
         } 

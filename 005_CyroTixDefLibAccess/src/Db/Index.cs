@@ -33,9 +33,9 @@ namespace CyroTix.DefLib.Access.Db
                 // "I_12__A_B"; the double underscore comes from the prefix ending in "_" and each
                 // column adding another.
                 _name = "I_" + DefDb.TableNo + "_";
-                foreach (var field in Fields)
+                foreach (var @field in Fields)
                 {
-                    _name = _name + "_" + field.ColumnName;
+                    _name = _name + "_" + @field.ColumnName;
                 }
                 return _name;
             }

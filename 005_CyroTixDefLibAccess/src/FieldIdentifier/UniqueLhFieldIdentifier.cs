@@ -219,8 +219,8 @@ namespace CyroTix.DefLib.Access.FieldIdentifier
 					return false;
 				}
 
-				var field = transTable?.FieldsFId(_fid);
-				_isLinkField = field != null && field.Origin == UTransFieldOrigin.Link;
+				var @field = transTable?.FieldsFId(_fid);
+				_isLinkField = @field != null && @field.Origin == UTransFieldOrigin.Link;
 
 				return _isLinkField.Value;
 			}
@@ -362,15 +362,15 @@ namespace CyroTix.DefLib.Access.FieldIdentifier
 		{
 			get
 			{
-				var field = Field();
-				if (field == null)
+				var @field = Field();
+				if (@field == null)
 				{
 					return this;
 				}
 
 				// The language variant is checked before the currency variant. Returns this when
 				// the field is unresolved or both ids already match.
-				var langFId = field.GetLangFId();
+				var langFId = @field.GetLangFId();
 				if (langFId != Fid)
 				{
 					return new UniqueLhFieldIdentifier(MainTableNr, FidOfCatalogField, TransTableNr, UTransOTransTableNr, UTransOTransObjectTableNr, langFId);
@@ -482,9 +482,9 @@ namespace CyroTix.DefLib.Access.FieldIdentifier
 			{
 				switch (field.Origin)
 				{
-					case UTransFieldOrigin.OTrans:
+					case UTransFieldOrigin.Child:
 						return new UniqueLhFieldIdentifier(involvedTbls[0], involvedTbls[1], involvedTbls[2], involvedTbls[3], field.FId);
-					case UTransFieldOrigin.Object:
+					case UTransFieldOrigin.Parent:
 					case UTransFieldOrigin.Link:
 						return new UniqueLhFieldIdentifier(involvedTbls[0], involvedTbls[1], involvedTbls[2], involvedTbls[3], involvedTbls[4], field.FId);
 					default:

@@ -293,7 +293,7 @@ namespace CyroTix.DefLib.Access.View
                 // DefKomma setzt null wenn kein Wert im View angegeben ist
                 if (CadViewRangeBase == null)
                 {
-                    return DisplayPosition.Labels;
+                    return DisplayPosition.None;
                 }
                 return CadViewRangeBase.DisplayPosition;
             }

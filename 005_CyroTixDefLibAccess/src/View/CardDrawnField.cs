@@ -28,7 +28,7 @@ namespace CyroTix.DefLib.Access.View
             {
                 // A text is only returned for drawn fields without a field id that were built with
                 // a value.
-                if(BaseDrawnField.FId == 0 && Display == DisplayElement.ValueLabel)
+                if(BaseDrawnField.FId == 0 && Display == DisplayElement.Value)
                 {
                     // The cached value is only filled from the stored text when no value was
                     // passed to the constructor.
@@ -108,14 +108,14 @@ namespace CyroTix.DefLib.Access.View
             // any other base display stays at the enum default.
             if(value != null)
             {
-                Display = DisplayElement.ValueLabel;
+                Display = DisplayElement.Value;
                 _value = value;
             }
             else
             {
-                if(BaseDrawnField.Display == DisplayElement.Image)
+                if(BaseDrawnField.Display == DisplayElement.Text)
                 {
-                    Display = DisplayElement.Image;
+                    Display = DisplayElement.Text;
                 }
             }
         }

@@ -74,7 +74,7 @@ namespace CyroTix.DefLib.Access.View
                 // beyond the first.
                 if (((FieldAdapter) CardFieldBase).Name != null || (DbField.IsInternal && (((FieldAdapter) CardFieldBase).Name?.Length > 0)))
                 {
-                    return _name = new MultiLangString(((FieldAdapter) CardFieldBase).Name, mandatory: false);
+                    return _name = new MultiLangString(((FieldAdapter) CardFieldBase).Name, setDefaultValueIfEmpty: false);
                 }
                 return _name = DbField.Name;
             }
@@ -83,7 +83,7 @@ namespace CyroTix.DefLib.Access.View
         public MultiLangString View
         {
             // A null view text is not cached, so the check repeats on every read.
-            get { return _view ?? (_view = CardFieldBase.View != null ? new MultiLangString(CardFieldBase.View, mandatory: true) : null); }
+            get { return _view ?? (_view = CardFieldBase.View != null ? new MultiLangString(CardFieldBase.View, setDefaultValueIfEmpty: true) : null); }
         }
 
         public MultiLangString Tooltip
@@ -92,7 +92,7 @@ namespace CyroTix.DefLib.Access.View
             {
                 // The card tooltip wins; otherwise the db tooltip instance itself is returned and
                 // cached.
-                return _tooltip ?? (_tooltip = CardFieldBase.Tooltip != null ? new MultiLangString(CardFieldBase.Tooltip, mandatory: false) : DbField.Tooltip);
+                return _tooltip ?? (_tooltip = CardFieldBase.Tooltip != null ? new MultiLangString(CardFieldBase.Tooltip, setDefaultValueIfEmpty: false) : DbField.Tooltip);
             }
         }
 

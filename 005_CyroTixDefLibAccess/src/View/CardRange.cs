@@ -117,8 +117,8 @@ namespace CyroTix.DefLib.Access.View
           else
           {
             var uTransChild =
-              Enumerable.FirstOrDefault<UTransChild>(((DefDbTrans) OTrans.DefDb).UTranses,
-                (UTransChild ut) => ut.BaseUTransChild.TableNo == UTrans.DefDb.TableNo);
+              Enumerable.FirstOrDefault<Db.UTransChild>(((DefDbTrans) OTrans.DefDb).UTranses,
+                (Db.UTransChild ut) => ut.BaseUTransChild.TableNo == UTrans.DefDb.TableNo);
             if (uTransChild != null)
               name = uTransChild.Name;
           }
@@ -323,7 +323,7 @@ namespace CyroTix.DefLib.Access.View
           // A drawn field with FId 0 showing a catalog name or title takes its caption from a
           // field of the catalog table, found through RefField and CatField; if either lookup
           // fails it is skipped.
-          if (baseDrawnField.FId == 0 && ((baseDrawnField.Display == DisplayElement.NameOfCatalog) || (baseDrawnField.Display == DisplayElement.TitleOfCatalog)))
+          if (baseDrawnField.FId == 0 && ((baseDrawnField.Display == DisplayElement.Label) || (baseDrawnField.Display == DisplayElement.Unit)))
           {
             //catalog field
             Field catField = this.CardView.DefView.DefDb.FieldsFId(baseDrawnField.RefField);
@@ -331,7 +331,7 @@ namespace CyroTix.DefLib.Access.View
 
             Field cField = this.CardView.DefView.ViewWorld.DbWorld.Tables[catField.Catalog.TableNo].Fields.FirstOrDefault((cf) => cf.FId == baseDrawnField.CatField);
             if (cField == null) continue;
-            var caption = baseDrawnField.Display == DisplayElement.NameOfCatalog ? cField.Name : cField.Unit;
+            var caption = baseDrawnField.Display == DisplayElement.Label ? cField.Name : cField.Unit;
             var CardDF = new CardDrawnField(baseDrawnField, null, caption);
             CardDrawnFields.Add(CardDF);
             continue;

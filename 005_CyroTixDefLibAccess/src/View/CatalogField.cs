@@ -41,7 +41,7 @@ namespace CyroTix.DefLib.Access.View
     /// <summary>
     /// Unknown display type defers to the field's own type.
     /// </summary>
-    public DisplayTypes DisplayType => CatalogFieldBase.DisplayType == DisplayTypes.Unknown
+    public DisplayTypes DisplayType => CatalogFieldBase.DisplayType == DisplayTypes.Default
       ? DbField.DisplayType
       : CatalogFieldBase.DisplayType;
     public int[] PackageId => CatalogFieldBase.PackageId;

@@ -32,7 +32,7 @@ namespace CyroTix.DefLib.Access.View
       // Throws if the table of the stored view isn't in the world.
       DefDb = viewWorld.DbWorld.Tables[defView.TableNo];
       // Catalog and selection definitions get an object-catalog card, all others a normal card.
-      CardView = defView.DefType != DefTypes.Catalog && defView.DefType != DefTypes.Selection
+      CardView = defView.DefType != DefTypes.Catalog && defView.DefType != DefTypes.Object
         ? ((CardView) new CardViewNormal(this))
         : new CardViewObjCat(this);
 

@@ -100,11 +100,11 @@ namespace CyroTix.DefLib.Access.View
                     view = new DefViewObjCat(this, baseDefView);
                     LoadedCatalogs.Add(tableNo, (DefViewObjCat)view);
                     break;
-                case DefTypes.Transactional:
+                case DefTypes.Trans:
                     view = new DefViewTrans(this, baseDefView);
                     _loadedDefViews[tableNo] = view;
                     break;
-                case DefTypes.UTransactional:
+                case DefTypes.UTrans:
                     view = new DefViewUTrans(this, baseDefView);
                     LoadedUTranses.Add(tableNo, (DefViewUTrans)view);
                     break;
@@ -163,11 +163,6 @@ namespace CyroTix.DefLib.Access.View
                     continue;
                 switch (baseDefView.DefType)
                 {
-                    case DefTypes.SubObject:
-                    case DefTypes.Log:
-                    case DefTypes.ProcLog:
-                    case DefTypes.Conf:
-                        continue;
                     case DefTypes.Object:
                         // An Object-type definition becomes a full object view when DbWorld lists
                         // it as an object. It becomes a trimmed catalog when DbWorld only lists it
@@ -188,15 +183,15 @@ namespace CyroTix.DefLib.Access.View
                         }
                         continue;
 
-                    case DefTypes.Transactional:
+                    case DefTypes.Trans:
                         transes.Add(new Tuple<Core.View.DefView, int, bool>(baseDefView, baseDefView.TableNo, false));
                         continue;
 
-                    case DefTypes.UTransactional:
+                    case DefTypes.UTrans:
                         utransses.Add(new Tuple<Core.View.DefView, int, bool>(baseDefView, baseDefView.TableNo, false));
                         continue;
 
-                    case DefTypes.NotDefined:
+                    case DefTypes.None:
                     case DefTypes.Catalog:
                     case DefTypes.Other:
                         objCats.Add(new Tuple<Core.View.DefView, int, bool>(baseDefView, baseDefView.TableNo, false));

@@ -295,7 +295,7 @@ namespace CyroTix.DefLib.Access.Db.Impl
             {
                 return true;
             }
-            return trans.TransFromTypeCatalog != TransFromTypeCatalogMode.True;
+            return trans.TransFromTypeCatalog != TransFromTypeCatalogMode.TypeCatalog;
         }
     }
 }

@@ -152,8 +152,8 @@ namespace CyroTix.DefLib.Access.Db.Impl
         }
 
         /// <summary>
-        /// Order of preference: the base sort ids that resolve to fields, then name and label
-        /// number, and as a last resort field 1000, which is added even if it resolves to null.
+        /// Order of preference: the base sort ids that resolve to fields, then description and trans
+        /// id, and as a last resort field 1000, which is added even if it resolves to null.
         /// </summary>
         public override List<Field> SortFields
         {
@@ -164,18 +164,18 @@ namespace CyroTix.DefLib.Access.Db.Impl
                 if (BaseDb.SortFields != null)
                     foreach (var n in BaseDb.SortFields)
                     {
-                        var field = FieldsFId(n);
-                        if (field != null)
-                            _sortFields.Add(field);
+                        var @field = FieldsFId(n);
+                        if (@field != null)
+                            _sortFields.Add(@field);
                     }
                 if (_sortFields.Count == 0)
                 {
-                    var field = FieldsFId(FKenns.Bezeichnung);
-                    if (field != null)
-                        _sortFields.Add(field);
-                    field = FieldsFId(FKenns.Auszeichnungsnummer);
-                    if (field != null)
-                        _sortFields.Add(field);
+                    var @field = FieldsFId(FKenns.TransDescr);
+                    if (@field != null)
+                        _sortFields.Add(@field);
+                    @field = FieldsFId(FKenns.TransId);
+                    if (@field != null)
+                        _sortFields.Add(@field);
                 }
                 if (_sortFields.Count == 0)
                     _sortFields.Add(FieldsFId(1000));
@@ -296,22 +296,22 @@ namespace CyroTix.DefLib.Access.Db.Impl
             //fixup mirrored side
             if (IsMirroringTrans && Fields != null)
             {
-                var Oprice = Fields.First(f => f.FId == (int)FKenns.Verkaufspreis);
-                var MOprice = Fields.First(f => f.FId == (int)FKenns.MirrorVerkaufspreis);
-                var Oname = Fields.First(f => f.FId == (int)FKenns.Bezeichnung);
-                var MOname = Fields.First(f => f.FId == (int)FKenns.MirrorBezeichnung);
-                var Ouom = Fields.First(f => f.FId == (int)FKenns.Mengeneinheit);
-                var MOuom = Fields.First(f => f.FId == (int)FKenns.MirrorMengeneinheit);
-                var Ono = Fields.First(f => f.FId == (int)FKenns.Auszeichnungsnummer);
-                var MOno = Fields.First(f => f.FId == (int)FKenns.MirrorAuszeichnungsnummer);
-                Oprice.FId = (int)FKenns.MirrorVerkaufspreis;
-                MOprice.FId = (int)FKenns.Verkaufspreis;
-                Oname.FId = (int)FKenns.MirrorBezeichnung;
-                MOname.FId = (int)FKenns.Bezeichnung;
-                Ouom.FId = (int)FKenns.MirrorMengeneinheit;
-                MOuom.FId = (int)FKenns.Mengeneinheit;
-                Ono.FId = (int)FKenns.MirrorAuszeichnungsnummer;
-                MOno.FId = (int)FKenns.Auszeichnungsnummer;
+                var Oprice = Fields.First(f => f.FId == (int)FKenns.MandatorId);
+                var MOprice = Fields.First(f => f.FId == (int)FKenns.XmandatorId);
+                var Oname = Fields.First(f => f.FId == (int)FKenns.ParentId);
+                var MOname = Fields.First(f => f.FId == (int)FKenns.XparentId);
+                var Ouom = Fields.First(f => f.FId == (int)FKenns.ParentTableNo);
+                var MOuom = Fields.First(f => f.FId == (int)FKenns.XparentTableNo);
+                var Ono = Fields.First(f => f.FId == (int)FKenns.ParentUniqueId);
+                var MOno = Fields.First(f => f.FId == (int)FKenns.XparentUniqueId);
+                Oprice.FId = (int)FKenns.XmandatorId;
+                MOprice.FId = (int)FKenns.MandatorId;
+                Oname.FId = (int)FKenns.XparentId;
+                MOname.FId = (int)FKenns.ParentId;
+                Ouom.FId = (int)FKenns.XparentTableNo;
+                MOuom.FId = (int)FKenns.ParentTableNo;
+                Ono.FId = (int)FKenns.XparentUniqueId;
+                MOno.FId = (int)FKenns.ParentUniqueId;
             }
 
             // Each licensed sub-movement gets a virtual table field with id 100000 plus its table
@@ -362,30 +362,30 @@ namespace CyroTix.DefLib.Access.Db.Impl
         }
 
         /// <summary>
-        /// Maps a price, name, unit or label-number id to its mirror counterpart and back, then
+        /// Maps a mandator, parent id, parent table or parent guid id to its X counterpart and back, then
         /// reads it from the other side. Other ids pass through unchanged. The side being read must
         /// be set, or this throws.
         /// </summary>
         public IField MainFieldsFId(FKenns fkenn)
         {
             var t = fkenn;
-            if (fkenn == FKenns.MirrorVerkaufspreis)
-                t = FKenns.Verkaufspreis;
-            if (fkenn == FKenns.MirrorBezeichnung)
-                t = FKenns.Bezeichnung;
-            if (fkenn == FKenns.MirrorMengeneinheit)
-                t = FKenns.Mengeneinheit;
-            if (fkenn == FKenns.MirrorAuszeichnungsnummer)
-                t = FKenns.Auszeichnungsnummer;
+            if (fkenn == FKenns.XmandatorId)
+                t = FKenns.MandatorId;
+            if (fkenn == FKenns.XparentId)
+                t = FKenns.ParentId;
+            if (fkenn == FKenns.XparentTableNo)
+                t = FKenns.ParentTableNo;
+            if (fkenn == FKenns.XparentUniqueId)
+                t = FKenns.ParentUniqueId;
 
-            if (fkenn == FKenns.Verkaufspreis)
-                t = FKenns.MirrorVerkaufspreis;
-            if (fkenn == FKenns.Bezeichnung)
-                t = FKenns.MirrorBezeichnung;
-            if (fkenn == FKenns.Mengeneinheit)
-                t = FKenns.MirrorMengeneinheit;
-            if (fkenn == FKenns.Auszeichnungsnummer)
-                t = FKenns.MirrorAuszeichnungsnummer;
+            if (fkenn == FKenns.MandatorId)
+                t = FKenns.XmandatorId;
+            if (fkenn == FKenns.ParentId)
+                t = FKenns.XparentId;
+            if (fkenn == FKenns.ParentTableNo)
+                t = FKenns.XparentTableNo;
+            if (fkenn == FKenns.ParentUniqueId)
+                t = FKenns.XparentUniqueId;
 
             return IsMirroringTrans ? UnmirroredTrans.IFieldsFId((int)t) : MirroredTrans.IFieldsFId((int)t);
         }

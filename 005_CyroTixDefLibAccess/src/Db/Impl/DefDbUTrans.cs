@@ -44,7 +44,7 @@ namespace CyroTix.DefLib.Access.Db.Impl
                     {
                         switch (uTransField.Origin)
                         {
-                            case UTransFieldOrigin.NoMatch:
+                            case UTransFieldOrigin.None:
                                 noMatch.Add(uTransField);
                                 break;
                             case UTransFieldOrigin.Parent:
@@ -113,7 +113,7 @@ namespace CyroTix.DefLib.Access.Db.Impl
 
         public override Field PkField
         {
-            get { return FieldsFId((int) FKenns.RId); }
+            get { return FieldsFId((int) FKenns.UniqueId); }
         }
 
         /// <summary>
@@ -143,7 +143,7 @@ namespace CyroTix.DefLib.Access.Db.Impl
 
         public override List<Field> SortFields
         {
-            get { return new List<Field> {FieldsFId((int) FKenns.SortierVal)}; }
+            get { return new List<Field> {FieldsFId((int) FKenns.UtransSortOrder)}; }
         }
 
         public override void BuildInternalFields()

@@ -104,7 +104,7 @@ namespace CyroTix.DefLib.Access.Db.Impl
                     return Table.Child.FieldsFId(FId).ColumnName;
                 // Infocol columns drop the first character of this field's own column name, e.g.
                 // "xPrice" gives "Price"; an empty column name throws.
-                if (Origin == UTransFieldOrigin.Infocol)
+                if (Origin == UTransFieldOrigin.Link)
                     return ColumnName.Substring(1);
                 return "";
             }
@@ -139,7 +139,7 @@ namespace CyroTix.DefLib.Access.Db.Impl
 				switch (Origin)
 				{
 					case UTransFieldOrigin.None:
-					case UTransFieldOrigin.Infocol:
+					case UTransFieldOrigin.Link:
 						_originField = this;
 						break;
 					// Origin Parent
@@ -221,7 +221,7 @@ namespace CyroTix.DefLib.Access.Db.Impl
 					case UTransFieldOrigin.None:
 						return CyroTix.DefLib.Core.Db.Field.Empty;
 
-					case UTransFieldOrigin.Infocol:
+					case UTransFieldOrigin.Link:
 						return BaseFieldInit;
 				}
 				// Reached only for origin values that have no case above.

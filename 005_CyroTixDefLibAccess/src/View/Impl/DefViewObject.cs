@@ -4,7 +4,7 @@ namespace CyroTix.DefLib.Access.View.Impl
 {
     public class DefViewObject : DefViewObjCat
     {
-        public DefViewObject(DefViewWorld viewWorld, DefView defViewObjectBase) : base(viewWorld, defViewObjectBase)
+        public DefViewObject(DefViewWorld viewWorld, Core.View.DefView defViewObjectBase) : base(viewWorld, defViewObjectBase)
         {
         }
 
@@ -12,9 +12,9 @@ namespace CyroTix.DefLib.Access.View.Impl
         /// Both catalog links return null instead of throwing when DbWorld.Catalogs has no catalog
         /// under the key.
         /// </summary>
-        public Db.Impl.DefDbObjCat TypeCat => ViewWorld.DbWorld.Catalogs.ContainsKey(DefViewBase.DefDb.TypeCat) ? ViewWorld.DbWorld.Catalogs[DefViewBase.DefDb.TypeCat] : null;
+        public Db.Impl.DefDbObjCat TypeCat => ViewWorld.DbWorld.Catalogs.ContainsKey(((Core.Db.Impl.DefDbObjectBase)DefViewBase.DefDb).TypeCat) ? ViewWorld.DbWorld.Catalogs[((Core.Db.Impl.DefDbObjectBase)DefViewBase.DefDb).TypeCat] : null;
 
-        public Db.Impl.DefDbObjCat TermCat => ViewWorld.DbWorld.Catalogs.ContainsKey(DefViewBase.DefDb.TermCat) ? ViewWorld.DbWorld.Catalogs[DefViewBase.DefDb.TermCat] : null;
+        public Db.Impl.DefDbObjCat TermCat => ViewWorld.DbWorld.Catalogs.ContainsKey(((Core.Db.Impl.DefDbObjectBase)DefViewBase.DefDb).TermCat) ? ViewWorld.DbWorld.Catalogs[((Core.Db.Impl.DefDbObjectBase)DefViewBase.DefDb).TermCat] : null;
 
         public override string ToString()
         {
