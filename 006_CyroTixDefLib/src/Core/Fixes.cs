@@ -613,7 +613,7 @@ namespace CyroTix.DefLib.Core
                 // into the problem list. Catalog 0 means no catalog is set.
                 if (!defDbs.ContainsKey(field.Catalog) && field.Catalog != 0)
                 {
-                    LogWrapper.Write($"table {field.Catalog} does not exist");
+                    LogWrapper.Write($"table {field.Catalog} does not exist", LogCategories.Warning);
                     return;
                 }
 
@@ -948,7 +948,7 @@ namespace CyroTix.DefLib.Core
                 if (targetDefDb.Fields.Any(f => f.FId == field.FId)) continue;
                 if (targetDefDb.InternalFields.Any(f => f.FId == field.FId)) continue;
 
-                var message = $"UTrans Feld {field.FId} \"{field.Name.MlsHelper()}\" hat keine Entsprechung in {field.Origin}.";
+                var message = $"UTrans Feld {field.FId} \"{MultiLangString.MlsHelper(field.Name)}\" hat keine Entsprechung in {field.Origin}.";
 
                 if (problems == null)
                 {
@@ -981,7 +981,7 @@ namespace CyroTix.DefLib.Core
 
                 if (field.Catalog == 0)
                 {
-                    var message = $"Feld {field.FId} \"{field.Name.MlsHelper()}\" ist Typ Katalog, hat aber keinen solchen" + "hinterlegt (Tabellennummer ist 0)";
+                    var message = $"Feld {field.FId} \"{MultiLangString.MlsHelper(field.Name)}\" ist Typ Katalog, hat aber keinen solchen" + "hinterlegt (Tabellennummer ist 0)";
 
                     if (problems == null)
                     {
@@ -1004,7 +1004,7 @@ namespace CyroTix.DefLib.Core
                     DefDb catalog;
                     if (!allDefDbs.TryGetValue(field.Catalog, out catalog) || !(catalog is DefDbObjCatBase))
                     {
-                        var message = $"Feld {field.FId} \"{field.Name.MlsHelper()}\" hat unbekannten Katalog {field.Catalog} hinterlegt";
+                        var message = $"Feld {field.FId} \"{MultiLangString.MlsHelper(field.Name)}\" hat unbekannten Katalog {field.Catalog} hinterlegt";
 
                         if (problems == null)
                         {
@@ -2626,7 +2626,7 @@ namespace CyroTix.DefLib.Core
 
             foreach (var field in defDb.Fields)
             {
-                var message = $"DefDb {defDb.TableNo} \"{defDb.Name.MlsHelper()}\": Feld {field.FId}";
+                var message = $"DefDb {defDb.TableNo} \"{MultiLangString.MlsHelper(defDb.Name)}\": Feld {field.FId}";
 
                 // Ids 100000 to 199999 are kept for the SpeedUp columns. A field there is an
                 // error, but it is not removed.
@@ -2645,7 +2645,7 @@ namespace CyroTix.DefLib.Core
                             FileLabel = defDb.Name,
                             Section = DefProblem.ProblemSections.DefDb,
                             FieldKenn = field.FId,
-                            ObjectLabel = field.Name.MlsHelper(),
+                            ObjectLabel = MultiLangString.MlsHelper(field.Name),
                             Message = errorMessage,
                             ProblemType = DefProblem.DefProblemType.Error
                         });
@@ -2675,7 +2675,7 @@ namespace CyroTix.DefLib.Core
                                 FileLabel = defDb.Name,
                                 Section = DefProblem.ProblemSections.DefDb,
                                 FieldKenn = field.FId,
-                                ObjectLabel = field.Name.MlsHelper(),
+                                ObjectLabel = MultiLangString.MlsHelper(field.Name),
                                 Message = errorMessage,
                                 ProblemType = DefProblem.DefProblemType.Warning
                             });
@@ -2720,7 +2720,7 @@ namespace CyroTix.DefLib.Core
                                 FileLabel = defDb.Name,
                                 Section = DefProblem.ProblemSections.DefDb,
                                 FieldKenn = field.FId,
-                                ObjectLabel = field.Name.MlsHelper(),
+                                ObjectLabel = MultiLangString.MlsHelper(field.Name),
                                 Message = "Minimum set to invalid decimal",
                                 ProblemType = DefProblem.DefProblemType.Error
                             });
@@ -2739,7 +2739,7 @@ namespace CyroTix.DefLib.Core
                                 FileLabel = defDb.Name,
                                 Section = DefProblem.ProblemSections.DefDb,
                                 FieldKenn = field.FId,
-                                ObjectLabel = field.Name.MlsHelper(),
+                                ObjectLabel = MultiLangString.MlsHelper(field.Name),
                                 Message = "Maximum set to invalid decimal",
                                 ProblemType = DefProblem.DefProblemType.Error
                             });
@@ -2781,7 +2781,7 @@ namespace CyroTix.DefLib.Core
                                 FileLabel = defDb.Name,
                                 Section = DefProblem.ProblemSections.DefDb,
                                 FieldKenn = field.FId,
-                                ObjectLabel = field.Name.MlsHelper(),
+                                ObjectLabel = MultiLangString.MlsHelper(field.Name),
                                 Message = errorMessage,
                                 ProblemType = DefProblem.DefProblemType.Error
                             });
@@ -2810,7 +2810,7 @@ namespace CyroTix.DefLib.Core
                                             FileLabel = defDb.Name,
                                             Section = DefProblem.ProblemSections.DefDb,
                                             FieldKenn = field.FId,
-                                            ObjectLabel = field.Name.MlsHelper(),
+                                            ObjectLabel = MultiLangString.MlsHelper(field.Name),
                                             Message = errorMessage,
                                             ProblemType = DefProblem.DefProblemType.Error
                                         });

@@ -33,7 +33,7 @@ namespace CyroTix.DefLib.Core
     {
       // Empty collections are normalized first, so a definition with a null list and one with an
       // empty list hash the same.
-      Fixes.FixEmptyCollections(defDb);
+      Fixes.FixEmptyCollections(defDb, null);
       string s = defDb.Hash;
       defDb.Hash = "";
       string s2 = defDb.FraudHash;
@@ -95,7 +95,7 @@ namespace CyroTix.DefLib.Core
       }
       // GetBuffer returns the whole capacity, including unused trailing zero bytes, so trailing
       // NULs are trimmed before hashing.
-      string input = new string(Encoding.UTF8.GetChars(m.GetBuffer())).TrimEnd('\0').FixMsNameSpaces();
+      string input = CyroTix.Toolkit.Serialization.XmlSerializationUtils.FixMsNameSpaces(new string(Encoding.UTF8.GetChars(m.GetBuffer())).TrimEnd('\0'));
       // The text is re-encoded as UTF-16 before hashing, so the hash depends on this encoding as
       // well as on the XML.
       byte[] data = new UnicodeEncoding().GetBytes(input);

@@ -264,7 +264,7 @@ namespace CyroTix.DefLib.Core
             {
               if (grid[c, r] == null)
                 grid[c, r] = new List<TabOrderCell>();
-              grid[c, r].Add(new TabOrderCell((cardLine.Orientation == Orientation.horizontal) ? TabOrderCellTypes.HorizontalLine : TabOrderCellTypes.VerticalLine, c == cardLine.Column && r == cardLine.Row, 0, null));
+              grid[c, r].Add(new TabOrderCell((cardLine.Orientation == Common.Enum.CardLineOrientation.Horizontal) ? TabOrderCellTypes.HorizontalLine : TabOrderCellTypes.VerticalLine, c == cardLine.Column && r == cardLine.Row, 0, null));
             }
           }
           lineNo++;

@@ -129,6 +129,10 @@ namespace CyroTix.DefLib.Common.Enum
         TransLinkOffset = 21000000,
         TransValidityStatus = 3090,
         UniqueId = 999,
+        /// <summary>The row's Guid (column G), the same field as UniqueId.</summary>
+        Guid = UniqueId,
+        /// <summary>Table number of the row's parent, the same field as ParentTableNo.</summary>
+        TableNo = ParentTableNo,
         /// <summary>
         /// Shares nothing with UniqueId (999); the parent key is field 1.
         /// </summary>
@@ -189,12 +193,18 @@ namespace CyroTix.DefLib.Common.Enum
         SpeedUpColumnOffset = 100000,
         SpeedUpColumnMax = 200000,
         TransId = 6,
+        /// <summary>Id, name and begin date of a transaction (Bewegung), the same fields as TransId, TransDescr and TransStartDate.</summary>
+        PosId = TransId,
+        PosListName = TransDescr,
+        PosBeginOn = TransStartDate,
         /// <summary>
         /// Equal to TestStepId (5), and ObjCatDescr equals TestStepCatalogDescr and ExamObjCatDescr
         /// (12).
         /// </summary>
         ObjCatId = 5,
         ObjCatDescr = 12,
+        /// <summary>Name (descriptor) field of objects and catalogs, the same field as ObjCatDescr.</summary>
+        ObjCatName = ObjCatDescr,
         ObjCatMemo = 59,
         ObjCatCosts = 54,
         PrimaryKey = 1000,

@@ -1,6 +1,5 @@
 using CyroTix.DefLib.Core;
 using CyroTix.Framework.Serialization;
-using static CyroTix.DefLib.Common.Enum.FieldUsages;
 
 namespace CyroTix.DefLib.Common.Enum
 {

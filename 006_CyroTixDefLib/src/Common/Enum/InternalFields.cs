@@ -3,7 +3,6 @@ namespace CyroTix.DefLib.Common.Enum
 	using System;
 	using Core.Db;
 	using Framework.Serialization;
-	using Root;
 	using System.Xml.Serialization;
 
 	/// <summary>

@@ -17,6 +17,11 @@ namespace CyroTix.DefLib.Common.Enum
         Child = 2,
 
         [LocalizedDescription("3172#Unterbewegung-Verknüpfung")]
-        Link = 3
+        Link = 3,
+
+        /// <summary>
+        /// Field shared by parent and child, such as the Guid and the X parent fields.
+        /// </summary>
+        Global = 4
     }
 }

@@ -13,7 +13,6 @@ using System.Globalization;
 using System.Linq;
 using System.Text;
 using System.Xml.Serialization;
-using CyroTix.Framework.Enumeration;
 
 #endregion
 

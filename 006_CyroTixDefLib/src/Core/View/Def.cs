@@ -34,7 +34,7 @@ namespace CyroTix.DefLib.Core.View
             }
             catch (Exception exc)
             {
-                LogWrapper.LogException(exc, "unable to write " + fileName);
+                LogWrapper.LogException(exc, "unable to write " + fileName, LogCategories.Error);
             }
 
  

@@ -1,4 +1,6 @@
+using CyroTix.DefLib.Common.Enum;
 using CyroTix.DefLib.Core.Db;
+using CyroTix.DefLib.Core.Db.Impl;
 using CyroTix.DefLib.Core.View.Ribbon;
 using CyroTix.Framework.Serialization;
 using System.Collections.Generic;

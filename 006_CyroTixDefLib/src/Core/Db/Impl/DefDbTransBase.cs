@@ -174,10 +174,10 @@ namespace CyroTix.DefLib.Core.Db.Impl
                     // When InternalFields is null, null is returned and nothing is cached, so the
                     // next call tries again.
                     if (internalFields == null) return null;
-                    foreach (var field in internalFields)
+                    foreach (var @field in internalFields)
                     {
-                        var f = field.Copy();
-                        f.FId = (int)Utils.MainFieldsFId((FKenns)field.FId); 
+                        var f = @field.Copy();
+                        f.FId = (int)Utils.MainFieldsFId((FKenns)@field.FId); 
                         xFields.Add(f);
                     }
                     var returnValue = xFields.ToArray();

@@ -1,10 +1,8 @@
 namespace CyroTix.DefLib.Core.Db.Impl
 {
-	using Collection;
 	using Common;
 	using Common.Enum;
 	using MultiLang;
-	using Root;
 	using System;
 	using System.Collections.Generic;
 	using System.Linq;
