@@ -1,5 +1,4 @@
 using System.Collections.Generic;
-using System.Xml.Serialization;
 using CyroTix.DefLib.Core.Db;
 using CyroTix.DefLib.Core.View.Mobile;
 using CyroTix.Framework.Serialization;
@@ -12,13 +11,11 @@ namespace CyroTix.DefLib.Core.View
     [LanronoSerializable]
     public class MobileView
     {
-        [XmlArrayItem(typeof(MobileField))]
-        [XmlArrayItem(typeof(MobileSeparator))]
-        [XmlArrayItem(typeof(MobileDrawnField))]
-        public List<IMobileElement> MobileElements { get; set; }
+        public List<MobileElement> MobileElements { get; set; }
 
         /// <summary>
-        /// Links the mobile fields like the catalog view does; designerMode is not read.
+        /// Links each mobile field to the field of the view's table with the same FId; a field with
+        /// no match keeps its earlier DbField. designerMode and defDbs are not read.
         /// </summary>
         internal void WireUp(DefDb defDb, bool designerMode, Dictionary<int, DefDb> defDbs)
         {
@@ -26,15 +23,17 @@ namespace CyroTix.DefLib.Core.View
             {
                 return;
             }
-            var fields = new List<MobileField>();
             foreach (var element in MobileElements)
             {
                 if (element is MobileField field)
                 {
-                    fields.Add(field);
+                    var defField = defDb.FieldsFId(field.FId);
+                    if (defField != null)
+                    {
+                        field.DbField = defField;
+                    }
                 }
             }
-            PackagedFieldAdapter.WireUpFields(fields, defDb, defDbs);
         }
     }
 }

@@ -7,21 +7,43 @@ using CyroTix.MultiLang;
 namespace CyroTix.DefLib.Core.View.Mobile
 {
     /// <summary>
+    /// Stored element of the mobile card. The derived types are named for the XML serializer,
+    /// which cannot store a list typed by the IMobileElement interface.
+    /// </summary>
+    [LanronoSerializable]
+    [XmlInclude(typeof(MobileField))]
+    [XmlInclude(typeof(MobileSeparator))]
+    [XmlInclude(typeof(MobileDrawnField))]
+    public abstract class MobileElement : IMobileElement
+    {
+        public MultiLangString Name { get; set; }
+    }
+
+    /// <summary>
     /// Field on the mobile card.
     /// </summary>
     [LanronoSerializable]
-    public class MobileField : PackagedFieldAdapter, IMobileElement
+    public class MobileField : MobileElement
     {
         public MobileField()
         {
             IsEditable = true;
         }
 
-        public MobileField(Field field) : base(field)
+        public MobileField(Field field)
         {
+            DbField = field;
+            FId = field.FId;
+            Name = field.Name;
             IsEditable = field.IsEditable;
             IsMandatory = field.IsMandatory;
         }
+
+        [XmlAttribute]
+        public int FId { get; set; }
+
+        [XmlIgnore]
+        public Field DbField { get; set; }
 
         [XmlAttribute]
         [DefaultValue(true)]
@@ -36,18 +58,16 @@ namespace CyroTix.DefLib.Core.View.Mobile
     /// Separator line with an optional caption.
     /// </summary>
     [LanronoSerializable]
-    public class MobileSeparator : IMobileElement
+    public class MobileSeparator : MobileElement
     {
-        public MultiLangString Name { get; set; }
     }
 
     /// <summary>
     /// Fixed text on the mobile card.
     /// </summary>
     [LanronoSerializable]
-    public class MobileDrawnField : IMobileElement
+    public class MobileDrawnField : MobileElement
     {
-        public MultiLangString Name { get; set; }
     }
 
     /// <summary>
