@@ -23,6 +23,14 @@ namespace CyroTix.Framework.Logging
         Saml,
         SamlError,
         PerformanceEvent,
+        /// <summary>
+        /// No particular category.
+        /// </summary>
+        None,
+        /// <summary>
+        /// Diagnostic output for developers.
+        /// </summary>
+        Debug,
     }
 
     public interface ILanronoLogger

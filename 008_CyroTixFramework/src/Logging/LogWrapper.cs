@@ -23,9 +23,33 @@ namespace CyroTix.Framework.Logging
             Instance.Factory.CommandLineInit(args);
         }
 
+        /// <summary>
+        /// Logs the exception with its own message under LogCategories.Error.
+        /// </summary>
+        public static void LogException(Exception e)
+        {
+            LogException(e, e.Message, LogCategories.Error);
+        }
+
+        /// <summary>
+        /// Logs the exception under LogCategories.Error.
+        /// </summary>
+        public static void LogException(Exception e, string message)
+        {
+            LogException(e, message, LogCategories.Error);
+        }
+
         public static void LogException(Exception e, string message, LogCategories logCategory)
         {
             Instance.Factory.LogException(e, message, logCategory);
+        }
+
+        /// <summary>
+        /// Writes the message under LogCategories.Info.
+        /// </summary>
+        public static void Write(string v)
+        {
+            Write(v, LogCategories.Info);
         }
 
         public static void Write(string v, LogCategories info)
