@@ -211,7 +211,7 @@ namespace CyroTix.Mobile.Scripting
 
 			if (showAsRoot)
 			{
-				NavigationHelper.ShowRootPage(currentPage, new InfoPage());
+				NavigationHelper.ShowRootPage(currentPage, new InfoPage(null));
 			}
 			else
 			{

@@ -76,13 +76,13 @@ namespace CyroTix.Mobile.Helper.UI {
 			// With no current page there is no stack to unwind or dispose, so the home page is
 			// shown directly.
 			if(current == null) {
-				MobileRules.HomePage();
+				MobileRules.HomePage(null);
 				return;
 			}
 
 			UnwindNavigationStack(current, (newCurrent) => {
 				DeepDisposePage(newCurrent);
-				MobileRules.HomePage();
+				MobileRules.HomePage(null);
 			});
 		}
 

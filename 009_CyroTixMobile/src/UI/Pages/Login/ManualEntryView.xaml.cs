@@ -819,7 +819,7 @@ namespace CyroTix.Mobile.UI.Pages.Login
 				}
 			}).ContinueWith(t =>
 			{
-				NavigationHelper.ShowHome();
+				NavigationHelper.ShowHome(null);
 				SetLoadingView(false);
 			}, TaskScheduler.FromCurrentSynchronizationContext());
 		}
