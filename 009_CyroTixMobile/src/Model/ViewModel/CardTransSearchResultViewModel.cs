@@ -1,6 +1,5 @@
 using System;
 using CyroTix.DefLib.Access.View.Mobile;
-using CyroTix.Mobile.Tools.Util;
 using CyroTix.Mobile.UI.Pages.Card.Model;
 using CyroTix.Server.DbLayer.Api.Lib.AppCommunication.Serializables.FromServerOnly;
 using CyroTix.Server.DbLayer.Api.Lib.Util;

@@ -10,17 +10,9 @@ using CyroTix.Mobile.Helper.UI;
 using CyroTix.Toolkit.Global.Settings;
 using CyroTix.Mobile.UI.Controls.Catalog;
 using CyroTix.DefLib.Access;
-using CyroTix.Mobile.UI.Controls.Datalist;
-using CyroTix.Mobile.UI.Controls.FieldGroup;
 using CyroTix.DefLib.Access.View.Mobile;
-using CyroTix.Mobile.Interface.Domain.ViewModel;
-using CyroTix.Mobile.Interface.Domain.Model;
 using CyroTix.DefLib.Access.View;
-using CyroTix.Mobile.Interface.Domain;
-using CyroTix.Mobile.Domain;
-using CyroTix.Mobile.Domain.ViewModel;
 using CyroTix.Mobile.UI.Controls.InputGroup;
-using CyroTix.Mobile.DataStore;
 using CyroTix.Framework.Global.Model;
 using CyroTix.Mobile.Model.ViewModel;
 

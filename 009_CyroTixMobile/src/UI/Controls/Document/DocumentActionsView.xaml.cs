@@ -3,7 +3,6 @@ using CyroTix.Mobile.Helper.UI;
 using CyroTix.Mobile.Interface.Media;
 using CyroTix.Mobile.Interface.UI;
 using CyroTix.Mobile.Model.Media;
-using CyroTix.Mobile.UI.Dialogs;
 using CyroTix.Mobile.UI.Settings;
 using System;
 using System.Linq;
@@ -17,7 +16,6 @@ using Unity;
 
 namespace CyroTix.Mobile.UI.Controls.Document
 {
-    [XamlFilePath("UI\\Controls\\Document\\DocumentActionsView.xaml")]
     public partial class DocumentActionsView : ContentView, IContentView
     {
         public event EventHandler CheckClicked;
@@ -306,7 +304,7 @@ namespace CyroTix.Mobile.UI.Controls.Document
             }
         }
 
-        private void Checkbox_OnChecked(object sender, bool e)
+        private void Checkbox_OnChecked(object sender, CheckedChangedEventArgs e)
         {
             // Reads the checkbox's own state rather than the event argument.
             DeleteSource = DeleteSourceCheckbox.IsChecked;

@@ -1,6 +1,5 @@
 using CyroTix.Mobile.Dependency;
 using CyroTix.Mobile.UI.Pages;
-using CyroTix.Mobile.UI.Pages.ObjList;
 using CyroTix.Mobile.UI.Pages.Search;
 using System;
 using Xamarin.Forms;

@@ -2,7 +2,6 @@ using System;
 using System.Globalization;
 using Xamarin.Forms;
 using CyroTix.Mobile.Interface.UI;
-using CyroTix.Mobile.Localization;
 using CyroTix.Mobile.UI.Controls.InputGroup;
 using CyroTix.Mobile.UI.Controls.Primitive;
 using CyroTix.Mobile.UI.Pages.Card;

@@ -1,5 +1,4 @@
 using CyroTix.MultiLang;
-using CyroTix.Mobile.UI.Common.Theme;
 using CyroTix.Mobile.UI.Pages;
 using CyroTix.Mobile.UI.Pages.Card.Interfaces;
 

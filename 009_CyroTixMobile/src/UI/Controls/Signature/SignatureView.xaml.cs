@@ -6,7 +6,7 @@ using CyroTix.Mobile.Interface.UI;
 using CyroTix.Mobile.Model;
 using CyroTix.Mobile.UI.Pages;
 using CyroTix.Mobile.UI.Settings;
-using CyroTix.Mobile.UI.Settings.UiResource;
+using static CyroTix.Mobile.UI.Settings.UiResource;
 using CyroTix.Framework.Logging;
 using Xamarin.Forms;
 

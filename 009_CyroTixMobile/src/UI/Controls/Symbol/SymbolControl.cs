@@ -1,7 +1,5 @@
 using CyroTix.Framework.Logging;
-using CyroTix.Mobile.Extensions;
 using CyroTix.Mobile.Helper.UI;
-using CyroTix.Mobile.Helper.Util;
 using CyroTix.Mobile.Interface.UI;
 using CyroTix.Mobile.UI.Controls.InputGroup;
 using CyroTix.Mobile.UI.Pages.Card;

@@ -11,7 +11,7 @@ namespace CyroTix.Mobile.UI.Controls.TextEditor
 {
     using Helper.UI;
     using MultiLang;
-    using Settings.UiResource;
+    using static Settings.UiResource;
 
     public class EditorEntryPage : NavPage, ICardSubPage
     {

@@ -13,7 +13,6 @@ using CyroTix.Server.DbLayer.Api.Lib.AppCommunication.Serializables.FromServerOn
 using ZalroNor.Context;
 using CyroTix.Mobile.UI.Settings;
 using System;
-using CyroTix.Mobile.UI.Pages.Card.Utilities;
 using CyroTix.MultiLang;
 using CyroTix.Mobile.Helper.UI;
 

@@ -7,7 +7,6 @@ using CyroTix.MultiLang;
 using CyroTix.Mobile.Helper.Permission;
 using CyroTix.Mobile.Helper.UI;
 using CyroTix.Mobile.Interface.UI;
-using CyroTix.Mobile.Messages;
 using CyroTix.Mobile.Model;
 using CyroTix.Mobile.Scripting;
 using CyroTix.Mobile.UI.Controls.Navigation;

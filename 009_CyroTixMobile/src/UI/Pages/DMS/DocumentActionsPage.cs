@@ -1,7 +1,7 @@
 using CyroTix.Mobile.Interface.UI;
 using CyroTix.Mobile.UI.Controls.Document;
 using CyroTix.Mobile.UI.Settings;
-using CyroTix.Mobile.UI.Settings.UiResource;
+using static CyroTix.Mobile.UI.Settings.UiResource;
 using Xamarin.Forms;
 
 namespace CyroTix.Mobile.UI.Pages.DMS

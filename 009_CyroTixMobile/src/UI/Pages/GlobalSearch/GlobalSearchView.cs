@@ -14,7 +14,7 @@ using CyroTix.Mobile.UI.Controls.Search;
 using CyroTix.Mobile.UI.Pages.Card;
 using CyroTix.Mobile.UI.Pages.Card.Model;
 using CyroTix.Mobile.UI.Settings;
-using CyroTix.Mobile.UI.Settings.UiResource;
+using static CyroTix.Mobile.UI.Settings.UiResource;
 using CyroTix.MultiLang;
 using CyroTix.Server.DbLayer.Api.Lib.AppCommunication.Serializables.FromServerOnly;
 

@@ -3,7 +3,6 @@ using CyroTix.Framework.Session;
 using CyroTix.Mobile.Interface.UI;
 using CyroTix.Mobile.UI.Controls.Alert;
 using CyroTix.Mobile.UI.Pages.Overview;
-using CyroTix.Mobile.UI.Resources;
 using CyroTix.Mobile.UI.Settings;
 using CyroTix.Server.CoreApi.Lib;
 using CyroTix.Server.Network.Lib.Callable;
@@ -14,7 +13,6 @@ using Xamarin.Forms;
 using Xamarin.Forms.Xaml;
 using ZalneVio.Common.RightContext;
 using ZalneVio.Common.Util;
-using CyroTix.Shared.Interface.UI;
 
 namespace CyroTix.Mobile.UI.Pages.Login
 {

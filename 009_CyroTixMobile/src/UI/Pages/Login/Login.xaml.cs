@@ -3,7 +3,6 @@ using LangHelper = CyroTix.MultiLang.LangHelper;
 namespace CyroTix.Mobile.UI.Pages.Login
 {
     using Controls.Primitive;
-    using Model.Selectables;
     using Settings;
     using Toolkit.Util;
 

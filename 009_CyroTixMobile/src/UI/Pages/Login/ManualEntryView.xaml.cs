@@ -1,7 +1,5 @@
-using CyroTix.Client.Interface.Service;
 using CyroTix.DBLayer.Traditional;
 using CyroTix.DBLayer.Traditional.Update;
-using CyroTix.Deflib.Core;
 using CyroTix.Framework.Logging;
 using CyroTix.Framework.Session;
 using CyroTix.Mobile.Entity;
@@ -20,7 +18,6 @@ using CyroTix.MultiLang;
 using CyroTix.Server.CoreApi.Lib.Exceptions;
 using CyroTix.Server.Network.Lib.Callable;
 using CyroTix.Server.VfmApi.Lib.Client;
-using CyroTix.Toolkit.Access;
 using CyroTix.Toolkit.Exceptions;
 using CyroTix.Toolkit.Extension;
 using CyroTix.Toolkit.Util;

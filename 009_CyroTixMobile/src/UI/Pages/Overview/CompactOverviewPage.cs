@@ -2,7 +2,7 @@ using System;
 using System.Linq;
 using CyroTix.Framework.Logging;
 using CyroTix.Framework.Session;
-using CyroTix.Mobile.UI.Settings.UiResource;
+using static CyroTix.Mobile.UI.Settings.UiResource;
 using CyroTix.Server.Network.Lib.Callable;
 using CyroTix.Server.VfmApi.Lib;
 using CyroTix.Server.VfmApi.Lib.Client;

@@ -9,7 +9,6 @@ using CyroTix.Mobile.Model.ViewModel;
 using CyroTix.Mobile.Scripting;
 using CyroTix.Mobile.UI.Controls.Group;
 using CyroTix.Mobile.UI.Pages.Search;
-using CyroTix.Mobile.UI.Resources;
 using CyroTix.Mobile.UI.Settings;
 using CyroTix.Shared.Controls.DrawingContext;
 using System;

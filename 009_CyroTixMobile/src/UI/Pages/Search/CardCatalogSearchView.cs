@@ -1,8 +1,6 @@
 using CyroTix.Mobile.Helper.Permission;
 using CyroTix.Mobile.Helper.UI;
 using CyroTix.Mobile.Model.ViewModel;
-using CyroTix.Mobile.UI.Base.View;
-using CyroTix.Mobile.Factory;
 using CyroTix.Server.DbLayer.Api.Lib.ClientInterface;
 using CyroTix.Server.DbLayer.Api.Lib.ClientInterface.CardFieldMasks;
 using CyroTix.Server.DbLayer.Api.Lib.Util;
@@ -22,8 +20,6 @@ using CyroTix.Server.Deflib.Access;
 using CyroTix.DefLib.Access.View;
 using Xamarin.Forms;
 using CyroTix.MultiLang;
-using CyroTix.Mobile.UI.Base.View.Shared;
-using CyroTix.Mobile.Helper.UI.Cell;
 using CyroTix.Mobile.Helper.Extensions;
 using CyroTix.Server.DbLayer.Api.Lib.AppCommunication.Serializables.FromServerOnly;
 

@@ -7,7 +7,6 @@ namespace CyroTix.Mobile.UI.Pages.Search
     using Helper.Permission;
     using Helper.UI;
     using Interface.UI;
-    using Manage;
     using Model;
     using Model.ViewModel;
     using MultiLang;
@@ -21,11 +20,8 @@ namespace CyroTix.Mobile.UI.Pages.Search
     using Toolkit.Serialization;
     using UI.Controls.Primitive;
     using UI.Pages.Card.Model;
-    using UI.Pages.Manage;
     using UI.Settings;
-    using UI.Settings.UiResource;
-    using Util;
-    using Util.DefLibUtil;
+    using static UI.Settings.UiResource;
     using Xamarin.Forms;
     using Xamarin.Forms.Internals;
     using View = Xamarin.Forms.View;

@@ -6,7 +6,6 @@ using CyroTix.DefLib.Common.Database;
 using CyroTix.DefLib.Common.DefinedDatabase;
 using CyroTix.DefLib.Common.Enum;
 using CyroTix.Framework.Logging;
-using CyroTix.Mobile.UI.Common;
 using CyroTix.MultiLang;
 using CyroTix.Server.DbLayer.Api.Lib.AppCommunication;
 using CyroTix.Server.DbLayer.Api.Lib.AppCommunication.Api;
