@@ -19,7 +19,7 @@ namespace CyroTix.MultiLang
         private LHLang(LHLangs lang)
         {
             Lang = lang;
-            LogWrapper.Write("LHLang(" + lang + ")");
+            LogWrapper.Write("LHLang(" + lang + ")", LogCategories.Info);
 			// Every new instance resets the static AppName, so a value set before an instance is
 			// first created is overwritten.
 			AppName = "lanrono";
@@ -157,7 +157,7 @@ namespace CyroTix.MultiLang
             }
             catch (Exception x)
             {
-                LogWrapper.LogException(x, "falsche Parameteranzahl (" + parameters.Length + "):\r\n" + str);
+                LogWrapper.LogException(x, "falsche Parameteranzahl (" + parameters.Length + "):\r\n" + str, LogCategories.Error);
                 return str;
             }
         }

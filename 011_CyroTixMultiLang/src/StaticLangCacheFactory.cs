@@ -14,8 +14,8 @@ namespace CyroTix.MultiLang {
 				case LHLangs.Bosnian: return StaticLangCacheBS.Entries;
 				case LHLangs.Bulgarian: return StaticLangCacheBG.Entries;
 				case LHLangs.Chinese: return StaticLangCacheZH.Entries;
-				case LHLangs.Croatian: return StaticLangCacheHU.Entries;
-				case LHLangs.Czech: return StaticLangCacheBG.Entries;
+				case LHLangs.Croatian: return StaticLangCacheHR.Entries;
+				case LHLangs.Czech: return StaticLangCacheCS.Entries;
 				case LHLangs.Danish: return StaticLangCacheDA.Entries;
 				case LHLangs.Dutch: return StaticLangCacheNL.Entries;
 				case LHLangs.English: return StaticLangCacheEN.Entries;
