@@ -1,7 +1,9 @@
 using System;
 
 using CyroTix.Framework.Serialization;
+using CyroTix.Framework.Serialization.BinaryPrimitives;
 
+using CyroTix.MultiLang.LangCachePrivate;
 
 namespace CyroTix.MultiLang {
 	[LanronoSerializable]
