@@ -112,8 +112,8 @@ namespace CyroTix.Restricts.Restriction.Impl
                 var def = defDbWorld.TablesByName(tblList[0]);
                 if (def is DefLib.Access.Db.Impl.DefDbTrans)
                 {
-                    // RIGHT_NONE skips every table right check.
-                    var relapar = ParentRestriction.GetOverAllObjectsAndCatalogsDefDbs(def.TableNo, TableRights.RIGHT_NONE);
+                    // None skips every table right check.
+                    var relapar = ParentRestriction.GetOverAllObjectsAndCatalogsDefDbs(def.TableNo, TableRights.None);
                     lResult.Add(new ParentRestriction(def.DbTable, relapar, options, def.TableNo, _installId));
                 }
             }

@@ -148,6 +148,18 @@ namespace CyroTix.Restricts.Restriction.Impl
             return "ParentRestriction";
         }
 
+        /// <summary>
+        /// Built for one movement table with its filter already set, so it is itself the active
+        /// restriction when that table is requested; otherwise none.
+        /// </summary>
+        public override IEnumerable<RestrictionAdapter> CreateActiveRestrictions(string[] tblList, RestrictionSet options)
+        {
+            var lResult = new List<RestrictionAdapter>();
+            if (Filter != null && tblList.Any(IsRestrictionTarget))
+                lResult.Add(this);
+            return lResult;
+        }
+
         public static List<int> GetOverAllObjectsAndCatalogsDefNos(int transTableNo, TableRights right, int notThisParent = -1, List<int> onlytheseparents =null)
         {
             return GetOverAllObjectsAndCatalogsDefDbs(transTableNo, right, notThisParent, onlytheseparents).Select(defDbObjCat => defDbObjCat.TableNo).ToList();
@@ -160,9 +172,9 @@ namespace CyroTix.Restricts.Restriction.Impl
         public static List<DefLib.Access.Db.Impl.DefDbObjCat> GetOverAllObjectsAndCatalogsDefDbs(int transTableNo, TableRights right, int notThisParent = -1, List<int> onlytheseparents =null)
         {
             var lResult = new List<DefLib.Access.Db.Impl.DefDbObjCat>();
-            // Without the right on the movement itself the list is empty; RIGHT_NONE skips all
+            // Without the right on the movement itself the list is empty; None skips all
             // checks.
-            if (right != TableRights.RIGHT_NONE && RightsSettings.GetRightSettings().CheckTableRight(right, transTableNo) == false)
+            if (right != TableRights.None && RightsSettings.GetRightSettings().CheckTableRight(right, transTableNo) == false)
                 return lResult;
 
             var parentTable = new List<DefDbObjCat>();
@@ -193,7 +205,7 @@ namespace CyroTix.Restricts.Restriction.Impl
                 if (onlytheseparents !=null && onlytheseparents.Contains(defDbObjCat.TableNo) == false)
                     continue;
                 // Each parent needs the same right as the movement to be kept.
-                if (right != TableRights.RIGHT_NONE && RightsSettings.GetRightSettings().CheckTableRight(right, defDbObjCat.TableNo) == false)
+                if (right != TableRights.None && RightsSettings.GetRightSettings().CheckTableRight(right, defDbObjCat.TableNo) == false)
                     continue;
                 lResult.Add(defDbObjCat);
             }
