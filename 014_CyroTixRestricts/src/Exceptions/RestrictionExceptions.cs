@@ -1,7 +1,6 @@
 using System;
 using CyroTix.Framework.Api.Dll;
 using CyroTix.DbLayer.Lib;
-using CyroTix.DbLayer.Lib.Table;
 using CyroTix.MultiLang;
 
 namespace CyroTix.Restricts.Exceptions

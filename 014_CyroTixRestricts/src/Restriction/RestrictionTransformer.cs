@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using System.Data;
 using System.Linq;
 using System.Text;
-using CyroTix.DbLayer.Lib.Enum;
 using CyroTix.DbLayer.Lib.Parser;
 using CyroTix.DbLayer.Lib.Transformer;
 using CyroTix.Restricts.Exceptions;

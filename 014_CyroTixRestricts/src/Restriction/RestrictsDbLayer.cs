@@ -1,9 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
-using CyroTix.DbLayer.Lib.Enum;
 using CyroTix.DbLayer.Lib.Layer;
-using CyroTix.DbLayer.Lib.Interpreter;
 using CyroTix.DbLayer.Lib.Parser;
 using CyroTix.DbLayer.Lib.Parser.Structure;
 using CyroTix.DbLayer.Lib.Transformer;
