@@ -1,4 +1,3 @@
-using CyroTix.Framework.ValueTypes;
 
 namespace CyroTix.Server.Network.Lib.Callable
 {

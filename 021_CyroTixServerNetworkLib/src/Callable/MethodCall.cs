@@ -1,7 +1,6 @@
 using System;
 using CyroTix.Framework.Logging;
 using CyroTix.Framework.Serialization;
-using CyroTix.Framework.ValueTypes;
 
 namespace CyroTix.Server.Network.Lib.Callable
 {

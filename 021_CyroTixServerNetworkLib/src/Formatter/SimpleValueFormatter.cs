@@ -36,7 +36,7 @@ namespace CyroTix.Server.Network.Lib.Formatter
                 case SimpleValueFormatterType.String:
                     return DeserializeString(inputStream);
                 case SimpleValueFormatterType.UInt:
-                    return inputStream.UIntFromStream();
+                    return ByteHelper.UIntFromStream(inputStream);
                 default:
                     throw new ArgumentException("unsupported simplevalueformatter type found: "+type);
             }
@@ -47,13 +47,13 @@ namespace CyroTix.Server.Network.Lib.Formatter
         public static void SerializeString(string str, Stream targetStream)
         {
             byte[] data = Encoding.UTF8.GetBytes(str);
-            ((uint)data.Length).UIntToStream(targetStream);
+            ByteHelper.UIntToStream((uint)data.Length, targetStream);
             targetStream.Write(data, 0, data.Length);
         }
 
         public static string DeserializeString(Stream inputStream)
         {
-            uint length = inputStream.UIntFromStream();
+            uint length = ByteHelper.UIntFromStream(inputStream);
             byte[] data = new byte[length];
             inputStream.Read(data, 0, (int)length);
             return Encoding.UTF8.GetString(data, 0, (int)length);
@@ -66,7 +66,7 @@ namespace CyroTix.Server.Network.Lib.Formatter
                 totalLen = 0;
                 return null;
             }
-            uint length = inputData.UIntFromByteArray(offset);
+            uint length = ByteHelper.UIntFromByteArray(inputData, offset);
             if (inputData.Length < offset + 4 + (long)length)
             {
                 totalLen = 0;
@@ -80,12 +80,12 @@ namespace CyroTix.Server.Network.Lib.Formatter
 
         public static void SerializeUInt(uint v, Stream targetStream)
         {
-            v.UIntToStream(targetStream);
+            ByteHelper.UIntToStream(v, targetStream);
         }
 
         public static uint DeserializeUInt(Stream inputStream)
         {
-            return inputStream.UIntFromStream();
+            return ByteHelper.UIntFromStream(inputStream);
         }
     }
 }

@@ -8,7 +8,6 @@ using System.Runtime.Serialization.Formatters;
 using System.Text;
 using CyroTix.Framework.Logging;
 using CyroTix.Framework.Util;
-using CyroTix.Server.Network.Lib.Exception;
 using CyroTix.Server.Network.Lib.Formatter.WaveFormatter.Action;
 using CyroTix.Server.Network.Lib.Formatter.WaveFormatter.Container;
 

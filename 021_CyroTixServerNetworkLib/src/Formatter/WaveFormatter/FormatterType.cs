@@ -22,6 +22,7 @@ namespace CyroTix.Server.Network.Lib.Formatter.WaveFormatter
         Struct,
         StructDescription,
         EndMarker,
+        Hole,
         ObjectInitializer = 0x80
     }
 }

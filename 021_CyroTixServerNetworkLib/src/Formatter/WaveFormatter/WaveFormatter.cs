@@ -138,7 +138,7 @@ namespace CyroTix.Server.Network.Lib.Formatter.WaveFormatter
         }
         internal static void SerializableSerialization(FormatterContext context, object o)
         {
-            context.Stream.WriteByte((byte)FormatterType.SerializableObject);
+            context.Stream.WriteByte((byte)FormatterType.ObjectSerializable);
 
             Type t = o.GetType();
             bool first;

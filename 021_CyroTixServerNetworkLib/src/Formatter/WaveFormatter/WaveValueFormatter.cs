@@ -11,7 +11,7 @@ namespace CyroTix.Server.Network.Lib.Formatter.WaveFormatter
 
     internal override void Serialize(Stream targetStream, object value)
     {
-      targetStream.WriteByte((byte)FormatterType.WaveFormatter);
+      targetStream.WriteByte((byte)ValueFormatterTypes.WaveFormatter);
       WaveFormatter.Serialize(targetStream, value);
     }
   }

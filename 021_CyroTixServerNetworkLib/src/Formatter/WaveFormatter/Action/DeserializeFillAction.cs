@@ -17,7 +17,7 @@ namespace CyroTix.Server.Network.Lib.Formatter.WaveFormatter.Action
     public void Execute(FormatterContext context)
     {
       Type targetType = _targetObject.GetType();
-      IFixedSerializable serMethod = Serializable.SerializableUtil.GetSerializableMethod(_targetObject, targetType);
+      Serializable.IFixedSerializable serMethod = Serializable.SerializableUtil.GetSerializableMethod(_targetObject, targetType);
       serMethod.Fill(_info, _targetObject);
     }
   }

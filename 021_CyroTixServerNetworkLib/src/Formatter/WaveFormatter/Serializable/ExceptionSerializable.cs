@@ -11,7 +11,7 @@ namespace CyroTix.Server.Network.Lib.Formatter.WaveFormatter.Serializable
     {
       Exception inner = (Exception)info.GetValue("InnerException", typeof(Exception));
       string message = info.GetString("Message");
-      ConstructorInfo ctor = TypeUtil.GetConstructor(info.ObjectType, typeof(string), typeof(Exception));
+      ConstructorInfo ctor = TypeUtil.GetConstructor(info.ObjectType, new[] {typeof(string), typeof(Exception)});
       if (ctor != null)
         ctor.Invoke(target, new object[] {message, inner});
     }
