@@ -28,7 +28,7 @@ namespace CyroTix.Server.Network.Lib.AppCommunication
 
 		public static void RegisterMultipleEndPoints(SecurityToken securityToken, Tuple<Type, Type, IAppCommunicationFilter>[] registrationList)
         {            
-            var implProcessName = Process.GetCurrentProcess().ProcessName;
+            var implProcessName = System.Diagnostics.Process.GetCurrentProcess().ProcessName;
             var registrationTypes = new List<AppCommunicationTypeFilter>();
             foreach (var registration in registrationList)
             {
@@ -109,7 +109,7 @@ namespace CyroTix.Server.Network.Lib.AppCommunication
                     }
                 }
 
-                var implProcessName = Process.GetCurrentProcess().ProcessName;
+                var implProcessName = System.Diagnostics.Process.GetCurrentProcess().ProcessName;
 
                 var gate = CallableFactory.Call<IAppCommunication>();
 

@@ -2,6 +2,7 @@ using System;
 using System.Collections.Generic;
 using CyroTix.Framework.Session;
 using CyroTix.Server.Network.Lib.Callable;
+using CyroTix.Server.Network.Lib.Sessions;
 
 namespace CyroTix.Server.Network.Lib.AppCommunication
 {

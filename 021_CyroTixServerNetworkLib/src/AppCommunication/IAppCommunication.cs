@@ -3,6 +3,7 @@ using System.Collections.Generic;
 using CyroTix.Framework.Serialization;
 using CyroTix.Framework.Session;
 using CyroTix.Server.Network.Lib.Attributes;
+using CyroTix.Server.Network.Lib.Sessions;
 
 namespace CyroTix.Server.Network.Lib.AppCommunication
 {

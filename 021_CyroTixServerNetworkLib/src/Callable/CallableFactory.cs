@@ -179,7 +179,7 @@ namespace CyroTix.Server.Network.Lib.Callable
             {
                 // Process details are sent so the gateway can identify this client; platforms
                 // without process info send a fixed name and id 0.
-                var proc = Process.GetCurrentProcess();
+                var proc = System.Diagnostics.Process.GetCurrentProcess();
                 _clientCommunicationChannel.Send(new TransportInfoMessage(proc.ProcessName, proc.Id,
                     proc.MachineName));
             }

@@ -5,6 +5,6 @@ namespace CyroTix.Server.Network.Lib.Callable
 	/// </summary>
 	public interface IProxy
 	{
-		object FakeInvoke(string methodName, object[] args);
+		object FakeInvoke(string methodName, params object[] args);
 	}
 }

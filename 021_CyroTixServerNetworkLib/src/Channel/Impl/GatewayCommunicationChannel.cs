@@ -37,7 +37,7 @@ namespace CyroTix.Server.Network.Lib.Channel.Impl
             {
                 // Only newly created channels get the sender identity and are started. Pooled ones
                 // are returned as they are.
-                var currentProcess = Process.GetCurrentProcess();
+                var currentProcess = System.Diagnostics.Process.GetCurrentProcess();
 
                 var client = new GatewayCommunicationChannel(host)
                 {

@@ -8,6 +8,7 @@ using CyroTix.Framework.Logging;
 using CyroTix.Framework.Util;
 using CyroTix.Server.Network.Lib.Message;
 using CyroTix.Server.Network.Lib.Message.Impl;
+using CyroTix.Server.Network.Lib.Util;
 
 namespace CyroTix.Server.Network.Lib.Channel.Impl
 {

@@ -26,7 +26,7 @@ namespace CyroTix.Server.Network.Lib.Channel.Impl
         {
             Payload = new Dictionary<string, object>();
             Id = Guid.NewGuid();
-            var process = Process.GetCurrentProcess();
+            var process = System.Diagnostics.Process.GetCurrentProcess();
 
             SenderMachineName =  process.MachineName;
             SenderProcess = process.ProcessName;
