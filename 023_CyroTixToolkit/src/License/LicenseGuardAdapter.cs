@@ -51,7 +51,7 @@ namespace CyroTix.Toolkit.License
         /// <returns>true if the license is valid</returns>
         public bool IsValidLicense()
         {
-            return true;
+            return CurrentLicense != null && CurrentLicense.IsValid;
         }
 
         public bool IsSystemScripter()
