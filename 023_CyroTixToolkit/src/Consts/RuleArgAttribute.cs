@@ -20,6 +20,23 @@ namespace CyroTix.Toolkit.Consts {
         }
 
         /// <summary>
+        /// Konstruktor für die Rule-Argumente in <see cref="RuleArgNames"/>: Schlüssel und ob das Argument an die aufrufende Regel weitergegeben wird.
+        /// </summary>
+        /// <param name="key">Schlüssel des Arguments</param>
+        /// <param name="isVisible">Sichtbarkeit</param>
+        /// <param name="exposeToParentRule">Weitergabe an die aufrufende Regel</param>
+        public RuleArgAttribute(string key, bool isVisible = true, bool exposeToParentRule = false) {
+            this.Description = key;
+            this.IsVisible = isVisible;
+            this.ExposeToParentRule = exposeToParentRule;
+        }
+
+        /// <summary>
+        /// Gibt an, ob das Argument an die aufrufende Regel weitergegeben wird.
+        /// </summary>
+        public bool ExposeToParentRule { get; set; }
+
+        /// <summary>
         /// Die Beschreibung<br /> wird auf Grund der Lokalisation bereits über die 
         /// Lang-Zeichenfolgen angegeben, da bei allen Rule-Arg Attributen die Beschreibung
         /// ein Part der Zeichenfolgen sind (z.B. FileSelection-RulePath-RuleArg-Folder für den FolderPath 

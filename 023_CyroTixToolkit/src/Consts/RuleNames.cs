@@ -1,5 +1,4 @@
 using CyroTix.Toolkit.Client;
-using CyroTix.Toolkit.Engine.Lib.Brick;
 
 namespace CyroTix.Toolkit.Consts {
     /// <summary>
