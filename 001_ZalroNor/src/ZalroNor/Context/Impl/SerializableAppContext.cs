@@ -7,7 +7,6 @@ using ZalroNor.Context;
 using ZalroNor.Debugger;
 using CyroTix.Framework.Session;
 using CyroTix.Toolkit.Consts;
-using CyroTix.Toolkit.Logging;
 using CyroTix.Toolkit.Serialization;
 
 namespace ZalroNor.Context.Impl
