@@ -311,7 +311,7 @@ namespace ZalroNor
                         }
 
                         AppRuntimeErrorManager.Instance(InstallId).LogException(new AppRuntimeException(real, 0, ruleId, !CallableFactory.IsClient));
-                        LogWrapper.LogException(real, "error occured while running script: " + ruleId, LogCategories.Fatal);
+                        LogWrapper.LogException(real, "error occured while running script: " + ruleId, LogCategories.Error);
                         // The callstack list lives in the caller's context, not the copy. Outer
                         // frames that share that context therefore append to the same list, and
                         // the wrapped exception carries the accumulated ids.

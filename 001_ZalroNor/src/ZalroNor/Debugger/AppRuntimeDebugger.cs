@@ -563,7 +563,7 @@ namespace ZalroNor.Debugger
 			var threadid = Thread.CurrentThread.ManagedThreadId;
 			var processid = Process.GetCurrentProcess().Id;
 
-			AppCommunicationClientWrapper.GetCaller<IDebuggerCommunicationApi>().SendExceptionWarning(securityToken.InstallId, LogCategories.Default, (CallableFactory.IsClient ? "C" : "S") + " " + processid + " " + threadid, ruleId, brickName, brickId, debugger, textList);
+			AppCommunicationClientWrapper.GetCaller<IDebuggerCommunicationApi>().SendExceptionWarning(securityToken.InstallId, LogCategories.Warning, (CallableFactory.IsClient ? "C" : "S") + " " + processid + " " + threadid, ruleId, brickName, brickId, debugger, textList);
 		}
 
 		private List<string> ExceptionUnwrapper(Exception exc)

@@ -50,6 +50,10 @@ namespace ZalroNor.Factory
         /// resolves to the first type listed.
         /// </summary>
         static readonly BrickFunctionTypes[] ApiFactoryTypes = {
+            // The factories the start registers (Bootstrapper: ApiFunction, Svo, Rule) come first.
+            BrickFunctionTypes.ApiFunction,
+            BrickFunctionTypes.Svo,
+            BrickFunctionTypes.Rule,
             BrickFunctionTypes.ApiSpecificFunction,
             BrickFunctionTypes.ApiTypeFunction,
             BrickFunctionTypes.ApiDataMappingFunction,
