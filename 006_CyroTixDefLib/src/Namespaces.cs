@@ -22,3 +22,5 @@ namespace CyroTix.DefLib.Common.DefinedDatabase { }
 namespace CyroTix.DefLib.Common.Definitions { }
 namespace CyroTix.DefLib.Common.Enum.EasyHelp { }
 namespace CyroTix.DefLib.Common.NodeInterOp { }
+namespace CyroTix.DefLib.Core.Db.Enum { }
+namespace CyroTix.DefLib.Core.Def { }

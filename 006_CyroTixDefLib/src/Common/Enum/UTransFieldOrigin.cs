@@ -10,6 +10,11 @@ namespace CyroTix.DefLib.Common.Enum
         [LocalizedDescription("3171#Keiner")]
         None = 0,
 
+        /// <summary>
+        /// The field of the table itself, neither parent nor child side; the same value as None.
+        /// </summary>
+        Current = None,
+
         [LocalizedDescription("2975#Eltern-Objekt/Kat.")]
         Parent = 1,
 

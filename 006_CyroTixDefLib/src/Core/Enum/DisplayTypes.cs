@@ -9,6 +9,16 @@ namespace CyroTix.DefLib.Core.Enum
     {
         Default = 0,
 
+        /// <summary>
+        /// Not set, so the field's own display type applies; the same value as Default.
+        /// </summary>
+        NA = Default,
+
+        /// <summary>
+        /// Not known, so the field's own display type applies; the same value as Default.
+        /// </summary>
+        Unknown = Default,
+
         [AllowedDisplayTypesAttribut(FieldType.Bool, FieldType.DefCat)]
         CheckBox = 1,
 

@@ -11,6 +11,16 @@ namespace CyroTix.DefLib.Core.Enum
         CardView,
         PropertyView,
         Mobile,
-        SelectionView
+        SelectionView,
+
+        /// <summary>
+        /// Request every view; the same value as All.
+        /// </summary>
+        Default = All,
+
+        /// <summary>
+        /// Request the views together with the mobile views, which All already covers.
+        /// </summary>
+        View_And_MobileView = All
     }
 }
