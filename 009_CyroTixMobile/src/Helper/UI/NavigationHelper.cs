@@ -2,13 +2,11 @@ using System;
 using CyroTix.DefLib.Access.Db;
 using CyroTix.Framework.Logging;
 using CyroTix.Mobile.Interface.UI;
-using CyroTix.Mobile.Model.Events;
 using CyroTix.Mobile.Scripting;
 using CyroTix.Mobile.UI.Pages;
 using CyroTix.Mobile.UI.Pages.Card;
 using CyroTix.Mobile.UI.Pages.Card.Carousel;
 using CyroTix.Mobile.UI.Pages.Card.Model;
-using CyroTix.Mobile.UI.Pages.Home;
 using CyroTix.Mobile.UI.Pages.Login;
 using CyroTix.Mobile.UI.Settings;
 using CyroTix.MultiLang;
@@ -76,13 +74,13 @@ namespace CyroTix.Mobile.Helper.UI {
 			// With no current page there is no stack to unwind or dispose, so the home page is
 			// shown directly.
 			if(current == null) {
-				MobileRules.HomePage();
+				MobileRules.HomePage(null);
 				return;
 			}
 
 			UnwindNavigationStack(current, (newCurrent) => {
 				DeepDisposePage(newCurrent);
-				MobileRules.HomePage();
+				MobileRules.HomePage(null);
 			});
 		}
 
