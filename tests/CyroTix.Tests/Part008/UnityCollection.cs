@@ -3,9 +3,10 @@ using Xunit;
 namespace CyroTix.Tests.Part008
 {
     /// <summary>
-    /// Tests that use the static UnityBase container or thread bound tokens run one after another.
+    /// Tests that replace the static UnityBase container or read the thread/client token run one
+    /// after another and apart from all other tests.
     /// </summary>
-    [CollectionDefinition(Name)]
+    [CollectionDefinition(Name, DisableParallelization = true)]
     public class UnityCollection
     {
         public const string Name = "Part008 UnityBase";
