@@ -151,6 +151,18 @@ namespace CyroTix.Tests.Part008
         }
 
         [Fact]
+        public void RunSync_RunsAnUnstartedTaskOnTheCallingThread()
+        {
+            var thread = System.Threading.Thread.CurrentThread.ManagedThreadId;
+            var task = new System.Threading.Tasks.Task<int>(() => System.Threading.Thread.CurrentThread.ManagedThreadId);
+            Assert.Equal(thread, TaskUtil.RunSync(task));
+            Assert.Equal(thread, TaskUtil.RunSync(task)); // completed: the result is returned again
+            var ran = false;
+            TaskUtil.RunSync(new System.Threading.Tasks.Task(() => ran = true));
+            Assert.True(ran);
+        }
+
+        [Fact]
         public void Sha256_TextHashIsBase64OfTheUtf8Digest()
         {
             Assert.Equal("47DEQpj8HBSa+/TImW+5JCeuQeRkm5NMpJWZG3hSuFU=", Sha256.Hash((string)null));
