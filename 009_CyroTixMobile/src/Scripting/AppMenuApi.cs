@@ -39,7 +39,7 @@ namespace CyroTix.Mobile.Scripting
 			// passed on as given.
 			var menuItems = new List<MasterMenuItem>();
 			menuItems.AddRange(page.MenuItems);
-			menuItems.Add(new RuleMenuItem(label, ImageCache.Instance(null).Uri(image), actionrule, index, additionalLabel, page, arguments));
+			menuItems.Add(new RuleMenuItem(label, ImageCache.Instance().Uri(image), actionrule, index, additionalLabel, page, arguments));
 			page.MenuItems = menuItems;
 
 			return true;

@@ -101,7 +101,7 @@ namespace CyroTix.Mobile.Scripting
 
 			if (showAsRoot)
 			{
-				NavigationHelper.ShowRootPage(currentPage, new GlobalSearchPage());
+				NavigationHelper.ShowRootPage(currentPage, new GlobalSearchPage(null));
 			}
 			else
 			{
@@ -123,7 +123,7 @@ namespace CyroTix.Mobile.Scripting
 
 			if (showAsRoot)
 			{
-				NavigationHelper.ShowRootPage(currentPage, new CyroTix.Mobile.UI.Pages.ServiceCoordinator.ServiceCoordinatorPage());
+				NavigationHelper.ShowRootPage(currentPage, new CyroTix.Mobile.UI.Pages.ServiceCoordinator.ServiceCoordinatorPage(null));
 			}
 			else
 			{
@@ -145,7 +145,7 @@ namespace CyroTix.Mobile.Scripting
 
 			if (showAsRoot)
 			{
-				NavigationHelper.ShowRootPage(currentPage, new OverviewPage());
+				NavigationHelper.ShowRootPage(currentPage, new OverviewPage(null));
 			}
 			else
 			{
@@ -165,7 +165,7 @@ namespace CyroTix.Mobile.Scripting
 
 			if (showAsRoot)
 			{
-				NavigationHelper.ShowRootPage(currentPage, new CompactOverviewPage());
+				NavigationHelper.ShowRootPage(currentPage, new CompactOverviewPage(null));
 			}
 			else
 			{
@@ -318,7 +318,7 @@ namespace CyroTix.Mobile.Scripting
 				INavigatable nav;
 
 				var utransReader = (StateTableUTransReader)record;
-				var uModel = new UTransModel(transReader: utransReader, changeRange: changeRange);
+				var uModel = new UTransModel(record: utransReader, changeRange: changeRange);
 
 				if (setCardContentChanged)
 				{

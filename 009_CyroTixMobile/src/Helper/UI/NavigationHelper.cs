@@ -174,7 +174,7 @@ namespace CyroTix.Mobile.Helper.UI {
 				if(guid is null)
 					model = ObjCatModel.CreateWithNewRecord(tableNo);
 				else
-					model = ObjCatModel.LoadWithUniqueIdAndCreateStack(tableNo, guid.Value);
+					model = (ObjCatModel) ObjCatModel.LoadWithUniqueIdAndCreateStack(tableNo, guid.Value);
 
 				return model;
 			}, LangHelper.T("1791#Lade Daten..."), (model) => {

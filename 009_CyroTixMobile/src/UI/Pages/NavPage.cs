@@ -472,7 +472,7 @@ namespace CyroTix.Mobile.UI.Pages
         }
 
         //used by all classful page 
-        public void LoadInBackground(Action serverCall, string callHint, Action after = null)
+        public void LoadInBackground(Action serverCall, string callHint = null, Action after = null)
         {
             LoadInBackground(() =>
             {

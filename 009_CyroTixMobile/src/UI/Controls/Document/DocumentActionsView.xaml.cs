@@ -86,7 +86,7 @@ namespace CyroTix.Mobile.UI.Controls.Document
                     CategoryStack.IsVisible = false;
                 }
 
-                else if (_action == DocumentAction.Edit || _action == DocumentAction.Publish)
+                else if (_action == DocumentAction.Checkout || _action == DocumentAction.Publish)
                 {
                     OldValueStack.IsVisible = false;
                     NewValueStack.IsVisible = false;
@@ -164,8 +164,8 @@ namespace CyroTix.Mobile.UI.Controls.Document
                 CategoryPicker.SelectedIndex = 0;
             }
 
-            // Windows hides the arrow. UWP alone gets the copy-to-clipboard button.
-            if (Device.RuntimePlatform == Device.Windows)
+            // Windows (UWP) hides the arrow and gets the copy-to-clipboard button.
+            if (Device.RuntimePlatform == Device.UWP)
             {
                 Arrow.IsVisible = false;
             }
@@ -251,13 +251,13 @@ namespace CyroTix.Mobile.UI.Controls.Document
         {
             // Browsing works only on Windows or iOS, or for a check-in. In every other case the
             // tap does nothing, not even the press animation.
-            if (Device.RuntimePlatform == Device.Windows || Device.RuntimePlatform == Device.iOS || _action == DocumentAction.Checkin)
+            if (Device.RuntimePlatform == Device.UWP || Device.RuntimePlatform == Device.iOS || _action == DocumentAction.Checkin)
             {
                 await AnimationHelper.AnimatePress(sender);
 
                 // Edit and Publish need a target folder. All other actions pick a source file
                 // instead, and its path arrives asynchronously through FileSelectedEventHandeler.
-                if (_action == DocumentAction.Edit || _action == DocumentAction.Publish)
+                if (_action == DocumentAction.Checkout || _action == DocumentAction.Publish)
                 {
                     var result = await this._documentViewerProvider.GetPickedFolderPath();
 

@@ -233,7 +233,7 @@ namespace CyroTix.Mobile.UI.Controls.Navigation
                 if (ContainerPage != null)
                 {
                     AlertHelper.DisplayAlert(ContainerPage, UiResource.DisplayMessage.AlertWarningTitle,
-                        UiResource.DisplayMessage.NavigatingBackFailed, cancelButtonText: UiResource.DisplayMessage.AlertCancelText);
+                        UiResource.DisplayMessage.NavigatingBackFailed, noText: UiResource.DisplayMessage.AlertCancelText);
                 }
             }
         }
@@ -263,7 +263,7 @@ namespace CyroTix.Mobile.UI.Controls.Navigation
                 if (ContainerPage != null)
                 {
                     AlertHelper.DisplayAlert(ContainerPage, UiResource.DisplayMessage.AlertWarningTitle,
-                        UiResource.DisplayMessage.NavigatingHomeFailed, cancelButtonText: UiResource.DisplayMessage.AlertCancelText);
+                        UiResource.DisplayMessage.NavigatingHomeFailed, noText: UiResource.DisplayMessage.AlertCancelText);
                 }
             }
         }

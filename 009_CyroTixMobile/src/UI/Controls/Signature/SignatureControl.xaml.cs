@@ -107,7 +107,7 @@ namespace CyroTix.Mobile.UI.Controls.Signature
             {
                 await AnimationHelper.AnimatePress(sender);
                 // iOS asks for photo library access, other platforms for storage access.
-                var permissionType = Device.RuntimePlatform == Device.iOS ? PermissionType.Photo : PermissionType.Storage;
+                var permissionType = Device.RuntimePlatform == Device.iOS ? PermissionType.iOSPhotos : PermissionType.Storage;
                 if (!await PermissionManager.CheckPermission(permissionType))
                 {
                     return;

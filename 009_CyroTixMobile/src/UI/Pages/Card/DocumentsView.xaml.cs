@@ -335,7 +335,7 @@ namespace CyroTix.Mobile.UI.Pages.Card
                 await AnimationHelper.AnimatePress(s);
                 // iOS needs the Photos permission for the gallery, other platforms need Storage. A
                 // denial returns silently.
-                if (!await PermissionManager.CheckPermission(Device.RuntimePlatform == Device.iOS ? PermissionType.Photos : PermissionType.Storage))
+                if (!await PermissionManager.CheckPermission(Device.RuntimePlatform == Device.iOS ? PermissionType.iOSPhotos : PermissionType.Storage))
                 {
                     return;
                 }
@@ -412,7 +412,7 @@ namespace CyroTix.Mobile.UI.Pages.Card
                     return;
                 }
 
-                if (!await PermissionManager.CheckPermission(Device.RuntimePlatform == Device.iOS ? PermissionType.Photos : PermissionType.Storage))
+                if (!await PermissionManager.CheckPermission(Device.RuntimePlatform == Device.iOS ? PermissionType.iOSPhotos : PermissionType.Storage))
                 {
                     return;
                 }
@@ -838,7 +838,7 @@ namespace CyroTix.Mobile.UI.Pages.Card
                         ViewDetails = "836#Das Dokument wird zum Bearbeiten in ein lokales Verzeichnis kopiert.".T(),
                         PathLabel = "833#Lokaler Bearbeitungsordner:".T(),
                         CommentLabel = "835#Bemerkung".T(),
-                        BrowseVisible = Device.RuntimePlatform == Device.WinPhone || Device.RuntimePlatform == Device.Windows
+                        BrowseVisible = Device.RuntimePlatform == Device.UWP
                     };
                     DocumentActionsPage.View.Action = DocumentAction.Checkout;
                 }
@@ -866,7 +866,7 @@ namespace CyroTix.Mobile.UI.Pages.Card
                     ViewDetails = "844#Das Dokument wird im angegebenen Verzeichnis veröffentlicht.".T(),
                     PathLabel = "843#Zielordner:".T(),
                     CommentLabel = "835#Bemerkung".T(),
-                    BrowseVisible = Device.RuntimePlatform == Device.WinPhone || Device.RuntimePlatform == Device.Windows
+                    BrowseVisible = Device.RuntimePlatform == Device.UWP
                 };
 
                 DocumentActionsPage.View.BindingContext = documentViewModel;

@@ -587,7 +587,7 @@ namespace CyroTix.Mobile.UI.Pages.Login
 		private static bool _firstLoad = true;
 		private void UserLogin_OnFocused(object sender, FocusEventArgs e)
 		{
-			if (Device.RuntimePlatform == Device.WinPhone || Device.RuntimePlatform == Device.Windows)
+			if (Device.RuntimePlatform == Device.UWP)
 			{
 				// On Windows the first automatic focus is dropped so the history list does not pop
 				// open at start-up.
