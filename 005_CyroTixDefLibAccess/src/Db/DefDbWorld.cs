@@ -5,9 +5,7 @@ using System.Collections.Generic;
 using System.Linq;
 using CyroTix.DefLib.Access.Db.Hierarchy;
 using CyroTix.DefLib.Access.Db.Impl;
-using CyroTix.DefLib.Access.DefProps;
 using CyroTix.DefLib.Access.View;
-using CyroTix.DefLib.Access.ViewFilters;
 using CyroTix.DefLib.Common.Enum;
 using CyroTix.DefLib.Core;
 using CyroTix.DefLib.Core.Db;
@@ -18,7 +16,6 @@ using CyroTix.Framework.Currency;
 using CyroTix.Framework.Logging;
 using CyroTix.Framework.Session;
 using CyroTix.MultiLang;
-using CyroTix.Toolkit.Helper;
 using CyroTix.Toolkit.License;
 // ReSharper disable InvertIf
 
@@ -184,7 +181,7 @@ namespace CyroTix.DefLib.Access.Db {
                         // A table counts as a multi-language catalog only when its TblDBCatFID
                         // field is itself multi-language; other tables are marked multi-language
                         // but not added to the catalog set.
-                        var fIdField = tablePair.Value.FieldsFId(FKenns.TblDBCatFID);
+                        var fIdField = tablePair.Value.FieldsFId(FKenns.ObjCatId);
                         if (fIdField == null || !fIdField.BaseField.IsMultiLang) continue;
                         tablePair.Value.IsMultiLang = true;
                         if (!isMlTables.ContainsKey(tablePair.Key)) {
@@ -244,7 +241,7 @@ namespace CyroTix.DefLib.Access.Db {
                         var cur_fields = new List<Field>();
                         // The filter runs over Fields before any currency fields are added for
                         // this table, and the new fields are only added after the loop ends.
-                        foreach (var curField in defDb.Value.Fields.Where(f => f.FieldType == FieldType.Double)) {
+                        foreach (var curField in defDb.Value.Fields.Where(f => f.FieldType == FieldType.Decimal)) {
                             foreach (var cur in sideCurrencies) {
                                 if (defDb.Value is DefDbUTrans) {
                                     var systemField = new UTransField(defDb.Value, cur, curField);
@@ -409,47 +406,47 @@ namespace CyroTix.DefLib.Access.Db {
         private void BuildLinkDefDbs() {
             var baseDefT = new DefDbOtherBase {
                 DBTable = "T_TRANS_LINK",
-                Name = new MultiLangString("T_TRANS_LINK", isLocalizable: true),
+                Name = new MultiLangString("T_TRANS_LINK", setAll: true),
                 TableNo = 1,
                 Fields = new Core.Db.Field[] {
-                    new Core.Db.Field { ColumnName = "OUTDOR", FId = 2, FieldType = FieldType.Protocol, Length = 255, Name = MultiLangString.Empty },
+                    new Core.Db.Field { ColumnName = "OUTDOR", FId = 2, FieldType = FieldType.Memo, Length = 255, Name = MultiLangString.Empty },
                     new Core.Db.Field { ColumnName = "G", FId = 999, FieldType = FieldType.String, IsIndexed = true, IsNullable = false, IsPrimary = true, Name = MultiLangString.Empty },
                     new Core.Db.Field { ColumnName = "LTRG", FId = 20000, FieldType = FieldType.String, IsIndexed = true, IsNullable = false, Name = MultiLangString.Empty },
-                    new Core.Db.Field { ColumnName = "LTRTBL", FId = 20001, FieldType = FieldType.Int, IsNullable = false, Name = MultiLangString.Empty },
+                    new Core.Db.Field { ColumnName = "LTRTBL", FId = 20001, FieldType = FieldType.Number, IsNullable = false, Name = MultiLangString.Empty },
                     new Core.Db.Field { ColumnName = "LTRPARG", FId = 2156, FieldType = FieldType.String, IsIndexed = true, IsNullable = false, Name = MultiLangString.Empty },
-                    new Core.Db.Field { ColumnName = "LTRPARTBL", FId = 2155, FieldType = FieldType.Int, IsNullable = false, Name = MultiLangString.Empty },
-                    new Core.Db.Field { ColumnName = "LTRM", FId = 5502, FieldType = FieldType.Int, IsIndexed = true, IsNullable = false, Name = MultiLangString.Empty },
+                    new Core.Db.Field { ColumnName = "LTRPARTBL", FId = 2155, FieldType = FieldType.Number, IsNullable = false, Name = MultiLangString.Empty },
+                    new Core.Db.Field { ColumnName = "LTRM", FId = 5502, FieldType = FieldType.Number, IsIndexed = true, IsNullable = false, Name = MultiLangString.Empty },
                     new Core.Db.Field { ColumnName = "RTRG", FId = 20003, FieldType = FieldType.String, IsIndexed = true, IsNullable = false, Name = MultiLangString.Empty },
-                    new Core.Db.Field { ColumnName = "RTRTBL", FId = 20004, FieldType = FieldType.Int, IsNullable = false, Name = MultiLangString.Empty },
+                    new Core.Db.Field { ColumnName = "RTRTBL", FId = 20004, FieldType = FieldType.Number, IsNullable = false, Name = MultiLangString.Empty },
                     new Core.Db.Field { ColumnName = "RTRPARG", FId = 20005, FieldType = FieldType.String, IsIndexed = true, IsNullable = false, Name = MultiLangString.Empty },
-                    new Core.Db.Field { ColumnName = "RTRPARTBL", FId = 20006, FieldType = FieldType.Int, IsNullable = false, Name = MultiLangString.Empty },
-                    new Core.Db.Field { ColumnName = "RTRM", FId = 20007, FieldType = FieldType.Int, IsIndexed = true, IsNullable = false, Name = MultiLangString.Empty },
-                    new Core.Db.Field { ColumnName = "TIMESTEMP", FId = 7007, FieldType = FieldType.DateTime, Name = MultiLangString.Empty, IsNullable = true },
-                    new Core.Db.Field { ColumnName = "CRTIMESTAMP", FId = 20899, FieldType = FieldType.DateTime, Name = MultiLangString.Empty, IsNullable = true },
+                    new Core.Db.Field { ColumnName = "RTRPARTBL", FId = 20006, FieldType = FieldType.Number, IsNullable = false, Name = MultiLangString.Empty },
+                    new Core.Db.Field { ColumnName = "RTRM", FId = 20007, FieldType = FieldType.Number, IsIndexed = true, IsNullable = false, Name = MultiLangString.Empty },
+                    new Core.Db.Field { ColumnName = "TIMESTEMP", FId = 7007, FieldType = FieldType.Date, Name = MultiLangString.Empty, IsNullable = true },
+                    new Core.Db.Field { ColumnName = "CRTIMESTAMP", FId = 20899, FieldType = FieldType.Date, Name = MultiLangString.Empty, IsNullable = true },
                 }
             };
             var defT = baseDefT;
             Add(defT);
             var baseDefUT = new DefDbOtherBase {
                 DBTable = "T_UTRANS_LINK",
-                Name = new MultiLangString("T_UTRANS_LINK", isLocalizable: true),
+                Name = new MultiLangString("T_UTRANS_LINK", setAll: true),
                 TableNo = 2,
                 Fields = new Core.Db.Field[] {
-                    new Core.Db.Field { ColumnName = "OUTDOR", FId = 2, FieldType = FieldType.Protocol, Length = 255, Name = MultiLangString.Empty },
+                    new Core.Db.Field { ColumnName = "OUTDOR", FId = 2, FieldType = FieldType.Memo, Length = 255, Name = MultiLangString.Empty },
                     new Core.Db.Field { ColumnName = "G", FId = 999, FieldType = FieldType.String, IsIndexed = true, IsNullable = false, IsPrimary = true, Name = MultiLangString.Empty },
                     new Core.Db.Field { ColumnName = "OTRANSGUID", FId = 20000, FieldType = FieldType.String, IsIndexed = true, IsNullable = false, Name = MultiLangString.Empty },
-                    new Core.Db.Field { ColumnName = "OTRANSTBLNO", FId = 20001, FieldType = FieldType.Int, IsNullable = false, Name = MultiLangString.Empty },
+                    new Core.Db.Field { ColumnName = "OTRANSTBLNO", FId = 20001, FieldType = FieldType.Number, IsNullable = false, Name = MultiLangString.Empty },
                     new Core.Db.Field { ColumnName = "OTRANSPARENTGUID", FId = 2156, FieldType = FieldType.String, IsIndexed = true, IsNullable = false, Name = MultiLangString.Empty },
-                    new Core.Db.Field { ColumnName = "OTRANSPARENTTBLNO", FId = 2155, FieldType = FieldType.Int, IsNullable = false, Name = MultiLangString.Empty },
-                    new Core.Db.Field { ColumnName = "OTRM", FId = 5502, FieldType = FieldType.Int, IsIndexed = true, IsNullable = false, Name = MultiLangString.Empty },
+                    new Core.Db.Field { ColumnName = "OTRANSPARENTTBLNO", FId = 2155, FieldType = FieldType.Number, IsNullable = false, Name = MultiLangString.Empty },
+                    new Core.Db.Field { ColumnName = "OTRM", FId = 5502, FieldType = FieldType.Number, IsIndexed = true, IsNullable = false, Name = MultiLangString.Empty },
                     new Core.Db.Field { ColumnName = "CHILDTRANSGUID", FId = 20003, FieldType = FieldType.String, IsIndexed = true, IsNullable = false, Name = MultiLangString.Empty },
-                    new Core.Db.Field { ColumnName = "CHILDTRANSTBLNO", FId = 20004, FieldType = FieldType.Int, IsNullable = false, Name = MultiLangString.Empty },
+                    new Core.Db.Field { ColumnName = "CHILDTRANSTBLNO", FId = 20004, FieldType = FieldType.Number, IsNullable = false, Name = MultiLangString.Empty },
                     new Core.Db.Field { ColumnName = "CHILDTRANSPARENTGUID", FId = 20005, FieldType = FieldType.String, IsIndexed = true, IsNullable = false, Name = MultiLangString.Empty },
-                    new Core.Db.Field { ColumnName = "CHILDTRANSPARENTTBLNO", FId = 20006, FieldType = FieldType.Int, IsNullable = false, Name = MultiLangString.Empty },
-                    new Core.Db.Field { ColumnName = "CHILDTRANSM", FId = 20007, FieldType = FieldType.Int, IsIndexed = true, IsNullable = false, Name = MultiLangString.Empty },
-                    new Core.Db.Field { ColumnName = "UTRSORT", FId = 2853, FieldType = FieldType.Int, IsIndexed = true, IsNullable = false, Name = MultiLangString.Empty },
-                    new Core.Db.Field { ColumnName = "TIMESTEMP", FId = 7007, FieldType = FieldType.DateTime, Name = MultiLangString.Empty, IsNullable = true },
-                    new Core.Db.Field { ColumnName = "CRTIMESTAMP", FId = 20899, FieldType = FieldType.DateTime, Name = MultiLangString.Empty, IsNullable = true },
+                    new Core.Db.Field { ColumnName = "CHILDTRANSPARENTTBLNO", FId = 20006, FieldType = FieldType.Number, IsNullable = false, Name = MultiLangString.Empty },
+                    new Core.Db.Field { ColumnName = "CHILDTRANSM", FId = 20007, FieldType = FieldType.Number, IsIndexed = true, IsNullable = false, Name = MultiLangString.Empty },
+                    new Core.Db.Field { ColumnName = "UTRSORT", FId = 2853, FieldType = FieldType.Number, IsIndexed = true, IsNullable = false, Name = MultiLangString.Empty },
+                    new Core.Db.Field { ColumnName = "TIMESTEMP", FId = 7007, FieldType = FieldType.Date, Name = MultiLangString.Empty, IsNullable = true },
+                    new Core.Db.Field { ColumnName = "CRTIMESTAMP", FId = 20899, FieldType = FieldType.Date, Name = MultiLangString.Empty, IsNullable = true },
 
                 }
             };
@@ -505,13 +502,13 @@ namespace CyroTix.DefLib.Access.Db {
                 if (defDbCat.IsTermCat || defDbCat.IsTypeCat) {
                     if (defDbCat.ObjTable == 0) {
                         if (defDbCat.Transes != null && defDbCat.Transes.Length > 0) {
-                            LogWrapper.Write("defcat tranes not shown because ObjTable is 0", LogCategories.Debug);
+                            LogWrapper.Write("defcat tranes not shown because ObjTable is 0", LogCategories.Info);
                         }
                         continue;
                     }
                     if (!LicenseGuard.IsCatalogLicensed(defDbCat.ObjTable, InstallId)) {
                         if (defDbCat.Transes != null && defDbCat.Transes.Length > 0) {
-                            LogWrapper.Write($"defcat tranes not shown because ObjTable {defDbCat.ObjTable} is not licenced", LogCategories.Debug);
+                            LogWrapper.Write($"defcat tranes not shown because ObjTable {defDbCat.ObjTable} is not licenced", LogCategories.Info);
                         }
                         continue;
                     }
@@ -555,7 +552,7 @@ namespace CyroTix.DefLib.Access.Db {
         /// Marks a transaction and its sub-transactions as used. Unknown or non-transaction table
         /// numbers are ignored, and a transaction already used is not handled again.
         /// </summary>
-        private void AddTrans(TransChild trans, Dictionary<int, Core.Db.DefDb> defDbs, Dictionary<int, string> usedTranses, Dictionary<int, string> usedUTranses) {
+        private void AddTrans(Core.TransChild trans, Dictionary<int, Core.Db.DefDb> defDbs, Dictionary<int, string> usedTranses, Dictionary<int, string> usedUTranses) {
             if (!defDbs.TryGetValue(trans.TableNo, out var transDef)) return;
             if (!(transDef is DefDbTransBase defDbTrans)) return;
             // A mirror transaction needs both sides licensed. When the parent takes this
@@ -567,7 +564,7 @@ namespace CyroTix.DefLib.Access.Db {
                     wParent = defDbs.FirstOrDefault(d => d.Key == defDbTrans.ParentObject).Value as DefDbObjCatBase;
                     if (wParent is DefDbObjectBase wParentObj && wParentObj.TypeCat != 0) {
                         var wTr = wParentObj.Transes.FirstOrDefault(t => t.TableNo == defDbTrans.TableNo);
-                        if (wTr != null && wTr.TransFromTypeCatalog == TransFromTypeCatalogMode.Yes) {
+                        if (wTr != null && wTr.TransFromTypeCatalog == TransFromTypeCatalogMode.TypeCatalog) {
                             wParent = defDbs.FirstOrDefault(d => d.Key == wParentObj.TypeCat).Value as DefDbObjCatBase;
                         }
                     }
@@ -577,7 +574,7 @@ namespace CyroTix.DefLib.Access.Db {
                     mirrorParent = defDbs.FirstOrDefault(d => d.Key == defDbTrans.MirrorParentObject).Value as DefDbObjCatBase;
                     if (mirrorParent is DefDbObjectBase wParentMirrorObj && wParentMirrorObj.TypeCat != 0) {
                         var wTr = wParentMirrorObj.Transes.FirstOrDefault(t => t.TableNo == defDbTrans.MirrorTrans);
-                        if (wTr != null && wTr.TransFromTypeCatalog == TransFromTypeCatalogMode.Yes) {
+                        if (wTr != null && wTr.TransFromTypeCatalog == TransFromTypeCatalogMode.TypeCatalog) {
                             mirrorParent = defDbs.FirstOrDefault(d => d.Key == wParentMirrorObj.TypeCat).Value as DefDbObjCatBase;
                         }
                     }

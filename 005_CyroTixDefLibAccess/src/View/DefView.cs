@@ -6,6 +6,7 @@ using CyroTix.DefLib.Common;
 using CyroTix.DefLib.Common.Enum;
 using CyroTix.DefLib.Core.View;
 using CyroTix.MultiLang;
+using MobileView = CyroTix.DefLib.Access.View.Mobile.MobileView;
 
 namespace CyroTix.DefLib.Access.View
 {
@@ -31,7 +32,7 @@ namespace CyroTix.DefLib.Access.View
       // Throws if the table of the stored view isn't in the world.
       DefDb = viewWorld.DbWorld.Tables[defView.TableNo];
       // Catalog and selection definitions get an object-catalog card, all others a normal card.
-      CardView = defView.DefType != DefTypes.Catalog && defView.DefType != DefTypes.Selection
+      CardView = defView.DefType != DefTypes.Catalog && defView.DefType != DefTypes.Object
         ? ((CardView) new CardViewNormal(this))
         : new CardViewObjCat(this);
 
