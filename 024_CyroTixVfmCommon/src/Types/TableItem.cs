@@ -9,7 +9,7 @@ namespace CyroTix.Vfm.Common.Types
         /// <summary>
         /// Initializes a new instance of the <see cref="TableItem"/> class.
         /// </summary>
-        public TableItem(string name, int tableNo)
+        public TableItem(string name, int? tableNo)
         {
             Name = name;
             TableNo = tableNo;
@@ -23,7 +23,7 @@ namespace CyroTix.Vfm.Common.Types
         /// <summary>
         /// The table number.
         /// </summary>
-        public int TableNo { get; }
+        public int? TableNo { get; }
 
         /// <inheritdoc />
         public override string ToString() => Name;

@@ -329,7 +329,7 @@ namespace CyroTix.Mobile.UI.Pages.Card
                         ContainerPage,
                         UiResource.DisplayMessage.AlertErrorTitle,
                         detailedResultBuilder.ToString(),
-                        cancel: UiResource.DisplayMessage.AlertCancelText);
+                        noText: UiResource.DisplayMessage.AlertCancelText);
                 }
                 
                 var alert = LangHelper.T("9585#Beim Speichern sind Fehler aufgetreten, bitte überprüfen Sie die Eingaben.");

@@ -43,13 +43,13 @@ namespace CyroTix.Mobile.UI.Pages.Card
         {
             // The view is only created inside the BuildPage callback, so View and InnerView are
             // unset until BuildPage runs the factory.
-            BuildPage(previousPage, () => View = new CardObjCatView(model, this, isReadOnlyMode), model.CardName);
+            BuildPage(previousPage, () => (Xamarin.Forms.View) (View = new CardObjCatView(model, this, isReadOnlyMode)), model.CardName);
         }
 
         public CardObjCatPage(NavPage previousPage, ObjCatListModel model, IList<int> headerFids)
             : base(previousPage, model.TableNo, false)
         {
-            BuildPage(previousPage, () => View = new CardListView(model, this, headerFids), model.Title);
+            BuildPage(previousPage, () => (Xamarin.Forms.View) (View = new CardListView(model, this, headerFids)), model.Title);
         }
 
         #endregion

@@ -59,7 +59,7 @@ namespace CyroTix.Mobile.UI.Pages.Card
 
         public override void CustomMenu()
         {
-            ContainerPage.CustomMenu(objCatTableNo: this.Model.ObjCatTableNo);
+            MobileRules.CustomMenu(ContainerPage, objTableNo: this.Model.ObjCatTableNo);
         }
 
         #endregion
@@ -70,7 +70,7 @@ namespace CyroTix.Mobile.UI.Pages.Card
             if (RightsSettings.GetRightSettings().CheckGlobalRight(GlobalRights.Document))
                 StaticButtons.Add(new CustomButtonModel(LangHelper.T("803#Dokumente"), "CyroTix.Mobile.Resources.Documents-icon.png", DocumentTap));
 
-            cp.CustomButtons(StaticButtons, "Card", objCatTableNo: this.Model.ObjCatTableNo);
+            MobileRules.CustomButtons(cp, StaticButtons, "Card", objTableNo: this.Model.ObjCatTableNo);
         }
 
         protected override void SubscribeToSerachBarEvents()
@@ -115,9 +115,9 @@ namespace CyroTix.Mobile.UI.Pages.Card
                 var header = ((NavPageWithSearchBar) ContainerPage).SearchBarHeader;
 
                 ContainerPage.LoadInBackground(() => SearchHelper.CardSearch(
-                        header.ObjTable,
-                        searchTerm: id, 
-                        desiredResultCount: ApplicationSettings.GetIntValueByKey("CardSearchResultsCount", 100)),
+                        header.ObjTable, default, default,
+                        searchText: id, 
+                        maxResults: ApplicationSettings.GetIntValueByKey("CardSearchResultsCount", 100)),
                     LangHelper.T("8728#Lade Suchseite..."),
                     searchResult =>
                     {

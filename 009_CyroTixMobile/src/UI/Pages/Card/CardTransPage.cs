@@ -44,14 +44,14 @@ namespace CyroTix.Mobile.UI.Pages.Card
         {
             // The title starts with the paging information, so it shows the position before the
             // card name.
-            BuildPage(previousPage, () => View = new CardTransView(transModel, this, isReadOnlyMode),
+            BuildPage(previousPage, () => (Xamarin.Forms.View) (View = new CardTransView(transModel, this, isReadOnlyMode)),
                 transModel.PagingInformation + " " + transModel.CardName);
         }
 
         public CardTransPage(NavPage previousPage, TransListModel listModel, IList<int> headerFids)
             : base(previousPage, listModel.TableNo,false)
         {
-            BuildPage(previousPage, () => View = new CardListView(listModel, this, headerFids), listModel.Title);
+            BuildPage(previousPage, () => (Xamarin.Forms.View) (View = new CardListView(listModel, this, headerFids)), listModel.Title);
         }
         
         #endregion

@@ -75,7 +75,7 @@ namespace CyroTix.Mobile.UI.Pages.Card
 
         public override void CustomMenu()
         {
-            ContainerPage.CustomMenu(objCatTableNo:Model.ObjCatTableNo, transTableNo:Model.TableNo);
+            MobileRules.CustomMenu(ContainerPage, objTableNo: Model.ObjCatTableNo, transTblNo: Model.TableNo);
         }
 
         protected override async void SaveTap(object s, EventArgs e)
@@ -90,7 +90,7 @@ namespace CyroTix.Mobile.UI.Pages.Card
             if (RightsSettings.GetRightSettings().CheckGlobalRight(GlobalRights.Document))
                 StaticButtons.Add(new CustomButtonModel(LangHelper.T("803#Dokumente"), "CyroTix.Mobile.Resources.Documents-icon.png", DocumentTap));
 
-            cp.CustomButtons(StaticButtons, cp.PageName, objCatTableNo: Model.ObjCatTableNo, transTableNo: Model.TransTableNo);
+            MobileRules.CustomButtons(cp, StaticButtons, cp.PageName, objTableNo: Model.ObjCatTableNo, transTblNo: Model.TransTableNo);
         }
 
         protected override void SubscribeToSerachBarEvents()
@@ -168,7 +168,7 @@ namespace CyroTix.Mobile.UI.Pages.Card
                 (string) Model.Key.DefDb().Singular,
                 searchTerm,
                 model: Model,
-                cardTransListModels: searchResultViewModels);
+                searchResultViewModels: searchResultViewModels);
 
             NavigationHelper.ShowPage(ContainerPage, searchPage);
             ((NavPageWithSearchBar) ContainerPage).SearchBarHeader.SearchBar.SetTextWithoutEvent("");

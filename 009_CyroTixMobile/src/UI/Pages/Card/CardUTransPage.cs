@@ -23,7 +23,7 @@ namespace CyroTix.Mobile.UI.Pages.Card
                 // The local variable is assigned inside the callback but never read afterwards.
                 // Only View keeps the created view.
                 CardUTransView view;
-                BuildPage(previousPage, () => View = view = new CardUTransView(model, this, isReadOnlyMode),
+                BuildPage(previousPage, () => (Xamarin.Forms.View) (View = view = new CardUTransView(model, this, isReadOnlyMode)),
                                 model.PagingInformation + " " + model.CardName);
             }
         }
@@ -31,7 +31,7 @@ namespace CyroTix.Mobile.UI.Pages.Card
         public CardUTransPage(NavPage previousPage, UTransListModel listModel, IList<int> headerFids)
             : base(previousPage, listModel.TableNo, false)
         {
-            BuildPage(previousPage, () => View = new CardListView(listModel, this, headerFids), listModel.Title);
+            BuildPage(previousPage, () => (Xamarin.Forms.View) (View = new CardListView(listModel, this, headerFids)), listModel.Title);
         }
 
         #endregion

@@ -116,7 +116,7 @@ namespace CyroTix.Mobile.UI.Pages.Card
 
         Helper.UI.AlertHelper.DisplayAlert(container, UiResource.DisplayMessage.AlertWarningTitle,
             UiResource.DisplayMessage.CardSearchQrCodeSearchFailed,
-            cancel: UiResource.DisplayMessage.AlertCancelText);
+            noText: UiResource.DisplayMessage.AlertCancelText);
       }
     }
 

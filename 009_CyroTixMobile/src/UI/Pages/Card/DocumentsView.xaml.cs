@@ -616,7 +616,7 @@ namespace CyroTix.Mobile.UI.Pages.Card
                     Orientation = StackOrientation.Vertical
                 };
 
-                foreach (var elem in DocumentsSource)
+                foreach (DocumentViewModel elem in DocumentsSource)
                 {
                     list.Children.Add(new DocumentView(elem, _stateTableKey)
                     {
@@ -814,7 +814,7 @@ namespace CyroTix.Mobile.UI.Pages.Card
                 // A checked-out document gets the check-in dialog, with the full path of its copy
                 // in the download directory. Otherwise the dialog shows only the directory, and
                 // browsing is offered only on Windows platforms.
-                if (sender.DocumentState == VersionControlState.Checkout)
+                if (sender.DocumentState == VersionControlState.CheckedOut)
                 {
                     documentViewModel = new DocumentChPubVchViewModel
                     {

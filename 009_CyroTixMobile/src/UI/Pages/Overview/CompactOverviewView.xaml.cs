@@ -286,7 +286,7 @@ namespace CyroTix.Mobile.UI.Pages.Overview
             // Falls back to the group label when the table has no view definition.
             string tableName = tableNameText != null ? (string)tableNameText : groupName;
 
-            var sb = new SearchBar {SearchPlaceholder = tableName.ToString()};
+            var sb = new Search.SearchBar {SearchPlaceholder = tableName.ToString()};
 
             sb.TextChanged += (sender, textChangedEventArgs) =>
             {

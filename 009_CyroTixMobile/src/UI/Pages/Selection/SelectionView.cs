@@ -140,7 +140,7 @@ namespace CyroTix.Mobile.UI.Pages.Selection
                         string idValue = ViewModel.IdColumn[rowIndex].ToString();
                         var cell = new CardSearchResultCell(fieldUNgetValue, idValue, tblNoTrans);
 
-                        cardStack = ObjCatModel.LoadWithUniqueIdAndCreateStack(cell.TblNo, cell.FieldUN, null);
+                        cardStack = ObjCatModel.LoadWithUniqueIdAndCreateStack(cell.TblNo, cell.UniqueId, null);
                     },
                     LangHelper.T("6622#Daten werden geladen..."),
                     () =>

@@ -13,8 +13,8 @@ namespace CyroTix.Mobile.UI.Pages.Card.Model
 {
   public class ObjCatModel: CardModelAdapter
   {
-    public ObjCatModel(StateTableReader record): base(null, record) {}
-    protected ObjCatModel(ChangeRangeAdapter changeRange, StateTableReader record): base(changeRange, record) {}
+    public ObjCatModel(StateTableReader record): base(null, record, 0) {}
+    protected ObjCatModel(ChangeRangeAdapter changeRange, StateTableReader record): base(changeRange, record, 0) {}
     
     public override bool IsEnabledAddButton => IsNew;
     
@@ -48,7 +48,7 @@ namespace CyroTix.Mobile.UI.Pages.Card.Model
       var firstChild = CallableFactory.Call<IRecordApi>()
                                       .GetFirstTransChild(transTableNo, Record.Key);
       // With no linked transaction yet, this opens a new transaction bound to this master record.
-      return firstChild != null ? new TransModel(firstChild) : TransModel.CreateNewTrans(transTableNo, Record);
+      return firstChild != null ? new TransModel(firstChild, 1) : TransModel.CreateNewTrans(transTableNo, Record);
     }
 
     private TransModel GetLastChild(int transTableNo)
@@ -56,7 +56,7 @@ namespace CyroTix.Mobile.UI.Pages.Card.Model
       var lastChild = CallableFactory.Call<IRecordApi>()
                                      .GetLastTransChild(transTableNo, Record.Key);
       if (lastChild != null) {
-        var tmodel = new TransModel(lastChild);
+        var tmodel = new TransModel(lastChild, 0);
         // Put the paging position on the last entry so the card reads as item N of N.
         tmodel.Position = tmodel.TotalCount;
         return tmodel;

@@ -59,7 +59,7 @@ namespace CyroTix.Mobile.UI.Pages.Card.Carousel.SelectionBasedCarousel
                 Guid.TryParse(uniqueIdObj?.ToString(), out uniqueId);
             string displayName = _selectionViewModel.IdColumn[rowIndex].ToString();
             CardSearchResultCell item = new CardSearchResultCell(uniqueId, displayName, tableNo, null, null);
-            ObjCatModel selectedTableReader = ObjCatModel.LoadWithUniqueIdAndCreateStack(item.TblNo, uniqueId);
+            CardModelAdapter selectedTableReader = ObjCatModel.LoadWithUniqueIdAndCreateStack(item.TblNo, uniqueId);
             _loadedCardIndexes.Add(selectedTableReader, rowIndex);
             return selectedTableReader;
         }
