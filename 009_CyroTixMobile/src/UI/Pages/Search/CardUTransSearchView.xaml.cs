@@ -198,7 +198,7 @@ namespace CyroTix.Mobile.UI.Pages.Search
             if (!_model.TransTableNo.HasValue) return;
 
             // Check permission
-            if (!await Permission.PermissionManager.CheckPermission(Permission.PermissionType.Camera)) return;
+            if (!await Helper.Permission.PermissionManager.CheckPermission(Helper.Permission.PermissionType.Camera)) return;
 
             var qrScanPage = new QrCodeScanPage();
 
