@@ -137,7 +137,7 @@ namespace CyroTix.Mobile.Data
 
             CallableFactory.Server = server;
             var result = CallableFactory.Call<IReauthApi>().AuthenticateWithReauthenticationTicket(installId,
-                RuntimeEnvironment.Platform.DeviceId, TokenSource.Wire, ticketId, secondHash);
+                RuntimeEnvironment.Platform.DeviceId, TokenSource.Mobile, ticketId, secondHash);
             if (result != null && result.Session != null)
             {
                 // store the salt as secure store
@@ -194,7 +194,7 @@ namespace CyroTix.Mobile.Data
             var salt = CallableFactory.Call<IRightsApi>().Salt();
             var passwordHash = Util.BuildTransportHash(password, salt);
             var result = CallableFactory.Call<IRightsApi>().Authenticate(installid, runtimeVersion, clientId,
-                userName, passwordHash, false, compact ? TokenSource.Direct : TokenSource.Wire);
+                userName, passwordHash, false, compact ? TokenSource.MobileCompact : TokenSource.Mobile);
             if (result != null)
             {
                 SecurityToken.ClientToken = result;
@@ -214,7 +214,7 @@ namespace CyroTix.Mobile.Data
             var salt = CallableFactory.Call<IRightsApi>().Salt();
             var passwordHash = Util.BuildTransportHash(password, salt);
             var token = CallableFactory.Call<IRightsApi>().Authenticate(installid, runtimeVersion, mandantid,
-                userName, passwordHash, false, TokenSource.Wire);
+                userName, passwordHash, false, TokenSource.Mobile);
 
             if (token == null)
                 return Task.FromResult<IReadOnlyList<ClientContext>>(null);

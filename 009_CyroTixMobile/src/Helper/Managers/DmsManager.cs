@@ -41,7 +41,7 @@ namespace CyroTix.Mobile.Helper.Managers {
 				// language is.
 				var defaultCheckInComment = SvoAccessManager.Instance()[0].TermEntry("TermsDefinitions.Dms.CheckedIn", LHLangs.German, null, null).DefaultValue;
 				return CallableFactory.Call<IDmsVersionControlApi>().CreateDocument
-					(null, DocumentType.HTTP_DMS_DOCUMENT, Path.Combine(CallableFactory.Call<IAdminApi>().GetDataPath(SecurityToken.InstallIdFromThread()), "DMS"), document.FilePath, document.FileName, null, null, document.FileSize / 1024, document.FileExtension, defaultCheckInComment, date, timeNow, date, time, document.Category, false, false);
+					(null, DocumentType.DMS, Path.Combine(CallableFactory.Call<IAdminApi>().GetDataPath(SecurityToken.InstallIdFromThread()), "DMS"), document.FilePath, document.FileName, null, null, document.FileSize / 1024, document.FileExtension, defaultCheckInComment, date, timeNow, date, time, document.Category, false, false);
 			} catch(Exception ex) {
 				LogWrapper.LogException(ex, "unable to add new document, Method: AddNewDocument");
 				throw;

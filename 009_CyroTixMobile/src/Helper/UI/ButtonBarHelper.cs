@@ -89,7 +89,7 @@ namespace CyroTix.Mobile.Helper.UI
             var image = new Image
             {
                 HorizontalOptions = LayoutOptions.Center,
-                Source = ImageCache.Instance().Uri(ImageCacheSize.Size32, model.Image, "defaultcatalog")
+                Source = ImageCache.Instance().Uri(ImageCacheSize.Large, model.Image, "defaultcatalog")
             };
             // One unit smaller than the bar image height, e.g. 30 - 1 = 29, leaving room inside
             // the half-unit edging.

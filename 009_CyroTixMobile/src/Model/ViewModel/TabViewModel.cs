@@ -46,12 +46,12 @@ namespace CyroTix.Mobile.Model.ViewModel
             if (string.IsNullOrEmpty(icon))
             {
                 IconSource = ImageCache.Instance().Uri(
-                    ImageCacheSize.Ex96, "defaultcatalog");
+                    ImageCacheSize.Size96, "defaultcatalog");
             }
             else
             {
                 IconSource = ImageCache.Instance().Uri(
-                    ImageCacheSize.Ex96, icon, "defaultcatalog");
+                    ImageCacheSize.Size96, icon, "defaultcatalog");
             }
         }
 

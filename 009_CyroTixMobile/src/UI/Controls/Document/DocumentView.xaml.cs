@@ -304,8 +304,8 @@ namespace CyroTix.Mobile.UI.Controls.Document
 
             // if the action of the selected row is Published or CheckedIn, then the second item 
             // should be enabled, else it should be disabled
-            if (viewModel.Action.StartsWith(SvoAccessManager.Instance()[0].TermEntry("TermsDefinitions.Dms.Published", LHLangs.EN).DefaultValue) ||
-                viewModel.Action.StartsWith(SvoAccessManager.Instance()[0].TermEntry("TermsDefinitions.Dms.CheckedIn", LHLangs.EN).DefaultValue))
+            if (viewModel.Action.StartsWith(SvoAccessManager.Instance()[0].TermEntry("TermsDefinitions.Dms.Published", LHLangs.English).DefaultValue) ||
+                viewModel.Action.StartsWith(SvoAccessManager.Instance()[0].TermEntry("TermsDefinitions.Dms.CheckedIn", LHLangs.English).DefaultValue))
             {
                 // Indices 1 and 2 follow the order built in GetContextMenuItems (Open, Reset,
                 // Publish). Reordering that list changes which item these rules enable.

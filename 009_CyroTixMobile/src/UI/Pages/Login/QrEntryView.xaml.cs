@@ -109,7 +109,7 @@ namespace CyroTix.Mobile.UI.Pages.Login
 								string platform = command.Arguments[4];
 
 								// Token lesen
-								SecurityToken token = _apiService.ReauthAsync(installId, TokenSource.Qr, server, endPoint, deviceName, platform);
+								SecurityToken token = _apiService.ReauthAsync(installId, TokenSource.Mobile, server, endPoint, deviceName, platform);
 								// Gültiges Token erhalten = Erfolgreiches Erneut-Anmelden
 								bool isLoggedIn = (token != null);
 

@@ -365,7 +365,7 @@ namespace CyroTix.Mobile.UI.Pages.Overview
             {
                 var imgAction = new Image
                 {
-                    Source = ImageCache.Instance().Uri(size: ImageCacheSize.Size16, name: action.Icon, fallbackName: "defaultcatalog"), 
+                    Source = ImageCache.Instance().Uri(size: ImageCacheSize.Small, fileNameWithoutExtension: action.Icon, defaultImage: "defaultcatalog"), 
                     HeightRequest = 16,
                     WidthRequest = 16, 
                     VerticalOptions = LayoutOptions.Center,

@@ -182,7 +182,7 @@ namespace CyroTix.Mobile.UI.Pages.ServiceCoordinator
             else
             {
                 src = ImageCache.Instance().Uri(
-                    ImageCacheSize.Size24, info.IconFilename, "catalogue", null);
+                    ImageCacheSize.Medium, info.IconFilename, "catalogue", null);
             }
 
 

@@ -145,7 +145,6 @@ namespace CyroTix.Shared.Controls.DrawingContext {
 
 		public static void GetWidthHeight(Image source, ImageCacheSize size, out double width, out double height) {
 			switch(size) {
-			case ImageCacheSize.Tiny:
 			case ImageCacheSize.Small:
 			case ImageCacheSize.Medium:
 				// For the fixed sizes the enum value itself is the edge length; other sizes take

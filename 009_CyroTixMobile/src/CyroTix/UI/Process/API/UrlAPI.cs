@@ -137,7 +137,7 @@ namespace CyroTix.UI.Process.API {
 			}
 			// Unlike LanguagePicker, an unparsable string maps to LangDefault rather than the
 			// enum's zero value.
-			return MultiLang.LHLangs.LangDefault;
+			return MultiLang.LHLangs.Default;
 		}
 		public String ExplicitCastLanguageToString(IAppContext env, MultiLang.LHLangs language) {
 			return language.ToString();

@@ -29,7 +29,7 @@ namespace CyroTix.Mobile.UI.Pages.Card.Model
     public CardModelAdapter DeleteModel { get; set; }
 
     public override string CardName => CardNameFormatter.GetFormattedCardName(Key.DefDb().Singular,
-                                                                              Value<string>(FKenns.Bezeichnung));
+                                                                              Value<string>(FKenns.ObjCatName));
 
     public override string PagingInformation => "";
 

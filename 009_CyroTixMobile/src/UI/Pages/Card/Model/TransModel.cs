@@ -63,7 +63,7 @@ namespace CyroTix.Mobile.UI.Pages.Card.Model
 
 		public StateTableObjCatReader ParentRecord => this.Record.Parent(_changeRange);
 
-		public override string CardName => CardNameFormatter.GetFormattedCardName(Key.DefDb().Singular, IsNew ? $"384#Neu".T() : this.Value<string>(FKenns.Kennung));
+		public override string CardName => CardNameFormatter.GetFormattedCardName(Key.DefDb().Singular, IsNew ? $"384#Neu".T() : this.Value<string>(FKenns.TransId));
 
 		/// <summary>
 		/// Position 0 and new entries show no paging text; otherwise e.g. position 3 of 7 shows

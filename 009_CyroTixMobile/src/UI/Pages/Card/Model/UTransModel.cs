@@ -224,7 +224,7 @@ namespace CyroTix.Mobile.UI.Pages.Card.Model
             {
                 return CardNameFormatter.GetFormattedCardName(
                         InnerRecord.Key.DefDb().Singular, 
-                        IsNew ? LangHelper.T("384#Neu") : Value<Object>(FKenns.Name)?.ToString());
+                        IsNew ? LangHelper.T("384#Neu") : Value<Object>(FKenns.TransDescr)?.ToString());
             }
         }
 
