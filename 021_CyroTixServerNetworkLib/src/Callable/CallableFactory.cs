@@ -118,7 +118,7 @@ namespace CyroTix.Server.Network.Lib.Callable
 
         public static void Close()
         {
-            LogWrapper.Write("closing CallableFactory channel", LogCategories.MyDefault);
+            LogWrapper.Write("closing CallableFactory channel", LogCategories.None);
             // Server is cleared first so that IsClient turns false and Call no longer reconnects
             // to the old address.
             Server = null;
@@ -157,7 +157,7 @@ namespace CyroTix.Server.Network.Lib.Callable
             }
             catch (Exception ex)
             {
-                LogWrapper.Write("ClearCache failed " + ex.Message, LogCategories.Exception);
+                LogWrapper.Write("ClearCache failed " + ex.Message, LogCategories.Error);
             }
         }
 

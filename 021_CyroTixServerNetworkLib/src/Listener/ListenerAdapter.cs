@@ -62,7 +62,7 @@ namespace CyroTix.Server.Network.Lib.Listener
                 {
                     // this method is called from inside of critical connection establishing
                     // code part. any let-loose exception can cause the application to exit
-                    LogWrapper.LogException(e, "unable to process OnStreamRequest delegate", LogCategories.Naught, true);
+                    LogWrapper.LogException(e, "unable to process OnStreamRequest delegate", LogCategories.None, true);
                     res = false;
                 }
                 finally

@@ -31,7 +31,7 @@ namespace CyroTix.Server.Network.Lib.Listener
 
             listener.OnChannelEstablished += ListenerOnChannelEstablished;
             _listeners.Add(listener);
-            LogWrapper.Write("Listener successfully loaded: " + listener.Name, LogCategories.ServerServices);
+            LogWrapper.Write("Listener successfully loaded: " + listener.Name, LogCategories.Info);
         }
 
         public static void RemoveListener(ListenerAdapter listener)
@@ -44,7 +44,7 @@ namespace CyroTix.Server.Network.Lib.Listener
             listener.OnChannelEstablished -= ListenerOnChannelEstablished;
             _listeners.Remove(listener);
             LogWrapper.Write("Listener successfully removed: " + listener.Name + "/" + listener.Protocol,
-                LogCategories.ServerServices);
+                LogCategories.Info);
         }
 
         /// <summary>
@@ -80,7 +80,7 @@ namespace CyroTix.Server.Network.Lib.Listener
                 }
                 catch (Exception e)
                 {
-                    LogWrapper.LogException(e, "unable to stop listener", LogCategories.Naught, true);
+                    LogWrapper.LogException(e, "unable to stop listener", LogCategories.None, true);
                 }
             }
         }

@@ -37,8 +37,8 @@ namespace CyroTix.Server.Network.Lib.Security
         SecurityToken GetParentToken(Guid childToken);
 
         /// <summary>
-        /// tokenSource defaults to TokenSource.Client.
+        /// tokenSource defaults to TokenSource.FatClient.
         /// </summary>
-        int CountClients(string installId, TokenSource tokenSource = TokenSource.Client);
+        int CountClients(string installId, TokenSource tokenSource = TokenSource.FatClient);
     }
 }

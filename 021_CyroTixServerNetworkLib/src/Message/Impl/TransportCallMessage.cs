@@ -260,7 +260,7 @@ namespace CyroTix.Server.Network.Lib.Message.Impl
             }
             catch (Exception e)
             {
-                LogWrapper.LogException(e, "unable to decode TransportCallMessage", LogCategories.Naught, true);
+                LogWrapper.LogException(e, "unable to decode TransportCallMessage", LogCategories.None, true);
                 throw;
             }
         }

@@ -90,7 +90,7 @@ namespace CyroTix.Server.Network.Lib.Message.Impl
             }
             catch (Exception e)
             {
-                LogWrapper.LogException(e, "unable to decode TransportReturnMessage", LogCategories.Naught, true);
+                LogWrapper.LogException(e, "unable to decode TransportReturnMessage", LogCategories.None, true);
                 throw;
             }
         }
