@@ -1,6 +1,8 @@
 using System;
 using System.Collections.Generic;
+using CyroTix.Framework.ExtensionMethods;
 using CyroTix.Framework.Session;
+using CyroTix.Framework.Tools;
 using CyroTix.Server.Network.Lib.Callable;
 using CyroTix.Server.Network.Lib.Sessions;
 

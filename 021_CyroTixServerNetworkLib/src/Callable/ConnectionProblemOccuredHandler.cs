@@ -1,3 +1,4 @@
+using CyroTix.Framework.ValueTypes;
 
 namespace CyroTix.Server.Network.Lib.Callable
 {

@@ -1,6 +1,7 @@
 using System;
 using CyroTix.Framework.Logging;
 using CyroTix.Framework.Serialization;
+using CyroTix.Framework.ValueTypes;
 
 namespace CyroTix.Server.Network.Lib.Callable
 {

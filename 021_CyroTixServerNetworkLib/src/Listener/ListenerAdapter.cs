@@ -1,5 +1,6 @@
 using System;
 using System.Net.Sockets;
+using CyroTix.Framework.Configuration;
 using CyroTix.Framework.Logging;
 using CyroTix.Server.Network.Lib.Callable;
 using CyroTix.Server.Network.Lib.Channel;

@@ -3,6 +3,7 @@ using System.Diagnostics;
 using System.IO;
 using System.Reflection;
 using CyroTix.Framework.Logging;
+using CyroTix.Framework.RemoteConsole.Lib.Public.Call;
 using CyroTix.Framework.Serialization;
 using CyroTix.Framework.Session;
 using CyroTix.Framework.Unity;
