@@ -96,7 +96,7 @@ namespace CyroTix.Mobile.Network {
                     }
 
                     MethodReturnValue result =
-                        response.Exception != null ? new MethodReturnValue(response.Exception) : new MethodReturnValue(null, response.ReturnValue);
+                        response.Exception != null ? new MethodReturnValue(response.Exception, null) : new MethodReturnValue(null, response.ReturnValue);
 
                     CallableFactory.TriggerAfterCall(this._channel, response.ContextPayload, call, result);
                     return result;
@@ -105,7 +105,7 @@ namespace CyroTix.Mobile.Network {
                     // result carries neither value nor exception.
                     AppStatistics.AddRemoteCall(call.Method, timer.ElapsedTicks, sendTime, 0);
 
-                    MethodReturnValue result = new MethodReturnValue();
+                    MethodReturnValue result = new MethodReturnValue(null, null);
                     CallableFactory.TriggerAfterCall(this._channel, null, call, result);
                     return result;
                 }
