@@ -1,5 +1,6 @@
 using System.IO;
 using System.Xml.Serialization;
+using CyroTix.Restricts.Exceptions;
 using CyroTix.Restricts.Option.Impl;
 using CyroTix.Restricts.Target;
 using CyroTix.Restricts.Target.Impl;
@@ -37,6 +38,17 @@ namespace CyroTix.Tests.Part014
             Assert.Equal("MandatorRestrictionOption: 3; 5", new MandatorRestrictionOption(new[] { 3, 5 }).Description);
             Assert.Equal("ParentOption: 9051-9100", new ParentOption(9051, 9100).Description);
             Assert.Equal("TemplateRestrictionOption: False", new TemplateRestrictionOption(false).Description);
+        }
+    }
+
+    public class RestrictionExceptionTests
+    {
+        [Fact]
+        public void ValueCheck_ListsTheClausesOnlyWhenThereAreAny()
+        {
+            Assert.Equal("Die Daten werden nicht gespeichert, da sie anschließend aufgrund von Restriktionen nicht wieder angezeigt werden könnten!",
+                new ValueCheckException("").Message);
+            Assert.EndsWith(":\nMandant = 3", new ValueCheckException("Mandant = 3").Message);
         }
     }
 }
