@@ -8,7 +8,7 @@ namespace CyroTix.Server.Network.Lib.Security
 {
     /// <summary>
     /// Process wide access to the session tokens of all authenticators that the registered
-    /// ISecurityTokenAuthenticatorFactory creates (created once, on first use).
+    /// ISecurityTokenAuthenticatorFactory creates (created once, on the first use after it is registered).
     /// </summary>
     public static class SecurityTokenManager
     {
@@ -32,10 +32,14 @@ namespace CyroTix.Server.Network.Lib.Security
                 {
                     if (_authenticators == null)
                     {
+                        // Until a factory is registered there are no tokens; nothing is cached then, so a later
+                        // registration still takes effect.
                         var container = UnityBase.Container;
-                        var authenticators = container != null && global::Unity.UnityContainerExtensions.IsRegistered<ISecurityTokenAuthenticatorFactory>(container)
-                            ? UnityBase.Resolve<ISecurityTokenAuthenticatorFactory>().CreateAuthenticators() ?? new ISecurityTokenAuthenticator[0]
-                            : new ISecurityTokenAuthenticator[0];
+                        if (container == null || !global::Unity.UnityContainerExtensions.IsRegistered<ISecurityTokenAuthenticatorFactory>(container))
+                        {
+                            return new ISecurityTokenAuthenticator[0];
+                        }
+                        var authenticators = UnityBase.Resolve<ISecurityTokenAuthenticatorFactory>().CreateAuthenticators() ?? new ISecurityTokenAuthenticator[0];
                         foreach (var authenticator in authenticators)
                         {
                             authenticator.OnTokenRemoved += (source, token) => OnTokenRemoved?.Invoke(source, token);
