@@ -3,6 +3,7 @@ using System.Diagnostics;
 using System.IO;
 using System.Reflection;
 using CyroTix.Framework.Logging;
+using CyroTix.Framework.RemoteConsole.Lib.Public.Call;
 using CyroTix.Framework.Serialization;
 using CyroTix.Framework.Session;
 using CyroTix.Framework.Unity;
@@ -260,7 +261,7 @@ namespace CyroTix.Server.Network.Lib.Message.Impl
             }
             catch (Exception e)
             {
-                LogWrapper.LogException(e, "unable to decode TransportCallMessage", LogCategories.Naught, true);
+                LogWrapper.LogException(e, "unable to decode TransportCallMessage", LogCategories.None, true);
                 throw;
             }
         }
