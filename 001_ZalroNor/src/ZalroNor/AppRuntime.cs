@@ -150,7 +150,7 @@ namespace ZalroNor
         private object Execute(string ruleId, IAppContext context, List<string> baseRules, Tuple<int, int?, bool> ruleAllocation, params object[] arguments)
         {
             // ReSharper disable once UseObjectOrCollectionInitializer
-            using (new AppWatch(AppCounter.CO_Script_Run, AppCounter.CO_AppRuntime_Total_Execute))
+            using (new AppWatch(AppCounter.ScriptExecuteTime, AppCounter.ScriptExecuteCounter))
             {
                 using (new MainCultureSwitch()) // make sure the main is set
                 {
@@ -172,7 +172,7 @@ namespace ZalroNor
                         var sc = AppStackFactory.Instance(InstallId);
                         // The first GetCallable call is measured separately. That time is passed
                         // to the profiler as the creation cost, apart from the rule run itself.
-                        using (var aw = new AppWatch(AppCounter.CO_IAppRuntime_CreateCallableVersionSol, AppCounter.CO_AppRuntime_CallableCreation))
+                        using (var aw = new AppWatch(AppCounter.CompilationTime, AppCounter.CompilationCounter))
                         {
                             sc.GetCallable(ruleId);
                             performance += aw.ElapsedTicks;
@@ -464,7 +464,7 @@ namespace ZalroNor
 
         private object ExecuteInternal(int? objTblNo, int? transTblNo, string id, IAppContext context, bool isUTrans, bool stoppingRule, bool continueOnFalse, bool returnAllResults, params object[] arguments)
         {
-            using (new AppWatch(AppCounter.CO_IAppRuntime_Execute, AppCounter.CO_AppRuntime_ExecuteHelper))
+            using (new AppWatch(AppCounter.ExecuteInternalTime, AppCounter.ExecuteInternalCounter))
             {
                 _debugger.DebugStackAddStart(id, context);
 

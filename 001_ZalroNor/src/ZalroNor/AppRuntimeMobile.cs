@@ -78,7 +78,7 @@ namespace ZalroNor
             id = MapRuleName(id);
 
             // The id is mapped before timing starts, so the watch label shows the mapped name.
-            using (new AppWatch(AppCounter.StartAppRuntimeExecution, AppCounter.EndAppRuntimeExecution, "Rule: " + id + " took: "))
+            using (new AppWatch(AppCounter.ScriptExecuteTime, AppCounter.ScriptExecuteCounter, "Rule: " + id + " took: "))
             {
                 //use a copy of the given rulecontext to enable passing global executioncontext in this method
                 var retContext = new AppContext();
@@ -240,7 +240,7 @@ namespace ZalroNor
         private object ExecuteInternal(int? objTblNo, int? transTblNo, string id, IAppContext context, bool isUTrans, bool stoppingRule,
             bool continueOnFalse, bool returnAllResults, params object[] arguments)
         {
-            using (new AppWatch(AppCounter.StartAppRuntimeExecution, AppCounter.EndAppRuntimeExecution))
+            using (new AppWatch(AppCounter.ExecuteInternalTime, AppCounter.ExecuteInternalCounter))
             {
                 id = MapRuleName(id);
                 var collectedResults = new List<object>();

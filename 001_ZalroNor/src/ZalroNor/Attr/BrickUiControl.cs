@@ -399,5 +399,37 @@ namespace ZalroNor.Attr
         CustomLiteralImportSchema,
         LanguagePicker,
         FeaturePicker,
+
+        // Names the API definitions use for the controls above.
+        None = NotSet,
+        FunctionBlock = CmdAPIFunction,
+        Start = CmdStart,
+        TableRightPicker = CmdTableRightPicker,
+        FieldRightPicker = CmdFieldRightPicker,
+        GlobalRightPicker = CmdGlobalRightPicker,
+        SubRuleSelector = CmdSubRulePicker,
+        ArgumentNameSelector = CmdArgumentPicker,
+        ImageSelector = CmdImageSelector,
+        ImageSizePicker = CmdImageSizePicker,
+        CustomButtonImageSelector = CmdCbImagePicker,
+        RolePicker = BreadCrumbControl_CmdRoleSelector,
+        DrawnFieldIdPicker = BreadCrumbControl_CmdDrawnFieldsPicker,
+        FieldIdPicker = BreadCrumbControl_CmdUniqueFIdPicker,
+        FieldTypeSelector = BreadCrumbControl_CmdFKennSelector,
+        CmbDefFileNo = BreadCrumbControl_CmdTableSelector,
+        FlyOutBrowserWindowWebPagePicker = BreadCrumbControl_WebPagePicker,
+        FlyOutSelectionPicker = BreadCrumbControl_SelectionPicker,
+        Output = BreadCrumbControl_OutputPicker,
+        LiteralTextEditor = CmdLargeString,
+
+        // Controls without an equivalent above.
+        ACTIONSTEP = FeaturePicker + 1,
+        Argument,
+        Reference,
+        Hidden,
+        LiteralTextSelector,
+        EnumComboBox,
+        EnumPicker,
+        EnumPickerDialog,
     };
 }

@@ -6,6 +6,7 @@ using CyroTix.Framework.Collection;
 using CyroTix.Framework.Unity;
 using CyroTix.Toolkit.Cache;
 using CyroTix.Toolkit.Enums;
+using CyroTix.Toolkit.Server;
 using System;
 using System.Collections.Generic;
 using System.Linq;

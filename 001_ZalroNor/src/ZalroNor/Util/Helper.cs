@@ -46,7 +46,7 @@ namespace ZalroNor.Util
         /// </summary>
         /// <param name="ruleResult">Objekt, welches interpretiert werden soll</param>
         /// <returns>true oder false, jenachdem welches Ergebnis das gegebene Objekt liefert</returns>
-        public static bool ReturnToBool(object ruleResult)
+        public static bool ReturnToBool(this object ruleResult)
         {
             if (ruleResult == null)
             {

@@ -9,6 +9,7 @@ namespace CyroTix.BrickSDK1.Attr
         /// NoCpsNeeded is 0, so it is the default.
         /// </summary>
         NoCpsNeeded,
-        CpsNeeded
+        CpsNeeded,
+        Cps = CpsNeeded
     }
 }

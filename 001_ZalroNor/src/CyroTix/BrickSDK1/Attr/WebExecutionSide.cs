@@ -21,6 +21,23 @@ namespace CyroTix.BrickSDK1.Attr
         /// <summary>
         /// not available
         /// </summary>
-        None
+        None,
+
+        // Other names the API definitions use for the same sides.
+        BackEnd = Server,
+        Backend = Server,
+        SERVER = Server,
+        ServerOnly = Server,
+        ServerSide = Server,
+        ServerBased = Server,
+        WEB = Client,
+        ClientOnly = Client,
+        ClientSide = Client,
+        ClientBased = Client,
+        ClientAndServer = Both,
+        ServerAndClient = Both,
+        GlobalScripting = Both,
+        OWN_AND_SERVER = Both,
+        OWN_AND_WEB = Both
     }
 }
