@@ -123,7 +123,7 @@ namespace CyroTix.Mobile.Dependency
 
             Container.RegisterType<IProxyFactory, MobileProxyFactory>(new ContainerControlledLifetimeManager());
             Container.RegisterType<ICallDispatcher, ClientCallDispatcher>(new ContainerControlledLifetimeManager());
-            Container.RegisterType<IDefCoreConfiguration, DefCoreConfiguration>(new ContainerControlledLifetimeManager());
+            Container.RegisterType<IDefCoreConfiguration, EuroBasedDefCoreConfiguration>(new ContainerControlledLifetimeManager());
             Container.RegisterType<IDefAccessConfiguration, DefAccessConfiguration>(new ContainerControlledLifetimeManager());
             Container.RegisterType<IPayloadFactory, PayloadDummyFactory>(new ContainerControlledLifetimeManager());
 

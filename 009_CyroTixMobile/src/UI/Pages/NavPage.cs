@@ -24,7 +24,6 @@ using CyroTix.Mobile.UI.Controls.Navigation;
 using CyroTix.Mobile.UI.Pages.Login;
 using CyroTix.Mobile.UI.Settings;
 using CyroTix.MultiLang;
-using CyroTix.Server.CoreLib.Def.Ref;
 using CyroTix.Server.Network.Lib.Util;
 using CyroTix.Toolkit.Consts;
 using CyroTix.Toolkit.Util;
