@@ -184,7 +184,7 @@ namespace CyroTix.Toolkit.Cache
 
             // The key is built from the reflected type, so the same method reached through two
             // derived types is cached twice.
-            string tn = info.GetReflectedType().FullName;
+            string tn = TypeUtil.GetReflectedType(info).FullName;
 
             CachedData.CachedDataItem ci;
             // Only the name is used as the key, so overloads share one entry and the first
@@ -215,7 +215,7 @@ namespace CyroTix.Toolkit.Cache
             }
             else
             {
-                ci = new CachedData.CachedDataItem(info.GetReflectedType());
+                ci = new CachedData.CachedDataItem(TypeUtil.GetReflectedType(info));
                 Data[tn] = ci;
             }
 
@@ -241,7 +241,7 @@ namespace CyroTix.Toolkit.Cache
 
             CachedData.CachedDataItem ci;
 
-            string tn = memberInfo.GetReflectedType().FullName;
+            string tn = TypeUtil.GetReflectedType(memberInfo).FullName;
             string mn = memberInfo.Name.ToUpper();
             CachedData.CachedDataItem.MemberInfoData mi;
 
@@ -263,7 +263,7 @@ namespace CyroTix.Toolkit.Cache
             }
             else
             {
-                ci = new CachedData.CachedDataItem(memberInfo.GetReflectedType());
+                ci = new CachedData.CachedDataItem(TypeUtil.GetReflectedType(memberInfo));
                 Data[tn] = ci;
             }
 
@@ -487,7 +487,7 @@ namespace CyroTix.Toolkit.Cache
                     return temp;
                 }
 
-                type = type.GetBaseType();
+                type = TypeUtil.GetBaseType(type);
             }
 
             return null;

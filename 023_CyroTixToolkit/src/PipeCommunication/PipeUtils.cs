@@ -18,7 +18,7 @@ namespace CyroTix.Toolkit.PipeCommunication
             // With no entry assembly, as under a test host, "testasm" is used.
             var assemblyName = Assembly.GetEntryAssembly() == null ? "testasm" : Assembly.GetEntryAssembly().GetName().Name;
 
-            var name = $"{assemblyName}_{serverName}_{installId}_{userid}_{mandantId}_{Process.GetCurrentProcess().SessionId}";
+            var name = $"{assemblyName}_{serverName}_{installId}_{userid}_{mandantId}_{System.Diagnostics.Process.GetCurrentProcess().SessionId}";
 
             // Invalid path characters become '_' so the name can serve as a kernel object name.
             foreach (char illegalChar in Path.GetInvalidPathChars())

@@ -1,5 +1,4 @@
 using System;
-using System.Collections.Concurrent;
 using System.Diagnostics;
 using CyroTix.Framework.Logging;
 
@@ -11,8 +10,6 @@ namespace CyroTix.Toolkit.Util.Performance
 	/// </summary>
 	public sealed class AppWatch : IDisposable
 	{
-		private static readonly ConcurrentDictionary<AppCounter, long> Counters = new ConcurrentDictionary<AppCounter, long>();
-
 		private readonly AppCounter _timeCounter;
 		private readonly AppCounter _countCounter;
 		private readonly string _message;
@@ -38,15 +35,6 @@ namespace CyroTix.Toolkit.Util.Performance
 		public long ElapsedTicks => _stopwatch.ElapsedTicks;
 
 		/// <summary>
-		/// Current value of the counter.
-		/// </summary>
-		public static long Value(AppCounter counter)
-		{
-			long value;
-			return Counters.TryGetValue(counter, out value) ? value : 0;
-		}
-
-		/// <summary>
 		/// Ends the measurement and books it (once).
 		/// </summary>
 		public void Dispose()
@@ -56,10 +44,8 @@ namespace CyroTix.Toolkit.Util.Performance
 			_disposed = true;
 			_stopwatch.Stop();
 
-			if (_timeCounter != AppCounter.None)
-				Counters.AddOrUpdate(_timeCounter, _stopwatch.ElapsedTicks, (_, v) => v + _stopwatch.ElapsedTicks);
-			if (_countCounter != AppCounter.None)
-				Counters.AddOrUpdate(_countCounter, 1, (_, v) => v + 1);
+			AppStatistics.Book(_timeCounter, _stopwatch.ElapsedTicks);
+			AppStatistics.Increment(_countCounter);
 
 			if (_message != null)
 				LogWrapper.Write(_message + _stopwatch.ElapsedMilliseconds + " ms", LogCategories.Performance);
