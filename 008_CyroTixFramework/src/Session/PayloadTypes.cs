@@ -7,6 +7,7 @@ namespace CyroTix.Framework.Session
     public enum PayloadTypes
     {
         Default = 0,
-        Session = 1
+        Session = 1,
+        Local = 2
     }
 }
