@@ -12,7 +12,7 @@ namespace CyroTix.Server.VfmApi.Lib
         /// </summary>
         /// <param name="mandantid"> The Clients MandantId</param>
         /// <returns>A instance instanced of <see cref="ClientContext"/></returns>
-        [Cache(CacheSecurityTokenBehavior.UseIntallIdAndMandantId)]
+        [Cache(CacheSecurityTokenBehavior.UseInstallIdAndMandantId)]
         ClientContext GetMandantContext(int mandantid);
 
         /// <summary>
@@ -21,7 +21,7 @@ namespace CyroTix.Server.VfmApi.Lib
         /// <param name="installId"> The current InstallId</param>
         /// <param name="apiSessionGuid"> The ApiSessionGuid</param>
         /// <returns>A list of <see cref="ClientContext"/> instances</returns>
-        [Cache(CacheSecurityTokenBehavior.UseIntallId)]
+        [Cache(CacheSecurityTokenBehavior.UseInstallId)]
         List<ClientContext> GetAllMandants(string installId = null, Guid? apiSessionGuid = null);
     }
 }

@@ -28,7 +28,7 @@ namespace CyroTix.Server.VfmApi.Lib.Web
         /// Gets the web folders and files of all packages
         /// </summary>
         [DataManagamentAdministratorPermission()]
-        [Cache(CacheSecurityTokenBehavior.IgnoreSecurityToken)]
+        [Cache(CacheSecurityTokenBehavior.Ignore)]
         Dictionary<int, Dictionary<string, WebFolderInfo>> GetWebFoldersAndFilesForAllPackages(string installId);
          
 
