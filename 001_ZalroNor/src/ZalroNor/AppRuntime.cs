@@ -196,11 +196,11 @@ namespace ZalroNor
                             newContext.Add(packageId, RuleArgNames.PackageId, Context.Side.Server);
                         }
 
-                        var realRuleAllocationInstance = ruleAllocation != null ? new IChangedHelper.RuleAllocationWrapper(ruleAllocation) : null;
+                        var realRuleAllocationInstance = ruleAllocation != null ? new Util.IChangedHelper.RuleAllocationWrapper(ruleAllocation) : null;
 
                         if (baseRules != null)
                         {
-                            newContext.Add(new IChangedHelper.BaseRuleNameCollection(baseRules), RuleArgNames.AvailableExtendedBaseRuleNames, Context.Side.ServerAndClient);
+                            newContext.Add(new Util.IChangedHelper.BaseRuleNameCollection(baseRules), RuleArgNames.AvailableExtendedBaseRuleNames, Context.Side.ServerAndClient);
                         }
 
                         newContext.Add(realRuleAllocationInstance, RuleArgNames.RuleQueueAllocationPossibilities, Context.Side.ServerAndClient);

@@ -501,7 +501,7 @@ namespace ZalroNor
 
             var securityToken = SecurityToken.FromThread();
 
-            if (securityToken?.TokenSource == TokenSource.Web)
+            if (securityToken?.TokenSource == TokenSource.WebCompact)
             {
                 if (ary[1] == "Mobile" && !ary[2].StartsWith("Compact."))
                 {

@@ -101,7 +101,7 @@ namespace ZalroNor.Factory
         public void ClearCache() {
 
             Loader.ClearCache();
-            CallableFactory.Call<IWebCacheApi>().Refresh( CacheType.DbFunctions );
+            CallableFactory.Call<IWebCacheApi>().Refresh( CacheType.Other );
 
         }
 
