@@ -230,6 +230,36 @@ namespace CyroTix.Tests.Part006
         }
 
         [Fact]
+        public void Worlds_ReadNumberedFilesAndWireViewsToTheirTables()
+        {
+            var dir = System.IO.Path.Combine(System.IO.Path.GetTempPath(), "part006-" + System.Guid.NewGuid());
+            System.IO.Directory.CreateDirectory(dir);
+            try
+            {
+                var defDb = NewObject(10, NewField(101, FieldType.String));
+                System.IO.File.WriteAllText(System.IO.Path.Combine(dir, "10.defdb"), XmlSerializerCache.Serialize(new DbDef(defDb)));
+                System.IO.File.WriteAllText(System.IO.Path.Combine(dir, "x10.defdb"), "kein xml");
+                var view = new DefView(defDb) { SearchView = new SearchView { SearchFields = new List<SearchField> { new SearchField { FId = 101 } } } };
+                System.IO.File.WriteAllText(System.IO.Path.Combine(dir, "10.defview"), XmlSerializerCache.Serialize(new Def(view)));
+
+                var dbWorld = DefDbWorld.Create(dir);
+                var requested = 0;
+                var viewWorld = new DefViewWorld("def", _ => { requested++; return new Ribbon(); });
+                viewWorld.AddRange(DefViewWorld.ReadDefViews(dir), dbWorld);
+
+                Assert.Equal(new[] { 10 }, dbWorld.DefDbs.Keys);
+                var searchField = viewWorld[10].SearchView.SearchFields.Single();
+                Assert.Same(dbWorld[10].FieldsFId(101), searchField.DbField);
+                Assert.Same(viewWorld.Ribbon, viewWorld.Ribbon);
+                Assert.Equal(1, requested);
+            }
+            finally
+            {
+                System.IO.Directory.Delete(dir, true);
+            }
+        }
+
+        [Fact]
         public void DefView_RejectsUnknownDefDbType()
         {
             Assert.Equal(DefTypes.Object, DefView.GetDefTypeFromDefDb(new DefDbObjectBase()));
