@@ -260,6 +260,33 @@ namespace CyroTix.Tests.Part006
         }
 
         [Fact]
+        public void TabOrderer_OrdersCardFieldsRowByRowInsideTheGrid()
+        {
+            var defDb = NewObject(10, NewField(101, FieldType.String));
+            var range = new CardRange
+            {
+                ColumnDefinitions = new List<ColumnDefinition> { new ColumnDefinition(50), new ColumnDefinition(100) },
+                RowDefinitions = new List<RowDefinition> { new RowDefinition(15), new RowDefinition(15) },
+                CardFields = new List<CardField>
+                {
+                    new CardField { FId = 12, LabelRow = 1, ValueRow = 1, ValueColumn = 1 },
+                    new CardField { FId = 5, LabelRow = 0, ValueRow = 0, ValueColumn = 1 }
+                }
+            };
+            var view = new DefView(defDb) { CardView = new CardView { CardRanges = new List<CardRange> { range } } };
+
+            var result = new TabOrderer().Execute("def", view);
+
+            Assert.True(result.TaskExecuted);
+            Assert.Equal(new[] { 5, 12 }, range.CardFields.Select(f => f.FId));
+
+            range.CardFields[0].ValueRow = 2;
+            var check = new TabOrderer().Check("def", view);
+            Assert.False(check.TaskExecuted);
+            Assert.NotEmpty(check);
+        }
+
+        [Fact]
         public void DefView_RejectsUnknownDefDbType()
         {
             Assert.Equal(DefTypes.Object, DefView.GetDefTypeFromDefDb(new DefDbObjectBase()));
