@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using CyroTix.Server.CoreApi.Configuration;
+using CyroTix.Framework;
 using CyroTix.Framework.Currency;
 using CyroTix.MultiLang;
 using CyroTix.Toolkit.Cache;

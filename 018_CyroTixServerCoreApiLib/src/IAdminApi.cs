@@ -12,6 +12,7 @@ using CyroTix.Toolkit.License;
 using CyroTix.Toolkit.Session;
 using CyroTix.Toolkit.Server;
 using CyroTix.MultiLang;
+using CyroTix.Framework;
 using CyroTix.Framework.Currency;
 using CyroTix.Server.CoreApi.Configuration;
 
@@ -418,7 +419,7 @@ namespace CyroTix.Server.CoreApi.Lib
         /// Gets version of CyroTix server at last start.
         /// </summary>
         [DataManagamentAdministratorPermission]
-        [Cache(CacheSecurityTokenBehavior.AllVersions)]
+        [Cache(CacheSecurityTokenBehavior.Ignore)]
         LhVersion GetInstallIdVersion(string installId);
 
         /// <summary>
@@ -545,20 +546,20 @@ namespace CyroTix.Server.CoreApi.Lib
         /// <summary>
         /// Internal called when the logout is already called - must be public because otherwise the remoting can't call it.
         /// </summary>        
-        [Cache(CacheSecurityTokenBehavior.AllVersions)]
+        [Cache(CacheSecurityTokenBehavior.Ignore)]
         bool InternalInstallIdActive(string installId);
 
         /// <summary>
         /// Database Name of CyroTix Server installation.
         /// </summary>        
-        [Cache(CacheSecurityTokenBehavior.AllVersions)]
+        [Cache(CacheSecurityTokenBehavior.Ignore)]
         [DataManagementCustomizerPermission]
         string DbName(string installId);
 
         /// <summary>
         /// Database Servername of CyroTix Server installation.
         /// </summary>        
-        [Cache(CacheSecurityTokenBehavior.AllVersions)]
+        [Cache(CacheSecurityTokenBehavior.Ignore)]
         [DataManagementCustomizerPermission]
         string DbServername(string installId);
 
@@ -566,13 +567,13 @@ namespace CyroTix.Server.CoreApi.Lib
         /// Database language of CyroTix Server installation.
         /// </summary>        
         [DataManagementCustomizerPermission]
-        [Cache(CacheSecurityTokenBehavior.AllVersions)]
+        [Cache(CacheSecurityTokenBehavior.Ignore)]
         string DbLanguage(string installId);
 
         /// <summary>
         /// Database type of CyroTix Server installation.
         /// </summary>       
-        [Cache(CacheSecurityTokenBehavior.AllVersions)]
+        [Cache(CacheSecurityTokenBehavior.Ignore)]
         [DataManagementCustomizerPermission]
         string DbType(string installId);
 
@@ -606,7 +607,7 @@ namespace CyroTix.Server.CoreApi.Lib
         /// result is cached.
         /// </summary>
         [NonAuthorize]
-        [Cache(CacheSecurityTokenBehavior.NoneVersion)]
+        [Cache(CacheSecurityTokenBehavior.Ignore)]
         Version GetServerVersion();
 
         /// <summary>
@@ -795,7 +796,7 @@ namespace CyroTix.Server.CoreApi.Lib
         /// <summary>
         /// Loads the current server license.
         /// </summary>       
-        [Cache(CacheSecurityTokenBehavior.AllVersions)]
+        [Cache(CacheSecurityTokenBehavior.Ignore)]
         ILicense GetLicense(string installId);
 
         /// <summary>
@@ -807,14 +808,14 @@ namespace CyroTix.Server.CoreApi.Lib
         /// <summary>
         /// Gets the data path of a CyroTix installation.
         /// </summary>        
-        [Cache(CacheSecurityTokenBehavior.AllVersions)]
+        [Cache(CacheSecurityTokenBehavior.Ignore)]
         [SandBoxTask]
         string GetDataPath(string installId);
 
         /// <summary>
         /// Get MainLanguage of a CyroTix installation.
         /// </summary>        
-        [Cache(CacheSecurityTokenBehavior.AllVersions)]
+        [Cache(CacheSecurityTokenBehavior.Ignore)]
         LHLangs GetMainLanguage(string installId);
 
         /// <summary>
@@ -850,7 +851,7 @@ namespace CyroTix.Server.CoreApi.Lib
         /// <summary>
         /// Get DefaultLocale of a CyroTix installation.
         /// </summary>        
-        [Cache(CacheSecurityTokenBehavior.AllVersions)]
+        [Cache(CacheSecurityTokenBehavior.Ignore)]
         string GetDefaultLocale(string installId);
 
         /// <summary>
@@ -921,37 +922,37 @@ namespace CyroTix.Server.CoreApi.Lib
         /// <summary>
         /// Gets the installid's sql server major version
         /// </summary>        
-        [Cache(CacheSecurityTokenBehavior.AllVersions)]
+        [Cache(CacheSecurityTokenBehavior.Ignore)]
         string GetMajorSqlServerVersion();
 
         /// <summary>
         /// Returns the corresponding Microsoft SQL Server Version.
         /// </summary>        
-        [Cache(CacheSecurityTokenBehavior.AllVersions)]
+        [Cache(CacheSecurityTokenBehavior.Ignore)]
         string GetSqlServerVersion(string installId);
 
         /// <summary>
         /// Get install id language list.
         /// </summary>      
-        [Cache(CacheSecurityTokenBehavior.AllVersions)]
+        [Cache(CacheSecurityTokenBehavior.Ignore)]
         string[] GetInstallIdLangs(string installId);
 
         /// <summary>
         /// Get all currencies configured for the specified install id.
         /// </summary>       
-        [Cache(CacheSecurityTokenBehavior.AllVersions)]
+        [Cache(CacheSecurityTokenBehavior.Ignore)]
         RalvaRel[] GetInstallIdCurrencies(string installId);
 
         /// <summary>
         /// Get all sidecurrencies configured for the specified <paramref name="installId"/>.
         /// </summary>
-        [Cache(CacheSecurityTokenBehavior.AllVersions)]
+        [Cache(CacheSecurityTokenBehavior.Ignore)]
         RalvaRel[] GetSideCurrencies(string installId);
 
         ///<summary>
         /// Get base currency for the specified install id.
         ///</summary>       
-        [Cache(CacheSecurityTokenBehavior.AllVersions)]
+        [Cache(CacheSecurityTokenBehavior.Ignore)]
         RalvaRel GetMainCurrency(string installId);
 
         /// <summary>
@@ -968,7 +969,7 @@ namespace CyroTix.Server.CoreApi.Lib
         /// <summary>
         /// Returns true if old API should be used, else false.
         /// </summary>       
-        [Cache(CacheSecurityTokenBehavior.NoneVersion)]
+        [Cache(CacheSecurityTokenBehavior.Ignore)]
         bool IsUsingOldNetworkApi();
 
         /// <summary>

@@ -1,5 +1,6 @@
 using CyroTix.Framework.Collection;
 using CyroTix.Server.Network.Lib.Attributes;
+using Permissions = CyroTix.Server.Network.Lib.Attributes.Permissions;
 using CyroTix.Shared.Controls.DrawingContext;
 using CyroTix.Toolkit.Serialization;
 using System;
@@ -37,7 +38,7 @@ namespace CyroTix.Server.CoreApi.Lib
         /// Marked for caching with IgnoreSecurityToken, so the answer should be the same whoever
         /// calls it.
         /// </summary>
-        [Cache(CacheSecurityTokenBehavior.IgnoreSecurityToken)]
+        [Cache(CacheSecurityTokenBehavior.Ignore)]
         bool ImageExists(ImageCacheSize size, string fileName);
 
         /// <summary>
@@ -94,7 +95,7 @@ namespace CyroTix.Server.CoreApi.Lib
         /// <summary>
         /// Cached ignoring the security token. The result has one flag per ImagePackageSizeKey.
         /// </summary>
-        [Cache(CacheSecurityTokenBehavior.IgnoreSecurityToken)]
+        [Cache(CacheSecurityTokenBehavior.Ignore)]
         IReadOnlyDictionary<ImagePackageSizeKey, bool> PackageImageFolderExists(string installId);
         #endregion
     }

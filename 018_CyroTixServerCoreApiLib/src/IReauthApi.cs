@@ -1,6 +1,7 @@
 using CyroTix.Framework.Session;
 using CyroTix.Server.CoreApi.Lib.Model.Reauthentication;
 using CyroTix.Server.Network.Lib.Attributes;
+using Permissions = CyroTix.Server.Network.Lib.Attributes.Permissions;
 using System;
 
 namespace CyroTix.Server.CoreApi.Lib

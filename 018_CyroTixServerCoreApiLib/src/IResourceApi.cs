@@ -1,4 +1,5 @@
 using CyroTix.Server.Network.Lib.Attributes;
+using Permissions = CyroTix.Server.Network.Lib.Attributes.Permissions;
 using CyroTix.Toolkit.Serialization;
 using System.Collections.Generic;
 using CyroTix.Server.CoreApi.Model;
@@ -55,7 +56,7 @@ namespace CyroTix.Server.CoreApi.Lib
         /// Cached ignoring the security token, yet it still needs the customizer permission. The
         /// result is keyed by package id.
         /// </summary>
-        [Cache(CacheSecurityTokenBehavior.IgnoreSecurityToken)]
+        [Cache(CacheSecurityTokenBehavior.Ignore)]
         [Permissions.DataManagementCustomizerPermission]
         Dictionary<int, ResourceFolderItem[]> GetFoldersForAllPackages(string installId);
 

@@ -3,6 +3,7 @@ using CyroTix.Framework.Session;
 using CyroTix.Server.CoreApi.Lib.Model;
 using CyroTix.Server.CoreApi.Lib.Util;
 using CyroTix.Server.Network.Lib.Attributes;
+using Permissions = CyroTix.Server.Network.Lib.Attributes.Permissions;
 using CyroTix.Toolkit.Session;
 
 namespace CyroTix.Server.CoreApi.Lib
@@ -26,7 +27,7 @@ namespace CyroTix.Server.CoreApi.Lib
         /// Gibt ein SecurityToken zurück, welches bei jedem weiteren Funktionsaufruf mitgegeben werden muss
         /// </summary>
         [Permissions.NonAuthorize]
-        SecurityToken Authenticate(string installId, string version, int mandantId, string username, string pwHash, bool closeSessionWhenDisconnected, TokenSource tokenSource=TokenSource.SmartworxClient);
+        SecurityToken Authenticate(string installId, string version, int mandantId, string username, string pwHash, bool closeSessionWhenDisconnected, TokenSource tokenSource=TokenSource.FatClient);
 
         /// <summary>
         /// Wird aufgerufen, wenn sich ein Anwender einloggt.

@@ -13,7 +13,7 @@ namespace CyroTix.Server.CoreApi.Lib
         /// <summary>
         /// Cached ignoring the security token. defaultValue is part of the call.
         /// </summary>
-        [Cache(CacheSecurityTokenBehavior.IgnoreSecurityToken)]
+        [Cache(CacheSecurityTokenBehavior.Ignore)]
         string ReadSettingsValue(string section, string k, string defaultValue, string appName);
 
         /// <summary>

@@ -1,8 +1,5 @@
-using CyroTix.Framework.Exception;
 using CyroTix.Framework.Session;
 using CyroTix.Server.Network.Lib.RemoteTable;
-using CyroTix.Toolkit.Poco;
-using CyroTix.Toolkit.TypeBench;
 
 namespace CyroTix.Server.CoreApi.Lib.Network
 {

@@ -9,7 +9,7 @@ namespace CyroTix.Server.CoreApi.Lib.Network
     /// it to another namespace or assembly, or renaming a method leaves a stale string behind, and
     /// the build still succeeds. Keep the entries in step with the interfaces by hand.
     /// </summary>
-    public sealed class ServerRemoteCallTable : StaticRemoteTable, RemoteTable.IServerRemoteCallTable
+    public sealed class ServerRemoteCallTable : StaticRemoteTable, Server.Network.Lib.RemoteTable.RemoteTable.IServerRemoteCallTable
     {
         /// <summary>
         /// Returns the same static array on every read, not a copy. Arrays are mutable, so anything

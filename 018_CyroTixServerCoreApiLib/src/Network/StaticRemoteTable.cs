@@ -68,12 +68,12 @@ namespace CyroTix.Server.CoreApi.Lib.Network
 
         public ushort GetMethodId(uint code)
         {
-            return (ushort) (code & 0xffff);
+            return (ushort) ((code >> 16) & 0xffff);
         }
 
         public ushort GetTypeId(uint code)
         {
-            return (ushort) ((code >> 16) & 0xffff);
+            return (ushort) (code & 0xffff);
         }
 
         /// <summary>
@@ -97,11 +97,12 @@ namespace CyroTix.Server.CoreApi.Lib.Network
 
         /// <summary>
         /// Normalizes both parts so names with or without assembly details and ".pcl." segments map
-        /// to the same key.
+        /// to the same key. The key holds the type's full name only: all parts are built into one
+        /// assembly, so a caller's "Ns.IXxx, CyroTix" must match the table's "Ns.IXxx, cyrotix.server.coreapi.lib".
         /// </summary>
         public static string CreateKey(string typeName, string methodName)
         {
-            return GetCompareableTypeName(typeName).Replace(".pcl.", ".").Trim() + ", " + methodName.Trim();
+            return GetCompareableTypeName(typeName).Split(',')[0].Replace(".pcl.", ".").Trim() + ", " + methodName.Trim();
         }
 
         [SuppressMessage("ReSharper", "UnusedMember.Global")]
