@@ -2,7 +2,6 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using CyroTix.MultiLang;
-using CyroTix.Toolkit.Contact.Legacy;
 using CyroTix.Toolkit.License.Concurrent;
 
 namespace CyroTix.Toolkit.License.Legacy
