@@ -23,6 +23,16 @@ namespace CyroTix.BrickSDK1.Attr
         }
 
         /// <summary>
+        ///     Brick for the given scope, executed on the given side.
+        /// </summary>
+        public BrickDefinitionAttribute(BrickScope scope, WebExecutionSide side)
+            : this()
+        {
+            Scope = scope;
+            Side = side;
+        }
+
+        /// <summary>
         ///     Whether or not the brick is deleteable in the vfm manager's designer
         /// </summary>
         public Boolean IsDeleteable { get; set; }
