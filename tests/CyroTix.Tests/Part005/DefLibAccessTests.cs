@@ -47,7 +47,10 @@ namespace CyroTix.Tests.Part005
             public ILicenseGuard Create(string installId, ILicense license = null) => MinimalLicenseGuard.Instance;
         }
 
-        static DefLibAccessTests()
+        /// <summary>
+        /// Registered per test, as other tests may swap the container.
+        /// </summary>
+        public DefLibAccessTests()
         {
             if (!UnityBase.Container.IsRegistered<IDefAccessConfiguration>())
                 UnityBase.Container.RegisterInstance<IDefAccessConfiguration>(new TestConfiguration());
