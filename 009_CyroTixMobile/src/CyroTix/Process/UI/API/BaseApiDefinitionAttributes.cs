@@ -60,27 +60,27 @@ namespace CyroTix.Process.UI.API
     }
 
     /// <summary>
-    /// Marks one of several overloads of a base API function: its index and its number of
-    /// arguments (-1 for any number).
+    /// Gives a range of argument counts a base API function accepts, from the minimum to the
+    /// maximum (-1 for any number); a function accepting several ranges carries one per range.
     /// </summary>
-    [AttributeUsage(AttributeTargets.Method)]
+    [AttributeUsage(AttributeTargets.Method, AllowMultiple = true)]
     public sealed class BaseApiDefinitionOverloadAttribute : Attribute
     {
         /// <summary>
         /// Initializes a new instance of the <see cref="BaseApiDefinitionOverloadAttribute"/> class.
         /// </summary>
-        public BaseApiDefinitionOverloadAttribute(int overloadIndex, int argumentCount)
+        public BaseApiDefinitionOverloadAttribute(int minArgumentCount, int maxArgumentCount)
         {
-            OverloadIndex = overloadIndex;
-            ArgumentCount = argumentCount;
+            MinArgumentCount = minArgumentCount;
+            MaxArgumentCount = maxArgumentCount;
         }
 
-        public int OverloadIndex { get; }
+        public int MinArgumentCount { get; }
 
         /// <summary>
-        /// The number of arguments; -1 for any number.
+        /// The largest number of arguments; -1 for any number.
         /// </summary>
-        public int ArgumentCount { get; }
+        public int MaxArgumentCount { get; }
     }
 
     /// <summary>
