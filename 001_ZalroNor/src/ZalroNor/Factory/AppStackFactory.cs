@@ -6,6 +6,7 @@ using CyroTix.Framework.Collection;
 using CyroTix.Framework.Unity;
 using CyroTix.Toolkit.Cache;
 using CyroTix.Toolkit.Enums;
+using CyroTix.Toolkit.Server;
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -50,6 +51,10 @@ namespace ZalroNor.Factory
         /// resolves to the first type listed.
         /// </summary>
         static readonly BrickFunctionTypes[] ApiFactoryTypes = {
+            // The factories the start registers (Bootstrapper: ApiFunction, Svo, Rule) come first.
+            BrickFunctionTypes.ApiFunction,
+            BrickFunctionTypes.Svo,
+            BrickFunctionTypes.Rule,
             BrickFunctionTypes.ApiSpecificFunction,
             BrickFunctionTypes.ApiTypeFunction,
             BrickFunctionTypes.ApiDataMappingFunction,
