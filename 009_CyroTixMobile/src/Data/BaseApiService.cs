@@ -12,7 +12,6 @@ using CyroTix.Server.CoreApi.Lib;
 using CyroTix.Server.CoreApi.Lib.Model.Reauthentication;
 using CyroTix.Server.Network.Lib.Callable;
 using CyroTix.Server.VfmApi.Lib.Client;
-using CyroTix.Server.VfmApi.Lib.Holder;
 using CyroTix.Toolkit.Enums;
 using CyroTix.Toolkit.Util;
 using Xamarin.Forms;

@@ -12,7 +12,6 @@ using CyroTix.DBLayer.Traditional.Context;
 using CyroTix.DefLib.Access;
 using CyroTix.DefLib.Core;
 using CyroTix.MultiLang;
-using CyroTix.Process.Lib.Backup;
 using CyroTix.Process.Lib.Cache;
 using CyroTix.Process.Lib.Compiler.SpecialApiDefinitions;
 using CyroTix.Process.Lib.Interpreter;

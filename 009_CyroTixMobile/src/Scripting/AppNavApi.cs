@@ -25,7 +25,6 @@ using CyroTix.Server.CoreApi.Lib;
 using CyroTix.Server.DbLayer.Api.Lib.AppCommunication;
 using CyroTix.Server.DbLayer.Api.Lib.AppCommunication.Enum;
 using CyroTix.Server.DbLayer.Api.Lib.AppCommunication.Serializables.FromServerOnly;
-using CyroTix.Server.DbLayer.Api.Lib.AppCommunication.Serializables.ToServer;
 using CyroTix.Server.DbLayer.Api.Lib.Util;
 using CyroTix.Server.Network.Lib.Callable;
 using CyroTix.Toolkit.Consts;

@@ -10,7 +10,6 @@ using CyroTix.Toolkit.Cache;
 using CyroTix.Process.Lib.Cache;
 using CyroTix.UI.Process.API;
 using CyroTix.DBLayer.Traditional.API;
-using CyroTix.Process.GUI.Brick;
 using CyroTix.Process.UI.API;
 using CyroTix.Package.Api;
 using CyroTix.Process.Lib.Api;

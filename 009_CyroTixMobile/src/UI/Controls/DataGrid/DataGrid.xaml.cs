@@ -1,6 +1,5 @@
 using System;
 using Xamarin.Forms;
-using CyroTix.Toolkit.Global.Settings;
 using CyroTix.Toolkit.Serialization;
 using CyroTix.Mobile.UI.Pages.Card.Model;
 using CyroTix.Mobile.UI.Pages.Card;
@@ -10,13 +9,11 @@ using CyroTix.Mobile.Interface.UI;
 using CyroTix.Mobile.UI.Controls.DataGrid;
 using CyroTix.Mobile.UI.Pages;
 using CyroTix.Selection.Common.Data;
-using CyroTix.Core.Server.SeachAPI.Connector;
 using CyroTix.Mobile.UI.Controls.InputGroup;
 using CyroTix.Framework.Json;
 using CyroTix.DefLib.Access;
 using CyroTix.DefLib.Access.View;
 using CyroTix.Framework.Global.Cryptography.Hash;
-using CyroTix.Core.Client.APIV2;
 
 namespace CyroTix.Mobile.UI.Controls.DataGrid
 {

@@ -8,7 +8,6 @@ using CyroTix.Mobile.UI.Pages.Card;
 using CyroTix.Mobile.UI.Pages.Card.Model;
 using CyroTix.Mobile.UI.Settings;
 using CyroTix.DefLib.Access.View.Mobile;
-using CyroTix.Toolkit.UI.XF;
 
 namespace CyroTix.Mobile.UI.Controls.Numeric {
     /// <summary>

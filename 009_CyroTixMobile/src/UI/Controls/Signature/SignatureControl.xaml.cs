@@ -1,7 +1,6 @@
 using System;
 using System.ComponentModel;
 using System.IO;
-using CyroTix.DefLib.Access.Attribute;
 using CyroTix.DefLib.Access.Db;
 using CyroTix.DefLib.Access.View.Mobile;
 using CyroTix.Framework.Logging;
@@ -15,7 +14,6 @@ using CyroTix.Mobile.UI.Pages.Card;
 using CyroTix.Mobile.UI.Pages.Card.Model;
 using static CyroTix.Mobile.UI.Settings.UiResource;
 using CyroTix.MultiLang;
-using CyroTix.Process.Pcl.Common;
 using CyroTix.Server.CoreApi.Lib;
 using SignaturePad.Forms;
 using Unity;

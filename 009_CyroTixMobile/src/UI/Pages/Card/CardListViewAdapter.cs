@@ -14,7 +14,6 @@ using CyroTix.Server.DbLayer.Api.Lib.AppCommunication;
 using ZalroNor.Context;
 using CyroTix.Toolkit.Consts;
 using static CyroTix.Mobile.UI.Settings.UiConst;
-using CyroTix.Server.DbLayer.Api.Lib.AppCommunication.Serializables.ToServer;
 
 namespace CyroTix.Mobile.UI.Pages.Card
 {

@@ -18,7 +18,6 @@ using CyroTix.Mobile.UI.Settings;
 using CyroTix.Server.DbLayer.Api.Lib.AppCommunication.Enum;
 using CyroTix.Toolkit.Consts;
 using CyroTix.Toolkit.Session;
-using CyroTix.Toolkit.Table;
 using Xamarin.Forms;
 
 namespace CyroTix.Mobile.UI.Pages.Card

@@ -5,7 +5,6 @@ using CyroTix.Mobile.UI.Settings;
 using CyroTix.Server.Network.Lib.Callable;
 using CyroTix.Server.VfmApi.Lib;
 using CyroTix.Server.VfmApi.Lib.Client;
-using CyroTix.Shared.Interface.UI;
 using System;
 using System.Linq;
 using Xamarin.Forms;

@@ -8,10 +8,8 @@ using CyroTix.Mobile.Helper.UI;
 using CyroTix.Mobile.Model.ViewModel;
 using CyroTix.Mobile.UI.Pages.Card.Interfaces;
 using CyroTix.Server.DbLayer.Api.Lib.AppCommunication.Serializables.FromServerOnly;
-using CyroTix.Server.DbLayer.Api.Lib.ClientInterface;
 using CyroTix.Server.DbLayer.Api.Lib.Util;
 using CyroTix.Toolkit.Serialization;
-using CyroTix.Toolkit.Seq;
 using Xamarin.Forms;
 
 namespace CyroTix.Mobile.UI.Pages.Search

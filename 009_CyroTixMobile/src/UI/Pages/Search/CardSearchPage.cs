@@ -1,6 +1,5 @@
 using System;
 using CyroTix.Mobile.Helper;
-using CyroTix.Server.DbLayer.Api.Lib.ClientInterface;
 using CyroTix.Toolkit.Serialization;
 using Xamarin.Forms;
 

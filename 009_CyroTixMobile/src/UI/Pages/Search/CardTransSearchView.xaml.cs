@@ -12,7 +12,6 @@ using CyroTix.Mobile.Model.ViewModel;
 using CyroTix.Mobile.UI.Pages.Card;
 using CyroTix.Mobile.UI.Pages.Card.Model;
 using CyroTix.MultiLang;
-using CyroTix.Toolkit.Utils;
 using Xamarin.Forms;
 
 namespace CyroTix.Mobile.UI.Pages.Search

@@ -5,7 +5,6 @@ using CyroTix.DefLib.Access;
 using CyroTix.DefLib.Access.View;
 using CyroTix.DefLib.Access.View.Htm;
 using CyroTix.DefLib.Access.View.Mobile;
-using CyroTix.DefLib.Views;
 using CyroTix.Framework.Container;
 using CyroTix.Mobile.Helper;
 using CyroTix.Mobile.Helper.UI;
@@ -16,9 +15,7 @@ using CyroTix.Mobile.UI.Controls.Primitive;
 using CyroTix.Mobile.UI.Pages.Card;
 using CyroTix.Mobile.UI.Pages.Card.Model;
 using CyroTix.MultiLang;
-using CyroTix.Server.DbLayer.Api.Model;
 using CyroTix.Server.VfmApi;
-using CyroTix.VFM;
 using Xamarin.Forms;
 using Xamarin.Forms.Xaml;
 

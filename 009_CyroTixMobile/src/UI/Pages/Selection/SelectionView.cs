@@ -17,7 +17,6 @@ using CyroTix.Selection.Common.Server;
 using CyroTix.Server.Network.Lib;
 using CyroTix.Server.Network.Lib.Callable;
 using CyroTix.Toolkit.Serialization;
-using CyroTix.Toolkit.Utilities;
 using CyroTix.Mobile.Scripting;
 using CyroTix.Server.DbLayer.Api.Lib.AppCommunication.Serializables.FromServerOnly;
 using CyroTix.Mobile.Helper.Permission;

@@ -10,7 +10,6 @@ using CyroTix.Selection.Common.Output;
 using CyroTix.Selection.Common.Server;
 using CyroTix.Server.Network.Lib;
 using CyroTix.Server.Network.Lib.Callable;
-using CyroTix.Shared.Controls.Controls.Input;
 using CyroTix.Toolkit.Serialization;
 
 namespace CyroTix.Mobile.UI.Pages.Selection

@@ -2,13 +2,11 @@ using System;
 using System.Collections.ObjectModel;
 using CyroTix.Framework;
 using CyroTix.Framework.Logging;
-using CyroTix.Server.DbLayer.Api.Lib.AppCommunication.State;
 using CyroTix.Server.Network.Lib;
 using CyroTix.Server.Network.Lib.Callable;
 using CyroTix.Server.Network.Lib.Interface;
 using CyroTix.Selection.Common.Server;
 using CyroTix.Selection.Common.ServiceCoordinator;
-using CyroTix.Toolkit.Configuration;
 using CyroTix.Toolkit.PersonnelFunction;
 
 namespace CyroTix.Mobile.UI.Pages.ServiceCoordinator

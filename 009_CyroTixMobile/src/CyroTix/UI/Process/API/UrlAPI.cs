@@ -4,7 +4,6 @@ using System.Web;
 using ZalroNor.Context;
 using CyroTix.Framework.Session;
 using CyroTix.Process.Lib.Api;
-using CyroTix.Process.Lib.Databag;
 using CyroTix.Server.CoreApi.Lib;
 using CyroTix.Server.Network.Lib.Callable;
 using CyroTix.Toolkit.Consts;

@@ -5,7 +5,6 @@ using CyroTix.Server.DbLayer.Api.Lib.AppCommunication.Api;
 using CyroTix.Server.DbLayer.Api.Lib.AppCommunication;
 using Xamarin.Forms;
 using CyroTix.Server.DbLayer.Api.Lib.AppCommunication.Serializables.FromServerOnly;
-using CyroTix.Server.DbLayer.Api.Lib.AppCommunication.Serializables.SynAccess;
 
 namespace CyroTix.Mobile.UI.Pages.Card.Carousel
 {

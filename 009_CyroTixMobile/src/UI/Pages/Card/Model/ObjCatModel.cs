@@ -4,7 +4,6 @@ using CyroTix.DefLib.Common.Enum;
 using CyroTix.Server.DbLayer.Api.Lib.AppCommunication;
 using CyroTix.Server.DbLayer.Api.Lib.AppCommunication.Api;
 using CyroTix.Server.DbLayer.Api.Lib.AppCommunication.Serializables.FromServerOnly;
-using CyroTix.Server.DbLayer.Api.Lib.Extensions;
 using CyroTix.Server.DbLayer.Api.Lib.Util;
 using CyroTix.Server.Network.Lib.Callable;
 using CyroTix.Server.Network.Lib.Dispatcher;

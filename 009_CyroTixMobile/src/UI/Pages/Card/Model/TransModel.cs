@@ -8,7 +8,6 @@ using CyroTix.Server.DbLayer.Api.Lib.AppCommunication.Api;
 using CyroTix.Server.DbLayer.Api.Lib.AppCommunication.Serializables.FromServerOnly;
 using CyroTix.Server.DbLayer.Api.Lib.Util;
 using CyroTix.Server.Network.Lib.Callable;
-using CyroTix.Toolkit.Lib.Container;
 using CyroTix.Toolkit.Session;
 
 namespace CyroTix.Mobile.UI.Pages.Card.Model

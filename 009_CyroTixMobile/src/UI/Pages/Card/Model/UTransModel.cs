@@ -10,8 +10,6 @@ using CyroTix.MultiLang;
 using CyroTix.Server.DbLayer.Api.Lib.AppCommunication;
 using CyroTix.Server.DbLayer.Api.Lib.AppCommunication.Api;
 using CyroTix.Server.DbLayer.Api.Lib.AppCommunication.Serializables.FromServerOnly;
-using CyroTix.Server.DbLayer.Api.Lib.AppCommunication.Serializables.SynAccess;
-using CyroTix.Server.DbLayer.Api.Lib.Helper;
 using CyroTix.Server.DbLayer.Api.Lib.Util;
 using CyroTix.Server.Network.Lib.Callable;
 using CyroTix.Server.Network.Lib.Dispatcher;
