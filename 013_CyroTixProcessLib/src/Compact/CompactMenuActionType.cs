@@ -1,7 +1,6 @@
 using System;
 using System.Xml.Serialization;
 using CyroTix.Toolkit.Consts;
-using ZalroNor.Enum;
 
 namespace CyroTix.Process.Lib.Compact
 {

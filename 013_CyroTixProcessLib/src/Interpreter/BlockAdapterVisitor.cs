@@ -10,8 +10,6 @@ using ZalroNor.Configuration;
 using ZalroNor.Context;
 using ZalroNor.Context.Impl;
 using ZalroNor.Debugger;
-using ZalroNor.Model;
-using ZalroNor.Model.Impl;
 using ZalroNor.Util;
 using CyroTix.Framework.Control;
 using CyroTix.Framework.ControlFlow;

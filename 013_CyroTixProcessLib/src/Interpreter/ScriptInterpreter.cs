@@ -13,7 +13,6 @@ using CyroTix.Server.CoreApi.Lib;
 using CyroTix.Server.Network.Lib.Callable;
 using CyroTix.Toolkit.Extension;
 using CyroTix.Toolkit.Util.Performance;
-using CyroTix.Toolkit.Util.Text;
 using CyroTix.Framework.Core;
 using CyroTix.Process.Lib.Interpreter.Blocks;
 using CyroTix.Process.Lib.Interpreter.Parser;
@@ -21,7 +20,6 @@ using ZalroNor.Configuration;
 using ZalroNor.Context;
 using ZalroNor.Context.Impl;
 using CyroTix.Toolkit.Exceptions;
-using CyroTix.Toolkit.Localization;
 using CyroTix.Toolkit.Logging;
 
 namespace CyroTix.Process.Lib.Interpreter

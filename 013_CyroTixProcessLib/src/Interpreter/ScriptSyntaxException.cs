@@ -6,7 +6,7 @@ namespace CyroTix.Process.Lib.Interpreter
   /// <summary>
   /// Position details are kept in Exception.Data, and the properties read them back from there.
   /// </summary>
-  public sealed class ScriptSyntaxException : Exception
+  public sealed class ScriptSyntaxException : System.Exception
   {
     public ScriptSyntaxException(string script, int pos, int line, int column, string msg, char[] expected) : base(msg)
     {

@@ -4,8 +4,8 @@ using System.Text;
 
 using CyroTix.Toolkit.Extension;
 using CyroTix.Process.Lib.Interpreter;
+using CyroTix.Process.Lib.Interpreter.Blocks;
 using ZalroNor.Context;
-using ZalroNor.Facet;
 
 
 

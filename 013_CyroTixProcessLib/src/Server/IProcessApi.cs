@@ -30,7 +30,7 @@ namespace CyroTix.Process.Lib.Server
 		/// The Cache attribute with NotRelevant marks a result that does not depend on the caller's
 		/// security token, so it can be shared across users.
 		/// </summary>
-		[Cache(CacheSecurityTokenBehavior.NotRelevant)]
+		[Cache(CacheSecurityTokenBehavior.Ignore)]
 		bool ScriptExists(string installId, string id);
 
 		string[] FilterScriptList(string installId, string[] scriptlist);
@@ -58,7 +58,7 @@ namespace CyroTix.Process.Lib.Server
 
 		string[] ScriptList(string installId);
 
-		[Cache(CacheSecurityTokenBehavior.NotRelevant)]
+		[Cache(CacheSecurityTokenBehavior.Ignore)]
 		string[] ListScriptsInSubdirAllPackages(string folderRelativeName, ScriptSearchOptions option = ScriptSearchOptions.IncludeUser);
 
 		[DataManagamentAdministratorPermission]
@@ -100,11 +100,11 @@ namespace CyroTix.Process.Lib.Server
 		/// </summary>
 		/// <param name="installId"></param>
 		/// <param name="filterByScope">To which global event script scope the target definitions should belong</param>
-		[Cache(CacheSecurityTokenBehavior.NotRelevant)]
-		System.Collections.Generic.IReadOnlyList<ZalroNor.APIDefinition.IApiFunctionDefinition> LoadLibDefinitions(string installId, BrickScope filterByScope = BrickScope.GUI | BrickScope.Script | BrickScope.Server | BrickScope.Mobile);
+		[Cache(CacheSecurityTokenBehavior.Ignore)]
+		System.Collections.Generic.IReadOnlyList<ZalroNor.APIDefinition.IApiFunctionDefinition> LoadLibDefinitions(string installId, BrickScope filterByScope = BrickScope.Gui | BrickScope.Always | BrickScope.Server | BrickScope.Mobile);
 
-		[Cache(CacheSecurityTokenBehavior.NotRelevant)]
-		System.Collections.Generic.IReadOnlyList<ZalroNor.APIDefinition.IApiFunctionDefinition> InternalLoadLibDefinitions(string installId, BrickScope filterByScope = BrickScope.GUI | BrickScope.Script | BrickScope.Server | BrickScope.Mobile);
+		[Cache(CacheSecurityTokenBehavior.Ignore)]
+		System.Collections.Generic.IReadOnlyList<ZalroNor.APIDefinition.IApiFunctionDefinition> InternalLoadLibDefinitions(string installId, BrickScope filterByScope = BrickScope.Gui | BrickScope.Always | BrickScope.Server | BrickScope.Mobile);
 
 		System.Collections.Generic.IReadOnlyList<ZalroNor.APIDefinition.IApiFunctionDefinition> LoadAllExternalAssemblyDefinitions(string installId);
 

@@ -213,7 +213,7 @@ namespace CyroTix.Process.Lib.Server
         /// receives an explicit scope.
         /// </summary>
         public IReadOnlyList<IApiFunctionDefinition> InternalLoadLibDefinitions(string installId,
-            BrickScope filterByScope = BrickScope.AllInVerboseRun)
+            BrickScope filterByScope = BrickScope.Gui | BrickScope.Always | BrickScope.Server | BrickScope.Mobile)
         {
             return (IReadOnlyList<IApiFunctionDefinition>)_proxy.FakeInvoke("InternalLoadLibDefinitions", installId,
                 filterByScope);

@@ -5,7 +5,7 @@ namespace  CyroTix.Process.Lib.Language.Constraint.Impl
     /// <summary>
     /// Carries the function name and the source and target types of a cast rule violation.
     /// </summary>
-    public sealed class CastConstraintException : Exception
+    public sealed class CastConstraintException : System.Exception
     {
         public string FunctionName { get; set; }
         public Type TargetType { get; set; }
