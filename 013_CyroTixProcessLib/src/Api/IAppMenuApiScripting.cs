@@ -27,20 +27,20 @@ namespace CyroTix.Process.Lib.Api
         /// <param name="additionalLabel">Text on the right end of the menu</param>
         /// <param name="arguments">Optional arguments passed to the rule</param>
         /// <returns>true, if it was possible to add the item</returns>
-        [BrickDefinition(Categories = new[] { "Mobile.Menu" }, Scope = BrickScope.Application, Side = WebExecutionSide.ClientAndServer)]
+        [BrickDefinition(Categories = new[] { "Mobile.Menu" }, Scope = BrickScope.Gui, Side = WebExecutionSide.Both)]
         [ApiFunction(DisplayName = "AddMenuItem", Description = "Adds a new item to the menu", DescriptionDe = "Zeigt eine Meldung an.")]
         bool AddMenuItem(
             IAppContext env,
             string label,
             [ArgInfo("icon", "the image to display", "Das anzuzeigende Bild", "VFMAPI_ImageSelector", IsOptional = false)]
             string image,
-            [ArgInfo("actionrule", "Rule which has to be called, when the Icon is clicked", "Regel, die beim Drücken der Schaltfläche ausgeführt werden soll.", nameof(IBaseApiDefinition.BaseApiDefinition_GetSubScript))]
+            [ArgInfo("actionrule", "Rule which has to be called, when the Icon is clicked", "Regel, die beim Drücken der Schaltfläche ausgeführt werden soll.", "BaseApiDefinition_GetSubScript")]
             string actionrule,
             [ArgInfo("index", "Position in the menu", "Position innerhalb des Menus", IsOptional = true)]
             int index,
             [ArgInfo("additionalLabel", "Text displayed on the right end of the menu", "Text welcher rechts im Menü angezeigt wird", IsOptional = true)]
             string additionalLabel,
-            [ArgInfo("optionale ArgumentWert", "Optional arguments", "Optionale Argumente, die an die Regel übergeben werden", nameof(IBaseApiDefinition.BaseApiDefinition_ExecutionArgument), IsOptional = true)]
+            [ArgInfo("optionale ArgumentWert", "Optional arguments", "Optionale Argumente, die an die Regel übergeben werden", "BaseApiDefinition_ExecutionArgument", IsOptional = true)]
             params KeyValuePair<string, object>[] arguments);
 
         /// <summary>
@@ -48,7 +48,7 @@ namespace CyroTix.Process.Lib.Api
         /// </summary>
         /// <param name="env">Context</param>
         /// <param name="index">Menu position</param>
-        [BrickDefinition(Categories = new[] { "Mobile.Menu" }, Scope = BrickScope.Application, Side = WebExecutionSide.ClientAndServer)]
+        [BrickDefinition(Categories = new[] { "Mobile.Menu" }, Scope = BrickScope.Gui, Side = WebExecutionSide.Both)]
         [ApiFunction(DisplayName = "AddMenuSeparator", Description = "Adds Separator Line to the menu", DescriptionDe = "Zeigt eine Meldung an.")]
         bool AddMenuSeparator(
             IAppContext env,

@@ -16,10 +16,10 @@ namespace CyroTix.Process.Lib.Api
         /// <param name="selectionId">the selection id</param>
         /// <param name="showAsRoot">show the page as new root of the navigation stack</param>
         /// <returns>returns true if the selection could be shown, false otherwise</returns>
-        [BrickDefinition(Categories = new[] { "Mobile.Navigation" }, Scope = BrickScope.Application, Side = WebExecutionSide.ClientAndServer)]
+        [BrickDefinition(Categories = new[] { "Mobile.Navigation" }, Scope = BrickScope.Gui, Side = WebExecutionSide.Both)]
         [ApiFunction(DisplayName = "ShowSelection", Description = "shows a selection fro the given id", DescriptionDe = "Zeigt die Auswahl der angegebenen Id an.")]
         bool ShowSelection(IAppContext env,
-                          [ArgInfo("selectionId", "the selection id", "Die Selektions Id", nameof(ISelectionApi.SelectionApi_SelectionPicker))]
+                          [ArgInfo("selectionId", "the selection id", "Die Selektions Id", "SelectionApi_SelectionPicker")]
                           Guid selectionId,
             [ArgInfo("showAsRoot", "show the page as root if true, pushes the page if false", "Die Seite als neue Startseite der History anzeigen", IsOptional = true)]
                           bool showAsRoot);
@@ -34,10 +34,10 @@ namespace CyroTix.Process.Lib.Api
         /// <param name="parentTableNo">optional param. In case of a trans, the parent table no</param>
         /// <param name="parentKey">optional param. In case of a trans, the parent unique id</param>
         /// <returns>returns true if the search could be shown, false otherwise</returns>
-        [BrickDefinition(Categories = new[] { "Mobile.Navigation"  }, Scope = BrickScope.Application, Side = WebExecutionSide.ClientAndServer)]
+        [BrickDefinition(Categories = new[] { "Mobile.Navigation"  }, Scope = BrickScope.Gui, Side = WebExecutionSide.Both)]
         [ApiFunction(DisplayName = "ShowTableSearch", Description = "shows the search page", DescriptionDe = "Zeigt die Suche Seite an.")]
         bool ShowTableSearch(IAppContext env,
-                          [ArgInfo("defno", "DefFileNo", "DefFileNo des Objekts oder Katalogs zum Erstellen", nameof(IVFMApiDefinition.VFMAPI_SelectTblNo))]
+                          [ArgInfo("defno", "DefFileNo", "DefFileNo des Objekts oder Katalogs zum Erstellen", "VFMAPI_SelectTblNo")]
                           int tableNo, String initSearchValue,
             [ArgInfo("showAsRoot", "show the page as root if true, pushes the page if false", "Die Seite als neue Startseite der History anzeigen", IsOptional = true)]
                           bool showAsRoot,
@@ -55,12 +55,12 @@ namespace CyroTix.Process.Lib.Api
         /// <param name="search">search string</param>
         /// <param name="showAsRoot">show the page as new root of the navigation stack</param>
         /// <returns>returns true if the card could be shown, false otherwise</returns>
-        [BrickDefinition(Categories = new[] { "Mobile.Navigation"  }, Scope = BrickScope.Application, Side = WebExecutionSide.ClientAndServer)]
+        [BrickDefinition(Categories = new[] { "Mobile.Navigation"  }, Scope = BrickScope.Gui, Side = WebExecutionSide.Both)]
         [ApiFunction(DisplayName = "ShowCard", Description = "shows the card page", DescriptionDe = "Zeigt die Karten Seite an.")]
         bool ShowCard(IAppContext env, 
-            [ArgInfo("defno", "DefFileNo of card to navigate to", "DefFileNo für die eine Karte geöffnet werden soll.", nameof(IVFMApiDefinition.VFMAPI_SelectTblNo))]
+            [ArgInfo("defno", "DefFileNo of card to navigate to", "DefFileNo für die eine Karte geöffnet werden soll.", "VFMAPI_SelectTblNo")]
             int defno,
-            [ArgInfo("fid", "FId of the field to search in. If not supplied, the default key field will be used.", "Feld, in dem der Suchwert gesucht werden soll.", nameof(IVFMApiDefinition.VFMAPI_SelectFId))]
+            [ArgInfo("fid", "FId of the field to search in. If not supplied, the default key field will be used.", "Feld, in dem der Suchwert gesucht werden soll.", "VFMAPI_SelectFId")]
             int fId,
             string search,
             [ArgInfo("showAsRoot", "show the page as root if true, pushes the page if false", "Die Seite als neue Startseite der History anzeigen", IsOptional = true)]
@@ -69,7 +69,7 @@ namespace CyroTix.Process.Lib.Api
         /// <summary>
         /// shows a record
         /// </summary>
-        [BrickDefinition(Categories = new[] { "Mobile.Navigation"  }, Scope = BrickScope.Application)]
+        [BrickDefinition(Categories = new[] { "Mobile.Navigation"  }, Scope = BrickScope.Gui)]
         [ApiFunction(DisplayName = "ShowRecord", Description = "Shows the given record in an existing or new card.", DescriptionDe = "Öffnet eine Karte mit dem angegebenen Datensatz.", ReturnDescription = "True, if card could be opened.", ReturnDescriptionDe = "True, wenn die Karte angezeigt werden konnte.")]
         bool ShowRecord(IAppContext env,
             IRecord record,
@@ -87,10 +87,10 @@ namespace CyroTix.Process.Lib.Api
         /// <summary>
         /// shows a new record for the given object/catalog
         /// </summary>
-        [BrickDefinition(Categories = new[] { "Mobile.Navigation"  }, Scope = BrickScope.Application)]
+        [BrickDefinition(Categories = new[] { "Mobile.Navigation"  }, Scope = BrickScope.Gui)]
         [ApiFunction(DisplayName = "ShowNewRecord", Description = "Creates a new record for the givent able and shows it in a card.", DescriptionDe = "Erstellt einen neuen Datensatz und zeigt ihn in einer Karte an.", ReturnDescription = "True, if card could be opened.", ReturnDescriptionDe = "True, wenn die Karte angezeigt werden konnte.")]
         bool ShowNewRecord(IAppContext env,
-            [ArgInfo("defno", "DefFileNo", "DefFileNo des Objekts oder Katalogs zum Erstellen", nameof(IVFMApiDefinition.VFMAPI_SelectTblNo))]
+            [ArgInfo("defno", "DefFileNo", "DefFileNo des Objekts oder Katalogs zum Erstellen", "VFMAPI_SelectTblNo")]
             int tableNo,
             [ArgInfo("transParent", "the parent record in case tableNo is a transaction","Parent der Bewegung falls tableNo eine Bewegung ist", IsOptional = true)]
             IRecord parent,
@@ -100,7 +100,7 @@ namespace CyroTix.Process.Lib.Api
         /// <summary>
         /// shows the given list of records of the same table number
         /// </summary>
-        [BrickDefinition(Categories = new[] { "Mobile.Navigation" }, Scope = BrickScope.Application)]
+        [BrickDefinition(Categories = new[] { "Mobile.Navigation" }, Scope = BrickScope.Gui)]
         [ApiFunction(DisplayName = "ShowRecordList", Description = "Shows the given list of records (of the same table number)", DescriptionDe = "Öffnet eine Karte mit dem angegebenen Datensatz.", ReturnDescription = "True, if card could be opened.", ReturnDescriptionDe = "True, wenn die Liste angezeigt werden konnte.")]
         bool ShowRecordList(IAppContext env,
             IList<IRecord> recordList,
@@ -116,7 +116,7 @@ namespace CyroTix.Process.Lib.Api
         /// <param name="initSearchValue">value to search</param>
         /// <param name="showAsRoot">show the page as new root of the navigation stack</param>
         /// <returns>returns true if the global search page could be shown, false otherwise</returns>
-        [BrickDefinition(Categories = new[] { "Mobile.Navigation"  }, Scope = BrickScope.Application, Side = WebExecutionSide.ClientAndServer)]
+        [BrickDefinition(Categories = new[] { "Mobile.Navigation"  }, Scope = BrickScope.Gui, Side = WebExecutionSide.Both)]
         [ApiFunction(DisplayName = "ShowGlobalSearch", Description = "shows the global search page", DescriptionDe = "Zeigt die globale Suche an.")]
         bool ShowGlobalSearch(IAppContext env, String initSearchValue,
             [ArgInfo("showAsRoot", "show the page as root if true, pushes the page if false", "Die Seite als neue Startseite der History anzeigen", IsOptional = true)]
@@ -128,7 +128,7 @@ namespace CyroTix.Process.Lib.Api
         /// <param name="env">The AppContext</param>
         /// <param name="showAsRoot">show the page as new root of the navigation stack</param>
         /// <returns>returns true if the service could be shown, false otherwise</returns>
-        [BrickDefinition(Categories = new[] { "Mobile.Navigation" }, Scope = BrickScope.Application, Side = WebExecutionSide.ClientAndServer)]
+        [BrickDefinition(Categories = new[] { "Mobile.Navigation" }, Scope = BrickScope.Gui, Side = WebExecutionSide.Both)]
         [ApiFunction(DisplayName = "ShowServiceCoordinator", Description = "shows the service coordinator", DescriptionDe = "Zeigt den Service Coordinator an.")]
         bool ShowServiceCoordinator(IAppContext env,
             [ArgInfo("showAsRoot", "show the page as root if true, pushes the page if false", "Die Seite als neue Startseite der History anzeigen", IsOptional = true)]
@@ -141,7 +141,7 @@ namespace CyroTix.Process.Lib.Api
         /// <param name="showAsRoot">show the page as new root of the navigation stack</param>
         /// <returns>returns true if the object/catalog overview could be shown, false otherwise</returns>
         [ApiFunction(DisplayName = "ShowObjectCatalogOverview", Description = "shows the object/catalog overview", DescriptionDe = "Zeigt die Objekt / Katalog Übersicht an.")]
-        [BrickDefinition(Categories = new[] { "Mobile.Navigation" }, Scope = BrickScope.Application, Side = WebExecutionSide.ClientAndServer)]
+        [BrickDefinition(Categories = new[] { "Mobile.Navigation" }, Scope = BrickScope.Gui, Side = WebExecutionSide.Both)]
         bool ShowObjectCatalogOverview(IAppContext env, [ArgInfo("showAsRoot", "show the page as root if true, pushes the page if false", "Die Seite als neue Startseite der History anzeigen", IsOptional = true)]
                                   bool showAsRoot);
 
@@ -152,7 +152,7 @@ namespace CyroTix.Process.Lib.Api
         /// <param name="showAsRoot">show the page as new root of the navigation stack</param>
         /// <returns>returns true if the compact overview could be shown, false otherwise</returns>
         [ApiFunction(DisplayName = "ShowCompactOverview", Description = "shows the object/catalog overview", DescriptionDe = "Zeigt die Objekt / Katalog Übersicht an.")]
-        [BrickDefinition(Categories = new[] { "Mobile.Navigation" }, Scope = BrickScope.Application, Side = WebExecutionSide.ClientAndServer)]
+        [BrickDefinition(Categories = new[] { "Mobile.Navigation" }, Scope = BrickScope.Gui, Side = WebExecutionSide.Both)]
         bool ShowCompactOverview(IAppContext env, [ArgInfo("showAsRoot", "show the page as root if true, pushes the page if false", "Die Seite als neue Startseite der History anzeigen", IsOptional = true)]
                                   bool showAsRoot);
 
@@ -163,7 +163,7 @@ namespace CyroTix.Process.Lib.Api
         /// <param name="showAsRoot">show the page as new root of the navigation stack</param>
         /// <returns>returns true if the info page could be shown, false otherwise</returns>
         [ApiFunction(DisplayName = "ShowInfoPage", Description = "shows the info page", DescriptionDe = "Zeigt die Infoseite an.")]
-        [BrickDefinition(Categories = new[] { "Mobile.Navigation" }, Scope = BrickScope.Application, Side = WebExecutionSide.ClientAndServer)]
+        [BrickDefinition(Categories = new[] { "Mobile.Navigation" }, Scope = BrickScope.Gui, Side = WebExecutionSide.Both)]
         bool ShowInfo(IAppContext env, [ArgInfo("showAsRoot", "show the page as root if true, pushes the page if false", "Die Seite als neue Startseite der History anzeigen", IsOptional = true)]
                                   bool showAsRoot);
 
@@ -176,7 +176,7 @@ namespace CyroTix.Process.Lib.Api
         /// <param name="showAsRoot">show the page as new root of the navigation stack</param>
         /// <returns>returns true if the browser could be shown, false otherwise</returns>
         [ApiFunction(DisplayName = "ShowBrowser", Description = "shows the card page", DescriptionDe = "Zeigt die Karten Seite an.")]
-        [BrickDefinition(Categories = new[] { "Mobile.Navigation" }, Scope = BrickScope.Application, Side = WebExecutionSide.ClientAndServer)]
+        [BrickDefinition(Categories = new[] { "Mobile.Navigation" }, Scope = BrickScope.Gui, Side = WebExecutionSide.Both)]
         bool ShowBrowser(IAppContext env,
             [ArgInfo("url", "the url to show", "Die URL die angezeigt werden soll.")]
                          string url,
@@ -191,7 +191,7 @@ namespace CyroTix.Process.Lib.Api
         /// <param name="env">The AppContext</param>
         /// <param name="url">the url to show</param>
         /// <returns>returns true if the browser could be shown, false otherwise</returns>
-        [BrickDefinition(Categories = new[] { "Mobile.Navigation" }, Scope = BrickScope.Application, Side = WebExecutionSide.ClientAndServer)]
+        [BrickDefinition(Categories = new[] { "Mobile.Navigation" }, Scope = BrickScope.Gui, Side = WebExecutionSide.Both)]
         [ApiFunction(DisplayName = "NavigateToUrl", Description = "navigates to the given url", DescriptionDe = "Zeigt die Url im Browser View an.")]
         bool NavigateToUrl(IAppContext env,
             [ArgInfo("url", "the url to show", "Die URL die angezeigt werden soll.")]
@@ -202,7 +202,7 @@ namespace CyroTix.Process.Lib.Api
         /// </summary>
         /// <param name="env">The AppContext</param>
         /// <returns>returns true if the user was logged off, false otherwise</returns>
-        [BrickDefinition(Categories = new[] { "Mobile.Navigation" }, Scope = BrickScope.Application, Side = WebExecutionSide.ClientAndServer)]
+        [BrickDefinition(Categories = new[] { "Mobile.Navigation" }, Scope = BrickScope.Gui, Side = WebExecutionSide.Both)]
         [ApiFunction(DisplayName = "LogOff", Description = "log off the user and go back to login page", DescriptionDe = "Loggt den User aus und zeigt die Loginseite.")]
         bool LogOff(IAppContext env);
 
@@ -212,7 +212,7 @@ namespace CyroTix.Process.Lib.Api
         /// <param name="env">The AppContext</param>
         /// <param name="message">The message to display during action</param>
         /// <param name="action">the lambda action to execute </param>
-        [BrickDefinition(Categories = new[] { "Mobile.Navigation" }, Scope = BrickScope.Application, Side = WebExecutionSide.ClientAndServer)]
+        [BrickDefinition(Categories = new[] { "Mobile.Navigation" }, Scope = BrickScope.Gui, Side = WebExecutionSide.Both)]
         [ApiFunction(DisplayName = "ShowLoadingOverlay", Description = "shows a loading overlay till the action lambda is complete", DescriptionDe = "Zeigt ein Overlay an bis der Action Lamba ausgeführt wurde.")]
         bool ShowLoadingOverlay(IAppContext env,
             string message,

@@ -25,7 +25,7 @@ namespace CyroTix.Process.Lib.Api
         /// </summary>
         /// <param name="selectionName">The name of the selection</param>
         /// <returns>The SelectionId - a Guid</returns>
-        [BrickDefinition(Control = BrickUiControl.FlyOutSelectionPicker, Categories = new[] { "Modules.Selection" }, Scope = BrickScope.Session, Side = WebExecutionSide.ServerOnly)]
+        [BrickDefinition(Control = BrickUiControl.BreadCrumbControl_SelectionPicker, Categories = new[] { "Modules.Selection" }, Scope = BrickScope.Server, Side = WebExecutionSide.Server)]
         [ApiFunction(InitFunction = typeof(FunctionCustomLiteral), DisplayName = "SelectionPicker", Description = "Returns the ID of a chosen Selection", DescriptionDe = "Auswahldialog zum Auswählen einer bestehenden Auswahl.", ReturnDescription = "Guid of Selection.", ReturnDescriptionDe = "Kennung der ausgewählten Auswahl.", IsCustomLiteral = true)]
         Guid SelectionPicker(IAppContext env,
                              [ArgInfo("selectionname", "Name of a Selection", "")]
@@ -41,9 +41,9 @@ namespace CyroTix.Process.Lib.Api
         Guid GetSelectionId(IAppContext env,
             [ArgInfo("selectionname", "Name of a Selection", "Name der Auswahl")]
             String selectionName,
-            [ArgInfo("deffilenoobjcat", "DefFileNo of ObjCat or 999999 for Universal Selection", "DefFileNo des Objekts oder 999999 für Übergreifende Auswahl", nameof(IVFMApiDefinition.VFMAPI_SelectTblNo))]
+            [ArgInfo("deffilenoobjcat", "DefFileNo of ObjCat or 999999 for Universal Selection", "DefFileNo des Objekts oder 999999 für Übergreifende Auswahl", "VFMAPI_SelectTblNo")]
             int objCatDefFileNo,
-            [ArgInfo("deffilenotrans", "DefFileNo of Trans", "DefFileNo der Bewegung.", nameof(IVFMApiDefinition.VFMAPI_SelectTblNo), IsOptional = true)]
+            [ArgInfo("deffilenotrans", "DefFileNo of Trans", "DefFileNo der Bewegung.", "VFMAPI_SelectTblNo", IsOptional = true)]
             int? transDefFileNo);
     }
 }

@@ -24,7 +24,7 @@ namespace CyroTix.Process.Lib.Api
         /// <param name="url">The base url</param>
         /// <param name="parameter">List of parameter values as name and value</param>
         /// <returns>The String url with parameters</returns>
-        [BrickDefinition(Categories = new[] { "Modules.BrowserWindow" }, Scope = BrickScope.Session, Side = WebExecutionSide.ServerOnly)]
+        [BrickDefinition(Categories = new[] { "Modules.BrowserWindow" }, Scope = BrickScope.Server, Side = WebExecutionSide.Server)]
         [ApiFunction(DisplayName = "AddUrlParameter", Description = "Adds a paremeter to the given url and returns the url with the given parameter", DescriptionDe = "Fügt die angegebenen Parameterzu einer URL hinzu.", ReturnDescription = "URL with added parameter.", ReturnDescriptionDe = "URL mit angefügten Paramntern")]
         string AddUrlParameter(IAppContext env,
             [ArgInfo("urlString", "url string", "URL, zu der Parameter hinzugefügt werden sollen.", "BrowserWindowApi_WebPagePicker")]
@@ -36,7 +36,7 @@ namespace CyroTix.Process.Lib.Api
         /// gets a custom URL
         /// </summary>
         [ApiFunction(DisplayName = "CustomPageUrl", Description = "Creates an url to a custom page", DescriptionDe = "Erstellt eine vollständige URL zu einer CustomPage mit dem angegebenen Namen im angegebenen Paket.", ReturnDescription = "URL of custom page", ReturnDescriptionDe = "URL der CustomPage.")]
-        [BrickDefinition(Categories = new[] { "Modules.BrowserWindow" }, Scope = BrickScope.Session, Side = WebExecutionSide.ClientOnly)]
+        [BrickDefinition(Categories = new[] { "Modules.BrowserWindow" }, Scope = BrickScope.Server, Side = WebExecutionSide.Client)]
         string CustomPageUrl(IAppContext env,
             [ArgInfo("PackageId", "the package id", "Paketnummer, in dem die CustomPage definiert ist.")]
             int packageId,
@@ -48,10 +48,10 @@ namespace CyroTix.Process.Lib.Api
         /// </summary>
         /// <param name="webPageUrl">current selected webpage</param>
         /// <returns>webpage</returns>
-        [BrickDefinition(Control = BrickUiControl.FlyOutBrowserWindowWebPagePicker, Categories = new[] { "Coding.Web" }, Scope = BrickScope.Session, Side = WebExecutionSide.ClientOnly)]
+        [BrickDefinition(Control = BrickUiControl.BreadCrumbControl_WebPagePicker, Categories = new[] { "Coding.Web" }, Scope = BrickScope.Server, Side = WebExecutionSide.Client)]
         [ApiFunction(InitFunction = typeof(FunctionCustomLiteral), DisplayName = "WebPagePicker", Description = "Returns the url of a chosen webpage", DescriptionDe = "Auswahldialog zur Auswahl einer Webseite.", ReturnDescription = "URL of selected webpage", ReturnDescriptionDe = "URL der ausgewählten Webseite.", IsCustomLiteral = true)]
         string WebPagePicker(IAppContext env,
                              [ArgInfo("webpageurl", "Url der Webseite", "")]
-        String webPageUrl);
+        string webPageUrl);
     }
 }

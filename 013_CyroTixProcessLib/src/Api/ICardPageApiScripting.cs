@@ -29,20 +29,20 @@ namespace CyroTix.Process.Lib.Api
         ///    Message.Show("Countryfield could not be hidden!");
         /// </code>
         /// </example>
-        [BrickDefinition(Categories = new[] { "Mobile.Card"  }, Scope = BrickScope.Application, Side = WebExecutionSide.ClientAndServer)]
+        [BrickDefinition(Categories = new[] { "Mobile.Card"  }, Scope = BrickScope.Gui, Side = WebExecutionSide.Both)]
         [ApiFunction(DisplayName = "HideField", Description = "Set a field on a card to hidden state", DescriptionDe = "Blendet das Feld mit der angegebenen FId aus.", ReturnDescription = "True if field could be hidden.", ReturnDescriptionDe = "True, wenn das Feld ausgeblendet werden konnte.")]
         bool HideField(IAppContext env,
-            [ArgInfo("fid", "FId of the field to hide", "FId des Feldes, das ausgeblendet werden soll.", nameof(IVFMApiDefinition.VFMAPI_SelectFId))]
+            [ArgInfo("fid", "FId of the field to hide", "FId des Feldes, das ausgeblendet werden soll.", "VFMAPI_SelectFId")]
             int fId);
 
         /// <summary>Disables a field in a card</summary>
         /// <param name="env">Contexts parameter</param>
         /// <param name="fId">FId of the field to disable. For a list of all supported FId's, please refer to the FIdTable sheet.</param>
         /// <returns>True, if it was possible to disable the field, False if the field doesn't exist, the card is already displayed or displaying the card failed.</returns>
-        [BrickDefinition(Categories = new[] { "Mobile.Card"  }, Scope = BrickScope.Application, Side = WebExecutionSide.ClientAndServer)]
+        [BrickDefinition(Categories = new[] { "Mobile.Card"  }, Scope = BrickScope.Gui, Side = WebExecutionSide.Both)]
         [ApiFunction(DisplayName = "DisableField", Description = "Disables Field in a card", DescriptionDe = "Deaktiviert das Feld mit der angegebenen FId aus.", ReturnDescription = "True if field could be Disabled.", ReturnDescriptionDe = "True, wenn das Feld ausgeblendet werden konnte.")]
         bool DisableField(IAppContext env,
-            [ArgInfo("fid", "FId of the field to Disable", "FId des Feldes, das ausgeblendet werden soll.", nameof(IVFMApiDefinition.VFMAPI_SelectFId))]
+            [ArgInfo("fid", "FId of the field to Disable", "FId des Feldes, das ausgeblendet werden soll.", "VFMAPI_SelectFId")]
             int fId);
 
         /// <summary>
@@ -50,10 +50,10 @@ namespace CyroTix.Process.Lib.Api
         /// </summary>
         /// <param name="fId">The fid of the field</param>
         /// <param name="intArray">The def file numbers to display</param>
-        [BrickDefinition(Categories = new[] { "Mobile.Card"  }, Scope = BrickScope.Application, Side = WebExecutionSide.ClientAndServer)]
+        [BrickDefinition(Categories = new[] { "Mobile.Card"  }, Scope = BrickScope.Gui, Side = WebExecutionSide.Both)]
         [ApiFunction(DisplayName = "FillCardTableSelector", Description = "Fills the table selector field", DescriptionDe = "Füllt das TableSelector Feld", ReturnDescription = "True if the field could be populated with table data.", ReturnDescriptionDe = "True, wenn das Feld gefüllt werden konnte.")]
         bool FillCardTableSelector(IAppContext env,
-            [ArgInfo("fid", "FId of the field", "FId des Feldes mit Datentyp TableSelector.", nameof(IVFMApiDefinition.VFMAPI_SelectFId))]
+            [ArgInfo("fid", "FId of the field", "FId des Feldes mit Datentyp TableSelector.", "VFMAPI_SelectFId")]
             int fId,
             [ArgInfo("Int-Array", "an int-array with def file numbers to display", "Liste mit Werten, mit denen der TableSelector gefüllt werden soll.", IsOptional = true)]
             IList<int> intArray);
@@ -62,14 +62,14 @@ namespace CyroTix.Process.Lib.Api
         /// Returns state whether the current card has a changed state
         /// </summary>
         [ApiFunction(DisplayName = "IsCardContentChanged", Description = "Was the current card changed by the user?", DescriptionDe = "Wurde die aktuelle durch den Benutzer geändert?", ReturnDescription = "true - if the card was changed, false - otherwise", ReturnDescriptionDe = "True wenn etwas auf der Karte geändert wurde, sonst False.")]
-        [BrickDefinition(Categories = new[] { "Mobile.Card"  }, Scope = BrickScope.Application, Side = WebExecutionSide.ClientAndServer)]
+        [BrickDefinition(Categories = new[] { "Mobile.Card"  }, Scope = BrickScope.Gui, Side = WebExecutionSide.Both)]
         bool IsCardContentChanged(IAppContext env);
 
         /// <summary>
         /// Marks the current card as changed, so on backbutton a request for saving will be made.
         /// </summary>
         [ApiFunction(DisplayName = "SetCardContentChanged", Description = "Marks the current card as changed.", DescriptionDe = "Markiert die aktuelle Karte als geändert.", ReturnDescription = "true - if the card was marked as changed.", ReturnDescriptionDe = "True, wenn die Karte als geändert markiert wurde.")]
-        [BrickDefinition(Categories = new[] { "Mobile.Card"  }, Scope = BrickScope.Application, Side = WebExecutionSide.ClientAndServer)]
+        [BrickDefinition(Categories = new[] { "Mobile.Card"  }, Scope = BrickScope.Gui, Side = WebExecutionSide.Both)]
         bool SetCardContentChanged(IAppContext env);
     }
 }

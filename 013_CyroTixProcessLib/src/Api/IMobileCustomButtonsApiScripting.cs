@@ -23,16 +23,16 @@ namespace CyroTix.Process.Lib.Api
         /// <param name="arguments">Optional Variables to pass to the action</param>
         /// <param name="index">Use the index to position the button</param>
         /// <returns>true if succesful</returns>
-        [BrickDefinition(Categories = new[] { "Mobile.Buttons"  }, Scope = BrickScope.Application, Side = WebExecutionSide.ClientAndServer)]
+        [BrickDefinition(Categories = new[] { "Mobile.Buttons"  }, Scope = BrickScope.Gui, Side = WebExecutionSide.Both)]
         [ApiFunction(DisplayName = "AddButton", Description = "adds a custom button to the buttom bar", DescriptionDe = "Fügt einen Button in die Button Leiste ein", ReturnDescription = "True if successful", ReturnDescriptionDe = "True, wenn erfolgreich")]
         bool AddButton(IAppContext ctx, string label, 
-            [ArgInfo("icon", "the image to display", "Das anzuzeigende Bild", nameof(IVFMApiDefinition.VFMAPI_ImageSelector), IsOptional = false)]
+            [ArgInfo("icon", "the image to display", "Das anzuzeigende Bild", "VFMAPI_ImageSelector", IsOptional = false)]
             string image,
-            [ArgInfo("actionrule", "Rule which has to be called, when the Icon is clicked", "Regel, die beim Drücken der Schaltfläche ausgeführt werden soll.", nameof(IBaseApiDefinition.BaseApiDefinition_GetSubScript))]
+            [ArgInfo("actionrule", "Rule which has to be called, when the Icon is clicked", "Regel, die beim Drücken der Schaltfläche ausgeführt werden soll.", "BaseApiDefinition_GetSubScript")]
             string actionrule, 
             [ArgInfo("index", "use the index to position the button", "Position des Buttons", IsOptional = true)]
             int index,
-            [ArgInfo("ruleparameters", "An optional string passed to action and display rules as argument 'payload'", "Optionale benannete Argumente, die an die Aktions- und Darstellungsregeln übergeben werden sollen.", nameof(IBaseApiDefinition.BaseApiDefinition_ExecutionArgument), IsOptional = true)]
+            [ArgInfo("ruleparameters", "An optional string passed to action and display rules as argument 'payload'", "Optionale benannete Argumente, die an die Aktions- und Darstellungsregeln übergeben werden sollen.", "BaseApiDefinition_ExecutionArgument", IsOptional = true)]
             params KeyValuePair<string, object>[] arguments);
     }
 }

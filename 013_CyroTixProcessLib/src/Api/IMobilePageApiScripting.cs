@@ -18,7 +18,7 @@ namespace CyroTix.Process.Lib.Api
         /// <param name="title">The title to display as alert message </param>
         /// <param name="message">The message to display as alert message</param>
         /// <returns>true if the function is succesuful</returns>
-        [BrickDefinition(Categories = new[] { "Mobile"  }, Scope = BrickScope.Application, Side = WebExecutionSide.ClientAndServer)]
+        [BrickDefinition(Categories = new[] { "Mobile"  }, Scope = BrickScope.Gui, Side = WebExecutionSide.Both)]
         [ApiFunction(DisplayName = "Alert", Description = "shows an alert message", DescriptionDe = "Zeigt eine Meldung an.")]
         bool Alert(IAppContext env, string title, string message);
 
@@ -30,7 +30,7 @@ namespace CyroTix.Process.Lib.Api
         /// <param name="message"> The message to display as alert message</param>
         /// <param name="accept">The name of the button to accept </param>
         /// <param name="cancel">The name of the cancel button</param>
-        [BrickDefinition(Categories = new[] { "Mobile"  }, Scope = BrickScope.Application, Side = WebExecutionSide.ClientAndServer)]
+        [BrickDefinition(Categories = new[] { "Mobile"  }, Scope = BrickScope.Gui, Side = WebExecutionSide.Both)]
         [ApiFunction(DisplayName = "Action", Description = "shows an alert message", DescriptionDe = "Zeigt eine Meldung an.")]
         int Action(IAppContext env, string title, string message, string accept, string cancel);
     }

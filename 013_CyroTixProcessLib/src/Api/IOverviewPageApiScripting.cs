@@ -18,8 +18,8 @@ namespace CyroTix.Process.Lib.Api
                          {
                              "Mobile.OverviewPage"
                          },
-            Scope = BrickScope.Script,
-            Side = WebExecutionSide.ClientAndServer
+            Scope = BrickScope.Always,
+            Side = WebExecutionSide.Both
             )]
         [ApiFunctionAttribute(
             DisplayName = "AddIcon",
@@ -47,8 +47,8 @@ namespace CyroTix.Process.Lib.Api
                          {
                              "Mobile.OverviewPage"
                          },
-            Scope = BrickScope.Script,
-            Side = WebExecutionSide.ClientAndServer
+            Scope = BrickScope.Always,
+            Side = WebExecutionSide.Both
             )]
         [ApiFunctionAttribute(
             DisplayName = "AddGroup",

@@ -75,9 +75,9 @@ namespace CyroTix.Process.Lib.Brick
             {
                 // An unknown scope becomes ScopeAll only when the admin API reports the old
                 // network API; this changes the attribute instance itself.
-                if (custAttr.Scope == BrickScope.Unknown && CallableFactory.Call<IAdminApi>().IsUsingOldNetworkApi())
+                if (custAttr.Scope == BrickScope.None && CallableFactory.Call<IAdminApi>().IsUsingOldNetworkApi())
                 {
-                    custAttr.Scope = BrickScope.ScopeAll;
+                    custAttr.Scope = (BrickScope.Mobile | BrickScope.Server | BrickScope.Gui | BrickScope.Always);
                 }
                 return new Impl.BrickDefinition(apiFunction, custAttr);
             }
@@ -87,7 +87,7 @@ namespace CyroTix.Process.Lib.Brick
             {
                 Categories = new[] { "Coding" },
                 DisplayName = apiFunction.DisplayName,
-                UIElement = ZalroNor.Attr.BrickUiControl.FunctionBlock,
+                UIElement = ZalroNor.Attr.BrickUiControl.CmdAPIFunction,
                 Icon = "default",
                 FunctionDefinition = apiFunction,
                 Description = apiFunction.Description,
@@ -95,8 +95,8 @@ namespace CyroTix.Process.Lib.Brick
                 InternArgumentCount = argCount,
                 IsDeleteable = true,
                 InitFunction = apiFunction.InitFunction,
-                Scope = BrickScope.ScopeAll,
-                ContextUse = ContextUseFlag.None | ContextUseFlag.Read | ContextUseFlag.Write
+                Scope = (BrickScope.Mobile | BrickScope.Server | BrickScope.Gui | BrickScope.Always),
+                ContextUse = ContextUseFlag.None | ContextUseFlag.Readonly | ContextUseFlag.Change
             };
         }
 

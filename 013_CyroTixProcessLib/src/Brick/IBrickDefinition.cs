@@ -78,7 +78,7 @@ namespace CyroTix.Process.Lib.Brick
         Type ControlIcon { get; }
 
         /// <summary>
-        /// Matches the Scope set in BrickDefinitionAttribute, for example BrickScope.Script on the
+        /// Matches the Scope set in BrickDefinitionAttribute, for example BrickScope.Always on the
         /// overview page calls.
         /// </summary>
         BrickScope Scope { get; }

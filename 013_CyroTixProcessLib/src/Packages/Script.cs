@@ -108,7 +108,7 @@ namespace CyroTix.Process.Lib.Packages
                 return _properties;
             }
             // Null is refused, so once set the properties can only be swapped, never cleared.
-            set { _properties = (value == null ? throw new Exception("ScriptProperties may not be deleted") : value); }
+            set { _properties = (value == null ? throw new System.Exception("ScriptProperties may not be deleted") : value); }
         }
 
         public ScriptProperties CreateProperties()

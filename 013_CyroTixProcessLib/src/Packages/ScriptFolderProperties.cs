@@ -188,7 +188,7 @@ namespace CyroTix.Process.Lib.Packages
 
         public bool IsStructuralFolder { get; set; }
 
-        private static readonly XmlSerializer _xmlSerializer = XmlSerializerCache.GetSerializer(typeof(ScriptFolderProperties), typeof(ScriptFolderType), typeof(ScriptFolderScope));
+        private static readonly XmlSerializer _xmlSerializer = XmlSerializerCache.GetSerializer(typeof(ScriptFolderProperties), new[] { typeof(ScriptFolderType), typeof(ScriptFolderScope) });
 
         public static string CreatePropertiesString(ScriptFolderProperties props)
         {
@@ -214,7 +214,7 @@ namespace CyroTix.Process.Lib.Packages
             {
                 return _xmlSerializer.Deserialize(new StringReader(content)) as ScriptFolderProperties;
             }
-            catch (Exception)
+            catch (System.Exception)
             {
                 return new ScriptFolderProperties();
             }

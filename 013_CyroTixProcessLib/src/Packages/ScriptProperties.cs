@@ -183,7 +183,7 @@ namespace CyroTix.Process.Lib.Packages
             // Reads return the simple type name, while writes store whatever form is given, such
             // as the assembly-qualified name from ScriptResultType. Null or empty is returned
             // unchanged.
-            get => string.IsNullOrEmpty(_scriptResultTypeFullname) ? _scriptResultTypeFullname : _scriptResultTypeFullname.GetSimpleTypeName();
+            get => string.IsNullOrEmpty(_scriptResultTypeFullname) ? _scriptResultTypeFullname : CyroTix.Toolkit.Util.Util.GetSimpleTypeName(_scriptResultTypeFullname);
             set => _scriptResultTypeFullname = value;
         }
 
@@ -361,7 +361,7 @@ namespace CyroTix.Process.Lib.Packages
             {
                 return XmlSerializer.Deserialize(new MemoryStream(Encoding.UTF8.GetBytes(content))) as ScriptProperties;
             }
-            catch (Exception)
+            catch (System.Exception)
             {
                 return new ScriptProperties();
             }

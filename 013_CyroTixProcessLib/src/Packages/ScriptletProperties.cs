@@ -13,12 +13,12 @@ namespace CyroTix.Process.Lib.Packages
         /// Type.GetType returns null when the UI assembly is not loadable, so the serializer
         /// receives null for those types.
         /// </summary>
-        private static readonly XmlSerializer _xmlSerializer = XmlSerializerCache.GetSerializer(typeof(ScriptletProperties),
+        private static readonly XmlSerializer _xmlSerializer = XmlSerializerCache.GetSerializer(typeof(ScriptletProperties), new[] {
             Type.GetType("CyroTix.Process.UI.Payload.ViewPositionFunctionPayload, cyrotix.process.ui"),
             Type.GetType("CyroTix.Process.UI.Payload.ViewSizePayload, cyrotix.process.ui"),
             Type.GetType("CyroTix.Process.UI.Payload.LambdaCommentFunctionPayload, cyrotix.process.ui"),
             Type.GetType("CyroTix.Process.UI.Payload.RegionFunctionPayload, cyrotix.process.ui"),
-            Type.GetType("CyroTix.Process.UI.Payload.MinimizedFunctionPayload, cyrotix.process.ui"));
+            Type.GetType("CyroTix.Process.UI.Payload.MinimizedFunctionPayload, cyrotix.process.ui") });
 
         /// <summary>
         /// Both methods return null whatever the input.

@@ -134,7 +134,7 @@ namespace CyroTix.Process.Lib.SVO {
                     Categories = new[] { categoryTreeForPrivadorBrickManager },
                     IsVisibleInCategoryTree =  !editor.IsBrickInVisible,
                     PackageId = _packageId,
-                    Side = WebExecutionSide.ServerSide
+                    Side = WebExecutionSide.Server
                 }
             };
 

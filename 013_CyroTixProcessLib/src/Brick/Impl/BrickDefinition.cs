@@ -31,8 +31,8 @@ namespace CyroTix.Process.Lib.Brick.Impl
         {
             DisplayName = apiFunction.DisplayName;
             // None maps to a function block so a brick always has a control.
-            UIElement = custAttr.Control == BrickUiControl.None
-                ? BrickUiControl.FunctionBlock
+            UIElement = custAttr.Control == BrickUiControl.NotSet
+                ? BrickUiControl.CmdAPIFunction
                 : custAttr.Control;
             ControlIcon = custAttr.ControlIcon;
             Icon = custAttr.Icon;
@@ -49,7 +49,7 @@ namespace CyroTix.Process.Lib.Brick.Impl
             Cps = custAttr.Cps;       
             ContextUse = custAttr.ContextUse;
             ContextSyncKeys = custAttr.ContextReadKeys;
-            if (custAttr.EvalGraphElement != OuterBrickUiControl.None)
+            if (custAttr.EvalGraphElement != OuterBrickUiControl.NotSet)
             {
                 EvalGraphElementType = custAttr.EvalGraphElement;
             }

@@ -125,7 +125,7 @@ namespace CyroTix.Process.Lib.Compiler.SpecialApiDefinitions
             {
                 IsServerSideLib = true;
                 // A server-side call always switches to web scope, replacing the scope passed in.
-                Scope = BrickScope.Web;
+                Scope = BrickScope.Gui;
             }
         }
 
@@ -444,7 +444,7 @@ namespace CyroTix.Process.Lib.Compiler.SpecialApiDefinitions
         /// <summary>
         /// By default, definitions for all three client scopes are requested.
         /// </summary>
-        private BrickScope _scope = BrickScope.Desktop | BrickScope.Mobile | BrickScope.Web;
+        private BrickScope _scope = BrickScope.Gui | BrickScope.Mobile | BrickScope.Gui;
         public  BrickScope Scope
         {
             get {

@@ -16,7 +16,7 @@ namespace CyroTix.Package.Api
     {
         [ApiFunction(DisplayName = "GetPackageInfoId",
             Description = "Returns the package id")]
-        [BrickDefinition(Categories = new[] { "Modules.Packages" }, Side = WebExecutionSide.ClientSide, Scope = BrickScope.All)]
+        [BrickDefinition(Categories = new[] { "Modules.Packages" }, Side = WebExecutionSide.Client, Scope = (BrickScope.Mobile | BrickScope.Server | BrickScope.Gui | BrickScope.Always))]
         int GetPackageInfoId(IAppContext env, PackageInfo info);
 
         /// <summary>
@@ -24,7 +24,7 @@ namespace CyroTix.Package.Api
         /// </summary>
         [ApiFunction(DisplayName = "GetPackageInfoShortName",
             Description = "Gets an existing package Package.Config from server")]
-        [BrickDefinition(Categories = new[] { "Modules.Packages" }, Side = WebExecutionSide.ClientSide, Scope = BrickScope.All)]
+        [BrickDefinition(Categories = new[] { "Modules.Packages" }, Side = WebExecutionSide.Client, Scope = (BrickScope.Mobile | BrickScope.Server | BrickScope.Gui | BrickScope.Always))]
         string GetPackageInfoShortName(IAppContext env, PackageInfo info);
 
         /// <summary>
@@ -32,7 +32,7 @@ namespace CyroTix.Package.Api
         /// </summary>
         [ApiFunction(DisplayName = "GetPackageInfoDescription",
             Description = "Gets an existing package Package.Config from server")]
-        [BrickDefinition(Categories = new[] { "Modules.Packages" }, Side = WebExecutionSide.ClientSide, Scope = BrickScope.All)]
+        [BrickDefinition(Categories = new[] { "Modules.Packages" }, Side = WebExecutionSide.Client, Scope = (BrickScope.Mobile | BrickScope.Server | BrickScope.Gui | BrickScope.Always))]
         string GetPackageInfoDescription(IAppContext env, PackageInfo info);
 
         /// <summary>
@@ -40,7 +40,7 @@ namespace CyroTix.Package.Api
         /// </summary>
         [ApiFunction(DisplayName = "GetPackageInfoTables",
             Description = "Returns the tables of the package")]
-        [BrickDefinition(Categories = new[] { "Modules.Packages" }, Side = WebExecutionSide.ClientSide, Scope = BrickScope.All)]
+        [BrickDefinition(Categories = new[] { "Modules.Packages" }, Side = WebExecutionSide.Client, Scope = (BrickScope.Mobile | BrickScope.Server | BrickScope.Gui | BrickScope.Always))]
         IList<int> GetPackageInfoTables(IAppContext env, PackageInfo info);
 
         /// <summary>
@@ -48,7 +48,7 @@ namespace CyroTix.Package.Api
         /// </summary>
         [ApiFunction(DisplayName = "GetAllAvailablePackages",
             Description = "Gets a list of available packages")]
-        [BrickDefinition(Categories = new[] { "Modules.Packages" }, Side = WebExecutionSide.ClientSide, Scope = BrickScope.All)]
+        [BrickDefinition(Categories = new[] { "Modules.Packages" }, Side = WebExecutionSide.Client, Scope = (BrickScope.Mobile | BrickScope.Server | BrickScope.Gui | BrickScope.Always))]
         IList<int> GetAllAvailablePackages(IAppContext env);
     }
 }

@@ -150,13 +150,13 @@ namespace CyroTix.Process.UI.API
         /// Always).
         /// </summary>
         [BrickDefinition(
-            Scope = BrickScope.Web,
+            Scope = BrickScope.Gui,
             Side = WebExecutionSide.Server,
             Categories = new[]
             {
                 "Coding.Literals"
             },
-            ContextUse = ContextUseFlag.Always)]
+            ContextUse = ContextUseFlag.All)]
         [ApiFunction(
             DisplayName = "EmptyGuid",
             Description = "Constant of type GUID with value empty",
@@ -172,13 +172,13 @@ namespace CyroTix.Process.UI.API
             ReturnDescription = "Guid",
             ReturnDescriptionDe = "Guid")]
         [BrickDefinition(
-            Scope = BrickScope.Web,
+            Scope = BrickScope.Gui,
             Side = WebExecutionSide.Server,
             Categories = new[]
             {
                 "Coding.Literals"
             },
-            ContextUse = ContextUseFlag.Always)]
+            ContextUse = ContextUseFlag.All)]
         Guid NewGuid(IAppContext env);
 
         /// <summary>
@@ -196,13 +196,13 @@ namespace CyroTix.Process.UI.API
         Guid StaticGuid(IAppContext env, string staticguidString);
 
         [BrickDefinition(
-            Scope = BrickScope.Web,
+            Scope = BrickScope.Gui,
             Side = WebExecutionSide.Server,
             Categories = new[]
             {
                 "Coding.Literals"
             },
-            ContextUse = ContextUseFlag.Always)]
+            ContextUse = ContextUseFlag.All)]
         [ApiFunction(DisplayName = "Null",
             Description = "constant of type object with value null",
             DescriptionDe = "Konstante des Datentyps Objekt mit dem Wert Null",
@@ -233,13 +233,13 @@ namespace CyroTix.Process.UI.API
         /// "LhStateTableApi_CurrentUserLocale" when left unconnected.
         /// </summary>
         [BrickDefinition(
-            Scope = BrickScope.Web,
+            Scope = BrickScope.Gui,
             Side = WebExecutionSide.Server,
             Categories = new[]
             {
                 "Coding.Literals"
             },
-            ContextUse = ContextUseFlag.Always)]
+            ContextUse = ContextUseFlag.All)]
         [ApiFunction(
             DisplayName = "StringToDateTime",
             Description = "Returns a datetime from a string considering the given locale parameter.",
@@ -251,13 +251,13 @@ namespace CyroTix.Process.UI.API
             [ArgInfo("locale", "locale setting", "Spracheinstellung", "LhStateTableApi_CurrentUserLocale", IsOptional = true)] string locale);
 
         [BrickDefinition(
-            Scope = BrickScope.Web,
+            Scope = BrickScope.Gui,
             Side = WebExecutionSide.Server,
             Categories = new[]
             {
                 "Coding.Literals"
             },
-            ContextUse = ContextUseFlag.Always)]
+            ContextUse = ContextUseFlag.All)]
         [ApiFunction(DisplayName = "DateTimeToString",
             Description = "Returns a string from a datetime considering the given locale parameter.",
             DescriptionDe = "Gibt ein String aus einem gegebenen DateTime zurück, wobei das Format von der angegebenen Spracheinstellung abhänig ist.",
@@ -286,39 +286,39 @@ namespace CyroTix.Process.UI.API
         );
 
         [BrickDefinition(
-            Scope = BrickScope.Web,
+            Scope = BrickScope.Gui,
             Side = WebExecutionSide.None,
             Categories = new[]
             {
                 "Coding.Misc"
             },
-            ContextUse = ContextUseFlag.Always)]
+            ContextUse = ContextUseFlag.All)]
         [ApiFunction(DisplayName = "ConvertIntToUtc", Description = "Converts long to UTC-Time", DescriptionDe = "",
             ReturnDescription = "",
             ReturnDescriptionDe = "")]
         DateTime ConvertIntToUtc(IAppContext env, [ArgInfo("ticks", "", "")] long ticks);
 
         [BrickDefinition(
-            Scope = BrickScope.Web,
+            Scope = BrickScope.Gui,
             Side = WebExecutionSide.None,
             Categories = new[]
             {
                 "Coding.Misc"
             },
-            ContextUse = ContextUseFlag.Always)]
+            ContextUse = ContextUseFlag.All)]
         [ApiFunction(DisplayName = "ConvertUtcToInt", Description = "Converts UTC-Time to long", DescriptionDe = "",
             ReturnDescription = "",
             ReturnDescriptionDe = "")]
         long ConvertUtcToInt(IAppContext env, [ArgInfo("date", "", "")] DateTime date);
 
         [BrickDefinition(
-            Scope = BrickScope.Web,
+            Scope = BrickScope.Gui,
             Side = WebExecutionSide.None,
             Categories = new[]
             {
                 "Coding.Misc"
             },
-            ContextUse = ContextUseFlag.Always)]
+            ContextUse = ContextUseFlag.All)]
         [ApiFunction(DisplayName = "MakeNewRule", Description = "", DescriptionDe = "",
             ReturnDescription = "",
             ReturnDescriptionDe = "")]
@@ -331,13 +331,13 @@ namespace CyroTix.Process.UI.API
         #region Misc Types
 
         [BrickDefinition(
-            Scope = BrickScope.Web,
+            Scope = BrickScope.Gui,
             Side = WebExecutionSide.Server,
             Categories = new[]
             {
                 "Coding.Literals"
             },
-            ContextUse = ContextUseFlag.Always)]
+            ContextUse = ContextUseFlag.All)]
         [ApiFunction(DisplayName = "Space",
             Description = "Constant of type string with one space character",
             DescriptionDe = "Konstante des Datentyps String mit einem Leerzeichen",
@@ -346,13 +346,13 @@ namespace CyroTix.Process.UI.API
         string GetSpace(IAppContext env);
 
         [BrickDefinition(
-            Scope = BrickScope.Web,
+            Scope = BrickScope.Gui,
             Side = WebExecutionSide.Server,
             Categories = new[]
             {
                 "Coding.Literals"
             },
-            ContextUse = ContextUseFlag.Always)]
+            ContextUse = ContextUseFlag.All)]
         [ApiFunction(DisplayName = "NewLine",
             Description = "Returns a line feed (CRLF) string",
             DescriptionDe = "Zeilenumbruch zum Anhängen an Zeichenketten ",
@@ -400,13 +400,13 @@ namespace CyroTix.Process.UI.API
             ReturnDescription = "Language formatted string",
             ReturnDescriptionDe = "Sprachabhängig formatierter String")]
         [BrickDefinition(
-            Scope = BrickScope.Web,
+            Scope = BrickScope.Gui,
             Side = WebExecutionSide.None,
             Categories = new[]
             {
                 "Coding.Literals"
             },
-            ContextUse = ContextUseFlag.Always)]
+            ContextUse = ContextUseFlag.All)]
         string FieldValueToUserFormat(IAppContext env,
             [ArgInfo("fid", "FId of Field", "FId des Feldes", "VFMAPI_SelectFId")] int fId,
             [ArgInfo("defno", "Table no of target field.", "DefFileNo der Tabelle", "VFMAPI_SelectTblNo")] int defno,
@@ -729,8 +729,8 @@ namespace CyroTix.Process.UI.API
         [BrickDefinition(
             Categories = new[] { "Coding.Misc" },
             Side = WebExecutionSide.None,
-            Cps = CpsFlag.Cps,
-            ContextUse = ContextUseFlag.Always)]
+            Cps = CpsFlag.CpsNeeded,
+            ContextUse = ContextUseFlag.All)]
         bool IsOldApi(IAppContext env);
 
         [ApiFunction(DisplayName = "SHA256",
@@ -741,8 +741,8 @@ namespace CyroTix.Process.UI.API
         [BrickDefinition(
             Categories = new[] { "Coding.Misc" },
             Side = WebExecutionSide.Server,
-            Cps = CpsFlag.Cps,
-            ContextUse = ContextUseFlag.Always
+            Cps = CpsFlag.CpsNeeded,
+            ContextUse = ContextUseFlag.All
         )]
         string Sha256(IAppContext env, [ArgInfo("data", "The data to create a hash from", "")] string data);
 
@@ -755,8 +755,8 @@ namespace CyroTix.Process.UI.API
         [BrickDefinition(
             Categories = new[] { "Coding.Misc" },
             Side = WebExecutionSide.Server,
-            Cps = CpsFlag.Cps,
-            ContextUse = ContextUseFlag.Always
+            Cps = CpsFlag.CpsNeeded,
+            ContextUse = ContextUseFlag.All
             )]
         string GetCommandLineArgument(IAppContext env, [ArgInfo("Argumentname", "The name of the argument to return", "Name des Arguments")] string argumentName);
 
@@ -771,9 +771,9 @@ namespace CyroTix.Process.UI.API
         [BrickDefinition(
             Categories = new[] { "Coding.Misc" },
             Side = WebExecutionSide.Both,
-            Cps = CpsFlag.Cps,
+            Cps = CpsFlag.CpsNeeded,
             IsVisibleInCategoryTree = false,
-            ContextUse = ContextUseFlag.Always
+            ContextUse = ContextUseFlag.All
             )]
         object Unknown(IAppContext env, params object[] args);
 
@@ -789,15 +789,15 @@ namespace CyroTix.Process.UI.API
         [BrickDefinition(IsVisibleInCategoryTree = false,
             Categories = new[] { "Coding.Misc" },
             Side = WebExecutionSide.Server,
-            Cps = CpsFlag.Cps,
-            ContextUse = ContextUseFlag.Always)]
+            Cps = CpsFlag.CpsNeeded,
+            ContextUse = ContextUseFlag.All)]
         object EvalBlock(IAppContext env, IList<object> args);
         #endregion
 
         #region String Bricks
 
         [ApiFunction(DisplayName = "IsMatch", Description = "Returns true if the given string matches the expression")]
-        [BrickDefinition(Categories = new[] { "Coding.Misc" }, Scope = BrickScope.Web, Side = WebExecutionSide.Server, ContextUse = ContextUseFlag.Always)]
+        [BrickDefinition(Categories = new[] { "Coding.Misc" }, Scope = BrickScope.Gui, Side = WebExecutionSide.Server, ContextUse = ContextUseFlag.All)]
         bool IsMatch(IAppContext env, [ArgInfo("value", "Regular expression", "")]
             string expression, [ArgInfo("value", "Value to check", "")] string value);
 
@@ -806,7 +806,7 @@ namespace CyroTix.Process.UI.API
             DescriptionDe = "Prüft eine Zeichenkette mit einem Regulären Ausruck und ergibt eine Liste mit allen Treffern.",
             ReturnDescription = "List of matches",
             ReturnDescriptionDe = "Liste der Treffer.")]
-        [BrickDefinition(Categories = new[] { "Coding.Strings" }, Scope = BrickScope.Web, Side = WebExecutionSide.Server, ContextUse = ContextUseFlag.Always)]
+        [BrickDefinition(Categories = new[] { "Coding.Strings" }, Scope = BrickScope.Gui, Side = WebExecutionSide.Server, ContextUse = ContextUseFlag.All)]
         IList<string> GetMatches(IAppContext env, [ArgInfo("value", "Regular expression", "Regulärer Ausdruck")]
             string expression, [ArgInfo("value", "Value to check", "Zeichenkette zum Überprüfen")] string value);
 
@@ -814,7 +814,7 @@ namespace CyroTix.Process.UI.API
             DescriptionDe = "Wandelt eine Zeichenkette so um, dass sie in einem SQL-Statement als Wert zugewiesen werden kann.",
             ReturnDescription = "SQL-safe string",
             ReturnDescriptionDe = "Für SQL-Wertzuweisung sichere Zeichenkette")]
-        [BrickDefinition(Categories = new[] { "Coding.Strings" }, Scope = BrickScope.Web, IsVisibleInCategoryTree = false, Side = WebExecutionSide.Server, ContextUse = ContextUseFlag.Always)]
+        [BrickDefinition(Categories = new[] { "Coding.Strings" }, Scope = BrickScope.Gui, IsVisibleInCategoryTree = false, Side = WebExecutionSide.Server, ContextUse = ContextUseFlag.All)]
         string Sqlify(IAppContext env, string expression,
             [ArgInfo("value", "Value to prepare for sql statement", "Zeichenkette, die als SQL Wert gewandelt werden soll")] string value);
         #endregion
@@ -850,9 +850,9 @@ namespace CyroTix.Process.UI.API
             ControlIconTypeName = "CyroTix.Process.UI.Icon.IconLessEqual, cyrotix.process.ui",
             Icon = "math_lesserequal",
             Categories = new[] { "Coding.Operators" },
-            Scope = BrickScope.Web,
+            Scope = BrickScope.Gui,
             Side = WebExecutionSide.Server,
-            ContextUse = ContextUseFlag.Always)]
+            ContextUse = ContextUseFlag.All)]
         [ApiFunction(DisplayName = "LessEqual", Description = "Less than or equal operator",
             DescriptionDe = "Kleiner oder gleich Operator",
             ReturnDescription = "True if the first operand is less than or equal to the second operand",
@@ -983,10 +983,10 @@ namespace CyroTix.Process.UI.API
         [ApiFunction(
             DisplayName = "CancelRuleOld2", Description =
                 "cancel the execution of this rule and transport an error message back to caller")]
-        [BrickDefinition(Scope = BrickScope.Web, Side = WebExecutionSide.Server, Categories = new[] { "Coding.Structures" }, IsVisibleInCategoryTree = false, ContextUse = ContextUseFlag.Always)]
+        [BrickDefinition(Scope = BrickScope.Gui, Side = WebExecutionSide.Server, Categories = new[] { "Coding.Structures" }, IsVisibleInCategoryTree = false, ContextUse = ContextUseFlag.All)]
         object CancelError2(IAppContext env, [ArgInfo("ruleexception", "ruleException", "")] RuleException ruleException);
 
-        [BrickDefinition(Scope = BrickScope.Web, Side = WebExecutionSide.Server, Categories = new[] { "Coding.Structures" }, IsVisibleInCategoryTree = false, ContextUse = ContextUseFlag.Always)]
+        [BrickDefinition(Scope = BrickScope.Gui, Side = WebExecutionSide.Server, Categories = new[] { "Coding.Structures" }, IsVisibleInCategoryTree = false, ContextUse = ContextUseFlag.All)]
         [ApiFunction(
             DisplayName = "CancelSave", Description =
                 "cancel the execution of this rule and transport an error message back to caller")]
@@ -1007,7 +1007,7 @@ namespace CyroTix.Process.UI.API
         /// <summary>
         /// With recurseCollect set, the errors from inner exceptions are collected as well.
         /// </summary>
-        [BrickDefinition(Scope = BrickScope.Web, Side = WebExecutionSide.Server, Categories = new[] { "Coding.Structures" }, ContextUse = ContextUseFlag.Always)]
+        [BrickDefinition(Scope = BrickScope.Gui, Side = WebExecutionSide.Server, Categories = new[] { "Coding.Structures" }, ContextUse = ContextUseFlag.All)]
         [ApiFunction(
            DisplayName = "GetSysErrors", Description =
                "returns sys errors wrapped in given exception")]
@@ -1046,7 +1046,7 @@ namespace CyroTix.Process.UI.API
             ReturnDescription = "Return value of last executed expression",
             ReturnDescriptionDe = "Rückgabewert des zuletzt ausgeführten Ausdrucks",
             InitFunction = typeof(FunctionGenericCall))]
-        [BrickDefinition(Categories = new[] { "Coding.Structures" }, Scope = BrickScope.Web, Side = WebExecutionSide.Server, TypeChecker = typeof(WhileGenericHelper), ContextUse = ContextUseFlag.Always)]
+        [BrickDefinition(Categories = new[] { "Coding.Structures" }, Scope = BrickScope.Gui, Side = WebExecutionSide.Server, TypeChecker = typeof(WhileGenericHelper), ContextUse = ContextUseFlag.All)]
         object While(IAppContext env,
             [ArgInfo("expression", "Condition that is evaluated before every iteration.", "Schleifenbedingung, wird vor jedem Schleifendurchlauf geprüft")]
             [LambdaArgumentDefinition(HasParameter = false)]
@@ -1087,7 +1087,7 @@ namespace CyroTix.Process.UI.API
             ReturnDescription = "List of elements fulfilling the where-condition", 
             ReturnDescriptionDe = "Liste mit Elementen, für die der Where-Ausdruck True ergibt.",
             InitFunction = typeof(FunctionGenericCall))]
-        [BrickDefinition(Categories = new[] { "Coding.Structures" }, Scope = BrickScope.Web, Side = WebExecutionSide.Server, ContextUse = ContextUseFlag.Always, TypeChecker = typeof(WhereGenericHelper))]
+        [BrickDefinition(Categories = new[] { "Coding.Structures" }, Scope = BrickScope.Gui, Side = WebExecutionSide.Server, ContextUse = ContextUseFlag.All, TypeChecker = typeof(WhereGenericHelper))]
         IList<T> GenericWhere<T>(
             IAppContext env,
             [ArgInfo("enumerable", "A list of objects to replace", "Eingangsliste, die gefiltert werden soll.")] IEnumerable<T> enm,
@@ -1109,7 +1109,7 @@ namespace CyroTix.Process.UI.API
             ReturnDescription = "Result of the last iteration over the list-elements",
             ReturnDescriptionDe = "Ergebnis des letzten Iterationschritts.",
             InitFunction = typeof(FunctionGenericCall))]
-        [BrickDefinition(Scope = BrickScope.Web, Side = WebExecutionSide.Server, Categories = new[] { "Coding.Lists" }, ContextUse = ContextUseFlag.Always)]
+        [BrickDefinition(Scope = BrickScope.Gui, Side = WebExecutionSide.Server, Categories = new[] { "Coding.Lists" }, ContextUse = ContextUseFlag.All)]
         K AggregateList<T, K>(IAppContext env, [ArgInfo("enumerable", "A list of objects to iterate over", "Eingangsliste mit Elementen, die verarbeitet werden.")] IList<T> enm,
             [ArgInfo("expression", "Expression to execute on each element", "Schleifenausdruck, der für jedes Listenelement und ein aus einem vorhergehenden Schritt stammendes Element ausgeführt wird und ein geändertes Element zurückgibt. Dieses Object wird dann im nächsten Schritt zur Verfügung gestellt.", IsOptional = false)]
             [LambdaArgumentDefinition("BaseApiDefinition_AggregateLastStepPlaceHolder")]
@@ -1129,7 +1129,7 @@ namespace CyroTix.Process.UI.API
             ReturnDescription = "The first List, now containing the elements of both lists",
             ReturnDescriptionDe = "Die erste Liste, nun mit den Elementen beider Listen",
             InitFunction = typeof(FunctionGenericCall))]
-        [BrickDefinition(Scope = BrickScope.Web, Side = WebExecutionSide.Server, Categories = new[] { "Coding.Lists" }, ContextUse = ContextUseFlag.Always)]
+        [BrickDefinition(Scope = BrickScope.Gui, Side = WebExecutionSide.Server, Categories = new[] { "Coding.Lists" }, ContextUse = ContextUseFlag.All)]
         IList<T> TypedCollectionJoin<T>(IAppContext env, [ArgInfo("enumerable", "A first list of objects", "Erste Eingangsliste mit Elementen.")] IList<T> a, [ArgInfo("enumerable", "A second list of objects", "Zweite Eingangsliste mit Elementen.")] IList<T> b);
 
         /// <summary>
@@ -1140,7 +1140,7 @@ namespace CyroTix.Process.UI.API
             ReturnDescription = "The index of the given element in the list, -1 if not found.",
             ReturnDescriptionDe = "Der Index des gegebenen Elements in der Liste, -1 falls nicht vorhanden.",
             InitFunction = typeof(FunctionGenericCall))]
-        [BrickDefinition(Scope = BrickScope.Web, Side = WebExecutionSide.Server, Categories = new[] { "Coding.Lists" }, ContextUse = ContextUseFlag.Always)]
+        [BrickDefinition(Scope = BrickScope.Gui, Side = WebExecutionSide.Server, Categories = new[] { "Coding.Lists" }, ContextUse = ContextUseFlag.All)]
         int TypedCollectionIndexOf<T>(IAppContext env, [ArgInfo("enumerable", "A  list of objects", "Eingangsliste mit Elementen.")] IList<T> enm, [ArgInfo("object", "the object to get the index of", "Objekt dessen Index in der Liste ermittelt werden soll.", IsOptional = false)] T obj);
 
         #region MakeDictionary
@@ -1154,7 +1154,7 @@ namespace CyroTix.Process.UI.API
             ReturnDescription = "",
             ReturnDescriptionDe = "Neues Dictionary",
             InitFunction = typeof(FunctionGenericCall))]
-        [BrickDefinition(Categories = new[] { "Coding.Structures" }, Scope = BrickScope.Web, Side = WebExecutionSide.Server, ContextUse = ContextUseFlag.Always)]
+        [BrickDefinition(Categories = new[] { "Coding.Structures" }, Scope = BrickScope.Gui, Side = WebExecutionSide.Server, ContextUse = ContextUseFlag.All)]
         Dictionary<K, V> ToDictionary<E, K, V>(
             IAppContext env,
             [ArgInfo("enumerable", "A list of objects to iterate over", "Eingangsliste mit Elementen, die verarbeitet werden.", IsOptional = false)]
@@ -1175,7 +1175,7 @@ namespace CyroTix.Process.UI.API
         [ApiFunction(DisplayName = "ToDictionary\nPlaceHolder\nKey", Description = "", DescriptionDe = "Element aus der Liste zur Umwandlung in einen Dictionary-Key.",
             InitFunction = typeof(FunctionLambdaPlaceHolder),
             ReturnDescription = "", ReturnDescriptionDe = "Element aus der an ToDictionary übergebenen Liste.")]
-        [BrickDefinition(Categories = new[] { "Coding.Structures" }, Control = BrickUiControl.Reference, Side = WebExecutionSide.Both, ContextUse = ContextUseFlag.Always, IsVisibleInCategoryTree = false)]
+        [BrickDefinition(Categories = new[] { "Coding.Structures" }, Control = BrickUiControl.CmdPlaceHolder, Side = WebExecutionSide.Both, ContextUse = ContextUseFlag.All, IsVisibleInCategoryTree = false)]
         object ToDictionaryKeyPlaceHolder(IAppContext env);
 
         /// <summary>
@@ -1186,7 +1186,7 @@ namespace CyroTix.Process.UI.API
         [ApiFunction(DisplayName = "ToDictionary\nPlaceHolder\nValue", Description = "", DescriptionDe = "Element aus der Liste zur Umwandlung in einen Dictionary-Value.",
             InitFunction = typeof(FunctionLambdaPlaceHolder),
             ReturnDescription = "", ReturnDescriptionDe = "Element aus der an ToDictionary übergebenen Liste.")]
-        [BrickDefinition(Categories = new[] { "Coding.Structures" }, Control = BrickUiControl.Reference, Side = WebExecutionSide.Both, ContextUse = ContextUseFlag.Always, IsVisibleInCategoryTree = false)]
+        [BrickDefinition(Categories = new[] { "Coding.Structures" }, Control = BrickUiControl.CmdPlaceHolder, Side = WebExecutionSide.Both, ContextUse = ContextUseFlag.All, IsVisibleInCategoryTree = false)]
         object ToDictionaryValuePlaceHolder(IAppContext env);
 
         #endregion
@@ -1202,7 +1202,7 @@ namespace CyroTix.Process.UI.API
             ReturnDescription = "The dictionary",
             ReturnDescriptionDe = "Das Dictionary",
             InitFunction = typeof(FunctionGenericCall))]
-        [BrickDefinition(Categories = new[] { "Coding.Structures" }, Scope = BrickScope.Web, Side = WebExecutionSide.Server, ContextUse = ContextUseFlag.Always)]
+        [BrickDefinition(Categories = new[] { "Coding.Structures" }, Scope = BrickScope.Gui, Side = WebExecutionSide.Server, ContextUse = ContextUseFlag.All)]
         Dictionary<string, object> KeyValuePairsToDictionary(IAppContext env, [ArgInfo("pairs", "Key-Value pairs", "Schlüssel-Wert Paare")] params KeyValuePair<string, object>[] pairs);
 
         /// <summary>
@@ -1214,7 +1214,7 @@ namespace CyroTix.Process.UI.API
             ReturnDescription = "The merged dictionary",
             ReturnDescriptionDe = "Das zusammengeführte Dictionary",
             InitFunction = typeof(FunctionGenericCall))]
-        [BrickDefinition(Categories = new[] { "Coding.Structures" }, Scope = BrickScope.Web, Side = WebExecutionSide.Server, ContextUse = ContextUseFlag.Always)]
+        [BrickDefinition(Categories = new[] { "Coding.Structures" }, Scope = BrickScope.Gui, Side = WebExecutionSide.Server, ContextUse = ContextUseFlag.All)]
         Dictionary<K, V> MergeDictionaries<K, V>(IAppContext env, 
             [ArgInfo("dictionary", "", "Dictionary-Objekte, die zusammengeführt werden sollen", IsOptional = false)] params Dictionary<K, V>[] dicts);
         #endregion
@@ -1243,7 +1243,7 @@ namespace CyroTix.Process.UI.API
             ReturnDescription = "",
             ReturnDescriptionDe = "Das veränderte Dictionary",
             InitFunction = typeof(FunctionGenericCall))]
-        [BrickDefinition(Categories = new[] { "Coding.Structures" }, Scope = BrickScope.Web, Side = WebExecutionSide.Server, ContextUse = ContextUseFlag.Always)]
+        [BrickDefinition(Categories = new[] { "Coding.Structures" }, Scope = BrickScope.Gui, Side = WebExecutionSide.Server, ContextUse = ContextUseFlag.All)]
         Dictionary<K, V> DictionarySetValue<K, V>(IAppContext env,
             [ArgInfo("dictionary", "", "Dictionary in dem ein Value zu einem Key gesetzt werden soll.", IsOptional = false)] Dictionary<K, V> dict,
             [ArgInfo("key", "", "Key unter dem der gegebenen Value gesetzt werden soll.", IsOptional = false)] K key,
@@ -1257,7 +1257,7 @@ namespace CyroTix.Process.UI.API
             ReturnDescription = "",
             ReturnDescriptionDe = "Der Value zum gegebene Key falls gefunden, sonst null.",
             InitFunction = typeof(FunctionGenericCall))]
-        [BrickDefinition(Categories = new[] { "Coding.Structures" }, Scope = BrickScope.Web, Side = WebExecutionSide.Server, ContextUse = ContextUseFlag.Always)]
+        [BrickDefinition(Categories = new[] { "Coding.Structures" }, Scope = BrickScope.Gui, Side = WebExecutionSide.Server, ContextUse = ContextUseFlag.All)]
         V DictionaryGetValue<K, V>(IAppContext env,
             [ArgInfo("dictionary", "", "Dictionary in dem ein Value zu einem Key erfragt werden soll.", IsOptional = false)] Dictionary<K, V> dict,
             [ArgInfo("key", "", "Key zu dem der gegebenen Value erfragt werden soll.", IsOptional = false)] K key);
@@ -1267,7 +1267,7 @@ namespace CyroTix.Process.UI.API
             ReturnDescription = "",
             ReturnDescriptionDe = "Gibt wahr zurück falls der Key vorhanden ist, sonst falsch.",
             InitFunction = typeof(FunctionGenericCall))]
-        [BrickDefinition(Categories = new[] { "Coding.Structures" }, Scope = BrickScope.Web, Side = WebExecutionSide.Server, ContextUse = ContextUseFlag.Always)]
+        [BrickDefinition(Categories = new[] { "Coding.Structures" }, Scope = BrickScope.Gui, Side = WebExecutionSide.Server, ContextUse = ContextUseFlag.All)]
         bool DictionaryContainsKey<K, V>(IAppContext env,
             [ArgInfo("dictionary", "", "Dictionary in dem die Existenz eines Key erfragt werden soll.", IsOptional = false)] Dictionary<K, V> dict,
             [ArgInfo("key", "", "Key dessen Existenz erfragt werden soll.", IsOptional = false)] K key);
@@ -1280,7 +1280,7 @@ namespace CyroTix.Process.UI.API
             ReturnDescription = "",
             ReturnDescriptionDe = "Das veränderte Dictionary",
             InitFunction = typeof(FunctionGenericCall))]
-        [BrickDefinition(Categories = new[] { "Coding.Structures" }, Scope = BrickScope.Web, Side = WebExecutionSide.Server, ContextUse = ContextUseFlag.Always)]
+        [BrickDefinition(Categories = new[] { "Coding.Structures" }, Scope = BrickScope.Gui, Side = WebExecutionSide.Server, ContextUse = ContextUseFlag.All)]
         Dictionary<K, V> DictionaryRemoveKey<K, V>(IAppContext env,
             [ArgInfo("dictionary", "", "Dictionary aus dem ein Key und dessen Value entfernt werden soll.", IsOptional = false)] Dictionary<K, V> dict,
             [ArgInfo("key", "", "Key der entfernt werden soll.", IsOptional = false)] K key);
@@ -1290,7 +1290,7 @@ namespace CyroTix.Process.UI.API
             ReturnDescription = "",
             ReturnDescriptionDe = "Das veränderte Dictionary",
             InitFunction = typeof(FunctionGenericCall))]
-        [BrickDefinition(Categories = new[] { "Coding.Structures" }, Scope = BrickScope.Web, Side = WebExecutionSide.Server, ContextUse = ContextUseFlag.Always)]
+        [BrickDefinition(Categories = new[] { "Coding.Structures" }, Scope = BrickScope.Gui, Side = WebExecutionSide.Server, ContextUse = ContextUseFlag.All)]
         Dictionary<K, V> DictionaryClear<K, V>(IAppContext env, [ArgInfo("dictionary", "", "Dictionary das geleert werden soll.", IsOptional = false)] Dictionary<K, V> dict);
 
         [ApiFunction(DisplayName = "DictionaryKeys", Description = "",
@@ -1298,7 +1298,7 @@ namespace CyroTix.Process.UI.API
             ReturnDescription = "",
             ReturnDescriptionDe = "Die Sammlung der Schlüssel des gegebenen Dictionary.",
             InitFunction = typeof(FunctionGenericCall))]
-        [BrickDefinition(Categories = new[] { "Coding.Structures" }, Scope = BrickScope.Web, Side = WebExecutionSide.Server, ContextUse = ContextUseFlag.Always)]
+        [BrickDefinition(Categories = new[] { "Coding.Structures" }, Scope = BrickScope.Gui, Side = WebExecutionSide.Server, ContextUse = ContextUseFlag.All)]
         IList<K> DictionaryKeys<K, V>(IAppContext env, [ArgInfo("dictionary", "", "Dictionary dessen Schlüsselsammlung erfragt werden soll.", IsOptional = false)] Dictionary<K, V> dict);
 
         [ApiFunction(DisplayName = "DictionaryValues", Description = "",
@@ -1306,7 +1306,7 @@ namespace CyroTix.Process.UI.API
             ReturnDescription = "",
             ReturnDescriptionDe = "Die Sammlung der Werte des gegebenen Dictionary.",
             InitFunction = typeof(FunctionGenericCall))]
-        [BrickDefinition(Categories = new[] { "Coding.Structures" }, Scope = BrickScope.Web, Side = WebExecutionSide.Server, ContextUse = ContextUseFlag.Always)]
+        [BrickDefinition(Categories = new[] { "Coding.Structures" }, Scope = BrickScope.Gui, Side = WebExecutionSide.Server, ContextUse = ContextUseFlag.All)]
         IList<V> DictionaryValues<K, V>(IAppContext env, [ArgInfo("dictionary", "", "Dictionary dessen Wertesammlung erfragt werden soll.", IsOptional = false)] Dictionary<K, V> dict);
 
         #endregion
@@ -1322,7 +1322,7 @@ namespace CyroTix.Process.UI.API
             ReturnDescription = "",
             ReturnDescriptionDe = "Ein generisches KeyValuePair",
             InitFunction = typeof(FunctionGenericCall))]
-        [BrickDefinition(Categories = new[] { "Coding.Structures" }, Scope = BrickScope.Web, Side = WebExecutionSide.Server, ContextUse = ContextUseFlag.Always)]
+        [BrickDefinition(Categories = new[] { "Coding.Structures" }, Scope = BrickScope.Gui, Side = WebExecutionSide.Server, ContextUse = ContextUseFlag.All)]
         KeyValuePair<K, V> MakeGenericKeyValuePair<K, V>(IAppContext env,
             [ArgInfo("key", "", "Key des KeyValuePairs", IsOptional = false)] K key,
             [ArgInfo("value", "", "Value des KeyValuePairs", IsOptional = false)] V value);
@@ -1427,9 +1427,9 @@ namespace CyroTix.Process.UI.API
         /// </summary>
         [BrickDefinition(
             Side = WebExecutionSide.Both,
-            Control = BrickUiControl.Reference,
+            Control = BrickUiControl.CmdPlaceHolder,
             IsVisibleInCategoryTree = false,
-            Categories = new[] { "Coding.Structures" }, ContextUse = ContextUseFlag.Always)]
+            Categories = new[] { "Coding.Structures" }, ContextUse = ContextUseFlag.All)]
         [ApiFunction(DisplayName = "ForEach PlaceHolder", Description = "ForEach current placeholder",
             DescriptionDe = "ForEach aktueller Wert",
             InitFunction = typeof(FunctionLambdaPlaceHolder))]
@@ -1437,9 +1437,9 @@ namespace CyroTix.Process.UI.API
 
         [BrickDefinition(
             Side = WebExecutionSide.Both,
-            Control = BrickUiControl.Reference,
+            Control = BrickUiControl.CmdPlaceHolder,
             IsVisibleInCategoryTree = false,
-            Categories = new[] { "Coding.Structures" }, ContextUse = ContextUseFlag.Always)]
+            Categories = new[] { "Coding.Structures" }, ContextUse = ContextUseFlag.All)]
         [ApiFunction(DisplayName = "Select PlaceHolder", Description = "Select current placeholder",
             DescriptionDe = "Select aktueller Wert",
             InitFunction = typeof(FunctionLambdaPlaceHolder))]
@@ -1447,9 +1447,9 @@ namespace CyroTix.Process.UI.API
 
         [BrickDefinition(
             Side = WebExecutionSide.Both,
-            Control = BrickUiControl.Reference,
+            Control = BrickUiControl.CmdPlaceHolder,
             IsVisibleInCategoryTree = false,
-            Categories = new[] { "Coding.Structures" }, ContextUse = ContextUseFlag.Always)]
+            Categories = new[] { "Coding.Structures" }, ContextUse = ContextUseFlag.All)]
         [ApiFunction(DisplayName = "Where PlaceHolder", Description = "Where current placeholder",
             DescriptionDe = "Where aktueller Wert",
             InitFunction = typeof(FunctionLambdaPlaceHolder))]
@@ -1457,10 +1457,10 @@ namespace CyroTix.Process.UI.API
 
         [BrickDefinition(
             Side = WebExecutionSide.Both,
-            Control = BrickUiControl.Reference,
+            Control = BrickUiControl.CmdPlaceHolder,
             IsVisibleInCategoryTree = false,
             Categories = new[] { "Coding.Structures" },
-            ContextUse = ContextUseFlag.Always)]
+            ContextUse = ContextUseFlag.All)]
         [ApiFunction(DisplayName = "Distinct PlaceHolder", Description = "Distinct current item",
             DescriptionDe = "Distinct aktueller Wert",
             InitFunction = typeof(FunctionLambdaPlaceHolder))]
@@ -1471,9 +1471,9 @@ namespace CyroTix.Process.UI.API
         /// </summary>
         [BrickDefinition(
             Side = WebExecutionSide.Both,
-            Control = BrickUiControl.Reference,
+            Control = BrickUiControl.CmdPlaceHolder,
             IsVisibleInCategoryTree = false,
-            Categories = new[] { "Coding.Structures" }, ContextUse = ContextUseFlag.Always)]
+            Categories = new[] { "Coding.Structures" }, ContextUse = ContextUseFlag.All)]
         [ApiFunction(DisplayName = "Aggregate PlaceHolder - Current", Description = "Current item of the iteration",
             DescriptionDe = "Aktuelles Element der Iteration",
             InitFunction = typeof(FunctionLambdaPlaceHolder),
@@ -1487,9 +1487,9 @@ namespace CyroTix.Process.UI.API
         /// </summary>
         [BrickDefinition(
             Side = WebExecutionSide.Both,
-            Control = BrickUiControl.Reference,
+            Control = BrickUiControl.CmdPlaceHolder,
             IsVisibleInCategoryTree = false,
-            Categories = new[] { "Coding.Structures" }, ContextUse = ContextUseFlag.Always)]
+            Categories = new[] { "Coding.Structures" }, ContextUse = ContextUseFlag.All)]
         [ApiFunction(DisplayName = "Aggregate PlaceHolder - Last", Description = "Result of the last iterationstep",
             DescriptionDe = "Resultat des letzten Iterationsschritts",
             InitFunction = typeof(FunctionLambdaPlaceHolder),
@@ -1499,9 +1499,9 @@ namespace CyroTix.Process.UI.API
 
         [BrickDefinition(
             Side = WebExecutionSide.Both,
-            Control = BrickUiControl.Reference,
+            Control = BrickUiControl.CmdPlaceHolder,
             IsVisibleInCategoryTree = false,
-            Categories = new[] { "Coding.Structures" }, ContextUse = ContextUseFlag.Always)]
+            Categories = new[] { "Coding.Structures" }, ContextUse = ContextUseFlag.All)]
         [ApiFunction(DisplayName = "PlaceHolder", Description = "placeholder for lambdafunction",
            DescriptionDe = "Lambdafunktion aktueller Wert",
            InitFunction = typeof(FunctionLambdaPlaceHolder))]
@@ -1513,9 +1513,9 @@ namespace CyroTix.Process.UI.API
         /// </summary>
         [BrickDefinition(
             Side = WebExecutionSide.Both,
-            Control = BrickUiControl.Reference,
+            Control = BrickUiControl.CmdPlaceHolder,
             IsVisibleInCategoryTree = false,
-            Categories = new[] { "Coding.Structures" }, ContextUse = ContextUseFlag.Always)]
+            Categories = new[] { "Coding.Structures" }, ContextUse = ContextUseFlag.All)]
         [ApiFunction(DisplayName = "ExceptionPlaceHolder", Description = "placeholder for exception",
             DescriptionDe = "Exception aktueller Wert",
             InitFunction = typeof(FunctionLambdaPlaceHolder))]
@@ -1526,9 +1526,9 @@ namespace CyroTix.Process.UI.API
         /// </summary>
         [BrickDefinition(
             Side = WebExecutionSide.None,
-            Control = BrickUiControl.Reference,
+            Control = BrickUiControl.CmdPlaceHolder,
             IsVisibleInCategoryTree = false,
-            Categories = new[] { "Coding.Structures" }, ContextUse = ContextUseFlag.Always)]
+            Categories = new[] { "Coding.Structures" }, ContextUse = ContextUseFlag.All)]
         [ApiFunction(DisplayName = "Let PlaceHolder", Description = "Let variable placeholder",
             DescriptionDe = "Let Variable",
             InitFunction = typeof(FunctionLambdaPlaceHolder))]
@@ -1598,7 +1598,7 @@ namespace CyroTix.Process.UI.API
 
         #region Async
 
-        [BrickDefinition(Scope = BrickScope.Web, Side = WebExecutionSide.Server, Categories = new[] { "Coding.Async" })]
+        [BrickDefinition(Scope = BrickScope.Gui, Side = WebExecutionSide.Server, Categories = new[] { "Coding.Async" })]
         [ApiFunction(DisplayName = "IsFinished", Description = "Checks if the given waithandle is already finished",
             DescriptionDe = "Prüft ob das WaitHandle bereits fertig ist",
             ReturnDescription = "True if the wait handle is finished",
@@ -1609,7 +1609,7 @@ namespace CyroTix.Process.UI.API
         /// <summary>
         /// timeOut is in milliseconds and is optional.
         /// </summary>
-        [BrickDefinition(Scope = BrickScope.Web, Side = WebExecutionSide.Server, Categories = new[] { "Coding.Async" })]
+        [BrickDefinition(Scope = BrickScope.Gui, Side = WebExecutionSide.Server, Categories = new[] { "Coding.Async" })]
         [ApiFunction(DisplayName = "WaitFor", Description = "Waits till the given wait handle is finished",
             DescriptionDe = "Wartet bis das WaitHandle ausgeführt ist",
             ReturnDescription = "True when the handle is finished",
@@ -1621,7 +1621,7 @@ namespace CyroTix.Process.UI.API
             int timeOut
         );
 
-        [BrickDefinition(Scope = BrickScope.Web, Side = WebExecutionSide.Server, Categories = new[] { "Coding.Async" })]
+        [BrickDefinition(Scope = BrickScope.Gui, Side = WebExecutionSide.Server, Categories = new[] { "Coding.Async" })]
         [ApiFunction(DisplayName = "Result", Description = "Returns the result of the finished rule",
            DescriptionDe = "Gibt das Ergebnis der asynchronen Regel zurück, falls diese fertig ist",
             ReturnDescription = "True when the handle is finished",
@@ -1637,7 +1637,7 @@ namespace CyroTix.Process.UI.API
         /// <summary>
         /// Declared for the client side only, while the rule it starts runs on the server.
         /// </summary>
-        [BrickDefinition(Scope = BrickScope.Web, Categories = new[] { "Coding.Structures" }, Side = WebExecutionSide.Client, IsVisibleInCategoryTree = false)]
+        [BrickDefinition(Scope = BrickScope.Gui, Categories = new[] { "Coding.Structures" }, Side = WebExecutionSide.Client, IsVisibleInCategoryTree = false)]
         [ApiFunction(DisplayName = "ExecuteRuleOnServer",
             Description = "Executes another rule on server",
             DescriptionDe = "Führt eine Regel auf dem Server aus",
@@ -1660,7 +1660,7 @@ namespace CyroTix.Process.UI.API
             DescriptionDe = "Führt eine Regel auf dem Server aus, kehrt aber zurück, bevor die Regel beendet ist",
             ReturnDescription = "true if rule would be executable, false else",
             ReturnDescriptionDe = "true, wenn die Regel ausführbar wäre, fals wenn nicht")]
-        [BrickDefinition(Scope = BrickScope.Web, Categories = new[] { "Coding.Structures" }, Side = WebExecutionSide.None, IsVisibleInCategoryTree = false)]
+        [BrickDefinition(Scope = BrickScope.Gui, Categories = new[] { "Coding.Structures" }, Side = WebExecutionSide.None, IsVisibleInCategoryTree = false)]
         bool ExecuteRuleOnServerAsync(IAppContext env,
             [ArgInfo("rulename", "Full name of rule", "Regelname mit vollständigem Aufrufpfad",
                 "BaseApiDefinition_GetSubScript")] string ruleName,
@@ -1692,7 +1692,7 @@ namespace CyroTix.Process.UI.API
         /// This builds the KeyValuePair&lt;string, object&gt; that the params arrays of the execute
         /// bricks expect.
         /// </summary>
-        [BrickDefinition(Scope = BrickScope.Web, Side = WebExecutionSide.Server, Categories = new[] { "Coding.Structures" }, ContextUse = ContextUseFlag.Always)]
+        [BrickDefinition(Scope = BrickScope.Gui, Side = WebExecutionSide.Server, Categories = new[] { "Coding.Structures" }, ContextUse = ContextUseFlag.All)]
         [ApiFunction(DisplayName = "ExecutionArgument", Description = "Creates an argument for rule",
             DescriptionDe = "Erstellt ein benanntes Argument für die Übergabe an einen Regelaufruf",
             ReturnDescription = "Execution argument ", ReturnDescriptionDe = "Argument zur Übergabe an einen Regelaufruf")]
@@ -1704,7 +1704,7 @@ namespace CyroTix.Process.UI.API
 
         #region New Bricks
 
-        [BrickDefinition(Scope = BrickScope.Web, Side = WebExecutionSide.None, Categories = new[] { "Coding.Structures" }, ContextUse = ContextUseFlag.Always)]
+        [BrickDefinition(Scope = BrickScope.Gui, Side = WebExecutionSide.None, Categories = new[] { "Coding.Structures" }, ContextUse = ContextUseFlag.All)]
         [ApiFunction(DisplayName = "RuleExists",
             Description = "Determines if a rule of the given id exists or not",
             DescriptionDe =
@@ -1729,7 +1729,7 @@ namespace CyroTix.Process.UI.API
             [ArgInfo("switchCases", "The different case conditions", "Verschiedene Vergleichswerte")] params object[] switchCases);
 
 
-        [BrickDefinition(Scope = BrickScope.Web, Categories = new[] { "Coding.Structures" }, Side = WebExecutionSide.Both, IsVisibleInCategoryTree = false, ContextUse = ContextUseFlag.Always)]
+        [BrickDefinition(Scope = BrickScope.Gui, Categories = new[] { "Coding.Structures" }, Side = WebExecutionSide.Both, IsVisibleInCategoryTree = false, ContextUse = ContextUseFlag.All)]
         [ApiFunction(DisplayName = "Region", Description = "", InternName = "Regionize", IsMetaFunction = true)]
         object SpecialRegion(IAppContext env, [ArgInfo("value", "", "")] object value);
 
@@ -1742,7 +1742,7 @@ namespace CyroTix.Process.UI.API
         /// <summary>
         /// If no base rule exists, the value of o is returned instead.
         /// </summary>
-        [BrickDefinition(Scope = BrickScope.Web, Categories = new[] { "Coding.Structures" }, Side = WebExecutionSide.Client)]
+        [BrickDefinition(Scope = BrickScope.Gui, Categories = new[] { "Coding.Structures" }, Side = WebExecutionSide.Client)]
         [ApiFunction(DisplayName = "Base",
             Description = "Calls the overridden base script",
             DescriptionDe = "Führt die Basis-Regel zur aktuellen Regel aus",
@@ -1758,7 +1758,7 @@ namespace CyroTix.Process.UI.API
             DescriptionDe = "Verhindert den Aufruf von überladenen Regeln aus übergeordneten Paketen",
             ReturnDescription = "Null",
             ReturnDescriptionDe = "Null")]
-        [BrickDefinition(Scope = BrickScope.Web, Categories = new[] { "Coding.Structures" }, Side = WebExecutionSide.Client)]
+        [BrickDefinition(Scope = BrickScope.Gui, Categories = new[] { "Coding.Structures" }, Side = WebExecutionSide.Client)]
         object StopDependencyProgression(IAppContext env);
 
         /// <summary>
@@ -1778,7 +1778,7 @@ namespace CyroTix.Process.UI.API
         /// firstmember is separate from the params array, so the list always has at least one
         /// element. Its element type is worked out by FunctionTypedCollection.
         /// </summary>
-        [BrickDefinition(Scope = BrickScope.Web, Side = WebExecutionSide.Server, Categories = new[] { "Coding.Lists" }, ContextUse = ContextUseFlag.Always)]
+        [BrickDefinition(Scope = BrickScope.Gui, Side = WebExecutionSide.Server, Categories = new[] { "Coding.Lists" }, ContextUse = ContextUseFlag.All)]
         [ApiFunction(DisplayName = "List", Description = "Creates a typed collection",
             DescriptionDe = "Erstellt eine typisierte Liste mit den angegebenen Elementen.",
             ReturnDescription = "Newly created list.",
@@ -1810,7 +1810,7 @@ namespace CyroTix.Process.UI.API
            ReturnDescription = "List with added member.",
            ReturnDescriptionDe = "Neue Liste mit dem hinzugefügten Element.",
            InitFunction = typeof(FunctionGenericCall))]
-        [BrickDefinition(Scope = BrickScope.Web, Side = WebExecutionSide.Server, TypeChecker = typeof(TypedCollectionInsertHelper), Categories = new[] { "Coding.Lists" }, ContextUse = ContextUseFlag.Always, IsVisibleInCategoryTree = false)]
+        [BrickDefinition(Scope = BrickScope.Gui, Side = WebExecutionSide.Server, TypeChecker = typeof(TypedCollectionInsertHelper), Categories = new[] { "Coding.Lists" }, ContextUse = ContextUseFlag.All, IsVisibleInCategoryTree = false)]
         object TypedCollectionInsert(IAppContext env, [ArgInfo("collection", "collection of items", "Typisierte Liste, der das Element hinzugefügt werden soll.")] IList memberCollection,
         [ArgInfo("index", "index", "Indexposition an der das Element in die Liste eingefügt wird.", IsOptional = true)] int index,
         [ArgInfo("NewMember", "item to insert", "Element, das zur Liste hinzugefügt werden soll.")] object newMember);
@@ -1820,7 +1820,7 @@ namespace CyroTix.Process.UI.API
             ReturnDescription = "List with deleted element.",
             ReturnDescriptionDe = "Neue Liste ohne das gelöschte Element.",
             InitFunction = typeof(FunctionGenericCall))]
-        [BrickDefinition(Scope = BrickScope.Web, Side = WebExecutionSide.Server, TypeChecker = typeof(TypedCollectionRemoveHelper), Categories = new[] { "Coding.Lists" }, ContextUse = ContextUseFlag.Always, IsVisibleInCategoryTree = false)]
+        [BrickDefinition(Scope = BrickScope.Gui, Side = WebExecutionSide.Server, TypeChecker = typeof(TypedCollectionRemoveHelper), Categories = new[] { "Coding.Lists" }, ContextUse = ContextUseFlag.All, IsVisibleInCategoryTree = false)]
         object TypedCollectionRemoveAt(IAppContext env, [ArgInfo("collection", "collection of items", "Typisierte Liste, aus der ein Element entfernt werden soll.")] IList memberCollection,
             [ArgInfo("index", "index", "Indexposition des zu entfernenden Elements.", IsOptional = true)] int index);
 
@@ -1829,7 +1829,7 @@ namespace CyroTix.Process.UI.API
             ReturnDescription = "List with added member.",
             ReturnDescriptionDe = "Neue Liste mit dem hinzugefügten Element.",
             InitFunction = typeof(FunctionGenericCall))]
-        [BrickDefinition(Scope = BrickScope.Web, Side = WebExecutionSide.Server, TypeChecker = typeof(TypedCollectionAddHelper), Categories = new[] { "Coding.Lists" }, ContextUse = ContextUseFlag.Always, IsVisibleInCategoryTree = false)]
+        [BrickDefinition(Scope = BrickScope.Gui, Side = WebExecutionSide.Server, TypeChecker = typeof(TypedCollectionAddHelper), Categories = new[] { "Coding.Lists" }, ContextUse = ContextUseFlag.All, IsVisibleInCategoryTree = false)]
         object TypedCollectionAdd(IAppContext env, [ArgInfo("collection", "collection of items", "Typisierte Liste, der das Element hinzugefügt werden soll.")] IList memberCollection,
             [ArgInfo("NewMember", "item to insert", "Element, das zur Liste hinzugefügt werden soll.")] object newMember);
 
@@ -1838,13 +1838,13 @@ namespace CyroTix.Process.UI.API
             ReturnDescription = "List with added member.",
             ReturnDescriptionDe = "Leere Liste des gegebenen Typs.",
             InitFunction = typeof(FunctionGenericCall))]
-        [BrickDefinition(Scope = BrickScope.Web, Side = WebExecutionSide.Server, TypeChecker = typeof(TypedCollectionClearHelper), Categories = new[] { "Coding.Lists" }, ContextUse = ContextUseFlag.Always, IsVisibleInCategoryTree = false)]
+        [BrickDefinition(Scope = BrickScope.Gui, Side = WebExecutionSide.Server, TypeChecker = typeof(TypedCollectionClearHelper), Categories = new[] { "Coding.Lists" }, ContextUse = ContextUseFlag.All, IsVisibleInCategoryTree = false)]
         object TypedCollectionClear(IAppContext env, [ArgInfo("collection", "collection of items", "Typisierte Liste, der das Element hinzugefügt werden soll.")] IList memberCollection);
         
         /// <summary>
         /// text may be a language id, and args are displayed together with it.
         /// </summary>
-        [BrickDefinition(Scope = BrickScope.Web, Side = WebExecutionSide.Server, Categories = new[] { "Coding.Structures" }, ContextUse = ContextUseFlag.Always)]
+        [BrickDefinition(Scope = BrickScope.Gui, Side = WebExecutionSide.Server, Categories = new[] { "Coding.Structures" }, ContextUse = ContextUseFlag.All)]
         [ApiFunction(DisplayName = "Exit Rule", Description = "Exit rule",
             DescriptionDe = "Bricht die Ausführung der aktuellen Regel sofort ab und zeigt eine Fehlermeldung.",
             ReturnDescription = "No return value",
@@ -1857,7 +1857,7 @@ namespace CyroTix.Process.UI.API
             ReturnDescription = "Member of list if index in range, otherwise null.",
             ReturnDescriptionDe = "Listenelement an Position .",
             InitFunction = typeof(FunctionGenericCall))]
-        [BrickDefinition(Scope = BrickScope.Web, Side = WebExecutionSide.Server, TypeChecker = typeof(TypedCollectionGetHelper), Categories = new[] { "Coding.Lists" }, ContextUse = ContextUseFlag.Always, IsVisibleInCategoryTree = false)]
+        [BrickDefinition(Scope = BrickScope.Gui, Side = WebExecutionSide.Server, TypeChecker = typeof(TypedCollectionGetHelper), Categories = new[] { "Coding.Lists" }, ContextUse = ContextUseFlag.All, IsVisibleInCategoryTree = false)]
         object TypedCollectionGetMember(IAppContext env,  [ArgInfo("collection", "collection of items", "Typisierte Liste, aus der das Element abgefragt werden soll.")] IList memberCollection,
             [ArgInfo("index", "index", "Indexposition an der das Element gesucht wird.")] int index);
 
@@ -1866,7 +1866,7 @@ namespace CyroTix.Process.UI.API
             ReturnDescription = "Member of list if index in range, otherwise null.",
             ReturnDescriptionDe = "Listenelement an Position .",
             InitFunction = typeof(FunctionGenericCall))]
-        [BrickDefinition(Scope = BrickScope.Web, Side = WebExecutionSide.Server, TypeChecker = typeof(TypedCollectionSetHelper), Categories = new[] { "Coding.Lists" }, ContextUse = ContextUseFlag.Always, IsVisibleInCategoryTree = false)]
+        [BrickDefinition(Scope = BrickScope.Gui, Side = WebExecutionSide.Server, TypeChecker = typeof(TypedCollectionSetHelper), Categories = new[] { "Coding.Lists" }, ContextUse = ContextUseFlag.All, IsVisibleInCategoryTree = false)]
         object TypedCollectionSetMember(IAppContext env, [ArgInfo("collection", "collection of items", "Typisierte Liste, aus der das Element abgefragt werden soll.")] IList memberCollection,
             [ArgInfo("index", "index", "Indexposition an der das Element gesucht wird.")] int index, object value);
 
@@ -1875,7 +1875,7 @@ namespace CyroTix.Process.UI.API
             ReturnDescription = "",
             ReturnDescriptionDe = "True falls ein Element gefunden wird, ansonsten False",
             InitFunction = typeof(FunctionGenericCall))]
-        [BrickDefinition(Scope = BrickScope.Web, Side = WebExecutionSide.Server, TypeChecker = typeof(TypedCollectionContainsHelper), Categories = new[] { "Coding.Lists" }, ContextUse = ContextUseFlag.Always, IsVisibleInCategoryTree = false)]
+        [BrickDefinition(Scope = BrickScope.Gui, Side = WebExecutionSide.Server, TypeChecker = typeof(TypedCollectionContainsHelper), Categories = new[] { "Coding.Lists" }, ContextUse = ContextUseFlag.All, IsVisibleInCategoryTree = false)]
         bool TypedCollectionContains(IAppContext env, [ArgInfo("collection", "collection of items", "Typisierte Liste, die auf das Element geprüft werden soll.")] IList memberCollection,
             [ArgInfo("item", "item to search", "Element, das in der Liste gesucht werden soll.")] object compareItem);
 
@@ -1884,7 +1884,7 @@ namespace CyroTix.Process.UI.API
             ReturnDescription = "",
             ReturnDescriptionDe = "True falls ein Element gefunden wird, ansonsten False",
             InitFunction = typeof(FunctionGenericCall))]
-        [BrickDefinition(Scope = BrickScope.Web, Side = WebExecutionSide.Server, TypeChecker = typeof(TypedCollectionContainsUsingLambdafunctionHelper), Categories = new[] { "Coding.Lists" }, ContextUse = ContextUseFlag.Always, IsVisibleInCategoryTree = false)]
+        [BrickDefinition(Scope = BrickScope.Gui, Side = WebExecutionSide.Server, TypeChecker = typeof(TypedCollectionContainsUsingLambdafunctionHelper), Categories = new[] { "Coding.Lists" }, ContextUse = ContextUseFlag.All, IsVisibleInCategoryTree = false)]
         bool TypedCollectionContainsUsingLambdafunction(IAppContext env,
             [ArgInfo("collection", "collection of items", "Typisierte Liste, die auf das Element geprüft werden soll.")]
             IList memberCollection,
@@ -1893,11 +1893,11 @@ namespace CyroTix.Process.UI.API
             Func<object, bool> comparer);
 
         [BrickDefinition(
-            Control = BrickUiControl.Reference,
+            Control = BrickUiControl.CmdPlaceHolder,
             Side = WebExecutionSide.Both, 
             Categories = new[] { "Coding.IO" },
             IsVisibleInCategoryTree = false,
-            ContextUse = ContextUseFlag.Always)]
+            ContextUse = ContextUseFlag.All)]
         [ApiFunction(DisplayName = "ContainsItem", Description = "Current item placeholder",
             InitFunction = typeof(FunctionLambdaPlaceHolder))]
         object ContainsItemPlaceholder(IAppContext env);
@@ -1912,7 +1912,7 @@ namespace CyroTix.Process.UI.API
             ReturnDescription = "",
             ReturnDescriptionDe = "Eine neue Liste die die Elemente der alten Liste sortiert enthält.",
             InitFunction = typeof(FunctionGenericCall))]
-        [BrickDefinition(Scope = BrickScope.Web, Side = WebExecutionSide.Server, Categories = new[] { "Coding.Lists" }, ContextUse = ContextUseFlag.Always)]
+        [BrickDefinition(Scope = BrickScope.Gui, Side = WebExecutionSide.Server, Categories = new[] { "Coding.Lists" }, ContextUse = ContextUseFlag.All)]
         IList<T> TypedCollectionSort<T>(IAppContext env,
             [ArgInfo("collection", "collection of items", "Typisierte Liste, die sortiert werden soll.")] IList<T> memberCollection,
             [ArgInfo("sortDescending", "if set to true, the sorting will be done in descending order", "falls auf True gesetzt, wird die Anordnung in absteigender Reihenfolge sortiert", IsOptional = true)] bool sortDescending,
@@ -1921,14 +1921,14 @@ namespace CyroTix.Process.UI.API
                 [LambdaArgumentDefinition("BaseApiDefinition_TypedCollectionSortSecondElementPlaceHolder", 1)]
                 Func<T, T, int> comparer);
 
-        [BrickDefinition(Control = BrickUiControl.Reference, Side = WebExecutionSide.Both, Categories = new[] { "Coding.Structures" }, IsVisibleInCategoryTree = false, ContextUse = ContextUseFlag.Always)]
+        [BrickDefinition(Control = BrickUiControl.CmdPlaceHolder, Side = WebExecutionSide.Both, Categories = new[] { "Coding.Structures" }, IsVisibleInCategoryTree = false, ContextUse = ContextUseFlag.All)]
         [ApiFunction(DisplayName = "ListSort PlaceHolder - First", Description = "First item to compare", DescriptionDe = "Erstes Element des Paar-Vergleichs",
             InitFunction = typeof(FunctionLambdaPlaceHolder), ReturnDescription = "First item to compare", ReturnDescriptionDe = "Erstes Element des Paar-Vergleichs")]
         object TypedCollectionSortFirstElementPlaceHolder(IAppContext env);
 
         [ApiFunction(DisplayName = "ListSort PlaceHolder - Second", Description = "Second item to compare", DescriptionDe = "Zweites Element des Paar-Vergleichs",
             InitFunction = typeof(FunctionLambdaPlaceHolder), ReturnDescription = "Second item to compare", ReturnDescriptionDe = "Zweites Element des Paar-Vergleichs")]
-        [BrickDefinition(Control = BrickUiControl.Reference, Side = WebExecutionSide.Both, Categories = new[] { "Coding.Structures" }, IsVisibleInCategoryTree = false, ContextUse = ContextUseFlag.Always)]
+        [BrickDefinition(Control = BrickUiControl.CmdPlaceHolder, Side = WebExecutionSide.Both, Categories = new[] { "Coding.Structures" }, IsVisibleInCategoryTree = false, ContextUse = ContextUseFlag.All)]
         object TypedCollectionSortSecondElementPlaceHolder(IAppContext env);
 
         #endregion
@@ -1941,7 +1941,7 @@ namespace CyroTix.Process.UI.API
         /// FunctionPlaceHolderSetter writes into the placeholder created by a Let. localVar must
         /// therefore be such a placeholder, not an arbitrary value.
         /// </summary>
-        [BrickDefinition(Scope = BrickScope.Web, Side = WebExecutionSide.Both, Categories = new[] { "Coding.Structures" }, ContextUse = ContextUseFlag.Always)]
+        [BrickDefinition(Scope = BrickScope.Gui, Side = WebExecutionSide.Both, Categories = new[] { "Coding.Structures" }, ContextUse = ContextUseFlag.All)]
         [ApiFunction(DisplayName = "LetPlaceHolderSet", Description = "Set the value of a Let's placeholder",
             DescriptionDe = "Erlaubt das Ändern des Wertes eines Let Placeholders", ReturnDescription = "", ReturnDescriptionDe = "",
             InitFunction = typeof(FunctionPlaceHolderSetter))]
@@ -1952,7 +1952,7 @@ namespace CyroTix.Process.UI.API
 
         #region Code-Debugging
 
-        [BrickDefinition(Categories = new[] { "Coding.Structures" }, IsVisibleInCategoryTree = false, ContextUse = ContextUseFlag.Always)]
+        [BrickDefinition(Categories = new[] { "Coding.Structures" }, IsVisibleInCategoryTree = false, ContextUse = ContextUseFlag.All)]
         [ApiFunction(DisplayName = "ContextLogger", Description = "Logs all Values in the context all SubContexts")]
         object ContextLogger(IAppContext env, [ArgInfo("input", "The next brick connected for its return value", "")] object input, [ArgInfo("logString", "Info text to set in the log-file before the context values", "")] string logString);
 
@@ -2014,7 +2014,7 @@ namespace CyroTix.Process.UI.API
            ReturnDescription = "List with added member.",
            ReturnDescriptionDe = "Neue Liste mit dem hinzugefügten Element.",
            InitFunction = typeof(FunctionGenericCall))]
-        [BrickDefinition(Scope = BrickScope.Web, Side = WebExecutionSide.Server, Categories = new[] { "Coding.Lists" }, ContextUse = ContextUseFlag.Always)]
+        [BrickDefinition(Scope = BrickScope.Gui, Side = WebExecutionSide.Server, Categories = new[] { "Coding.Lists" }, ContextUse = ContextUseFlag.All)]
         IList<T> GenericTypedCollectionInsert<T>(IAppContext env, [ArgInfo("collection", "collection of items", "Typisierte Liste, der das Element hinzugefügt werden soll.")] IList<T> memberCollection,
         [ArgInfo("index", "index", "Indexposition an der das Element in die Liste eingefügt wird.", IsOptional = true)] int index,
         [ArgInfo("NewMember", "item to insert", "Element, das zur Liste hinzugefügt werden soll.")] T newMember);
@@ -2027,7 +2027,7 @@ namespace CyroTix.Process.UI.API
             ReturnDescription = "List with deleted element.",
             ReturnDescriptionDe = "Neue Liste ohne das gelöschte Element.",
             InitFunction = typeof(FunctionGenericCall))]
-        [BrickDefinition(Scope = BrickScope.Web, Side = WebExecutionSide.Server, Categories = new[] { "Coding.Lists" }, ContextUse = ContextUseFlag.Always)]
+        [BrickDefinition(Scope = BrickScope.Gui, Side = WebExecutionSide.Server, Categories = new[] { "Coding.Lists" }, ContextUse = ContextUseFlag.All)]
         IList<T> GenericTypedCollectionRemoveAt<T>(IAppContext env, [ArgInfo("collection", "collection of items", "Typisierte Liste, aus der ein Element entfernt werden soll.")] IList<T> memberCollection,
             [ArgInfo("index", "index", "Indexposition des zu entfernenden Elements.", IsOptional = true)] int index);
         #endregion
@@ -2039,7 +2039,7 @@ namespace CyroTix.Process.UI.API
             ReturnDescription = "List with added member.",
             ReturnDescriptionDe = "Neue Liste mit dem hinzugefügten Element.",
             InitFunction = typeof(FunctionGenericCall))]
-        [BrickDefinition(Scope = BrickScope.Web, Side = WebExecutionSide.Server,  Categories = new[] { "Coding.Lists" }, ContextUse = ContextUseFlag.Always)]
+        [BrickDefinition(Scope = BrickScope.Gui, Side = WebExecutionSide.Server,  Categories = new[] { "Coding.Lists" }, ContextUse = ContextUseFlag.All)]
         IList<T> GenericTypedCollectionAdd<T>(IAppContext env, [ArgInfo("collection", "collection of items", "Typisierte Liste, der das Element hinzugefügt werden soll.")] IList<T> memberCollection,
             [ArgInfo("NewMember", "item to insert", "Element, das zur Liste hinzugefügt werden soll.")] T newMember);
         #endregion
@@ -2051,7 +2051,7 @@ namespace CyroTix.Process.UI.API
             ReturnDescription = "List with added member.",
             ReturnDescriptionDe = "Leere Liste des gegebenen Typs.",
             InitFunction = typeof(FunctionGenericCall))]
-        [BrickDefinition(Scope = BrickScope.Web, Side = WebExecutionSide.Server, Categories = new[] { "Coding.Lists" }, ContextUse = ContextUseFlag.Always)]
+        [BrickDefinition(Scope = BrickScope.Gui, Side = WebExecutionSide.Server, Categories = new[] { "Coding.Lists" }, ContextUse = ContextUseFlag.All)]
         IList<T> GenericTypedCollectionClear<T>(IAppContext env, [ArgInfo("collection", "collection of items", "Typisierte Liste, der das Element hinzugefügt werden soll.")] IList<T> memberCollection);
         #endregion
 
@@ -2065,7 +2065,7 @@ namespace CyroTix.Process.UI.API
             ReturnDescription = "Member of list if index in range, otherwise null.",
             ReturnDescriptionDe = "Listenelement an Position .",
             InitFunction = typeof(FunctionGenericCall))]
-        [BrickDefinition(Scope = BrickScope.Web, Side = WebExecutionSide.Server,  Categories = new[] { "Coding.Lists" }, ContextUse = ContextUseFlag.Always)]
+        [BrickDefinition(Scope = BrickScope.Gui, Side = WebExecutionSide.Server,  Categories = new[] { "Coding.Lists" }, ContextUse = ContextUseFlag.All)]
         T GenericTypedCollectionGetMember<T>(IAppContext env, [ArgInfo("collection", "collection of items", "Typisierte Liste, aus der das Element abgefragt werden soll.")] IList<T> memberCollection,
             [ArgInfo("index", "index", "Indexposition an der das Element gesucht wird.")] int index);
         #endregion
@@ -2077,7 +2077,7 @@ namespace CyroTix.Process.UI.API
             ReturnDescription = "Member of list if index in range, otherwise null.",
             ReturnDescriptionDe = "Listenelement an Position .",
             InitFunction = typeof(FunctionGenericCall))]
-        [BrickDefinition(Scope = BrickScope.Web, Side = WebExecutionSide.Server,  Categories = new[] { "Coding.Lists" }, ContextUse = ContextUseFlag.Always)]
+        [BrickDefinition(Scope = BrickScope.Gui, Side = WebExecutionSide.Server,  Categories = new[] { "Coding.Lists" }, ContextUse = ContextUseFlag.All)]
         IList<T> GenericTypedCollectionSetMember<T>(IAppContext env, [ArgInfo("collection", "collection of items", "Typisierte Liste, aus der das Element abgefragt werden soll.")] IList<T> memberCollection,
             [ArgInfo("index", "index", "Indexposition an der das Element gesucht wird.")] int index, T value);
         #endregion
@@ -2089,7 +2089,7 @@ namespace CyroTix.Process.UI.API
             ReturnDescription = "",
             ReturnDescriptionDe = "True falls ein Element gefunden wird, ansonsten False",
             InitFunction = typeof(FunctionGenericCall))]
-        [BrickDefinition(Scope = BrickScope.Web, Side = WebExecutionSide.Server,  Categories = new[] { "Coding.Lists" }, ContextUse = ContextUseFlag.Always)]
+        [BrickDefinition(Scope = BrickScope.Gui, Side = WebExecutionSide.Server,  Categories = new[] { "Coding.Lists" }, ContextUse = ContextUseFlag.All)]
         bool GenericTypedCollectionContains<T>(IAppContext env, [ArgInfo("collection", "collection of items", "Typisierte Liste, die auf das Element geprüft werden soll.")] IList<T> memberCollection,
             [ArgInfo("item", "item to search", "Element, das in der Liste gesucht werden soll.")] T compareItem);
         #endregion
@@ -2101,7 +2101,7 @@ namespace CyroTix.Process.UI.API
             ReturnDescription = "",
             ReturnDescriptionDe = "True falls ein Element gefunden wird, ansonsten False",
             InitFunction = typeof(FunctionGenericCall))]
-        [BrickDefinition(Scope = BrickScope.Web, Side = WebExecutionSide.Server,  Categories = new[] { "Coding.Lists" }, ContextUse = ContextUseFlag.Always)]
+        [BrickDefinition(Scope = BrickScope.Gui, Side = WebExecutionSide.Server,  Categories = new[] { "Coding.Lists" }, ContextUse = ContextUseFlag.All)]
         bool GenericTypedCollectionContainsUsingLambdafunction<T>(IAppContext env,
             [ArgInfo("collection", "collection of items", "Typisierte Liste, die auf das Element geprüft werden soll.")]
             IList<T> memberCollection,
@@ -2113,20 +2113,20 @@ namespace CyroTix.Process.UI.API
         #region Collection Helpers
         [ApiFunction(DisplayName = "CreateArrayList", Description = "creates a modifable array",
             DescriptionDe = "Erstellt ein leeres Array", ReturnDescription = "Array", ReturnDescriptionDe = "Leeres Array")]
-        [BrickDefinition(Scope = BrickScope.Web, Side = WebExecutionSide.Server, IsVisibleInCategoryTree = false, Categories = new []{ "Coding.Collections" }, ContextUse = ContextUseFlag.Always)]
+        [BrickDefinition(Scope = BrickScope.Gui, Side = WebExecutionSide.Server, IsVisibleInCategoryTree = false, Categories = new []{ "Coding.Collections" }, ContextUse = ContextUseFlag.All)]
         ArrayList CreateArrayList(IAppContext env);
 
         [ApiFunction(DisplayName = "AddToArray", Description = "adds value to the array",
             DescriptionDe = "Fügt dem Array ein Objekt als Element hinzu.", ReturnDescription = "Array", ReturnDescriptionDe = "Array")]
-        [BrickDefinition(Scope = BrickScope.Web, Side = WebExecutionSide.Server, IsVisibleInCategoryTree = false, Categories = new[] { "Coding.Collections" }, ContextUse = ContextUseFlag.Always)]
+        [BrickDefinition(Scope = BrickScope.Gui, Side = WebExecutionSide.Server, IsVisibleInCategoryTree = false, Categories = new[] { "Coding.Collections" }, ContextUse = ContextUseFlag.All)]
         ArrayList AddToArray(IAppContext env, [ArgInfo("array", "Array", "Array, zu dem hinzugefügt werden soll")] ArrayList array, [ArgInfo("object", "Object to add", "Element das dem Array hinzugefügt werden soll")] object value);
         [ApiFunction(DisplayName = "GetValueFromArray", Description = "gets an element from the array",
             DescriptionDe = "Liest das Element mit dem angegebenen Index aus einem Array aus.", ReturnDescription = "Array", ReturnDescriptionDe = "Array")]
-        [BrickDefinition(Scope = BrickScope.Web, Side = WebExecutionSide.Server, IsVisibleInCategoryTree = false, Categories = new[] { "Coding.Collections" }, ContextUse = ContextUseFlag.Always)]
+        [BrickDefinition(Scope = BrickScope.Gui, Side = WebExecutionSide.Server, IsVisibleInCategoryTree = false, Categories = new[] { "Coding.Collections" }, ContextUse = ContextUseFlag.All)]
         object GetValueFromArray(IAppContext env, [ArgInfo("array", "Array", "Array")] ArrayList array, [ArgInfo("index", "Index", "Index")] int index);
         [ApiFunction(DisplayName = "RemoveFromArray", Description = "removes a value from the array",
             DescriptionDe = "Entfernt das Element mit dem angegebenen Index aus dem Array.", ReturnDescription = "Array", ReturnDescriptionDe = "Array")]
-        [BrickDefinition(Scope = BrickScope.Web, Side = WebExecutionSide.Server, IsVisibleInCategoryTree = false, Categories = new[] { "Coding.Collections" }, ContextUse = ContextUseFlag.Always)]
+        [BrickDefinition(Scope = BrickScope.Gui, Side = WebExecutionSide.Server, IsVisibleInCategoryTree = false, Categories = new[] { "Coding.Collections" }, ContextUse = ContextUseFlag.All)]
         ArrayList RemoveFromArray(IAppContext env, ArrayList array, int index);
         #endregion
         #endregion
@@ -2141,7 +2141,7 @@ namespace CyroTix.Process.UI.API
         /// </summary>
         [ApiFunction(DisplayName = "Start", Description = "Start function", IsMetaFunction = true,
             InitFunction = typeof(FunctionStart))]
-        [BrickDefinition(IsDeleteable = false, HasOutput = false, Control = BrickUiControl.Start, IsVisibleInCategoryTree = false, Categories = new[] { "Program" }, Side = WebExecutionSide.Both, ContextUse = ContextUseFlag.Always)]
+        [BrickDefinition(IsDeleteable = false, HasOutput = false, Control = BrickUiControl.CmdStart, IsVisibleInCategoryTree = false, Categories = new[] { "Program" }, Side = WebExecutionSide.Both, ContextUse = ContextUseFlag.All)]
         object SpecialStart(IAppContext env,
             [ArgInfo("input", "Input", "")] object input);
 
@@ -2149,10 +2149,10 @@ namespace CyroTix.Process.UI.API
         /// Argument control that gives the rule's start arguments to the graph. It runs on both
         /// sides.
         /// </summary>
-        [BrickDefinition(Control = BrickUiControl.Argument, 
+        [BrickDefinition(Control = BrickUiControl.CmdArgumentPicker, 
             Side = WebExecutionSide.Both, 
             IsVisibleInCategoryTree = false,
-            ContextUse = ContextUseFlag.Always)]
+            ContextUse = ContextUseFlag.All)]
         [ApiFunction(DisplayName = "StartArgumentPlaceholder", Description = "Start argument placeholder", InitFunction = typeof(FunctionStartArgument))]
         object StartArgumentPlaceHolder(IAppContext env);
         #endregion
@@ -2166,49 +2166,49 @@ namespace CyroTix.Process.UI.API
         [BrickDefinition(IsVisibleInCategoryTree = false,
             Side = WebExecutionSide.Server,
             Categories = new[] { "Coding.Misc" },
-            ContextUse = ContextUseFlag.Always)]
+            ContextUse = ContextUseFlag.All)]
         [ApiFunction(InternName = "CastDateTimeToDouble", DisplayName = "", Description = "")]
         double CastDateTimeToDouble(IAppContext env, DateTime input);
 
         [BrickDefinition(IsVisibleInCategoryTree = false,
             Side = WebExecutionSide.Server,
             Categories = new[] { "Coding.Misc" },
-            ContextUse = ContextUseFlag.Always)]
+            ContextUse = ContextUseFlag.All)]
         [ApiFunction(InternName = "CastDoubleToDateTime", DisplayName = "", Description = "")]
         DateTime CastDoubleToDateTime(IAppContext env, double input);
 
         [BrickDefinition(IsVisibleInCategoryTree = false,
             Side = WebExecutionSide.Server,
             Categories = new[] { "Coding.Misc" },
-            ContextUse = ContextUseFlag.Always)]
+            ContextUse = ContextUseFlag.All)]
         [ApiFunction(InternName = "CastDecimalToDouble", DisplayName = "", Description = "")]
         double CastDecimalToDouble(IAppContext env, decimal input);
 
         [BrickDefinition(IsVisibleInCategoryTree = false,
             Side = WebExecutionSide.Server,
             Categories = new[] { "Coding.Misc" },
-            ContextUse = ContextUseFlag.Always)]
+            ContextUse = ContextUseFlag.All)]
         [ApiFunction(InternName = "CastDoubleToDecimal", DisplayName = "", Description = "")]
         decimal CastDoubleToDecimal(IAppContext env, double input);
 
         [BrickDefinition(IsVisibleInCategoryTree = false,
             Side = WebExecutionSide.Server,
             Categories = new[] { "Coding.Misc" },
-            ContextUse = ContextUseFlag.Always)]
+            ContextUse = ContextUseFlag.All)]
         [ApiFunction(InternName = "CastDoubleToBool", DisplayName = "", Description = "")]
         bool CastDoubleToBool(IAppContext env, double input);
 
         [BrickDefinition(IsVisibleInCategoryTree = false,
             Side = WebExecutionSide.Server,
             Categories = new[] { "Coding.Misc" },
-            ContextUse = ContextUseFlag.Always)]
+            ContextUse = ContextUseFlag.All)]
         [ApiFunction(InternName = "CastBoolToDouble", DisplayName = "", Description = "")]
         double CastBoolToDouble(IAppContext env, bool input);
 
         [BrickDefinition(IsVisibleInCategoryTree = false,
             Side = WebExecutionSide.Server,
             Categories = new[] { "Coding.Misc" },
-            ContextUse = ContextUseFlag.Always)]
+            ContextUse = ContextUseFlag.All)]
         [ApiFunction(InternName = "CastDoubleToString", DisplayName = "1275#Umwandlung Zahl zu String",
             Description = "1276#Wandelt eine Nummer in einen String um")]
         string CastDoubleToString(IAppContext env, double input);
@@ -2217,7 +2217,7 @@ namespace CyroTix.Process.UI.API
         /// Input that does not represent an integer yields 0, so 0 cannot be told apart from a
         /// failed parse.
         /// </summary>
-        [BrickDefinition(Categories = new[] { "Coding.Casts" }, Scope = BrickScope.Web, Side = WebExecutionSide.Server, ContextUse = ContextUseFlag.Always)]
+        [BrickDefinition(Categories = new[] { "Coding.Casts" }, Scope = BrickScope.Gui, Side = WebExecutionSide.Server, ContextUse = ContextUseFlag.All)]
         [ApiFunction(DisplayName = "StringToInt", Description = "Returns the integer passed as a string or 0 if string does not represent an integer",
             DescriptionDe = "Wandelt einen String in eine Int-Zahl.",
             ReturnDescription = "Int or 0",
@@ -2226,7 +2226,7 @@ namespace CyroTix.Process.UI.API
             [ArgInfo("input", "string to cast as integer", "String zum Umwandeln")]
             string input);
 
-        [BrickDefinition(IsVisibleInCategoryTree = false, Categories = new[] { "Coding.Casts" }, Scope = BrickScope.Web, Side = WebExecutionSide.Server, ContextUse = ContextUseFlag.Always)]
+        [BrickDefinition(IsVisibleInCategoryTree = false, Categories = new[] { "Coding.Casts" }, Scope = BrickScope.Gui, Side = WebExecutionSide.Server, ContextUse = ContextUseFlag.All)]
         [ApiFunction(DisplayName = "StringToDoubleOld", Description = "Returns the double passed as a string or 0 if string does not represent an integer. Decimal sign is '.'",
             DescriptionDe = "Wandelt einen String in eine Double-Zahl.",
             ReturnDescription = "Double or 0.0",
@@ -2239,7 +2239,7 @@ namespace CyroTix.Process.UI.API
         /// Unparseable input yields 0.0. cultureInfo selects the language used for parsing, such as
         /// "de" or "en".
         /// </summary>
-        [BrickDefinition(Categories = new[] { "Coding.Casts" }, Scope = BrickScope.Web, Side = WebExecutionSide.Server, ContextUse = ContextUseFlag.Always)]
+        [BrickDefinition(Categories = new[] { "Coding.Casts" }, Scope = BrickScope.Gui, Side = WebExecutionSide.Server, ContextUse = ContextUseFlag.All)]
         [ApiFunction(DisplayName = "StringToDouble", Description = "Returns the double passed as a string or 0 if string does not represent an integer. Decimal sign is '.'",
             DescriptionDe = "Wandelt einen String in eine Double-Zahl.",
             ReturnDescription = "Double or 0.0",
@@ -2248,7 +2248,7 @@ namespace CyroTix.Process.UI.API
         [ArgInfo("input", "string to cast as double.", "String zum Umwandeln")]
             string input, [ArgInfo("input", "string to set the language to use (de, en etc.)", "String zur Angabe der Sprache bei der Formatierung (de, en usw.)", IsOptional = true)] string cultureInfo = null);
 
-        [BrickDefinition(Categories = new[] { "Coding.Casts" }, Scope = BrickScope.Web, Side = WebExecutionSide.Server, ContextUse = ContextUseFlag.Always)]
+        [BrickDefinition(Categories = new[] { "Coding.Casts" }, Scope = BrickScope.Gui, Side = WebExecutionSide.Server, ContextUse = ContextUseFlag.All)]
         [ApiFunction(DisplayName = "DoubleToInt", Description = "Returns the integer passed as a double",
             DescriptionDe = "Wandelt eine Double-Zahl in eine Int-Zahl.",
             ReturnDescription = "Int",
@@ -2260,7 +2260,7 @@ namespace CyroTix.Process.UI.API
         /// <summary>
         /// Fractions are dropped without rounding; for example, 2.9 becomes 2.
         /// </summary>
-        [BrickDefinition(Categories = new[] { "Coding.Casts" }, Scope = BrickScope.Web, Side = WebExecutionSide.Server, ContextUse = ContextUseFlag.Always)]
+        [BrickDefinition(Categories = new[] { "Coding.Casts" }, Scope = BrickScope.Gui, Side = WebExecutionSide.Server, ContextUse = ContextUseFlag.All)]
         [ApiFunction(DisplayName = "DecimalToInt", Description = "Returns the integer passed as a decimal, possibly removing decimals without rounding",
             DescriptionDe = "Wandelt eine Decimal-Zahl in eine Int-Zahl.",
             ReturnDescription = "Int",
@@ -2269,7 +2269,7 @@ namespace CyroTix.Process.UI.API
             [ArgInfo("input", "decimal to cast to integer", "Decimal zum Umwandeln")]
             decimal input);
 
-        [BrickDefinition(Categories = new[] { "Coding.Casts" }, Side = WebExecutionSide.Server, ContextUse = ContextUseFlag.Always)]
+        [BrickDefinition(Categories = new[] { "Coding.Casts" }, Side = WebExecutionSide.Server, ContextUse = ContextUseFlag.All)]
         [ApiFunction(InternName = "CastIntToString", DisplayName = "IntToString", Description = "1278#Wandelt einen String in eine Nummer um, falls möglich",
             DescriptionDe = "Wandelt eine Int-Zahl in einen String.",
             ReturnDescription = "String",
@@ -2285,7 +2285,7 @@ namespace CyroTix.Process.UI.API
         [BrickDefinition(IsVisibleInCategoryTree = false,
             Side = WebExecutionSide.Server,
             Categories = new[] { "Coding.Casts" },
-            ContextUse = ContextUseFlag.Always)]
+            ContextUse = ContextUseFlag.All)]
         string CastLongToString(IAppContext env,
             [ArgInfo("input", "Integer to cast to string", "Int-Zahl zum Umwandeln")]
             long input);
@@ -2293,7 +2293,7 @@ namespace CyroTix.Process.UI.API
         [BrickDefinition(IsVisibleInCategoryTree = false,
             Side = WebExecutionSide.Server,
             Categories = new[] { "Coding.Misc" },
-            ContextUse = ContextUseFlag.Always)]
+            ContextUse = ContextUseFlag.All)]
         [ApiFunction(InternName = "CastStringToBool", DisplayName = "Umwandlung String zu Bool",
             Description = "Wandelt einen String in eine Boolean um, falls möglich")]
         bool CastStringToBool(IAppContext env, string input);
@@ -2301,12 +2301,12 @@ namespace CyroTix.Process.UI.API
         [BrickDefinition(IsVisibleInCategoryTree = false,
             Side = WebExecutionSide.Server,
             Categories = new[] { "Coding.Misc" },
-            ContextUse = ContextUseFlag.Always)]
+            ContextUse = ContextUseFlag.All)]
         [ApiFunction(InternName = "CastBoolToString", DisplayName = "Umwandlung Bool zu String",
             Description = "Wandelt einen Boolean in eine String um, falls möglich")]
         string CastBoolToString(IAppContext env, bool input);
 
-        [BrickDefinition(Categories = new[] { "Coding.Casts" }, Scope = BrickScope.Web, Side = WebExecutionSide.Server, ContextUse = ContextUseFlag.Always)]
+        [BrickDefinition(Categories = new[] { "Coding.Casts" }, Scope = BrickScope.Gui, Side = WebExecutionSide.Server, ContextUse = ContextUseFlag.All)]
         [ApiFunction(DisplayName = "GuidToString", Description = "Converts a guid into a string",
             DescriptionDe = "Wandelt eine Guid in einen String um.",
             ReturnDescription = "The guid as string",
@@ -2318,7 +2318,7 @@ namespace CyroTix.Process.UI.API
         /// <summary>
         /// Unparseable input yields Guid.Empty, so IsGuidEmpty can detect the failure.
         /// </summary>
-        [BrickDefinition(Categories = new[] { "Coding.Casts" }, Scope = BrickScope.Web, Side = WebExecutionSide.Server, ContextUse = ContextUseFlag.Always)]
+        [BrickDefinition(Categories = new[] { "Coding.Casts" }, Scope = BrickScope.Gui, Side = WebExecutionSide.Server, ContextUse = ContextUseFlag.All)]
         [ApiFunction(DisplayName = "StringToGuid", Description = "Returns the Guid passed as a string or Guid.Empty if string does not represent a Guid",
             DescriptionDe = "Wandelt einen String in eine Guid.",
             ReturnDescription = "Guid or empty",
@@ -2330,161 +2330,161 @@ namespace CyroTix.Process.UI.API
         [BrickDefinition(IsVisibleInCategoryTree = false,
             Side = WebExecutionSide.Server,
             Categories = new[] { "Coding.Misc" },
-            ContextUse = ContextUseFlag.Always)]
+            ContextUse = ContextUseFlag.All)]
         [ApiFunction(InternName = "CastBoolToInt", DisplayName = "", Description = "")]
         int CastBoolToInt(IAppContext env, bool b);
 
         [BrickDefinition(IsVisibleInCategoryTree = false,
             Side = WebExecutionSide.Server,
             Categories = new[] { "Coding.Misc" },
-            ContextUse = ContextUseFlag.Always)]
+            ContextUse = ContextUseFlag.All)]
         [ApiFunction(InternName = "CastIntToBool", DisplayName = "", Description = "")]
         bool CastIntToBool(IAppContext env, int i);
 
         [BrickDefinition(IsVisibleInCategoryTree = false,
             Side = WebExecutionSide.Server,
             Categories = new[] { "Coding.Misc" },
-            ContextUse = ContextUseFlag.Always)]
+            ContextUse = ContextUseFlag.All)]
         [ApiFunction(InternName = "CastBoolToLong", DisplayName = "", Description = "")]
         long CastBoolToLong(IAppContext env, bool b);
 
         [BrickDefinition(IsVisibleInCategoryTree = false,
             Side = WebExecutionSide.Server,
             Categories = new[] { "Coding.Misc" },
-            ContextUse = ContextUseFlag.Always)]
+            ContextUse = ContextUseFlag.All)]
         [ApiFunction(InternName = "CastLongToBool", DisplayName = "", Description = "")]
         bool CastLongToBool(IAppContext env, long i);
 
         [BrickDefinition(IsVisibleInCategoryTree = false,
             Side = WebExecutionSide.Server,
             Categories = new[] { "Coding.Misc" },
-            ContextUse = ContextUseFlag.Always)]
+            ContextUse = ContextUseFlag.All)]
         [ApiFunction(InternName = "CastObjectToDateTime", DisplayName = "", Description = "")]
         DateTime CastObjectToDateTime(IAppContext env, object o);
 
         [BrickDefinition(IsVisibleInCategoryTree = false,
             Side = WebExecutionSide.Server,
             Categories = new[] { "Coding.Misc" },
-            ContextUse = ContextUseFlag.Always)]
+            ContextUse = ContextUseFlag.All)]
         [ApiFunction(InternName = "CastObjectToNullableDateTime", DisplayName = "", Description = "")]
         DateTime? CastObjectToNullableDateTime(IAppContext env, object o);
 
         [BrickDefinition(IsVisibleInCategoryTree = false,
             Side = WebExecutionSide.Server,
             Categories = new[] { "Coding.Misc" },
-            ContextUse = ContextUseFlag.Always)]
+            ContextUse = ContextUseFlag.All)]
         [ApiFunction(InternName = "CastNullableDateTimeToDateTime", DisplayName = "", Description = "")]
         DateTime CastNullableDateTimeToDateTime(IAppContext env, DateTime? o);
 
         [BrickDefinition(IsVisibleInCategoryTree = false,
             Side = WebExecutionSide.Server,
             Categories = new[] { "Coding.Misc" },
-            ContextUse = ContextUseFlag.Always)]
+            ContextUse = ContextUseFlag.All)]
         [ApiFunction(InternName = "CastObjectToInterval", DisplayName = "", Description = "")]
         Intervall CastObjectToInterval(IAppContext env, object o);
 
         [BrickDefinition(IsVisibleInCategoryTree = false,
             Side = WebExecutionSide.Server,
             Categories = new[] { "Coding.Misc" },
-            ContextUse = ContextUseFlag.Always)]
+            ContextUse = ContextUseFlag.All)]
         [ApiFunction(InternName = "CastObjectToNullableInterval", DisplayName = "", Description = "")]
         Intervall? CastObjectToNullableInterval(IAppContext env, object o);
 
         [BrickDefinition(IsVisibleInCategoryTree = false,
             Side = WebExecutionSide.Server,
             Categories = new[] { "Coding.Misc" },
-            ContextUse = ContextUseFlag.Always)]
+            ContextUse = ContextUseFlag.All)]
         [ApiFunction(InternName = "CastObjectToSysError", DisplayName = "", Description = "")]
         SysError CastObjectToSysError(IAppContext env, object o);
 
         [BrickDefinition(IsVisibleInCategoryTree = false,
             Side = WebExecutionSide.Server,
             Categories = new[] { "Coding.Misc" },
-            ContextUse = ContextUseFlag.Always)]
+            ContextUse = ContextUseFlag.All)]
         [ApiFunction(InternName = "CastObjectToSysErrorList", DisplayName = "", Description = "")]
         IList<SysError> CastObjectToSysErrorList(IAppContext env, object o);
 
         [BrickDefinition(IsVisibleInCategoryTree = false,
             Side = WebExecutionSide.Server,
             Categories = new[] { "Coding.Misc" },
-            ContextUse = ContextUseFlag.Always)]
+            ContextUse = ContextUseFlag.All)]
         [ApiFunction(InternName = "CastDoubleToInt", DisplayName = "1279#Umwandlung von Zahl zu Ganzzahl", Description = "1280#Rundet eine Zahl zu eine natürlichen Zahl")]
         int CastDoubleToInt(IAppContext env, double value);
 
         [BrickDefinition(IsVisibleInCategoryTree = false,
             Side = WebExecutionSide.Server,
             Categories = new[] { "Coding.Misc" },
-            ContextUse = ContextUseFlag.Always)]
+            ContextUse = ContextUseFlag.All)]
         [ApiFunction(InternName = "CastIntToDouble", DisplayName = "1281#Umwandlung von Ganzzahl zu Zahl", Description = "1282#Erweitert eine natürliche Zahl zu einer reellen Zahl")]
         double CastIntToDouble(IAppContext env, int value);
 
         [BrickDefinition(IsVisibleInCategoryTree = false,
             Side = WebExecutionSide.Server,
             Categories = new[] { "Coding.Misc" },
-            ContextUse = ContextUseFlag.Always)]
+            ContextUse = ContextUseFlag.All)]
         [ApiFunction(InternName = "CastDoubleToLong", DisplayName = "1279#Umwandlung von Zahl zu Ganzzahl", Description = "1280#Rundet eine Zahl zu eine natürlichen Zahl")]
         long CastDoubleToLong(IAppContext env, double value);
 
         [BrickDefinition(IsVisibleInCategoryTree = false,
             Side = WebExecutionSide.Server,
             Categories = new[] { "Coding.Misc" },
-            ContextUse = ContextUseFlag.Always)]
+            ContextUse = ContextUseFlag.All)]
         [ApiFunction(InternName = "CastLongToDouble", DisplayName = "1281#Umwandlung von Ganzzahl zu Zahl", Description = "1282#Erweitert eine natürliche Zahl zu einer reellen Zahl")]
         double CastLongToDouble(IAppContext env, long value);
 
         [BrickDefinition(IsVisibleInCategoryTree = false,
             Side = WebExecutionSide.Server,
             Categories = new[] { "Coding.Misc" },
-            ContextUse = ContextUseFlag.Always)]
+            ContextUse = ContextUseFlag.All)]
         [ApiFunction(InternName = "CastObjectToString", DisplayName = "", Description = "")]
         string CastObjectToString(IAppContext env, object value);
 
         [BrickDefinition(IsVisibleInCategoryTree = false,
             Side = WebExecutionSide.Server,
             Categories = new[] { "Coding.Misc" },
-            ContextUse = ContextUseFlag.Always)]
+            ContextUse = ContextUseFlag.All)]
         [ApiFunction(InternName = "CastObjectToInt", DisplayName = "1281#Umwandlung von Ganzzahl zu Zahl", Description = "1282#Erweitert eine natürliche Zahl zu einer reellen Zahl")]
         int CastObjectToInt(IAppContext env, object o);
 
         [BrickDefinition(IsVisibleInCategoryTree = false,
             Side = WebExecutionSide.Server,
             Categories = new[] { "Coding.Misc" },
-            ContextUse = ContextUseFlag.Always)]
+            ContextUse = ContextUseFlag.All)]
         [ApiFunction(InternName = "CastObjectToNullableInt", DisplayName = "", Description = "")]
         int? CastObjectToNullableInt(IAppContext env, object value);
 
         [BrickDefinition(IsVisibleInCategoryTree = false,
             Side = WebExecutionSide.Server,
             Categories = new[] { "Coding.Misc" },
-            ContextUse = ContextUseFlag.Always)]
+            ContextUse = ContextUseFlag.All)]
         [ApiFunction(InternName = "CastObjectToLong", DisplayName = "1281#Umwandlung von Ganzzahl zu Zahl", Description = "1282#Erweitert eine natürliche Zahl zu einer reellen Zahl")]
         long CastObjectToLong(IAppContext env, object o);
 
         [BrickDefinition(IsVisibleInCategoryTree = false,
             Side = WebExecutionSide.Server,
             Categories = new[] { "Coding.Misc" },
-            ContextUse = ContextUseFlag.Always)]
+            ContextUse = ContextUseFlag.All)]
         [ApiFunction(InternName = "CastObjectToNullableLong", DisplayName = "", Description = "")]
         long? CastObjectToNullableLong(IAppContext env, object value);
 
         [BrickDefinition(IsVisibleInCategoryTree = false,
             Side = WebExecutionSide.Server,
             Categories = new[] { "Coding.Misc" },
-            ContextUse = ContextUseFlag.Always)]
+            ContextUse = ContextUseFlag.All)]
         [ApiFunction(InternName = "CastObjectToDecimal", DisplayName = "", Description = "")]
         decimal CastObjectToDecimal(IAppContext env, object value);
 
         [BrickDefinition(IsVisibleInCategoryTree = false,
             Side = WebExecutionSide.Server,
             Categories = new[] { "Coding.Misc" },
-            ContextUse = ContextUseFlag.Always)]
+            ContextUse = ContextUseFlag.All)]
         [ApiFunction(InternName = "CastObjectToNullableDecimal", DisplayName = "", Description = "")]
         decimal? CastObjectToNullableDecimal(IAppContext env, object value);
 
         [BrickDefinition(IsVisibleInCategoryTree = false,
             Side = WebExecutionSide.Server,
             Categories = new[] { "Coding.Misc" },
-            ContextUse = ContextUseFlag.Always)]
+            ContextUse = ContextUseFlag.All)]
         [ApiFunction(InternName = "CastObjectToBool", DisplayName = "3108#Umwandlung von Objekt zu Bool",
             Description = "3109#Erweitert eine Objekt zu einer Bool ")]
         bool CastObjectToBool(IAppContext env, object o);
@@ -2492,14 +2492,14 @@ namespace CyroTix.Process.UI.API
         [BrickDefinition(IsVisibleInCategoryTree = false,
             Side = WebExecutionSide.Server,
             Categories = new[] { "Coding.Misc" },
-            ContextUse = ContextUseFlag.Always)]
+            ContextUse = ContextUseFlag.All)]
         [ApiFunction(InternName = "CastObjectToNullableBool", DisplayName = "", Description = "")]
         bool? CastObjectToNullableBool(IAppContext env, object o);
 
         [BrickDefinition(IsVisibleInCategoryTree = false,
             Side = WebExecutionSide.Server,
             Categories = new[] { "Coding.Misc" },
-            ContextUse = ContextUseFlag.Always)]
+            ContextUse = ContextUseFlag.All)]
         [ApiFunction(InternName = "CastObjectToDouble", DisplayName = "1281#Umwandlung von Ganzzahl zu Zahl",
             Description = "1282#Erweitert eine natürliche Zahl zu einer reellen Zahl")]
         double CastObjectToDouble(IAppContext env, object value);
@@ -2507,14 +2507,14 @@ namespace CyroTix.Process.UI.API
         [BrickDefinition(IsVisibleInCategoryTree = false,
             Side = WebExecutionSide.Server,
             Categories = new[] { "Coding.Misc" },
-            ContextUse = ContextUseFlag.Always)]
+            ContextUse = ContextUseFlag.All)]
         [ApiFunction(InternName = "CastObjectToGuid", DisplayName = "", Description = "")]
         Guid CastObjectToGuid(IAppContext env, object o);
 
         [BrickDefinition(IsVisibleInCategoryTree = false,
             Side = WebExecutionSide.Server,
             Categories = new[] { "Coding.Misc" },
-            ContextUse = ContextUseFlag.Always)]
+            ContextUse = ContextUseFlag.All)]
         [ApiFunction(InternName = "CastObjectToNullableGuid", DisplayName = "", Description = "")]
         Guid? CastObjectToNullableGuid(IAppContext env, object o);
         #endregion
@@ -2524,11 +2524,11 @@ namespace CyroTix.Process.UI.API
         [BrickDefinition(IsVisibleInCategoryTree = false,
             Side = WebExecutionSide.Server,
             Categories = new[] { "Coding.Misc" },
-            ContextUse = ContextUseFlag.Always)]
+            ContextUse = ContextUseFlag.All)]
         [ApiFunction(InternName = "CastObjectToIEnumerable", DisplayName = "", Description = "")]
         IEnumerable CastObjectToIEnumerable(IAppContext env, object o);
 
-        [BrickDefinition(Categories = new[] { "Coding.Casts" }, Scope = BrickScope.Web, Side = WebExecutionSide.Server, ContextUse = ContextUseFlag.Always)]
+        [BrickDefinition(Categories = new[] { "Coding.Casts" }, Scope = BrickScope.Gui, Side = WebExecutionSide.Server, ContextUse = ContextUseFlag.All)]
         [ApiFunction(DisplayName = "ObjectToString", Description = "Returns the string representation of the object",
             DescriptionDe = "Wandelt ein Objekt in einen String.",
             ReturnDescription = "String",
@@ -2537,13 +2537,13 @@ namespace CyroTix.Process.UI.API
             [ArgInfo("input", "object to cast as string", "Objekt zum Umwandeln")]
             object input);
 
-        [BrickDefinition(IsVisibleInCategoryTree = false, Categories = new[] { "Coding.Casts" }, Scope = BrickScope.Web, Side = WebExecutionSide.Server, ContextUse = ContextUseFlag.Always)]
+        [BrickDefinition(IsVisibleInCategoryTree = false, Categories = new[] { "Coding.Casts" }, Scope = BrickScope.Gui, Side = WebExecutionSide.Server, ContextUse = ContextUseFlag.All)]
         [ApiFunction(InternName = "CastObjectToByteArray")]
         byte[] CastObjectToByteArray(IAppContext env,
             [ArgInfo("input", "object to cast as Byte[]", "Objekt zum Umwandeln")]
             object input);
 
-        [BrickDefinition(Categories = new[] { "Coding.Casts" }, Scope = BrickScope.Web, Side = WebExecutionSide.Server, ContextUse = ContextUseFlag.Always)]
+        [BrickDefinition(Categories = new[] { "Coding.Casts" }, Scope = BrickScope.Gui, Side = WebExecutionSide.Server, ContextUse = ContextUseFlag.All)]
         [ApiFunction(InternName = "CastRuleExceptionToSysError", DisplayName = "CastRuleExceptionToSysError", Description = "Returns the SysError",
             DescriptionDe = "Wandelt eine RuleException in einen SysError.",
             ReturnDescription = "SysError",
@@ -2554,28 +2554,28 @@ namespace CyroTix.Process.UI.API
         [BrickDefinition(IsVisibleInCategoryTree = false,
             Side = WebExecutionSide.Server,
             Categories = new[] { "Coding.Misc" },
-            ContextUse = ContextUseFlag.Always)]
+            ContextUse = ContextUseFlag.All)]
         [ApiFunction(InternName = "CastObjectToArrayList", DisplayName = "", Description = "")]
         ArrayList CastObjectToArrayList(IAppContext env, object o);
 
         [BrickDefinition(IsVisibleInCategoryTree = false,
             Side = WebExecutionSide.Server,
             Categories = new[] { "Coding.Misc" },
-            ContextUse = ContextUseFlag.Always)]
+            ContextUse = ContextUseFlag.All)]
         [ApiFunction(InternName = "CastObjectToKeyValuePairStrStr", DisplayName = "", Description = "")]
         KeyValuePair<string, string> CastObjectToKeyValuePairStrStr(IAppContext env, object o);
 
         [BrickDefinition(IsVisibleInCategoryTree = false,
             Side = WebExecutionSide.Server,
             Categories = new[] { "Coding.Misc" },
-            ContextUse = ContextUseFlag.Always)]
+            ContextUse = ContextUseFlag.All)]
         [ApiFunction(InternName = "CastObjectToKeyValuePairStrObj", DisplayName = "", Description = "")]
         KeyValuePair<string, object> CastObjectToKeyValuePairStrObj(IAppContext env, object o);
 
         [BrickDefinition(IsVisibleInCategoryTree = false,
             Side = WebExecutionSide.Server,
             Categories = new[] { "Coding.Misc" },
-            ContextUse = ContextUseFlag.Always)]
+            ContextUse = ContextUseFlag.All)]
         [ApiFunction(InternName = "CastKeyValuePairStrObjToKeyValuePairStrStr", DisplayName = "", Description = "")]
         KeyValuePair<string, string> CastKeyValuePairStrObjToKeyValuePairStrStr(IAppContext env,
             KeyValuePair<string, object> o);
@@ -2583,7 +2583,7 @@ namespace CyroTix.Process.UI.API
         [BrickDefinition(IsVisibleInCategoryTree = false,
             Side = WebExecutionSide.Server,
             Categories = new[] { "Coding.Misc" },
-            ContextUse = ContextUseFlag.Always)]
+            ContextUse = ContextUseFlag.All)]
         [ApiFunction(InternName = "CastKeyValuePairStrStrToKeyValuePairStrObj", DisplayName = "", Description = "")]
         KeyValuePair<string, object> CastKeyValuePairStrStrToKeyValuePairStrObj(IAppContext env,
             KeyValuePair<string, string> o);
@@ -2591,7 +2591,7 @@ namespace CyroTix.Process.UI.API
         [BrickDefinition(IsVisibleInCategoryTree = false,
             Side = WebExecutionSide.Server,
             Categories = new[] { "Coding.Misc" },
-            ContextUse = ContextUseFlag.Always)]
+            ContextUse = ContextUseFlag.All)]
         [ApiFunction(InternName = "CastKeyValuePairStrGuidToKeyValuePairStrObj", DisplayName = "", Description = "")]
         KeyValuePair<string, object> CastKeyValuePairStrGuidToKeyValuePairStrObj(IAppContext env,
             KeyValuePair<string, Guid> o);
@@ -2599,7 +2599,7 @@ namespace CyroTix.Process.UI.API
         [BrickDefinition(IsVisibleInCategoryTree = false,
             Side = WebExecutionSide.Server,
             Categories = new[] { "Coding.Misc" },
-            ContextUse = ContextUseFlag.Always)]
+            ContextUse = ContextUseFlag.All)]
         [ApiFunction(InternName = "CastIListKeyValuePairStrObjToIListKeyValuePairStrStr", DisplayName = "",
             Description = "")]
         IList<KeyValuePair<string, string>> CastIListKeyValuePairStrObjToIListKeyValuePairStrStr(IAppContext env,
@@ -2608,7 +2608,7 @@ namespace CyroTix.Process.UI.API
         [BrickDefinition(IsVisibleInCategoryTree = false,
             Side = WebExecutionSide.Server,
             Categories = new[] { "Coding.Misc" },
-            ContextUse = ContextUseFlag.Always)]
+            ContextUse = ContextUseFlag.All)]
         [ApiFunction(InternName = "CastIListKeyValuePairStrStrToIListKeyValuePairStrObj", DisplayName = "",
             Description = "")]
         IList<KeyValuePair<string, object>> CastIListKeyValuePairStrStrToIListKeyValuePairStrObj(IAppContext env,
@@ -2617,7 +2617,7 @@ namespace CyroTix.Process.UI.API
         [BrickDefinition(IsVisibleInCategoryTree = false,
             Side = WebExecutionSide.Server,
             Categories = new[] { "Coding.Misc" },
-            ContextUse = ContextUseFlag.Always)]
+            ContextUse = ContextUseFlag.All)]
         [ApiFunction(InternName = "CastIListKeyValuePairStrGuidToIListKeyValuePairStrObj", DisplayName = "",
             Description = "")]
         IList<KeyValuePair<string, object>> CastIListKeyValuePairStrGuidToIListKeyValuePairStrObj(IAppContext env,
@@ -2626,7 +2626,7 @@ namespace CyroTix.Process.UI.API
         [BrickDefinition(IsVisibleInCategoryTree = false,
             Side = WebExecutionSide.Server,
             Categories = new[] { "Coding.Misc" },
-            ContextUse = ContextUseFlag.Always)]
+            ContextUse = ContextUseFlag.All)]
         [ApiFunction(InternName = "CastDictionaryStrStrToIListKeyValuePairStrObj", DisplayName = "", Description = "")]
         IList<KeyValuePair<string, object>> CastDictionaryStrStrToIListKeyValuePairStrObj(IAppContext env,
             Dictionary<string, string> o);
@@ -2634,7 +2634,7 @@ namespace CyroTix.Process.UI.API
         [BrickDefinition(IsVisibleInCategoryTree = false,
             Side = WebExecutionSide.Server,
             Categories = new[] { "Coding.Misc" },
-            ContextUse = ContextUseFlag.Always)]
+            ContextUse = ContextUseFlag.All)]
         [ApiFunction(InternName = "CastEnumerableToListOfObject", DisplayName = "", Description = "")]
         IList<object> CastEnumerableToListOfObject(IAppContext env, IEnumerable o);
         #endregion
@@ -2646,11 +2646,11 @@ namespace CyroTix.Process.UI.API
         /// arg2 has no such source.
         /// </summary>
         [ApiFunction(DisplayName = "TestDefaultContextBrick", Description = "")]
-        [BrickDefinition(IsVisibleInCategoryTree = false, Categories = new[] { "Coding.Misc" }, Side = WebExecutionSide.Server, ContextUse = ContextUseFlag.Always)]
+        [BrickDefinition(IsVisibleInCategoryTree = false, Categories = new[] { "Coding.Misc" }, Side = WebExecutionSide.Server, ContextUse = ContextUseFlag.All)]
         bool TestDefaultContextBrick(IAppContext env, [DefaultContextSource(typeof(int), -1)] int arg1, string arg2);
 
         [ApiFunction(DisplayName = "Fail", Description = "Fails")]
-        [BrickDefinition(Categories = new[] { "Coding.Structures" }, Scope = BrickScope.Web, Side = WebExecutionSide.Server, ContextUse = ContextUseFlag.Always)]
+        [BrickDefinition(Categories = new[] { "Coding.Structures" }, Scope = BrickScope.Gui, Side = WebExecutionSide.Server, ContextUse = ContextUseFlag.All)]
         object Fail(IAppContext env, object executionPath);
 
         /// <summary>
@@ -2662,9 +2662,9 @@ namespace CyroTix.Process.UI.API
             IsVisibleInCategoryTree = false,
             Categories = new[] { "Coding.Math" },
             Icon = "math_plus",
-            Scope = BrickScope.Web,
+            Scope = BrickScope.Gui,
             Side = WebExecutionSide.None,
-            ContextUse = ContextUseFlag.Always
+            ContextUse = ContextUseFlag.All
         )]
         [ApiFunction(DisplayName = "ServerAdd", Description = "Returns the sum of all added numbers")]
         double ServerAdd(IAppContext context,
@@ -2678,7 +2678,7 @@ namespace CyroTix.Process.UI.API
             IsVisibleInCategoryTree = false,
             Categories = new[] { "Coding.Math" },
             Icon = "math_minus",
-            Scope = BrickScope.Web,
+            Scope = BrickScope.Gui,
             Side = WebExecutionSide.Client
         )]
         [ApiFunction(DisplayName = "ClientSub", Description = "Returns the difference of two numbers")]
@@ -2712,16 +2712,16 @@ namespace CyroTix.Process.UI.API
         /// Generic over T with a params array of Dictionary&lt;string, int&gt;. It exists only to
         /// keep the IEnumerable&lt;int32&gt; type present, per its own description.
         /// </summary>
-        [BrickDefinition(Categories = new[] { "Coding.Misc" }, Scope = BrickScope.Web, Side = WebExecutionSide.Server, IsVisibleInCategoryTree = false, ContextUse = ContextUseFlag.Always)]
+        [BrickDefinition(Categories = new[] { "Coding.Misc" }, Scope = BrickScope.Gui, Side = WebExecutionSide.Server, IsVisibleInCategoryTree = false, ContextUse = ContextUseFlag.All)]
         [ApiFunction(DisplayName = "DummyBrick", Description = "A dummy to maintain the existence of the IEnumerable<int32> type", InitFunction = typeof(FunctionGenericCall))]
         IList<T> DummyBrick<T>(IAppContext env, T input1, int input2, params Dictionary<string, int>[] vieleKleineDictionarys);
 
-        [BrickDefinition(Categories = new[] { "Coding.Misc" }, Scope = BrickScope.Web, Side = WebExecutionSide.Server, IsVisibleInCategoryTree = false, ContextUse = ContextUseFlag.Always)]
+        [BrickDefinition(Categories = new[] { "Coding.Misc" }, Scope = BrickScope.Gui, Side = WebExecutionSide.Server, IsVisibleInCategoryTree = false, ContextUse = ContextUseFlag.All)]
         [ApiFunction(DisplayName = "DummyBrickVonTom", Description = "ein test einer dummen Idee")]
         IList<int> DummyBrickJan(IAppContext env, [LambdaArgumentDefinition("BaseApiDefinition_SumPlaceHolder")] object isnix, [LambdaArgumentDefinition("BaseApiDefinition_SumPlaceHolder", 1)][LambdaArgumentDefinition("BaseApiDefinition_SumPlaceHolder")] object iswas);
 
 
-        [BrickDefinition(Categories = new[] { "Coding.Misc" }, Scope = BrickScope.Web, Side = WebExecutionSide.Server, IsVisibleInCategoryTree = false, ContextUse = ContextUseFlag.Always)]
+        [BrickDefinition(Categories = new[] { "Coding.Misc" }, Scope = BrickScope.Gui, Side = WebExecutionSide.Server, IsVisibleInCategoryTree = false, ContextUse = ContextUseFlag.All)]
         [ApiFunction(DisplayName = "DummyBrickParamsArrayTest", Description = "")]
         string DummyBrickParamsArrayTest(IAppContext env, string str, params object[] args);
     }

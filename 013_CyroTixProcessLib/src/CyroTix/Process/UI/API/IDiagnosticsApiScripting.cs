@@ -1,10 +1,8 @@
 using ZalroNor.APIDefinition.Attribute;
 using ZalroNor.Attr;
-using ZalroNor.Constants;
 using ZalroNor.Context;
 using CyroTix.BrickSDK1;
 using CyroTix.BrickSDK1.Attr;
-using CyroTix.PackageSDK1.DbLayer.Models;
 using CyroTix.Process.Lib.Language.Impl;
 using System.Collections.Generic;
 
@@ -21,7 +19,7 @@ namespace CyroTix.Process.UI.API
         /// </summary>
         /// <param name="env">env</param>
         /// <returns></returns>
-        [BrickDefinition(Side = WebExecutionSide.ClientAndServer, Categories = new[] { "Coding.Diagnostics" }, IsVisibleInCategoryTree = false, ContextUse = ContextUseFlag.Default)]
+        [BrickDefinition(Side = WebExecutionSide.Both, Categories = new[] { "Coding.Diagnostics" }, IsVisibleInCategoryTree = false, ContextUse = ContextUseFlag.None)]
         [ApiFunction(DisplayName = "PerformanceLog", Description = "Returns a placeholder for the filtered record", InitFunction = typeof(FunctionLambdaPlaceHolder))]
         object MeasurePerformancePlaceHolderLog(IAppContext env);
 
@@ -65,7 +63,7 @@ namespace CyroTix.Process.UI.API
         /// <param name="env">env</param>
         /// <param name="msg">msg</param>
         /// <returns></returns>
-        [BrickDefinition(Side = WebExecutionSide.ServerAndClient, Categories = new[] { "Coding.Diagnostics" })]
+        [BrickDefinition(Side = WebExecutionSide.Both, Categories = new[] { "Coding.Diagnostics" })]
         [ApiFunction(DisplayName = "ThrowException", Description = "Throws an exception with the given message.",
             DescriptionDe = "Löst eine Ausnahme mit der angegebenen Nachricht aus.",
             ReturnDescription = "Exception",
@@ -140,7 +138,7 @@ namespace CyroTix.Process.UI.API
         /// </summary>
         /// <param name="env"></param>
         /// <returns></returns>
-        [BrickDefinition(Side = WebExecutionSide.ServerAndClient, IsVisibleInCategoryTree = false, Categories = new[] { "Coding.Diagnostics" })]
+        [BrickDefinition(Side = WebExecutionSide.Both, IsVisibleInCategoryTree = false, Categories = new[] { "Coding.Diagnostics" })]
         [ApiFunction(DisplayName = "TestDefaultContextBrick", Description = "")]
         long MemoryUsage(IAppContext env);
 
@@ -149,7 +147,7 @@ namespace CyroTix.Process.UI.API
         /// </summary>
         /// <param name="env">env</param>
         /// <returns></returns>
-        [BrickDefinition(Side = WebExecutionSide.ServerAndClient, Categories = new[] { "Coding.Diagnostics" })]
+        [BrickDefinition(Side = WebExecutionSide.Both, Categories = new[] { "Coding.Diagnostics" })]
         [ApiFunction(DisplayName = "DebuggerBreakpoint", Description = "When the brick is reached the debugger is opened",
             DescriptionDe = "Setzt einen Breakpoint.",
             ReturnDescription = "Null",
@@ -162,7 +160,7 @@ namespace CyroTix.Process.UI.API
         /// <param name="env">env</param>
         /// <param name="message">message</param>
         /// <returns></returns>
-        [BrickDefinition(Side = WebExecutionSide.ServerAndClient, Categories = new[] { "Coding.Diagnostics" })]
+        [BrickDefinition(Side = WebExecutionSide.Both, Categories = new[] { "Coding.Diagnostics" })]
         [ApiFunction(DisplayName = "DebugLogInfo", Description = "Prints a infomative message to the Debuggers Output window",
             DescriptionDe = " Schreibt die angegebene Nachricht als Info in das Ausgabefenster.",
             ReturnDescription = "The given message.",
@@ -176,7 +174,7 @@ namespace CyroTix.Process.UI.API
         /// <param name="env">env</param>
         /// <param name="message">message</param>
         /// <returns></returns>
-        [BrickDefinition(Side = WebExecutionSide.ServerAndClient, Categories = new[] { "Coding.Diagnostics" })]
+        [BrickDefinition(Side = WebExecutionSide.Both, Categories = new[] { "Coding.Diagnostics" })]
         [ApiFunction(DisplayName = "DebugLogWarning", Description = "Prints a warningly message to the Debuggers Output window",
             DescriptionDe = "Schreibt die angegebene Nachricht als Warnung in das Ausgabefenster.",
             ReturnDescription = "The given message.",
@@ -190,7 +188,7 @@ namespace CyroTix.Process.UI.API
         /// <param name="env">env</param>
         /// <param name="message">message</param>
         /// <returns></returns>
-        [BrickDefinition(Side = WebExecutionSide.ServerAndClient, Categories = new[] { "Coding.Diagnostics" })]
+        [BrickDefinition(Side = WebExecutionSide.Both, Categories = new[] { "Coding.Diagnostics" })]
         [ApiFunction(DisplayName = "DebugLogError", Description = "Prints a errornous message to the Debuggers Output window",
             DescriptionDe = "Schreibt die angegebene Nachricht als Fehler in das Ausgabefenster.",
             ReturnDescription = "The given message.",
@@ -204,7 +202,7 @@ namespace CyroTix.Process.UI.API
         /// <param name="env">env</param>
         /// <param name="message">message</param>
         /// <returns></returns>
-        [BrickDefinition(Side = WebExecutionSide.ServerAndClient, Categories = new[] { "Coding.Diagnostics" })]
+        [BrickDefinition(Side = WebExecutionSide.Both, Categories = new[] { "Coding.Diagnostics" })]
         [ApiFunction(DisplayName = "LogInfo", Description = "Prints an info message to the Log System",
             DescriptionDe = "Schreibt die angegebene Nachricht als Info in das Log-System.",
             ReturnDescription = "The given message.",
@@ -218,7 +216,7 @@ namespace CyroTix.Process.UI.API
         /// <param name="env">env</param>
         /// <param name="message">message</param>
         /// <returns></returns>
-        [BrickDefinition(Side = WebExecutionSide.ServerAndClient, Categories = new[] { "Coding.Diagnostics" })]
+        [BrickDefinition(Side = WebExecutionSide.Both, Categories = new[] { "Coding.Diagnostics" })]
         [ApiFunction(DisplayName = "LogWarning", Description = "Prints a warning message to the Log System",
             DescriptionDe = "Schreibt die angegebene Nachricht als Warnung in das Log-System.",
             ReturnDescription = "The given message.",
@@ -232,7 +230,7 @@ namespace CyroTix.Process.UI.API
         /// <param name="env">env</param>
         /// <param name="message">message</param>
         /// <returns></returns>
-        [BrickDefinition(Side = WebExecutionSide.ServerAndClient, Categories = new[] { "Coding.Diagnostics" })]
+        [BrickDefinition(Side = WebExecutionSide.Both, Categories = new[] { "Coding.Diagnostics" })]
         [ApiFunction(DisplayName = "LogError", Description = "Prints an error message to the Log System",
             DescriptionDe = "Schreibt die angegebene Nachricht als Fehler in das Log-System.",
             ReturnDescription = "The given message.",
@@ -245,7 +243,7 @@ namespace CyroTix.Process.UI.API
         /// </summary>
         /// <param name="env"></param>
         /// <returns></returns>
-        [BrickDefinition(Side = WebExecutionSide.ServerAndClient, Categories = new[] { "Coding.Diagnostics" })]
+        [BrickDefinition(Side = WebExecutionSide.Both, Categories = new[] { "Coding.Diagnostics" })]
         [ApiFunction(DisplayName = "IsOnServer", Description = "Returns true, if containing rule is running on server",
             DescriptionDe = "Ergibt true, wenn die beinhaltende Regel auf dem lanrono Server ausgeführt wird",
             ReturnDescription = "true, if containing rule is running on server",
@@ -257,7 +255,7 @@ namespace CyroTix.Process.UI.API
         /// </summary>
         /// <param name="env"></param>
         /// <returns></returns>
-        [BrickDefinition(Side = WebExecutionSide.ServerAndClient, Categories = new[] { "Coding.Diagnostics" })]
+        [BrickDefinition(Side = WebExecutionSide.Both, Categories = new[] { "Coding.Diagnostics" })]
         [ApiFunction(DisplayName = "TriggerList", Description = "Returns true, if containing rule is running on server",
             DescriptionDe = "Ergibt true, wenn die beinhaltende Regel auf dem lanrono Server ausgeführt wird",
             ReturnDescription = "true, if containing rule is running on server",
@@ -270,7 +268,7 @@ namespace CyroTix.Process.UI.API
         /// <param name="env"></param>
         /// <param name="rule"></param>
         /// <returns></returns>
-        [BrickDefinition(Side = WebExecutionSide.ServerAndClient, Categories = new[] { "Coding.Diagnostics" })]
+        [BrickDefinition(Side = WebExecutionSide.Both, Categories = new[] { "Coding.Diagnostics" })]
         [ApiFunction(DisplayName = "IsClientTrigger", Description = "Returns true, if containing rule is running on server",
             DescriptionDe = "Ergibt true, wenn die beinhaltende Regel auf dem lanrono Server ausgeführt wird",
             ReturnDescription = "true, if containing rule is running on server",

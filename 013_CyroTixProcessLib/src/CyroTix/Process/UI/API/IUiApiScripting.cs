@@ -1,6 +1,5 @@
 using ZalroNor.APIDefinition.Attribute;
 using ZalroNor.Attr;
-using ZalroNor.Constants;
 using ZalroNor.Context;
 using CyroTix.BrickSDK1;
 using CyroTix.BrickSDK1.Attr;
@@ -22,7 +21,7 @@ namespace CyroTix.Process.UI.API
         /// <param name="text">Nummer des Textes und ggf. Text, falls die Nummer nicht existiert in der Übersetzungstabelle</param>
         /// <returns>IText Element</returns>
         [ApiFunction(DisplayName = "TranslateStringOld", Description = "Returns a translated string from the translation database into the UI language")]
-        [BrickDefinition(Scope = BrickScope.SyntaxEditorOnly, Side = WebExecutionSide.ServerAndClient, Categories = new[] { "Application.Localisation" }, IsVisibleInCategoryTree = false)]
+        [BrickDefinition(Scope = BrickScope.Always, Side = WebExecutionSide.Both, Categories = new[] { "Application.Localisation" }, IsVisibleInCategoryTree = false)]
         string TranslateStringToLocal(IAppContext env, [ArgInfo("text", "nnnnn#Default Text", "")] string text);
 
         /// <summary>
@@ -32,7 +31,7 @@ namespace CyroTix.Process.UI.API
         /// <param name="langId">ID des gewünschten Texts.</param>
         /// <returns>IText Element</returns>
         [ApiFunction(DisplayName = "TranslateIdOld", Description = "Returns a translated string from the translation database into the UI language by a given ID")]
-        [BrickDefinition(Scope = BrickScope.SyntaxEditorOnly, Side = WebExecutionSide.ServerAndClient, Categories = new[] { "Application.Localisation" }, IsVisibleInCategoryTree = false)]
+        [BrickDefinition(Scope = BrickScope.Always, Side = WebExecutionSide.Both, Categories = new[] { "Application.Localisation" }, IsVisibleInCategoryTree = false)]
         string TranslateIdToLocal(IAppContext env, [ArgInfo("langId", "Language database id", "")] int langId);
 
         /// <summary>
@@ -46,10 +45,10 @@ namespace CyroTix.Process.UI.API
             ReturnDescription = "Translated string",
             ReturnDescriptionDe = "Text aus der System-Übersetzungstabelle",
             IsCustomLiteral = true, InitFunction = typeof(FunctionCustomLiteral))]
-        [BrickDefinition(Control = BrickUiControl.LiteralTextEditor,
+        [BrickDefinition(Control = BrickUiControl.CmdLargeString,
                          Icon = "string",
-                         Scope = BrickScope.SyntaxEditorOnly,
-                         Side = WebExecutionSide.ServerAndClient,
+                         Scope = BrickScope.Always,
+                         Side = WebExecutionSide.Both,
                          Categories = new[] { "Application.Localisation" })]
         string TranslatedString(IAppContext env, [ArgInfo("text", "Number#Default Text", "Nummer#OptionalerText")] string text);
 
@@ -64,8 +63,8 @@ namespace CyroTix.Process.UI.API
             ReturnDescription = "Translated string",
             ReturnDescriptionDe = "Text aus der Paket-Übersetzungstabelle",
             IsCustomLiteral = true, InitFunction = typeof(FunctionCustomLiteral))]
-        [BrickDefinition(Scope = BrickScope.SyntaxEditorOnly, Icon = "string", IsVisibleInCategoryTree = false, Categories = new[] { "Application.Localisation" },
-            Control = BrickUiControl.LiteralTextEditor, Side = WebExecutionSide.ServerAndClient)]
+        [BrickDefinition(Scope = BrickScope.Always, Icon = "string", IsVisibleInCategoryTree = false, Categories = new[] { "Application.Localisation" },
+            Control = BrickUiControl.CmdLargeString, Side = WebExecutionSide.Both)]
         string TranslatePackageString(IAppContext env, [ArgInfo("text", "Number#Default Text", "Nummer#Übersetzung als Kommentar")] string text);
 
         /// <summary>
@@ -79,8 +78,8 @@ namespace CyroTix.Process.UI.API
             ReturnDescription = "Translated string",
             ReturnDescriptionDe = "Text aus der Paket-Übersetzungstabelle",
             IsCustomLiteral = true, InitFunction = typeof(FunctionCustomLiteral))]
-        [BrickDefinition(Icon = "string", Scope = BrickScope.SyntaxEditorOnly,
-            Control = BrickUiControl.LiteralTextSelector, Side = WebExecutionSide.ServerAndClient, Categories = new[] { "Application.Localisation" })]
+        [BrickDefinition(Icon = "string", Scope = BrickScope.Always,
+            Control = BrickUiControl.CmdTranslatedString, Side = WebExecutionSide.Both, Categories = new[] { "Application.Localisation" })]
         string TranslatePackageStringUi(IAppContext env, [ArgInfo("text", "Number#Default Text", "Nummer#Übersetzung als Kommentar")] string text);
 
         /// <summary>
@@ -94,8 +93,8 @@ namespace CyroTix.Process.UI.API
             ReturnDescription = "Translated string",
             ReturnDescriptionDe = "Text aus der Paket-Übersetzungstabelle",
             IsCustomLiteral = true, InitFunction = typeof(FunctionCustomLiteral))]
-        [BrickDefinition(Icon = "string", Scope = BrickScope.SyntaxEditorOnly, Side = WebExecutionSide.ServerAndClient,
-            Control = BrickUiControl.LiteralTextEditor, Categories = new[] { "Application.Localisation" })]
+        [BrickDefinition(Icon = "string", Scope = BrickScope.Always, Side = WebExecutionSide.Both,
+            Control = BrickUiControl.CmdLargeString, Categories = new[] { "Application.Localisation" })]
         string TranslatePackageStringData(IAppContext env, [ArgInfo("text", "Number#Default Text", "Nummer#Übersetzung als Kommentar")] string text);
 
         /// <summary>
@@ -110,7 +109,7 @@ namespace CyroTix.Process.UI.API
             DescriptionDe = "Liest den Text mit der angegebenen Nummer für die angegebene bzw. aktuelle Datensprache aus der Übersetzungstabelle des angegebenen Pakets.",
             ReturnDescription = "Translated string",
             ReturnDescriptionDe = "Text aus der Paket-Übersetzungstabelle")]
-        [BrickDefinition(Categories = new[] { "Application.Localisation" }, Scope = BrickScope.SyntaxEditorOnly, Side = WebExecutionSide.ServerAndClient)]
+        [BrickDefinition(Categories = new[] { "Application.Localisation" }, Scope = BrickScope.Always, Side = WebExecutionSide.Both)]
         string TranslateDynamicPackageString(IAppContext env,
             [ArgInfo("packageId", "Package Id", "")] int packageId,
             [ArgInfo("text", "Number#Default Text", "Nummer#Übersetzung als Kommentar")] string text,
@@ -128,7 +127,7 @@ namespace CyroTix.Process.UI.API
             DescriptionDe = "Druckt den Wert eines benannten Parameters, der einer Regel beim Aufruf übergeben wurde.",
             ReturnDescription = "Return value of expression.",
             ReturnDescriptionDe = "Rückgabewert des Ausdrucks.")]
-        [BrickDefinition(Categories = new[] { "Coding.Debug" }, Scope = BrickScope.SyntaxEditorOnly, Side = WebExecutionSide.Client)]
+        [BrickDefinition(Categories = new[] { "Coding.Debug" }, Scope = BrickScope.Always, Side = WebExecutionSide.Client)]
         object DebugPrintParameters(IAppContext env,
             [ArgInfo("expression", "Any valid expression", "Ausdruck der ausgeführt wird.")] object executionpath,
             [ArgInfo("prefix", "A string to prefix each printed line with", "Zeichnkette, die jeder gedruckten Zeile vorangestellt wird.", IsOptional = true)] string prefix,
@@ -142,7 +141,7 @@ namespace CyroTix.Process.UI.API
         /// <param name="msg">Nachricht, die in das Trace Protokoll geschrieben wird.</param>
         /// <returns>Ausdruck der im zweiten Argument steht.</returns>
         [ApiFunction(DisplayName = "Trace", Description = "Trace function")]
-        [BrickDefinition(Categories = new[] { "Coding.Debug" }, Scope = BrickScope.SyntaxEditorOnly, IsVisibleInCategoryTree = false, Side = WebExecutionSide.ServerAndClient)]
+        [BrickDefinition(Categories = new[] { "Coding.Debug" }, Scope = BrickScope.Always, IsVisibleInCategoryTree = false, Side = WebExecutionSide.Both)]
         object Trace(IAppContext env, [ArgInfo("expression", "The expression to execute", "", IsOptional = true)] object executiontree,
             [ArgInfo("text", "The text to output to trace window", "")] string msg);
     }
