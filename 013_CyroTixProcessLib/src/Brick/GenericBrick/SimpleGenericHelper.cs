@@ -330,7 +330,7 @@ namespace CyroTix.Process.Lib.Brick.GenericBrick
                 //using generic parameter interfaces
                 resultList.Add(_genericParameterInterfaces[strGenericArg]);
 
-                return Util.GetCommonBaseClass(resultList.ToArray());
+                return CyroTix.Toolkit.Util.Util.GetCommonBaseClass(resultList.ToArray());
             }
             if (_combinedGenericTypes.ContainsKey(index))
             {
@@ -370,7 +370,7 @@ namespace CyroTix.Process.Lib.Brick.GenericBrick
                         }
                         //using generic parameter interfaces
                         resultList.Add(_genericParameterInterfaces[type.Name]);
-                        var newBaseType = Util.GetCommonBaseClass(resultList.ToArray());
+                        var newBaseType = CyroTix.Toolkit.Util.Util.GetCommonBaseClass(resultList.ToArray());
                         typeParams.Add(newBaseType);
                     }
                 }
@@ -420,7 +420,7 @@ namespace CyroTix.Process.Lib.Brick.GenericBrick
                 //using generic parameter interfaces
                 resultList.Add(_genericParameterInterfaces[strGenericArg]);
 
-                return Util.GetCommonBaseClass(resultList.ToArray());
+                return CyroTix.Toolkit.Util.Util.GetCommonBaseClass(resultList.ToArray());
             }
 
             return null;
@@ -444,7 +444,7 @@ namespace CyroTix.Process.Lib.Brick.GenericBrick
                     }
                     else
                     {
-                        var commonType = Util.GetCommonBaseClass(GenericInputTypes(info, type.Name).ToArray());
+                        var commonType = CyroTix.Toolkit.Util.Util.GetCommonBaseClass(GenericInputTypes(info, type.Name).ToArray());
                         typeParams.Add(commonType);
                     }
                 }
@@ -465,7 +465,7 @@ namespace CyroTix.Process.Lib.Brick.GenericBrick
             {
                 return null;
             }
-            return Util.GetCommonBaseClass(genericTypeNames.ToArray());
+            return CyroTix.Toolkit.Util.Util.GetCommonBaseClass(genericTypeNames.ToArray());
         }
 
         /// <summary>
@@ -532,7 +532,7 @@ namespace CyroTix.Process.Lib.Brick.GenericBrick
 
                 //using generic parameter interfaces
                 resultList.Add(_genericParameterInterfaces[genericDef.Name]);
-                var commonBaseClass = Util.GetCommonBaseClass(
+                var commonBaseClass = CyroTix.Toolkit.Util.Util.GetCommonBaseClass(
 resultList.ToArray());
                 if (_genericParamsArrayPosition != null && _genericParamsArrayTypeName == genericDef.Name)
                 {
