@@ -20,9 +20,9 @@ namespace CyroTix.Restricts.Target.Impl
             if (defdb == null)
                 return fids;
 
-            if (defdb.FieldsFId(FKenns.gl_template_switch) != null)
+            if (defdb.FieldsFId(FKenns.FlagTemplate) != null)
             {
-                fids.Add(FKenns.gl_template_switch);
+                fids.Add(FKenns.FlagTemplate);
             }
 
             return fids;
