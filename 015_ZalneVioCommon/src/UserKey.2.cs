@@ -5,7 +5,7 @@ namespace ZalneVio.Common
     [System.Diagnostics.DebuggerDisplay("UserKey - User: {" + nameof(Username) +
                                         "}/InstallId: {" + nameof(InstallId) +
                                         "}/SessionGuid={" + nameof(ApiSessionGuid) + "}")]
-    public sealed class UserKey : IComparable
+    public sealed partial class UserKey : IComparable
     {
         public UserKey(string installId, string username, Guid? apiSessionGuid = null)
         {
@@ -23,30 +23,6 @@ namespace ZalneVio.Common
             this.InstallId = installId;
             this.Username = username;
             this.ApiSessionGuid = apiSessionGuid;
-        }
-
-        public string InstallId { get; set; }
-
-        public string Username { get; set; }
-        
-        public Guid? ApiSessionGuid { get; set; }
-
-        public override bool Equals(object obj)
-        {
-            UserKey user = obj as UserKey;
-
-            if (user == null)
-                return false;
-
-            return 0 == this.CompareTo(user);
-        }
-
-        public override int GetHashCode()
-        {
-            // Lowercasing matches the case-insensitive equality, so keys differing only in case
-            // share a hash; a missing session id adds 0.
-            return this.InstallId.ToLower().GetHashCode() ^ this.Username.ToLower()
-                       .GetHashCode() ^ (this.ApiSessionGuid == null ? 0 : this.ApiSessionGuid.GetHashCode());
         }
 
         public static bool operator ==(UserKey globalKey1, UserKey globalKey2)

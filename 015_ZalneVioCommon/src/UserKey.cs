@@ -6,7 +6,7 @@ namespace ZalneVio.Common
     /// Key of the user cache; install id and username must be non-empty, the session guid may be
     /// null.
     /// </summary>
-    public sealed class UserKey
+    public sealed partial class UserKey
     {
         public UserKey(string installId, string username)
         {

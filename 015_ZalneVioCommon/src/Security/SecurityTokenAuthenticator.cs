@@ -63,11 +63,11 @@ namespace ZalneVio.Common.Security
         /// </summary>
         public SecurityToken[] GetAllTokens(bool includeChildTokens = true)
         {
-            // Child tokens are the ones with TokenSource.Mandant, so the filter keeps only
+            // Child tokens are the ones with TokenSource.Child, so the filter keeps only
             // top-level sessions.
             return includeChildTokens
                 ? UniqueIdDictionary.Values.ToArray()
-                : UniqueIdDictionary.Values.Where(x => x.TokenSource != TokenSource.Mandant).ToArray();
+                : UniqueIdDictionary.Values.Where(x => x.TokenSource != TokenSource.Child).ToArray();
         }
 
         /// <summary>
@@ -185,7 +185,7 @@ namespace ZalneVio.Common.Security
             // unregistered and true is still returned.
             try
             {
-                LogWrapper.Write($"[SESSION REMOVED]: {token}", LogCategories.Rights);
+                LogWrapper.Write($"[SESSION REMOVED]: {token}", LogCategories.Security);
                 RightsSettings.RemoveToken(securityToken);
                 ChangeRangeManager.RemoveAllChangeRanges(securityToken);
 
@@ -233,7 +233,7 @@ namespace ZalneVio.Common.Security
             // for later calls.
             UniqueIdDictionary[token.Secret] = token;
 
-            LogWrapper.Write($"[SESSION CREATED]: {token} on {installId}", LogCategories.Rights);
+            LogWrapper.Write($"[SESSION CREATED]: {token} on {installId}", LogCategories.Security);
 
             return token;
         }
@@ -253,13 +253,13 @@ namespace ZalneVio.Common.Security
             }
 
             // Nesting is limited to one level: a Mandant token cannot become a parent.
-            if (token.TokenSource == TokenSource.Mandant)
+            if (token.TokenSource == TokenSource.Child)
             {
                 throw new ArgumentException("token: " + parentToken + " is a child token and cannot have child tokens");
             }
 
             var data = CallableFactory.Call<IRightsApi>().GetClientData(token.InstallId, mandantId);
-            var childToken = new SecurityToken(token.UserId, token.InstallId, mandantId, token.Locale, token.DefWorld, TokenSource.Mandant, TokenType.User, token.MainLanguage,
+            var childToken = new SecurityToken(token.UserId, token.InstallId, mandantId, token.Locale, token.DefWorld, TokenSource.Child, TokenType.User, token.MainLanguage,
                 token.UiLocale, token.MainCurrency, data?.ActiveCurrency ?? token.MainCurrency, clientGroupId, data?.TimeZone);
             UniqueIdDictionary[childToken.Secret] = childToken;
 
@@ -336,7 +336,7 @@ namespace ZalneVio.Common.Security
         /// <summary>
         /// Counts clients with specific InstallID
         /// </summary>
-        public int CountClients(string installId, TokenSource tokenSource = TokenSource.Client)
+        public int CountClients(string installId, TokenSource tokenSource = TokenSource.FatClient)
         {
             var count = 0;
             try
