@@ -1,7 +1,6 @@
 using System;
 using System.Diagnostics;
 using CyroTix.Toolkit.Session;
-using CyroTix.Toolkit.Session.Serialization;
 
 namespace ZalneVio.Common.RightContext
 {
