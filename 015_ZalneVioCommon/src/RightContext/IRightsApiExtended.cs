@@ -55,7 +55,7 @@ namespace ZalneVio.Common.RightContext
         /// <param name="rightName">TableRight Objekt</param>
         /// <param name="tblNo">Tabellennummer der Tabelle die gesucht wird.</param>
         /// <returns>true wenn der gefundene Wert einer Zahl größer Null entspricht.</returns>
-        [Cache(CacheSecurityTokenBehavior.InstallId)]
+        [Cache(CacheSecurityTokenBehavior.UseInstallId)]
         bool CheckTableRights(string userId, TableRights rightName, int tblNo, Guid? apiSessionGuid = null);
 
         /// <summary>
@@ -66,19 +66,19 @@ namespace ZalneVio.Common.RightContext
         /// <param name="userId">Userid</param>
         /// <param name="rightName">Welches Recht wird geprüft?</param>
         /// <returns>True wenn das Recht greift.</returns>
-        [Cache(CacheSecurityTokenBehavior.InstallId)]
+        [Cache(CacheSecurityTokenBehavior.UseInstallId)]
         bool CheckGlobalRights(string installId, string userId, GlobalRights rightName, Guid? apiSessionGuid = null);
         
         /// <summary>
         /// Rolle zu Benutzer hinzufügen (Ist in DLL-Bibliothek DllCore erstellt)
         /// </summary>
         void AddRoleToUser(string installId, string username, string roleName, IApiSession apiSession = null,
-            CallSource callSource = CallSource.Unknown);
+            CallSource callSource = CallSource.Server);
 
         /// <summary>
         /// Remove role from selected user
         /// </summary>
-        void RemoveRoleFromUser(string installId, string username, string roleName, CallSource callSource = CallSource.Unknown);
+        void RemoveRoleFromUser(string installId, string username, string roleName, CallSource callSource = CallSource.Server);
 
         /// <summary>
         /// Rollenbeschränkungen für den Anwender holen
@@ -87,7 +87,7 @@ namespace ZalneVio.Common.RightContext
         /// <param name="username">Userid</param>
         /// <param name="calculateFormulas">Should formulas be calculated?</param>
         /// <returns>RestrictionManager object</returns>
-        [Cache(CacheSecurityTokenBehavior.InstallId)]
+        [Cache(CacheSecurityTokenBehavior.UseInstallId)]
         RestrictionManager GetRestrictionManagerOfUser(string installId, string username, bool calculateFormulas, Guid? apiSessionGuid = null);
 
         /// <summary>
@@ -116,7 +116,7 @@ namespace ZalneVio.Common.RightContext
         /// <param name="installId">InstallId</param>
         /// <param name="username">Username</param>
         /// <returns>RoleList</returns>
-        [Cache(CacheSecurityTokenBehavior.SeperateVfmUser)]
+        [Cache(CacheSecurityTokenBehavior.UseInstallIdAndUserId)]
         RoleList GetRoleListOfUser(string installId, string username, Guid? apiSessionGuid = null, bool domainAuthentication = false);
 
         /// <summary>
@@ -136,7 +136,7 @@ namespace ZalneVio.Common.RightContext
         /// <param name="installId">InstallId</param>
         /// <param name="username">Username</param>
         /// <returns>Die Rechte des Benutzers</returns>
-        [Cache(CacheSecurityTokenBehavior.InstallId)]
+        [Cache(CacheSecurityTokenBehavior.UseInstallId)]
         IReadOnlyList<RightAdapter> GetAllRightsOfUser(string installId, string username);
 
         /// <summary>
@@ -144,14 +144,14 @@ namespace ZalneVio.Common.RightContext
         /// </summary>
         /// <param name="username">Username</param>
         /// <returns>Die Mandanten des Benutzers</returns>
-        [Cache(CacheSecurityTokenBehavior.InstallId)]
+        [Cache(CacheSecurityTokenBehavior.UseInstallId)]
         IReadOnlyList<string> GetMandatorListOfUser(string username, Guid? apiSessionGuid = null);
 
         /// <summary>
         /// Lädt alle ClientContexts eines bestimmten Benutzers (ssst - Scheiss sehr schlimme Tabellen)
         /// </summary>
         /// <returns>Die ClientContexts des Benutzers</returns>
-        [Cache(CacheSecurityTokenBehavior.SeperateVfmUser)]
+        [Cache(CacheSecurityTokenBehavior.UseInstallIdAndUserId)]
         IReadOnlyList<ClientContext> GetClientContextListOfUser(Guid? apiSessionGuid = null);
 
         /// <summary>
@@ -162,19 +162,19 @@ namespace ZalneVio.Common.RightContext
         /// <summary>
         /// Holt die Mandanten eines bestimmten Benutzers unter Berücksichtigung ob er über SSO mappende Mandantengruppen besitzt
         /// </summary>
-        [Cache(CacheSecurityTokenBehavior.InstallId)]
+        [Cache(CacheSecurityTokenBehavior.UseInstallId)]
         IReadOnlyList<string> GetMandatorListOfUserSso(string username);
 
         /// <summary>
         /// Liefert TRUE wenn Anwender dem Mandant zugewiesen werden darf
         /// </summary>
-        [Cache(CacheSecurityTokenBehavior.InstallId)]
+        [Cache(CacheSecurityTokenBehavior.UseInstallId)]
         bool IsMandatorAllowedForUser(string username, int mandantid);
 
         /// <summary>
         /// Mandanten-Liste aus Konfiguration holen
         /// </summary>
-        [Cache(CacheSecurityTokenBehavior.InstallId)]
+        [Cache(CacheSecurityTokenBehavior.UseInstallId)]
         IReadOnlyList<string> GetAllMandators(Guid? apiSessionGuid = null);
         
         /// <summary>
@@ -210,19 +210,19 @@ namespace ZalneVio.Common.RightContext
         /// <param name="installId">Installation aus der Rollen geladen werden sollen</param>
         /// <param name="apiSessionGuid">Api Session</param>
         /// <returns>Alle vorhanden Rollen als RoleArray.</returns>
-        [Cache(CacheSecurityTokenBehavior.InstallId)]
+        [Cache(CacheSecurityTokenBehavior.UseInstallId)]
         IReadOnlyList<Role> GetAllRoles(string installId = null, Guid? apiSessionGuid = null);
 
         /// <summary>
         /// Liefert Rolle anhand der Primärkey/Guid
         /// </summary>
-        [Cache(CacheSecurityTokenBehavior.InstallId)]
+        [Cache(CacheSecurityTokenBehavior.UseInstallId)]
         string GetRoleNameById(Guid guid);
 
         /// <summary>
         /// Löschen des Benutzers und persistieren
         /// </summary>
-        void DeleteUser(string installId, Guid userId, string username, IApiSession apiSession = null, CallSource callSource = CallSource.Unknown);
+        void DeleteUser(string installId, Guid userId, string username, IApiSession apiSession = null, CallSource callSource = CallSource.Server);
 
         /// <summary>
         /// Löscht Daten von einem Anwender testet. Nach dessen Löschen(Themen Kommunikation etc.)
@@ -232,7 +232,7 @@ namespace ZalneVio.Common.RightContext
         /// <summary>
         /// Löschen der Rolle und persistieren
         /// </summary>
-        void DeleteRole(string installId, string roleName, CallSource callSource = CallSource.Unknown);
+        void DeleteRole(string installId, string roleName, CallSource callSource = CallSource.Server);
 
         /// <summary>
         /// Gibt an ob ein Benutzer unter dem Benutzernamen existiert.
@@ -240,7 +240,7 @@ namespace ZalneVio.Common.RightContext
         /// <param name="installId">Id der Installation</param>
         /// <param name="username">Der Benutzername.</param>
         /// <returns>True wenn der Benutzer existiert.</returns>
-        [Cache(CacheSecurityTokenBehavior.InstallId)]
+        [Cache(CacheSecurityTokenBehavior.UseInstallId)]
         bool UserExist(string installId, string username);
 
         /// <summary>
@@ -249,7 +249,7 @@ namespace ZalneVio.Common.RightContext
         /// <param name="installId">Id der Installation</param>
         /// <param name="username">Der Anmeldebenutzername.</param>
         /// <returns>True wenn der Benutzer existiert.</returns>
-        [Cache(CacheSecurityTokenBehavior.InstallId)]
+        [Cache(CacheSecurityTokenBehavior.UseInstallId)]
         bool LoginExist(string installId, string username);
 
         /// <summary>
@@ -263,7 +263,7 @@ namespace ZalneVio.Common.RightContext
         /// <param name="userId">Erstellender Benutzer</param>
         /// <returns>Benutzerobjekt</returns>
         User AddNewUser(string installId, string username, string password, int mandantId, RestrictionSet restrictionOptions,
-            string userId, IApiSession apiSession, CallSource callSource = CallSource.Unknown);
+            string userId, IApiSession apiSession, CallSource callSource = CallSource.Server);
         
         /// <summary>
         /// Prüft ob eine Rolle existiert.
@@ -271,7 +271,7 @@ namespace ZalneVio.Common.RightContext
         /// <param name="installId">Id der Installation</param>
         /// <param name="rolename">Der Rollenname hat eine Länge von 20.</param>
         /// <returns>True wenn die Rolle existiert.</returns>
-        [Cache(CacheSecurityTokenBehavior.InstallId)]
+        [Cache(CacheSecurityTokenBehavior.UseInstallId)]
         bool RoleExist(string installId, string rolename, Guid? apiSessionGuid = null);
 
         /// <summary>
@@ -280,27 +280,27 @@ namespace ZalneVio.Common.RightContext
         /// <param name="installId">Id der Installation</param>
         /// <param name="roleName">Der Rollenname hat eine Länge von 20.</param>
         /// <returns>Rolle</returns>
-        Role AddNewRole(string installId, string roleName, IApiSession apiSession = null, CallSource callSource = CallSource.Unknown);
+        Role AddNewRole(string installId, string roleName, IApiSession apiSession = null, CallSource callSource = CallSource.Server);
 
         /// <summary>
         /// Mappings persistieren (ISRELEVANTVFMUSERMAPPING)
         /// </summary>
-        void PersistMandatorMapping(string roleName, string mandatorName, bool delete, string vfmUser, string installId, CallSource callSource = CallSource.Unknown);
+        void PersistMandatorMapping(string roleName, string mandatorName, bool delete, string vfmUser, string installId, CallSource callSource = CallSource.Server);
 
         /// <summary>
         /// Passwort zurücksetzen
         /// </summary>
-        void ResetPassword(string installId, string userName, CallSource callSource = CallSource.Unknown);
+        void ResetPassword(string installId, string userName, CallSource callSource = CallSource.Server);
 
         /// <summary>
         /// Rolle umbenennen
         /// </summary>
-        void RenameRole(string oldRoleName, string rolename, string installId, CallSource callSource = CallSource.Unknown);
+        void RenameRole(string oldRoleName, string rolename, string installId, CallSource callSource = CallSource.Server);
 
         /// <summary>
         /// Subrolle mit Oberrolle verknüpfen
         /// </summary>
-        Role AddExistingSubRoleToRole(Guid parentRoleId, Guid roleId, string installId, CallSource callSource = CallSource.Unknown);
+        Role AddExistingSubRoleToRole(Guid parentRoleId, Guid roleId, string installId, CallSource callSource = CallSource.Server);
 
         /// <summary>
         /// User kopieren
@@ -315,7 +315,7 @@ namespace ZalneVio.Common.RightContext
         /// <param name="userId">Id des anlegenden Benutzers</param>
         User CopyUser(User origUser, string username, string password, string vfmUsername,
             string installId, int mandantId, RestrictionSet restrictionOptions, string userId,
-            CallSource callSource = CallSource.Unknown);
+            CallSource callSource = CallSource.Server);
 
         /// <summary>
         /// Rolle kopieren
@@ -327,17 +327,17 @@ namespace ZalneVio.Common.RightContext
         /// <param name="machineName">Rechnername</param>
         /// <param name="envusername">Username laut Environment</param>
         Role CopyRole(string origRoleName, string rolename, string vfmUsername, string installId, string machineName,
-            string envusername, CallSource callSource = CallSource.Unknown);
+            string envusername, CallSource callSource = CallSource.Server);
 
         /// <summary>
         /// Entities persistieren
         /// </summary>
-        UserRestriction PersistRoleRestriction(object restriction, string roleName, string vfmUser, string installId, IApiSession apiSession = null, CallSource callSource = CallSource.Unknown);
+        UserRestriction PersistRoleRestriction(object restriction, string roleName, string vfmUser, string installId, IApiSession apiSession = null, CallSource callSource = CallSource.Server);
 
         /// <summary>
         /// veraltete Restrictions löschen
         /// </summary>
-        void DeleteObsoleteRestrictions(Guid restrictionId, string roleName, List<object> restrictionList, string installId, CallSource callSource = CallSource.Unknown);
+        void DeleteObsoleteRestrictions(Guid restrictionId, string roleName, List<object> restrictionList, string installId, CallSource callSource = CallSource.Server);
 
         /// <summary>
         /// Subrolle aus Oberrolle entfernen
@@ -345,7 +345,7 @@ namespace ZalneVio.Common.RightContext
         /// <param name="parentRole">Zu bearbeitende Oberrolle</param>
         /// <param name="subRole">Zu löschende Subrolle</param>
         /// <param name="installId">InstallId</param>
-        void RemoveSubRoleFromRole(Role parentRole, Role subRole, string installId, CallSource callSource = CallSource.Unknown);
+        void RemoveSubRoleFromRole(Role parentRole, Role subRole, string installId, CallSource callSource = CallSource.Server);
         
         /// <summary>
         /// Get table rights of selected role
@@ -369,7 +369,7 @@ namespace ZalneVio.Common.RightContext
         /// <param name="rightList">New list of rights</param>
         /// <param name="roleName">Name of role to save rights to</param>
         void SaveGlobalTableFieldRights(string installId, List<RightAdapter> rightList, string roleName,
-            CallSource callSource = CallSource.Unknown);
+            CallSource callSource = CallSource.Server);
 
         /// <summary>
         /// Gibt eine Liste von Rollen an die einer Rolle zugewiesen werden können.
@@ -393,12 +393,12 @@ namespace ZalneVio.Common.RightContext
         /// <param name="installId">Installation</param>
         /// <param name="tblNoPers">Tabellennummer der Zieltabelle</param>
         void UpdatePersonalFunctionGroup(string rolename, bool isPersFunctionGroup, string installId, int tblNoPers, 
-            CallSource callSource = CallSource.Unknown);
+            CallSource callSource = CallSource.Server);
 
         /// <summary>
         /// Liefert die Guid des Anwenders
         /// </summary>
-        [Cache(CacheSecurityTokenBehavior.InstallId)]
+        [Cache(CacheSecurityTokenBehavior.UseInstallId)]
         Guid GetUserGuid(string username);
 
         /// <summary>
@@ -409,7 +409,7 @@ namespace ZalneVio.Common.RightContext
         /// <summary>
         /// Ändert den Rollenicon
         /// </summary>
-        void SetRoleIcon(string iconName, string rolename, string installId, CallSource callSource = CallSource.Unknown);
+        void SetRoleIcon(string iconName, string rolename, string installId, CallSource callSource = CallSource.Server);
         
         /// <summary>
         /// Fügt eine neue Personalfunktionsgruppe hinzu.
@@ -423,13 +423,13 @@ namespace ZalneVio.Common.RightContext
         /// <param name="userId">Anlegender Anwender</param>
         void AddPersonalFunctionGroup(string roleName, string persFunctionGroupDesc, string installId, int mandantId,
             string[] standardTerms, RestrictionSet restrictionOptions, string userId,
-            CallSource callSource = CallSource.Unknown);
+            CallSource callSource = CallSource.Server);
 
         /// <summary>
         /// Benennt einen Domänen-Benutzer um
         /// </summary>
         void RenameDomainUser(string installId, string username, string newDomainUserName,
-            RestrictionSet restrictionOptions, string userId, int mandantId, CallSource callSource = CallSource.Unknown);
+            RestrictionSet restrictionOptions, string userId, int mandantId, CallSource callSource = CallSource.Server);
 
         /// <summary>
         /// Anwender holen welche einem bestimmten Mandantenschrank zugewiesenen Rollen besitzen
@@ -443,48 +443,48 @@ namespace ZalneVio.Common.RightContext
         /// </summary>
         /// <param name="username">Benutzername des Anwenders dem die Standardrolle zugewiesen werden soll</param>
         /// <param name="installId">Installation</param>
-        void AddStandardRole(string username, string userid, string installId, IApiSession apiSession = null, CallSource callSource = CallSource.Unknown);
+        void AddStandardRole(string username, string userid, string installId, IApiSession apiSession = null, CallSource callSource = CallSource.Server);
 
         /// <summary>
         /// Fügt eine Neue Personalfunktionsgruppe hinzu.
         /// </summary>
         /// <param name="roleName">Der Rollenname hat eine Länge von 20.</param>
         /// <param name="installId">Id der Installation.</param>
-        void AddNewPersonnelFunctionGroup(string roleName, string installId, IApiSession apiSession = null, CallSource callSource = CallSource.Unknown);
+        void AddNewPersonnelFunctionGroup(string roleName, string installId, IApiSession apiSession = null, CallSource callSource = CallSource.Server);
 
         /// <summary>
         /// Persist start date
         /// </summary>
-        void SaveRoleStartDate(string installId, DateTime startDate, string roleName, CallSource callSource = CallSource.Unknown);
+        void SaveRoleStartDate(string installId, DateTime startDate, string roleName, CallSource callSource = CallSource.Server);
 
         /// <summary>
         /// Persist end date
         /// </summary>
-        void SaveRoleEndDate(string installId, DateTime endDate, string roleName, CallSource callSource = CallSource.Unknown);
+        void SaveRoleEndDate(string installId, DateTime endDate, string roleName, CallSource callSource = CallSource.Server);
 
         /// <summary>
         /// Persist password policy
         /// </summary>
-        void SaveRolePasswordPolicy(string installId, bool passwordPolicy, string roleName, CallSource callSource = CallSource.Unknown);
+        void SaveRolePasswordPolicy(string installId, bool passwordPolicy, string roleName, CallSource callSource = CallSource.Server);
 
         /// <summary>
         /// Liefert die GUID der Super-Rolle
         /// </summary>
         /// <param name="installId">InstallId</param>
-        [Cache(CacheSecurityTokenBehavior.InstallId)]
+        [Cache(CacheSecurityTokenBehavior.UseInstallId)]
         Guid GetStandardRoleGuid(string installId);
 
         /// <summary>
         /// Fügt neue Globalrechte einer Rolle hinzu
         /// </summary>
         void AddGlobalRightsToRole(IList<int> rightList, string roleName, IApiSession apiSession = null,
-            CallSource callSource = CallSource.Unknown);
+            CallSource callSource = CallSource.Server);
 
         /// <summary>
         /// Fügt neue Tabellenrechte einer Rolle hinzu
         /// </summary>
         void AddTableRightsToRole(IList<int> rightList, int tableNo, string roleName, IApiSession apiSession = null,
-            CallSource callSource = CallSource.Unknown);
+            CallSource callSource = CallSource.Server);
 
         /// <summary>
         /// Liefert das Objekt mit den Ist-Rechten.
@@ -517,14 +517,14 @@ namespace ZalneVio.Common.RightContext
         /// </summary>
         /// <exception cref="NotLoadedException">Programrights must be loaded!</exception>
         /// <exception cref="NotSupportedException">ALL_COMPONENT_ROLE-Recht ist nicht vorhanden!</exception>
-        [Cache(CacheSecurityTokenBehavior.InstallId)]
+        [Cache(CacheSecurityTokenBehavior.UseInstallId)]
         IReadOnlyList<AvailabilityData> LoadAvailabilities(string installId, string persFunctionName, bool isPersFunctionalGroup, GlobalRights rightEditAll);
 
         /// <summary>
         /// Gibt eine Liste von Rollen an die ein Benutzer via Client zugewiesen werden können (Einschließlich der Rolle die er besitzt)
         /// Was bleibt übrig von der Gesamtliste an Rollen
         /// </summary>
-        [Cache(CacheSecurityTokenBehavior.InstallId)]
+        [Cache(CacheSecurityTokenBehavior.UseInstallId)]
         IReadOnlyList<Role> GetRemainingRoleListOfUserInCurrentClient(string installId, string username);
 
         /// <summary>
@@ -546,6 +546,6 @@ namespace ZalneVio.Common.RightContext
         /// Entfernt eine Restriktion von einer definierten Rolle
         /// </summary>
         void DeleteRestrictionFromRole(string restrictionXml, string roleName,
-            CallSource callSource = CallSource.Unknown);
+            CallSource callSource = CallSource.Server);
     }
 }

@@ -95,7 +95,7 @@ namespace ZalneVio.Common.RightContext
         }
 
         public void DeleteRestrictionFromRole(string restrictionXml, string roleName,
-            CallSource callSource = CallSource.Local)
+            CallSource callSource = CallSource.Server)
         {
             // The callSource default is filled in at the call site, so the proxy always gets an
             // explicit CallSource value, Local when the caller omitted it.
@@ -132,13 +132,13 @@ namespace ZalneVio.Common.RightContext
         }
 
         public void AddRoleToUser(string installId, string username, string roleName, IApiSession apiSession,
-            CallSource callSource = CallSource.Local)
+            CallSource callSource = CallSource.Server)
         {
             _proxy.FakeInvoke("AddRoleToUser", new object[] { installId, username, roleName, apiSession, callSource });
         }
 
         public void RemoveRoleFromUser(string installId, string username, string roleName,
-            CallSource callSource = CallSource.Local)
+            CallSource callSource = CallSource.Server)
         {
             _proxy.FakeInvoke("RemoveRoleFromUser", new object[] { installId, username, roleName, callSource });
         }
@@ -244,7 +244,7 @@ namespace ZalneVio.Common.RightContext
         }
 
         public void DeleteUser(string installId, Guid userId, string username, IApiSession apiSession,
-            CallSource callSource = CallSource.Local)
+            CallSource callSource = CallSource.Server)
         {
             _proxy.FakeInvoke("DeleteUser", new object[] { installId, userId, username, apiSession, callSource });
         }
@@ -254,7 +254,7 @@ namespace ZalneVio.Common.RightContext
             _proxy.FakeInvoke("RunAfterDeleteUser", new object[] { apiSession, userId });
         }
 
-        public void DeleteRole(string installId, String roleName, CallSource callSource = CallSource.Local)
+        public void DeleteRole(string installId, String roleName, CallSource callSource = CallSource.Server)
         {
             _proxy.FakeInvoke("DeleteRole", new object[] { installId,roleName,callSource });
         }
@@ -271,7 +271,7 @@ namespace ZalneVio.Common.RightContext
 
         public User AddNewUser(string installId, string username, string password, int mandantId,
             RestrictionSet restrictionOptions, string userId, IApiSession apiSession,
-            CallSource callSource = CallSource.Local)
+            CallSource callSource = CallSource.Server)
         {
             // The argument order here matches the parameter list, with userId after
             // restrictionOptions, and the proxy has to read the values by that position.
@@ -285,29 +285,29 @@ namespace ZalneVio.Common.RightContext
         }
 
         public Role AddNewRole(string installId, string roleName, IApiSession apiSession,
-            CallSource callSource = CallSource.Local)
+            CallSource callSource = CallSource.Server)
         {
             return (Role)_proxy.FakeInvoke("AddNewRole", new object[] { installId, roleName, apiSession, callSource });
         }
 
         public void PersistMandatorMapping(string roleName, string mandatorName, bool delete, string vfmUser,
-            string installId, CallSource callSource = CallSource.Local)
+            string installId, CallSource callSource = CallSource.Server)
         {
             _proxy.FakeInvoke("PersistMandatorMapping", new object[] { roleName, mandatorName, delete, vfmUser,installId, callSource });
         }
 
-        public void ResetPassword(string installId, string userName, CallSource callSource = CallSource.Local)
+        public void ResetPassword(string installId, string userName, CallSource callSource = CallSource.Server)
         {
             _proxy.FakeInvoke("ResetPassword", new object[] { installId, userName, callSource });
         }
 
-        public void RenameRole(string oldRoleName, string rolename, string installId, CallSource callSource = CallSource.Local)
+        public void RenameRole(string oldRoleName, string rolename, string installId, CallSource callSource = CallSource.Server)
         {
             _proxy.FakeInvoke("RenameRole", new object[] { oldRoleName, rolename, installId, callSource });
         }
 
         public Role AddExistingSubRoleToRole(Guid parentRoleId, Guid roleId, string installId,
-            CallSource callSource = CallSource.Local)
+            CallSource callSource = CallSource.Server)
         {
             // A null from the proxy is returned as a null Role; the reference cast does not throw.
             return
@@ -318,7 +318,7 @@ namespace ZalneVio.Common.RightContext
 
         public User CopyUser(User origUser, string username, string password, string vfmUsername, string installId,
             int mandantId, RestrictionSet restrictionOptions, string userId, 
-            CallSource callSource = CallSource.Local)
+            CallSource callSource = CallSource.Server)
         {
             // origUser is passed as the same reference the caller holds, so if the proxy changes
             // it the caller sees the change.
@@ -333,7 +333,7 @@ namespace ZalneVio.Common.RightContext
         }
 
         public Role CopyRole(string origRoleName, string rolename, string vfmUsername, string installId, string machineName, string envusername,
-            CallSource callSource = CallSource.Local)
+            CallSource callSource = CallSource.Server)
         {
             return
                 (Role)
@@ -345,13 +345,13 @@ namespace ZalneVio.Common.RightContext
         }
 
         public UserRestriction PersistRoleRestriction(object restriction, string roleName, string vfmUser,
-            string installId, IApiSession apiSession, CallSource callSource = CallSource.Local)
+            string installId, IApiSession apiSession, CallSource callSource = CallSource.Server)
         {
             return (UserRestriction)_proxy.FakeInvoke("PersistRoleRestriction", new object[] { restriction, roleName, vfmUser, installId, apiSession, callSource });
         }
 
         public void DeleteObsoleteRestrictions(Guid restrictionId, string roleName, List<object> restrictionList,
-            string installId, CallSource callSource = CallSource.Local)
+            string installId, CallSource callSource = CallSource.Server)
         {
             // restrictionList is passed by reference inside the argument array, so any change the
             // proxy makes to it is visible to the caller.
@@ -359,7 +359,7 @@ namespace ZalneVio.Common.RightContext
         }
 
         public void RemoveSubRoleFromRole(Role parentRole, Role subRole, string installId,
-            CallSource callSource = CallSource.Local)
+            CallSource callSource = CallSource.Server)
         {
             _proxy.FakeInvoke("RemoveSubRoleFromRole",
                         new object[] { parentRole, subRole, installId, callSource });
@@ -387,7 +387,7 @@ namespace ZalneVio.Common.RightContext
         }
 
         public void SaveGlobalTableFieldRights(string installId, List<RightAdapter> rightList, string roleName,
-            CallSource callSource = CallSource.Local)
+            CallSource callSource = CallSource.Server)
         {
             _proxy.FakeInvoke("SaveGlobalTableFieldRights", new object[] { installId, rightList, roleName, callSource });
         }
@@ -408,7 +408,7 @@ namespace ZalneVio.Common.RightContext
         }
 
         public void UpdatePersonalFunctionGroup(string rolename, bool isPersFunctionGroup, string installId,
-            int tblNoPers, CallSource callSource = CallSource.Local)
+            int tblNoPers, CallSource callSource = CallSource.Server)
         {
             _proxy.FakeInvoke("UpdatePersonalFunctionGroup", new object[] { rolename, isPersFunctionGroup, installId, tblNoPers, callSource });
         }
@@ -426,19 +426,19 @@ namespace ZalneVio.Common.RightContext
         }
 
         public void SetRoleIcon(string iconName, string rolename, string installId, 
-            CallSource callSource = CallSource.Local)
+            CallSource callSource = CallSource.Server)
         {
             _proxy.FakeInvoke("SetRoleIcon", new object[] { iconName, rolename, installId, callSource });
         }
 
         public void AddPersonalFunctionGroup(string roleName, string persFunctionGroupDesc, string installId,
-            int mandantId, string[] standardTerms, RestrictionSet restrictionOptions, string userId, CallSource callSource = CallSource.Local)
+            int mandantId, string[] standardTerms, RestrictionSet restrictionOptions, string userId, CallSource callSource = CallSource.Server)
         {
             _proxy.FakeInvoke("AddPersonalFunctionGroup", new object[] { roleName, persFunctionGroupDesc, installId, mandantId, standardTerms, restrictionOptions, userId, callSource });
         }
 
         public void RenameDomainUser(string installId, string username, string newDomainUserName,
-            RestrictionSet restrictionOptions, string userId, int mandantId, CallSource callSource = CallSource.Local)
+            RestrictionSet restrictionOptions, string userId, int mandantId, CallSource callSource = CallSource.Server)
         {
             _proxy.FakeInvoke("RenameDomainUser", new object[] { installId, username, newDomainUserName, restrictionOptions, userId, mandantId, callSource });
         }
@@ -449,31 +449,31 @@ namespace ZalneVio.Common.RightContext
         }
 
         public void AddStandardRole(string username, string userid, string installId, IApiSession apiSession,
-            CallSource callSource = CallSource.Local)
+            CallSource callSource = CallSource.Server)
         {
             _proxy.FakeInvoke("AddStandardRole", new object[] { username, userid, installId, apiSession, callSource });
         }
 
-        public void AddNewPersonnelFunctionGroup(string roleName, string installId, IApiSession apiSession, CallSource callSource = CallSource.Local)
+        public void AddNewPersonnelFunctionGroup(string roleName, string installId, IApiSession apiSession, CallSource callSource = CallSource.Server)
         {
             _proxy.FakeInvoke("AddNewPersonnelFunctionGroup", new object[] { roleName, installId, apiSession, callSource });
         }
 
         public void SaveRoleStartDate(string installId, DateTime startDate, string roleName,
-            CallSource callSource = CallSource.Local)
+            CallSource callSource = CallSource.Server)
         {
             // The DateTime is passed as given, with no change to its time zone.
             _proxy.FakeInvoke("SaveRoleStartDate", new object[] { installId, startDate, roleName, callSource });
         }
 
         public void SaveRoleEndDate(string installId, DateTime endDate, string roleName,
-            CallSource callSource = CallSource.Local)
+            CallSource callSource = CallSource.Server)
         {
             _proxy.FakeInvoke("SaveRoleEndDate", new object[] { installId, endDate, roleName, callSource });
         }
 
         public void SaveRolePasswordPolicy(string installId, bool passwordPolicy, string roleName,
-            CallSource callSource = CallSource.Local)
+            CallSource callSource = CallSource.Server)
         {
             _proxy.FakeInvoke("SaveRolePasswordPolicy", new object[] { installId, passwordPolicy, roleName, callSource });
         }
@@ -485,14 +485,14 @@ namespace ZalneVio.Common.RightContext
         }
 
         public void AddGlobalRightsToRole(IList<int> rightList, string roleName, IApiSession apiSession,
-            CallSource callSource = CallSource.Local)
+            CallSource callSource = CallSource.Server)
         {
             // The right ids go to the proxy as raw ints, not as GlobalRights values.
             _proxy.FakeInvoke("AddGlobalRightsToRole", new object[] { rightList, roleName, apiSession, callSource });
         }
 
         public void AddTableRightsToRole(IList<int> rightList, int tableNo, string roleName, IApiSession apiSession,
-            CallSource callSource = CallSource.Local)
+            CallSource callSource = CallSource.Server)
         {
             // tableNo is a separate argument, so the listed rights all apply to that single table.
             _proxy.FakeInvoke("AddTableRightsToRole", new object[] { rightList, tableNo, roleName, apiSession, callSource });
