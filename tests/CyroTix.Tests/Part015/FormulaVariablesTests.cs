@@ -17,6 +17,5 @@ namespace CyroTix.Tests.Part015
         {
             Assert.Equal(expected, FormulaVariablesFactory.Create(type).FormulaVariables4Field);
         }
-
     }
 }
