@@ -55,7 +55,7 @@ namespace CyroTix.Server.CoreApi.Lib
 
     public static byte[] GetImageOrDefault(ImageCacheSize size, string fileName, string defaultFileName)
     {
-      using (new TaskWatch($"FileApiWrapper.GetImageOrDefault: {size}/{fileName}/{defaultFileName}"))
+      using (new DebugWatch($"FileApiWrapper.GetImageOrDefault: {size}/{fileName}/{defaultFileName}"))
       {
         try
         {
@@ -169,7 +169,7 @@ namespace CyroTix.Server.CoreApi.Lib
 
     public static void Preload()
     {
-      using (new TaskWatch("FileApiWrapper.Preload"))
+      using (new DebugWatch("FileApiWrapper.Preload"))
       {
         var securityToken = SecurityToken.FromThread();
 

@@ -77,21 +77,21 @@ namespace CyroTix.Server.CoreApi.Lib
         /// <summary>
         /// Sets the allowed IPs/IP-ranges that can access the webserver.
         /// </summary>      
-        [GlobalRightPermission(GlobalRights.CanEditServerConfiguration)]
+        [GlobalRightPermission(GlobalRights.Administrator)]
         [DataManagamentAdministratorPermission]
         void SetWebserverAccessList(string[] accessList);
 
         /// <summary>
         /// Gets the allowed IPs/IP-ranges that can access the webserver.
         /// </summary>    
-        [GlobalRightPermission(GlobalRights.CanEditServerConfiguration)]
+        [GlobalRightPermission(GlobalRights.Administrator)]
         [DataManagamentAdministratorPermission]
         string[] GetWebserverAccessList();
 
         /// <summary>
         /// Sets the server's webserver port.
         /// </summary>
-        [GlobalRightPermission(GlobalRights.CanEditServerConfiguration)]
+        [GlobalRightPermission(GlobalRights.Administrator)]
         [DataManagamentAdministratorPermission]
         void SetWebserverConfiguration(IWebserverConfiguration webserverConfiguration);
 
@@ -117,7 +117,7 @@ namespace CyroTix.Server.CoreApi.Lib
         /// <returns>
         /// List of JavaScript bricks, that have a changed hash code.
         /// </returns>
-        [GlobalRightPermission(GlobalRights.CanEditServerConfiguration)]
+        [GlobalRightPermission(GlobalRights.Administrator)]
         [DataManagamentAdministratorPermission]
         string[] CheckJavaScriptBricks();
 

@@ -232,6 +232,21 @@ namespace CyroTix.Server.CoreApi.Lib.Util
             return valid && !folderName.EndsWith("..");
         }
 
+        /// <summary>
+        /// A file name is valid without invalid file name characters and "..", and, when allowedExtensions are given,
+        /// with one of them as extension (a user copy ".lhu_car" counts as ".car").
+        /// </summary>
+        public static bool IsFileNameValid(string fileName, string[] allowedExtensions)
+        {
+            if (string.IsNullOrEmpty(fileName) || fileName.IndexOfAny(Path.GetInvalidFileNameChars()) >= 0 || fileName.Contains(".."))
+            {
+                return false;
+            }
+
+            var extension = (Path.GetExtension(fileName) ?? "").Replace(".lhu_", ".");
+            return allowedExtensions == null || allowedExtensions.Length == 0 || allowedExtensions.Any(e => string.Equals(e, extension, StringComparison.OrdinalIgnoreCase));
+        }
+
         public static bool FileExists(string basePath, string filename)
         {
             return File.Exists(Path.Combine(basePath, filename));
