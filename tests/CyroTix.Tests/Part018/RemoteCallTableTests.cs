@@ -69,6 +69,20 @@ namespace CyroTix.Tests.Part018
         }
 
         [Fact]
+        public void BothTables_EveryCallOfABuiltApiResolvesToItsMethod()
+        {
+            foreach (StaticRemoteTable table in new StaticRemoteTable[] { new ServerRemoteCallTable(), new ClientRemoteCallTable() })
+            {
+                for (ushort t = 0; t < table.Apis.Length; t++)
+                {
+                    if (Type.GetType(table.Apis[t].TypeName) == null) continue; // api of a part not built (yet)
+                    for (ushort m = 0; m < table.Apis[t].Calls.Length; m++)
+                        Assert.True(table.ResolveMethod(table.GetCode(t, m)) != null, table.Apis[t].TypeName + "/" + table.Apis[t].Calls[m]);
+                }
+            }
+        }
+
+        [Fact]
         public void GetProxy_GivesMockUpThatForwardsToProxy()
         {
             var proxy = new RecordingProxy();
