@@ -168,11 +168,11 @@ namespace CyroTix.Toolkit.License
         /// <returns>the current concurrent session state</returns>
         public string GetSessionInfo(ISecurityTokenAuthenticator authenticator)
         {
-            var windowsClientCount = authenticator.CountClients(InstallId, TokenSource.Windows);
-            var webClientCount = authenticator.CountClients(InstallId, TokenSource.Web) + 
-                                 authenticator.CountClients(InstallId, TokenSource.ShoolMeWeb);
-            var mobileClientCount = authenticator.CountClients(InstallId, TokenSource.Anroid) + 
-                                    authenticator.CountClients(InstallId, TokenSource.Ios);
+            var windowsClientCount = authenticator.CountClients(InstallId, TokenSource.FatClient);
+            var webClientCount = authenticator.CountClients(InstallId, TokenSource.WebClient) + 
+                                 authenticator.CountClients(InstallId, TokenSource.WebApplication);
+            var mobileClientCount = authenticator.CountClients(InstallId, TokenSource.Mobile) + 
+                                    authenticator.CountClients(InstallId, TokenSource.MobileCompact);
             
             return T("10049#Gesamtlizenzen {0}, davon Windows-Clients {1}, Webclients {2} und Mobileclients {3}",
                 $"{windowsClientCount + webClientCount}/{CurrentLicense.WindowsClientCount}",
@@ -215,7 +215,7 @@ namespace CyroTix.Toolkit.License
         /// </summary>
         public bool LanguageLicensed(LHLangs lang)
         {
-            if (lang == LHLangs.en || lang == LHLangs.de)
+            if (lang == LHLangs.English || lang == LHLangs.German)
                 return true;
 
             if (CurrentLicense.Languages.Contains(lang))

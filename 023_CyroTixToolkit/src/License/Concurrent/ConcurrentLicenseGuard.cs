@@ -24,16 +24,16 @@ namespace CyroTix.Toolkit.License.Concurrent
             
             if(!IsValidLicense())
             {
-                LogWrapper.Write($"[INVALID LOGIN]: InstallId={InstallId}, Username={username}, MandantId={mandantId}, Reason=NoOpp", LogCategories.License);
+                LogWrapper.Write($"[INVALID LOGIN]: InstallId={InstallId}, Username={username}, MandantId={mandantId}, Reason=NoOpp", LogCategories.Security);
                 return LicenseLoginCheckResult.InvalidLicense;
             }
             // Macro scripts are not counted against any seat limit.
-            if(source == TokenSource.MacroScript)
+            if(source == TokenSource.System)
                 return LicenseLoginCheckResult.Success;
             
-            if (source == TokenSource.WindowsClient)
+            if (source == TokenSource.FatClient)
             {
-                int windowsClientsCount = authenticator.CountClients(InstallId, TokenSource.WindowsClient);
+                int windowsClientsCount = authenticator.CountClients(InstallId, TokenSource.FatClient);
                 int webClientsCount = authenticator.CountClients(InstallId, TokenSource.WebClient);
                 int clientsCount = windowsClientsCount + webClientsCount;
                 
@@ -43,10 +43,10 @@ namespace CyroTix.Toolkit.License.Concurrent
                 if(clientsCount >= licensedClientsCount)
                     return LicenseLoginCheckResult.UserLimitHit;
             }
-            if (source == TokenSource.PDAClient || source == TokenSource.WebMobileApp)
+            if (source == TokenSource.Mobile || source == TokenSource.MobileCompact)
             {
-                int pdaClientsCount = authenticator.CountClients(InstallId, TokenSource.PDAClient);
-                int mobileAppClientsCount = authenticator.CountClients(InstallId, TokenSource.WebMobileApp);
+                int pdaClientsCount = authenticator.CountClients(InstallId, TokenSource.Mobile);
+                int mobileAppClientsCount = authenticator.CountClients(InstallId, TokenSource.MobileCompact);
                 int clientsCount = pdaClientsCount + mobileAppClientsCount;
                 
                 // PDA and mobile app sessions share the mobile seats. With 3 seats, a count of up
@@ -64,7 +64,7 @@ namespace CyroTix.Toolkit.License.Concurrent
                 if (!FeatureLicensed(FeatureEnum.Web))
                     return LicenseLoginCheckResult.FeatureMissing;
                 
-                int windowsClients = authenticator.CountClients(InstallId, TokenSource.WindowsClient);
+                int windowsClients = authenticator.CountClients(InstallId, TokenSource.FatClient);
                 int webClients = authenticator.CountClients(InstallId, TokenSource.WebClient);
                 int allClients = windowsClients + webClients;
                 

@@ -511,24 +511,24 @@ namespace CyroTix.Toolkit.License.Legacy {
 				newOpp.GeneralInfo.NumberOfGenericLicenses = Math.Max(otherOpp.GeneralInfo.NumberOfGenericLicenses, GeneralInfo.NumberOfGenericLicenses);
 			} else {
 				// oppx für Verträge haben immer Vorrang
-				newOpp.GeneralInfo.NumberOfDashboardUsers = otherOpp.GeneralInfo.LicenseModel == LicenseModel.Contract
+				newOpp.GeneralInfo.NumberOfDashboardUsers = otherOpp.GeneralInfo.LicenseModel == LicensingModel.Contract
 					? otherOpp.GeneralInfo.NumberOfDashboardUsers 
-					: GeneralInfo.LicenseModel == LicenseModel.Contract
+					: GeneralInfo.LicenseModel == LicensingModel.Contract
 						? GeneralInfo.NumberOfDashboardUsers
 						: 0;
-				newOpp.GeneralInfo.NumberOfLicenses = otherOpp.GeneralInfo.LicenseModel == LicenseModel.Contract
+				newOpp.GeneralInfo.NumberOfLicenses = otherOpp.GeneralInfo.LicenseModel == LicensingModel.Contract
 					? otherOpp.GeneralInfo.NumberOfLicenses
-					: GeneralInfo.LicenseModel == LicenseModel.Contract
+					: GeneralInfo.LicenseModel == LicensingModel.Contract
 						? GeneralInfo.NumberOfLicenses
 						: 0;
-				newOpp.GeneralInfo.NumberOfWebLicenses = otherOpp.GeneralInfo.LicenseModel == LicenseModel.Contract
+				newOpp.GeneralInfo.NumberOfWebLicenses = otherOpp.GeneralInfo.LicenseModel == LicensingModel.Contract
 					? otherOpp.GeneralInfo.NumberOfWebLicenses
-					: GeneralInfo.LicenseModel == LicenseModel.Contract
+					: GeneralInfo.LicenseModel == LicensingModel.Contract
 						? GeneralInfo.NumberOfWebLicenses
 						: 0;
-				newOpp.GeneralInfo.NumberOfMobileLicenses = otherOpp.GeneralInfo.LicenseModel == LicenseModel.Contract
+				newOpp.GeneralInfo.NumberOfMobileLicenses = otherOpp.GeneralInfo.LicenseModel == LicensingModel.Contract
 					? otherOpp.GeneralInfo.NumberOfMobileLicenses
-					: GeneralInfo.LicenseModel == LicenseModel.Contract
+					: GeneralInfo.LicenseModel == LicensingModel.Contract
 						? GeneralInfo.NumberOfMobileLicenses
 						: 0;
 			}

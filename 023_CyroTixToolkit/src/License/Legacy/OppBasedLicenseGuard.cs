@@ -123,10 +123,10 @@ namespace CyroTix.Toolkit.License.Legacy
                 return LicenseLoginCheckResult.InvalidLicense;
             }
 
-            if (source == TokenSource.Terminal)
+            if (source == TokenSource.FatClient)
             {
-                var terminalClients = authenticator.CountClients(_installId, TokenSource.Terminal);
-                var webClients = authenticator.CountClients(_installId, TokenSource.Web);
+                var terminalClients = authenticator.CountClients(_installId, TokenSource.FatClient);
+                var webClients = authenticator.CountClients(_installId, TokenSource.WebClient);
                 
                 var totalClients = terminalClients + webClients;
 
@@ -136,13 +136,13 @@ namespace CyroTix.Toolkit.License.Legacy
                     return LicenseLoginCheckResult.UserLimitHit;
             }
 
-            if (source == TokenSource.Web)
+            if (source == TokenSource.WebClient)
             {
                 if (!FeatureLicensed(FeatureEnum.Web))
                     return LicenseLoginCheckResult.FeatureMissing;
 
-                var terminalClients = authenticator.CountClients(_installId, TokenSource.Terminal);
-                var webClients = authenticator.CountClients(_installId, TokenSource.Web);
+                var terminalClients = authenticator.CountClients(_installId, TokenSource.FatClient);
+                var webClients = authenticator.CountClients(_installId, TokenSource.WebClient);
                 
                 var total = terminalClients + webClients;
 
@@ -162,8 +162,8 @@ namespace CyroTix.Toolkit.License.Legacy
         public string GetSessionInfo(ISecurityTokenAuthenticator authenticator)
         {
 
-            var terminalClients = authenticator.CountClients(_installId, TokenSource.Terminal);
-            var webClients = authenticator.CountClients(_installId, TokenSource.Web);
+            var terminalClients = authenticator.CountClients(_installId, TokenSource.FatClient);
+            var webClients = authenticator.CountClients(_installId, TokenSource.WebClient);
             return LangHelper.T("8994#Gesamtlizenzen {0}, davon Windows-Clients {1} und Webclients {2}",
                                     $"{terminalClients + webClients}/{CurrentLicense.GeneralInfo.NumberOfLicenses}",
                                     $"{terminalClients}/{CurrentLicense.GeneralInfo.NumberOfLicenses}",
