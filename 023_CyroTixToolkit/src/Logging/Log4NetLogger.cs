@@ -217,7 +217,7 @@ namespace CyroTix.Toolkit.Logging
 				case LogCategories.Info:
 					_log.Info(message);
 					break;
-				case LogCategories.Warn:
+				case LogCategories.Warning:
 					_log.Warn(message);
 					break;
 				// Exception entries go to the default log at Info level, not Error.
@@ -250,16 +250,16 @@ namespace CyroTix.Toolkit.Logging
 				case LogCategories.Activity:
 					_activityLog?.Info(message);
 					break;
-				case LogCategories.Thread:
+				case LogCategories.Threading:
 					_threadLog?.Info(message);
 					break;
-				case LogCategories.SamlInfo:
+				case LogCategories.Saml:
 					_samlLog?.Info(message);
 					break;
 				case LogCategories.SamlError:
 					_samlLog?.Error(message);
 					break;
-				case LogCategories.PerformanceEventLog:
+				case LogCategories.PerformanceEvent:
 					_performanceEventLog?.Info(message);
 					break;
 			}
