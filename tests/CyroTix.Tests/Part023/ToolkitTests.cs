@@ -1,0 +1,176 @@
+using System;
+using System.Data;
+using System.IO;
+using System.Text;
+using System.Threading;
+using CyroTix.Toolkit.DB;
+using CyroTix.Toolkit.Extension;
+using CyroTix.Toolkit.FileStore;
+using CyroTix.Toolkit.IO;
+using CyroTix.Toolkit.IO.NonCached;
+using CyroTix.Toolkit.LifetimeCache;
+using CyroTix.Toolkit.Serialization;
+using CyroTix.Toolkit.Server;
+using CyroTix.Toolkit.Util.Performance;
+using Xunit;
+using ToolkitUtil = CyroTix.Toolkit.Util.Util;
+
+namespace CyroTix.Tests.Part023
+{
+    public class ToolkitTests
+    {
+        [Fact]
+        public void PasswordHashes_MatchTheServersSaltCheck()
+        {
+            Assert.Equal("47DEQpj8HBSa+/TImW+5JCeuQeRkm5NMpJWZG3hSuFU=", ToolkitUtil.ComputeHash(null));
+
+            // The server keeps ComputeHash(password) and compares ComputeHash(stored + salt) with what the client sends.
+            var stored = ToolkitUtil.ComputeHash("geheim");
+            Assert.Equal(ToolkitUtil.ComputeHash(stored + "4711"), ToolkitUtil.BuildTransportHash("geheim", 4711));
+            Assert.NotEqual(ToolkitUtil.BuildTransportHash("geheim", 4711), ToolkitUtil.BuildTransportHash("geheim", 4712));
+        }
+
+        [Fact]
+        public void Versions_HigherByRelease_EqualInAllParts()
+        {
+            Assert.True(ToolkitUtil.IsVersionHigher(new LhVersion("9.18.0.0"), new LhVersion("9.17.5.3")));
+            Assert.False(ToolkitUtil.IsVersionHigher(new LhVersion("9.17.9.9"), new LhVersion("9.17.0.0")));
+            Assert.False(ToolkitUtil.IsEqualRelease(new LhVersion("9.17.9.9"), new LhVersion("9.17.0.0")));
+            Assert.True(ToolkitUtil.IsEqualRelease(new LhVersion("9.17.2.0"), new LhVersion("9.17.2.0")));
+        }
+
+        [Fact]
+        public void TypeNames_LoseVersionParts_AndStillResolve()
+        {
+            var name = ToolkitUtil.GetSimpleTypeName(typeof(int?).AssemblyQualifiedName);
+            Assert.DoesNotContain("Version=", name);
+            Assert.DoesNotContain("PublicKeyToken=", name);
+            Assert.Equal(typeof(int?), Type.GetType(name));
+            Assert.Equal("O''Brien", ToolkitUtil.SqlEscape("O'Brien"));
+        }
+
+        [Fact]
+        public void CommonBaseClass_IsTheMostSpecificShared()
+        {
+            Assert.Equal(typeof(Stream), ToolkitUtil.GetCommonBaseClass(new[] { typeof(MemoryStream), typeof(FileStream), null }));
+            Assert.Equal(typeof(IComparable), ToolkitUtil.GetCommonBaseClass(new[] { typeof(int), typeof(string) }));
+            Assert.Null(ToolkitUtil.GetCommonBaseClass(new Type[0]));
+        }
+
+        [Fact]
+        public void DataTableSurrogate_KeepsAPageOfRows_AndConvertsBack()
+        {
+            var table = new DataTable("T");
+            table.Columns.Add(new DataColumn("Name", typeof(string)) { Caption = "Name of it" });
+            table.Columns.Add("Count", typeof(int));
+            for (var i = 0; i < 5; i++)
+                table.Rows.Add(i == 3 ? (object)DBNull.Value : "n" + i, i);
+
+            var page = new DataTableSurrogate(table, 2, 2);
+            Assert.Equal(2, page.RecordCount);
+            Assert.Equal(2, page.ColumnCount);
+            Assert.Equal("n2", page.GetValue(0, 0));
+            Assert.Null(page.GetValue(1, 0));
+            Assert.Equal("Name of it", page.GetColumnByName("Name").Caption);
+            Assert.Null(page.GetColumnByName("Nope"));
+
+            var back = page.ConvertToDataTable();
+            Assert.Equal(2, back.Rows.Count);
+            Assert.Equal(typeof(int), back.Columns["Count"].DataType);
+            Assert.Equal(DBNull.Value, back.Rows[1]["Name"]);
+            Assert.Equal(5, new DataTableSurrogate(table, 0, -1).RecordCount);
+        }
+
+        [Fact]
+        public void LifetimeCache_CreatesOnce_AndAgainWhenExpired()
+        {
+            var created = 0;
+            var longLived = new LifetimeCache<string, string>(TimeSpan.FromMinutes(20), k => k + (++created));
+            Assert.Equal("a1", longLived.Get("a"));
+            Assert.Equal("a1", longLived["a"]);
+            longLived["a"] = "set";
+            Assert.Equal("set", longLived.Get("a"));
+
+            var expired = new LifetimeCache<string, string>(TimeSpan.Zero, k => k + (++created));
+            Assert.NotEqual(expired.Get("b"), expired.Get("b"));
+        }
+
+        [Fact]
+        public void AppWatch_BooksTimeAndCount()
+        {
+            var countBefore = AppStatistics.Get(AppCounter.StorageApiRetrieveCount);
+            using (var watch = new AppWatch(AppCounter.StorageApiRetrieveTime, AppCounter.StorageApiRetrieveCount))
+                Thread.Sleep(2);
+            Assert.Equal(countBefore + 1, AppStatistics.Get(AppCounter.StorageApiRetrieveCount));
+            Assert.True(AppStatistics.Get(AppCounter.StorageApiRetrieveTime) > 0);
+            Assert.Equal(AppStatistics.Get(AppCounter.StorageApiRetrieveCount), AppStatistics.GetLong("StorageApiRetrieveCount"));
+            Assert.Equal(0, AppStatistics.GetLong("NoSuchCounter"));
+        }
+
+        [Fact]
+        public void FileStore_WritesAndReadsFiles()
+        {
+            var store = new DesktopFileStore("inst23-" + Guid.NewGuid().ToString("N"), "test");
+            try
+            {
+                using (var w = new StreamWriter(store.LoadFileStreamForWriteAsync("a.txt"), Encoding.UTF8))
+                    w.Write("Grüße");
+                Assert.True(store.Exists("a.txt"));
+                Assert.Equal("Grüße", FileStoreUtil.ReadFile(store, "a.txt", Encoding.UTF8));
+                Assert.Null(FileStoreUtil.ReadBinaryFile(store, "missing.bin"));
+                store.Delete("a.txt");
+                Assert.False(store.Exists("a.txt"));
+            }
+            finally
+            {
+                Directory.Delete(Path.GetDirectoryName(store.StorePath), true);
+            }
+        }
+
+        private sealed class RecordingChanges : IFileSystemChanges
+        {
+            public readonly System.Collections.Generic.List<string> Events = new System.Collections.Generic.List<string>();
+            public void OnFileDelete(string path) { Events.Add("delete " + Path.GetFileName(path)); }
+            public void OnFileCreated(string path) { Events.Add("create " + Path.GetFileName(path)); }
+            public void OnDirectoryDeleted(string path) { Events.Add("rmdir " + Path.GetFileName(path)); }
+            public void OnDirectoryCreated(string path) { Events.Add("mkdir " + Path.GetFileName(path)); }
+            public void OnFileMove(string source, string target) { Events.Add("move " + Path.GetFileName(source) + " " + Path.GetFileName(target)); }
+        }
+
+        [Fact]
+        public void CombinedFileSystem_WritesThroughAndReportsChanges()
+        {
+            var dir = Path.Combine(Path.GetTempPath(), "cyrotix023-" + Guid.NewGuid().ToString("N"));
+            var changes = new RecordingChanges();
+            IFileSystem fs = new CombinedFileSystem(new NonCachedFileSystemStructure(), new NonCachedFileSystemReadWrite(changes));
+            try
+            {
+                fs.DirectoryCreate(dir);
+                var file = Path.Combine(dir, "x.txt");
+                fs.WriteAllText(file, "1");
+                Assert.True(fs.FileExists(file));
+                Assert.Equal("1", fs.ReadAllText(file));
+                Assert.Equal(new[] { file }, fs.GetFiles(dir));
+                fs.FileMove(file, Path.Combine(dir, "y.txt"));
+                fs.FileDelete(Path.Combine(dir, "y.txt"));
+                Assert.False(fs.FileExists(file));
+                Assert.Equal(new[] { "mkdir " + Path.GetFileName(dir), "create x.txt", "move x.txt y.txt", "delete y.txt" }, changes.Events);
+            }
+            finally
+            {
+                if (Directory.Exists(dir))
+                    Directory.Delete(dir, true);
+            }
+        }
+
+        [Fact]
+        public void IntervallConverter_ReadsAndWritesText()
+        {
+            var converter = new IntervallTypeConverter();
+            Assert.Equal(new Intervall(1, 30), converter.ConvertFrom("1:30"));
+            Assert.Equal(new Intervall(1, 30), converter.ConvertFrom("90"));
+            Assert.Equal("02:05", converter.ConvertTo(new Intervall(2, 5), typeof(string)));
+            Assert.Throws<FormatException>(() => converter.ConvertFrom("1:75"));
+        }
+    }
+}
