@@ -83,7 +83,7 @@ namespace ZalneVio.Common.Formula.Formula
         private static string Value4Ui(object value, FormatFunction formatFunction, Field field = null, AggregateFunction aggregateFunction = AggregateFunction.None)
         {
             // FieldType
-            var fieldType = FieldType.Text;
+            var fieldType = FieldType.String;
             if (field != null)
             {
                 fieldType = field.FieldType;
@@ -92,7 +92,7 @@ namespace ZalneVio.Common.Formula.Formula
             // FormatFunctions
             switch (formatFunction)
             {
-                case FormatFunction.FormatFunctionDayOfWeek:
+                case FormatFunction.DayOfWeek:
                     // For Count and CountDistinct the value is a number of rows rather than a
                     // weekday, so it is shown as a plain number.
                     switch (aggregateFunction)
@@ -113,7 +113,7 @@ namespace ZalneVio.Common.Formula.Formula
                     }
                     break;
 
-                case FormatFunction.FormatFunctionMonth:
+                case FormatFunction.Month:
                     switch (aggregateFunction)
                     {
                         case AggregateFunction.Count: break;
@@ -127,7 +127,7 @@ namespace ZalneVio.Common.Formula.Formula
                     }
                     break;
 
-                case FormatFunction.FormatFunctionNone:
+                case FormatFunction.None:
                     // A Time field shows only the clock part, and every other field shows only the
                     // date part.
                     if (value is DateTime)
@@ -145,8 +145,8 @@ namespace ZalneVio.Common.Formula.Formula
                         switch (fieldType)
                         {
                             // Zahl
-                            case FieldType.Numeric:
-                            case FieldType.CurrencyGroup:
+                            case FieldType.Number:
+                            case FieldType.SmallNumber:
                                 var formattedValue = asDouble ? ((double)value).ToString("N") : ((decimal)value).ToString("N");
                                 // The zero suffix is the culture's decimal separator followed by
                                 // its zero digits, for example ".00". A value such as 5.00 is then
@@ -169,8 +169,8 @@ namespace ZalneVio.Common.Formula.Formula
                                 // day, and only the time is shown.
                                 return new DateTime(TimeSpan.FromMinutes((asDouble) ? (int)Math.Round((double)value) : (int)Math.Round((decimal)value)).Ticks).ToShortTimeString();
 
-                            case FieldType.Intervall:
-                            case FieldType.TableOrStatic:
+                            case FieldType.Duration:
+                            case FieldType.TableSelector:
                                 // Leaves the switch so that the int handling below can round the
                                 // value and resolve it.
                                 break;
@@ -202,7 +202,7 @@ namespace ZalneVio.Common.Formula.Formula
                     {
                         // For other field types a double or decimal keeps its earlier formatting;
                         // only these two types round it to an int.
-                        if (fieldType == FieldType.Intervall || fieldType == FieldType.TableOrStatic)
+                        if (fieldType == FieldType.Duration || fieldType == FieldType.TableSelector)
                         {
                             var asDouble = (value is double);
                             isValueInt = true;
@@ -220,10 +220,10 @@ namespace ZalneVio.Common.Formula.Formula
 
                     switch (fieldType)
                     {
-                        case FieldType.Intervall:
+                        case FieldType.Duration:
                             return new Intervall(intVal).ToString(CultureInfo.CurrentCulture);
 
-                        case FieldType.TableOrStatic:
+                        case FieldType.TableSelector:
                             var defdb = DefDbWorld.CreateDefDbWorld();
 
                             // Objects are searched before Transes. If the same key exists in both,

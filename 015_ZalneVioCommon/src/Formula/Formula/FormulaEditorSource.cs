@@ -75,25 +75,22 @@ namespace ZalneVio.Common.Formula.Formula
 
             switch (field.FieldType)
             {
-                case FieldType.DateTime:
+                case FieldType.Date:
                     return FormulaEditorSourceType.FormulaEditorSourceTypeDate;
 
                 case FieldType.Time:
                     return FormulaEditorSourceType.FormulaEditorSourceTypeTime;
 
-                case FieldType.Double:
+                case FieldType.Decimal:
                 case FieldType.Currency:
                     return FormulaEditorSourceType.FormulaEditorSourceTypeDecimal;
 
-                case FieldType.Numeric:
-                case FieldType.CurrencyGroup:
+                case FieldType.Number:
+                case FieldType.SmallNumber:
                     return FormulaEditorSourceType.FormulaEditorSourceTypeNumeric;
 
-                // These types are listed only for clarity and share the Default result.
-                case FieldType.Text:
-                case FieldType.NumberOrText:
-                case FieldType.NumberOrTextAtt:
-                case FieldType.BLInt:
+                // This type is listed only for clarity and shares the Default result.
+                case FieldType.String:
 
                 default:
                     return FormulaEditorSourceType.FormulaEditorSourceTypeDefault;

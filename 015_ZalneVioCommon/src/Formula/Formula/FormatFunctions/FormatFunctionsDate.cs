@@ -15,13 +15,13 @@ namespace ZalneVio.Common.Formula.Formula.FormatFunctions
                 if (_formatfunctions == null)
                     _formatfunctions = new ObservableCollection<FormatFunction>
                     {
-                        FormatFunction.FormatFunctionNone,
-                        FormatFunction.FormatFunctionYear,
-                        FormatFunction.FormatFunctionDayOfWeek,
-                        FormatFunction.FormatFunctionWeek,
-                        FormatFunction.FormatFunctionMonth,
-                        FormatFunction.FormatFunctionQuartal,
-                        FormatFunction.FormatFunctionFourmonth
+                        FormatFunction.None,
+                        FormatFunction.Year,
+                        FormatFunction.DayOfWeek,
+                        FormatFunction.WeekOfYear,
+                        FormatFunction.Month,
+                        FormatFunction.Quarter,
+                        FormatFunction.Day
                     };
 
                 return _formatfunctions;

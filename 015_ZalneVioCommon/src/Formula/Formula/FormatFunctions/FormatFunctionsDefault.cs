@@ -19,7 +19,7 @@ namespace ZalneVio.Common.Formula.Formula.FormatFunctions
                 
                 _formatfunctions = new ObservableCollection<FormatFunction>
                 {
-                    FormatFunction.FormatFunctionNone
+                    FormatFunction.None
                 };
 
                 return _formatfunctions;

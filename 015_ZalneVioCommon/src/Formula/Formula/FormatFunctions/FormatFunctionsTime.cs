@@ -4,7 +4,7 @@ using CyroTix.DefLib.Access.Enum;
 namespace ZalneVio.Common.Formula.Formula.FormatFunctions
 {
     /// <summary>
-    /// Time fields offer hour, minute, second and twelve-hour parts.
+    /// Time fields offer hour, minute, quarter-hour and half-hour parts.
     /// </summary>
     public class FormatFunctionsTime : FormatFunctionsAdapter
     {
@@ -17,11 +17,11 @@ namespace ZalneVio.Common.Formula.Formula.FormatFunctions
                 if (_formatfunctions == null)
                     _formatfunctions = new ObservableCollection<FormatFunction>
                     {
-                        FormatFunction.FormatFunctionNone,
-                        FormatFunction.FormatFunctionHour,
-                        FormatFunction.FormatFunctionMinute,
-                        FormatFunction.FormatFunctionSecond,
-                        FormatFunction.FormatFunctionTwelveHour
+                        FormatFunction.None,
+                        FormatFunction.Hour,
+                        FormatFunction.Minute,
+                        FormatFunction.QuarterHour,
+                        FormatFunction.HalfHour
                     };
 
                 return _formatfunctions;
