@@ -9,9 +9,11 @@ using CyroTix.Toolkit.FileStore;
 using CyroTix.Toolkit.IO;
 using CyroTix.Toolkit.IO.NonCached;
 using CyroTix.Toolkit.LifetimeCache;
+using CyroTix.Toolkit.Lists;
 using CyroTix.Toolkit.Serialization;
 using CyroTix.Toolkit.Server;
 using CyroTix.Toolkit.Util.Performance;
+using System.Xml.Serialization;
 using Xunit;
 using ToolkitUtil = CyroTix.Toolkit.Util.Util;
 
@@ -171,6 +173,27 @@ namespace CyroTix.Tests.Part023
             Assert.Equal(new Intervall(1, 30), converter.ConvertFrom("90"));
             Assert.Equal("02:05", converter.ConvertTo(new Intervall(2, 5), typeof(string)));
             Assert.Throws<FormatException>(() => converter.ConvertFrom("1:75"));
+        }
+
+        public class Holder
+        {
+            public SerializableSortedList<int, string> Tags { get; set; }
+            public string After { get; set; }
+        }
+
+        [Fact]
+        public void SerializableSortedList_RoundTripsThroughXml_InKeyOrder()
+        {
+            var holder = new Holder { Tags = new SerializableSortedList<int, string> { { 5, "five" }, { 2, "two" } }, After = "x" };
+            var serializer = new XmlSerializer(typeof(Holder));
+            var text = new StringWriter();
+            serializer.Serialize(text, holder);
+            Assert.True(text.ToString().IndexOf("two") < text.ToString().IndexOf("five"));
+
+            var back = (Holder)serializer.Deserialize(new StringReader(text.ToString()));
+            Assert.Equal(new[] { 2, 5 }, back.Tags.Keys);
+            Assert.Equal("five", back.Tags[5]);
+            Assert.Equal("x", back.After);
         }
     }
 }
