@@ -42,7 +42,7 @@ namespace CyroTix.Mobile.Network {
         /// </summary>
         public MethodReturnValue InvokeCall(MethodCall call) {
             if (CallableFactory.LogAllCalls) {
-                LogWrapper.Write("Server Call: " + call?.Api?.Name + "/" + call?.Method, LogCategories.Network);
+                LogWrapper.Write("Server Call: " + call?.Api?.Name + "/" + call?.Method, LogCategories.Info);
             }
 
             using (AppWatch timer = new AppWatch(AppCounter.MobProxyTotalTicks, AppCounter.MobProxyTotalCalls)) {
@@ -61,7 +61,7 @@ namespace CyroTix.Mobile.Network {
                     } else if (SecurityToken.FromThread() != null) {
                         token = SecurityToken.FromThread().Secret;
                     } else {
-                        LogWrapper.Write("call of: " + call.Method + " without valid securityToken", LogCategories.CriticalError);
+                        LogWrapper.Write("call of: " + call.Method + " without valid securityToken", LogCategories.Error);
                         throw new ArgumentException("securityToken may never be null");
                     }
                 }
@@ -173,7 +173,7 @@ namespace CyroTix.Mobile.Network {
             catch (Exception ex) {
                 // Every failure is logged under the method name and rethrown without changing its
                 // stack trace.
-                LogWrapper.LogException(ex, "Method:" + methodName, LogCategories.CriticalError);
+                LogWrapper.LogException(ex, "Method:" + methodName, LogCategories.Error);
                 throw;
             }
         }

@@ -14,7 +14,7 @@ namespace CyroTix.Mobile.Scripting {
         /// </summary>
         public bool AddButton(IAppContext ctx, string label, string image, string actionRule, int index, params KeyValuePair<string, object>[] arguments) {
             if (!(ctx.Find(RuleArgNames.MobileCustomButtons) is List<CustomButtonModel> modal)) {
-                DebugLog.Log(ctx, CyroTix.Framework.Logging.LogCategories.Core, "AddButton", "no mobile custom button list found. used in the wrong trigger/rule?");
+                DebugLog.Log(ctx, CyroTix.Framework.Logging.LogCategories.Brick, "AddButton", "no mobile custom button list found. used in the wrong trigger/rule?");
                 return false;
             }
 

@@ -16,7 +16,7 @@ namespace CyroTix.Mobile.Scripting {
         public bool AddGroup(IAppContext env, string groupName, string label, string description, string image) {
             // Works only while the overview rules have the tab list in the context.
             if (!(env.Find(RuleArgNames.MobileOverviewPageGroups) is List<TabViewModel> tabs)) {
-                DebugLog.Log(env, LogCategories.Core, nameof(AddGroup),
+                DebugLog.Log(env, LogCategories.Brick, nameof(AddGroup),
                     "unable to find MobileOverviewPageGroups, are you using the brick outside of Overview.Opening rule?");
                 return false;
             }
@@ -28,7 +28,7 @@ namespace CyroTix.Mobile.Scripting {
         public bool AddIcon(IAppContext env, string groupName, string iconName, string label, string actionRule,
             params KeyValuePair<string, object>[] arguments) {
             if (!(env.Find(RuleArgNames.MobileOverviewPageGroups) is List<TabViewModel> tabs)) {
-                DebugLog.Log(env, LogCategories.Core, nameof(AddIcon),
+                DebugLog.Log(env, LogCategories.Brick, nameof(AddIcon),
                     "unable to find MobileOverviewPageGroups, are you using the brick outside of Overview.Opening rule?");
                 return false;
             }
@@ -43,7 +43,7 @@ namespace CyroTix.Mobile.Scripting {
             }
 
             // Logged under the AddGroup name, though it is AddIcon that failed.
-            DebugLog.Log(env, LogCategories.Core, nameof(AddGroup), "unable to find group: " + groupName);
+            DebugLog.Log(env, LogCategories.Brick, nameof(AddGroup), "unable to find group: " + groupName);
             return false;
         }
     }

@@ -133,7 +133,7 @@ namespace CyroTix.Mobile.UI.Pages
             }
             catch(Exception ex)
             {
-                LogWrapper.LogException(ex, "unable to create the content for Info page, Method: CreateContent", LogCategories.Asynchronous);
+                LogWrapper.LogException(ex, "unable to create the content for Info page, Method: CreateContent", LogCategories.Threading);
 
                 AlertHelper.DisplayAlert(ContainerPage, DisplayMessage.AlertWarningTitle, DisplayMessage.InfoPageCreateContentFailed, null, DisplayMessage.AlertCancelText);
             }
@@ -157,7 +157,7 @@ namespace CyroTix.Mobile.UI.Pages
             }
             catch(Exception ex)
             {
-                LogWrapper.LogException(ex, "unable to send email, Method: EmailSendTapped", LogCategories.Asynchronous);
+                LogWrapper.LogException(ex, "unable to send email, Method: EmailSendTapped", LogCategories.Threading);
 
                 if (ContainerPage != null)
                 {
@@ -191,7 +191,7 @@ namespace CyroTix.Mobile.UI.Pages
             }
             catch (Exception ex)
             {
-                LogWrapper.LogException(ex, "unable to reset logs, Method: ResetLogsTapped", LogCategories.Asynchronous);
+                LogWrapper.LogException(ex, "unable to reset logs, Method: ResetLogsTapped", LogCategories.Threading);
 
                 if (ContainerPage != null)
                 {

@@ -74,7 +74,7 @@ namespace CyroTix.Mobile.UI.Pages
                 }
                 catch (Exception exc)
                 {
-                    LogWrapper.LogException(exc, "unable to change content view", LogCategories.Mobile);
+                    LogWrapper.LogException(exc, "unable to change content view", LogCategories.Error);
                 }
             }
         }
@@ -103,7 +103,7 @@ namespace CyroTix.Mobile.UI.Pages
 
         protected virtual void BuildMenu()
         {
-            using (new AppWatch(AppCounter.NavpageMenuTot, AppCounter.NavpageMenuSingle,"menu build took: "))
+            using (new AppWatch(AppCounter.MobileMenuBuildTime, AppCounter.MobileMenuBuildCount,"menu build took: "))
             {
                 MenuItems = new List<MasterMenuItem>();
                 // Registers this page under RuleArgNames.Page before the rules in CustomMenu run.
@@ -187,7 +187,7 @@ namespace CyroTix.Mobile.UI.Pages
             }
             catch (Exception exc)
             {
-                LogWrapper.LogException(exc, "Method: ShowAlert", LogCategories.Mobile);
+                LogWrapper.LogException(exc, "Method: ShowAlert", LogCategories.Error);
             }
         }
 

@@ -160,7 +160,7 @@ namespace CyroTix.Mobile.UI.Pages.Selection
             }
             catch (Exception exception)
             {
-                LogWrapper.LogException(exception, "Method: ShowCardDetails", LogCategories.Untagged);
+                LogWrapper.LogException(exception, "Method: ShowCardDetails", LogCategories.None);
                 return;
             }
         }
@@ -193,7 +193,7 @@ namespace CyroTix.Mobile.UI.Pages.Selection
             }
             catch (Exception exception)
             {
-                LogWrapper.LogException(exception, "Method: QrcodeOnTapped", LogCategories.Untagged);
+                LogWrapper.LogException(exception, "Method: QrcodeOnTapped", LogCategories.None);
                 if (ContainerPage != null)
                 {
                     AlertHelper.DisplayAlert(ContainerPage, UiResource.DisplayMessage.AlertWarningTitle, UiResource.DisplayMessage.CardSearchQrCodeSearchFailed, null, UiResource.DisplayMessage.AlertCancelText, null, null);

@@ -151,7 +151,7 @@ namespace CyroTix.Mobile.UI.Pages.Selection
             catch (Exception e)
             {
                 LogWrapper.LogException(e, "unable to refresh selection, Method: Refresh",
-                    LogCategories.Untagged);
+                    LogCategories.None);
             }
         }
 
@@ -178,7 +178,7 @@ namespace CyroTix.Mobile.UI.Pages.Selection
             catch (Exception e)
             {
                 LogWrapper.LogException(e, "unable to refresh selection, Method: Refresh",
-                    LogCategories.Untagged);
+                    LogCategories.None);
             }
         }
     }

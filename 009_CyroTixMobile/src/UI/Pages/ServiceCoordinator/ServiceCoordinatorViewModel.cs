@@ -33,7 +33,7 @@ namespace CyroTix.Mobile.UI.Pages.ServiceCoordinator
             }
             catch (Exception exception)
             {
-                LogWrapper.LogException(exception, "Method: Refresh", LogCategories.Untagged);
+                LogWrapper.LogException(exception, "Method: Refresh", LogCategories.None);
                 throw;
             }
         }

@@ -1093,7 +1093,7 @@ namespace CyroTix.Process.UI.API
                 // exception. The hint is logged in both cases.
                 if (catchFnBlock != null)
                     retVal = catchFnBlock(ex);
-                DebugLog.Log(env, LogCategories.Hint, "TryCatchBlock",
+                DebugLog.Log(env, LogCategories.Info, "TryCatchBlock",
                     LangHelper.T("8174#Ein TryCatch-Block hat eine Exception abgefangen."));
             }
             return retVal;
