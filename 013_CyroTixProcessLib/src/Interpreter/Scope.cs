@@ -80,6 +80,14 @@ namespace CyroTix.Process.Lib.Interpreter
   /// </summary>
   public class ScopeStack : Stack<Scope>
   {
+    /// <summary>
+    /// Pushes the scope, so a collection initializer lists scopes from outermost to innermost.
+    /// </summary>
+    public void Add(Scope scope)
+    {
+      Push(scope);
+    }
+
     public string ResolveFunction(string shortHand)
     {
       foreach (var scope in this)

@@ -178,7 +178,7 @@ namespace CyroTix.Process.Lib.Interpreter
           return SysErrors;
         }
       }
-      catch (Exception ex)
+      catch (System.Exception ex)
       {
         IsScriptExecuting = false;
         StopRunningScript = false;
@@ -234,7 +234,7 @@ namespace CyroTix.Process.Lib.Interpreter
         LogWrapper.LogException(exception, "Error by executing block " + block.Source);
         throw exception;
       }
-      catch (Exception ex)
+      catch (System.Exception ex)
       {
         LogWrapper.LogException(ex, "Error by executing block " + block.Source);
         throw;
@@ -266,7 +266,7 @@ namespace CyroTix.Process.Lib.Interpreter
     private static void CheckWhitespace(string command)
     {
       if(command.StartsWith(" ")||command.StartsWith("\t"))return;
-      throw new Exception("Dialog is opened and the command can not be executed for it:\r {0}" + command);
+      throw new System.Exception("Dialog is opened and the command can not be executed for it:\r {0}" + command);
     }
   }
 }

@@ -47,7 +47,7 @@ namespace CyroTix.Process.Lib.Packages
 		{
 			return new ScriptArgument( Name, Type, Description, IsOptional )
 			{
-				MultiDescription = new MultiLangString(MultiDescription, makeMultiLangClone:false)
+				MultiDescription = new MultiLangString(MultiDescription)
 			};
 		}
 		#endregion API
@@ -109,7 +109,7 @@ namespace CyroTix.Process.Lib.Packages
 				MultiLangString multiDescription = _multiDescription;
 				// When nothing is stored, a new instance is built from Description on every read.
 				// Changes made to that returned object are not kept.
-				return multiDescription ?? new MultiLangString(Description ?? "", isMultiLangString:true);
+				return multiDescription ?? new MultiLangString(Description ?? "", setAll: true);
 			}
 			set
 			{

@@ -110,12 +110,12 @@ namespace CyroTix.Process.Lib.Util {
                 return ret;
             }
             
-            ret = Type.GetType(FullTypeMapper.Map(typeName));
+            ret = Type.GetType(new FullTypeMapper().Map(typeName));
             if (ret != null) {
                 return ret;
             }
             
-            return Type.GetType(WaveFormatterTypeMapper.Map(typeName));
+            return Type.GetType(WaveFormatterTypeMapper.Map(typeName, TypeMappingDirection.RemoteToLocal));
         }
         /// <summary>
         /// Splits on commas at bracket depth zero. Scanning stops at the first whitespace or
@@ -158,10 +158,10 @@ namespace CyroTix.Process.Lib.Util {
         public static Dictionary<string, object> PushArgs(IAppContext env, KeyValuePair<string,object>[] arguments) {
             Dictionary<string,object> builder = new Dictionary<string, object>();
             
-            ParameterContext paramList = env.Find(RuleArgNames.RuleArgsName) as ParameterContext;
+            ParameterContext paramList = env.Find(RuleArgNames.RuleParameters) as ParameterContext;
             if (paramList == null) {
                 paramList = new ParameterContext();
-                env.Add(paramList, RuleArgNames.RuleArgsName);
+                env.Add(paramList, RuleArgNames.RuleParameters);
             }
             for (int i = 0; i < arguments.Length; i++) {
                 object curr;
@@ -184,7 +184,7 @@ namespace CyroTix.Process.Lib.Util {
         /// removed rather than restored.
         /// </summary>
         public static void PopArgs(IAppContext env, Dictionary<string, object> pushed) {
-            ParameterContext paramList = (ParameterContext) env.Find(RuleArgNames.RuleArgsName);
+            ParameterContext paramList = (ParameterContext) env.Find(RuleArgNames.RuleParameters);
             foreach (var curr in pushed) {
                 if (paramList.ContainsKey(curr.Key)) {
                     paramList.Remove(curr.Key);

@@ -37,6 +37,14 @@ namespace CyroTix.Process.Lib.Interpreter.Blocks
         }
 
         /// <summary>
+        /// Appends a value in its invariant text form (for example an int without a suffix).
+        /// </summary>
+        public ScriptBuilder Append(object value)
+        {
+            return Append(Convert.ToString(value, System.Globalization.CultureInfo.InvariantCulture));
+        }
+
+        /// <summary>
         /// Appends the specified text and ends the line; the next line is indented to the current level.
         /// </summary>
         public ScriptBuilder AppendLine(string value)
