@@ -1,4 +1,3 @@
-using CyroTix.Server.Coreapi.Lib.Cache;
 using CyroTix.Server.Network.Lib.Callable;
 using Unity;
 
