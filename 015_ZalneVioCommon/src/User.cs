@@ -53,8 +53,8 @@ namespace ZalneVio.Common
         public bool TableRight(TableRights rightName, int tblNo, string installId, IApiSession apiSession)
         {
             var api = CallableFactory.Call<IRightsApiExtended>();
-            // Checks if the user has the Supervisor Right
-            if (api.CheckGlobalRights(null, Username, GlobalRights.Supervisor, apiSession?.Id)) return true;
+            // Checks if the user has the Administrator Right
+            if (api.CheckGlobalRights(null, Username, GlobalRights.Administrator, apiSession?.Id)) return true;
             // Check rights if the user has the specified tableright
             if (Roles == null)
             {
@@ -95,8 +95,8 @@ namespace ZalneVio.Common
         public bool FieldRight(FieldRights rightName, int tblNo, int fId, string installId, IApiSession apiSession)
         {
             var api = CallableFactory.Call<IRightsApiExtended>();
-            // Checks if the user has the Supervisor Right
-            if (api.CheckGlobalRights(null, Username, GlobalRights.Supervisor, apiSession?.Id)) return true;
+            // Checks if the user has the Administrator Right
+            if (api.CheckGlobalRights(null, Username, GlobalRights.Administrator, apiSession?.Id)) return true;
             // Check rights if the user has the specified fieldright
             if (Roles == null)
             {

@@ -99,7 +99,7 @@ namespace ZalneVio.Common.ComponentRole
                 sql = "SELECT * FROM (" + sql + ") AS T WHERE T.COMPONENTTABLENAME IS NOT NULL";
                 //Die Record-Formeln den Administratoren ebenfalls anzeigen
                 foreach (var userLogin in CallableFactory.Call<IRightsApiExtended>()
-                    .GetUsersWithGlobalRight(GlobalRights.Admin))
+                    .GetUsersWithGlobalRight(GlobalRights.Administrator))
                 {
                     // Each administrator is added as a role for every non-standard free SQL rule,
                     // so administrators can see these records too.

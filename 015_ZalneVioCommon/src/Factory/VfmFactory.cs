@@ -160,7 +160,7 @@ namespace ZalneVio.Common.Factory
         /// <param name="env">used for mocking</param>
         public Tuple<AuthenticationResult, SecurityToken> AuthenticateScheduleUser(string username, int mandantId, string[] personalTerms, string[] pfgTerms, IAppContext env)
         {
-            var result = InnerAuthenticate(username, null, mandantId, personalTerms, pfgTerms, null, env, false, false, TokenSource.AutomatedServices);
+            var result = InnerAuthenticate(username, null, mandantId, personalTerms, pfgTerms, null, env, false, false, TokenSource.System);
             if (result == null || result.Item1 != AuthenticationResult.AuthOk)
                 LogWrapper.Write("unable to authenticate scheduler " + username + " - " + mandantId + ": " + (result?.Item1.ToString() ?? "result is empty"));
             return result;
@@ -230,7 +230,7 @@ namespace ZalneVio.Common.Factory
 						}
 
 						var acctype = reader["ACCTYPE"]?.ToString() ?? string.Empty;
-						if (interfaceTerms != null && interfaceTerms.Contains(acctype) && source != TokenSource.WebService)
+						if (interfaceTerms != null && interfaceTerms.Contains(acctype) && source != TokenSource.Webservice)
 						{
 							LogWrapper.Write($"[INVALID LOGIN]: InstallId={_context.InstallId}, Username={username}, MandantId={mandantId}, AccountType={acctype}, Source={source}, Reason=OnlyWebServiceLoginAllowed", LogCategories.Security);
 							return new Tuple<AuthenticationResult, SecurityToken>(AuthenticationResult.AuthWebServiceOnly, null);
@@ -327,7 +327,7 @@ namespace ZalneVio.Common.Factory
 		public Tuple<AuthenticationResult, SecurityToken> AuthenticateDmSession(string username, string installId, int mandantId, string locale)
 		{
 			return new Tuple<AuthenticationResult, SecurityToken>(AuthenticationResult.AuthOk,
-				SecurityTokenAuthenticator.CreateToken(installId, mandantId, username, string.IsNullOrEmpty(locale) ? "de-DE" : locale, "def", default(RalvaRel?), TokenSource.AutomatedServices, true));
+				SecurityTokenAuthenticator.CreateToken(installId, mandantId, username, string.IsNullOrEmpty(locale) ? "de-DE" : locale, "def", default(RalvaRel?), TokenSource.System, true));
 		}
 
         /// <summary>

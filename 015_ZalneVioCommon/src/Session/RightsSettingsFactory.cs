@@ -33,7 +33,7 @@ namespace ZalneVio.Common.Session
             // empty tables, no role names and no restriction set.
             if (securityToken.IsDataManagementAdmin || securityToken.IsCustomizer)
             {
-                globalRights.Add((int)GlobalRights.IsRightsAdmin);
+                globalRights.Add((int)GlobalRights.Administrator);
 
                 // filderung nicht noten, da admin/customizer
                 string[] names = { };
@@ -135,7 +135,7 @@ namespace ZalneVio.Common.Session
 
             // The restriction options depend on whether the merged rights include the rights-admin
             // flag, so this must run after all roles are merged.
-            RestrictionSet restrictionSettings = CallableFactory.Call<IRightsApiExtended>().GetRestrictionOptions(false, false, null, globalRights.Contains((int)GlobalRights.IsRightsAdmin));
+            RestrictionSet restrictionSettings = CallableFactory.Call<IRightsApiExtended>().GetRestrictionOptions(false, false, null, globalRights.Contains((int)GlobalRights.Administrator));
 
             // roleList is non-null here, but a null FlatList result still gives an empty array.
             string[] roleNames = roleList?.FlatList()?.ToArray() ?? new string[0];

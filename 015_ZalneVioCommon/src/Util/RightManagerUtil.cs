@@ -320,7 +320,7 @@ namespace ZalneVio.Common.Util
         /// </summary>
         public List<Role> GetAllRoles(IApiSession apiSession = null)
         {
-            LogWrapper.Write("Entering method GetAllRoles ", LogCategories.Trace);
+            LogWrapper.Write("Entering method GetAllRoles ", LogCategories.Debug);
 
             var result = new List<Role>();
 
