@@ -1,0 +1,79 @@
+using System;
+using System.Linq;
+using System.Reflection;
+using System.Threading;
+using CyroTix.Framework.Unity;
+using CyroTix.Server.CoreApi.Lib.Network;
+using CyroTix.Server.Network.Lib.Callable;
+using CyroTix.Server.Network.Lib.Dispatcher;
+using CyroTix.Server.Network.Lib.RemoteTable.RemoteTable;
+using CyroTix.Server.Network.Lib.Security;
+using CyroTix.Server.Network.Lib.Security.Impl;
+using CyroTix.Vfm.Common.Network;
+using Unity;
+using Unity.Lifetime;
+
+namespace CyroTix.Server.Host
+{
+    public static class Program
+    {
+        /// <summary>
+        /// <c>CyroTix.Server [--host NAME] [--port N]</c>: listens on this machine (localhost, port 10000 unless told).
+        /// </summary>
+        public static int Main(string[] args)
+        {
+            var host = Argument(args, "--host") ?? "localhost";
+            var port = int.Parse(Argument(args, "--port") ?? "10000");
+
+            Register(UnityBase.Container);
+            using (var listener = new InvokeListener(host, port))
+            {
+                listener.Start();
+                Console.WriteLine($"listening on http://{host}:{port}/Rest/System/Invoke");
+                var stop = new ManualResetEventSlim();
+                Console.CancelKeyPress += (sender, e) => { e.Cancel = true; stop.Set(); };
+                AppDomain.CurrentDomain.ProcessExit += (sender, e) => stop.Set();
+                stop.Wait();
+            }
+            return 0;
+        }
+
+        private static string Argument(string[] args, string name)
+        {
+            var index = Array.IndexOf(args, name);
+            return index >= 0 && index + 1 < args.Length ? args[index + 1] : null;
+        }
+
+        /// <summary>
+        /// What the server side resolves: the call table, the dispatcher, the proxy factory, the session tokens and the
+        /// implementation of each interface of the call table that the parts hold.
+        /// </summary>
+        public static void Register(IUnityContainer container)
+        {
+            // The call table names its interfaces by the assembly names of the original libraries; every part is
+            // compiled into the one assembly now.
+            var assembly = typeof(ServerRemoteCallTable).Assembly;
+            AppDomain.CurrentDomain.AssemblyResolve += (sender, e) =>
+                new AssemblyName(e.Name).Name.StartsWith("cyrotix.", StringComparison.OrdinalIgnoreCase) ? assembly : null;
+
+            container.RegisterType<IServerRemoteCallTable, ServerRemoteCallTable>(new ContainerControlledLifetimeManager());
+            container.RegisterType<ICallDispatcher, ClientCallDispatcher>(new ContainerControlledLifetimeManager());
+            container.RegisterType<IProxyFactory, ServerProxyFactory>(new ContainerControlledLifetimeManager());
+            container.RegisterInstance<ISecurityTokenAuthenticatorFactory>(
+                new SecurityTokenAuthenticatorFactory(ClientSecurityAuthenticator.Instance));
+
+            var types = assembly.GetTypes();
+            foreach (var api in new ServerRemoteCallTable().Apis)
+            {
+                var apiInterface = Type.GetType(api.TypeName);
+                if (apiInterface == null || container.IsRegistered(apiInterface))
+                    continue;
+                // The *MockUp classes are the client-side proxies of the same interface.
+                var implementations = types.Where(t => t.IsClass && !t.IsAbstract && apiInterface.IsAssignableFrom(t)
+                                                       && !t.Name.EndsWith("MockUp", StringComparison.Ordinal)).ToList();
+                if (implementations.Count == 1)
+                    container.RegisterType(apiInterface, implementations[0], new ContainerControlledLifetimeManager());
+            }
+        }
+    }
+}
