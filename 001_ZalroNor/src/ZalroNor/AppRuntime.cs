@@ -178,7 +178,7 @@ namespace ZalroNor
                             performance += aw.ElapsedTicks;
                         }
 
-                        var funcIdentifier = context?.Find<string>(RuleArgNames.TransactionFunctionIdentifier);
+                        var funcIdentifier = context?.Find<string>(RuleArgNames.LibBrickCallSite);
 
                         var rule = sc.GetCallable(ruleId);
 
@@ -187,7 +187,7 @@ namespace ZalroNor
                         // caller's context.
                         var newContext = new DictionaryAppContext();
                         newContext.Include(context);
-                        newContext.Add(ruleId, RuleArgNames.CalledScriptId, Context.Side.Server);
+                        newContext.Add(ruleId, RuleArgNames.RuleName, Context.Side.Server);
                         int packageId;
                         // The package id is the text before the first dot. It is added only when
                         // that text is numeric, so "System" prefixes add none.
@@ -200,16 +200,16 @@ namespace ZalroNor
 
                         if (baseRules != null)
                         {
-                            newContext.Add(new Util.IChangedHelper.BaseRuleNameCollection(baseRules), RuleArgNames.AvailableExtendedBaseRuleNames, Context.Side.ServerAndClient);
+                            newContext.Add(new Util.IChangedHelper.BaseRuleNameCollection(baseRules), RuleArgNames.RuleBaseName, Context.Side.ServerAndClient);
                         }
 
-                        newContext.Add(realRuleAllocationInstance, RuleArgNames.RuleQueueAllocationPossibilities, Context.Side.ServerAndClient);
+                        newContext.Add(realRuleAllocationInstance, RuleArgNames.RuleAllocation, Context.Side.ServerAndClient);
 
-                        var b = newContext.Find(RuleArgNames.ParameterContext) as ParameterContext;
+                        var b = newContext.Find(RuleArgNames.RuleParameters) as ParameterContext;
                         if (b == null)
                         {
                             b = new ParameterContext();
-                            newContext.Add(b, RuleArgNames.ParameterContext, Context.Side.Server);
+                            newContext.Add(b, RuleArgNames.RuleParameters, Context.Side.Server);
                         }
 
                         // Arguments are alternating key/value pairs and must have an even count.
@@ -315,11 +315,11 @@ namespace ZalroNor
                         // The callstack list lives in the caller's context, not the copy. Outer
                         // frames that share that context therefore append to the same list, and
                         // the wrapped exception carries the accumulated ids.
-                        var stackCalls = context.Find<List<string>>(RuleArgNames.CriticalExceptionCallstack);
+                        var stackCalls = context.Find<List<string>>(RuleArgNames.ExceptionRuleCallStack);
                         if (stackCalls == null)
                         {
                             stackCalls = new List<string>();
-                            context.Add(stackCalls, RuleArgNames.CriticalExceptionCallstack, Context.Side.Server);
+                            context.Add(stackCalls, RuleArgNames.ExceptionRuleCallStack, Context.Side.Server);
                         }
 
                         stackCalls.Add(ruleId);
@@ -329,7 +329,7 @@ namespace ZalroNor
                             _debugger.SendExceptionWarning(SecurityToken.FromThread(), ruleId, functionIdentifier, brickId, real);
                         }
 
-                        throw new CriticalRuleException(real.Message, real, context.Find<List<string>>(RuleArgNames.CriticalExceptionCallstack));
+                        throw new CriticalRuleException(real.Message, real, context.Find<List<string>>(RuleArgNames.ExceptionRuleCallStack));
                     }
                 }
             }
@@ -612,7 +612,7 @@ namespace ZalroNor
                             // PackageProgressionStopper in the caller's context. The stopper is
                             // read after every rule, so a flag set earlier stays in effect for
                             // later packages.
-                            var psm = context.Find(RuleArgNames.ProgressionStopperManager) as PackageProgressionStopper;
+                            var psm = context.Find(RuleArgNames.PackageProgressionStop) as PackageProgressionStopper;
                             if (psm != null && psm.StopPackageProgression)
                             {
                                 // When the requested id belongs to the work package (1), a

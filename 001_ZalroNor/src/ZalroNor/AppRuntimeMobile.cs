@@ -86,15 +86,15 @@ namespace ZalroNor
                 // the caller's context.
                 retContext.Include(context);
 
-                retContext.Add(id, RuleArgNames.Script, Context.Side.Server);
+                retContext.Add(id, RuleArgNames.RuleName, Context.Side.Server);
 
                 // The parameter context is shared through the caller's context, so parameters
                 // added here stay visible to later rules run with that same context.
-                var pCtx = context.Find(RuleArgNames.ParameterContext) as ParameterContext;
+                var pCtx = context.Find(RuleArgNames.RuleParameters) as ParameterContext;
                 if (pCtx == null)
                 {
                     pCtx = new ParameterContext();
-                    context.Add(pCtx, RuleArgNames.ParameterContext, Context.Side.Server);
+                    context.Add(pCtx, RuleArgNames.RuleParameters, Context.Side.Server);
                 }
 
                 if (arguments != null && arguments.Length > 0)
@@ -344,7 +344,7 @@ namespace ZalroNor
 
                     // A rule can ask for later packages to be skipped by setting
                     // StopPackageProgression on the PackageProgressionStopper in the context.
-                    var ps = context.Find(RuleArgNames.PackageExectionContext) as CyroTix.AppStack.Util.PackageProgressionStopper;
+                    var ps = context.Find(RuleArgNames.PackageProgressionStop) as CyroTix.AppStack.Util.PackageProgressionStopper;
                     if (ps != null && ps.StopPackageProgression)
                     {
                         // the available packages that will be used are only those that depend on the container, all others are returned

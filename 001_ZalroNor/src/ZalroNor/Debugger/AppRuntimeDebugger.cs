@@ -253,7 +253,7 @@ namespace ZalroNor.Debugger
 
 			scriptId = scriptId.ToLowerInvariant();
 
-			var fwbs = envParam.Find<FieldWatchBreakSignal>(RuleArgNames.FieldWatch);
+			var fwbs = envParam.Find<FieldWatchBreakSignal>(RuleArgNames.FieldWatchBreakSignalName);
 
 			// Fast path: with no step state, no breakpoint in this script, no field watch and no
 			// watched brick list, the thread runs on without building any debug data.
@@ -333,7 +333,7 @@ namespace ZalroNor.Debugger
 
 			var wrapValue = CheckSerializableAttributAndDebugViewModel(securityToken, envParam, debugValue, givenDebugValueType);
 
-			var callHistory = envParam.Find<CallHistory>(RuleArgNames.DebugStack);
+			var callHistory = envParam.Find<CallHistory>(RuleArgNames.DebuggerCallStack);
 
 			//you do not have to have a call history.
 			if (callHistory != null && callHistory.Count > 100)
@@ -885,13 +885,13 @@ namespace ZalroNor.Debugger
 				return;
 			}
 
-			var fwbs = env.Find<FieldWatchBreakSignal>(RuleArgNames.FieldWatch);
+			var fwbs = env.Find<FieldWatchBreakSignal>(RuleArgNames.FieldWatchBreakSignalName);
 
 			if (fwbs == null)
 			{
 				// The signal is stored in the context so that the next halt check on this context
 				// halts once.
-				env.Add(new FieldWatchBreakSignal { FieldWatchBreakpointReached = true }, RuleArgNames.FieldWatch, Side.Server);
+				env.Add(new FieldWatchBreakSignal { FieldWatchBreakpointReached = true }, RuleArgNames.FieldWatchBreakSignalName, Side.Server);
 			}
 			else
 			{
@@ -1303,7 +1303,7 @@ namespace ZalroNor.Debugger
 		internal void DebugStackAddStop(string id, IAppContext context)
 		{
 			//stop progressing regardless
-			var packageProgressionStopper = context.Find(RuleArgNames.PackageProgressionStopper) as PackageProgressionStopper;
+			var packageProgressionStopper = context.Find(RuleArgNames.PackageProgressionStop) as PackageProgressionStopper;
 			if (packageProgressionStopper != null)
 			{
 				packageProgressionStopper.Pop();
@@ -1349,20 +1349,20 @@ namespace ZalroNor.Debugger
 				return; //when you are using LaunchRule in ImportProcessing
 			}
 			stack.Add(id);
-			if (context.Find<CallHistory>(RuleArgNames.DebugStack) == null)
+			if (context.Find<CallHistory>(RuleArgNames.DebuggerCallStack) == null)
 			{
-				context.Add(stack, RuleArgNames.DebugStack, Side.Server);
+				context.Add(stack, RuleArgNames.DebuggerCallStack, Side.Server);
 			}
 
 		}
 
 		internal void DebugStackAddStart(string id, IAppContext context)
 		{
-			var packageProgressionStopper = context.Find(RuleArgNames.PackageProgressionStopper) as PackageProgressionStopper;
+			var packageProgressionStopper = context.Find(RuleArgNames.PackageProgressionStop) as PackageProgressionStopper;
 			if (packageProgressionStopper == null)
 			{
 				packageProgressionStopper = new PackageProgressionStopper();
-				context.Add(packageProgressionStopper, RuleArgNames.PackageProgressionStopper, Side.Server);
+				context.Add(packageProgressionStopper, RuleArgNames.PackageProgressionStop, Side.Server);
 			}
 			packageProgressionStopper.Push();
 

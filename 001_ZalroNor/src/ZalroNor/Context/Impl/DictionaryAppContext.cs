@@ -335,12 +335,12 @@ namespace ZalroNor.Context.Impl
                             switch ((int)key)
                             {
                                 // Rules 
-                                case (int)RuleArgNames.RULE:
-                                case (int)RuleArgNames.ROOT_RULE:
-                                case (int)RuleArgNames._tblIdSingle:
-                                case (int)RuleArgNames.TABLE_ID:
-                                case (int)RuleArgNames.TABLE_ID_LIST:
-                                case (int)RuleArgNames.LINK:
+                                case (int)RuleArgNames.RangeRuleId:
+                                case (int)RuleArgNames.RangeName:
+                                case (int)RuleArgNames.CatalogNo:
+                                case (int)RuleArgNames.ObjectCatalogDefNo:
+                                case (int)RuleArgNames.TableSelectorCatalog:
+                                case (int)RuleArgNames.DmsLinkRecord:
                                     string tblNo = null;
                                     // Prints only the table number from text such as "Table=12,"
                                     // giving "12"; six is the length of "Table=". Without a match
@@ -398,12 +398,12 @@ namespace ZalroNor.Context.Impl
                         switch ((int)key)
                         {
                             // Rules 
-                            case (int)RuleArgNames.RULE:
-                            case (int)RuleArgNames.ROOT_RULE:
-                            case (int)RuleArgNames._tblIdSingle:
-                            case (int)RuleArgNames.TABLE_ID:
-                            case (int)RuleArgNames.TABLE_ID_LIST:
-                            case (int)RuleArgNames.LINK:
+                            case (int)RuleArgNames.RangeRuleId:
+                            case (int)RuleArgNames.RangeName:
+                            case (int)RuleArgNames.CatalogNo:
+                            case (int)RuleArgNames.ObjectCatalogDefNo:
+                            case (int)RuleArgNames.TableSelectorCatalog:
+                            case (int)RuleArgNames.DmsLinkRecord:
                                 string tblNo = null;
                                 var match = Regex.Match(o.ToString(), @"Table=\d{1,3},");
                                 if (match.Captures.Count > 0)
@@ -448,12 +448,12 @@ namespace ZalroNor.Context.Impl
                         switch ((int)key)
                         {
                             // Rules 
-                            case (int)RuleArgNames.RULE:
-                            case (int)RuleArgNames.ROOT_RULE:
-                            case (int)RuleArgNames._tblIdSingle:
-                            case (int)RuleArgNames.TABLE_ID:
-                            case (int)RuleArgNames.TABLE_ID_LIST:
-                            case (int)RuleArgNames.LINK:
+                            case (int)RuleArgNames.RangeRuleId:
+                            case (int)RuleArgNames.RangeName:
+                            case (int)RuleArgNames.CatalogNo:
+                            case (int)RuleArgNames.ObjectCatalogDefNo:
+                            case (int)RuleArgNames.TableSelectorCatalog:
+                            case (int)RuleArgNames.DmsLinkRecord:
                                 string tblNo = null;
                                 var match = Regex.Match(o.ToString(), @"Table=\d{1,3},");
                                 if (match.Captures.Count > 0)

@@ -19,12 +19,12 @@ namespace ZalroNor.Context.Impl
         /// </summary>
         private static readonly List<RuleArgNames> ExcludesStatic = new List<RuleArgNames>()
                                                                        {
-                                                                           RuleArgNames.WATCH_POINTS,
-                                                                           RuleArgNames.CURRENT_DEBUGGER,
-                                                                           RuleArgNames.ALL_DEBUGGER, 
-                                                                           RuleArgNames.CALL_HISTORY,
-                                                                           RuleArgNames.DEBUGGER_MAX_DEPTH,
-                                                                           RuleArgNames.CURRENTCALLHISTORY
+                                                                           RuleArgNames.FieldWatchBreakSignalName,
+                                                                           RuleArgNames.DebuggerCallStack,
+                                                                           RuleArgNames.DebuggerCallStack, 
+                                                                           RuleArgNames.DebuggerCallStack,
+                                                                           RuleArgNames.DebuggerCallStack,
+                                                                           RuleArgNames.DebuggerCallStack
                                                                        };
         private readonly List<RuleArgNames> _excludes;        
 
@@ -39,22 +39,22 @@ namespace ZalroNor.Context.Impl
         {
             this._excludes = new List<RuleArgNames>(ExcludesStatic);
 
-            // Parameters are copied into their own string-keyed dictionary; the PARAMETER_CONTEXT
+            // Parameters are copied into their own string-keyed dictionary; the RuleParameters
             // key itself is skipped in Values.
-            if (env.Find(RuleArgNames.PARAMETER_CONTEXT) is ParameterContext)
+            if (env.Find(RuleArgNames.RuleParameters) is ParameterContext)
             {
                 ParameterValues = new SerializableDictionary<string, object>();
 
-                var context = env.Find(RuleArgNames.PARAMETER_CONTEXT) as ParameterContext;
+                var context = env.Find(RuleArgNames.RuleParameters) as ParameterContext;
                 if (context != null)
                     ExtractParamaterContext(context, ParameterValues);
             }
             
-            // SHOW_LOCATION is set before the walk, so a value from the context for that key is
+            // ServerSide is set before the walk, so a value from the context for that key is
             // never copied.
             this.Values = new SerializableDictionary<RuleArgNames, object>
                               {
-                                  {RuleArgNames.SHOW_LOCATION, isServer}
+                                  {RuleArgNames.ServerSide, isServer}
                               };
 
             RecurseAddOns(env, Values);
@@ -93,7 +93,7 @@ namespace ZalroNor.Context.Impl
                 {
                     if (IsExcluded(key, isParametercontext)) continue;
 
-                    if (key == RuleArgNames.PARAMETER_CONTEXT)
+                    if (key == RuleArgNames.RuleParameters)
                         continue;
 
                     var th = env.Find(key);
