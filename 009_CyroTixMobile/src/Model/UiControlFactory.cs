@@ -28,8 +28,7 @@ namespace CyroTix.Mobile.Model {
         }
 
         /// <summary>
-        /// Picks the control by field type. Types not listed here, as well as Label, LinkResolution
-        /// and DateTime, fall back to a plain FieldEntry.
+        /// Picks the control by field type. Types not listed here fall back to a plain FieldEntry.
         /// </summary>
         private static View CreateEntryControl(CardModelAdapter model, MobileField mobileField, bool isReadOnlyMode) {
             // Wenn das Feld zu einem Katalog gehört in ein DropDown umwandeln
@@ -37,11 +36,7 @@ namespace CyroTix.Mobile.Model {
             var field     = mobileField.Field;
 
             switch (fieldType) {
-                // Label
-                    case FieldType.Label:
-                        return new FieldEntry(model, mobileField, isReadOnlyMode);
-                
-                case FieldType.Text: {
+                case FieldType.String: {
                     // Text fields bound to a catalog get a catalog picker instead of free text.
                     if (field.Catalog != null) {
                         return new CatalogEntry(model, mobileField, isReadOnlyMode);
@@ -50,17 +45,17 @@ namespace CyroTix.Mobile.Model {
                     return new FieldEntry(model, mobileField, isReadOnlyMode);
                 }
 
-                    // Int16 uses NumericIntEntry and Int32 uses NumericLongEntry, so each
+                    // SmallNumber uses NumericIntEntry and Number uses NumericLongEntry, so each
                     // control's range is one size wider than its field.
-                    case FieldType.Int16:
+                    case FieldType.SmallNumber:
                         return new NumericIntEntry(model, mobileField, isReadOnlyMode);
-                    case FieldType.Int32:
+                    case FieldType.Number:
                         return new NumericLongEntry(model, mobileField, isReadOnlyMode);
                     case FieldType.Decimal:
                         return new DecimalEntry(model, mobileField, isReadOnlyMode);
                     case FieldType.Currency:
                         return new CurrencyEntry(model, mobileField, isReadOnlyMode);
-                    case FieldType.EditorHtml:
+                    case FieldType.Memo:
                         return new EditorEntry(model, mobileField, isReadOnlyMode);
                     case FieldType.Date:
                         return new DatePickerEntry(model, mobileField, isReadOnlyMode);
@@ -68,26 +63,22 @@ namespace CyroTix.Mobile.Model {
                         return new TimePickerEntry(model, mobileField, isReadOnlyMode);
                     case FieldType.Duration:
                         return new DurationEntry(model, mobileField, isReadOnlyMode);
-                    // File fields use DefCatDropDown.
-                    case FieldType.File:
+                    // Definition-catalogue fields use DefCatDropDown.
+                    case FieldType.DefCat:
                         return new DefCatDropDown(model, mobileField, isReadOnlyMode);
-                    case FieldType.Email:
+                    case FieldType.EMail:
                         return new EmailControl(model, mobileField, isReadOnlyMode);
-                    case FieldType.Phone:
+                    case FieldType.Telephone:
                         return new PhoneNumberControl(model, mobileField, isReadOnlyMode);
                     case FieldType.Url:
                         return new UrlControl(model, mobileField, isReadOnlyMode);
-                    case FieldType.LinkResolution:
-                        return new FieldEntry(model, mobileField, isReadOnlyMode);
                     case FieldType.Password:
                         return new PasswordEntry(model, mobileField, isReadOnlyMode);
-                    case FieldType.DateTime:
-                        return new FieldEntry(model, mobileField, isReadOnlyMode);
-                    case FieldType.Tables:
+                    case FieldType.TableSelector:
                         return new TableSelectorControl(model, mobileField, isReadOnlyMode);
                     case FieldType.Symbol:
                         return new SymbolControl(model, mobileField, isReadOnlyMode);
-                    case FieldType.Signature:
+                    case FieldType.Image:
                         return new SignatureControl(model, mobileField, isReadOnlyMode);
                     default:
                         return new FieldEntry(model, mobileField, isReadOnlyMode);

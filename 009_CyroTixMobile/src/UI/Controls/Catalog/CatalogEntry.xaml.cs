@@ -14,6 +14,8 @@ using CyroTix.Framework.Global.Model;
 using CyroTix.Mobile.Model.ViewModel;
 using System;
 using Xamarin.Forms;
+using ColumnDefinition = Xamarin.Forms.ColumnDefinition;
+using RowDefinition = Xamarin.Forms.RowDefinition;
 using CyroTix.DefLib.Access.Db;
 using CyroTix.Framework.Logging;
 using CyroTix.Mobile.UI.Pages.Search;
