@@ -92,7 +92,7 @@ namespace CyroTix.Mobile.Network {
                     // exception.
                     SessionNotFoundException sessionExecption = response?.Exception as SessionNotFoundException;
                     if (sessionExecption != null) {
-                        CallableFactory.TriggerOnProblemOccured(ConnectionProblem.SessionNotFound, sessionExecption.Message);
+                        CallableFactory.TriggerOnProblemOccured(ConnectionProblem.Expired, sessionExecption.Message);
                     }
 
                     MethodReturnValue result =

@@ -67,7 +67,7 @@ namespace CyroTix.Mobile.UI.Pages.Card
         protected override void CreateFooterView()
         {
             var cp = ContainerPage;
-            if (RightsSettings.GetRightSettings().CheckGlobalRight(GlobalRights.Document))
+            if (RightsSettings.GetRightSettings().CheckGlobalRight(GlobalRights.UseDms))
                 StaticButtons.Add(new CustomButtonModel(LangHelper.T("803#Dokumente"), "CyroTix.Mobile.Resources.Documents-icon.png", DocumentTap));
 
             MobileRules.CustomButtons(cp, StaticButtons, "Card", objTableNo: this.Model.ObjCatTableNo);

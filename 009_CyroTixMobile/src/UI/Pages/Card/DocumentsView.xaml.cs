@@ -57,7 +57,7 @@ namespace CyroTix.Mobile.UI.Pages.Card
             set => _containerPage = value;
         }
 
-        public List<CustomButtonModel> StaticButtons => RightsSettings.GetRightSettings().CheckTableRight(TableRights.Create, _stateTableKey.DefDbTableNo)
+        public List<CustomButtonModel> StaticButtons => RightsSettings.GetRightSettings().CheckTableRight(TableRights.Insert, _stateTableKey.DefDbTableNo)
             ? new List<CustomButtonModel>
             {
                 new CustomButtonModel(

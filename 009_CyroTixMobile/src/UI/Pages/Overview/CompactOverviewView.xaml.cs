@@ -84,7 +84,7 @@ namespace CyroTix.Mobile.UI.Pages.Overview
                 foreach (CompactMenuTableGroup tableGroup in section.GetTableGroups())
                 {
                     var group = new CompactTabGroupViewModel(tableGroup.Label, tableGroup.Icon,
-                        tableGroup.GetActions(), new KeyValuePair<string, object>("tblNo", tableGroup.TblNo)) {DefDbNo = tableGroup.TblNo};
+                        tableGroup.GetActions(), new[] { new KeyValuePair<string, object>("tblNo", tableGroup.TblNo) }) {DefDbNo = tableGroup.TblNo};
                     compactTab.Groups.Add(group);
                 }
 

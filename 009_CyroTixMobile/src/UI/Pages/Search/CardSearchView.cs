@@ -25,6 +25,8 @@ namespace CyroTix.Mobile.UI.Pages.Search
     using Xamarin.Forms;
     using Xamarin.Forms.Internals;
     using View = Xamarin.Forms.View;
+    using ColumnDefinition = Xamarin.Forms.ColumnDefinition;
+    using RowDefinition = Xamarin.Forms.RowDefinition;
 
     public class CardSearchView : RelativeLayout, IContentView, IDisposable
     {

@@ -64,28 +64,28 @@ namespace CyroTix.Process.UI.API
 		/// </summary>
 		public int ServerSessionCount(IAppContext env)
 		{
-			return RightsSettings.GetRightSettings().CheckGlobalRight(GlobalRights.Right_Admin)
+			return RightsSettings.GetRightSettings().CheckGlobalRight(GlobalRights.Administrator)
 				? CallableFactory.Call<IAdminApi>().ServerStatus().ChangeRangeSessionCount
 				: -1;
 		}
 
 		public int ServerUserCount(IAppContext env)
 		{
-			return RightsSettings.GetRightSettings().CheckGlobalRight(GlobalRights.Right_Admin)
+			return RightsSettings.GetRightSettings().CheckGlobalRight(GlobalRights.Administrator)
 				? CallableFactory.Call<IAdminApi>().ServerStatus().ChannelCount
 				: -1;
 		}
 
 		public long ServerMemoryUsage(IAppContext env)
 		{
-			return RightsSettings.GetRightSettings().CheckGlobalRight(GlobalRights.Right_Admin)
+			return RightsSettings.GetRightSettings().CheckGlobalRight(GlobalRights.Administrator)
 				? CallableFactory.Call<IAdminApi>().ServerStatus().PrivateMemorySize64
 				: -1;
 		}
 
 		public int ServerThreadCount(IAppContext env)
 		{
-			return RightsSettings.GetRightSettings().CheckGlobalRight(GlobalRights.Right_Admin)
+			return RightsSettings.GetRightSettings().CheckGlobalRight(GlobalRights.Administrator)
 				? CallableFactory.Call<IAdminApi>().ServerStatus().ThreadCount
 				: -1;
 		}
@@ -98,7 +98,7 @@ namespace CyroTix.Process.UI.API
 		public long MemoryUsage(IAppContext env)
 		{
 			// Passing true forces a full collection before measuring, so this call can be slow.
-			return RightsSettings.GetRightSettings().CheckGlobalRight(GlobalRights.Right_Admin)
+			return RightsSettings.GetRightSettings().CheckGlobalRight(GlobalRights.Administrator)
 				? GC.GetTotalMemory(true)
 				: -1;
 		}
