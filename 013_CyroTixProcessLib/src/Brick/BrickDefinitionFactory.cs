@@ -1,6 +1,7 @@
 using System.Linq;
 using ZalroNor;
 using ZalroNor.APIDefinition;
+using ZalroNor.Factory;
 using CyroTix.BrickSDK1.Attr;
 using CyroTix.Framework.Collection;
 using CyroTix.Framework.Session;

@@ -10,6 +10,8 @@ using ZalroNor.Configuration;
 using ZalroNor.Context;
 using ZalroNor.Context.Impl;
 using ZalroNor.Debugger;
+using ZalroNor.Model;
+using ZalroNor.Model.Impl;
 using ZalroNor.Util;
 using CyroTix.Framework.Control;
 using CyroTix.Framework.ControlFlow;
@@ -380,7 +382,7 @@ namespace CyroTix.Process.Lib.Interpreter
         /// </summary>
         private object VisitAndEvaluateStartArgument(StartArgumentBlock startArgument, IAppContext env)
         {
-            return (env.Find(RuleArgNames.StartParmeter) as ParameterContext)?.Find(startArgument.ArgumentName);
+            return (env.Find(RuleArgNames.StartArg) as ParameterContext)?.Find(startArgument.ArgumentName);
         }
 
         /// <summary>
@@ -545,7 +547,7 @@ namespace CyroTix.Process.Lib.Interpreter
                     invocationMethod = Func3Info;
                     break;
                 default:
-                    throw new Exception("Wer hat eine Funktion gebastelt die es in c# nicht gibt?");
+                    throw new System.Exception("Wer hat eine Funktion gebastelt die es in c# nicht gibt?");
             }
 
             // The created delegate keeps this visitor, so its body evaluates with the same
@@ -636,7 +638,7 @@ namespace CyroTix.Process.Lib.Interpreter
                 var result = VisitAndEvaluate(f.Body, env);
                 return result;
             }
-            catch (Exception e)
+            catch (System.Exception e)
             {
                 LogWrapper.LogException(e, "unable to evaluate using block");
                 throw;

@@ -6,6 +6,7 @@ using CyroTix.Toolkit.Extension;
 using CyroTix.Process.Lib.Interpreter;
 using CyroTix.Process.Lib.Interpreter.Blocks;
 using ZalroNor.Context;
+using ZalroNor.Facet;
 
 
 

@@ -5,6 +5,7 @@ using System.Reflection;
 using ZalroNor.Attr;
 using CyroTix.BrickSDK1.Attr;
 using ZalroNor.Context;
+using ZalroNor.V72.General;
 using CyroTix.Server.CoreApi.Lib;
 using CyroTix.Process.Lib.Brick.GenericBrick;
 using CyroTix.Process.Lib.Language.Impl;

@@ -1,4 +1,7 @@
 using System;
+using ZalroNor.V72.Attributes;
+using ZalroNor.V72.Design.Sys;
+using ZalroNor.V72.General;
 using CyroTix.Process.Lib.Language.Payload;
 
 namespace CyroTix.Process.Lib.Language.Impl
