@@ -14,7 +14,7 @@ namespace CyroTix.Process.Lib.Interpreter.Parser
     /// <item><c>[|x "comment", y| -> body]</c>: lambda, <c>[|x = a, y "comment" = b| -> body]</c>: let</item>
     /// <item><c>[^ "alias" "namespace" ... body]</c>: using, <c>{+region "text" inner}</c> / <c>{-region ...}</c>: region</item>
     /// <item><c>&lt;#"T1" #"T2"&gt;( a b )</c>: tuple, <c>#"Type[,Assembly]"</c>: type literal, <c>@name</c> / <c>@"name"</c>: start argument</item>
-    /// <item><c>"text"</c>, <c>true</c>, <c>false</c>, <c>null</c>, numbers (<c>1</c> int, <c>1l</c> long, <c>1.5f</c> float, <c>1.5d</c> double, <c>1.5c</c> decimal), other words: variables</item>
+    /// <item><c>"text"</c>, <c>true</c>, <c>false</c>, <c>null</c>, numbers (<c>1</c> int, <c>1l</c> long, <c>1.5f</c> float, <c>1.5d</c> double, <c>1.5c</c> decimal), <c>$name</c>: variables</item>
     /// <item><c>// text</c> to the line end: comment; comments before a script become its meta block.</item>
     /// </list>
     /// Every block gets a <see cref="SourceInformation"/> with its place in the source.
@@ -166,6 +166,11 @@ namespace CyroTix.Process.Lib.Interpreter.Parser
                 case "true": return new LiteralBlock(true, Props(start));
                 case "false": return new LiteralBlock(false, Props(start));
                 case "null": return new LiteralBlock(null, Props(start));
+            }
+            if (word[0] != '$')
+            {
+                _pos = start;
+                throw Error("unknown word '" + word + "' (variable names start with $)", '$');
             }
             return new VariableBlock(word, Props(start));
         }
