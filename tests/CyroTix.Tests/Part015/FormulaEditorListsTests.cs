@@ -1,4 +1,7 @@
+using System;
+using CyroTix.DefLib.Access.Enum;
 using ZalneVio.Common.Formula.Formula;
+using ZalneVio.Common.Formula.Formula.FormatFunctions;
 using ZalneVio.Common.Formula.FormulaIntervals;
 using ZalneVio.Common.Formula.FormulaOperators;
 using ZalneVio.Common.Formula.FormulaOptions;
@@ -40,6 +43,36 @@ namespace CyroTix.Tests.Part015
             Assert.Equal(new[] { FormulaOption.AddMembersOfPersonnelFunctionGroup, FormulaOption.AddPersonnelFunctionGroupsOfMember },
                 FormulaOptionsFactory.Create(FormulaEditorSourceType.FormulaEditorSourceTypePersonnel, restrictionsMode).FormulaOptions4Field);
             Assert.Empty(FormulaOptionsFactory.Create(FormulaEditorSourceType.FormulaEditorSourceTypeDate, restrictionsMode).FormulaOptions4Field);
+        }
+
+        [Fact]
+        public void EditorSource_GathersTheListsOfTheFieldKind()
+        {
+            var source = new FormulaEditorSource(FormulaEditorSourceType.FormulaEditorSourceTypeTime, false);
+
+            Assert.Equal("FormulaEditorTimeEdit", source.FormulaEditorIcon);
+            Assert.Equal(new[] { FormatFunction.None, FormatFunction.Hour, FormatFunction.Minute, FormatFunction.QuarterHour, FormatFunction.HalfHour },
+                source.FormatFunctions);
+            Assert.Equal(new[] { FormulaInterval.None, FormulaInterval.Hours, FormulaInterval.Minutes }, source.FormulaIntervals);
+            Assert.Empty(source.FormulaOptions);
+        }
+
+        [Fact]
+        public void EditorSource_PersonnelOffersBothOptions_NumbersHaveNoEditor()
+        {
+            var source = new FormulaEditorSource(FormulaEditorSourceType.FormulaEditorSourceTypePersonnel, true);
+
+            Assert.Equal(new[] { FormulaOption.AddMembersOfPersonnelFunctionGroup, FormulaOption.AddPersonnelFunctionGroupsOfMember },
+                System.Linq.Enumerable.Select(source.FormulaOptions, o => o.FormulaOption));
+            Assert.Equal(new[] { FormatFunction.None }, source.FormatFunctions);
+            Assert.Throws<InvalidOperationException>(() => new FormulaEditorSource(FormulaEditorSourceType.FormulaEditorSourceTypeNumeric, false));
+        }
+
+        [Fact]
+        public void FormatFunctions_DatesOfferEveryDatePart()
+        {
+            Assert.Equal(new[] { FormatFunction.None, FormatFunction.Year, FormatFunction.DayOfWeek, FormatFunction.WeekOfYear, FormatFunction.Month, FormatFunction.Quarter, FormatFunction.Day },
+                FormatFunctionsFactory.Create(FormulaEditorSourceType.FormulaEditorSourceTypeDate).FormatFunctions4Field);
         }
     }
 }
