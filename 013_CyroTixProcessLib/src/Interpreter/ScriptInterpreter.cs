@@ -13,7 +13,6 @@ using CyroTix.Server.CoreApi.Lib;
 using CyroTix.Server.Network.Lib.Callable;
 using CyroTix.Toolkit.Extension;
 using CyroTix.Toolkit.Util.Performance;
-using CyroTix.Toolkit.Util.Text;
 using CyroTix.Framework.Core;
 using CyroTix.Process.Lib.Interpreter.Blocks;
 using CyroTix.Process.Lib.Interpreter.Parser;
@@ -21,7 +20,6 @@ using ZalroNor.Configuration;
 using ZalroNor.Context;
 using ZalroNor.Context.Impl;
 using CyroTix.Toolkit.Exceptions;
-using CyroTix.Toolkit.Localization;
 using CyroTix.Toolkit.Logging;
 
 namespace CyroTix.Process.Lib.Interpreter
@@ -180,7 +178,7 @@ namespace CyroTix.Process.Lib.Interpreter
           return SysErrors;
         }
       }
-      catch (Exception ex)
+      catch (System.Exception ex)
       {
         IsScriptExecuting = false;
         StopRunningScript = false;
@@ -236,7 +234,7 @@ namespace CyroTix.Process.Lib.Interpreter
         LogWrapper.LogException(exception, "Error by executing block " + block.Source);
         throw exception;
       }
-      catch (Exception ex)
+      catch (System.Exception ex)
       {
         LogWrapper.LogException(ex, "Error by executing block " + block.Source);
         throw;
@@ -268,7 +266,7 @@ namespace CyroTix.Process.Lib.Interpreter
     private static void CheckWhitespace(string command)
     {
       if(command.StartsWith(" ")||command.StartsWith("\t"))return;
-      throw new Exception("Dialog is opened and the command can not be executed for it:\r {0}" + command);
+      throw new System.Exception("Dialog is opened and the command can not be executed for it:\r {0}" + command);
     }
   }
 }
