@@ -4,7 +4,6 @@ using CyroTix.Framework.Logging;
 using CyroTix.Server.DbLayer.Api.Lib.AppCommunication.Serializables;
 using CyroTix.Server.DbLayer.Api.Lib.AppCommunication.Serializables.FromServerOnly;
 using CyroTix.Server.DbLayer.Api.Lib.AppCommunication.Serializables.FromServerOnly.Data;
-using CyroTix.Server.DbLayer.Api.Lib.AppCommunication.Serializables.FromServerOnly.Reader;
 using CyroTix.Server.Network.Lib.Callable;
 using CyroTix.Server.DbLayer.Api.Lib.AppCommunication.Api;
 using CyroTix.Server.DbLayer.Api.Lib.Util;

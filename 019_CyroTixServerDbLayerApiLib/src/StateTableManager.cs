@@ -4,23 +4,18 @@ using System.Linq;
 using System.Threading;
 using CyroTix.Server.DbLayer.Api.Lib.AppCommunication.Serializables;
 using CyroTix.Framework.Collection; 
-using CyroTix.Toolkit.Settings;
 using CyroTix.Framework.Session;
 using CyroTix.Toolkit;
 using CyroTix.Framework.Logging;
 using CyroTix.Toolkit.Util.Performance;
 using CyroTix.Server.DbLayer.Api.Lib.AppCommunication.Serializables.FromServerOnly;
 using CyroTix.Server.DbLayer.Api.Lib.AppCommunication.Serializables.FromServerOnly.Data;
-using CyroTix.Server.DbLayer.Api.Lib.AppCommunication.Serializables.FromServerOnly.Reader;
 using CyroTix.Server.Network.Lib.Dispatcher;
 using CyroTix.Server.Network.Lib.Callable;
 using CyroTix.Server.DbLayer.Api.Lib.AppCommunication.Api;
 using CyroTix.Server.DbLayer.Api.Lib.Util;
 using CyroTix.Toolkit.Session;
 using CyroTix.Db.Connectionlib.SQL;
-using CyroTix.Db.Connectionlib.Dql.Row;
-using CyroTix.Vfm.Common.Web;
-using CyroTix.Toolkit.Util.Performance.Serverization;
 using CyroTix.Server.DbLayer.Api.Lib.Cache;
 using CyroTix.Server.DbLayer.Api.Lib.AppCommunication;
 using CyroTix.DefLib.Common.Enum;
@@ -166,7 +161,7 @@ namespace CyroTix.Server.DbLayer.Api.Lib {
         public StateTableReader GetReader(StateTableKey key, 
                                           RestrictionSet restriction = null, 
                                           IApiSession session = null, 
-                                          CallSource callSource = CallSource.Unknown, 
+                                          CallSource callSource = CallSource.Server, 
                                           bool forceRefresh = false) {
             // An empty cached table counts as a miss and falls through to a database read by Guid.
             if (!forceRefresh) {
@@ -201,7 +196,7 @@ namespace CyroTix.Server.DbLayer.Api.Lib {
         public StateTableReader GetReader(GlobalKey key, 
                                           RestrictionSet restriction = null, 
                                           IApiSession session = null, 
-                                          CallSource callSource = CallSource.Unknown, 
+                                          CallSource callSource = CallSource.Server, 
                                           bool forceRefresh = false) {
             if (!forceRefresh) {
                 StateTableReader readerFromCache = GetReaderFromCache(key);
@@ -370,7 +365,7 @@ namespace CyroTix.Server.DbLayer.Api.Lib {
                             // A reload that fails keeps the old reader in the store rather than
                             // stopping the refresh.
                             try {
-                                photo = CallableFactory.Call<IRecordApi>().GetRecordByUniqueId(peek.Key.DefDbTableNo, peek.Key.UniqueId, null, null, CallSource.Unknown, true);
+                                photo = CallableFactory.Call<IRecordApi>().GetRecordByUniqueId(peek.Key.DefDbTableNo, peek.Key.UniqueId, null, null, CallSource.Server, true);
                             }
                             catch (Exception) {
                             }

@@ -13,9 +13,7 @@ using CyroTix.Toolkit.Util.Performance;
 using CyroTix.Server.DbLayer.Api.Lib.AppCommunication.Interfaces;
 using CyroTix.Server.DbLayer.Api.Lib.AppCommunication.Serializables;
 using CyroTix.Server.DbLayer.Api.Lib.AppCommunication.Serializables.FromServerOnly;
-using CyroTix.Server.DbLayer.Api.Interfaces.AppCommunication;
 using CyroTix.Toolkit.Exceptions;
-using CyroTix.Toolkit.Extensions;
 
 namespace CyroTix.Server.DbLayer.Api.Lib.AppCommunication
 {

@@ -9,21 +9,16 @@ using CyroTix.DefLib.Access.Db.Impl;
 using CyroTix.DefLib.Access.Extensions;
 using CyroTix.DefLib.Common.Enum;
 using CyroTix.DefLib.Core.Internal;
-using CyroTix.DefLib.Def;
-using CyroTix.DefLib.Model.Serializable;
 using CyroTix.Framework.Session;
 using CyroTix.Restricts.Option.Impl;
-using CyroTix.Server.Configuration.Lib.Access;
 using CyroTix.Server.Configuration.Lib.Util;
 using CyroTix.Server.CoreApi.Lib;
 using CyroTix.Server.DbLayer.Api.Lib.AppCommunication.Api;
 using CyroTix.Server.DbLayer.Api.Lib.AppCommunication.Serializables;
 using CyroTix.Server.DbLayer.Api.Lib.AppCommunication.Serializables.FromServerOnly;
-using CyroTix.Server.DbLayer.Api.Lib.Service;
 using CyroTix.Server.DbLayer.Api.Lib.Util;
 using CyroTix.Server.Network.Lib.Callable;
 using CyroTix.Toolkit.DebugViewModels;
-using CyroTix.Toolkit.Log;
 using CyroTix.Toolkit.Serialization;
 using CyroTix.Toolkit.Session;
 using CyroTix.Vfm.Common.StateTables;
@@ -51,7 +46,7 @@ namespace CyroTix.Server.DbLayer.Api.Lib.AppCommunication {
                 foreach (KeyValuePair<int, FieldCheckMessage> mActMessage in mActKeyMessage.Value)
                     messages[mActMessage.Value.FId] = mActMessage.Value;
                 StateTableReader stateTable = CallableFactory.Call<IRecordApi>().GetRecordByUniqueId(mActKeyMessage.Key.DefDbTableNo, mActKeyMessage.Key.UniqueId, null,
-                        null, Network.Lib.Dispatcher.CallSource.Api);
+                        null, Network.Lib.Dispatcher.CallSource.Client);
                 // A container that already exists for the key is kept as it is. Only its Messages
                 // are filled below, and only if they are still null, so existing messages are
                 // never overwritten here.

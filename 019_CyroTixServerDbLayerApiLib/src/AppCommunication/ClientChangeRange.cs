@@ -26,8 +26,6 @@ using CyroTix.Toolkit.Exceptions;
 using CyroTix.Toolkit.Session;
 using CyroTix.Toolkit.Util;
 using CyroTix.Toolkit.Util.Performance;
-using CyroTix.Toolkit.Util.ProxyWrappers;
-using CyroTix.Vfm.Common.VfmData;
 
 namespace CyroTix.Server.DbLayer.Api.Lib.AppCommunication
 {

@@ -9,18 +9,11 @@ using CyroTix.Multilang.Lib;
 using CyroTix.Server.DbLayer.Api.Lib.AppCommunication.Interfaces;
 using CyroTix.Server.DbLayer.Api.Lib.AppCommunication.Serializables;
 using CyroTix.Server.DbLayer.Api.Lib.AppCommunication.Serializables.FromServerOnly;
-using CyroTix.Server.DbLayer.Api.Lib.TableCodeClasses;
 using CyroTix.Server.DbLayer.Api.Lib.Util;
-using CyroTix.Server.DbLayer.Api.Lib.Util.Validity;
-using CyroTix.Server.DeflibSerializer.Serializables.ClassDefinitions;
 using CyroTix.Server.Network.Lib.Dispatcher;
-using CyroTix.TableForms.Lib.Def;
 using CyroTix.Toolkit.Exceptions;
 using CyroTix.Toolkit.Session;
 using CyroTix.Toolkit.Util;
-using CyroTix.UserData.Lib.Annotations;
-using CyroTix.VfmCom;
-using CyroTix.VfmCom.Tables;
 
 #endregion Usings
 

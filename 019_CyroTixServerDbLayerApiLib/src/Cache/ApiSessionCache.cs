@@ -5,7 +5,6 @@ using CyroTix.Server.DbLayer.Api.Lib.AppCommunication.Api;
 using CyroTix.Server.DbLayer.Api.Lib.AppCommunication.Serializables.FromServerOnly;
 using CyroTix.Server.DbLayer.Api.Lib.Util;
 using CyroTix.Toolkit.Session;
-using CyroTix.Toolkit.VfmExceptions;
 
 namespace CyroTix.Server.DbLayer.Api.Lib.Cache
 {

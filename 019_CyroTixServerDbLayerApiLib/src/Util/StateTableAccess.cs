@@ -13,7 +13,6 @@ using CyroTix.Framework.Session;
 using CyroTix.MultiLang;
 using CyroTix.Server.DbLayer.Api.Lib.AppCommunication;
 using CyroTix.Server.DbLayer.Api.Lib.AppCommunication.Api;
-using CyroTix.Server.DbLayer.Api.Lib.AppCommunication.Collections;
 using CyroTix.Server.DbLayer.Api.Lib.AppCommunication.Enum;
 using CyroTix.Server.DbLayer.Api.Lib.AppCommunication.Interfaces;
 using CyroTix.Server.DbLayer.Api.Lib.AppCommunication.Serializables;
@@ -26,12 +25,9 @@ using CyroTix.Server.Network.Lib.Dispatcher;
 using CyroTix.Toolkit.Consts;
 using CyroTix.Toolkit.Session;
 using CyroTix.Toolkit.Util.Performance;
-using CyroTix.Vfm.Common.Application.Plugin.Regel;
 using CyroTix.Vfm.Common.StateTables;
-using CyroTix.Vfm.Common.StateTables.Cat;
 using ZalroNor;
 using ZalroNor.Context;
-using Module.StateTable.Access.Change;
 
 #pragma warning disable SA1413
 #pragma warning disable SA1601

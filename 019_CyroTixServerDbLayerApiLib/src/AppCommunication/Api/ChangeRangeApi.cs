@@ -14,12 +14,9 @@ using CyroTix.Framework.Logging;
 using CyroTix.Framework.Session;
 using CyroTix.Toolkit.Extension;
 using CyroTix.Toolkit.Session;
-using CyroTix.Toolkit.Tools.Random;
 using CyroTix.Toolkit.Util.Performance;
 using CyroTix.Server.Configuration.Lib.Util;
 using CyroTix.Server.CoreApi.Lib;
-using CyroTix.Server.CoreApi.Lib.Api;
-using CyroTix.Server.CoreApi.Lib.Contracts;
 using CyroTix.Server.DbLayer.Api.Lib.AppCommunication.Api;
 using CyroTix.Server.DbLayer.Api.Lib.AppCommunication.Enum;
 using CyroTix.Server.DbLayer.Api.Lib.AppCommunication.Interfaces;
@@ -241,7 +238,7 @@ namespace CyroTix.Server.DbLayer.Api.Lib.AppCommunication.Api
 
         public ChangeRangeResult Check(Guid crId, KeyTimeStamp key, IApiSession session, IDataContext dataContext,
             bool checkUniqueFields, RestrictionSet restrictionOptions, bool commitChangesIfError = true,
-            bool forceCheckRecord = false, string rulename = "", CallSource callSource = CallSource.App, params FieldValue[] values )
+            bool forceCheckRecord = false, string rulename = "", CallSource callSource = CallSource.Client, params FieldValue[] values )
         {
             var cr = ChangeRangeManager.GetChangeRange(crId);
             var rec = key.Key.Retrieve(session, changeRange: cr);
@@ -274,7 +271,7 @@ namespace CyroTix.Server.DbLayer.Api.Lib.AppCommunication.Api
 
         public ChangeRangeResult CheckAndSetIsCardChanged(Guid crId, KeyTimeStamp key, IApiSession session, IDataContext dataContext,
             bool checkUniqueFields, RestrictionSet restrictionOptions, IEnumerable<KeyTimeStamp> keys, bool isCardChangedFlag,
-            bool commitChangesIfError = true, bool forceCheckRecord = false, string rulename = "", CallSource callSource = CallSource.App, params FieldValue[] values)
+            bool commitChangesIfError = true, bool forceCheckRecord = false, string rulename = "", CallSource callSource = CallSource.Client, params FieldValue[] values)
         {
             var cr  = ChangeRangeManager.GetChangeRange(crId);
             var rec = key.Key.Retrieve(session, changeRange: cr);
@@ -403,7 +400,7 @@ namespace CyroTix.Server.DbLayer.Api.Lib.AppCommunication.Api
             StateTableKey ifUTransObjCatParentKey = null,
             StateTableKey ifDoubleSidedOtherParentKey = null, Guid? utransUniqueId = null,
             Guid? ifUtransChildTransGuid = null,
-            RestrictionSet restrictionOptions = null, int? clientId = null, CallSource callSource = CallSource.App)
+            RestrictionSet restrictionOptions = null, int? clientId = null, CallSource callSource = CallSource.Client)
         {
             // Network API callers need insert rights on the table before anything is created.
             if (callSource == CallSource.Networkapi)
@@ -469,7 +466,7 @@ namespace CyroTix.Server.DbLayer.Api.Lib.AppCommunication.Api
             return new ChangeRangeResult(cr.DeleteLink(session, restrictionOptions, predecessorGuid, predecessorDefno, successorGuid, successorDefno), cr);
         }
 
-        public ChangeRangeAdapter Delete(Guid crId, IApiSession session, RestrictionSet restrictionOptions, CallSource callSource = CallSource.App, params KeyTimeStamp[] keys)
+        public ChangeRangeAdapter Delete(Guid crId, IApiSession session, RestrictionSet restrictionOptions, CallSource callSource = CallSource.Client, params KeyTimeStamp[] keys)
         {
             var cr = ChangeRangeManager.GetChangeRange(crId);
 

@@ -6,17 +6,14 @@ using ZalroNor.Context;
 using CyroTix.DefLib.Access.Db;
 using CyroTix.Multilang.Lib;
 using CyroTix.Server.DbLayer.Api.Lib.AppCommunication.Enum;
-using CyroTix.Server.DbLayer.Api.Lib.AppCommunication.Exceptions;
 using CyroTix.Server.DbLayer.Api.Lib.AppCommunication.Interfaces;
 using CyroTix.Server.DbLayer.Api.Lib.AppCommunication.Serializables;
 using CyroTix.Server.DbLayer.Api.Lib.AppCommunication.Serializables.FromServerOnly;
 using CyroTix.Server.DbLayer.Api.Lib.Util;
-using CyroTix.Server.DbLayer.Api.Lib.Util.Validity;
 using CyroTix.Server.Network.Lib.Callable;
 using CyroTix.Server.Network.Lib.Dispatcher;
 using CyroTix.Toolkit.Exceptions;
 using CyroTix.Toolkit.Session;
-using CyroTix.VfmCom;
 
 #endregion
 
@@ -71,13 +68,13 @@ namespace CyroTix.Server.DbLayer.Api.Lib.AppCommunication.Api
         /// Ertellt eine Kopie auf den Serverspeicher.
         /// </summary>
         ChangeRangeResult Check(Guid crId, KeyTimeStamp key, IApiSession session, IDataContext dataContext,
-            bool checkUniqueFields, RestrictionSet restrictionOptions, bool commitChangesIfError = true, bool forceCheckRecord = false, string rulename = "", CallSource callSource = CallSource.FromClient, params FieldValue[] values);
+            bool checkUniqueFields, RestrictionSet restrictionOptions, bool commitChangesIfError = true, bool forceCheckRecord = false, string rulename = "", CallSource callSource = CallSource.Client, params FieldValue[] values);
 
         /// <summary>
         /// Ertellt eine Kopie auf den Serverspeicher.
         /// </summary>
         ChangeRangeResult CheckAndSetIsCardChanged(Guid crId, KeyTimeStamp key, IApiSession session, IDataContext dataContext,
-            bool checkUniqueFields, RestrictionSet restrictionOptions, IEnumerable<KeyTimeStamp> keys, bool isCardChangedFlag, bool commitChangesIfError = true, bool forceCheckRecord = false, string rulename = "", CallSource callSource = CallSource.FromClient, params FieldValue[] values);
+            bool checkUniqueFields, RestrictionSet restrictionOptions, IEnumerable<KeyTimeStamp> keys, bool isCardChangedFlag, bool commitChangesIfError = true, bool forceCheckRecord = false, string rulename = "", CallSource callSource = CallSource.Client, params FieldValue[] values);
 
         /// <summary>
         /// Reports the modification state of one record in the change range.
@@ -131,7 +128,7 @@ namespace CyroTix.Server.DbLayer.Api.Lib.AppCommunication.Api
             string pcName = null, string pcUserName = null, Guid? newRecordId = null,
             StateTableKey predecessorKey = null, StateTableKey ifUTransObjCatParentKey = null,
             StateTableKey ifDoubleSidedOtherParentKey = null, Guid? utransUniqueId = null, Guid? ifUtransChildTransGuid = null,
-            RestrictionSet restrictionOptions = null, int? clientId = null, CallSource callSource = CallSource.FromClient);
+            RestrictionSet restrictionOptions = null, int? clientId = null, CallSource callSource = CallSource.Client);
 
         /// <summary>
         /// Creates a record linking a predecessor and a successor.
@@ -150,7 +147,7 @@ namespace CyroTix.Server.DbLayer.Api.Lib.AppCommunication.Api
         /// <summary>
         /// Accepts many keys with timestamps in one call.
         /// </summary>
-        ChangeRangeAdapter Delete(Guid crId, IApiSession session, RestrictionSet restrictionOptions, CallSource callSource = CallSource.FromClient,
+        ChangeRangeAdapter Delete(Guid crId, IApiSession session, RestrictionSet restrictionOptions, CallSource callSource = CallSource.Client,
             params KeyTimeStamp[] keys);
 
 

@@ -1,15 +1,9 @@
 using CyroTix.Server.DbLayer.Api.Lib.AppCommunication.Serializables.FromServerOnly;
-using CyroTix.Server.DbLayer.Api.Lib.AppCommunication.Serializables.FromClientOnly;
 using CyroTix.Server.DbLayer.Api.Lib.AppCommunication.Interfaces;
-using CyroTix.Server.DbLayer.Api.Lib.AppCommunication.TableAccess;
-using CyroTix.Server.DbLayer.Api.Lib.AppCommunication.Base;
 using CyroTix.Server.DbLayer.Api.Lib.Util;
-using CyroTix.Server.DbLayer.Api.Lib.Util.Cache;
-using CyroTix.Server.DbLayer.Api.Lib.AppCommunication.compiled;
 using CyroTix.Server.DbLayer.Api.Lib.AppCommunication.Api;
 using CyroTix.Server.DbLayer.Api.Lib.AppCommunication.Serializables;
 using CyroTix.Toolkit.Session;
-using CyroTix.Db.Connectionlib.RecordSet.RelationalSet;
 using CyroTix.Db.Connectionlib.RecordSet.DataSet;
 using CyroTix.Db.Connectionlib.SQL;
 using CyroTix.Server.Network.Lib.Dispatcher;
@@ -22,7 +16,7 @@ namespace CyroTix.Server.DbLayer.Api.Lib.AppCommunication.Api
 {
     /// <summary>
     /// Contract for the record data layer. Most lookups take optional restrictions, session and
-    /// call source, defaulting to null, null and CallSource.Api, so callers that omit them all get
+    /// call source, defaulting to null, null and CallSource.Client, so callers that omit them all get
     /// the same defaults.
     /// </summary>
     public interface IRecordApi
@@ -253,7 +247,7 @@ namespace CyroTix.Server.DbLayer.Api.Lib.AppCommunication.Api
         /// Returns a single reader. The signature does not say which match is returned when several
         /// records share the value.
         /// </summary>
-        StateTableObjCatReader GetFirstObjCatByFIdValue(Int32 tableNo, Int32 fId, Object value, RestrictionSet restrictions = null, IApiSession session = null, CallSource callSource = CallSource.Api);
+        StateTableObjCatReader GetFirstObjCatByFIdValue(Int32 tableNo, Int32 fId, Object value, RestrictionSet restrictions = null, IApiSession session = null, CallSource callSource = CallSource.Client);
 
 
         /// <summary>
@@ -265,48 +259,48 @@ namespace CyroTix.Server.DbLayer.Api.Lib.AppCommunication.Api
         /// <param name="session"></param>
         /// <param name="callSource"></param>
         /// <returns></returns>
-        StateTableObjCatReader GetObjCatByUniqueId(Int32 tableNo, Guid uniqueId, RestrictionSet restrictions = null, IApiSession session = null, CallSource callSource = CallSource.Api);
+        StateTableObjCatReader GetObjCatByUniqueId(Int32 tableNo, Guid uniqueId, RestrictionSet restrictions = null, IApiSession session = null, CallSource callSource = CallSource.Client);
 
         /// <summary>
         /// objcatId is typed as Object, so the caller decides its runtime type. The signature does
         /// not enforce it.
         /// </summary>
-        StateTableObjCatReader GetObjCatByObjCatId(Int32 tableNo, Object objcatId, RestrictionSet restrictions = null, IApiSession session = null, CallSource callSource = CallSource.Api);
+        StateTableObjCatReader GetObjCatByObjCatId(Int32 tableNo, Object objcatId, RestrictionSet restrictions = null, IApiSession session = null, CallSource callSource = CallSource.Client);
 
         /// <summary>
         /// Takes string identifiers, whereas GetObjCatByObjCatId accepts any Object. The
         /// restriction parameter here is singular, unlike its neighbours.
         /// </summary>
-        StateTableObjCatReader[] GetObjCatByObjCatIdList(Int32 tableNo, List<String> objcatIdList, RestrictionSet restriction = null, IApiSession session = null, CallSource callSource = CallSource.Api);
+        StateTableObjCatReader[] GetObjCatByObjCatIdList(Int32 tableNo, List<String> objcatIdList, RestrictionSet restriction = null, IApiSession session = null, CallSource callSource = CallSource.Client);
 
         /// <summary>
         /// Looks up by the catalog primary key value. The value is typed as Object, as in the other
         /// field lookups.
         /// </summary>
-        StateTableObjCatReader GetCatByCatalogPkField(Int32 tableNo, Object value, RestrictionSet restrictions = null, IApiSession session = null, CallSource callSource = CallSource.Api);
+        StateTableObjCatReader GetCatByCatalogPkField(Int32 tableNo, Object value, RestrictionSet restrictions = null, IApiSession session = null, CallSource callSource = CallSource.Client);
 
         /// <summary>
         /// Same signature as GetCatByCatalogPkField. Only the method name tells the two lookups
         /// apart.
         /// </summary>
-        StateTableObjCatReader GetTypeCatByCatalogPkField(Int32 tableNo, Object value, RestrictionSet restrictions = null, IApiSession session = null, CallSource callSource = CallSource.Api);
+        StateTableObjCatReader GetTypeCatByCatalogPkField(Int32 tableNo, Object value, RestrictionSet restrictions = null, IApiSession session = null, CallSource callSource = CallSource.Client);
 
         /// <summary>
         /// Narrows the search to the children of one parent key before matching the fId value.
         /// </summary>
-        StateTableTransReader GetFirstChildTransByFIdValue(Int32 transTableNo, StateTableKey parent, Int32 fId, Object value, RestrictionSet restrictions = null, IApiSession session = null, CallSource callSource = CallSource.Api);
+        StateTableTransReader GetFirstChildTransByFIdValue(Int32 transTableNo, StateTableKey parent, Int32 fId, Object value, RestrictionSet restrictions = null, IApiSession session = null, CallSource callSource = CallSource.Client);
 
         /// <summary>
         /// Returns a general StateTableReader rather than an objcat or trans reader, so it can be
         /// used with any table number.
         /// </summary>
-        StateTableReader GetRecordByFIdValue(Int32 tblNo, Int32 fId, object value, RestrictionSet restriction = null, IApiSession session = null, CallSource callSource = CallSource.Api);
+        StateTableReader GetRecordByFIdValue(Int32 tblNo, Int32 fId, object value, RestrictionSet restriction = null, IApiSession session = null, CallSource callSource = CallSource.Client);
 
         /// <summary>
         /// Returns a PrevCurrNextSet, giving the neighbours of the match in the same call instead
         /// of separate Prev and Next calls.
         /// </summary>
-        PrevCurrNextSet<StateTableReader> GetSetByFIdValue(Int32 tblNo, Int32 fId, object value, RestrictionSet restriction = null, IApiSession session = null, CallSource callSource = CallSource.Api);
+        PrevCurrNextSet<StateTableReader> GetSetByFIdValue(Int32 tblNo, Int32 fId, object value, RestrictionSet restriction = null, IApiSession session = null, CallSource callSource = CallSource.Client);
 
         /// <summary>
         /// Returns the requested Record. If guid is empty the first record will be returned
@@ -319,7 +313,7 @@ namespace CyroTix.Server.DbLayer.Api.Lib.AppCommunication.Api
         /// <param name="callSource"></param>
         /// <param name="forceRefresh"></param>
         /// <returns>If no record is found an empty UserRecord is returned. Check the CyroTixRecord.Objcat property to see if a record was found.</returns>
-        StateTableReader GetRecordByUniqueId(Int32 tblNo, Guid uniqueId, RestrictionSet restriction = null, IApiSession session = null, CallSource callSource = CallSource.Api, bool forceRefresh = false);
+        StateTableReader GetRecordByUniqueId(Int32 tblNo, Guid uniqueId, RestrictionSet restriction = null, IApiSession session = null, CallSource callSource = CallSource.Client, bool forceRefresh = false);
 
         /// <summary>
         /// Returns all objcat records. If fId is 0 all records of this table will be returned.
@@ -335,19 +329,19 @@ namespace CyroTix.Server.DbLayer.Api.Lib.AppCommunication.Api
         /// <param name="session"></param>
         /// <param name="callSource"></param>
         /// <returns></returns>
-        IEnumerable<StateTableReader> GetAllObjCatByFIdValue(Int32 tableNo, Int32 fId, Object value, RestrictionSet restrictions = null, IApiSession session = null, CallSource callSource = CallSource.Api);
+        IEnumerable<StateTableReader> GetAllObjCatByFIdValue(Int32 tableNo, Int32 fId, Object value, RestrictionSet restrictions = null, IApiSession session = null, CallSource callSource = CallSource.Client);
         
         /// <summary>
         /// order defaults to null, in which case the method picks the order. Results come back as
         /// an IEnumerable, so they may be produced lazily.
         /// </summary>
-        IEnumerable<StateTableReader> GetAllObjCat(Int32 tableNo, FIdOrderSet order = null, RestrictionSet restriction = null, IApiSession session = null, CallSource callSource = CallSource.Api);
+        IEnumerable<StateTableReader> GetAllObjCat(Int32 tableNo, FIdOrderSet order = null, RestrictionSet restriction = null, IApiSession session = null, CallSource callSource = CallSource.Client);
 
         /// <summary>
         /// Same ordering and restriction defaults as GetAllObjCat, limited to the children of one
         /// parent key.
         /// </summary>
-        IEnumerable<StateTableTransReader> GetTransChildren(Int32 transTableNo, StateTableKey parent, FIdOrderSet order = null, RestrictionSet restrictions = null, IApiSession session = null, CallSource callSource = CallSource.Api);
+        IEnumerable<StateTableTransReader> GetTransChildren(Int32 transTableNo, StateTableKey parent, FIdOrderSet order = null, RestrictionSet restrictions = null, IApiSession session = null, CallSource callSource = CallSource.Client);
 
         /// <summary>
         /// Returns the previous objcat according to the given arguments
@@ -357,7 +351,7 @@ namespace CyroTix.Server.DbLayer.Api.Lib.AppCommunication.Api
         /// <param name="session"></param>
         /// <param name="callSource"></param>
         /// <returns></returns>
-        StateTableReader GetPrevObjCat(StateTableKey current, RestrictionSet restrictions = null, IApiSession session = null, CallSource callSource = CallSource.Api);
+        StateTableReader GetPrevObjCat(StateTableKey current, RestrictionSet restrictions = null, IApiSession session = null, CallSource callSource = CallSource.Client);
 
         /// <summary>
         /// Return the tranview record which is the previous record of the given transview set
@@ -369,18 +363,18 @@ namespace CyroTix.Server.DbLayer.Api.Lib.AppCommunication.Api
         /// <param name="session"></param>
         /// <param name="callSource"></param>
         /// <returns></returns>
-        StateTableTransReader GetPrevTransChild(StateTableKey current, StateTableKey parent, RestrictionSet restrictions = null, IApiSession session = null, CallSource callSource = CallSource.Api);
+        StateTableTransReader GetPrevTransChild(StateTableKey current, StateTableKey parent, RestrictionSet restrictions = null, IApiSession session = null, CallSource callSource = CallSource.Client);
 
         /// <summary>
         /// Like GetPrevTransChild, but returns the record together with its position, which avoids
         /// a separate GetTransChildPosition call.
         /// </summary>
-        TransRecordAndPosition GetPrevTransChildAndPosition(StateTableKey current, StateTableKey parent, RestrictionSet restrictions = null, IApiSession session = null, CallSource callSource = CallSource.Api);
+        TransRecordAndPosition GetPrevTransChildAndPosition(StateTableKey current, StateTableKey parent, RestrictionSet restrictions = null, IApiSession session = null, CallSource callSource = CallSource.Client);
 
         /// <summary>
         /// Counterpart of GetPrevObjCat and takes the same key and defaults.
         /// </summary>
-        StateTableReader GetNextObjCat(StateTableKey current, RestrictionSet restrictions = null, IApiSession session = null, CallSource callSource = CallSource.Api);
+        StateTableReader GetNextObjCat(StateTableKey current, RestrictionSet restrictions = null, IApiSession session = null, CallSource callSource = CallSource.Client);
 
         /// <summary>
         /// Return the next trans-view entry matching the given parameters
@@ -392,29 +386,29 @@ namespace CyroTix.Server.DbLayer.Api.Lib.AppCommunication.Api
         /// <param name="session"></param>
         /// <param name="callSource"></param>
         /// <returns></returns>
-        StateTableTransReader GetNextTransChild(StateTableKey current, StateTableKey parent, RestrictionSet restrictions = null, IApiSession session = null, CallSource callSource = CallSource.Api);
+        StateTableTransReader GetNextTransChild(StateTableKey current, StateTableKey parent, RestrictionSet restrictions = null, IApiSession session = null, CallSource callSource = CallSource.Client);
 
         /// <summary>
         /// Like GetNextTransChild, but returns the record together with its position.
         /// </summary>
-        TransRecordAndPosition GetNextTransChildAndPosition(StateTableKey current, StateTableKey parent, RestrictionSet restrictions = null, IApiSession session = null, CallSource callSource = CallSource.Api);
+        TransRecordAndPosition GetNextTransChildAndPosition(StateTableKey current, StateTableKey parent, RestrictionSet restrictions = null, IApiSession session = null, CallSource callSource = CallSource.Client);
 
         /// <summary>
         /// Takes only a table number, with no order argument, so the table's default order decides
         /// which record is first.
         /// </summary>
-        StateTableReader GetFirstObjCat(Int32 tblNo, RestrictionSet restrictions = null, IApiSession session = null, CallSource callSource = CallSource.Api);
+        StateTableReader GetFirstObjCat(Int32 tblNo, RestrictionSet restrictions = null, IApiSession session = null, CallSource callSource = CallSource.Client);
 
         /// <summary>
         /// A utrans record is found through its owning trans: the trans table number and the trans
         /// Guid are both required.
         /// </summary>
-        StateTableReader GetFirstUTransOfTrans(Int32 transTblNo, Guid transGuid, Int32 uTransTblNo, RestrictionSet restrictions = null, IApiSession session = null, CallSource callSource = CallSource.Api);
+        StateTableReader GetFirstUTransOfTrans(Int32 transTblNo, Guid transGuid, Int32 uTransTblNo, RestrictionSet restrictions = null, IApiSession session = null, CallSource callSource = CallSource.Client);
 
         /// <summary>
         /// Mirror of GetFirstUTransOfTrans and takes the same arguments.
         /// </summary>
-        StateTableReader GetLastUTransOfTrans(Int32 transTblNo, Guid transGuid, Int32 uTransTblNo, RestrictionSet restrictions = null, IApiSession session = null, CallSource callSource = CallSource.Api);
+        StateTableReader GetLastUTransOfTrans(Int32 transTblNo, Guid transGuid, Int32 uTransTblNo, RestrictionSet restrictions = null, IApiSession session = null, CallSource callSource = CallSource.Client);
 
         /// <summary>
         /// Retrieve the first existing trans for a given otrans combination
@@ -425,7 +419,7 @@ namespace CyroTix.Server.DbLayer.Api.Lib.AppCommunication.Api
         /// <param name="session"></param>
         /// <param name="callSource"></param>
         /// <returns></returns>
-        StateTableTransReader GetFirstTransChild(Int32 tblNo, StateTableKey parent, RestrictionSet restrictions = null, IApiSession session = null, CallSource callSource = CallSource.Api);
+        StateTableTransReader GetFirstTransChild(Int32 tblNo, StateTableKey parent, RestrictionSet restrictions = null, IApiSession session = null, CallSource callSource = CallSource.Client);
 
         /// <summary>
         /// Retrieve the last existing objcat record of the given table
@@ -435,30 +429,30 @@ namespace CyroTix.Server.DbLayer.Api.Lib.AppCommunication.Api
         /// <param name="session"></param>
         /// <param name="callSource"></param>
         /// <returns></returns>
-        StateTableReader GetLastObjCat(Int32 tblNo, RestrictionSet restrictions = null, IApiSession session = null, CallSource callSource = CallSource.Api);
+        StateTableReader GetLastObjCat(Int32 tblNo, RestrictionSet restrictions = null, IApiSession session = null, CallSource callSource = CallSource.Client);
 
         /// <summary>
         /// Counterpart of GetFirstTransChild for the last child of the same parent.
         /// </summary>
-        StateTableTransReader GetLastTransChild(Int32 tblNo, StateTableKey parent, RestrictionSet restrictions = null, IApiSession session = null, CallSource callSource = CallSource.Api);
+        StateTableTransReader GetLastTransChild(Int32 tblNo, StateTableKey parent, RestrictionSet restrictions = null, IApiSession session = null, CallSource callSource = CallSource.Client);
 
         /// <summary>
         /// The position is returned as Int32. The signature does not say whether positions start at
         /// zero or one.
         /// </summary>
-        Int32 GetObjCatPosition(StateTableKey current, RestrictionSet restrictions = null, IApiSession session = null, CallSource callSource = CallSource.Api);
+        Int32 GetObjCatPosition(StateTableKey current, RestrictionSet restrictions = null, IApiSession session = null, CallSource callSource = CallSource.Client);
 
         /// <summary>
         /// Depends on the parent key as well as the current record, because a position is only
         /// meaningful among siblings.
         /// </summary>
-        int GetTransChildPosition(StateTableKey current, StateTableKey parent, RestrictionSet restrictions = null, IApiSession session = null, CallSource callSource = CallSource.Api);
+        int GetTransChildPosition(StateTableKey current, StateTableKey parent, RestrictionSet restrictions = null, IApiSession session = null, CallSource callSource = CallSource.Client);
 
         /// <summary>
         /// The position is counted within one parent otrans, which must be passed alongside the
         /// current key.
         /// </summary>
-        int GetUTransPosition(StateTableKey current, StateTableKey parentOtrans, RestrictionSet restrictions = null, IApiSession session = null, CallSource callSource = CallSource.Api);
+        int GetUTransPosition(StateTableKey current, StateTableKey parentOtrans, RestrictionSet restrictions = null, IApiSession session = null, CallSource callSource = CallSource.Client);
 
         /// <summary>
         /// Takes no arguments, so it affects the global cache as a whole rather than one table or
@@ -470,17 +464,17 @@ namespace CyroTix.Server.DbLayer.Api.Lib.AppCommunication.Api
         /// A utrans record needs its own table and id plus the otrans table and Guid. The id alone
         /// is not enough to locate it.
         /// </summary>
-        StateTableUTransReader GetUTransRecordByUniqueId(Int32 utransTblNo, Guid uniqueId, Int32 oTransTblNo, Guid otransGuid, RestrictionSet restrictions = null, IApiSession session = null, CallSource callSource = CallSource.Api);
+        StateTableUTransReader GetUTransRecordByUniqueId(Int32 utransTblNo, Guid uniqueId, Int32 oTransTblNo, Guid otransGuid, RestrictionSet restrictions = null, IApiSession session = null, CallSource callSource = CallSource.Client);
 
         /// <summary>
         /// Requires the objcat table number as well as the trans table number and id.
         /// </summary>
-        StateTableTransReader GetTransRecordByUniqueId(Int32 objcatTblNo, Int32 transTblNo, Guid uniqueId, RestrictionSet restrictions = null, IApiSession session = null, CallSource callSource = CallSource.Api);
+        StateTableTransReader GetTransRecordByUniqueId(Int32 objcatTblNo, Int32 transTblNo, Guid uniqueId, RestrictionSet restrictions = null, IApiSession session = null, CallSource callSource = CallSource.Client);
 
         /// <summary>
         /// seriesGuid identifies the series. The result is typed as a trans reader.
         /// </summary>
-        StateTableTransReader GetSeriesTemplate(Int32 objcatTblNo, Int32 transTblNo, Guid seriesGuid, RestrictionSet restrictions = null, IApiSession session = null, CallSource callSource = CallSource.Api);
+        StateTableTransReader GetSeriesTemplate(Int32 objcatTblNo, Int32 transTblNo, Guid seriesGuid, RestrictionSet restrictions = null, IApiSession session = null, CallSource callSource = CallSource.Client);
 
         /// <summary>
         /// Retrieves all Records (utrans or trans) for the given catalog and tables.
@@ -494,61 +488,61 @@ namespace CyroTix.Server.DbLayer.Api.Lib.AppCommunication.Api
         /// <param name="callSource"></param>
         /// <param name="order"></param>
         /// <returns></returns>
-        StateTableTransReader[] GetTransRecords(Int32 objcatTblNo, Int32 transTblNo, Int32 searchFid, object searchValue, RestrictionSet restrictions = null, IApiSession session = null, CallSource callSource = CallSource.Api, FIdOrderSet order = null);
+        StateTableTransReader[] GetTransRecords(Int32 objcatTblNo, Int32 transTblNo, Int32 searchFid, object searchValue, RestrictionSet restrictions = null, IApiSession session = null, CallSource callSource = CallSource.Client, FIdOrderSet order = null);
 
         /// <summary>
         /// Lists utrans records under one otrans. The order and restriction defaults match the
         /// other list methods.
         /// </summary>
-        IEnumerable<StateTableUTransReader> GetUTransChildren(Int32 utransTableNo, Int32 otransTableNo, Guid otransGuid, FIdOrderSet order = null, RestrictionSet restrictions = null, IApiSession session = null, CallSource callSource = CallSource.Api);
+        IEnumerable<StateTableUTransReader> GetUTransChildren(Int32 utransTableNo, Int32 otransTableNo, Guid otransGuid, FIdOrderSet order = null, RestrictionSet restrictions = null, IApiSession session = null, CallSource callSource = CallSource.Client);
 
         /// <summary>
         /// Takes an optional order, so which record counts as first depends on that order.
         /// </summary>
-        StateTableUTransReader GetFirstUTrans(Int32 utransTableNo, Int32 otransTableNo, Guid otransGuid, FIdOrderSet order = null, RestrictionSet restrictions = null, IApiSession session = null, CallSource callSource = CallSource.Api);
+        StateTableUTransReader GetFirstUTrans(Int32 utransTableNo, Int32 otransTableNo, Guid otransGuid, FIdOrderSet order = null, RestrictionSet restrictions = null, IApiSession session = null, CallSource callSource = CallSource.Client);
 
         /// <summary>
         /// Pass the same order that was used for GetFirstUTrans. Otherwise "next" is judged by a
         /// different ordering.
         /// </summary>
-        StateTableUTransReader GetNextUTrans(Guid currentUTrans, Int32 utransTableNo, Int32 otransTableNo, Guid otransGuid, FIdOrderSet order = null, RestrictionSet restrictions = null, IApiSession session = null, CallSource callSource = CallSource.Api);
+        StateTableUTransReader GetNextUTrans(Guid currentUTrans, Int32 utransTableNo, Int32 otransTableNo, Guid otransGuid, FIdOrderSet order = null, RestrictionSet restrictions = null, IApiSession session = null, CallSource callSource = CallSource.Client);
 
         /// <summary>
         /// Mirror of GetNextUTrans. It needs the same order to walk consistently.
         /// </summary>
-        StateTableUTransReader GetPrevUTrans(Guid currentUTrans, Int32 utransTableNo, Int32 otransTableNo, Guid otransGuid, FIdOrderSet order = null, RestrictionSet restrictions = null, IApiSession session = null, CallSource callSource = CallSource.Api);
+        StateTableUTransReader GetPrevUTrans(Guid currentUTrans, Int32 utransTableNo, Int32 otransTableNo, Guid otransGuid, FIdOrderSet order = null, RestrictionSet restrictions = null, IApiSession session = null, CallSource callSource = CallSource.Client);
 
         /// <summary>
         /// Keyed by the child trans Guid rather than by an otrans parent.
         /// </summary>
-        IEnumerable<StateTableUTransReader> GetAssignedUTrans(Int32 utransTableNo, Guid childTransGuid, RestrictionSet restrictions = null, IApiSession session = null, CallSource callSource = CallSource.Api);
+        IEnumerable<StateTableUTransReader> GetAssignedUTrans(Int32 utransTableNo, Guid childTransGuid, RestrictionSet restrictions = null, IApiSession session = null, CallSource callSource = CallSource.Client);
 
         /// <summary>
         /// caseSensitive defaults to false, so value matching ignores case unless the caller asks
         /// otherwise. This is the only count with that switch.
         /// </summary>
-        Int32 CountObjCatRecords(Int32 objcatTblNo, Int32 searchFid, Object searchValue, RestrictionSet restrictions = null, IApiSession session = null, Boolean caseSensitive = false, CallSource callSource = CallSource.Api);
+        Int32 CountObjCatRecords(Int32 objcatTblNo, Int32 searchFid, Object searchValue, RestrictionSet restrictions = null, IApiSession session = null, Boolean caseSensitive = false, CallSource callSource = CallSource.Client);
 
         /// <summary>
         /// Unlike CountObjCatRecords, it has no case-sensitivity flag.
         /// </summary>
-        Int32 CountTransRecords(Int32 objcatTblNo, Int32 transTblNo, Int32 searchFid, Object searchValue, RestrictionSet restrictions = null, IApiSession session = null, CallSource callSource = CallSource.Api);
+        Int32 CountTransRecords(Int32 objcatTblNo, Int32 transTblNo, Int32 searchFid, Object searchValue, RestrictionSet restrictions = null, IApiSession session = null, CallSource callSource = CallSource.Client);
 
         /// <summary>
         /// Counts by parent Guid and takes no search field or value.
         /// </summary>
-        Int32 CountTransRecordsOfParent(Int32 objcatTblNo, Int32 transTblNo, Guid parentGuid, RestrictionSet restrictions = null, IApiSession session = null, CallSource callSource = CallSource.Api);
+        Int32 CountTransRecordsOfParent(Int32 objcatTblNo, Int32 transTblNo, Guid parentGuid, RestrictionSet restrictions = null, IApiSession session = null, CallSource callSource = CallSource.Client);
 
         /// <summary>
         /// Count counterpart of GetUTransChildren, without the order argument.
         /// </summary>
-        Int32 CountUTransChildren(Int32 utransTableNo, Int32 otransTableNo, Guid otransGuid, RestrictionSet restrictions = null, IApiSession session = null, CallSource callSource = CallSource.Api);
+        Int32 CountUTransChildren(Int32 utransTableNo, Int32 otransTableNo, Guid otransGuid, RestrictionSet restrictions = null, IApiSession session = null, CallSource callSource = CallSource.Client);
 
         /// <summary>
         /// Takes four field ids for start and end date and time, so callers name the fields that
         /// bound the period. crId is optional.
         /// </summary>
-        IEnumerable<StateTableTransReader> GetOverlappingTimePeriodTransChildren(StateTableKey trans, StateTableKey parent, Int32 fidStartDate, Int32 fidStartTime, Int32 fidEndDate, Int32 fidEndTime, Nullable<Guid> crId, RestrictionSet restrictions = null, IApiSession session = null, CallSource callSource = CallSource.Api);
+        IEnumerable<StateTableTransReader> GetOverlappingTimePeriodTransChildren(StateTableKey trans, StateTableKey parent, Int32 fidStartDate, Int32 fidStartTime, Int32 fidEndDate, Int32 fidEndTime, Nullable<Guid> crId, RestrictionSet restrictions = null, IApiSession session = null, CallSource callSource = CallSource.Client);
 
         /// <summary>
         /// Return the value of the field defno_fid of the objcat record, which fid equals search
@@ -562,13 +556,13 @@ namespace CyroTix.Server.DbLayer.Api.Lib.AppCommunication.Api
         /// <param name="session"></param>
         /// <param name="callSource"></param>
         /// <returns></returns>
-        Object GetObjCatFieldValue(Int32 defNo, Int32 fId, String search, Int32 searchFId = 5, Nullable<Guid> crId = null, RestrictionSet restrictions = null, IApiSession session = null, CallSource callSource = CallSource.Api);
+        Object GetObjCatFieldValue(Int32 defNo, Int32 fId, String search, Int32 searchFId = 5, Nullable<Guid> crId = null, RestrictionSet restrictions = null, IApiSession session = null, CallSource callSource = CallSource.Client);
 
         /// <summary>
         /// Returns a ChangeRangeAdapter even when changeRangeGuid is null, so callers should keep
         /// the returned range for a later commit.
         /// </summary>
-        ChangeRangeAdapter CopyDocumentLinks(IApiSession session, Nullable<Guid> changeRangeGuid, StateTableKey sourceKey, StateTableKey targetKey, CallSource callSource = CallSource.Api);
+        ChangeRangeAdapter CopyDocumentLinks(IApiSession session, Nullable<Guid> changeRangeGuid, StateTableKey sourceKey, StateTableKey targetKey, CallSource callSource = CallSource.Client);
 
         /// <summary>
         /// Takes the same defdbno, fid and search pattern as GetObjCatFieldValue, but returns an
@@ -579,7 +573,7 @@ namespace CyroTix.Server.DbLayer.Api.Lib.AppCommunication.Api
         /// <summary>
         /// Takes both the old and the new value as strings. The Boolean reports the result.
         /// </summary>
-        Boolean CatalogCleanUp(Int32 catTblNo, Guid catGuid, String oldValue, String newValue, CallSource callSource = CallSource.Api);
+        Boolean CatalogCleanUp(Int32 catTblNo, Guid catGuid, String oldValue, String newValue, CallSource callSource = CallSource.Client);
 
         /// <summary>
         /// check if the given record has all view-mandatories filled

@@ -2,10 +2,6 @@ using CyroTix.Server.Network.Lib.Callable;
 using CyroTix.Server.CoreApi.Lib;
 using System;
 using System.Collections.Generic;
-using CyroTix.Server.DbLayer.Api.Lib.DbLayer;
-using CyroTix.Server.Modulbase.Lib.VFM.Common;
-using CyroTix.Server.Modulbase.Lib.AppStack;
-using CyroTix.Server.Configuration.Kernel;
 
 namespace CyroTix.Server.DbLayer.Api.Lib.AppCommunication.Api
 {

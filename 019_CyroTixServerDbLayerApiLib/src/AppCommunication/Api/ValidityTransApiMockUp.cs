@@ -6,7 +6,6 @@ using ZalroNor.Context;
 using CyroTix.DefLib.Access.Db;
 using CyroTix.Server.DbLayer.Api.Lib.AppCommunication.Serializables.FromServerOnly;
 using CyroTix.Server.DbLayer.Api.Lib.AppCommunication.Serializables;
-using CyroTix.Server.DbLayer.Api.Lib.Util.Validity;
 using CyroTix.Server.Network.Lib.Callable;
 using CyroTix.Toolkit.Exceptions;
 using CyroTix.Toolkit.Session;

@@ -1,6 +1,5 @@
 using System;
 using System.Collections.Generic;
-using CyroTix.Toolkit.Extensions.StringTools;
 
 namespace CyroTix.Server.DbLayer.Api.Lib.AppCommunication.Serializables
 {

@@ -3,7 +3,6 @@ using CyroTix.DefLib.Access.Db;
 using CyroTix.DefLib.Access.Db.Impl;
 using CyroTix.DefLib.Common.Enum;
 using CyroTix.Framework;
-using CyroTix.Server.DbLayer.Api.Lib.Access;
 using CyroTix.Server.DbLayer.Api.Lib.AppCommunication.Api;
 using CyroTix.Server.DbLayer.Api.Lib.AppCommunication.Enum;
 using CyroTix.Server.DbLayer.Api.Lib.AppCommunication.Serializables.FromServerOnly.Data;

@@ -21,7 +21,6 @@ using CyroTix.DefLib.Common.Enum;
 using CyroTix.Server.Network.Lib.Callable;
 
 using CyroTix.Server.DbLayer.Api.Lib.Util;
-using CyroTix.Server.DbLayer.Api.Lib.Operations;
 using CyroTix.Server.DbLayer.Api.Lib.AppCommunication.Api;
 using CyroTix.Server.DbLayer.Api.Lib.AppCommunication.Enum;
 using CyroTix.Server.DbLayer.Api.Lib.AppCommunication.Interfaces;

@@ -7,7 +7,6 @@ using CyroTix.Framework.Logging;
 using CyroTix.DefLib.Core;
 using CyroTix.DefLib.Access.BusinessServices;
 using CyroTix.Server.DbLayer.Api.Lib.AppCommunication;
-using CyroTix.Server.DbLayer.Api.ChangeInvoke.Api;
 
 namespace CyroTix.Toolkit.DebugViewModels {
     /// <summary>

@@ -2,12 +2,10 @@ using System;
 using CyroTix.Framework.Session;
 using CyroTix.DefLib.Common.Enum;
 using CyroTix.Toolkit;
-using CyroTix.Toolkit.DebugViewModels.SubViewModels; 
 using CyroTix.Framework.Logging;
 using CyroTix.DefLib.Core;
 using CyroTix.DefLib.Access.BusinessServices;
 using CyroTix.Server.DbLayer.Api.Lib.AppCommunication;
-using CyroTix.Server.DbLayer.Api.ChangeInvoke.Api;
 
 namespace CyroTix.Toolkit.DebugViewModels {
     [Serializable]

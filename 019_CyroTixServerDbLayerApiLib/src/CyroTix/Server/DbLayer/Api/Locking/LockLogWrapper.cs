@@ -3,7 +3,6 @@ using CyroTix.Server.Network.Lib;
 using CyroTix.Server.DbLayer.Api.Locking;
 using CyroTix.Framework.Logging;
 using CyroTix.Toolkit;
-using CyroTix.Toolkit.Settings;
 
 namespace CyroTix.Server.DbLayer.Api.Locking {
     /// <summary>

@@ -1,0 +1,14 @@
+namespace CyroTix.Server.DbLayer.Api.Lib.AppCommunication.Enum
+{
+	/// <summary>
+	/// Outcome of a server API call.
+	/// </summary>
+	[System.Serializable]
+	public enum ApiCallResult
+	{
+		Success = 0,
+		Error = 1,
+		Invalid = 2,
+		DataException = 3
+	}
+}
