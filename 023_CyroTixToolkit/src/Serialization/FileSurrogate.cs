@@ -9,6 +9,19 @@ namespace CyroTix.Toolkit.Serialization
     [Serializable]
     public class FileSurrogate
     {
+        public FileSurrogate()
+        {
+        }
+
+        public FileSurrogate(string fileName, bool isUserFile, bool overrides, byte[] content, DateTime lastWriteTime)
+        {
+            FileName = fileName;
+            IsUserFile = isUserFile;
+            Overrides = overrides;
+            Content = content;
+            LastWriteTime = lastWriteTime;
+        }
+
         /// <summary>
         /// Name of the file (with extension).
         /// </summary>
@@ -23,5 +36,15 @@ namespace CyroTix.Toolkit.Serialization
         /// Content of the file, null when only the essentials were requested.
         /// </summary>
         public byte[] Content { get; set; }
+
+        /// <summary>
+        /// The file is a user's copy (".lhu_" extension) rather than the system's file.
+        /// </summary>
+        public bool IsUserFile { get; set; }
+
+        /// <summary>
+        /// The user's copy stands in for a system file of the same name.
+        /// </summary>
+        public bool Overrides { get; set; }
     }
 }
