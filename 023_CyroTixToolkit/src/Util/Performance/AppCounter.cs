@@ -1382,7 +1382,31 @@ namespace CyroTix.Toolkit.Util.Performance
 		/// average time spent in StorageApi.RetrieveValue brick
 		/// </summary>
 		[AppCounterDescriptionAttribute ("average time spent in StorageApi.RetrieveValue brick", StorageApiRetrieveTime, StorageApiRetrieveCount)]
-		StorageApiRetrieveAverage
+		StorageApiRetrieveAverage,
+
+		/// <summary>
+		/// how many calls the mobile proxy sent to the server
+		/// </summary>
+		[AppCounterDescriptionAttribute ("how many calls the mobile proxy sent to the server", AppCounterValueType.Count)]
+		MobProxyTotalCalls,
+
+		/// <summary>
+		/// time spent in the mobile proxy's calls to the server
+		/// </summary>
+		[AppCounterDescriptionAttribute ("time spent in the mobile proxy's calls to the server", AppCounterValueType.TimeInTicks)]
+		MobProxyTotalTicks,
+
+		/// <summary>
+		/// how often the mobile framework preloaded its data
+		/// </summary>
+		[AppCounterDescriptionAttribute ("how often the mobile framework preloaded its data", AppCounterValueType.Count)]
+		Framework_Request,
+
+		/// <summary>
+		/// time spent preloading the mobile framework's data
+		/// </summary>
+		[AppCounterDescriptionAttribute ("time spent preloading the mobile framework's data", AppCounterValueType.TimeInTicks)]
+		Framework_Preload
 	}
 	#endregion
 
