@@ -102,7 +102,7 @@ namespace ZalroNor
         private static string GetLocalName(int pkgId, string fileName)
         {
             var localPath = Path.Combine(
-                Environment.GetFolderPath(Environment.SpecialFolder.ApplicationData), "CyroTix",
+                System.Environment.GetFolderPath(System.Environment.SpecialFolder.ApplicationData), "CyroTix",
                 LangHelper.T("@APPNAME@"), "LibCache", InstallId, pkgId.ToString(), fileName);
 
             return localPath;

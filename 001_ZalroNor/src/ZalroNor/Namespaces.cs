@@ -1,6 +1,7 @@
 // ZalroNor namespaces that files of other parts import without using a type from them; declared
-// here so those using directives resolve. ZalroNor.Enum and ZalroNor.Environment are NOT declared:
-// inside ZalroNor.* they would hide System.Enum / System.Environment (files importing them drop the using).
+// here so those using directives resolve. ZalroNor.Enum is NOT declared: inside ZalroNor.* it would hide
+// System.Enum (files importing it drop the using). ZalroNor.Environment hides System.Environment there, so
+// ZalroNor code names System.Environment in full.
 namespace ZalroNor.Parameter.Values { }
 namespace ZalroNor.V72.General { }
 namespace ZalroNor.V72.Design.Sys { }
@@ -8,6 +9,7 @@ namespace ZalroNor.V72.Attributes { }
 namespace ZalroNor.Constants { }
 namespace ZalroNor.PrimitiveArgInfo { }
 namespace ZalroNor.Base { }
+namespace ZalroNor.Environment.Impl { }
 namespace ZalroNor.PublicRuleObjects.Attribute { }
 namespace ZalroNor.TableField { }
 namespace ZalroNor.Converter { }
