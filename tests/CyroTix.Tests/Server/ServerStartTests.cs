@@ -1,0 +1,107 @@
+using System;
+using System.Diagnostics;
+using System.IO;
+using System.Net;
+using System.Net.Sockets;
+using System.Reflection;
+using CyroTix.Framework.Session;
+using CyroTix.Framework.Unity;
+using CyroTix.Mobile.Network;
+using CyroTix.Server.CoreApi.Lib;
+using CyroTix.Server.CoreApi.Lib.Network;
+using CyroTix.Server.Network.Lib.Callable;
+using CyroTix.Server.Network.Lib.Channel;
+using CyroTix.Server.Network.Lib.Channel.Impl;
+using CyroTix.Server.Network.Lib.Dispatcher;
+using CyroTix.Server.Network.Lib.RemoteTable.RemoteTable;
+using CyroTix.Server.Network.Lib.Util;
+using CyroTix.Tests.Part008;
+using CyroTix.Vfm.Common.Network;
+using Unity;
+using Unity.Injection;
+using Unity.Lifetime;
+using Xunit;
+
+namespace CyroTix.Tests.Server
+{
+    /// <summary>
+    /// Starts the server program (Server/, built before the tests) on a free loopback port and calls it with the app's
+    /// own client classes: CallableFactory, the mobile proxy and the HTTP channel, registered as the app's Bootstrapper does.
+    /// </summary>
+    [Collection(UnityCollection.Name)]
+    public sealed class ServerStartTests : IDisposable
+    {
+        private readonly System.Diagnostics.Process _server;
+
+        public ServerStartTests()
+        {
+            var root = AppContext.BaseDirectory;
+            while (!File.Exists(Path.Combine(root, "CyroTix.csproj")))
+                root = Path.GetDirectoryName(root);
+            var probe = new TcpListener(IPAddress.Loopback, 0);
+            probe.Start();
+            var port = ((IPEndPoint)probe.LocalEndpoint).Port;
+            probe.Stop();
+
+            _server = System.Diagnostics.Process.Start(new ProcessStartInfo("dotnet",
+                $"\"{Path.Combine(root, "Server", "bin", "Debug", "net10.0", "CyroTix.Server.dll")}\" --port {port}")
+            {
+                RedirectStandardOutput = true,
+                UseShellExecute = false
+            });
+            Assert.StartsWith("listening on", _server.StandardOutput.ReadLine());
+
+            AppDomain.CurrentDomain.AssemblyResolve += ResolveParts;
+            UnityBase.Reinit();
+            var container = UnityBase.Container;
+            container.RegisterType<IProxyFactory, MobileProxyFactory>(new ContainerControlledLifetimeManager());
+            container.RegisterType<ICallDispatcher, ClientCallDispatcher>(new ContainerControlledLifetimeManager());
+            container.RegisterType<IServerRemoteCallTable, ServerRemoteCallTable>(new ContainerControlledLifetimeManager());
+            container.RegisterType<ICommunicationChannel>(new TransientLifetimeManager(),
+                new InjectionFactory(x => new HttpBasedCommunicationChannel("http://" + CallableFactory.Server, false)));
+            ResetCachedStatics();
+            CallableFactory.Server = "localhost:" + port;
+        }
+
+        private static Assembly ResolveParts(object sender, ResolveEventArgs e) =>
+            new AssemblyName(e.Name).Name.StartsWith("cyrotix.", StringComparison.OrdinalIgnoreCase) ? typeof(ServerRemoteCallTable).Assembly : null;
+
+        private static void ResetCachedStatics()
+        {
+            foreach (var (type, field) in new[] { (typeof(CallableFactory), "_proxyFactory"), (typeof(DispatchHelper), "_callDispatcher"), (typeof(MobileProxyFactory), "CallTable"),
+                (typeof(CyroTix.Server.Network.Lib.Message.Impl.TransportCallMessage), "_remoteTable") })
+                type.GetField(field, BindingFlags.Static | BindingFlags.NonPublic).SetValue(null, null);
+        }
+
+        public void Dispose()
+        {
+            CallableFactory.Close();
+            ResetCachedStatics();
+            UnityBase.Reinit();
+            AppDomain.CurrentDomain.AssemblyResolve -= ResolveParts;
+            _server.Kill();
+            _server.WaitForExit();
+        }
+
+        [Fact]
+        public void CallToAnInterfaceTheServerHoldsNoImplementationFor_ComesBackAsTheDispatchersError()
+        {
+            // The dispatcher invokes the method on no object and sends that failure back as the call's result.
+            Assert.Throws<TargetException>(() => CallableFactory.Call<IAdminApi>().GetServerVersion());
+        }
+
+        [Fact]
+        public void CallWithASessionTheServerDoesNotKnow_IsTakenAsALostSession()
+        {
+            SecurityToken.AppendSecurityId(Guid.NewGuid());
+            try
+            {
+                Assert.ThrowsAny<SessionNotFoundException>(() => CallableFactory.Call<IFileOperationApi>().DirectoryExists("/"));
+            }
+            finally
+            {
+                SecurityToken.AppendSecurityId(null);
+            }
+        }
+    }
+}
