@@ -16,6 +16,7 @@ using System.Collections.Generic;
 using System;
 using CyroTix.Toolkit;
 using CyroTix.Toolkit.Util;
+using DefView = CyroTix.DefLib.Core.View.DefView;
 
 namespace CyroTix.DBLayer.Traditional.Context
 {
@@ -152,10 +153,10 @@ namespace CyroTix.DBLayer.Traditional.Context
                         }
                         catch (Exception e)
                         {
-                            LogWrapper.LogException(e, "unable to delete local binaries", LogCategories.Framework);
+                            LogWrapper.LogException(e, "unable to delete local binaries", LogCategories.Info);
                         }
 
-                        LogWrapper.LogException(ex, "error reading defdb cache file", LogCategories.ConfigurationError, true);
+                        LogWrapper.LogException(ex, "error reading defdb cache file", LogCategories.Error, true);
                     }
                 }
 			}
@@ -252,7 +253,7 @@ namespace CyroTix.DBLayer.Traditional.Context
 					}
 					catch (Exception ex)
 					{
-						LogWrapper.LogException(ex, "error deleting defview cache file " + localCacheFile, LogCategories.ConfigurationError, true);
+						LogWrapper.LogException(ex, "error deleting defview cache file " + localCacheFile, LogCategories.Error, true);
 					}
 				}
 
@@ -265,7 +266,7 @@ namespace CyroTix.DBLayer.Traditional.Context
 				}
 				catch (Exception ex)
 				{
-					LogWrapper.LogException(ex, "error setting cache key file " + cacheKeyFile, LogCategories.ConfigurationError, true);
+					LogWrapper.LogException(ex, "error setting cache key file " + cacheKeyFile, LogCategories.Error, true);
 				}
 			}
 
@@ -286,7 +287,7 @@ namespace CyroTix.DBLayer.Traditional.Context
 				}
 				catch (Exception ex)
 				{
-					LogWrapper.LogException(ex, "error writing cache file " + fileName, LogCategories.ConfigurationError, true);
+					LogWrapper.LogException(ex, "error writing cache file " + fileName, LogCategories.Error, true);
 				}
 
 				return result;
@@ -303,7 +304,7 @@ namespace CyroTix.DBLayer.Traditional.Context
 			}
 			catch (Exception ex)
 			{
-				LogWrapper.LogException(ex, "error reading cache file " + fileName, LogCategories.ConfigurationError, true);
+				LogWrapper.LogException(ex, "error reading cache file " + fileName, LogCategories.Error, true);
 				try
 				{
 					File.Delete(fileName);

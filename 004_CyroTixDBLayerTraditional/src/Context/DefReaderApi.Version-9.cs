@@ -22,7 +22,7 @@ namespace CyroTix.DBLayer.Traditional.Context
 {
 	/// <summary>
 	/// Server side of definition reading. Parsed database definitions are kept per installation
-	/// until a Diu cache reset clears all of them.
+	/// until a Def cache reset clears all of them.
 	/// </summary>
 	public class DefReaderApi : IDefReaderApi
 	{
@@ -34,7 +34,7 @@ namespace CyroTix.DBLayer.Traditional.Context
 
 		static DefReaderApi()
 		{
-			CacheAggregator.Register(CacheType.Diu, (token, installId) => DefCache.Clear());
+			CacheAggregator.Register(CacheType.Def, (token, installId) => DefCache.Clear());
 		}
 
 		public List<DefDb> ReadDefDbs(string installId)
@@ -88,7 +88,7 @@ namespace CyroTix.DBLayer.Traditional.Context
 				{
 					if (group is RibbonGroupObject groupObject)
 					{
-						if (rightsSettings.CheckTableRight(TableRights.Read, groupObject.TableNo) && groupObject.TableNo > 0)
+						if (rightsSettings.CheckTableRight(TableRights.View, groupObject.TableNo) && groupObject.TableNo > 0)
 						{
 							groups.Add(group);
 						}
@@ -158,7 +158,7 @@ namespace CyroTix.DBLayer.Traditional.Context
 			}
 			catch (Exception ex)
 			{
-				LogWrapper.LogException(ex, "error deleting def-guid file", LogCategories.Framework, true);
+				LogWrapper.LogException(ex, "error deleting def-guid file", LogCategories.Info, true);
 			}
 		}
 

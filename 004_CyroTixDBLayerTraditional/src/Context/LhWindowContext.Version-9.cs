@@ -1,5 +1,4 @@
 using CyroTix.Framework.Session;
-using CyroTix.Server.Configuration.Lib.Config.Compound;
 using CyroTix.Server.Network.Lib.Callable;
 using CyroTix.Server.VfmApi.Lib;
 using CyroTix.Server.VfmApi.Lib.Client;

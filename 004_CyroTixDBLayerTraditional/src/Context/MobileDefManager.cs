@@ -19,6 +19,10 @@ using CyroTix.Server.Network.Lib.Formatter.WaveFormatter;
 using CyroTix.Toolkit.FileStore;
 using CyroTix.Toolkit.Util;
 using Unity.Resolution;
+using DefDb = CyroTix.DefLib.Core.Db.DefDb;
+using DefView = CyroTix.DefLib.Core.View.DefView;
+using DefDbWorld = CyroTix.DefLib.Access.Db.DefDbWorld;
+using DefViewWorld = CyroTix.DefLib.Access.View.DefViewWorld;
 
 namespace CyroTix.DBLayer.Traditional.Context
 {
@@ -146,7 +150,7 @@ namespace CyroTix.DBLayer.Traditional.Context
                     {
                         LogWrapper.LogException(ex, "unable to delete local binaries");
                     }
-                    LogWrapper.LogException(e, "error reading defdb cache file", logtoCloud: true);
+                    LogWrapper.LogException(e, "error reading defdb cache file");
                 }
             }
 
@@ -236,7 +240,7 @@ namespace CyroTix.DBLayer.Traditional.Context
                 }
                 catch (Exception ex)
                 {
-                    LogWrapper.LogException(ex, "error writing cache file " + cachefileName, logtoCloud: true);
+                    LogWrapper.LogException(ex, "error writing cache file " + cachefileName);
                 }
                 return output;
             }
@@ -250,7 +254,7 @@ namespace CyroTix.DBLayer.Traditional.Context
             }
             catch (Exception e)
             {
-                LogWrapper.LogException(e, "error reading cache file " + cachefileName, logtoCloud: true);
+                LogWrapper.LogException(e, "error reading cache file " + cachefileName);
                 // The cache is dropped so the next call rebuilds it; this call returns server data
                 // directly without caching it.
                 _fileStore.Delete(cachefileName);
