@@ -2642,7 +2642,7 @@ namespace CyroTix.DBLayer.Traditional.API
         {
             // -1 means the rule's current table. It is read from the environment's DefNo argument.
             if (defno == -1)
-                defno = (int)env.Find(RuleArgNames.DefNo);
+                defno = (int)env.Find(RuleArgNames.DefDbNo);
 
             DefDb db;
             return DefDbWorld.CreateDefDbWorld().Tables.TryGetValue(defno, out db) ? db : null;
@@ -2828,7 +2828,7 @@ namespace CyroTix.DBLayer.Traditional.API
         {
             // -1 means the rule's current table, read from the environment.
             if (defno == -1)
-                defno = (int)env.Find(RuleArgNames.DefNo);
+                defno = (int)env.Find(RuleArgNames.DefDbNo);
             return DefViewWorld.CreateDefViewWorld().Tables(defno);
         }
     }

@@ -5,7 +5,6 @@ using ZalroNor.APIDefinition.Attribute;
 using ZalroNor.Context;
 using ZalroNor.PrimitiveArgInfo;
 using CyroTix.BrickSDK1.Attr;
-using CyroTix.DBLayer.Api;
 using CyroTix.DefLib.Access.Db;
 using CyroTix.Toolkit.Consts;
 
@@ -26,7 +25,7 @@ namespace CyroTix.DBLayer.Traditional.API
         [ApiFunction(DisplayName = "IsObjCatGlobal", Description = "Returns true if the DefFileNo addresses a global object or catalog", DescriptionDe = "Prüft, ob die angegebene DefFileNo ein globales Objekt oder ein globaler Katalog ist.", ReturnDescription = "True if defno is global catalog or object", ReturnDescriptionDe = "True, wenn die angegebene DefFileNo ein globales Objekt oder ein globaler Katalog ist.")]
         [BrickDefinition(Categories = new[] { "Basics.Def" }, Scope = BrickScope.ClusterLocal, Side = WebExecutionSide.BackEnd)]
         bool IsObjCatGlobal(
-            IAppContext env, [ArgInfo("defno", "DefFileNo to check", "DefFileNo zum Prüfen", "VFMAPI_SelectTblNo", IsOptional = true)] [DefaultContextSource(RuleArgNames.DefNo, typeof(int), -1)] int defno);
+            IAppContext env, [ArgInfo("defno", "DefFileNo to check", "DefFileNo zum Prüfen", "VFMAPI_SelectTblNo", IsOptional = true)] [DefaultContextSource(RuleArgNames.DefDbNo, typeof(int), -1)] int defno);
 
         /// <summary>
         /// Check whether the DefFileNo is multilingual
@@ -34,7 +33,7 @@ namespace CyroTix.DBLayer.Traditional.API
         [BrickDefinition(Categories = new[] { "Basics.Def" }, Scope = BrickScope.ClusterLocal, Side = WebExecutionSide.BackEnd)]
         [ApiFunction(DisplayName = "IsMultiLangTable", Description = "Returns true if the DefFileNo is multilingual", DescriptionDe = "Prüft, ob die angegebene DefFileNo mehrsprachig ist.", ReturnDescription = "True if defno is multilingual", ReturnDescriptionDe = "True, wenn die angegebene DefFileNo mehrsprachig ist.")]
         bool IsMultiLang
-        (IAppContext env,[ArgInfo("defno", "DefFileNo to check", "Tabellennummer die geprüft werden soll.", "VFMAPI_SelectTblNo", IsOptional = true)] [DefaultContextSource(RuleArgNames.DefNo, typeof(int), -1)] int defno);
+        (IAppContext env,[ArgInfo("defno", "DefFileNo to check", "Tabellennummer die geprüft werden soll.", "VFMAPI_SelectTblNo", IsOptional = true)] [DefaultContextSource(RuleArgNames.DefDbNo, typeof(int), -1)] int defno);
 
         /// <summary>
         /// Check whether the field is multilingual
@@ -43,7 +42,7 @@ namespace CyroTix.DBLayer.Traditional.API
         [BrickDefinition(Categories = new[] { "Basics.Def" }, Scope = BrickScope.ClusterLocal, Side = WebExecutionSide.BackEnd)]
         bool IsMultiLangField(
             IAppContext env,
-            [ArgInfo("defno", "DefFileNo", "Tabellennummer", "VFMAPI_SelectTblNo", IsOptional = true)] [DefaultContextSource(RuleArgNames.DefNo, typeof(int), -1)] int defno,
+            [ArgInfo("defno", "DefFileNo", "Tabellennummer", "VFMAPI_SelectTblNo", IsOptional = true)] [DefaultContextSource(RuleArgNames.DefDbNo, typeof(int), -1)] int defno,
             [ArgInfo("fid", "fId to check", "FId die geprüft werden soll.", "VFMAPI_SelectFId")] int fId);
 
         /// <summary>
@@ -53,7 +52,7 @@ namespace CyroTix.DBLayer.Traditional.API
         [ApiFunction(DisplayName = "FIdLang", Description = "Returns lang fId for the given fId", DescriptionDe = "Gibt die Sprach-fId der angegebenen fId zurück.", ReturnDescription = "Lang fId", ReturnDescriptionDe = "Sprach-fId")]
         int FIdLang(
             IAppContext env, 
-            [ArgInfo("defno", "DefFileNo", "Tabellennummer", "VFMAPI_SelectTblNo", IsOptional = true)] [DefaultContextSource(RuleArgNames.DefNo, typeof(int), -1)] int defno, 
+            [ArgInfo("defno", "DefFileNo", "Tabellennummer", "VFMAPI_SelectTblNo", IsOptional = true)] [DefaultContextSource(RuleArgNames.DefDbNo, typeof(int), -1)] int defno, 
             [ArgInfo("fid", "fId", "FId", "VFMAPI_SelectFId")] int fId, 
             [ArgInfo("locale", "locale setting", "Spracheinstellung", "LhStateTableApi_CurrentUserLocale", IsOptional = true)] string locale);
 
@@ -61,7 +60,7 @@ namespace CyroTix.DBLayer.Traditional.API
         /// Returns the currency-specific fId for the given fId, the currency counterpart of
         /// FIdLang, which takes a locale string where this method takes a currency index. The defno
         /// parameter is optional; when it is left out, it is taken from the rule context entry
-        /// RuleArgNames.DefNo, with -1 as the fallback when the context has none. The currency
+        /// RuleArgNames.DefDbNo, with -1 as the fallback when the context has none. The currency
         /// parameter is a nullable currency index rather than a currency code. Its editor
         /// suggestion is the current user's currency, and the index is of the same kind that
         /// GetIndexFromCurrencyCode returns and that GetCurrencies lists. Keep the parameter order
@@ -72,7 +71,7 @@ namespace CyroTix.DBLayer.Traditional.API
         [BrickDefinition(Categories = new[] { "Basics.Def" }, Scope = BrickScope.ClusterLocal, Side = WebExecutionSide.BackEnd)]
         int FIdCurrency(
             IAppContext env,
-            [ArgInfo("defno", "DefFileNo", "Tabellennummer", "VFMAPI_SelectTblNo", IsOptional = true)] [DefaultContextSource(RuleArgNames.DefNo, typeof(int), -1)] int defno,
+            [ArgInfo("defno", "DefFileNo", "Tabellennummer", "VFMAPI_SelectTblNo", IsOptional = true)] [DefaultContextSource(RuleArgNames.DefDbNo, typeof(int), -1)] int defno,
             [ArgInfo("fid", "fId", "FId", "VFMAPI_SelectFId")] int fId,
             [ArgInfo("currency", "currency index", "Währungsindex", "LhStateTableApi_CurrentUserCurrency", IsOptional = true)]int? currency);
 
@@ -81,7 +80,7 @@ namespace CyroTix.DBLayer.Traditional.API
         /// </summary>
         [ApiFunction(DisplayName = "FIdCurrencyReference", Description = "Returns fid of the reference currency field for the given defNo", DescriptionDe = "Gibt die fId des Währungsreferenzfelds für die angegebene Tabelle zurück.", ReturnDescription = "Currency reference fId", ReturnDescriptionDe = "Währungsreferenz-fId")]
         [BrickDefinition(Categories = new[] { "Basics.Def" }, Scope = BrickScope.ClusterLocal, Side = WebExecutionSide.BackEnd)]
-        int FIdCurrencyReference(IAppContext env, [ArgInfo("defno", "DefFileNo", "Tabellennummer", "VFMAPI_SelectTblNo", IsOptional = true)] [DefaultContextSource(RuleArgNames.DefNo, typeof(int), -1)] int defno);
+        int FIdCurrencyReference(IAppContext env, [ArgInfo("defno", "DefFileNo", "Tabellennummer", "VFMAPI_SelectTblNo", IsOptional = true)] [DefaultContextSource(RuleArgNames.DefDbNo, typeof(int), -1)] int defno);
         
         /// <summary>
         /// Returns all DefNo's which build a specific hierarchy by string: 'Obj' &lt; 'Cat' &lt; 'VFBO.Excel...'
@@ -129,7 +128,7 @@ namespace CyroTix.DBLayer.Traditional.API
         [ApiFunction(DisplayName = "IsCat", Description = "Returns true if the DefFileNo is of type Catalog", DescriptionDe = "Prüft, ob die angegebene DefFileNo ein Katalog ist.", ReturnDescription = "True if defno is catalog", ReturnDescriptionDe = "True, wenn die angegebene DefFileNo ein Katalog ist.")]
         bool IsCatalog(
             IAppContext env,
-            [ArgInfo("defno", "DefFileNo to check", "DefFileNo zum Prüfen", "VFMAPI_SelectTblNo", IsOptional = true)] [DefaultContextSource(RuleArgNames.DefNo, typeof(int), -1)] int defno);
+            [ArgInfo("defno", "DefFileNo to check", "DefFileNo zum Prüfen", "VFMAPI_SelectTblNo", IsOptional = true)] [DefaultContextSource(RuleArgNames.DefDbNo, typeof(int), -1)] int defno);
 
         /// <summary>
         /// Check for 'Trans' and VFDBTransDouble
@@ -137,7 +136,7 @@ namespace CyroTix.DBLayer.Traditional.API
         /// <returns><b>true</b> if this is a doublesided Transaction</returns>
         [ApiFunction(DisplayName = "IsDoubleSidedTrans", Description = "Returns <b>true</b> if the DefFileNo is of type 'Trans' and its defined as doubled sided", DescriptionDe = "Prüft, ob die angegebene DefFileNo eine Spiegelbewegung ist.", ReturnDescription = "True if defno is double sided trans", ReturnDescriptionDe = "True, wenn die angegebene DefFileNo eine Spiegelbewegung ist.")]
         [BrickDefinition(Categories = new[] { "Basics.Def" }, Scope = BrickScope.ClusterLocal, Side = WebExecutionSide.BackEnd)]
-        bool IsDoubleSidedTrans(IAppContext env, [ArgInfo("defno", "DefFileNo to check", "DefFileNo zum Prüfen", "VFMAPI_SelectTblNo", IsOptional = true)] [DefaultContextSource(RuleArgNames.DefNo, typeof(int), -1)]int defno);
+        bool IsDoubleSidedTrans(IAppContext env, [ArgInfo("defno", "DefFileNo to check", "DefFileNo zum Prüfen", "VFMAPI_SelectTblNo", IsOptional = true)] [DefaultContextSource(RuleArgNames.DefDbNo, typeof(int), -1)]int defno);
 
         /// <summary>
         /// Returns the DefNo for the other side of a double sided transaction
@@ -147,7 +146,7 @@ namespace CyroTix.DBLayer.Traditional.API
         /// <returns></returns>
         [BrickDefinition(Categories = new[] { "Basics.Def" }, Scope = BrickScope.ClusterLocal, Side = WebExecutionSide.BackEnd)]
         [ApiFunction(DisplayName = "OtherSideObjCatDefNo", Description = "Returns the object or catalog defno of the other side of an double sided trans", DescriptionDe = "Ergibt die DefFileNo des Objekts oder des Katalogs, der jeweils anderen Bewegung einer angegebenen Spiegelbewegeung.", ReturnDescription = "DefFileNo of assicioated object or catalog", ReturnDescriptionDe = "DefFileNo des Objekts oder des Katalogs, der jeweils anderen Bewegung einer angegebenen Spiegelbewgeung.")]
-        int OtherSideObjCatDefNo(IAppContext env, [ArgInfo("defno", "DefFileNo to check", "DefFileNo einer Bewegung, die Teil einer Spiegelbewegung ist, zu der die ObjCat-DefFileNo der anderen Bewegung gesucht werden soll.", "VFMAPI_SelectTblNo", IsOptional = true)] [DefaultContextSource(RuleArgNames.DefNo, typeof(int), 0)]int defno);
+        int OtherSideObjCatDefNo(IAppContext env, [ArgInfo("defno", "DefFileNo to check", "DefFileNo einer Bewegung, die Teil einer Spiegelbewegung ist, zu der die ObjCat-DefFileNo der anderen Bewegung gesucht werden soll.", "VFMAPI_SelectTblNo", IsOptional = true)] [DefaultContextSource(RuleArgNames.DefDbNo, typeof(int), 0)]int defno);
 
         /// <summary>
         /// Returns the Datenbank Tabelle (Obj, Cat or Trans) for the other side for double sided transaction
@@ -157,7 +156,7 @@ namespace CyroTix.DBLayer.Traditional.API
         /// <returns></returns>
         [ApiFunction(DisplayName = "OtherSideTransDefNo", Description = "Returns the defno of the other side of an double sided trans", DescriptionDe = "Ergibt die DefFileNo der gespiegelten Bewegung zur angegebenen Bewegung, sofern diese Teil einer Spiegelbewegung ist.", ReturnDescription = "DefFileNo of mirrored trans.", ReturnDescriptionDe = "DefFileNo der gespiegelten Bewegung")]
         [BrickDefinition(Categories = new[] { "Basics.Def" }, Scope = BrickScope.ClusterLocal, Side = WebExecutionSide.BackEnd)]
-        int OtherSideTransDefNo(IAppContext env, [ArgInfo("defno", "DefFileNo to check", "DefFileNo der Bewegung", "VFMAPI_SelectTblNo", IsOptional = true)] [DefaultContextSource(RuleArgNames.DefNo, typeof(int), 0)]int defno);
+        int OtherSideTransDefNo(IAppContext env, [ArgInfo("defno", "DefFileNo to check", "DefFileNo der Bewegung", "VFMAPI_SelectTblNo", IsOptional = true)] [DefaultContextSource(RuleArgNames.DefDbNo, typeof(int), 0)]int defno);
         
         /// <summary>
         /// Returns the Datenbank Tabelle (Obj or Cat) for the double sided trans main side
@@ -167,7 +166,7 @@ namespace CyroTix.DBLayer.Traditional.API
         /// <returns></returns>
         [ApiFunction(DisplayName = "MainSideDefNo", Description = "Returns the defno of the main side of an double sided trans", DescriptionDe = "Ergibt die DefFileNo der Hauptbewegung einer Spiegelbewegung.", ReturnDescription = "DefFileNo of main trans to mirrored trans", ReturnDescriptionDe = "DefFileNo der Hauptbewegung einer Spiegelbewegung.")]
         [BrickDefinition(Categories = new[] { "Basics.Def" }, Scope = BrickScope.ClusterLocal, Side = WebExecutionSide.BackEnd)]
-        int MainSideCatDefNo(IAppContext env, [ArgInfo("defno", "DefFileNo to check", "DefFileNo einer gespiegelten ", "VFMAPI_SelectTblNo", IsOptional = true)] [DefaultContextSource(RuleArgNames.DefNo, typeof(int), -1)] int defno);
+        int MainSideCatDefNo(IAppContext env, [ArgInfo("defno", "DefFileNo to check", "DefFileNo einer gespiegelten ", "VFMAPI_SelectTblNo", IsOptional = true)] [DefaultContextSource(RuleArgNames.DefDbNo, typeof(int), -1)] int defno);
         
         /// <summary>
         /// Check for 'Obj'
@@ -176,7 +175,7 @@ namespace CyroTix.DBLayer.Traditional.API
         [ApiFunction(DisplayName = "IsObj", Description = "Returns true if the DefFileNo is of type 'Object'", DescriptionDe = "Prüft, ob die angegebene DefFileNo ein Objekt ist.", ReturnDescription = "True if DefFileNo is an object", ReturnDescriptionDe = "True, wenn die angegebene DefFileNo ein Objekt ist.")]
         bool IsObject(
             IAppContext env,
-            [ArgInfo("defno", "DefFileNo to check", "DefFileNo die überprüft werden soll.", "VFMAPI_SelectTblNo", IsOptional = true)] [DefaultContextSource(RuleArgNames.DefNo, typeof(int), -1)] int defno);
+            [ArgInfo("defno", "DefFileNo to check", "DefFileNo die überprüft werden soll.", "VFMAPI_SelectTblNo", IsOptional = true)] [DefaultContextSource(RuleArgNames.DefDbNo, typeof(int), -1)] int defno);
 
         /// <summary>
         /// Check for 'is ressource object'
@@ -185,7 +184,7 @@ namespace CyroTix.DBLayer.Traditional.API
         [BrickDefinition(Categories = new[] { "Basics.Def" }, Scope = BrickScope.ClusterLocal, Side = WebExecutionSide.BackEnd, IsVisibleInCategoryTree = false)]
         bool IsRessourceObject(
             IAppContext env, 
-            [ArgInfo("defno", "DefFileNo to check", "DefFileNo die überprüft werden soll.", "VFMAPI_SelectTblNo", IsOptional = true)] [DefaultContextSource(RuleArgNames.DefNo, typeof(int), -1)] int defno);
+            [ArgInfo("defno", "DefFileNo to check", "DefFileNo die überprüft werden soll.", "VFMAPI_SelectTblNo", IsOptional = true)] [DefaultContextSource(RuleArgNames.DefDbNo, typeof(int), -1)] int defno);
         
         /// <summary>
         /// Check for 'Trans'
@@ -194,14 +193,14 @@ namespace CyroTix.DBLayer.Traditional.API
         [ApiFunction(DisplayName = "IsTrans", Description = "Returns true if the DefFileNo is of type 'Trans'", DescriptionDe = "Prüft, ob die angegebene DefFileNo eine Bewegung ist.", ReturnDescription = "True, if object is of type trans", ReturnDescriptionDe = "True, wenn die angegebene DefFileNo eine Bewegung ist.")]
         bool IsTrans(
             IAppContext env,
-            [ArgInfo("defno", "DefFileNo to check", "DefFileNo die überprüft werden soll.", "VFMAPI_SelectTblNo", IsOptional = true)] [DefaultContextSource(RuleArgNames.DefNo, typeof(int), -1)] int defno);
+            [ArgInfo("defno", "DefFileNo to check", "DefFileNo die überprüft werden soll.", "VFMAPI_SelectTblNo", IsOptional = true)] [DefaultContextSource(RuleArgNames.DefDbNo, typeof(int), -1)] int defno);
 
         /// <summary>
         /// Check for 'UTrans'
         /// </summary>
         [BrickDefinition(Categories = new[] { "Basics.Def" }, Scope = BrickScope.ClusterLocal, Side = WebExecutionSide.BackEnd)]
         [ApiFunction(DisplayName = "IsUTrans", Description = "Returns true if DefFileNo is of type 'UTrans'", DescriptionDe = "Prüft, ob die angegebene DefFileNo eine Unterbewegung ist.", ReturnDescription = "True, if object is of type Utrans", ReturnDescriptionDe = "True, wenn die angegebene DefFileNo eine Unterbewegung ist.")]
-        bool IsUTrans(IAppContext env, [ArgInfo("defno", "DefFileNo to check", "DefFileNo die überprüft werden soll.", "VFMAPI_SelectTblNo", IsOptional = true)] [DefaultContextSource(RuleArgNames.DefNo, typeof(int), -1)] int defno);
+        bool IsUTrans(IAppContext env, [ArgInfo("defno", "DefFileNo to check", "DefFileNo die überprüft werden soll.", "VFMAPI_SelectTblNo", IsOptional = true)] [DefaultContextSource(RuleArgNames.DefDbNo, typeof(int), -1)] int defno);
 
         /// <summary>
         /// Gives a list of defnos for all available utrans for one 'Trans'.
@@ -213,7 +212,7 @@ namespace CyroTix.DBLayer.Traditional.API
         [BrickDefinition(Categories = new[] { "Basics.Def" }, Scope = BrickScope.ClusterLocal, Side = WebExecutionSide.BackEnd)]
         IList<int> UTranses(
             IAppContext env, 
-            [ArgInfo("defno", "DefFileNo of trans to retrieve UTrans DefFileNos for", "DefFileNo der Bewegung zu der die Unterbewegungen gelistet werden sollen", "VFMAPI_SelectTblNo", IsOptional = true)] [DefaultContextSource(RuleArgNames.DefNo, typeof(int), -1)] int defno);
+            [ArgInfo("defno", "DefFileNo of trans to retrieve UTrans DefFileNos for", "DefFileNo der Bewegung zu der die Unterbewegungen gelistet werden sollen", "VFMAPI_SelectTblNo", IsOptional = true)] [DefaultContextSource(RuleArgNames.DefDbNo, typeof(int), -1)] int defno);
 
         /// <summary>
         /// Returns a list of table numbers of all possible OTrans of a Trans
@@ -223,7 +222,7 @@ namespace CyroTix.DBLayer.Traditional.API
         [BrickDefinition(Categories = new[] { "Basics.Def" }, Scope = BrickScope.ClusterLocal, Side = WebExecutionSide.BackEnd)]
         IList<int> GetOTransTableNumbers(
             IAppContext env, 
-            [ArgInfo("defno", "DefFileNo of trans", "DefFileNo der Kindbewegung", "VFMAPI_SelectTblNo", IsOptional = true)][DefaultContextSource(RuleArgNames.DefNo, typeof(int), -1)] int transDbTableNo, 
+            [ArgInfo("defno", "DefFileNo of trans", "DefFileNo der Kindbewegung", "VFMAPI_SelectTblNo", IsOptional = true)][DefaultContextSource(RuleArgNames.DefDbNo, typeof(int), -1)] int transDbTableNo, 
             [ArgInfo("DefDBChildParent", "DefFileNo of trans-child-parent", "DefFileNo des Elternobjekts", "VFMAPI_SelectTblNo", IsOptional = true)][DefaultContextSource(typeof(int), -1)] int transDbTableChildParentTableNo);
 
         /// <summary>
@@ -234,7 +233,7 @@ namespace CyroTix.DBLayer.Traditional.API
         /// <returns>List of table numbers</returns>
         [BrickDefinition(Categories = new[] { "Basics.Def" }, Scope = BrickScope.ClusterLocal, Side = WebExecutionSide.BackEnd)]
         [ApiFunction(DisplayName = "AvailableTransDefFileForObjCat", Description = "Returns all Trans DefFileNo", DescriptionDe = "Erstellt eine Liste der Bewegungen, zu einem Objekt oder Katalog.", ReturnDescription = "List of trans", ReturnDescriptionDe = "Liste der Bewegungen, zu einem Objekt oder Katalog.")]
-        IList<int> AllTransDefFileNo(IAppContext env, [ArgInfo("defno", "DefFileNo of object or catalog to retrieve Trans DefFileNos for", "DefFileNo des Objekts oder Katalogs", "VFMAPI_SelectTblNo", IsOptional = true)][DefaultContextSource(RuleArgNames.DefNo, typeof(int), -1)] int defno);
+        IList<int> AllTransDefFileNo(IAppContext env, [ArgInfo("defno", "DefFileNo of object or catalog to retrieve Trans DefFileNos for", "DefFileNo des Objekts oder Katalogs", "VFMAPI_SelectTblNo", IsOptional = true)][DefaultContextSource(RuleArgNames.DefDbNo, typeof(int), -1)] int defno);
 
         /// <summary>
         /// return the table name by the dtabase table number
@@ -244,7 +243,7 @@ namespace CyroTix.DBLayer.Traditional.API
         [ApiFunction(DisplayName = "DefFileNoName", Description = "Returns the name of the 'Obj', 'Cat', 'Trans', etc. by DefFileNo", DescriptionDe = "Ergibt den Namen der Tabelle mit der angegebenen DefFileNo.", ReturnDescription = "Name of DefFileNo", ReturnDescriptionDe = "Name der Tabelle mit der angegebenen DefFileNo.")]
         string TblName(
             IAppContext env,
-            [ArgInfo("defno", "DefFileNo to check", "DefFileNo der Tabelle", "VFMAPI_SelectTblNo", IsOptional = true)][DefaultContextSource(RuleArgNames.DefNo, typeof(int), -1)] int defno);
+            [ArgInfo("defno", "DefFileNo to check", "DefFileNo der Tabelle", "VFMAPI_SelectTblNo", IsOptional = true)][DefaultContextSource(RuleArgNames.DefDbNo, typeof(int), -1)] int defno);
 
         /// <summary>
         /// return the plural table name by the dtabase table number
@@ -254,7 +253,7 @@ namespace CyroTix.DBLayer.Traditional.API
         [BrickDefinition(Categories = new[] { "Basics.Def" }, Scope = BrickScope.ClusterLocal, Side = WebExecutionSide.BackEnd)]
         string TblPlural(
             IAppContext env,
-            [ArgInfo("defno", "DefFileNo to check", "DefFileNo der Tabelle", "VFMAPI_SelectTblNo", IsOptional = true)][DefaultContextSource(RuleArgNames.DefNo, typeof(int), -1)] int defno);
+            [ArgInfo("defno", "DefFileNo to check", "DefFileNo der Tabelle", "VFMAPI_SelectTblNo", IsOptional = true)][DefaultContextSource(RuleArgNames.DefDbNo, typeof(int), -1)] int defno);
 
         /// <summary>
         /// return the singular table name by the database table number
@@ -264,63 +263,63 @@ namespace CyroTix.DBLayer.Traditional.API
         [ApiFunction(DisplayName = "DefFileNoNameSingular", Description = "Returns the singular name of the 'Obj', 'Cat', 'Trans', etc. by DefFileNo", DescriptionDe = "Ergibt den Singular-Namen der Tabelle mit der angegebenen DefFileNo.", ReturnDescription = "Singular name of DefFileNo", ReturnDescriptionDe = "Singular-Name der Tabelle mit der angegebenen DefFileNo.")]
         string TblSingular(
             IAppContext env,
-            [ArgInfo("defno", "DefFileNo to check", "DefFileNo der Tabelle", "VFMAPI_SelectTblNo", IsOptional = true)] [DefaultContextSource(RuleArgNames.DefNo, typeof(int), -1)] int defno);
+            [ArgInfo("defno", "DefFileNo to check", "DefFileNo der Tabelle", "VFMAPI_SelectTblNo", IsOptional = true)] [DefaultContextSource(RuleArgNames.DefDbNo, typeof(int), -1)] int defno);
         
         /// <summary>
         /// returns for a given defNo a list with its fields
         /// </summary>
         [ApiFunction(DisplayName = "GetAllDefFields", Description = "Returns all DefField by DefFileNo", DescriptionDe = "Ergibt eine Liste aller DefFields der Tabelle mit der angegebenen DefFileNo.", ReturnDescription = "List of DefFields of DefFileNo", ReturnDescriptionDe = "Liste aller DefFields der Tabelle mit der angegebenen DefFileNo.")]
         [BrickDefinition(Categories = new[] { "Basics.Def" }, Scope = BrickScope.ClusterLocal, Side = WebExecutionSide.BackEnd)]
-        IList<DefField> Fields(IAppContext env, [ArgInfo("defno", "DefFileNo to check", "DefFileNo der Tabelle", "VFMAPI_SelectTblNo", IsOptional = true)][DefaultContextSource(RuleArgNames.DefNo, typeof(int), -1)] int defno);
+        IList<DefField> Fields(IAppContext env, [ArgInfo("defno", "DefFileNo to check", "DefFileNo der Tabelle", "VFMAPI_SelectTblNo", IsOptional = true)][DefaultContextSource(RuleArgNames.DefDbNo, typeof(int), -1)] int defno);
 
         /// <summary>
         /// returns for a given defNo a list with its FIds
         /// </summary>
         [BrickDefinition(Categories = new[] { "Basics.Def" }, Scope = BrickScope.ClusterLocal, Side = WebExecutionSide.BackEnd)]
         [ApiFunction(DisplayName = "GetAllFIds", Description = "Returns all FIds by DefFileNo", DescriptionDe = "Ergibt eine Liste aller FIds der Tabelle mit der angegebenen DefFileNo.", ReturnDescription = "List of FIds of DefFileNo", ReturnDescriptionDe = "Liste aller FIds der Tabelle mit der angegebenen DefFileNo.")]
-        IList<int> GetAllFIds(IAppContext env, [ArgInfo("defno", "DefFileNo to check", "DefFileNo der Tabelle", "VFMAPI_SelectTblNo", IsOptional = true)][DefaultContextSource(RuleArgNames.DefNo, typeof(int), -1)] int defno);
+        IList<int> GetAllFIds(IAppContext env, [ArgInfo("defno", "DefFileNo to check", "DefFileNo der Tabelle", "VFMAPI_SelectTblNo", IsOptional = true)][DefaultContextSource(RuleArgNames.DefDbNo, typeof(int), -1)] int defno);
 
         /// <summary>
         /// returns for a given defNo a list with its fields by filtering name name
         /// </summary>
         [ApiFunction(DisplayName = "GetAllDefFieldsFromNamedTag", Description = "Returns all DefField by DefFileNo that have a tag with a certain name", DescriptionDe = "Ergibt eine Liste aller DefFields der Tabelle mit der angegebenen DefFileNo, die das angegebene Tag besitzen.", ReturnDescription = "List of all DefFields with named tag", ReturnDescriptionDe = "Liste aller DefFields mit dem angegebenen Tag.")]
         [BrickDefinition(Categories = new[] { "Basics.Def" }, Scope = BrickScope.ClusterLocal, Side = WebExecutionSide.BackEnd)]
-        IList<DefField> FieldsWithNamedTag(IAppContext env, [ArgInfo("tagname", "Tag name to filter", "Tag Name")] string tagname, [ArgInfo("defno", "DefFileNo to check", "DefFileNo der Tabelle", "VFMAPI_SelectTblNo", IsOptional = true)][DefaultContextSource(RuleArgNames.DefNo, typeof(int), -1)] int defno);
+        IList<DefField> FieldsWithNamedTag(IAppContext env, [ArgInfo("tagname", "Tag name to filter", "Tag Name")] string tagname, [ArgInfo("defno", "DefFileNo to check", "DefFileNo der Tabelle", "VFMAPI_SelectTblNo", IsOptional = true)][DefaultContextSource(RuleArgNames.DefDbNo, typeof(int), -1)] int defno);
         
         /// <summary>
         /// returns for a given defNo a list with its fields' fids filtered by tag name name
         /// </summary>
         [ApiFunction(DisplayName = "GetAllFIdsFromNamedTag", Description = "Returns all FIds by DefFileNo that have a tag with a certain name", DescriptionDe = "Ergibt eine Liste aller FIds der Tabelle mit der angegebenen DefFileNo, die das angegebene Tag besitzen.", ReturnDescription = "List of all FIds with named tag", ReturnDescriptionDe = "Liste aller FIds mit dem angegebenen Tag.")]
         [BrickDefinition(Categories = new[] { "Basics.Def" }, Scope = BrickScope.ClusterLocal, Side = WebExecutionSide.BackEnd)]
-        IList<int> FIdsWithNamedTag(IAppContext env, [ArgInfo("tagname", "Tag name to filter", "Tag Name")] string tagname, [ArgInfo("defno", "DefFileNo to check", "DefFileNo der Tabelle", "VFMAPI_SelectTblNo", IsOptional = true)][DefaultContextSource(RuleArgNames.DefNo, typeof(int), -1)] int defno);
+        IList<int> FIdsWithNamedTag(IAppContext env, [ArgInfo("tagname", "Tag name to filter", "Tag Name")] string tagname, [ArgInfo("defno", "DefFileNo to check", "DefFileNo der Tabelle", "VFMAPI_SelectTblNo", IsOptional = true)][DefaultContextSource(RuleArgNames.DefDbNo, typeof(int), -1)] int defno);
 
         /// <summary>
         /// returns the first fid, that on a object has the tag with the name name and the value value
         /// </summary>
         [BrickDefinition(Categories = new[] { "Basics.Def" }, Scope = BrickScope.ClusterLocal, Side = WebExecutionSide.BackEnd)]
         [ApiFunction(DisplayName = "GetFIdFromTagNameAndValue", Description = "Returns FId of first field which has a tag with a certain tag name and value", DescriptionDe = "Ergibt die erste FId der Tabelle mit der angegebenen DefFileNo, die das angegebene Tag mit dem angegebenen Wert besitzt.", ReturnDescription = "First FIds with named tag and value", ReturnDescriptionDe = "Erste FId mit dem angegebenen Tag und dem angegebenen Wert.")]
-        int FIdWithTagNameAndValue(IAppContext env, [ArgInfo("tagname", "Tag name to find", "Tag Name")] string tagname, [ArgInfo("value", "Value to find", "Tag Wert")] string tagvalue, [ArgInfo("defno", "DefFileNo to check", "DefFileNo der Tabelle", "VFMAPI_SelectTblNo", IsOptional = true)][DefaultContextSource(RuleArgNames.DefNo, typeof(int), -1)] int defno);
+        int FIdWithTagNameAndValue(IAppContext env, [ArgInfo("tagname", "Tag name to find", "Tag Name")] string tagname, [ArgInfo("value", "Value to find", "Tag Wert")] string tagvalue, [ArgInfo("defno", "DefFileNo to check", "DefFileNo der Tabelle", "VFMAPI_SelectTblNo", IsOptional = true)][DefaultContextSource(RuleArgNames.DefDbNo, typeof(int), -1)] int defno);
 
         /// <summary>
         /// returns for a given defNo the first field that has the named tag
         /// </summary>
         [BrickDefinition(Categories = new[] { "Basics.Def" }, Scope = BrickScope.ClusterLocal, Side = WebExecutionSide.BackEnd)]
         [ApiFunction(DisplayName = "GetFirstDefFieldFromNamedTag", Description = "Returns first DefField by DefFileNo that have a tag with a certain name", DescriptionDe = "Ergibt das erste DefField der Tabelle mit der angegebenen DefFileNo, das das angegebene Tag besitzt.", ReturnDescription = "First DefField with named tag", ReturnDescriptionDe = "Erstes DefField mit dem angegebenen Tag.")]
-        DefField FirstFieldsWithNamedTag(IAppContext env, [ArgInfo("tagname", "Tag name to filter", "Tag name")] string tagname, [ArgInfo("defno", "DefFileNo to check", "DefFileNo der Tabelle", "VFMAPI_SelectTblNo", IsOptional = true)][DefaultContextSource(RuleArgNames.DefNo, typeof(int), -1)] int defno);
+        DefField FirstFieldsWithNamedTag(IAppContext env, [ArgInfo("tagname", "Tag name to filter", "Tag name")] string tagname, [ArgInfo("defno", "DefFileNo to check", "DefFileNo der Tabelle", "VFMAPI_SelectTblNo", IsOptional = true)][DefaultContextSource(RuleArgNames.DefDbNo, typeof(int), -1)] int defno);
 
         /// <summary>
         /// returns for a given defNo the field that has the tag name name
         /// </summary>
         [BrickDefinition(Categories = new[] { "Basics.Def" }, Scope = BrickScope.ClusterLocal, Side = WebExecutionSide.BackEnd)]
         [ApiFunction(DisplayName = "GetDefFieldFromTagNameAndValue", Description = "Returns DefField which has a tag with a certain tag name and value", DescriptionDe = "Ergibt das erste DefField der Tabelle mit der angegebenen DefFileNo, das das angegebene Tag mit dem angegebenen Wert besitzt.", ReturnDescription = "First DefField with named tag and value", ReturnDescriptionDe = "Erstes DefField mit den angegebenen Tag und Wert.")]
-        DefField DefFieldWithTagNameAndValue(IAppContext env, [ArgInfo("tagname", "Tag name to find", "")] string tagname, [ArgInfo("value", "Value to find", "")] string tagvalue, [ArgInfo("defno", "DefFileNo to check", "", "VFMAPI_SelectTblNo", IsOptional = true)][DefaultContextSource(RuleArgNames.DefNo, typeof(int), -1)] int defno);
+        DefField DefFieldWithTagNameAndValue(IAppContext env, [ArgInfo("tagname", "Tag name to find", "")] string tagname, [ArgInfo("value", "Value to find", "")] string tagvalue, [ArgInfo("defno", "DefFileNo to check", "", "VFMAPI_SelectTblNo", IsOptional = true)][DefaultContextSource(RuleArgNames.DefDbNo, typeof(int), -1)] int defno);
 
         /// <summary>
         /// returns the fid for a given defNo of thefirst field that has the tag wiht the tag name name
         /// </summary>
         [ApiFunction(DisplayName = "GetFirstFIdFromNamedTag", Description = "Returns first Fid of field by DefFileNo that has a tag with a certain name", DescriptionDe = "Ergibt die erste FId der Tabelle mit der angegebenen DefFileNo, die das angegebene Tag besitzt.", ReturnDescription = "First FId with named tag", ReturnDescriptionDe = "Erste FId mit dem angegebenen Tag.")]
         [BrickDefinition(Categories = new[] { "Basics.Def" }, Scope = BrickScope.ClusterLocal, Side = WebExecutionSide.BackEnd)]
-        int FirstFIdsWithNamedTag(IAppContext env, [ArgInfo("tagname", "Tag name to filter", "Tag Name")] string tagname, [ArgInfo("defno", "DefFileNo to check", "DefFileNo der Tabelle", "VFMAPI_SelectTblNo", IsOptional = true)][DefaultContextSource(RuleArgNames.DefNo, typeof(int), -1)] int defno);
+        int FirstFIdsWithNamedTag(IAppContext env, [ArgInfo("tagname", "Tag name to filter", "Tag Name")] string tagname, [ArgInfo("defno", "DefFileNo to check", "DefFileNo der Tabelle", "VFMAPI_SelectTblNo", IsOptional = true)][DefaultContextSource(RuleArgNames.DefDbNo, typeof(int), -1)] int defno);
 
         /// <summary>
         /// Check existance of DefNo
@@ -344,7 +343,7 @@ namespace CyroTix.DBLayer.Traditional.API
         bool ContainsField(
             IAppContext env,
             [ArgInfo("fid", "FId of Field", "FId des Feldes", "VFMAPI_SelectFId")] int fId,
-            [ArgInfo("defno", "DefFileNo to check", "DefFileNo der Tabelle", "VFMAPI_SelectTblNo", IsOptional = true)][DefaultContextSource(RuleArgNames.DefNo, typeof(int), -1)]  int defno);
+            [ArgInfo("defno", "DefFileNo to check", "DefFileNo der Tabelle", "VFMAPI_SelectTblNo", IsOptional = true)][DefaultContextSource(RuleArgNames.DefDbNo, typeof(int), -1)]  int defno);
 
         /// <summary>
         /// check existance of Fid in Card
@@ -358,7 +357,7 @@ namespace CyroTix.DBLayer.Traditional.API
         bool CardContainsField(
             IAppContext env,
             [ArgInfo("fid", "FId of Field", "FId des Feldes", "VFMAPI_SelectFId")] int fId, 
-            [ArgInfo("defno", "DefFileNo to check", "DefFileNo der Tabelle", "VFMAPI_SelectTblNo", IsOptional = true)][DefaultContextSource(RuleArgNames.DefNo, typeof(int), -1)] int defno);
+            [ArgInfo("defno", "DefFileNo to check", "DefFileNo der Tabelle", "VFMAPI_SelectTblNo", IsOptional = true)][DefaultContextSource(RuleArgNames.DefDbNo, typeof(int), -1)] int defno);
         
         /// <summary>
         /// returns the field for a certain fid
@@ -372,7 +371,7 @@ namespace CyroTix.DBLayer.Traditional.API
         DefField Field(
             IAppContext env,
             [ArgInfo("fid", "FId of Field", "FId des Feldes", "VFMAPI_SelectFId")] int fId, 
-            [ArgInfo("defno", "DefFileNo to check", "DefFileNo der Tabelle", "VFMAPI_SelectTblNo", IsOptional = true)][DefaultContextSource(RuleArgNames.DefNo, typeof(int), -1)] int defno);
+            [ArgInfo("defno", "DefFileNo to check", "DefFileNo der Tabelle", "VFMAPI_SelectTblNo", IsOptional = true)][DefaultContextSource(RuleArgNames.DefDbNo, typeof(int), -1)] int defno);
         
         /// <summary>
         /// Find all available trans
@@ -435,7 +434,7 @@ namespace CyroTix.DBLayer.Traditional.API
         [BrickDefinition(Categories = new[] { "Coding.UnitTest.Def" }, Scope = BrickScope.ClusterLocal, Side = WebExecutionSide.GlobalScripting)]
         string DbTblName(
             IAppContext env,
-            [DefaultContextSource(RuleArgNames.DefNo, typeof(int), -1)][ArgInfo("defno", "Table's DefFile number", "DefFileNo der Tabelle", "VFMAPI_SelectTblNo", IsOptional = true)] int defno);
+            [DefaultContextSource(RuleArgNames.DefDbNo, typeof(int), -1)][ArgInfo("defno", "Table's DefFile number", "DefFileNo der Tabelle", "VFMAPI_SelectTblNo", IsOptional = true)] int defno);
 
     
         /// <summary>
@@ -567,7 +566,7 @@ namespace CyroTix.DBLayer.Traditional.API
         int CatalogTblNoWithFid(
             IAppContext env,
             [ArgInfo("fid", "FId of Field", "FId des Feldes", "VFMAPI_SelectFId")] int fId, 
-            [ArgInfo("defno", "DefFileNo to check", "DefFileNo der Tabelle", "VFMAPI_SelectTblNo", IsOptional = true)][DefaultContextSource(RuleArgNames.DefNo, typeof(int), -1)] int defno);
+            [ArgInfo("defno", "DefFileNo to check", "DefFileNo der Tabelle", "VFMAPI_SelectTblNo", IsOptional = true)][DefaultContextSource(RuleArgNames.DefDbNo, typeof(int), -1)] int defno);
 
         /// <summary>
         /// returns the DefCat of the field with the given fid
@@ -581,7 +580,7 @@ namespace CyroTix.DBLayer.Traditional.API
         DefCat DefCatWithFid(
             IAppContext env,
             [ArgInfo("fid", "FId of Field", "FId des Feldes", "VFMAPI_SelectFId")] int fId, 
-            [ArgInfo("defno", "DefFileNo to check", "DefFileNo der Tabelle", "VFMAPI_SelectTblNo", IsOptional = true)][DefaultContextSource(RuleArgNames.DefNo, typeof(int), -1)] int defno);
+            [ArgInfo("defno", "DefFileNo to check", "DefFileNo der Tabelle", "VFMAPI_SelectTblNo", IsOptional = true)][DefaultContextSource(RuleArgNames.DefDbNo, typeof(int), -1)] int defno);
 
         /// <summary>
         /// returns the hiera name of the field with the given fid
@@ -595,7 +594,7 @@ namespace CyroTix.DBLayer.Traditional.API
         string HiraNameWithFid(
             IAppContext env,
             [ArgInfo("fid", "FId of Field", "FId des Feldes")] int fId, 
-            [ArgInfo("defno", "DefFileNo to check", "DefFileNo der Tabelle", "VFMAPI_SelectTblNo", IsOptional = true)][DefaultContextSource(RuleArgNames.DefNo, typeof(int), -1)] int defno);
+            [ArgInfo("defno", "DefFileNo to check", "DefFileNo der Tabelle", "VFMAPI_SelectTblNo", IsOptional = true)][DefaultContextSource(RuleArgNames.DefDbNo, typeof(int), -1)] int defno);
 
         /// <summary>
         /// returns, whether the field with the given fid is editable
@@ -609,7 +608,7 @@ namespace CyroTix.DBLayer.Traditional.API
         bool IsEditableWithFid(
             IAppContext env,
             [ArgInfo("fid", "FId of Field", "FId des Feldes", "VFMAPI_SelectFId")] int fId, 
-            [ArgInfo("defno", "DefFileNo to check", "DefFileNo der Tabelle", "VFMAPI_SelectTblNo", IsOptional = true)][DefaultContextSource(RuleArgNames.DefNo, typeof(int), -1)] int defno);
+            [ArgInfo("defno", "DefFileNo to check", "DefFileNo der Tabelle", "VFMAPI_SelectTblNo", IsOptional = true)][DefaultContextSource(RuleArgNames.DefDbNo, typeof(int), -1)] int defno);
 
         /// <summary>
         /// returns, whether the field with the given fid is read-only
@@ -623,7 +622,7 @@ namespace CyroTix.DBLayer.Traditional.API
         bool IsReadOnlyWithFid(
             IAppContext env,
             [ArgInfo("fid", "FId of Field", "FId des Feldes", "VFMAPI_SelectFId")] int fId, 
-            [ArgInfo("defno", "DefFileNo to check", "DefFileNo der Tabelle", "VFMAPI_SelectTblNo", IsOptional = true)][DefaultContextSource(RuleArgNames.DefNo, typeof(int), -1)] int defno);
+            [ArgInfo("defno", "DefFileNo to check", "DefFileNo der Tabelle", "VFMAPI_SelectTblNo", IsOptional = true)][DefaultContextSource(RuleArgNames.DefDbNo, typeof(int), -1)] int defno);
 
         /// <summary>
         /// returns, whether the field with the given fid is mandatory
@@ -637,7 +636,7 @@ namespace CyroTix.DBLayer.Traditional.API
         bool IsMandatoryWithFid(
             IAppContext env,
             [ArgInfo("fid", "FId of Field", "FId des Feldes", "VFMAPI_SelectFId")] int fId, 
-            [ArgInfo("defno", "DefFileNo to check", "DefFileNo der Tabelle", "VFMAPI_SelectTblNo", IsOptional = true)][DefaultContextSource(RuleArgNames.DefNo, typeof(int), -1)] int defno);
+            [ArgInfo("defno", "DefFileNo to check", "DefFileNo der Tabelle", "VFMAPI_SelectTblNo", IsOptional = true)][DefaultContextSource(RuleArgNames.DefDbNo, typeof(int), -1)] int defno);
 
         /// <summary>
         /// returns, whether the field with the given fid is a mandatory catalog field
@@ -651,7 +650,7 @@ namespace CyroTix.DBLayer.Traditional.API
         bool IsMandatoryCatalogWithFid(
             IAppContext env,
             [ArgInfo("fid", "FId of Field", "FId des Feldes", "VFMAPI_SelectFId")] int fId, 
-            [ArgInfo("defno", "DefFileNo to check", "DefFileNo der Tabelle", "VFMAPI_SelectTblNo", IsOptional = true)][DefaultContextSource(RuleArgNames.DefNo, typeof(int), -1)] int defno);
+            [ArgInfo("defno", "DefFileNo to check", "DefFileNo der Tabelle", "VFMAPI_SelectTblNo", IsOptional = true)][DefaultContextSource(RuleArgNames.DefDbNo, typeof(int), -1)] int defno);
 
         /// <summary>
         /// returns, whether the field with the given fid is of type date
@@ -665,7 +664,7 @@ namespace CyroTix.DBLayer.Traditional.API
         bool IsDateWithFid(
             IAppContext env,
             [ArgInfo("fid", "FId of Field", "FId des Feldes", "VFMAPI_SelectFId")] int fId, 
-            [ArgInfo("defno", "DefFileNo to check", "DefFileNo der Tabelle", "VFMAPI_SelectTblNo", IsOptional = true)][DefaultContextSource(RuleArgNames.DefNo, typeof(int), -1)] int defno);
+            [ArgInfo("defno", "DefFileNo to check", "DefFileNo der Tabelle", "VFMAPI_SelectTblNo", IsOptional = true)][DefaultContextSource(RuleArgNames.DefDbNo, typeof(int), -1)] int defno);
 
         /// <summary>
         /// returns the label for a fid
@@ -678,7 +677,7 @@ namespace CyroTix.DBLayer.Traditional.API
         string LabelWithFid(
             IAppContext env,
             [ArgInfo("fid", "FId of Field", "FId des Feldes", "VFMAPI_SelectFId")] int fId, 
-            [ArgInfo("defno", "DefFileNo to check", "DefFileNo der Tabelle", "VFMAPI_SelectTblNo", IsOptional = true)][DefaultContextSource(RuleArgNames.DefNo, typeof(int), -1)] int defno);
+            [ArgInfo("defno", "DefFileNo to check", "DefFileNo der Tabelle", "VFMAPI_SelectTblNo", IsOptional = true)][DefaultContextSource(RuleArgNames.DefDbNo, typeof(int), -1)] int defno);
 
         /// <summary>
         /// returns the card label for a fid
@@ -692,7 +691,7 @@ namespace CyroTix.DBLayer.Traditional.API
         string CardLabelWithFid(
             IAppContext env,
             [ArgInfo("fid", "FId of Field", "FId des Feldes", "VFMAPI_SelectFId")] int fId, 
-            [ArgInfo("defno", "DefFileNo to check", "DefFileNo der Tabelle", "VFMAPI_SelectTblNo", IsOptional = true)][DefaultContextSource(RuleArgNames.DefNo, typeof(int), -1)] int defno);
+            [ArgInfo("defno", "DefFileNo to check", "DefFileNo der Tabelle", "VFMAPI_SelectTblNo", IsOptional = true)][DefaultContextSource(RuleArgNames.DefDbNo, typeof(int), -1)] int defno);
 
         /// <summary>
         /// returns the tooltip for a fid
@@ -706,7 +705,7 @@ namespace CyroTix.DBLayer.Traditional.API
         string TooltipWithFid(
             IAppContext env,
             [ArgInfo("fid", "FId of Field", "FId des Feldes", "VFMAPI_SelectFId")] int fId, 
-            [ArgInfo("defno", "DefFileNo to check", "DefFileNo der Tabelle", "VFMAPI_SelectTblNo", IsOptional = true)][DefaultContextSource(RuleArgNames.DefNo, typeof(int), -1)] int defno);
+            [ArgInfo("defno", "DefFileNo to check", "DefFileNo der Tabelle", "VFMAPI_SelectTblNo", IsOptional = true)][DefaultContextSource(RuleArgNames.DefDbNo, typeof(int), -1)] int defno);
 
         /// <summary>
         /// returns the field comment for a fid
@@ -720,7 +719,7 @@ namespace CyroTix.DBLayer.Traditional.API
         string CommentWithFid(
             IAppContext env,
             [ArgInfo("fid", "FId of Field", "FId des Feldes", "VFMAPI_SelectFId")] int fId, 
-            [ArgInfo("defno", "DefFileNo to check", "DefFileNo der Tabelle", "VFMAPI_SelectTblNo", IsOptional = true)][DefaultContextSource(RuleArgNames.DefNo, typeof(int), -1)] int defno);
+            [ArgInfo("defno", "DefFileNo to check", "DefFileNo der Tabelle", "VFMAPI_SelectTblNo", IsOptional = true)][DefaultContextSource(RuleArgNames.DefDbNo, typeof(int), -1)] int defno);
 
         /// <summary>
         /// returns the field length for a fid
@@ -734,7 +733,7 @@ namespace CyroTix.DBLayer.Traditional.API
         int LengthWithFid(
             IAppContext env,
             [ArgInfo("fid", "FId of Field", "FId des Feldes", "VFMAPI_SelectFId")] int fId, 
-            [ArgInfo("defno", "DefFileNo to check", "DefFileNo der Tabelle", "VFMAPI_SelectTblNo", IsOptional = true)][DefaultContextSource(RuleArgNames.DefNo, typeof(int), -1)] int defno);
+            [ArgInfo("defno", "DefFileNo to check", "DefFileNo der Tabelle", "VFMAPI_SelectTblNo", IsOptional = true)][DefaultContextSource(RuleArgNames.DefDbNo, typeof(int), -1)] int defno);
 
         /// <summary>
         /// returns the type for a fid on a object
@@ -748,7 +747,7 @@ namespace CyroTix.DBLayer.Traditional.API
         int TypeWithFid(
             IAppContext env,
             [ArgInfo("fid", "FId of Field", "FId des Feldes", "VFMAPI_SelectFId")] int fId, 
-            [ArgInfo("defno", "DefFileNo to check", "DefFileNo der Tabelle", "VFMAPI_SelectTblNo", IsOptional = true)][DefaultContextSource(RuleArgNames.DefNo, typeof(int), -1)] int defno);
+            [ArgInfo("defno", "DefFileNo to check", "DefFileNo der Tabelle", "VFMAPI_SelectTblNo", IsOptional = true)][DefaultContextSource(RuleArgNames.DefDbNo, typeof(int), -1)] int defno);
         
         /// <summary>
         /// returns the unit for a fid
@@ -762,7 +761,7 @@ namespace CyroTix.DBLayer.Traditional.API
         string UnitWithFid(
             IAppContext env,
             [ArgInfo("fid", "FId of Field", "FId des Feldes", "VFMAPI_SelectFId")] int fId, 
-            [ArgInfo("defno", "DefFileNo to check", "DefFileNo der Tabelle", "VFMAPI_SelectTblNo", IsOptional = true)][DefaultContextSource(RuleArgNames.DefNo, typeof(int), -1)] int defno);
+            [ArgInfo("defno", "DefFileNo to check", "DefFileNo der Tabelle", "VFMAPI_SelectTblNo", IsOptional = true)][DefaultContextSource(RuleArgNames.DefDbNo, typeof(int), -1)] int defno);
         
         /// <summary>
         /// returns the value of a named tag of the field with the given fid
@@ -777,7 +776,7 @@ namespace CyroTix.DBLayer.Traditional.API
         object TagValueWithFid(
             IAppContext env,
             [ArgInfo("fid", "FId of Field", "FId des Feldes", "VFMAPI_SelectFId")] int fId, 
-            [ArgInfo("defno", "DefFileNo to check", "DefFileNo der Tabelle", "VFMAPI_SelectTblNo", IsOptional = true)][DefaultContextSource(RuleArgNames.DefNo, typeof(int), -1)] int defno, 
+            [ArgInfo("defno", "DefFileNo to check", "DefFileNo der Tabelle", "VFMAPI_SelectTblNo", IsOptional = true)][DefaultContextSource(RuleArgNames.DefDbNo, typeof(int), -1)] int defno, 
             [ArgInfo("name","The name of the tag to return", "Tag Name", IsOptional = true)] string tagId);
         
         /// <summary>
@@ -793,7 +792,7 @@ namespace CyroTix.DBLayer.Traditional.API
         bool TagExistsWithFid(
             IAppContext env,
             [ArgInfo("fid", "FId of Field", "FId des Feldes das geprüft werden soll", "VFMAPI_SelectFId")] int fId, 
-            [ArgInfo("defno", "DefFileNo to check", "DefFileNo in der die FId geprüft werden soll", "VFMAPI_SelectTblNo", IsOptional = true)][DefaultContextSource(RuleArgNames.DefNo, typeof(int), -1)] int defno, 
+            [ArgInfo("defno", "DefFileNo to check", "DefFileNo in der die FId geprüft werden soll", "VFMAPI_SelectTblNo", IsOptional = true)][DefaultContextSource(RuleArgNames.DefDbNo, typeof(int), -1)] int defno, 
             [ArgInfo("name","The name of the tag to return", "Tag-Name", IsOptional = true)]string tagId);
 
         /// <summary>
@@ -802,7 +801,7 @@ namespace CyroTix.DBLayer.Traditional.API
         /// <returns></returns>
         [ApiFunction(DisplayName = "IsInternal", Description = "Returns true if a field is an internal field", DescriptionDe = "Prüft, ob das Feld mit der angegebenen FId ein internes Feld ist.", ReturnDescription = "True if internal field", ReturnDescriptionDe = "True, wenn das Feld ein internes Feld ist.")]
         [BrickDefinition(Categories = new[] { "Basics.Def.Field.AccessByFid" }, Scope = BrickScope.ClusterLocal, Side = WebExecutionSide.BackEnd)]
-        bool IsInternalWidthFid(IAppContext env, [ArgInfo("fid", "FId of Field", "FId des Feldes", "VFMAPI_SelectFId")] int fId, [ArgInfo("defno", "DefFileNo to check", "DefFileNo der Tabelle", "VFMAPI_SelectTblNo", IsOptional = true)][DefaultContextSource(RuleArgNames.DefNo, typeof(int), -1)]  int defno);
+        bool IsInternalWidthFid(IAppContext env, [ArgInfo("fid", "FId of Field", "FId des Feldes", "VFMAPI_SelectFId")] int fId, [ArgInfo("defno", "DefFileNo to check", "DefFileNo der Tabelle", "VFMAPI_SelectTblNo", IsOptional = true)][DefaultContextSource(RuleArgNames.DefDbNo, typeof(int), -1)]  int defno);
 
         /// <summary>
         /// returns, the orgin of a UTrans field
@@ -816,7 +815,7 @@ namespace CyroTix.DBLayer.Traditional.API
         bool UTransFieldOriginIsChild(
             IAppContext env,
             [ArgInfo("fid", "FId of Field", "FId des Feldes", "VFMAPI_SelectFId")] int fId, 
-            [ArgInfo("defno", "DefFileNo of UTrans", "DefFileNo der UTrans", "VFMAPI_SelectTblNo", IsOptional = true)][DefaultContextSource(RuleArgNames.DefNo, typeof(int), -1)] int defno);
+            [ArgInfo("defno", "DefFileNo of UTrans", "DefFileNo der UTrans", "VFMAPI_SelectTblNo", IsOptional = true)][DefaultContextSource(RuleArgNames.DefDbNo, typeof(int), -1)] int defno);
 
         /// <summary>
         /// returns, the orgin of a UTrans field
@@ -830,7 +829,7 @@ namespace CyroTix.DBLayer.Traditional.API
         bool UTransFieldOriginIsParent(
             IAppContext env,
             [ArgInfo("fid", "FId of Field", "FId des Feldes", "VFMAPI_SelectFId")] int fId, 
-            [ArgInfo("defno", "DefFileNo of UTrans", "DefFileNo der UTrans", "VFMAPI_SelectTblNo", IsOptional = true)][DefaultContextSource(RuleArgNames.DefNo, typeof(int), -1)] int defno);
+            [ArgInfo("defno", "DefFileNo of UTrans", "DefFileNo der UTrans", "VFMAPI_SelectTblNo", IsOptional = true)][DefaultContextSource(RuleArgNames.DefDbNo, typeof(int), -1)] int defno);
 
         /// <summary>
         /// returns a list of the tag names for a fid
@@ -841,7 +840,7 @@ namespace CyroTix.DBLayer.Traditional.API
         /// <returns>List of tag names, empty list if no tags applied for that field</returns>
         [ApiFunction(DisplayName = "GetTagNamesWithFId", Description = "Returns all tag names of a field", DescriptionDe = "Liefert alle Tagnamen, die für ein Feld angegeben wurden", ReturnDescription = "List of all tag names of the field", ReturnDescriptionDe = "Liste aller Tagnamen des Felds")]
         [BrickDefinition(Categories = new[] { "Basics.Def" }, Scope = BrickScope.ClusterLocal, Side = WebExecutionSide.BackEnd)]
-        IList<string> GetTagNamesWithFId(IAppContext env, [ArgInfo("fid", "FId of Field", "FId des Feldes", "VFMAPI_SelectFId")] int fId, [ArgInfo("defno", "DefFileNo to check", "DefFileNo der Tabelle", "VFMAPI_SelectTblNo", IsOptional = true)][DefaultContextSource(RuleArgNames.DefNo, typeof(int), -1)] int defno);
+        IList<string> GetTagNamesWithFId(IAppContext env, [ArgInfo("fid", "FId of Field", "FId des Feldes", "VFMAPI_SelectFId")] int fId, [ArgInfo("defno", "DefFileNo to check", "DefFileNo der Tabelle", "VFMAPI_SelectTblNo", IsOptional = true)][DefaultContextSource(RuleArgNames.DefDbNo, typeof(int), -1)] int defno);
         
         /// <summary>
         /// Returns the database column name of the field with the given fid
@@ -852,7 +851,7 @@ namespace CyroTix.DBLayer.Traditional.API
         /// <returns></returns>
         [ApiFunction(DisplayName = "DbColumnName", Description = "The database table column's name", DescriptionDe = "Der Datenbank-Tabellen-Spaltenname", ReturnDescription = "The database table columns's name or \"\"", ReturnDescriptionDe = "Der Datenbank-Tabellen-Spaltenname oder \"\"")]
         [BrickDefinition(Categories = new[] { "Coding.UnitTest.Def.Field" }, Scope = BrickScope.ClusterLocal, Side =WebExecutionSide.GlobalScripting)]
-        string DbColumnName(IAppContext env, [ArgInfo("fid", "FId of Field", "FId des Feldes", "VFMAPI_SelectFId")] int fId, [ArgInfo("defno", "Table's DefFile number", "DefFileNo der Tabelle", "VFMAPI_SelectTblNo", IsOptional = true)][DefaultContextSource(RuleArgNames.DefNo, typeof(int), -1)] int defno);
+        string DbColumnName(IAppContext env, [ArgInfo("fid", "FId of Field", "FId des Feldes", "VFMAPI_SelectFId")] int fId, [ArgInfo("defno", "Table's DefFile number", "DefFileNo der Tabelle", "VFMAPI_SelectTblNo", IsOptional = true)][DefaultContextSource(RuleArgNames.DefDbNo, typeof(int), -1)] int defno);
 
      
         /// <summary>
@@ -864,7 +863,7 @@ namespace CyroTix.DBLayer.Traditional.API
         /// <returns></returns>
         [ApiFunction(DisplayName = "CpRangeExists", Description = "Check if range is defined for a custom page", DescriptionDe = "Prüft, ob eine CustomPage Bereichsdefinition existiert", ReturnDescription = "True if range is defined for a custom page", ReturnDescriptionDe = "True, wenn eine CustomPage Bereichsdefinition existiert")]
         [BrickDefinition(Categories = new[] { "Basics.Def.CustomPages" }, Scope = BrickScope.ClusterLocal, Side = WebExecutionSide.GlobalScripting)]
-        bool CpRangeExists(IAppContext env, [ArgInfo("defno", "DefFileNo to check", "DefFileNo der Tabelle", "VFMAPI_SelectTblNo", IsOptional = true)][DefaultContextSource(RuleArgNames.DefNo, typeof(int), -1)] int defno, [ArgInfo("rangename", "Range Name", "Bereichsname", IsOptional = true), DefaultContextSource(typeof(string), "")] string rangeName);
+        bool CpRangeExists(IAppContext env, [ArgInfo("defno", "DefFileNo to check", "DefFileNo der Tabelle", "VFMAPI_SelectTblNo", IsOptional = true)][DefaultContextSource(RuleArgNames.DefDbNo, typeof(int), -1)] int defno, [ArgInfo("rangename", "Range Name", "Bereichsname", IsOptional = true), DefaultContextSource(typeof(string), "")] string rangeName);
 
         /// <summary>
         /// gives a list of fids with all fields that are define d for a range with a certain name in the 
@@ -876,7 +875,7 @@ namespace CyroTix.DBLayer.Traditional.API
         /// <returns></returns>
         [ApiFunction(DisplayName = "CpRangeFields", Description = "Return the FIds defined in a custom page range", DescriptionDe = "Ermittelt die FIds, die in einem CustomPage Bereich definiert sind", ReturnDescription = "The FIds defined in a custom page range", ReturnDescriptionDe = "Die FIds, die in einem CustomPage Bereich definiert sind")]
         [BrickDefinition(Categories = new[] { "Basics.Def.CustomPages" }, Scope = BrickScope.ClusterLocal, Side = WebExecutionSide.GlobalScripting)]
-        IList<int> CpRangeFields(IAppContext env, [ArgInfo("defno", "DefFileNo to check", "DefFileNo der Tabelle", "VFMAPI_SelectTblNo", IsOptional = true)][DefaultContextSource(RuleArgNames.DefNo, typeof(int), -1)] int defno, [ArgInfo("rangename", "Range Name", "Bereichsname", IsOptional = true), DefaultContextSource(typeof(string), "")] string rangeName);
+        IList<int> CpRangeFields(IAppContext env, [ArgInfo("defno", "DefFileNo to check", "DefFileNo der Tabelle", "VFMAPI_SelectTblNo", IsOptional = true)][DefaultContextSource(RuleArgNames.DefDbNo, typeof(int), -1)] int defno, [ArgInfo("rangename", "Range Name", "Bereichsname", IsOptional = true), DefaultContextSource(typeof(string), "")] string rangeName);
 
         /// <summary>
         /// Checks whether a field is defined for a certain range, that has the name rangeName
@@ -888,7 +887,7 @@ namespace CyroTix.DBLayer.Traditional.API
         /// <returns></returns>
         [BrickDefinition(Categories = new[] { "Basics.Def.CustomPages.Field" }, Scope = BrickScope.ClusterLocal, Side = WebExecutionSide.GlobalScripting)]
         [ApiFunction(DisplayName = "CpFieldExists", Description = "Check if a field is defined for a custom page range", DescriptionDe = "Prüft, ob ein Feld in einer CustomPage Bereichdefinition enthalten ist", ReturnDescription = "True if a field is defined for a custom page range", ReturnDescriptionDe = "True, wenn ein Feld in einer CustomPage Bereichdefinition enthalten ist")]
-        bool CpFieldExists(IAppContext env, [ArgInfo("fid", "FId of Field", "FId des Feldes", "VFMAPI_SelectFId")] int fId, [ArgInfo("defno", "DefFileNo to check", "DefFileNo der Tabelle", "VFMAPI_SelectTblNo", IsOptional = true)] [DefaultContextSource(RuleArgNames.DefNo, typeof(int), -1)] int defno, [ArgInfo("rangename", "Range Name", "Bereichsname", IsOptional = true), DefaultContextSource(typeof(string), "")] string rangeName);
+        bool CpFieldExists(IAppContext env, [ArgInfo("fid", "FId of Field", "FId des Feldes", "VFMAPI_SelectFId")] int fId, [ArgInfo("defno", "DefFileNo to check", "DefFileNo der Tabelle", "VFMAPI_SelectTblNo", IsOptional = true)] [DefaultContextSource(RuleArgNames.DefDbNo, typeof(int), -1)] int defno, [ArgInfo("rangename", "Range Name", "Bereichsname", IsOptional = true), DefaultContextSource(typeof(string), "")] string rangeName);
 
         /// <summary>
         /// returns the label for a field, that is defined in a range of the name rangeName
@@ -900,7 +899,7 @@ namespace CyroTix.DBLayer.Traditional.API
         /// <returns></returns>
         [BrickDefinition(Categories = new[] { "Basics.Def.CustomPages.Field" }, Scope = BrickScope.ClusterLocal, Side = WebExecutionSide.GlobalScripting)]
         [ApiFunction(DisplayName = "CpFieldLabel", Description = "Label of a custom page field definition", DescriptionDe = "Bezeichner aus einer Custom Page Feld Definition", ReturnDescription = "Label of a custom page field definition, '' if non existant", ReturnDescriptionDe = "Bezeichner aus einer Custom Page Feld Definition")]
-        string CpFieldLabel(IAppContext env, [ArgInfo("fid", "FId of Field", "FId des Feldes", "VFMAPI_SelectFId")] int fId, [ArgInfo("defno", "DefFileNo to check", "DefFileNo der Tabelle", "VFMAPI_SelectTblNo", IsOptional = true)][DefaultContextSource(RuleArgNames.DefNo, typeof(int), -1)] int defno, [ArgInfo("rangename", "Range Name", "Bereichsname", IsOptional = true), DefaultContextSource(typeof(string), "")] string rangeName);
+        string CpFieldLabel(IAppContext env, [ArgInfo("fid", "FId of Field", "FId des Feldes", "VFMAPI_SelectFId")] int fId, [ArgInfo("defno", "DefFileNo to check", "DefFileNo der Tabelle", "VFMAPI_SelectTblNo", IsOptional = true)][DefaultContextSource(RuleArgNames.DefDbNo, typeof(int), -1)] int defno, [ArgInfo("rangename", "Range Name", "Bereichsname", IsOptional = true), DefaultContextSource(typeof(string), "")] string rangeName);
 
         /// <summary>
         /// returns the tooltip for a field, that is defined in a range of the name rangeName
@@ -912,7 +911,7 @@ namespace CyroTix.DBLayer.Traditional.API
         /// <returns></returns>
         [BrickDefinition(Categories = new[] { "Basics.Def.CustomPages.Field" }, Scope = BrickScope.ClusterLocal, Side = WebExecutionSide.GlobalScripting)]
         [ApiFunction(DisplayName = "CpFieldTooltip", Description = "Tooltip of a custom page field definition", DescriptionDe = "Tooltip aus einer Custom Page Feld Definition", ReturnDescription = "Tooltip of a custom page field definition, '' if non existant", ReturnDescriptionDe = "Tooltip aus einer Custom Page Feld Definition")]
-        string CpFieldTooltip(IAppContext env, [ArgInfo("fid", "FId of Field", "FId des Feldes", "VFMAPI_SelectFId")] int fId, [ArgInfo("defno", "DefFileNo to check", "DefFileNo der Tabelle", "VFMAPI_SelectTblNo", IsOptional = true)][DefaultContextSource(RuleArgNames.DefNo, typeof(int), -1)] int defno, [ArgInfo("rangename","Range Name", "Bereichsname", IsOptional=true), DefaultContextSource(typeof(string), "")]string rangeName);
+        string CpFieldTooltip(IAppContext env, [ArgInfo("fid", "FId of Field", "FId des Feldes", "VFMAPI_SelectFId")] int fId, [ArgInfo("defno", "DefFileNo to check", "DefFileNo der Tabelle", "VFMAPI_SelectTblNo", IsOptional = true)][DefaultContextSource(RuleArgNames.DefDbNo, typeof(int), -1)] int defno, [ArgInfo("rangename","Range Name", "Bereichsname", IsOptional=true), DefaultContextSource(typeof(string), "")]string rangeName);
 
         /// <summary>
         /// returns the unit for a field, that is defined in a range of the name rangeName
@@ -924,7 +923,7 @@ namespace CyroTix.DBLayer.Traditional.API
         /// <returns></returns>
         [BrickDefinition(Categories = new[] { "Basics.Def.CustomPages.Field" }, Scope = BrickScope.ClusterLocal, Side = WebExecutionSide.GlobalScripting)]
         [ApiFunction(DisplayName = "CpFieldUnit", Description = "Unit of a custom page field definition", DescriptionDe = "Einheit aus einer Custom Page Feld Definition", ReturnDescription = "Unit of a custom page field definition, '' if non existant", ReturnDescriptionDe = "Einheit aus einer Custom Page Feld Definition")]
-        string CpFieldUnit(IAppContext env, [ArgInfo("fid", "FId of Field", "FId des Feldes", "VFMAPI_SelectFId")] int fId, [DefaultContextSource(RuleArgNames.DefNo, typeof(int), -1)][ArgInfo("defno", "DefFileNo to check", "DefFileNo der Tabelle", "VFMAPI_SelectTblNo", IsOptional = true)] int defno, [ArgInfo("rangename","Range Name", "Bereichsname", IsOptional=true), DefaultContextSource(typeof(string), "")]string rangeName);
+        string CpFieldUnit(IAppContext env, [ArgInfo("fid", "FId of Field", "FId des Feldes", "VFMAPI_SelectFId")] int fId, [DefaultContextSource(RuleArgNames.DefDbNo, typeof(int), -1)][ArgInfo("defno", "DefFileNo to check", "DefFileNo der Tabelle", "VFMAPI_SelectTblNo", IsOptional = true)] int defno, [ArgInfo("rangename","Range Name", "Bereichsname", IsOptional=true), DefaultContextSource(typeof(string), "")]string rangeName);
 
         /// <summary>
         /// returns the view of a field, that is defined in a range of the name rangeName
@@ -936,7 +935,7 @@ namespace CyroTix.DBLayer.Traditional.API
         /// <returns></returns>
         [BrickDefinition(Categories = new[] { "Basics.Def.CustomPages.Field" }, Scope = BrickScope.ClusterLocal, Side = WebExecutionSide.GlobalScripting)]
         [ApiFunction(DisplayName = "CpFieldView", Description = "View of a custom page field definition", DescriptionDe = "Feldansicht aus einer Custom Page Feld Definition", ReturnDescription = "View of a custom page field definition, '' if non existant", ReturnDescriptionDe = "Feldansicht aus einer Custom Page Feld Definition")]
-        string CpFieldView(IAppContext env, [ArgInfo("fid", "FId of Field", "FId des Feldes", "VFMAPI_SelectFId")] int fId, [ArgInfo("defno", "DefFileNo to check", "DefFileNo der Tabelle", "VFMAPI_SelectTblNo", IsOptional = true)][DefaultContextSource(RuleArgNames.DefNo, typeof(int), -1)] int defno, [ArgInfo("rangename","Range Name", "Bereichsname", IsOptional=true), DefaultContextSource(typeof(string), "")]string rangeName);
+        string CpFieldView(IAppContext env, [ArgInfo("fid", "FId of Field", "FId des Feldes", "VFMAPI_SelectFId")] int fId, [ArgInfo("defno", "DefFileNo to check", "DefFileNo der Tabelle", "VFMAPI_SelectTblNo", IsOptional = true)][DefaultContextSource(RuleArgNames.DefDbNo, typeof(int), -1)] int defno, [ArgInfo("rangename","Range Name", "Bereichsname", IsOptional=true), DefaultContextSource(typeof(string), "")]string rangeName);
 
         /// <summary>
         /// Checks if a field, that is defined in a range of the name rangeName is defined to be a mandatory field
@@ -948,7 +947,7 @@ namespace CyroTix.DBLayer.Traditional.API
         /// <returns></returns>
         [BrickDefinition(Categories = new[] { "Basics.Def.CustomPages.Field" }, Scope = BrickScope.ClusterLocal, Side = WebExecutionSide.GlobalScripting)]
         [ApiFunction(DisplayName = "CpFieldIsMandatory", Description = "Mandatory field definition of a custom page field definition", DescriptionDe = "Pflichtfeldeigenschaft aus einer Custom Page Feld Definition", ReturnDescription = "Mandatory field definition of a custom page field definition, false if non existant", ReturnDescriptionDe = "Pflichtfeldeigenschaft aus einer Custom Page Feld Definition")]
-        bool CpFieldIsMandatory(IAppContext env, [ArgInfo("fid", "FId of Field", "FId des Feldes", "VFMAPI_SelectFId")] int fId, [ArgInfo("defno", "DefFileNo to check", "DefFileNo der Tabelle", "VFMAPI_SelectTblNo", IsOptional = true)] [DefaultContextSource(RuleArgNames.DefNo, typeof(int), -1)] int defno, [ArgInfo("rangename","Range Name", "Bereichsname", IsOptional=true), DefaultContextSource(typeof(string), "")]string rangeName);
+        bool CpFieldIsMandatory(IAppContext env, [ArgInfo("fid", "FId of Field", "FId des Feldes", "VFMAPI_SelectFId")] int fId, [ArgInfo("defno", "DefFileNo to check", "DefFileNo der Tabelle", "VFMAPI_SelectTblNo", IsOptional = true)] [DefaultContextSource(RuleArgNames.DefDbNo, typeof(int), -1)] int defno, [ArgInfo("rangename","Range Name", "Bereichsname", IsOptional=true), DefaultContextSource(typeof(string), "")]string rangeName);
 
         /// <summary>
         /// Checks, if a field, that is defined in a range of the name rangeName is defined to be a readonly field
@@ -960,7 +959,7 @@ namespace CyroTix.DBLayer.Traditional.API
         /// <returns></returns>
         [BrickDefinition(Categories = new[] { "Basics.Def.CustomPages.Field" }, Scope = BrickScope.ClusterLocal, Side = WebExecutionSide.GlobalScripting)]
         [ApiFunction(DisplayName = "CpFieldIsReadonly", Description = "Readonly field definition of a custom page field definition", DescriptionDe = "Schreibschutzeigenschaft aus einer Custom Page Feld Definition", ReturnDescription = "Readonly field definition of a custom page field definition, false if non existant", ReturnDescriptionDe = "Schreibschutzeigenschaft aus einer Custom Page Feld Definition")]
-        bool CpFieldIsReadonly(IAppContext env, [ArgInfo("fid", "FId of Field", "FId des Feldes", "VFMAPI_SelectFId")] int fId, [ArgInfo("defno", "DefFileNo to check", "DefFileNo der Tabelle", "VFMAPI_SelectTblNo", IsOptional = true)][DefaultContextSource(RuleArgNames.DefNo, typeof(int), -1)]  int defno, [ArgInfo("rangename", "Range Name", "Bereichsname", IsOptional = true), DefaultContextSource(typeof(string), "")] string rangeName);
+        bool CpFieldIsReadonly(IAppContext env, [ArgInfo("fid", "FId of Field", "FId des Feldes", "VFMAPI_SelectFId")] int fId, [ArgInfo("defno", "DefFileNo to check", "DefFileNo der Tabelle", "VFMAPI_SelectTblNo", IsOptional = true)][DefaultContextSource(RuleArgNames.DefDbNo, typeof(int), -1)]  int defno, [ArgInfo("rangename", "Range Name", "Bereichsname", IsOptional = true), DefaultContextSource(typeof(string), "")] string rangeName);
 
 
         #region read field information per DefField Object
@@ -1167,7 +1166,7 @@ namespace CyroTix.DBLayer.Traditional.API
         /// <returns></returns>
         [ApiFunction(DisplayName = "TransTagValueOld", Description = "Returns the value of a named Tag defined for a trans", DescriptionDe = "Ergibt den Wert eines Zuordnungs-Tags der Bewegung am benanten ObjCat", ReturnDescription = "Value of tag", ReturnDescriptionDe = "Wert des Tags oder NULL, falls das Tag nicht existiert.")]
         [BrickDefinition(Categories = new[] { "Basics.Def" }, Scope = BrickScope.ClusterLocal, Side = WebExecutionSide.BackEnd, IsVisibleInCategoryTree = false)]
-        string TransTagValueEx(IAppContext env, [ArgInfo("defno", "Def file no", "DefFileNo des ObjCat, für das das Zuordnungs-Tag ausgelesen werden soll", IsOptional = true)][DefaultContextSource(RuleArgNames.DefNo, typeof(int), -1)] int tableNo, [ArgInfo("deffilenotrans", "Trans Def file no", "DefFileNo der Bewegung")]int transTableNo, [ArgInfo("name","The name of the tag to return", "Zuordnungs-Tag Name", IsOptional=true)]string tagId);
+        string TransTagValueEx(IAppContext env, [ArgInfo("defno", "Def file no", "DefFileNo des ObjCat, für das das Zuordnungs-Tag ausgelesen werden soll", IsOptional = true)][DefaultContextSource(RuleArgNames.DefDbNo, typeof(int), -1)] int tableNo, [ArgInfo("deffilenotrans", "Trans Def file no", "DefFileNo der Bewegung")]int transTableNo, [ArgInfo("name","The name of the tag to return", "Zuordnungs-Tag Name", IsOptional=true)]string tagId);
         
         /// <summary>
         /// returns the tag of a trans
@@ -1179,7 +1178,7 @@ namespace CyroTix.DBLayer.Traditional.API
         /// <returns></returns>
         [BrickDefinition(Categories = new[] { "Basics.Def" }, Scope = BrickScope.ClusterLocal, Side = WebExecutionSide.BackEnd, IsVisibleInCategoryTree = false)]
         [ApiFunction(DisplayName = "TransTagValueOld", Description = "Returns the value of a named Tag defined for a trans")]
-        object TransTagValue(IAppContext env, [ArgInfo("defno", "Def file no", "", IsOptional = true)][DefaultContextSource(RuleArgNames.DefNo, typeof(int), -1)] int tableNo, [ArgInfo("deffilenotrans","Trans Def file no", "")]int transTableNo, [ArgInfo("name","The name of the tag to return", "", IsOptional=true)]string tagId);
+        object TransTagValue(IAppContext env, [ArgInfo("defno", "Def file no", "", IsOptional = true)][DefaultContextSource(RuleArgNames.DefDbNo, typeof(int), -1)] int tableNo, [ArgInfo("deffilenotrans","Trans Def file no", "")]int transTableNo, [ArgInfo("name","The name of the tag to return", "", IsOptional=true)]string tagId);
 
         /// <summary>
         /// returns the tag of a utrans
@@ -1191,7 +1190,7 @@ namespace CyroTix.DBLayer.Traditional.API
         /// <returns></returns>
         [BrickDefinition(Categories = new[] { "Basics.Def" }, Scope = BrickScope.ClusterLocal, Side = WebExecutionSide.BackEnd, IsVisibleInCategoryTree = false)]
         [ApiFunction(DisplayName = "UTransTagValueOld", Description = "Returns the value of a named Tag defined for a utrans", DescriptionDe = "Ergibt den Wert eines Zuordnungs-Tags der Unterbewegung zu der benannten Bewegung", ReturnDescription = "Value of tag", ReturnDescriptionDe = "Wert des Tags oder NULL, falls das Tag nicht existiert.")]
-        string UTransTagValueEx(IAppContext env, [DefaultContextSource(RuleArgNames.DefNo, typeof(int), -1)] [ArgInfo("deffilenotrans", "Trans Def file no", "DefFileNo der Bewegung", IsOptional = true)] int transTableNo, [ArgInfo("utrans deffileno","UTrans Def file no", "DefFileNo der Unterbewegung, deren Zuordnungs-Tag ausgelesen werden soll", IsOptional = true)]int utransTableNo, [ArgInfo("name","The name of the tag to return", "Zuordnungs-Tag Name", IsOptional=true)]string tagId);
+        string UTransTagValueEx(IAppContext env, [DefaultContextSource(RuleArgNames.DefDbNo, typeof(int), -1)] [ArgInfo("deffilenotrans", "Trans Def file no", "DefFileNo der Bewegung", IsOptional = true)] int transTableNo, [ArgInfo("utrans deffileno","UTrans Def file no", "DefFileNo der Unterbewegung, deren Zuordnungs-Tag ausgelesen werden soll", IsOptional = true)]int utransTableNo, [ArgInfo("name","The name of the tag to return", "Zuordnungs-Tag Name", IsOptional=true)]string tagId);
 
         /// <summary>
         /// returns the tag of a utrans
@@ -1203,7 +1202,7 @@ namespace CyroTix.DBLayer.Traditional.API
         /// <returns></returns>
         [ApiFunction(DisplayName = "UTransTagValueOld", Description = "Returns the value of a named Tag defined for a utrans")]
         [BrickDefinition(Categories = new[] { "Basics.Def.Field.AccessByDefField" }, Scope = BrickScope.ClusterLocal, Side = WebExecutionSide.BackEnd, IsVisibleInCategoryTree = false)]
-        object UTransTagValue(IAppContext env, [DefaultContextSource(RuleArgNames.DefNo, typeof(int), -1)] [ArgInfo("deffilenotrans", "Trans Def file no", "", IsOptional=true)]int transTableNo, [ArgInfo("utrans deffileno", "UTrans Def file no", "", IsOptional = true)]int utransTableNo, [ArgInfo("name","The name of the tag to return", "", IsOptional=true)]string tagId);
+        object UTransTagValue(IAppContext env, [DefaultContextSource(RuleArgNames.DefDbNo, typeof(int), -1)] [ArgInfo("deffilenotrans", "Trans Def file no", "", IsOptional=true)]int transTableNo, [ArgInfo("utrans deffileno", "UTrans Def file no", "", IsOptional = true)]int utransTableNo, [ArgInfo("name","The name of the tag to return", "", IsOptional=true)]string tagId);
 
         /// <summary>
         /// checks whether a tag name is defined for a DefField
@@ -1235,7 +1234,7 @@ namespace CyroTix.DBLayer.Traditional.API
         /// <returns></returns>
         [ApiFunction(DisplayName = "GetDefTagNames", Description = "Returns all tag names of a table", DescriptionDe = "Liefert alle Tagnamen, die für eine Tabelle angegeben wurden", ReturnDescription = "List of all tag names of the table", ReturnDescriptionDe = "Liste aller Tagnamen der Tabelle")]
         [BrickDefinition(Categories = new[] { "Basics.Def" }, Scope = BrickScope.ClusterLocal, Side = WebExecutionSide.BackEnd)]
-        IList<string> GetDefTagNames(IAppContext env, [ArgInfo("defno","Def file no", "DeFileNo des ObjCat", IsOptional=true)][DefaultContextSource(RuleArgNames.DefNo, typeof(int), -1)] int tableNo);
+        IList<string> GetDefTagNames(IAppContext env, [ArgInfo("defno","Def file no", "DeFileNo des ObjCat", IsOptional=true)][DefaultContextSource(RuleArgNames.DefDbNo, typeof(int), -1)] int tableNo);
         
         #region Transes
 
@@ -1249,7 +1248,7 @@ namespace CyroTix.DBLayer.Traditional.API
         /// <returns></returns>
         [ApiFunction(DisplayName = "TransTagExistsOld", Description = "Returns the value of a named Tag defined for a trans", DescriptionDe = "Prüft, ob die Bewegung am angegebenen ObjCat das angegebene Zuordnungs-Tag besitzt.", ReturnDescription = "True if tag exists", ReturnDescriptionDe = "True, wenn die Bewegung das Zuordnungs-Tag besitzt.")]
         [BrickDefinition(Categories = new[] { "Basics.Def" }, Scope = BrickScope.ClusterLocal, Side = WebExecutionSide.BackEnd, IsVisibleInCategoryTree = false)]
-        bool TransTagExists(IAppContext env, [ArgInfo("defno", "Def file no", "DeFileNo des ObjCat", IsOptional = true)][DefaultContextSource(RuleArgNames.DefNo, typeof(int), -1)] int tableNo, [ArgInfo("deffilenotrans", "Trans Def file no", "DefFileNo der Bewegung")]int transTableNo, [ArgInfo("name","The name of the tag to return", "Zuordnungs-Tag Name", IsOptional=true)]string tagId);
+        bool TransTagExists(IAppContext env, [ArgInfo("defno", "Def file no", "DeFileNo des ObjCat", IsOptional = true)][DefaultContextSource(RuleArgNames.DefDbNo, typeof(int), -1)] int tableNo, [ArgInfo("deffilenotrans", "Trans Def file no", "DefFileNo der Bewegung")]int transTableNo, [ArgInfo("name","The name of the tag to return", "Zuordnungs-Tag Name", IsOptional=true)]string tagId);
 
         /// <summary>
         /// returns for a defno and table no, all tagnames of trans table transtableno
@@ -1260,7 +1259,7 @@ namespace CyroTix.DBLayer.Traditional.API
         /// <returns></returns>
         [BrickDefinition(Categories = new[] { "Basics.Def" }, Scope = BrickScope.ClusterLocal, Side = WebExecutionSide.BackEnd, IsVisibleInCategoryTree = false)]
         [ApiFunction(DisplayName = "GetTransTagNamesOld", Description = "Returns all tag names of a trans table", DescriptionDe = "Liefert alle Tagnamen, die für eine Trans angegeben wurden", ReturnDescription = "List of all tag names of the trans table", ReturnDescriptionDe = "Liste aller Tagnamen der Trans")]
-        IList<string> GetTransTagNames(IAppContext env, [ArgInfo("defno", "Def file no", "DeFileNo des ObjCat", IsOptional = true)][DefaultContextSource(RuleArgNames.DefNo, typeof(int), -1)] int tableNo, [ArgInfo("deffilenotrans", "Trans Def file no", "DefFileNo der Bewegung")]int transTableNo);
+        IList<string> GetTransTagNames(IAppContext env, [ArgInfo("defno", "Def file no", "DeFileNo des ObjCat", IsOptional = true)][DefaultContextSource(RuleArgNames.DefDbNo, typeof(int), -1)] int tableNo, [ArgInfo("deffilenotrans", "Trans Def file no", "DefFileNo der Bewegung")]int transTableNo);
 
         #endregion
 
@@ -1276,7 +1275,7 @@ namespace CyroTix.DBLayer.Traditional.API
         /// <returns></returns>
         [ApiFunction(DisplayName = "UTransTagExistsOld", Description = "Returns the value of a named Tag defined for a utrans", DescriptionDe = "Prüft, ob die Unterbewegung an der angegebenen Bewegung das angegebene Zuordnungs-Tag besitzt.", ReturnDescription = "True if tag exists", ReturnDescriptionDe = "True, wenn die Unterbewegung das Zuordnungs-Tag besitzt.")]
         [BrickDefinition(Categories = new[] { "Basics.Def" }, Scope = BrickScope.ClusterLocal, Side = WebExecutionSide.BackEnd, IsVisibleInCategoryTree = false)]
-        bool UTransTagExists(IAppContext env, [ArgInfo("deffilenotrans", "Trans Def file no", "DefFileNo der Bewegung", IsOptional = true)][DefaultContextSource(RuleArgNames.DefNo, typeof(int), -1)] int transTableNo, [ArgInfo("utrans deffileno","UTrans Def file no", "DefFileNo der Unterbewegung")]int utransTableNo, [ArgInfo("name","The name of the tag to return", "Zuordnungs-Tag Name")]string tagId);
+        bool UTransTagExists(IAppContext env, [ArgInfo("deffilenotrans", "Trans Def file no", "DefFileNo der Bewegung", IsOptional = true)][DefaultContextSource(RuleArgNames.DefDbNo, typeof(int), -1)] int transTableNo, [ArgInfo("utrans deffileno","UTrans Def file no", "DefFileNo der Unterbewegung")]int utransTableNo, [ArgInfo("name","The name of the tag to return", "Zuordnungs-Tag Name")]string tagId);
         
         /// <summary>
         /// returns for a transtable name and a utrans table no, all tagnames
@@ -1287,7 +1286,7 @@ namespace CyroTix.DBLayer.Traditional.API
         /// <returns></returns>
         [BrickDefinition(Categories = new[] { "Basics.Def" }, Scope = BrickScope.ClusterLocal, Side = WebExecutionSide.BackEnd, IsVisibleInCategoryTree = false)]
         [ApiFunction(DisplayName = "GetUTransTagNamesOld", Description = "Returns all tag names of a utrans table", DescriptionDe = "Liefert alle Tagnamen, die für eine Utrans angegeben wurden", ReturnDescription = "List of all tag names of the utrans table", ReturnDescriptionDe = "Liste aller Tagnamen der Utrans")]
-        IList<string> GetUTransTagNames(IAppContext env, [ArgInfo("deffilenotrans", "Trans Def file no", "DefFileNo der Bewegung", IsOptional = true)][DefaultContextSource(RuleArgNames.DefNo, typeof(int), -1)] int transTableNo, [ArgInfo("utrans deffileno","UTrans Def file no", "DefFileNo der Unterbewegung")]int utransTableNo);
+        IList<string> GetUTransTagNames(IAppContext env, [ArgInfo("deffilenotrans", "Trans Def file no", "DefFileNo der Bewegung", IsOptional = true)][DefaultContextSource(RuleArgNames.DefDbNo, typeof(int), -1)] int transTableNo, [ArgInfo("utrans deffileno","UTrans Def file no", "DefFileNo der Unterbewegung")]int utransTableNo);
         #endregion
 
         /// <summary>
@@ -1499,35 +1498,35 @@ namespace CyroTix.DBLayer.Traditional.API
         /// </summary>
         [ApiFunction(DisplayName = "IsObjTypeCat", Description = "Is the DefFileNo a Type catalog?", DescriptionDe = "Prüft, ob der angegebene Katalog ein Typkatalog ist.", ReturnDescription = "True if defno is typecatalog ", ReturnDescriptionDe = "True, wenn der angegebene Katalog ein Typkatalog ist.")]
         [BrickDefinition(Categories = new[] { "Basics.Def.Catalog" }, Scope = BrickScope.ClusterLocal, Side = WebExecutionSide.BackEnd)]
-        bool IsTypeCat(IAppContext env, [DefaultContextSource(RuleArgNames.DefNo, typeof(int), -1)] [ArgInfo("defno", "DefFileNo of a catalog", "DefFileNo des Katalogs, der überprüft werden soll.", "VFMAPI_SelectTblNo", IsOptional = true)] int defno);
+        bool IsTypeCat(IAppContext env, [DefaultContextSource(RuleArgNames.DefDbNo, typeof(int), -1)] [ArgInfo("defno", "DefFileNo of a catalog", "DefFileNo des Katalogs, der überprüft werden soll.", "VFMAPI_SelectTblNo", IsOptional = true)] int defno);
 
         /// <summary>
         /// Check whether the catalog is a term catalog
         /// </summary>
         [ApiFunction(DisplayName = "IsObjTermCat", Description = "Is the DefFileNo a Term Catalog?", DescriptionDe = "Prüft, ob der angegebene Katalog ein Bezeichnungskatalog ist.", ReturnDescription = "True if defno is typecatalog ", ReturnDescriptionDe = "True, wenn der angegebene Katalog ein Typkatalog ist.")]
         [BrickDefinition(Categories = new[] { "Basics.Def.Catalog" }, Scope = BrickScope.ClusterLocal, Side = WebExecutionSide.BackEnd)]
-        bool IsTermCat(IAppContext env, [ArgInfo("defno", "DefFileNo of a catalog", "DefFileNo des Katalogs, der überprüft werden soll.", "VFMAPI_SelectTblNo", IsOptional = true)] [DefaultContextSource(RuleArgNames.DefNo, typeof(int), -1)] int defno);
+        bool IsTermCat(IAppContext env, [ArgInfo("defno", "DefFileNo of a catalog", "DefFileNo des Katalogs, der überprüft werden soll.", "VFMAPI_SelectTblNo", IsOptional = true)] [DefaultContextSource(RuleArgNames.DefDbNo, typeof(int), -1)] int defno);
 
         /// <summary>
         /// Returns the object DefFileNo for a type or term catalog
         /// </summary>
         [ApiFunction(DisplayName = "GetObjForCat", Description = "Returns the Object's DefFileNo for a Type catalog or Term catalog", DescriptionDe = "Ergibt das zu einem Typ- oder Bezeichnungskatalog gehörende Objekt.", ReturnDescription = "DefFileNo of asociated object", ReturnDescriptionDe = "DefFileNo des Objekts zum angegebenen Katalog.")]
         [BrickDefinition(Categories = new[] { "Basics.Def.Catalog" }, Scope = BrickScope.ClusterLocal, Side = WebExecutionSide.GlobalScripting)]
-        int GetObjForCat(IAppContext env, [ArgInfo("defno", "DefFileNo of a catalog", "DefFileNo des Typ- oder Bezeichnungskatalogs", "VFMAPI_SelectTblNo", IsOptional = true)] [DefaultContextSource(RuleArgNames.DefNo, typeof(int), -1)] int defno);
+        int GetObjForCat(IAppContext env, [ArgInfo("defno", "DefFileNo of a catalog", "DefFileNo des Typ- oder Bezeichnungskatalogs", "VFMAPI_SelectTblNo", IsOptional = true)] [DefaultContextSource(RuleArgNames.DefDbNo, typeof(int), -1)] int defno);
 
         /// <summary>
         /// Returns the type catalog DefFileNo for an object
         /// </summary>
         [ApiFunction(DisplayName = "GetObjTypeCat", Description = "Returns the Type catalog's DefFileNo for an object", DescriptionDe = "Ergibt den zu einem Objekt gehörenden Typkatalog.", ReturnDescription = "DefFileNo of type catalog", ReturnDescriptionDe = "DefFileNo des Typkatalogs zum angegebenen Objekt.")]
         [BrickDefinition(Categories = new[] { "Basics.Def.Catalog" }, Scope = BrickScope.ClusterLocal, Side = WebExecutionSide.GlobalScripting)]
-        int GetTypeCat(IAppContext env, [DefaultContextSource(RuleArgNames.DefNo, typeof(int), -1)] [ArgInfo("defno", "DefFileNo of an object or Type's Fixed Date catalog", "DefFileNo des Objekts, zu dem der Typkatalog gesucht ist.", "VFMAPI_SelectTblNo", IsOptional = true)] int defno);
+        int GetTypeCat(IAppContext env, [DefaultContextSource(RuleArgNames.DefDbNo, typeof(int), -1)] [ArgInfo("defno", "DefFileNo of an object or Type's Fixed Date catalog", "DefFileNo des Objekts, zu dem der Typkatalog gesucht ist.", "VFMAPI_SelectTblNo", IsOptional = true)] int defno);
 
         /// <summary>
         /// Returns the term catalog DefFileNo for an object
         /// </summary>
         [ApiFunction(DisplayName = "GetObjTermCat", Description = "Returns the Term catalog's DefFileNo for an object", DescriptionDe = "Ergibt den zu einem Objekt gehörenden Bezeichnungskatalog.", ReturnDescription = "DefFileNo of type catalog", ReturnDescriptionDe = "DefFileNo des Bezeichnungskatalogs zum angegebenen Objekt.")]
         [BrickDefinition(Categories = new[] { "Basics.Def.Catalog" }, Scope = BrickScope.ClusterLocal, Side = WebExecutionSide.GlobalScripting)]
-        int GetTermCat(IAppContext env, [ArgInfo("defno", "DefFileNo of an object", "DefFileNo des Objekts, zu dem der Bezeichnungskatalog gesucht ist.", "VFMAPI_SelectTblNo", IsOptional = true)] [DefaultContextSource(RuleArgNames.DefNo, typeof(int), -1)] int defno);
+        int GetTermCat(IAppContext env, [ArgInfo("defno", "DefFileNo of an object", "DefFileNo des Objekts, zu dem der Bezeichnungskatalog gesucht ist.", "VFMAPI_SelectTblNo", IsOptional = true)] [DefaultContextSource(RuleArgNames.DefDbNo, typeof(int), -1)] int defno);
 
         #endregion
 
@@ -1541,7 +1540,7 @@ namespace CyroTix.DBLayer.Traditional.API
         /// <returns></returns>
         [ApiFunction(DisplayName = "GetRangeFields", Description = "Dieser Bautein liefert eine Liste der FIds von Feldern im angegebenen Range.", DescriptionDe = "", ReturnDescription = "", ReturnDescriptionDe = "")]
         [BrickDefinition(Categories = new[] { "Basics.Def.Range" }, Scope = BrickScope.ClusterLocal, Side = WebExecutionSide.BackEnd)]
-        IList<int> GetRangeFields(IAppContext env, [ArgInfo("defno", "DefFileNo", "DefFileNo of card", "VFMAPI_SelectFId")] [DefaultContextSource(RuleArgNames.DefNo, typeof(int), -1)] int defno, [ArgInfo("rangeidentifier", "Range identifier", "", IsOptional=true)][DefaultContextSource(RuleArgNames.DefNo, typeof(int), -1)] string rangeIdentifier);
+        IList<int> GetRangeFields(IAppContext env, [ArgInfo("defno", "DefFileNo", "DefFileNo of card", "VFMAPI_SelectFId")] [DefaultContextSource(RuleArgNames.DefDbNo, typeof(int), -1)] int defno, [ArgInfo("rangeidentifier", "Range identifier", "", IsOptional=true)][DefaultContextSource(RuleArgNames.DefDbNo, typeof(int), -1)] string rangeIdentifier);
 
         /// <summary>
         /// Returns a list of the range identifiers defined for a card.
@@ -1551,7 +1550,7 @@ namespace CyroTix.DBLayer.Traditional.API
         /// <returns></returns>
         [BrickDefinition(Categories = new[] { "Basics.Def.Range" }, Scope = BrickScope.ClusterLocal, Side = WebExecutionSide.BackEnd)]
         [ApiFunction(DisplayName = "GetRangesId", Description = "Dieser Bautein liefert eine Liste von Range Identifier für eine definierte Karte.", DescriptionDe = "", ReturnDescription = "", ReturnDescriptionDe = "")]
-        IList<string> GetRangesId(IAppContext env, [ArgInfo("defno", "DefFileNo", "DefFileNo of card", "VFMAPI_SelectFId")] [DefaultContextSource(RuleArgNames.DefNo, typeof(int), -1)] int defno);
+        IList<string> GetRangesId(IAppContext env, [ArgInfo("defno", "DefFileNo", "DefFileNo of card", "VFMAPI_SelectFId")] [DefaultContextSource(RuleArgNames.DefDbNo, typeof(int), -1)] int defno);
         /// <summary>
         /// For a range identifier, returns the defined range name.
         /// </summary>
@@ -1560,7 +1559,7 @@ namespace CyroTix.DBLayer.Traditional.API
         /// <returns>Returns the Range name</returns>
         [ApiFunction(DisplayName = "GetRangeName", Description = "Dieser Bautein liefert der Bereichbezeichnung aus der Bereich eindeutiger Name.", DescriptionDe = "", ReturnDescription = "", ReturnDescriptionDe = "")]
         [BrickDefinition(Categories = new[] { "Basics.Def.Range" }, Scope = BrickScope.ClusterLocal, Side = WebExecutionSide.BackEnd)]
-        string GetRangeName(IAppContext env, [ArgInfo("defno", "DefFileNo", "DefFileNo of card", "VFMAPI_SelectFId")] [DefaultContextSource(RuleArgNames.DefNo, typeof(int), -1)] int defno, [ArgInfo("RangeId", "RangeId", "Range identifier")] string rangeId);
+        string GetRangeName(IAppContext env, [ArgInfo("defno", "DefFileNo", "DefFileNo of card", "VFMAPI_SelectFId")] [DefaultContextSource(RuleArgNames.DefDbNo, typeof(int), -1)] int defno, [ArgInfo("RangeId", "RangeId", "Range identifier")] string rangeId);
 
         /// <summary>
         /// Returns a list of the table nos of the trans shown on card view.

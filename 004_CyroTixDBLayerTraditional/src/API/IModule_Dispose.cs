@@ -2,7 +2,6 @@ using CyroTix.Framework.Logging;
 using CyroTix.Framework;
 using System.Runtime.CompilerServices;
 using Unity;
-using CyroTix.Server.DBLayer;
 using CyroTix.Toolkit.Util.Performance;
 
 

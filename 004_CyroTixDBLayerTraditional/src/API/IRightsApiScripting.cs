@@ -332,7 +332,7 @@ namespace CyroTix.DBLayer.Traditional.API
         [BrickDefinition(BrickScope.Wave4Client | BrickScope.Wave4Server, WebExecutionSide.Client, Categories = new[] { "Basics.Rights" })]
         bool HasUserTableRight(IAppContext env,
             [ArgInfo("tblRightId", "TableRightId", "Tabellenrecht, das geprüft werden soll.", "VFMAPI_TableRightPicker")]int tblRightId,
-            [ArgInfo("defno", "Def File Number", "DefFileNo der Tabelle, für das das Recht geprüft werden soll.", "VFMAPI_SelectTblNo", IsOptional = true), DefaultContextSource(RuleArgNames.DefNo, typeof(int), -1)]int defno);
+            [ArgInfo("defno", "Def File Number", "DefFileNo der Tabelle, für das das Recht geprüft werden soll.", "VFMAPI_SelectTblNo", IsOptional = true), DefaultContextSource(RuleArgNames.DefDbNo, typeof(int), -1)]int defno);
 
         /// <summary>
         /// Has user field right.
@@ -351,7 +351,7 @@ namespace CyroTix.DBLayer.Traditional.API
         bool HasUserFieldRight(IAppContext env,
             [ArgInfo("fid", "FId", "", "VFMAPI_SelectFId")]int fId,
             [ArgInfo("fieldRightId", "FieldRightId", "Feldrecht, das geprüft werden soll.", "VFMAPI_FieldRightPicker")]int fieldRightid,
-            [ArgInfo("defno", "Def File Number", "", "VFMAPI_SelectTblNo", IsOptional = true), DefaultContextSource(RuleArgNames.DefNo, typeof(int), -1)]int defno);
+            [ArgInfo("defno", "Def File Number", "", "VFMAPI_SelectTblNo", IsOptional = true), DefaultContextSource(RuleArgNames.DefDbNo, typeof(int), -1)]int defno);
 
         #region VFMAPI
 
@@ -507,7 +507,7 @@ namespace CyroTix.DBLayer.Traditional.API
         [ApiFunction(DisplayName = "HasClientGroupCircularReference", ReturnDescription = "True, if circular reference is found.", ReturnDescriptionDe = "True, wenn eine zirkuläre Abhängigkeit gefunden wurde.",
             Description = "check for circular references in clientgroup assignment record", DescriptionDe = "Prüft in der Mandantengruppenzuordnung nach zirkulären Referenzen.")]
         [BrickDefinition(BrickScope.Server, WebExecutionSide.Server, Categories = new[] { "Basics.Rights" })]
-        bool HasClientGroupCircularReference(IAppContext env, [DefaultContextSource(RuleArgNames.TriggerRecord, typeof(IRecord)), ArgInfo("record", "record to check", "Datensatz der geprüft werden soll", IsOptional = true)]IRecord record);
+        bool HasClientGroupCircularReference(IAppContext env, [DefaultContextSource(RuleArgNames.CurrentRecord, typeof(IRecord)), ArgInfo("record", "record to check", "Datensatz der geprüft werden soll", IsOptional = true)]IRecord record);
 
         /// <summary>
         /// Returns the username for the give login

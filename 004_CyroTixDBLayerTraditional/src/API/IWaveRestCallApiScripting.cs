@@ -3,8 +3,6 @@ using System.Collections.Generic;
 using CyroTix.BrickSDK1;
 using CyroTix.BrickSDK1.Attr;
 using CyroTix.DBLayer.Traditional.API.Rest;
-using CyroTix.Deflib.Core;
-using CyroTix.Deflib.Core.Def;
 using ZalroNor;
 using ZalroNor.APIDefinition.Attribute;
 using ZalroNor.Attr;

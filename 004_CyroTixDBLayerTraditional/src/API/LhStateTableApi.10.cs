@@ -148,7 +148,7 @@ namespace CyroTix.DBLayer.Traditional.API {
         public int GetTableNo(IAppContext env, IRecord record) {
             if (record == null) {
                 // Without a record, the table number comes from the rule context.
-                return env.Find<int>(RuleArgNames.DefDbTableNo);
+                return env.Find<int>(RuleArgNames.DefDbNo);
             } else {
                 return record.Key.DefDbTableNo;
             }

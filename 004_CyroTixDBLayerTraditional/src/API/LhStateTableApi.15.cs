@@ -71,7 +71,7 @@ namespace CyroTix.DBLayer.Traditional.API
 			// The restriction options come from the calling thread's security token and are passed
 			// to every catalog lookup below, so lookups only see what the caller may see.
 			var restrictionSet = RestrictionSet.GetRestrictionOptions (SecurityToken.FromThread ());
-			var objDefDbTableNo = env.Find (RuleArgNames.DefDbTableNo);
+			var objDefDbTableNo = env.Find (RuleArgNames.DefDbNo);
 			if (objDefDbTableNo == null)
 			{
 				DebugLog.Log(env, LogCategories.ERROR, "FillHiraFields",
@@ -379,7 +379,7 @@ namespace CyroTix.DBLayer.Traditional.API
 		{
 			// With no record the table number comes from the context; the cast throws if that
 			// entry is missing or is not a boxed int.
-			var defDbTableNo = record != null ? record.Key.DefDbTableNo : (int)env.Find((RuleArgNames.DefDbTableNo));
+			var defDbTableNo = record != null ? record.Key.DefDbTableNo : (int)env.Find((RuleArgNames.DefDbNo));
 
 			var theField = Util.DefUtils.Field(defDbTableNo, fId);
 			if (!String.IsNullOrEmpty(locale) && theField != null)

@@ -257,7 +257,7 @@ namespace CyroTix.DBLayer.Traditional.API
         /// <param name="locale">Siehe LhHostFuncApi - ArgInfoAttribute</param>
         /// <returns></returns>
         public bool IsInvoiced(IAppContext env, string value,
-            [DefaultContextSource(RuleArgNames.DefDbTableNo, typeof(int), -1)] int defNo,
+            [DefaultContextSource(RuleArgNames.DefDbNo, typeof(int), -1)] int defNo,
             [ArgInfo("locale", "locale setting", "Spracheinstellung",
                 "LhStateTableApi_CurrentUserLocale",
                 IsOptional = true)] string locale)
@@ -290,7 +290,7 @@ namespace CyroTix.DBLayer.Traditional.API
         /// <param name="locale">Siehe LhHostFuncApi - ArgInfoAttribute</param>
         /// <returns></returns>
         public bool IsCanceled(IAppContext env, string value,
-            [DefaultContextSource(RuleArgNames.DefDbTableNo, typeof(int), -1)] int defNo,
+            [DefaultContextSource(RuleArgNames.DefDbNo, typeof(int), -1)] int defNo,
             [ArgInfo("locale", "locale setting", "Spracheinstellung",
                 "LhStateTableApi_CurrentUserLocale",
                 IsOptional = true)] string locale)

@@ -11,9 +11,9 @@ namespace CyroTix.DBLayer.Traditional.API
 {
     public class WaveRestCallApi : IWaveRestCallApiScripting
     {
-        public string RestVerb(IAppContext env) => env.Find<string>(RuleArgNames.RESTAPI_VERB);
+        public string RestVerb(IAppContext env) => env.Find<string>(RuleArgNames.RestVerb);
 
-        public string RestPostData(IAppContext env) => env.Find<string>(RuleArgNames.RESTAPI_JAVA_SCRIPT_OBJECT_NOTATION);
+        public string RestPostData(IAppContext env) => env.Find<string>(RuleArgNames.RestPostData);
 
         /// <summary>
         /// A null value becomes the literal text "null" rather than an exception.

@@ -10,7 +10,6 @@ using CyroTix.Framework.Serialization;
 using CyroTix.Framework.Session;
 using CyroTix.Server.CoreApi.Lib;
 using CyroTix.Server.Network.Lib.Callable;
-using CyroTix.Toolkit.NonServer;
 using CyroTix.Toolkit.Serialization;
 using CyroTix.Toolkit.Server;
 using CyroTix.Toolkit.Session;
@@ -61,7 +60,7 @@ namespace CyroTix.DBLayer.Traditional.Update
         }
 
         [XmlElement]
-        public RalvaRel MainCurrency { get; set; } = RalvaRel.EUR;
+        public RalvaRel MainCurrency { get; set; } = RalvaRel.Euro;
 
         private string _defaultLocale="de-DE";
         private string _mainLanguage= "de";

@@ -3,7 +3,7 @@ namespace CyroTix.DBLayer.Traditional.API.Rest
     /// <summary>
     /// Marker for values that REST objects and arrays convert recursively.
     /// </summary>
-    public interface IRestValue
+    public partial interface IRestValue
     {
     }
 }
