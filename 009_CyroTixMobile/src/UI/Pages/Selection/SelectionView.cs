@@ -17,7 +17,6 @@ using CyroTix.Selection.Common.Server;
 using CyroTix.Server.Network.Lib;
 using CyroTix.Server.Network.Lib.Callable;
 using CyroTix.Toolkit.Serialization;
-using CyroTix.Toolkit.Utilities;
 using CyroTix.Mobile.Scripting;
 using CyroTix.Server.DbLayer.Api.Lib.AppCommunication.Serializables.FromServerOnly;
 using CyroTix.Mobile.Helper.Permission;
@@ -161,7 +160,7 @@ namespace CyroTix.Mobile.UI.Pages.Selection
             }
             catch (Exception exception)
             {
-                LogWrapper.LogException(exception, "Method: ShowCardDetails", LogCategories.Untagged);
+                LogWrapper.LogException(exception, "Method: ShowCardDetails", LogCategories.None);
                 return;
             }
         }
@@ -194,7 +193,7 @@ namespace CyroTix.Mobile.UI.Pages.Selection
             }
             catch (Exception exception)
             {
-                LogWrapper.LogException(exception, "Method: QrcodeOnTapped", LogCategories.Untagged);
+                LogWrapper.LogException(exception, "Method: QrcodeOnTapped", LogCategories.None);
                 if (ContainerPage != null)
                 {
                     AlertHelper.DisplayAlert(ContainerPage, UiResource.DisplayMessage.AlertWarningTitle, UiResource.DisplayMessage.CardSearchQrCodeSearchFailed, null, UiResource.DisplayMessage.AlertCancelText, null, null);

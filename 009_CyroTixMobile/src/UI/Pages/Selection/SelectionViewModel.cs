@@ -10,7 +10,6 @@ using CyroTix.Selection.Common.Output;
 using CyroTix.Selection.Common.Server;
 using CyroTix.Server.Network.Lib;
 using CyroTix.Server.Network.Lib.Callable;
-using CyroTix.Shared.Controls.Controls.Input;
 using CyroTix.Toolkit.Serialization;
 
 namespace CyroTix.Mobile.UI.Pages.Selection
@@ -152,7 +151,7 @@ namespace CyroTix.Mobile.UI.Pages.Selection
             catch (Exception e)
             {
                 LogWrapper.LogException(e, "unable to refresh selection, Method: Refresh",
-                    LogCategories.Untagged);
+                    LogCategories.None);
             }
         }
 
@@ -179,7 +178,7 @@ namespace CyroTix.Mobile.UI.Pages.Selection
             catch (Exception e)
             {
                 LogWrapper.LogException(e, "unable to refresh selection, Method: Refresh",
-                    LogCategories.Untagged);
+                    LogCategories.None);
             }
         }
     }

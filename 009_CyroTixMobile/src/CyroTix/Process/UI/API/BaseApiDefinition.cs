@@ -10,10 +10,6 @@ using System.Text.RegularExpressions;
 using System.Xml.Linq;
 using CyroTix.AppStack.Util;
 using CyroTix.DefLib.Access.Db;
-using CyroTix.Db.Connection.Lib;
-using CyroTix.DbLayer.Api.Lib.AppCommunication;
-using CyroTix.DBLayer.Api.Lib.Interface.Query;
-using CyroTix.DbLayer.Common.Def;
 using CyroTix.Framework.Core.Exception;
 using CyroTix.Framework.Exceptions;
 using CyroTix.Framework.Extensions;
@@ -22,7 +18,6 @@ using CyroTix.Framework.Util;
 using CyroTix.MultiLang;
 using CyroTix.Package;
 using CyroTix.Package.Server;
-using CyroTix.Process.API;
 using CyroTix.Process.Lib;
 using CyroTix.Process.Lib.Exception;
 using CyroTix.Process.Lib.Interpreter.Blocks;
@@ -1098,7 +1093,7 @@ namespace CyroTix.Process.UI.API
                 // exception. The hint is logged in both cases.
                 if (catchFnBlock != null)
                     retVal = catchFnBlock(ex);
-                DebugLog.Log(env, LogCategories.Hint, "TryCatchBlock",
+                DebugLog.Log(env, LogCategories.Info, "TryCatchBlock",
                     LangHelper.T("8174#Ein TryCatch-Block hat eine Exception abgefangen."));
             }
             return retVal;
