@@ -36,7 +36,7 @@ namespace CyroTix.Config.Editors.Api {
         /// Editors without arguments always pass. Otherwise a target string is required and at most
         /// one Int32 argument is allowed; any violation throws ArgumentException.
         /// </summary>
-        public static void IsValidEditor(Editor editor, int packageId) {
+        public static void IsValidEditor(CyroTix.Server.Configuration.Lib.SvoTreeComponents.Model.Editors.Editor editor, int packageId) {
             Type[] args = editor.Arguments?.Select(n => n.GetArgumentType()).ToArray();
             if (args == null) {
                 return;
