@@ -44,7 +44,7 @@ namespace CyroTix.Server.Configuration.Lib.AppCommunication
     /// <param name="installId"></param>
     /// <param name="callSource"> Mark source where call will be started, because security is different by each call and those are managed by different GUI tools and to use different security constraints</param>
     /// <returns></returns>
-    IReadOnlyDictionary<LHLangs, IReadOnlyDictionary<string, string>> Load(string installId, CallSource callSource = CallSource.Default);
+    IReadOnlyDictionary<LHLangs, IReadOnlyDictionary<string, string>> Load(string installId, CallSource callSource = CallSource.Server);
 
     /// <summary>
     ///   Remove one value from the database
@@ -90,7 +90,7 @@ namespace CyroTix.Server.Configuration.Lib.AppCommunication
     /// </summary>
     /// <param name="installId"></param>
     /// <returns></returns>
-    [Cache(CacheSecurityTokenBehavior.Universal)]
+    [Cache(CacheSecurityTokenBehavior.Ignore)]
     IReadOnlyDictionary<int, DynamicConfigurationModel> LoadConfigurationModels(string installId);
 
     /// <summary>

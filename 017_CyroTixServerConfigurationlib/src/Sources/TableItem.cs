@@ -1,6 +1,8 @@
+using cyrotix.server.configuration.lib.Sources;
 using CyroTix.DefLib.Access.Db;
 using CyroTix.DefLib.Core.Db;
 using CyroTix.MultiLang;
+using DefDb = CyroTix.DefLib.Access.Db.DefDb;
 
 namespace CyroTix.Server.Configuration.Lib.Sources {
     /// <summary>

@@ -1,3 +1,4 @@
+using cyrotix.server.configuration.lib.Sources;
 using System.Linq;
 using CyroTix.Server.Configuration.Lib.Sources.Enums;
 using CyroTix.MultiLang;

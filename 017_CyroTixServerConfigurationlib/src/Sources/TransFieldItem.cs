@@ -1,3 +1,4 @@
+using cyrotix.server.configuration.lib.Sources;
 namespace CyroTix.Server.Configuration.Lib.Sources {
     /// <summary>
     /// One field of a transaction table, shown by name and selectable by field id.

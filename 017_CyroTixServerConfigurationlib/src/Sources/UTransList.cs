@@ -1,3 +1,4 @@
+using cyrotix.server.configuration.lib.Sources;
 using System;
 using System.Collections.Generic;
 using System.Linq;
