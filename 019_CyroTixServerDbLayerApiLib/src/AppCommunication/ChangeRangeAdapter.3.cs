@@ -27,8 +27,6 @@ namespace CyroTix.Server.DbLayer.Api.Lib.AppCommunication
 {
     public abstract partial class ChangeRangeAdapter : IChangeRange
     {
-        public abstract bool Check(IApiSession session, StateTableReader record, bool checkUniqueFields, RestrictionSet restrictionOptions, bool commitChangesIfError = true,
-        bool forceCheckRecord = false, string rulename = "", params FieldValue[] values);
         /// <summary>
         /// Recursive form of the predecessor copy done inline in CreateTransLinkRecord; a null
         /// predecessor ends the recursion.

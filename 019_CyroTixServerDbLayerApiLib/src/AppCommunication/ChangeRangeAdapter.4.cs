@@ -19,8 +19,6 @@ namespace CyroTix.Server.DbLayer.Api.Lib.AppCommunication
 {
     public abstract partial class ChangeRangeAdapter : IChangeRange
     {
-        public abstract IReaderState<ApiCallResult> Save(string pcName = null, string pcUserName = null, RestrictionSet restrictionOptions = null,
-            bool clearChangeRange = true);
 
         #region ISyncWithWebClient Members
 

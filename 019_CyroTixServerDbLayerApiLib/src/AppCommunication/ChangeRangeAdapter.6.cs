@@ -28,7 +28,6 @@ using System.Collections.Generic;
 using System.Data;
 using System.Linq;
 using System.Runtime.Serialization;
-using CacheTable = CyroTix.Server.DbLayer.Api.Lib.AppCommunication.Serializables.FromServerOnly.CacheTable;
 using StateTableReader = CyroTix.Server.DbLayer.Api.Lib.AppCommunication.Serializables.FromServerOnly.StateTableReader;
 using StateTableTransReader = CyroTix.Server.DbLayer.Api.Lib.AppCommunication.Serializables.FromServerOnly.StateTableTransReader;
 

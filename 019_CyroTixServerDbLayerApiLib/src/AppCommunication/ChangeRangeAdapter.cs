@@ -25,7 +25,6 @@ using CyroTix.Toolkit.Serialization;
 using CyroTix.Toolkit.Session;
 using ChangeContainer = CyroTix.Server.DbLayer.Api.Lib.Util.ChangeContainer;
 using DbField = CyroTix.DefLib.Access.Db.Field;
-using DbTable = CyroTix.DefLib.Access.Db.Table;
 
 namespace CyroTix.Server.DbLayer.Api.Lib.AppCommunication
 {

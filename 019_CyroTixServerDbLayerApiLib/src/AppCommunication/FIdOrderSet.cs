@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.Text;
+using CyroTix.Server.DbLayer.Api.Lib.AppCommunication.Api;
 
 namespace CyroTix.Server.DbLayer.Api.Lib.AppCommunication
 {

@@ -28,8 +28,6 @@ using CyroTix.MultiLang.LanguageEntities;
 using CyroTix.Server.Network.Lib.Callable;
 using CyroTix.Server.Network.Lib.Io.Dispatcher;
 using CyroTix.Server.Network.Lib.Util;
-using SecurityContext = CyroTix.Server.Network.Lib.Io.Dispatcher.SecurityContext;
-using static CyroTix.Server.DbLayer.Api.Lib.Util.PropertyAdmin;
 using CValue = System.Object;
 using CObject = System.Int32;
 

@@ -18,7 +18,7 @@ using CyroTix.Server.Network.Lib.Io.Dispatcher;
 using System.Transactions;
 using CyroTix.Framework.Serialization;
 
-using IChangeRange = CyroTix.Server.DbLayer.Api.Lib.AppCommunication.Interfaces.IChangeRange;
+using IChangeRange = CyroTix.Server.DbLayer.Api.Lib.AppCommunication.IChangeRange;
 using CTable = System.Int32;
 
 namespace CyroTix.Server.DbLayer.Api.Lib.AppCommunication

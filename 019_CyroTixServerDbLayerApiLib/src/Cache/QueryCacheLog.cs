@@ -1,6 +1,7 @@
 using CyroTix.Db.Connectionlib.SQL;
 using CyroTix.Framework.Logging;
 using CyroTix.Framework.Session;
+using CyroTix.Server.DbLayer.Api.Lib.AppCommunication;
 using CyroTix.Server.DbLayer.Api.Lib.AppCommunication.Api;
 using CyroTix.Server.DbLayer.Api.Lib.AppCommunication.Serializables.FromServerOnly;
 using CyroTix.Server.DbLayer.Api.Lib.Util;

@@ -186,6 +186,6 @@ namespace CyroTix.Server.DbLayer.Api.Lib.AppCommunication.Api
         ParsedFieldFormula[] LoadParsedFieldFormels(StateTableKey key, List<FieldFormula> formels, 
           Guid? changeRangeId, IApiSession session=null,
           RestrictionSet restrictionOptions = null, 
-          CallSource callSource = CallSource.None);
+          CallSource callSource = CallSource.Server);
     }
 }

@@ -8,7 +8,6 @@ namespace CyroTix.Server.DbLayer.Api.Lib.AppCommunication.Api
     using CyroTix.Server.Configuration.Lib.Util;
     using CyroTix.Server.DbLayer.Api.Lib.AppCommunication.Enum;
     using CyroTix.Server.DbLayer.Api.Lib.AppCommunication.Serializables.FromServerOnly;
-    using CyroTix.Server.Db.Connectionlib.Models;
     using CyroTix.Server.DbLayer.Api.Lib.Util;
     using CyroTix.Server.Network.Lib.Callable;
     using CyroTix.Toolkit.Consts;

@@ -1,4 +1,4 @@
-namespace CyroTix.Server.DbLayer.Api.Lib.AppCommunication.Enum
+namespace CyroTix.Server.DbLayer.Api.Lib.AppCommunication.Serializables.FromServerOnly
 {
 	/// <summary>
 	/// Outcome of a server API call.
