@@ -62,5 +62,21 @@ namespace CyroTix.DbLayer.Lib
         IsNotContained,
         [Name("NOT IN")]
         NotIn,
+        [Name("BeginsWith NumberOfChars")]
+        BeginsWithNumberOfChars,
+        [Name("Contains NumberOfChars")]
+        ContainsNumberOfChars,
+        [Name("EndsWith NumberOfChars")]
+        EndsWithNumberOfChars,
+        [Name("Regex NumberOfChars")]
+        RegexNumberOfChars,
+        [Name("NumberOfChars BeginsWith NumberOfChars")]
+        NumberOfCharsBeginsWithNumberOfChars,
+        [Name("NumberOfChars Contains NumberOfChars")]
+        NumberOfCharsContainsNumberOfChars,
+        [Name("NumberOfChars EndsWith NumberOfChars")]
+        NumberOfCharsEndsWithNumberOfChars,
+        [Name("NumberOfChars Regex NumberOfChars")]
+        NumberOfCharsRegexNumberOfChars,
     }
 }

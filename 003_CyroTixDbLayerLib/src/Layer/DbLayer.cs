@@ -34,7 +34,7 @@ namespace CyroTix.DbLayer.Lib.Layer
         /// </summary>
         static UnityDbLayerFactory()
         {
-            CacheAggregator.Register(CacheType.DbLayer,
+            CacheAggregator.Register(CacheType.Other,
                 delegate (SecurityToken token, string installId)
                     {
                         if (string.IsNullOrEmpty(installId))
@@ -122,7 +122,7 @@ namespace CyroTix.DbLayer.Lib.Layer
             _dbTransformChain.Add(new MetaInformationTransformer());
             switch (DbType)
             {
-                case DbTypes.Mssql:
+                case DbTypes.MsSql:
                     _dbTransformChain.Add(new SqlTransformer(Key.ToString()));
                     break;
                 case DbTypes.Oracle:
@@ -397,7 +397,7 @@ namespace CyroTix.DbLayer.Lib.Layer
             {
                 // The failed statement is logged before rethrowing so the caller still sees the
                 // original exception.
-                LogWrapper.LogException(ex, "unable to transform sql: "+ sqlStmt, LogCategories.Default, true);
+                LogWrapper.LogException(ex, "unable to transform sql: "+ sqlStmt, LogCategories.None, true);
                 throw;
             }
         }

@@ -12,7 +12,7 @@ namespace CyroTix.DbLayer.Lib.Layer
     {
         public DbLayer Create(string installId, IList<ITransformer> transformers = null)
         {
-            return new DbLayer(installId, DbTypes.Mssql, "TestDb");
+            return new DbLayer(installId, DbTypes.MsSql, "TestDb");
         }
     }
 }

@@ -34,7 +34,7 @@ namespace CyroTix.DbLayer.Lib.Parser.Extensions
             return CompareOperators.Equal;
         }
 
-        public static string GetNameAttribute(CompareOperators e)
+        public static string GetNameAttribute(this CompareOperators e)
         {
             return GetNameAttribute(e, (int)e);
         }
@@ -44,7 +44,7 @@ namespace CyroTix.DbLayer.Lib.Parser.Extensions
         /// text, or the member name when the field has none. First throws if no field has that
         /// value.
         /// </summary>
-        public static string GetNameAttribute(Enum e, int value)
+        public static string GetNameAttribute(this Enum e, int value)
         {
             string result = e.ToString();
             // First, get the NameAttribute as object

@@ -84,7 +84,7 @@ namespace CyroTix.DbLayer.Lib.Parser.Structure
             // through an Access-typed layer for the current thread's install, and the first
             // FieldExpr found is reused. To pass a string, the caller must quote it first, for
             // example with CreateStringLiteralNode.
-            var dblayer = Layer.DbLayer.CreateDbLayer(SecurityToken.FromThread().InstallId, DbTypes.Access, "TestDb");
+            var dblayer = Layer.DbLayer.CreateDbLayer(SecurityToken.FromThread().InstallId, DbTypes.MsSql, "TestDb");
             // If the parse yields no FieldExpr, a null child is added here.
             var fieldExpression = dblayer.GetNodeStructure("Select " + valueIfNull, null).GetDescendant(NodeIdent.FieldExpr);
 
@@ -394,7 +394,7 @@ namespace CyroTix.DbLayer.Lib.Parser.Structure
             var dblayer = UnityDbLayerFactory.Create(SecurityToken.FromThread().InstallId);
             // The value is parsed as "Select " + value so that numbers, strings and similar values
             // get the node shape the parser would give them.
-            INode valueNode = dblayer.GetNodeStructure("Select "+value).GetDescendant(NodeIdent.Value);
+            INode valueNode = dblayer.GetNodeStructure("Select "+value, null).GetDescendant(NodeIdent.Value);
             // If the parser finds no Value descendant, the raw text is wrapped unparsed as a
             // single Value node.
             valueNode = valueNode ?? new Node(NodeIdent.Value, value);

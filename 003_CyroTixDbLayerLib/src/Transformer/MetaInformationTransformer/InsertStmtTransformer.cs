@@ -5,6 +5,7 @@ namespace CyroTix.DbLayer.Lib.Transformer.MetaInformationTransformer
     using ResolveFunctions;
 
     using CyroTix.DbLayer.Lib.Parser;
+    using CyroTix.DbLayer.Lib.Parser.Structure;
 
     /// <summary>
     /// The insert stmt transformer.

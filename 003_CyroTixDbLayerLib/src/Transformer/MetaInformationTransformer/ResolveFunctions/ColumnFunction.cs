@@ -28,42 +28,27 @@ namespace CyroTix.DbLayer.Lib.Transformer.MetaInformationTransformer.ResolveFunc
         static internal Node AddCastStatement(Node castArgument, FieldType fieldType, string columnAlias = null) {
             Node castRoot;
             switch (fieldType) {
-                case FieldType.VarChar:
-                case FieldType.Language: 
-                case FieldType.Blob:
-                case FieldType.Free:
-                case FieldType.UserField:
+                case FieldType.String:
                 case FieldType.Memo:
-                case FieldType.SelectList:
-                case FieldType.ImageBlob:
-                case FieldType.ImagePath:
+                case FieldType.DefCat:
+                case FieldType.Image:
                     castRoot = castArgument;
                     break;
-                case FieldType.NVarChar:
-                    castRoot = Structure.Structure.CreateCastFunctionNode(castArgument, new Node(NodeIdent.NVarCharToken, "NVARCHAR"));
-                    break;
-                case FieldType.DateTime:
+                case FieldType.Date:
                     castRoot = Structure.Structure.CreateCastFunctionNode(castArgument, new Node(NodeIdent.DateTimeToken, "DATETIME"));
                     break;
                 case FieldType.Number:
-                case FieldType.IdfCounter:
-                case FieldType.ColumnCounter:
-                case FieldType.Rand:
+                case FieldType.AutoIncrement:
                     castRoot = Structure.Structure.CreateCastFunctionNode(castArgument, new Node(NodeIdent.BigIntToken, "BIGINT"));
                     break;
-                case FieldType.DefaultValueId:
-                case FieldType.MultilanguageCoreCapableId:
-                    castRoot = Structure.Structure.CreateCastFunctionNode(castArgument, new Node(NodeIdent.IntToken, "INT"));
-                    break;
-                case FieldType.Double:
+                case FieldType.Decimal:
                 case FieldType.Currency:
                     castRoot = Structure.Structure.CreateCastFunctionNode(castArgument, new Node(NodeIdent.FloatToken, "FLOAT"));
                     break;
-                case FieldType.UniqueIdentifier:
+                case FieldType.Guid:
                     castRoot = Structure.Structure.CreateCastFunctionNode(castArgument, new Node(NodeIdent.UniqueIdentifierToken, "UNIQUEIDENTIFIER"));
                     break;
                 case FieldType.Binary:
-                case FieldType.BinaryString:
                     castRoot = Structure.Structure.CreateCastFunctionNode(castArgument, new Node(NodeIdent.VarBinaryToken, "VARBINARY(MAX)")); 
                     break;
                 case FieldType.Bool:
@@ -172,7 +157,7 @@ namespace CyroTix.DbLayer.Lib.Transformer.MetaInformationTransformer.ResolveFunc
             // Special field numbers must stay in step with ColNameBySpecialFk, or the inner call
             // succeeds while this lookup throws.
             FieldType specialSqlFieldNodeValue = FieldTypeBySpecialFk(fieldNumber);
-            if (specialSqlFieldNodeValue == FieldType.Invalid)
+            if (specialSqlFieldNodeValue == FieldType.None)
                 throw new ColumnNotExistsException(table.TableNo, fieldNumber);
 
             return AddCastStatement(Structure.Structure.CreateIsNullFunctionNode(valueNode, defaultValue), specialSqlFieldNodeValue, columnAlias);
@@ -200,7 +185,7 @@ namespace CyroTix.DbLayer.Lib.Transformer.MetaInformationTransformer.ResolveFunc
                 case 5500:
                     return FieldType.Number;
                 default:
-                    return FieldType.Invalid;
+                    return FieldType.None;
             }
         }
     }

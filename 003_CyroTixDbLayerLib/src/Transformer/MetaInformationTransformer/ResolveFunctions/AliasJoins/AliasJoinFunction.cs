@@ -91,7 +91,7 @@ namespace CyroTix.DbLayer.Lib.Transformer.MetaInformationTransformer.ResolveFunc
 
             // T_DB_* JOIN T_DB_USER_TRANS ON G = CPARG OR INVGUID
             if ( ( this.LeftDefTable is DefDbObject ) && ( transFromTypeCatalogMode
-                     == TransFromTypeCatalogMode.Ref ) ) {
+                     == TransFromTypeCatalogMode.TypeCatalog ) ) {
 
                 // In Ref mode two join infos exist and both start from the type catalog of the
                 // object table, aliased "a" plus its table number, e.g. "a12" for table 12.
@@ -108,7 +108,7 @@ namespace CyroTix.DbLayer.Lib.Transformer.MetaInformationTransformer.ResolveFunc
 
             // T_DB_USER_TRANS JOIN T_DB_* ON CPARG OR INVGUID = G
             if ( ( this.RightDefTable is DefDbObject ) && ( transFromTypeCatalogMode
-                     == TransFromTypeCatalogMode.Ref ) ) {
+                     == TransFromTypeCatalogMode.TypeCatalog ) ) {
 
                 // Mirror of the branch above when the object table is on the right; the aliases
                 // keep the left-then-right order of the arguments.

@@ -1,4 +1,5 @@
 using CyroTix.DbLayer.Lib.Parser;
+using CyroTix.DbLayer.Lib.Parser.Structure;
 using CyroTix.DbLayer.Lib.Transformer.MetaInformationTransformer.ResolveFunctions.ExplicitAliasJoin;
 using System.Collections.Generic;
 

@@ -51,8 +51,8 @@ namespace CyroTix.DbLayer.Lib.Transformer.MetaInformationTransformer.ResolveFunc
     {
       if (LeftDefTable is DefDbObjCat && RightDefTable is DefDbObject)
       {
-        joinInfo.LeftTableJoinFields[0] = LeftDefTable.FieldsFId(FKenns._KENN).ColumnName;
-        joinInfo.RightTableJoinFields[0] = RightDefTable.FieldsFId(FKenns.C2).ColumnName;
+        joinInfo.LeftTableJoinFields[0] = LeftDefTable.FieldsFId(FKenns.ObjCatId).ColumnName;
+        joinInfo.RightTableJoinFields[0] = RightDefTable.FieldsFId(FKenns.ObjCatId).ColumnName;
         return true;
       }
       return false;
@@ -526,7 +526,7 @@ namespace CyroTix.DbLayer.Lib.Transformer.MetaInformationTransformer.ResolveFunc
         // pair falls through to the plain branch.
         var joinedTrans = ((DefDbObjCat)(DefDbObject)obj).Transes.FirstOrDefault(t => t.Trans.TableNo == trans.TableNo);
         if (joinedTrans != null)
-          return joinedTrans.TransFromTypeCatalog == TransFromTypeCatalogMode._true;
+          return joinedTrans.TransFromTypeCatalog == TransFromTypeCatalogMode.TypeCatalog;
       }
       return false;
     }
@@ -607,8 +607,8 @@ namespace CyroTix.DbLayer.Lib.Transformer.MetaInformationTransformer.ResolveFunc
     {
       if (LeftDefTable is DefDbObject && RightDefTable is DefDbObjCat)
       {
-        joinInfo.LeftTableJoinFields[0] = LeftDefTable.FieldsFId(FKenns.C2).ColumnName;
-        joinInfo.RightTableJoinFields[0] = RightDefTable.FieldsFId(FKenns._KENN).ColumnName;
+        joinInfo.LeftTableJoinFields[0] = LeftDefTable.FieldsFId(FKenns.ObjCatId).ColumnName;
+        joinInfo.RightTableJoinFields[0] = RightDefTable.FieldsFId(FKenns.ObjCatId).ColumnName;
 
         return true;
       }
@@ -640,20 +640,20 @@ namespace CyroTix.DbLayer.Lib.Transformer.MetaInformationTransformer.ResolveFunc
         // only then a _PGUID = _PGUID match.
         if (LeftDefTable.TableNo == RightDefTable.TableNo)
         {
-          if (LeftDefTable.FieldsFId(FKenns.C3) != null)
+          if (LeftDefTable.FieldsFId(FKenns.ParentId) != null)
           {
-            joinInfo.LeftTableJoinFields[0] = LeftDefTable.FieldsFId(FKenns.C3).ColumnName;
-            joinInfo.RightTableJoinFields[0] = RightDefTable.FieldsFId(FKenns._KENN).ColumnName;
+            joinInfo.LeftTableJoinFields[0] = LeftDefTable.FieldsFId(FKenns.ParentId).ColumnName;
+            joinInfo.RightTableJoinFields[0] = RightDefTable.FieldsFId(FKenns.ObjCatId).ColumnName;
             return true;
           }
-          if (RightDefTable.FieldsFId(FKenns.C3) != null)
+          if (RightDefTable.FieldsFId(FKenns.ParentId) != null)
           {
-            joinInfo.LeftTableJoinFields[0] = LeftDefTable.FieldsFId(FKenns._KENN).ColumnName;
-            joinInfo.RightTableJoinFields[0] = RightDefTable.FieldsFId(FKenns.C3).ColumnName;
+            joinInfo.LeftTableJoinFields[0] = LeftDefTable.FieldsFId(FKenns.ObjCatId).ColumnName;
+            joinInfo.RightTableJoinFields[0] = RightDefTable.FieldsFId(FKenns.ParentId).ColumnName;
             return true;
           }
-          joinInfo.LeftTableJoinFields[0] = LeftDefTable.FieldsFId(FKenns._PGUID).ColumnName;
-          joinInfo.RightTableJoinFields[0] = RightDefTable.FieldsFId(FKenns._PGUID).ColumnName;
+          joinInfo.LeftTableJoinFields[0] = LeftDefTable.FieldsFId(FKenns.UniqueId).ColumnName;
+          joinInfo.RightTableJoinFields[0] = RightDefTable.FieldsFId(FKenns.UniqueId).ColumnName;
           return true;
         }
 
