@@ -21,6 +21,8 @@ using CyroTix.Server.Network.Lib.Callable;
 using CyroTix.Toolkit.Consts;
 using CyroTix.Toolkit.License;
 using CyroTix.Server.Configuration.Lib.Util;
+using TransChild = CyroTix.DefLib.Access.Db.TransChild;
+using UTransChild = CyroTix.DefLib.Access.Db.UTransChild;
 
 namespace CyroTix.DBLayer.Traditional.API
 {
@@ -1236,17 +1238,17 @@ namespace CyroTix.DBLayer.Traditional.API
         public int TypeWithFid(IAppContext env, int fId, int defno)
         {
             Field field = GetField(defno, fId);
-            // An unknown table or field reports Text rather than an error value, so callers cannot
+            // An unknown table or field reports String rather than an error value, so callers cannot
             // tell "not found" from a real text field.
             if (null == field)
-                return (int)FieldType.Text;
+                return (int)FieldType.String;
             // The checks run in a fixed order. A linked catalog table (TableNo > 0) wins over a
             // non-empty DefCat, which wins over the field's own type. A field that has both a
             // catalog and a DefCat reports Catalog.
             if(field.Catalog != null && field.Catalog.TableNo > 0)
                 return (int)FieldType.Catalog;
             if (null != field.DefCat && field.DefCat.Count > 0)
-                return (int)FieldType.DefCatNo;
+                return (int)FieldType.DefCat;
             return (int)field.FieldType;
         }
 
@@ -1338,7 +1340,7 @@ namespace CyroTix.DBLayer.Traditional.API
             {
                 // If reading the origin throws, the exception is logged and the method returns
                 // false.
-                return field.Origin == UTransFieldOrigin.FromChild;
+                return field.Origin == UTransFieldOrigin.Child;
             }
             catch (Exception e)
             {
@@ -1373,7 +1375,7 @@ namespace CyroTix.DBLayer.Traditional.API
             {
                 // Parent origin is checked the same way as child origin. A field can report false
                 // for both.
-                return field.Origin == UTransFieldOrigin.FromParent;
+                return field.Origin == UTransFieldOrigin.Parent;
             }
             catch (Exception e)
             {
@@ -1845,7 +1847,7 @@ namespace CyroTix.DBLayer.Traditional.API
         {
             // A null DefField reports Text, the same as an unknown field in TypeWithFid.
             if (null == field)
-                return (int)FieldType.Text;
+                return (int)FieldType.String;
 
             // The precedence is the same as in TypeWithFid: a catalog table first, then a
             // non-empty DefCat, then the stored FieldType.
@@ -1853,7 +1855,7 @@ namespace CyroTix.DBLayer.Traditional.API
                 return (int)FieldType.Catalog;
 
             if (null != field.DefCat && field.DefCat.Count > 0)
-                return (int)FieldType.DefCatNo;
+                return (int)FieldType.DefCat;
 
             return (int)field.FieldType;
         }

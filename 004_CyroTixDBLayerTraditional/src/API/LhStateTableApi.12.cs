@@ -43,7 +43,7 @@ namespace CyroTix.DBLayer.Traditional.API
     /// <summary>
     /// API für die LhStateTable
     /// </summary>
-    public class LhStateTableApi : ILhStateTableApiScripting
+    public partial class LhStateTableApi : ILhStateTableApiScripting
     {
         #region (IStateTable)
 

@@ -23,7 +23,7 @@ namespace CyroTix.DBLayer.Traditional.API
     /// <summary>
     /// Purpose: Api-Definition for state table
     /// </summary>
-    public class LhStateTableApi : ILhStateTableApiScripting
+    public partial class LhStateTableApi : ILhStateTableApiScripting
     {
         /// <summary>
         /// A single shared instance is used. The class holds no fields, so all state comes from the

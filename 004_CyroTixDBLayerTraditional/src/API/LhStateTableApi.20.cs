@@ -112,7 +112,6 @@ namespace CyroTix.DBLayer.Traditional.API
                 env.Set(RuleArgNames.ChangeRange, changeRange);
             }
         }
-        public static readonly LhStateTableApi Instance = new LhStateTableApi();
         private static readonly Regex FormatStatement = new Regex("({.+?})", RegexOptions.Singleline);
         private static readonly Random Rnd = new Random();
         private static readonly Dictionary<string,Dictionary<int,Dictionary<int,Dictionary<string,List<Tuple<DateTime,DateTime,object,DateTime>>>>>> ValidityCache =new Dictionary<string,Dictionary<int,Dictionary<int,Dictionary<string,List<Tuple<DateTime,DateTime,object,DateTime>>>>>>();

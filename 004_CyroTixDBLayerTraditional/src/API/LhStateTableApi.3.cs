@@ -25,7 +25,7 @@ using CyroTix.Toolkit.Session;
 
 namespace CyroTix.DBLayer.Traditional.API
 {
-    public class LhStateTableApi : ILhStateTableApiScripting
+    public partial class LhStateTableApi : ILhStateTableApiScripting
     {
         #region valid time sensitive methods
 

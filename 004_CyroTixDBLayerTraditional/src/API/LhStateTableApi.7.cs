@@ -24,7 +24,7 @@ namespace CyroTix.DBLayer.Traditional.API
     ///<summary>
     ///provides api-methods relating to stateTableRecords
     ///</summary>
-    public class LhStateTableApi : ILhStateTableApiScripting
+    public partial class LhStateTableApi : ILhStateTableApiScripting
     {
         public IRecord CreateUTransTemplate(IAppContext env, int defNo, IRecord otransTemplate, IRecord objCatRecord,
             int? clientId, Guid? guid)
