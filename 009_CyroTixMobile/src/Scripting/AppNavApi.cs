@@ -268,9 +268,8 @@ namespace CyroTix.Mobile.Scripting
 			var changeRange = env.Find(RuleArgNames.ChangeRange) as ChangeRangeAdapter;
 			var currentPage = env.Find(RuleArgNames.PageField) as NavPage;
 
-			// Both the plain object list type and the list-with-rep type open as object/catalog
-			// cards.
-			if (record.Type == StateTableType.ObjList || record.Type == StateTableType.ObjListAndRep)
+			// Object and catalogue records open as object/catalog cards.
+			if (record.Type == StateTableType.Object || record.Type == StateTableType.Catalog)
 			{
 				var catModel = ObjCatModel.CreateWithExistingRecord((StateTableObjCatReader)record, changeRange);
 				INavigatable nav;
