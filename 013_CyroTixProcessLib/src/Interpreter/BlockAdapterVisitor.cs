@@ -382,7 +382,7 @@ namespace CyroTix.Process.Lib.Interpreter
         /// </summary>
         private object VisitAndEvaluateStartArgument(StartArgumentBlock startArgument, IAppContext env)
         {
-            return (env.Find(RuleArgNames.StartArg) as ParameterContext)?.Find(startArgument.ArgumentName);
+            return (env.Find(RuleArgNames.RuleParameters) as ParameterContext)?.Find(startArgument.ArgumentName);
         }
 
         /// <summary>
