@@ -31,8 +31,8 @@ namespace CyroTix.Server.DbLayer.Api.Lib {
             DisableLocking = CommonString.ArgExist(args, ArgDisableLocking);
 
             // Logs both final values at start so the active mode shows in the start log.
-            LogWrapper.Write(String.Concat("[Flag] change lock exceptions disabled: ", DisableChangeLockExceptions.ToString()), LogCategories.Start);
-            LogWrapper.Write(String.Concat("[Flag] locking disabled: ", DisableLocking.ToString()), LogCategories.Start);
+            LogWrapper.Write(String.Concat("[Flag] change lock exceptions disabled: ", DisableChangeLockExceptions.ToString()), LogCategories.Info);
+            LogWrapper.Write(String.Concat("[Flag] locking disabled: ", DisableLocking.ToString()), LogCategories.Info);
         }
 
         public static Boolean DisableChangeLockExceptions { get; set; }

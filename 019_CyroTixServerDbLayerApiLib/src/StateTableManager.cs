@@ -176,7 +176,7 @@ namespace CyroTix.Server.DbLayer.Api.Lib {
             // An access mode of -1 is passed as it is to InternalRetrieveFirst.
             var accessMode = -1;
             var sqlArgSet = new SqlArgSet {
-                new FIdArg(FKenns.Fid_999_Guid, key.UniqueId, null, false)
+                new FIdArg(FKenns.UniqueId, key.UniqueId, null, false)
             };
             return call.InternalRetrieveFirst(defDbTableNo,
                                               accessMode,
@@ -209,7 +209,7 @@ namespace CyroTix.Server.DbLayer.Api.Lib {
             var defDbTableNo = key.DefDbTableNo;
             var accessMode = -1;
             var sqlArgSet = new SqlArgSet {
-                new FIdArg(FKenns.Fid_999_Guid, key.UniqueId, null, false)
+                new FIdArg(FKenns.UniqueId, key.UniqueId, null, false)
             };
             return call.InternalRetrieveFirst(defDbTableNo,
                                               accessMode,
@@ -304,7 +304,7 @@ namespace CyroTix.Server.DbLayer.Api.Lib {
         /// removes entries whose target has been collected.
         /// </summary>
         internal void RemoveUnused() {
-            using (AppWatch watch = new AppWatch(AppCounter._148_StMgrRUUs_ms, AppCounter._149_StMgrRUUs_ms_woNegs)) {
+            using (AppWatch watch = new AppWatch(AppCounter.StateTableScaffoldTime, AppCounter.StateTableScaffoldCount)) {
                 int oldCount = _globalStateTables.Count;
                 GlobalKey[] array = _globalStateTables.Keys.ToArray();
                 foreach (GlobalKey key in array) {
@@ -314,7 +314,7 @@ namespace CyroTix.Server.DbLayer.Api.Lib {
                         }
                     }
                 }
-                LogWrapper.Write(String.Concat("scaffolding StateTableManager: ", oldCount, " -> ", _globalStateTables.Count, " took ", watch.ElapsedMilliseconds, " ms"), LogCategories.Start);
+                LogWrapper.Write(String.Concat("scaffolding StateTableManager: ", oldCount, " -> ", _globalStateTables.Count, " took ", (watch.ElapsedTicks * 1000 / System.Diagnostics.Stopwatch.Frequency), " ms"), LogCategories.Info);
             }
         }
 

@@ -205,7 +205,7 @@ namespace CyroTix.Server.DbLayer.Api.Lib.AppCommunication
                 throw new Exception(LangHelper.T("5866#Ohne ChangeRange bzw. SaveContext können keine Änderungen an einem Datensatz gesetzt werden!"));
 
             var predecessor = Callable.CallableFactory.Call<IFilterApi>()
-                .InternalRetrieveFirst(predecessorDefno, -1, sqlargs: new SqlArgSet { new FIdArg(FKenns.fGuid, predecessorGuid), }, session: session,
+                .InternalRetrieveFirst(predecessorDefno, -1, sqlargs: new SqlArgSet { new FIdArg(FKenns.UniqueId, predecessorGuid), }, session: session,
                                     restrictionOptions: restrictions) as StateTableTransReader;
             if (predecessor == null)
                 return false;
@@ -225,7 +225,7 @@ namespace CyroTix.Server.DbLayer.Api.Lib.AppCommunication
 
 
             var successor = Callable.CallableFactory.Call<IFilterApi>()
-                .InternalRetrieveFirst(successorDefno, -1, sqlargs: new SqlArgSet { new FIdArg(FKenns.fGuid, successorGuid), }, session: session,
+                .InternalRetrieveFirst(successorDefno, -1, sqlargs: new SqlArgSet { new FIdArg(FKenns.UniqueId, successorGuid), }, session: session,
                                     restrictionOptions: restrictions) as StateTableTransReader;
             if (successor == null)
                 return true;

@@ -262,7 +262,7 @@ namespace CyroTix.Server.DbLayer.Api.Lib.AppCommunication
         /// <param name="crSource"></param>
         public void Insert(ChangeRangeAdapter crSource, IApiSession session, RestrictionSet restrictionOptions)
         {
-            using (new AppWatch(AppCounter.ChangeRangeInsert, AppCounter.ChangeRangeSum))
+            using (new AppWatch(AppCounter.ChangeRangeInsertTime, AppCounter.ChangeRangeInsertCounter))
             {
                 if (this == crSource || crSource == null)
                 {

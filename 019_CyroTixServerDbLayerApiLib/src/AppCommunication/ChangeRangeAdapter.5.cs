@@ -286,16 +286,16 @@ namespace CyroTix.Server.DbLayer.Api.Lib.AppCommunication {
                         }
                     }
                 }
-                if (checkRecord.Key.DefDbTableNo == (int)DdKeys.AccessForme && mods.ContainsKey((int)FKenns.BenutzerName)) {
-                    Field field = checkRecord.Key.DefDb().FieldsFId(FKenns.BenutzerName);
+                if (checkRecord.Key.DefDbTableNo == (int)DdKeys.AccessForme && mods.ContainsKey((int)FKenns.UserName)) {
+                    Field field = checkRecord.Key.DefDb().FieldsFId(FKenns.UserName);
                     // The value is taken from the modifications when present, where null becomes
                     // the empty string. Otherwise it is read from the record, so the regex below
                     // must cope with that result.
-                    string value = TryGetValue(checkRecord, FKenns.BenutzerName, out FieldValueWithBeforeValue fieldValue)
+                    string value = TryGetValue(checkRecord, FKenns.UserName, out FieldValueWithBeforeValue fieldValue)
                         ? (fieldValue.Value == null ? string.Empty : fieldValue.Value.ToString())
                         : checkRecord.Value<string>(this, field, session);
                     if (!LoginRegEx.Match(value).Success)
-                        AddMessage(checkRecord, (int)FKenns.BenutzerName,
+                        AddMessage(checkRecord, (int)FKenns.UserName,
                             new FieldCheckMessage(true, 10004, field, $"{LangHelper.T("4004#Der Benutzername enthält ungültige Zeichen")}{field.Name} ({defDb.Name})"));
                 }
                 if (checkRecord.Key.DefDbTableNo == (int)DdKeys.Ziel && mods.ContainsKey((int)FKenns.DateiName)) //Kann für andere Zieltypen erweitert werden

@@ -365,7 +365,7 @@ namespace CyroTix.Server.DbLayer.Api.Lib.AppCommunication
 					value == null
 						? "#ColumnName({0},{1})# IS NULL AND #ColumnName({2},{3})# = #ColumnValue({2},{3}, @mandatorid)# AND #ColumnName({4},{5})# != #ColumnValue({4},{5}, @uniqueid)#"
 						: "#ColumnName({0},{1})# = #ColumnValue({0},{1}, @cvvalue)# AND #ColumnName({2},{3})# = #ColumnValue({2},{3}, @mandatorid)# AND #ColumnName({4},{5})# != #ColumnValue({4},{5}, @uniqueid)#",
-					field.Table.TableNo, field.FId, tableNo, (int) FKenns.Mandant, tableNo, (int) FKenns.Unique);
+					field.Table.TableNo, field.FId, tableNo, (int) FKenns.MandatorId, tableNo, (int) FKenns.Unique);
 
 			var filter = CallableFactory.Call<IFilterApi>();
 			var first = filter.InternalRetrieveFirst(tableNo, -1, innerSql, new SqlArgSet

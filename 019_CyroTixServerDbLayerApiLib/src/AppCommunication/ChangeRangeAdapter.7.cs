@@ -105,7 +105,7 @@ namespace CyroTix.Server.DbLayer.Api.Lib.AppCommunication
 		/// </summary>
 		public virtual void SetOptions(Dictionary<GlobalKey, Dictionary<string, object>> options)
 		{
-			using (new AppWatch(AppCounter.GroupChangeRange, AppCounter.ChangeRangeSetOptionsOverall))
+			using (new AppWatch(AppCounter.DataOptionsSetTime, AppCounter.DataOptionsSetCounter))
 			{
 				// Iterates over a snapshot of the incoming options.
 				foreach (KeyValuePair<GlobalKey, Dictionary<string, object>> item in options.ToArray())

@@ -352,14 +352,14 @@ namespace CyroTix.Server.DbLayer.Api.Lib.AppCommunication
 			if (record.Key.DefDbTableNo == 126 && values != null)
 			{
 				var paswordValueField = values
-					.FirstOrDefault(v => v.FId == (int)FKenns.Passwor);
+					.FirstOrDefault(v => v.FId == (int)FKenns.PersonalPassword);
 
 				var newUserType = values
-					.FirstOrDefault(v => v.FId == (int)FKenns.User_T);
+					.FirstOrDefault(v => v.FId == (int)FKenns.UserName);
 
 				// The check also runs when no new password is sent but the stored one is empty. In
 				// that case the empty string is checked.
-				if (paswordValueField != null || (string.IsNullOrEmpty(record.Value<string>(this, record.Key.DefDb().FieldsFId(FKenns.Passwor), session))))
+				if (paswordValueField != null || (string.IsNullOrEmpty(record.Value<string>(this, record.Key.DefDb().FieldsFId(FKenns.PersonalPassword), session))))
 				{
 					fieldCheckMessage = this.CheckPasswordGuideLines(record, paswordValueField != null
 						? paswordValueField.Value
@@ -414,18 +414,18 @@ namespace CyroTix.Server.DbLayer.Api.Lib.AppCommunication
 			{
 				// Any previous guideline message is removed before a new one is added. Without
 				// this, a stale message would remain after the password is fixed.
-				this.RemoveMessage(record, (int)FKenns.Passwor);
+				this.RemoveMessage(record, (int)FKenns.PersonalPassword);
 			}
 
 			// add guidelines check
 			if (fieldCheckMessage != null)
 			{
-				this.AddMessage(record, (int)FKenns.Passwor, fieldCheckMessage);
+				this.AddMessage(record, (int)FKenns.PersonalPassword, fieldCheckMessage);
 			}
 
 			// The remaining code runs only when a password was sent on table 126 and passed the
 			// guidelines.
-			if (fieldCheckMessage != null || record.Key.DefDbTableNo != 126 || values == null || values.FirstOrDefault(v => v.FId == (int)FKenns.Passwor) == null)
+			if (fieldCheckMessage != null || record.Key.DefDbTableNo != 126 || values == null || values.FirstOrDefault(v => v.FId == (int)FKenns.PersonalPassword) == null)
 			{
 				return ret.Status;
 			}
@@ -437,8 +437,8 @@ namespace CyroTix.Server.DbLayer.Api.Lib.AppCommunication
 
 			// The local password message is removed again here, so a server-side message cannot
 			// block a password that passed the guidelines.
-			if (cont.Messages != null && cont.Messages.ContainsKey((int)FKenns.Passwor))
-				cont.Messages.Remove((int)FKenns.Passwor);
+			if (cont.Messages != null && cont.Messages.ContainsKey((int)FKenns.PersonalPassword))
+				cont.Messages.Remove((int)FKenns.PersonalPassword);
 			return ret.Status;
 		}
 		/// <summary>
@@ -481,12 +481,12 @@ namespace CyroTix.Server.DbLayer.Api.Lib.AppCommunication
 				// This block mirrors CheckAndSetIsCardChanged. The two copies must be changed
 				// together.
 				var paswordValueField = values
-					.FirstOrDefault(v => v.FId == (int)FKenns.Passwor);
+					.FirstOrDefault(v => v.FId == (int)FKenns.PersonalPassword);
 
 				var newUserType = values
-					.FirstOrDefault(v => v.FId == (int)FKenns.User_T);
+					.FirstOrDefault(v => v.FId == (int)FKenns.UserName);
 
-				if (paswordValueField != null || (string.IsNullOrEmpty(record.Value<string>(this, FKenns.Passwor, session))))
+				if (paswordValueField != null || (string.IsNullOrEmpty(record.Value<string>(this, FKenns.PersonalPassword, session))))
 				{
 					fieldCheckMessage = this.CheckPasswordGuideLines(record, paswordValueField != null
 						? paswordValueField.Value
@@ -524,16 +524,16 @@ namespace CyroTix.Server.DbLayer.Api.Lib.AppCommunication
 			// this must be done locally to correctly set all messages updated
 			if (record.Key.DefDbTableNo == 126)
 			{
-				this.RemoveMessage(record, (int)FKenns.Passwor);
+				this.RemoveMessage(record, (int)FKenns.PersonalPassword);
 			}
 
 			// add guidelines check
 			if (fieldCheckMessage != null)
 			{
-				this.AddMessage(record, (int)FKenns.Passwor, fieldCheckMessage);
+				this.AddMessage(record, (int)FKenns.PersonalPassword, fieldCheckMessage);
 			}
 
-			if (fieldCheckMessage != null || record.Key.DefDbTableNo != 126 || values == null || values.FirstOrDefault(v => v.FId == (int)FKenns.Passwor) == null)
+			if (fieldCheckMessage != null || record.Key.DefDbTableNo != 126 || values == null || values.FirstOrDefault(v => v.FId == (int)FKenns.PersonalPassword) == null)
 			{
 				return ret.Status;
 			}
@@ -543,8 +543,8 @@ namespace CyroTix.Server.DbLayer.Api.Lib.AppCommunication
 			if (!this.ModifiedRecordsCollection.ModificationContainers.TryGetValue(key, out CyroTix.Server.DbLayer.Api.Lib.Util.ChangeContainer cont))
 			{ return ret.Status; }
 
-			if (cont.Messages != null && cont.Messages.ContainsKey((int)FKenns.Passwor))
-				cont.Messages.Remove((int)FKenns.Passwor);
+			if (cont.Messages != null && cont.Messages.ContainsKey((int)FKenns.PersonalPassword))
+				cont.Messages.Remove((int)FKenns.PersonalPassword);
 			return ret.Status;
 		}
 		/// <summary>
@@ -1040,7 +1040,7 @@ namespace CyroTix.Server.DbLayer.Api.Lib.AppCommunication
 		{
 			// Password Policy Service aktiv? 
 			var defUser = record.Key.DefDb();
-			var userType = newUserType != null ? newUserType.Value : record.Value<string>(this, record.Key.DefDb().FieldsFId(FKenns.User_T));
+			var userType = newUserType != null ? newUserType.Value : record.Value<string>(this, record.Key.DefDb().FieldsFId(FKenns.UserName));
 			var relevantUserTypes = new[] { SvoAccessManager.Instance()[0].TermEntry("TermsDefinitions.General.Personal"), SvoAccessManager.Instance()[0].TermEntry("TermsDefinitions.General.Interface") };
 			// Only personal and interface user types are subject to the policy. A null user type
 			// also skips all checks.
@@ -1052,12 +1052,12 @@ namespace CyroTix.Server.DbLayer.Api.Lib.AppCommunication
 			// The policy switch is read per mandant of the record and per install. When it is off,
 			// no guideline message is produced.
 			if (!CallableFactory.Call<IRightsApi>().PasswordPolicyActive(
-				record.Value<string>(this, defUser.FieldsFId(FKenns.Mandant)), SecurityToken.FromThread().InstallId))
+				record.Value<string>(this, defUser.FieldsFId(FKenns.MandatorId)), SecurityToken.FromThread().InstallId))
 			{
 				return null;
 			}
 
-			var defField = defUser.FieldsFId(FKenns.Passwor);
+			var defField = defUser.FieldsFId(FKenns.PersonalPassword);
 			// A null new value is treated as an empty password, which passes the length check.
 			var newPw = (newValue != null) ? newValue.ToString() : "";
 
@@ -1077,7 +1077,7 @@ namespace CyroTix.Server.DbLayer.Api.Lib.AppCommunication
 			// prevent login name as password component
 			if (SvoAccessManager.Instance()[0].BoolEntry("Security.RightsManagement.PreventLoginName"))
 			{
-				var loginName = record.Value<string>(this, defUser.FieldsFId(FKenns.User)) ;
+				var loginName = record.Value<string>(this, defUser.FieldsFId(FKenns.UserName)) ;
 				// The login name is compared case-insensitively as a substring, so "Max" rejects
 				// "xmax1". An empty or null login name disables this check.
 				if (!string.IsNullOrEmpty(loginName) && newPw.ToLower().Contains(loginName.ToLower()))
@@ -1204,9 +1204,9 @@ namespace CyroTix.Server.DbLayer.Api.Lib.AppCommunication
 			// The password message is removed locally after Replace, the same way as in Check.
 			if (this.ModifiedRecordsCollection.ModificationContainers.TryGetValue(new GlobalKey(record), out CyroTix.Server.DbLayer.Api.Lib.Util.ChangeContainer cc))
 			{
-				if (cc.Messages != null && cc.Messages.ContainsKey((int) FKenns.Passwor))
+				if (cc.Messages != null && cc.Messages.ContainsKey((int) FKenns.PersonalPassword))
 				{
-					cc.Messages.Remove((int) FKenns.Passwor);
+					cc.Messages.Remove((int) FKenns.PersonalPassword);
 				}
 			}
 		}

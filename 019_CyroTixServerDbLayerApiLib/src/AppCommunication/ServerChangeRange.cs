@@ -58,7 +58,7 @@ namespace CyroTix.Server.DbLayer.Api.Lib.AppCommunication
         {
             // Deep copy used as a scratch range for checks and commits, so a failed or rejected
             // run leaves this instance's containers untouched.
-            using (new AppWatch(AppCounter.ChangeRangeDeepCopy, AppCounter.Replication))
+            using (new AppWatch(AppCounter.ChangeRangeCloneTime, AppCounter.ChangeRangeCloneCounter))
             {
                 // Marks the copy so the finalizer skips it; the source instance keeps ownership of
                 // the locks.
@@ -176,7 +176,7 @@ namespace CyroTix.Server.DbLayer.Api.Lib.AppCommunication
             if (recs != null)
             {
                 int num = recs.Count;
-                AppStatistics.Increment(AppCounter.ChangeRangeCount);
+                AppStatistics.Increment(AppCounter.ServerChangeRangeCounter);
             }
         }
         

@@ -169,7 +169,7 @@ namespace CyroTix.Server.DbLayer.Api.Lib.Cache
         {
             foreach (var strategy in StrategyList)
             {
-                strategy.RecordEvent(cr, session, record, EventType.Insert);
+                strategy.RecordEvent(cr, session, record, EventType.OnInserted);
             }
         }
         
@@ -177,7 +177,7 @@ namespace CyroTix.Server.DbLayer.Api.Lib.Cache
         {
             foreach (var strategy in StrategyList)
             {
-                strategy.RecordEvent(cr, session, record, EventType.Update);
+                strategy.RecordEvent(cr, session, record, EventType.OnUpdated);
             }
         }
         
@@ -185,7 +185,7 @@ namespace CyroTix.Server.DbLayer.Api.Lib.Cache
         {
             foreach (var strategy in StrategyList)
             {
-                strategy.RecordEvent(cr, session, record, EventType.Delete);
+                strategy.RecordEvent(cr, session, record, EventType.OnDeleted);
             }
         }
 

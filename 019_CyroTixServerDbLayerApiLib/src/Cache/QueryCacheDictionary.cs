@@ -163,7 +163,7 @@ namespace CyroTix.Server.DbLayer.Api.Lib.Cache
                     return;
                 }
                 
-                using (new AppWatch(AppCounter.ServiceQueryCacheCleanup, AppCounter.ServiceQueryCache))
+                using (new AppWatch(AppCounter.QueryCacheDictionaryScaffoldTime, AppCounter.QueryCacheDictionaryScaffoldCount))
                 {
                     _lastScaffold = DateTime.Now;
                 

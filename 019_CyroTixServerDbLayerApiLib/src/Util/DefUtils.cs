@@ -28,16 +28,16 @@ namespace CyroTix.Server.DbLayer.Api.Lib.Util
             // Registered once per process. On a DEF cache clear a client also asks the admin API
             // to clear, then definition GUIDs for the installation are deleted, the local caches
             // cleared and the web cache refreshed, in this order.
-            CacheAggregator.Register(CacheType.DEF, (token, installId) =>
+            CacheAggregator.Register(CacheType.Def, (token, installId) =>
             {
                 if (CallableFactory.IsClient)
                 {
-                    CallableFactory.Call<IAdminApi>().ClearCache(CacheType.DEF);
+                    CallableFactory.Call<IAdminApi>().ClearCache(CacheType.Def);
                 }
 
                 CallableFactory.Call<IDefReaderApi>().DeleteDefGuids(installId);
                 ClearCache(installId);
-                CallableFactory.Call<IWebCacheApi>().Refresh(CacheType.DEF);
+                CallableFactory.Call<IWebCacheApi>().Refresh(CacheType.Def);
             });
         }
 

@@ -15,7 +15,7 @@ namespace CyroTix.Server.DbLayer.Api.Lib.Util
 		}
 		private static void Info(string msg)
 		{
-			LogWrapper.Write(msg + "\r\n", LogCategories.General);
+			LogWrapper.Write(msg + "\r\n", LogCategories.Info);
 		}
 		public static void Exception(Exception ex, string callerFuncName, params object[] funcArgs)
 		{

@@ -1395,7 +1395,7 @@ namespace CyroTix.Server.DbLayer.Api.Lib.Util
             // defines that field.
             if (otransRecord.IsTemplate(cr))
             {
-                var templateField = utransTemplate.Key.DefDb().FieldsFId(FKenns.IsTemplate);
+                var templateField = utransTemplate.Key.DefDb().FieldsFId(FKenns.FlagTemplate);
                 if (templateField != null)
                 {
                     utransRecord.SetValueImplicit(cr, null, new FieldValue(templateField, otransRecord.IsTemplate(cr)));
@@ -1429,7 +1429,7 @@ namespace CyroTix.Server.DbLayer.Api.Lib.Util
             if (objCatReader == null)
             {
                 // The parent client id field is used as the object table number.
-                var objDefNo = transTemplate.ValueType<int>(changeRange, defDb.FieldsFId(FKenns.ParentClientId), session);
+                var objDefNo = transTemplate.ValueType<int>(changeRange, defDb.FieldsFId(FKenns.XmandatorId), session);
                 var objUniqueId = transTemplate.ValueType<Guid>(changeRange, defDb.FieldsFId(FKenns.ParentUniqueId), session);
                 objCatReader = FindObjCat(env, restrictions, objDefNo, objUniqueId);
             }

@@ -509,7 +509,7 @@ namespace CyroTix.Server.DbLayer.Api.Lib.AppCommunication.Api
             var keysWithTimestamp = new KeyTimeStamp[keys.Length];
             for (var wsKeysIndex = 0; wsKeysIndex < keys.Length; wsKeysIndex++)
             {
-                var rec = keys[wsKeysIndex].Retrieve(restrictionOptions: restrictionOptions, changeRange: cr);
+                var rec = keys[wsKeysIndex].Retrieve(restrictions: restrictionOptions, changeRange: cr);
                 keysWithTimestamp[wsKeysIndex] = new KeyTimeStamp(rec, cr);
             }
 

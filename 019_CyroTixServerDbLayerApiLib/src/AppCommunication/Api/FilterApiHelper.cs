@@ -60,7 +60,7 @@ namespace CyroTix.Server.DbLayer.Api.Lib.AppCommunication.Api
                 return new Tuple<string, SqlArgSet>(" 1=1 ", new SqlArgSet());
 
             var whereClause =
-                $" #ColumnName({defTblNo}, {(int) FKenns.FklParentTbl})# = #ColumnValue({defTblNo}, {(int) FKenns.FklParentTbl}, @parentTbl)# ";
+                $" #ColumnName({defTblNo}, {(int) FKenns.ParentTableNo})# = #ColumnValue({defTblNo}, {(int) FKenns.ParentTableNo}, @parentTbl)# ";
             return new Tuple<string, SqlArgSet>(whereClause, new SqlArgSet {new SqlArg("parentTbl", parentTblNo)});
         }
 
@@ -111,7 +111,7 @@ namespace CyroTix.Server.DbLayer.Api.Lib.AppCommunication.Api
             // A missing object Guid becomes Guid.Empty, so the clause still binds a value and
             // simply matches rows whose parent object is Guid.Empty.
             var parGuidVal = parGuid != null ? parGuid.Value : System.Guid.Empty;
-            var fkMasterFId = (int) FKenns.FklParentTbl;
+            var fkMasterFId = (int) FKenns.ParentTableNo;
             var fkParentFId = (int) FKenns.FklParentObj;
 
             // Tables for which IsUTrans holds point to their owner through the master columns, not

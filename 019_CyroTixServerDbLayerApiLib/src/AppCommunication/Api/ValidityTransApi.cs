@@ -30,9 +30,9 @@ namespace CyroTix.Server.DbLayer.Api.Lib.AppCommunication.Api
 
             var argSet = new SqlArgSet();
 
-            if (String.IsNullOrEmpty(transName) == false && DefUtils.DefDb(defNoTrans).FieldsFId((int)FKenns.Fken_TransName) != null)
+            if (String.IsNullOrEmpty(transName) == false && DefUtils.DefDb(defNoTrans).FieldsFId((int)FKenns.TransDescr) != null)
             {
-                sqlClause += " AND " + FilterApiHelper.BuildCompare(defNoTrans, (int)FKenns.Fken_TransName, "transName", "="); ;
+                sqlClause += " AND " + FilterApiHelper.BuildCompare(defNoTrans, (int)FKenns.TransDescr, "transName", "="); ;
                 argSet.Add(new SqlArg("transName", transName));
             }
 
@@ -43,7 +43,7 @@ namespace CyroTix.Server.DbLayer.Api.Lib.AppCommunication.Api
 
             }
 
-            var defDbFieldValidationFilter = DefUtils.DefDb(defNoTrans).FieldsFId((int)FKenns.Fken_ValidationFilter);
+            var defDbFieldValidationFilter = DefUtils.DefDb(defNoTrans).FieldsFId((int)FKenns.ValidationTransFilter);
             if (defDbFieldValidationFilter != null)
             {
                 var allYesValues =
@@ -81,10 +81,10 @@ namespace CyroTix.Server.DbLayer.Api.Lib.AppCommunication.Api
 
             // A record matches if it lies wholly inside [startDate, endDate], or if its end date
             // falls inside that range. Both bounds are inclusive and compared as whole days.
-            sqlClause += $" AND (({FilterApiHelper.BuildCompare(defNoTrans, (int)FKenns.Fken_StartDate, "startDate", ">=")} AND " +
-                                $"{FilterApiHelper.BuildCompare(defNoTrans, (int)FKenns.Fken_EndDate, "endDate", "<=")} ) " +
-                         $"OR ( {FilterApiHelper.BuildCompare(defNoTrans, (int)FKenns.Fken_EndDate, "startDate", ">=")} AND " +
-                         $"{FilterApiHelper.BuildCompare(defNoTrans, (int)FKenns.Fken_EndDate, "endDate", "<=")} )) ";
+            sqlClause += $" AND (({FilterApiHelper.BuildCompare(defNoTrans, (int)FKenns.TransStartDate, "startDate", ">=")} AND " +
+                                $"{FilterApiHelper.BuildCompare(defNoTrans, (int)FKenns.TransEndDate, "endDate", "<=")} ) " +
+                         $"OR ( {FilterApiHelper.BuildCompare(defNoTrans, (int)FKenns.TransEndDate, "startDate", ">=")} AND " +
+                         $"{FilterApiHelper.BuildCompare(defNoTrans, (int)FKenns.TransEndDate, "endDate", "<=")} )) ";
 
             var foundRecords = 0;
             // The count runs inside the try, so any exception is logged and swallowed and
@@ -126,9 +126,9 @@ namespace CyroTix.Server.DbLayer.Api.Lib.AppCommunication.Api
 
             IApiSession callerSession = env.Find<IApiSession>(RuleArgNames.CallerSession);
 
-            if (String.IsNullOrEmpty(transName) == false && DefUtils.DefDb(defNoTrans).FieldsFId((int)FKenns.Fken_TransName) != null)
+            if (String.IsNullOrEmpty(transName) == false && DefUtils.DefDb(defNoTrans).FieldsFId((int)FKenns.TransDescr) != null)
             {
-                sqlClause += " AND " + FilterApiHelper.BuildCompare(defNoTrans, (int)FKenns.Fken_TransName, "transName", "=");
+                sqlClause += " AND " + FilterApiHelper.BuildCompare(defNoTrans, (int)FKenns.TransDescr, "transName", "=");
                 argSet.Add(new SqlArg("transName", transName));
             }
 
@@ -138,7 +138,7 @@ namespace CyroTix.Server.DbLayer.Api.Lib.AppCommunication.Api
                 argSet.Add(new SqlArg("ignoreRecordGuid", ignoreRecordGuid));
             }
 
-            var defDbFieldValidationFilter = DefUtils.DefDb(defNoTrans).FieldsFId((int)FKenns.Fken_ValidationFilter);
+            var defDbFieldValidationFilter = DefUtils.DefDb(defNoTrans).FieldsFId((int)FKenns.ValidationTransFilter);
             if (defDbFieldValidationFilter != null)
             {
                 var allYesValues =
@@ -171,15 +171,15 @@ namespace CyroTix.Server.DbLayer.Api.Lib.AppCommunication.Api
             // [startDate, endDate] match.
             if (startingOrEnding)
             {
-                sqlClause += $" AND (({FilterApiHelper.BuildCompare(defNoTrans, (int)FKenns.Fken_StartDate, "startDate", ">=")} AND " +
-                                    $"{FilterApiHelper.BuildCompare(defNoTrans, (int)FKenns.Fken_EndDate, "endDate", "<=")} ) " +
-                             $"OR ( {FilterApiHelper.BuildCompare(defNoTrans, (int)FKenns.Fken_EndDate, "startDate", ">=")} AND " +
-                             $"{FilterApiHelper.BuildCompare(defNoTrans, (int)FKenns.Fken_EndDate, "endDate", "<=")} )) ";
+                sqlClause += $" AND (({FilterApiHelper.BuildCompare(defNoTrans, (int)FKenns.TransStartDate, "startDate", ">=")} AND " +
+                                    $"{FilterApiHelper.BuildCompare(defNoTrans, (int)FKenns.TransEndDate, "endDate", "<=")} ) " +
+                             $"OR ( {FilterApiHelper.BuildCompare(defNoTrans, (int)FKenns.TransEndDate, "startDate", ">=")} AND " +
+                             $"{FilterApiHelper.BuildCompare(defNoTrans, (int)FKenns.TransEndDate, "endDate", "<=")} )) ";
             }
             else
             {
-                sqlClause += $" AND {FilterApiHelper.BuildCompare(defNoTrans, (int)FKenns.Fken_StartDate, "startDate", ">=")} AND " +
-                             $"{FilterApiHelper.BuildCompare(defNoTrans, (int)FKenns.Fken_EndDate, "endDate", "<=")}";
+                sqlClause += $" AND {FilterApiHelper.BuildCompare(defNoTrans, (int)FKenns.TransStartDate, "startDate", ">=")} AND " +
+                             $"{FilterApiHelper.BuildCompare(defNoTrans, (int)FKenns.TransEndDate, "endDate", "<=")}";
             }
 
             try
@@ -197,7 +197,7 @@ namespace CyroTix.Server.DbLayer.Api.Lib.AppCommunication.Api
                                                                             parentRecord.Key.DefDbTableNo,
                                                                             sqlClause,
                                                                             argSet,
-                                                                            ordered ? new FIdOrderSet { new FIdOrder(DbOrder.Asc, FKenns.Fken_StartDate) } : null,
+                                                                            ordered ? new FIdOrderSet { new FIdOrder(DbOrder.Asc, FKenns.TransStartDate) } : null,
                                                                             callerSession,
                                                                             restrictionOptions);
 
@@ -222,9 +222,9 @@ namespace CyroTix.Server.DbLayer.Api.Lib.AppCommunication.Api
 
             IApiSession callerSession = env.Find<IApiSession>(RuleArgNames.CallerSession);
 
-            if (String.IsNullOrEmpty(transName) == false && DefUtils.DefDb(defNoTrans).FieldsFId((int)FKenns.Fken_TransName) != null)
+            if (String.IsNullOrEmpty(transName) == false && DefUtils.DefDb(defNoTrans).FieldsFId((int)FKenns.TransDescr) != null)
             {
-                sqlClause += " AND " + FilterApiHelper.BuildCompare(defNoTrans, (int)FKenns.Fken_TransName, "transName", "=");
+                sqlClause += " AND " + FilterApiHelper.BuildCompare(defNoTrans, (int)FKenns.TransDescr, "transName", "=");
                 argSet.Add(new SqlArg("transName", transName));
             }
 
@@ -234,7 +234,7 @@ namespace CyroTix.Server.DbLayer.Api.Lib.AppCommunication.Api
                 argSet.Add(new SqlArg("ignoreRecordGuid", ignoreRecordGuid));
             }
 
-            var defDbFieldValidationFilter = DefUtils.DefDb(defNoTrans).FieldsFId((int)FKenns.Fken_ValidationFilter);
+            var defDbFieldValidationFilter = DefUtils.DefDb(defNoTrans).FieldsFId((int)FKenns.ValidationTransFilter);
             if (defDbFieldValidationFilter != null)
             {
                 var allYesValues =
@@ -259,7 +259,7 @@ namespace CyroTix.Server.DbLayer.Api.Lib.AppCommunication.Api
 
             }
 
-            var defFieldStartDate = DefUtils.DefDb(defNoTrans).FieldsFId((int)FKenns.Fken_StartDate);
+            var defFieldStartDate = DefUtils.DefDb(defNoTrans).FieldsFId((int)FKenns.TransStartDate);
             // The comparison is strict (<), so a record starting on startDate itself is not its
             // own predecessor.
             sqlClause += String.Format(" AND #ColumnName({0}, {1}, '1753.01.01')# < #ColumnValue({0}, {1}, @startDate, '1753.01.01')#", defNoTrans, defFieldStartDate.FId);
@@ -276,7 +276,7 @@ namespace CyroTix.Server.DbLayer.Api.Lib.AppCommunication.Api
 
                 // Descending start-date order makes the first row the nearest earlier record.
                 return CallableFactory.Call<IFilterApi>().InternalRetrieveFirst(defNoTrans, -1, sqlClause, argSet,
-                                                        new FIdOrderSet { new FIdOrder(DbOrder.Desc, FKenns.Fken_StartDate)
+                                                        new FIdOrderSet { new FIdOrder(DbOrder.Desc, FKenns.TransStartDate)
                                                 }, 
                                     callerSession, restrictionOptions);
             }
@@ -300,9 +300,9 @@ namespace CyroTix.Server.DbLayer.Api.Lib.AppCommunication.Api
 
             IApiSession callerSession = env.Find<IApiSession>(RuleArgNames.CallerSession);
 
-            if (String.IsNullOrEmpty(transName) == false && DefUtils.DefDb(defNoTrans).FieldsFId((int)FKenns.Fken_TransName) != null)
+            if (String.IsNullOrEmpty(transName) == false && DefUtils.DefDb(defNoTrans).FieldsFId((int)FKenns.TransDescr) != null)
             {
-                sqlClause += " AND " + FilterApiHelper.BuildCompare(defNoTrans, (int)FKenns.Fken_TransName, "transName", "=");
+                sqlClause += " AND " + FilterApiHelper.BuildCompare(defNoTrans, (int)FKenns.TransDescr, "transName", "=");
                 argSet.Add(new SqlArg("transName", transName));
             }
 
@@ -312,7 +312,7 @@ namespace CyroTix.Server.DbLayer.Api.Lib.AppCommunication.Api
                 argSet.Add(new SqlArg("ignoreRecordGuid", ignoreRecordGuid));
             }
 
-            var defDbFieldValidationFilter = DefUtils.DefDb(defNoTrans).FieldsFId((int)FKenns.Fken_ValidationFilter);
+            var defDbFieldValidationFilter = DefUtils.DefDb(defNoTrans).FieldsFId((int)FKenns.ValidationTransFilter);
             if (defDbFieldValidationFilter != null)
             {
                 var allYesValues =
@@ -335,7 +335,7 @@ namespace CyroTix.Server.DbLayer.Api.Lib.AppCommunication.Api
                 sqlClause += " ) ";
             }
 
-            var defFieldStartDate = DefUtils.DefDb(defNoTrans).FieldsFId((int)FKenns.Fken_StartDate);
+            var defFieldStartDate = DefUtils.DefDb(defNoTrans).FieldsFId((int)FKenns.TransStartDate);
             // The comparison is strict (>), so a record starting on the same day as endDate is not
             // counted as a successor.
             sqlClause += $" AND {FilterApiHelper.BuildCompare(defNoTrans, defFieldStartDate.FId, "endDate", ">")}";
@@ -402,9 +402,9 @@ namespace CyroTix.Server.DbLayer.Api.Lib.AppCommunication.Api
 
             IApiSession callerSession = env.Find<IApiSession>(RuleArgNames.CallerSession);
 
-            if (String.IsNullOrEmpty(transName) == false && DefUtils.DefDb(defNoTrans).FieldsFId((int)FKenns.Fken_TransName) != null)
+            if (String.IsNullOrEmpty(transName) == false && DefUtils.DefDb(defNoTrans).FieldsFId((int)FKenns.TransDescr) != null)
             {
-                sqlClause += " AND " + FilterApiHelper.BuildCompare(defNoTrans, (int)FKenns.Fken_TransName, "transName", "=");
+                sqlClause += " AND " + FilterApiHelper.BuildCompare(defNoTrans, (int)FKenns.TransDescr, "transName", "=");
                 argSet.Add(new SqlArg("transName", transName));
             }
 
@@ -414,7 +414,7 @@ namespace CyroTix.Server.DbLayer.Api.Lib.AppCommunication.Api
                 argSet.Add(new SqlArg("ignoreRecordGuid", ignoreRecordGuid));
             }
 
-            var defDbFieldValidationFilter = DefUtils.DefDb(defNoTrans).FieldsFId((int)FKenns.Fken_ValidationFilter);
+            var defDbFieldValidationFilter = DefUtils.DefDb(defNoTrans).FieldsFId((int)FKenns.ValidationTransFilter);
             if (defDbFieldValidationFilter != null)
             {
                 var allYesValues =
@@ -447,7 +447,7 @@ namespace CyroTix.Server.DbLayer.Api.Lib.AppCommunication.Api
                 argSet.AddRange(foundParamRecord.Item2);
 
                 return CallableFactory.Call<IFilterApi>().InternalRetrieveFirst(defNoTrans, parentRecord.Key.DefDbTableNo, sqlClause, argSet,
-                                                 new FIdOrderSet { new FIdOrder(DbOrder.Asc, FKenns.Fken_StartDate) }, callerSession,
+                                                 new FIdOrderSet { new FIdOrder(DbOrder.Asc, FKenns.TransStartDate) }, callerSession,
                                     restrictionOptions);
             }
             catch (Exception ex)
@@ -470,9 +470,9 @@ namespace CyroTix.Server.DbLayer.Api.Lib.AppCommunication.Api
 
             IApiSession callerSession = env.Find<IApiSession>(RuleArgNames.CallerSession);
 
-            if (String.IsNullOrEmpty(transName) == false && DefUtils.DefDb(defNoTrans).FieldsFId((int)FKenns.Fken_TransName) != null)
+            if (String.IsNullOrEmpty(transName) == false && DefUtils.DefDb(defNoTrans).FieldsFId((int)FKenns.TransDescr) != null)
             {
-                sqlClause += " AND " + FilterApiHelper.BuildCompare(defNoTrans, (int)FKenns.Fken_TransName, "transName", "=");
+                sqlClause += " AND " + FilterApiHelper.BuildCompare(defNoTrans, (int)FKenns.TransDescr, "transName", "=");
                 argSet.Add(new SqlArg("transName", transName));
             }
 
@@ -482,7 +482,7 @@ namespace CyroTix.Server.DbLayer.Api.Lib.AppCommunication.Api
                 argSet.Add(new SqlArg("ignoreRecordGuid", ignoreRecordGuid));
             }
 
-            var defDbFieldValidationFilter = DefUtils.DefDb(defNoTrans).FieldsFId((int)FKenns.Fken_ValidationFilter);
+            var defDbFieldValidationFilter = DefUtils.DefDb(defNoTrans).FieldsFId((int)FKenns.ValidationTransFilter);
             if (defDbFieldValidationFilter != null)
             {
                 var allYesValues =
@@ -516,7 +516,7 @@ namespace CyroTix.Server.DbLayer.Api.Lib.AppCommunication.Api
 
                 // Ordering by end date descending picks the record whose validity lasts longest.
                 return CallableFactory.Call<IFilterApi>().InternalRetrieveFirst(defNoTrans, -1, sqlClause, argSet,
-                                                new FIdOrderSet { new FIdOrder(DbOrder.Desc, FKenns.Fken_EndDate) }, callerSession,
+                                                new FIdOrderSet { new FIdOrder(DbOrder.Desc, FKenns.TransEndDate) }, callerSession,
                                     restrictionOptions);
             }
             catch (Exception ex)
@@ -542,17 +542,17 @@ namespace CyroTix.Server.DbLayer.Api.Lib.AppCommunication.Api
             var today = DateTime.Today;
 
             argSet.Add(new SqlArg("startDate", today.Date));
-            sqlClause += " AND " + FilterApiHelper.BuildCompare(defNoTrans, (int)FKenns.Fken_StartDate, "startDate", "<="); ;
+            sqlClause += " AND " + FilterApiHelper.BuildCompare(defNoTrans, (int)FKenns.TransStartDate, "startDate", "<="); ;
             argSet.Add(new SqlArg("endDate", today.Date));
-            sqlClause += " AND " + FilterApiHelper.BuildCompare(defNoTrans, (int)FKenns.Fken_EndDate, "endDate", ">="); ;
+            sqlClause += " AND " + FilterApiHelper.BuildCompare(defNoTrans, (int)FKenns.TransEndDate, "endDate", ">="); ;
 
-            if (String.IsNullOrEmpty(transName) == false && DefUtils.DefDb(defNoTrans).FieldsFId((int)FKenns.Fken_TransName) != null)
+            if (String.IsNullOrEmpty(transName) == false && DefUtils.DefDb(defNoTrans).FieldsFId((int)FKenns.TransDescr) != null)
             {
-                sqlClause += " AND " + FilterApiHelper.BuildCompare(defNoTrans, (int)FKenns.Fken_TransName, "transName", "=");
+                sqlClause += " AND " + FilterApiHelper.BuildCompare(defNoTrans, (int)FKenns.TransDescr, "transName", "=");
                 argSet.Add(new SqlArg("transName", transName));
             }
 
-            var defDbFieldValidationFilter = DefUtils.DefDb(defNoTrans).FieldsFId((int)FKenns.Fken_ValidationFilter);
+            var defDbFieldValidationFilter = DefUtils.DefDb(defNoTrans).FieldsFId((int)FKenns.ValidationTransFilter);
             if (defDbFieldValidationFilter != null)
             {
                 var allYesValues =

@@ -207,7 +207,7 @@ namespace CyroTix.Server.DbLayer.Api.Lib.AppCommunication.Serializables
 		/// null if such a row does not exist
 		/// </returns>
 		public StateTableReader Retrieve(
-			CyroTix.Server.DbLayer.Api.Lib.Util.IApiSession session, RestrictionSet restrictions,
+			CyroTix.Server.DbLayer.Api.Lib.Util.IApiSession session = null, RestrictionSet restrictions = null,
 			ChangeRangeAdapter changeRange = null)
 		{
 			var key = new GlobalKey(this);
@@ -274,7 +274,7 @@ namespace CyroTix.Server.DbLayer.Api.Lib.AppCommunication.Serializables
 				UniqueId,
 				restrictions,
 				session,
-				CallSource.UserGui,
+				CallSource.Client,
 				false);
 
 			// A missing row is neither added to the StateTableManager nor counted.

@@ -47,7 +47,7 @@ namespace CyroTix.Server.DbLayer.Api.Lib.Cache.Strategies
             if (argument == null)
                 return false;
 
-            AppStatistics.Increment(AppCounter.StringSearchTryCached);
+            AppStatistics.Increment(AppCounter.StringSearchCacheSessionCount);
 
             lock (ObjCatCacheLock)
             {
@@ -61,7 +61,7 @@ namespace CyroTix.Server.DbLayer.Api.Lib.Cache.Strategies
                 if (!innerDict.TryGetValue(CreateKey(order, argument.FId, (string) argument.Value), out var resultValue))
                     return false;
 
-                AppStatistics.Increment(AppCounter.StringSearchCached);
+                AppStatistics.Increment(AppCounter.StringSearchCacheSessionCount);
                 QueryCacheLog.LogFirstCached(GetType().Name, SecurityToken.FromThread(), defTblNo, parentIfTrans, where,
                     values, order, null, set, resultValue);
                 result = resultValue;
@@ -131,7 +131,7 @@ namespace CyroTix.Server.DbLayer.Api.Lib.Cache.Strategies
         {
             if (QueryCacheFlags.CacheLogging)
                 LogWrapper.Write($"QueryCache [RecordLoaded/StringSearchStrategy/Clear] ({record.Key.DefDbTableNo})",
-                    LogCategories.Cache);
+                    LogCategories.Info);
 
             lock (ObjCatCacheLock)
             {

@@ -46,7 +46,7 @@ namespace CyroTix.Server.DbLayer.Api.Lib.Cache.Strategies
             if (argument == null)
                 return false;
 
-            AppStatistics.Increment(AppCounter.UTransLoadingTryCached);
+            AppStatistics.Increment(AppCounter.UTransLoadingCacheSessionCount);
 
             var arg = QueryCacheHelper.GuidFromObject(argument.Value);
 
@@ -56,7 +56,7 @@ namespace CyroTix.Server.DbLayer.Api.Lib.Cache.Strategies
             if (!UTransKeyCache.Get(session, set, new GlobalKey(defTblNo, arg), out var resultValue))
                 return false;
 
-            AppStatistics.Increment(AppCounter.UTransLoadingCached);
+            AppStatistics.Increment(AppCounter.UTransLoadingCacheSessionCount);
             result = resultValue;
             return true;
         }

@@ -40,7 +40,7 @@ namespace CyroTix.Server.DbLayer.Api.Lib.Cache.Strategies
             if (argument == null)
                 return false;
 
-            AppStatistics.Increment(AppCounter.UniqueKeySearchTryCached);
+            AppStatistics.Increment(AppCounter.UniqueKeySearchStrategyCacheSessionCount);
 
             var arg = QueryCacheHelper.GuidFromObject(argument.Value);
 
@@ -54,7 +54,7 @@ namespace CyroTix.Server.DbLayer.Api.Lib.Cache.Strategies
             if (!PrimaryKeyCache.Get(session, set, new GlobalKey(defTblNo, arg), out var resultValue))
                 return false;
 
-            AppStatistics.Increment(AppCounter.UniqueKeySearchCached);
+            AppStatistics.Increment(AppCounter.UniqueKeySearchStrategyCacheSessionCount);
             QueryCacheLog.LogFirstCached(GetType().Name, SecurityToken.FromThread(), defTblNo, parentIfTrans, where,
                 values,
                 order, session, set, resultValue);

@@ -77,21 +77,21 @@ namespace CyroTix.Server.DbLayer.Api.Lib.AppCommunication.Serializables.FromServ
             DefGuard.IsTransParent("successorParentTblNo should be the parent of successorTblNo", successorParentTblNo, successorTblNo);
             DefGuard.IsTransParent("predecessorParentTblNo should be the parent of predecessorTblNo", predecessorParentTblNo, predecessorTblNo);
 
-            this.Data.SetFieldValue((int)FKenns.F999_UniqueId, g);
-            this.Data.SetFieldValue((int)FKenns.F20000_PredecessorUniqueId, predecessorGuid);
-            this.Data.SetFieldValue((int)FKenns.F20001_PredecessorTblNo, predecessorTblNo);
-            this.Data.SetFieldValue((int)FKenns.F2156_PredecessorParentUniqueId, predecessorParentGuid);
-            this.Data.SetFieldValue((int)FKenns.F2155_PredecessorParentTblNo, predecessorParentTblNo);
-            this.Data.SetFieldValue((int)FKenns.F5502_PredecessorMandantId, predecessorMandantId);
+            this.Data.SetFieldValue((int)FKenns.UniqueId, g);
+            this.Data.SetFieldValue((int)FKenns.OtransGuid, predecessorGuid);
+            this.Data.SetFieldValue((int)FKenns.OtransTableNo, predecessorTblNo);
+            this.Data.SetFieldValue((int)FKenns.OtransParentGuid, predecessorParentGuid);
+            this.Data.SetFieldValue((int)FKenns.OtransParentTableNo, predecessorParentTblNo);
+            this.Data.SetFieldValue((int)FKenns.OtransMandatorId, predecessorMandantId);
 
-            this.Data.SetFieldValue((int)FKenns.F20003_SuccessorUniqueId, successorGuid);
-            this.Data.SetFieldValue((int)FKenns.F20004_SuccessorTblNo, successorTblNo);
-            this.Data.SetFieldValue((int)FKenns.F20005_SuccessorParentUniqueId, successorParentGuid);
-            this.Data.SetFieldValue((int)FKenns.F20006_SuccessorParentTblNo, successorParentTblNo);
-            this.Data.SetFieldValue((int)FKenns.F20007_SuccessorMandantId, successorMandantId);
+            this.Data.SetFieldValue((int)FKenns.ChildTransGuid, successorGuid);
+            this.Data.SetFieldValue((int)FKenns.ChildTransTableNo, successorTblNo);
+            this.Data.SetFieldValue((int)FKenns.ChildTransParentGuid, successorParentGuid);
+            this.Data.SetFieldValue((int)FKenns.ChildTransParentTableNo, successorParentTblNo);
+            this.Data.SetFieldValue((int)FKenns.ChildTransMandatorId, successorMandantId);
 
-            this.Data.SetFieldValue((int)FKenns.F7007_TimeStamp, timeStamp);
-            this.Data.SetFieldValue((int)FKenns.F20899_CRTimeStamp, crTimeStamp);
+            this.Data.SetFieldValue((int)FKenns.TimeStamp, timeStamp);
+            this.Data.SetFieldValue((int)FKenns.CrTimeStamp, crTimeStamp);
         }
 
 
@@ -128,9 +128,9 @@ namespace CyroTix.Server.DbLayer.Api.Lib.AppCommunication.Serializables.FromServ
 
         public StateTableTransReader GetSuccessor(ChangeRangeAdapter changeRange, IApiSession session, RestrictionSet restrictionOptions)
         {
-            var recId = ValueType<int>(changeRange, FKenns.F20004_SuccessorTblNo, session).Value;
-            var otherTabId = ValueType<Guid>(changeRange, FKenns.F20003_SuccessorUniqueId, session).Value;
-            var parentTabID = ValueType<int>(changeRange, FKenns.F20006_SuccessorParentTblNo, session).Value;
+            var recId = ValueType<int>(changeRange, FKenns.ChildTransTableNo, session).Value;
+            var otherTabId = ValueType<Guid>(changeRange, FKenns.ChildTransGuid, session).Value;
+            var parentTabID = ValueType<int>(changeRange, FKenns.ChildTransParentTableNo, session).Value;
 
             // The record is found by parent table number, table number and unique id, in that
             // argument order, with the caller's restrictions.
@@ -140,9 +140,9 @@ namespace CyroTix.Server.DbLayer.Api.Lib.AppCommunication.Serializables.FromServ
 
         public StateTableTransReader GetPredecessor(ChangeRangeAdapter changeRange, IApiSession session, RestrictionSet restrictionOptions)
         {
-            var recId = ValueType<int>(changeRange, FKenns.F20001_PredecessorTblNo, session).Value;
-            var otherTabId = ValueType<Guid>(changeRange, FKenns.F20000_PredecessorUniqueId, session).Value;
-            var parentTabID = ValueType<int>(changeRange, FKenns.F2155_PredecessorParentTblNo, session).Value;
+            var recId = ValueType<int>(changeRange, FKenns.OtransTableNo, session).Value;
+            var otherTabId = ValueType<Guid>(changeRange, FKenns.OtransGuid, session).Value;
+            var parentTabID = ValueType<int>(changeRange, FKenns.OtransParentTableNo, session).Value;
 
             return StateTableAccess.FindTransRecord(changeRange, session, parentTabID, recId, otherTabId, restrictionOptions);
         }

@@ -192,7 +192,7 @@ namespace CyroTix.Server.DbLayer.Api.Lib.AppCommunication.Serializables.FromServ
                 // skipped. The copy keeps the id or parent it got from Create.
                 if (copy.Type == StateTableType.Object || copy.Type == StateTableType.Catalog)
                 {
-                    if (f.FId == (int) FKenns.kId)
+                    if (f.FId == (int) FKenns.UniqueId)
                     {
                         // Do not copy ids.
                         continue;
@@ -200,7 +200,7 @@ namespace CyroTix.Server.DbLayer.Api.Lib.AppCommunication.Serializables.FromServ
                 }
                 else if (copy.Type == StateTableType.Trans || copy.Type == StateTableType.UTrans)
                 {
-                    if (f.FId == (int) FKenns.kParent)
+                    if (f.FId == (int) FKenns.ParentUniqueId)
                     {
                         // Do not copy ids.
                         continue;
@@ -338,7 +338,7 @@ namespace CyroTix.Server.DbLayer.Api.Lib.AppCommunication.Serializables.FromServ
 
         public DateTime GetTimeStamp(ChangeRangeAdapter changeRange, IApiSession session)
         {
-            var f = DefUtils.Field(this.Key.DefDbTableNo, (int)FKenns.kTimestamp);
+            var f = DefUtils.Field(this.Key.DefDbTableNo, (int)FKenns.TimeStamp);
             DateTime? ts = this.ValueType<DateTime>(changeRange, f, session);
             if (ts.HasValue)
             {
@@ -374,14 +374,14 @@ namespace CyroTix.Server.DbLayer.Api.Lib.AppCommunication.Serializables.FromServ
 
         public bool IsTemplate(ChangeRangeAdapter changeRange, IApiSession session)
         {
-            var value = ValueType<bool>(changeRange, this.Key.DefDb().FieldsFId(FKenns.kVorlage), session);
+            var value = ValueType<bool>(changeRange, this.Key.DefDb().FieldsFId(FKenns.FlagTemplate), session);
             // A missing kVorlage value counts as false.
             return value != null && value.Value;
         }
 
         public bool IsTemplateInDb(ChangeRangeAdapter changeRange, IApiSession session)
         {
-            var value = this.DbValueType<bool>(changeRange, this.Key.DefDb().FieldsFId(FKenns.kVorlage), session);
+            var value = this.DbValueType<bool>(changeRange, this.Key.DefDb().FieldsFId(FKenns.FlagTemplate), session);
             return value != null && value.Value;
         }
 
@@ -464,6 +464,14 @@ namespace CyroTix.Server.DbLayer.Api.Lib.AppCommunication.Serializables.FromServ
             return v.Value;
         }
 
+
+        /// <summary>
+        /// Returns the current value of this object, null when the field is null or has no value.
+        /// </summary>
+        public T? ValueType<T>(ChangeRangeAdapter changeRange, IField field, IApiSession session) where T : struct
+        {
+            return (T?)this.Value<object>(changeRange, field, session);
+        }
 
         /// <summary>
         /// Returns the current value of this object.

@@ -48,7 +48,7 @@ namespace CyroTix.Server.DbLayer.Api.Lib.AppCommunication.Serializables.FromServ
 			// Key must be set first, because SetValueImplicit reads the table definition through
 			// Key. The guid is also stored as a field value, so _data is never empty after this
 			// constructor.
-			SetValueImplicit(null, null, new FieldValue(defDb.FieldsFId(FKenns.StateTableGuid), g));
+			SetValueImplicit(null, null, new FieldValue(defDb.FieldsFId(FKenns.UniqueId), g));
 		}
 
 		/// <summary>
@@ -101,7 +101,7 @@ namespace CyroTix.Server.DbLayer.Api.Lib.AppCommunication.Serializables.FromServ
 		{
 			lock (_data)
 			{
-				if (_data.TryGetValue((int)FKenns.StateTableTimeStamp, out object dateTime))
+				if (_data.TryGetValue((int)FKenns.TimeStamp, out object dateTime))
 				{
 					if (dateTime is DateTime p)
 						return p;
@@ -212,7 +212,7 @@ namespace CyroTix.Server.DbLayer.Api.Lib.AppCommunication.Serializables.FromServ
 					foreach (var v in _data)
 					{
 						// The guid is part of the key and is not reported as a modified field.
-						if (v.Key == (int)FKenns.StateTableGuid)
+						if (v.Key == (int)FKenns.UniqueId)
 							continue;
 						list.Add(new FieldValue(Key.DefDb().TableNo, v.Key, v.Value));
 					}
@@ -230,7 +230,7 @@ namespace CyroTix.Server.DbLayer.Api.Lib.AppCommunication.Serializables.FromServ
 				{
 					foreach (var v in _data)
 					{
-						if (v.Key == (int)FKenns.StateTableGuid)
+						if (v.Key == (int)FKenns.UniqueId)
 							continue;
 						list.Add(new FieldValue(Key.DefDb().IFieldsFId(v.Key), v.Value));
 					}

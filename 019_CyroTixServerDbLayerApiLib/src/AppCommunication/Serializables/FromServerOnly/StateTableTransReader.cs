@@ -238,8 +238,8 @@ namespace CyroTix.Server.DbLayer.Api.Lib.AppCommunication.Serializables.FromServ
         public StateTableObjCatReader Parent(ChangeRangeAdapter changeRange, IApiSession session)
         {
             DefDb defDb = Key.DefDb();
-            int? parentTableNo = ValueType<int>(changeRange, defDb.FieldsFId(FKenns.FK_PARENTTBLNO), session);
-            Guid? guid = ValueType<Guid>(changeRange, defDb.FieldsFId(FKenns.FK_PARENTGUID), session);
+            int? parentTableNo = ValueType<int>(changeRange, defDb.FieldsFId(FKenns.ParentTableNo), session);
+            Guid? guid = ValueType<Guid>(changeRange, defDb.FieldsFId(FKenns.ParentUniqueId), session);
             if (!guid.HasValue || !parentTableNo.HasValue)
             {
                 LogWrapper.Write("parentguid / parenttbl is null for: " + Key);
@@ -278,7 +278,7 @@ namespace CyroTix.Server.DbLayer.Api.Lib.AppCommunication.Serializables.FromServ
         /// Reads the stored DB value with no change range, so an unsaved parent change is not seen.
         /// Gives -1 when the field is empty.
         /// </summary>
-        public int GetParentTableNo(IApiSession session) => (DbValueType<int>(null, Key.DefDb().FieldsFId(FKenns.FK_PARENTTBLNO), session) ?? -1);
+        public int GetParentTableNo(IApiSession session) => (DbValueType<int>(null, Key.DefDb().FieldsFId(FKenns.ParentTableNo), session) ?? -1);
 
         /// <summary>
         /// Collects the line items of every child table listed in the definition, in definition
@@ -320,7 +320,7 @@ namespace CyroTix.Server.DbLayer.Api.Lib.AppCommunication.Serializables.FromServ
                             // The DB query sorts descending, but when sort is set the merged list
                             // is re-sorted ascending on the same field below, so that final order
                             // wins.
-                            order = new FIdOrderSet(new FIdOrder(DbOrder.Desc, FKenns.FK_UTR_SORTINDEX));
+                            order = new FIdOrderSet(new FIdOrder(DbOrder.Desc, FKenns.UtransSortOrder));
                         }
                         var utransReaders = CallableFactory.Call<IRecordApi>().GetUTransChildren(utransTblNo, Key.DefDbTableNo, Key.UniqueId, order, restrictionOptions, session);
 
@@ -338,7 +338,7 @@ namespace CyroTix.Server.DbLayer.Api.Lib.AppCommunication.Serializables.FromServ
                 {
                     return list;
                 }
-                Field utrSortField = DefUtils.Field(utransTblNo, (int)FKenns.FK_UTR_SORTINDEX);
+                Field utrSortField = DefUtils.Field(utransTblNo, (int)FKenns.UtransSortOrder);
                 //sort
                 return list.OrderBy(r => (r == null) ? (int?)1 : r.ValueType<int>(changeRange, r.Key.DefDb().FieldsFId((int)utrSortField), null)).ToList();
             }
@@ -386,7 +386,7 @@ namespace CyroTix.Server.DbLayer.Api.Lib.AppCommunication.Serializables.FromServ
 
                 if (sort)
                 {
-                    order = new FIdOrderSet(new FIdOrder(DbOrder.Asc, FKenns.FK_UTR_SORTINDEX));
+                    order = new FIdOrderSet(new FIdOrder(DbOrder.Asc, FKenns.UtransSortOrder));
                 }
 
                 IEnumerable<StateTableUTransReader> readers;
@@ -804,7 +804,7 @@ namespace CyroTix.Server.DbLayer.Api.Lib.AppCommunication.Serializables.FromServ
         /// </summary>
         public Guid GetParentUniqueId(ChangeRangeAdapter changeRange, IApiSession session)
         {
-            Guid? val = this.ValueType<Guid>(changeRange, Key.DefDb().FieldsFId(FKenns.FK_PARENTGUID), session);
+            Guid? val = this.ValueType<Guid>(changeRange, Key.DefDb().FieldsFId(FKenns.ParentUniqueId), session);
             if (val.HasValue)
             {
                 return val.Value;

@@ -62,18 +62,18 @@ namespace CyroTix.Server.DbLayer.Api.Lib.AppCommunication.Serializables.FromServ
 			// are not recorded as changes.
 			Data.SetFieldValue((int)FKenns.UTransGuid, g);
 			Data.SetFieldValue((int)FKenns.ChildTransGuid, childTransGuid);
-			Data.SetFieldValue((int)FKenns.ChildTransMandantId, childTransMandantId);
-			Data.SetFieldValue((int)FKenns.ChildParentGuid, childParentGuid);
-			Data.SetFieldValue((int)FKenns.ChildParentTblNo, childParentTblNo);
-			Data.SetFieldValue((int)FKenns.SortOrder, sortOrder);
-			Data.SetFieldValue((int)FKenns.ChildTransTblNo, childTransTblNo);
-			Data.SetFieldValue((int)FKenns.OTransGuid, otransGuid);
-			Data.SetFieldValue((int)FKenns.OTransMandantId, otransMandantId);
-			Data.SetFieldValue((int)FKenns.OTransParentGuid, otransParentGuid);
-			Data.SetFieldValue((int)FKenns.OTransParentTblNo, otransParentTblNo);
-			Data.SetFieldValue((int)FKenns.OTransTblNo, otransTblNo);
+			Data.SetFieldValue((int)FKenns.ChildTransMandatorId, childTransMandantId);
+			Data.SetFieldValue((int)FKenns.ChildTransParentGuid, childParentGuid);
+			Data.SetFieldValue((int)FKenns.ChildTransParentTableNo, childParentTblNo);
+			Data.SetFieldValue((int)FKenns.UtransSortOrder, sortOrder);
+			Data.SetFieldValue((int)FKenns.ChildTransTableNo, childTransTblNo);
+			Data.SetFieldValue((int)FKenns.OtransGuid, otransGuid);
+			Data.SetFieldValue((int)FKenns.OtransMandatorId, otransMandantId);
+			Data.SetFieldValue((int)FKenns.OtransParentGuid, otransParentGuid);
+			Data.SetFieldValue((int)FKenns.OtransParentTableNo, otransParentTblNo);
+			Data.SetFieldValue((int)FKenns.OtransTableNo, otransTblNo);
 			Data.SetFieldValue((int)FKenns.TimeStamp, timeStamp);
-			Data.SetFieldValue((int)FKenns.CrTimestamp, crTimeStamp);
+			Data.SetFieldValue((int)FKenns.CrTimeStamp, crTimeStamp);
 			Data.SetFieldValue((int)FKenns.OutdoorName, outdoor);
 		}
 		#endregion
@@ -276,14 +276,14 @@ namespace CyroTix.Server.DbLayer.Api.Lib.AppCommunication.Serializables.FromServ
 			using (new AppWatch(AppCounter.StateTableUTransReader_GetOTrans, AppCounter.ServerApi_GetOTrans))
 			{
 				var g = Key.DefDb();
-				var otransTblNo = ValueType<Int32>(changeRange, g.FieldsFId(FKenns.OTransTblNo), session);
-				var otransGuid = ValueType<Guid>(changeRange, g.FieldsFId(FKenns.OTransGuid), session);
+				var otransTblNo = ValueType<Int32>(changeRange, g.FieldsFId(FKenns.OtransTableNo), session);
+				var otransGuid = ValueType<Guid>(changeRange, g.FieldsFId(FKenns.OtransGuid), session);
 				// Without an OTrans guid, table number or parent table number there is no OTrans
 				// to load, so null is returned.
 				if (!otransGuid.HasValue || !otransTblNo.HasValue)
 					return null;
 				var defdb = DefUtils.DefDb(otransTblNo.Value);
-				var otransParentTblNo = ValueType<Int32>(changeRange, g.FieldsFId(FKenns.OTransParentTblNo), session);
+				var otransParentTblNo = ValueType<Int32>(changeRange, g.FieldsFId(FKenns.OtransParentTableNo), session);
 				if (!otransParentTblNo.HasValue)
 					return null;
 				var parentObjCat = DefUtils.DefDb(otransParentTblNo.Value) as DefDbObjCat;
@@ -303,7 +303,7 @@ namespace CyroTix.Server.DbLayer.Api.Lib.AppCommunication.Serializables.FromServ
 			// so a changed link reloads it.
 			if (ChildTransParent != null && ChildTransParent.Key != null)
 			{
-				var uniqueId = ValueType<Guid>(changeRange, (int)FKenns.ChildParentGuid, session);
+				var uniqueId = ValueType<Guid>(changeRange, (int)FKenns.ChildTransParentGuid, session);
 				if (ChildTransParent.Key.UniqueId == uniqueId)
 					return ChildTransParent;
 			}
@@ -319,7 +319,7 @@ namespace CyroTix.Server.DbLayer.Api.Lib.AppCommunication.Serializables.FromServ
 		public int GetParentDefDbTableNo(ChangeRangeAdapter changeRange, IApiSession session)
 		{
 			var g = Key.DefDb();
-			var parent = ValueType<Int32>(changeRange, g.FieldsFId(FKenns.ChildParentTblNo), session);
+			var parent = ValueType<Int32>(changeRange, g.FieldsFId(FKenns.ChildTransParentTableNo), session);
 			if (!parent.HasValue)
 				return 0;
 			return parent.Value; 
@@ -357,8 +357,8 @@ namespace CyroTix.Server.DbLayer.Api.Lib.AppCommunication.Serializables.FromServ
 				var def = Key.DefDb();
 				// -1 and Guid.Empty mark a missing link field; each is logged and makes the method
 				// return null.
-				int parentTableNo = ValueType<Int32>(cr, def.FieldsFId((int)FKenns.ChildParentTblNo), session) ?? -1;
-				int childTransTbl = ValueType<Int32>(cr, def.FieldsFId((int)FKenns.ChildTransTblNo), session) ?? -1;
+				int parentTableNo = ValueType<Int32>(cr, def.FieldsFId((int)FKenns.ChildTransParentTableNo), session) ?? -1;
+				int childTransTbl = ValueType<Int32>(cr, def.FieldsFId((int)FKenns.ChildTransTableNo), session) ?? -1;
 				var childTransGuid = ValueType<Guid>(cr, def.FieldsFId((int)FKenns.ChildTransGuid), session) ?? Guid.Empty;
 
 				if (parentTableNo == -1) {
@@ -423,7 +423,7 @@ namespace CyroTix.Server.DbLayer.Api.Lib.AppCommunication.Serializables.FromServ
 			{
 				if (Data == null)
 					return 0;
-				var val = Data.GetFieldValue((int)FKenns.ChildTransTblNo);
+				var val = Data.GetFieldValue((int)FKenns.ChildTransTableNo);
 				// The table number may be stored as int or decimal; anything else reads as 0.
 				return val is int || val is decimal ? Convert.ToInt32(val) : 0;
 			}

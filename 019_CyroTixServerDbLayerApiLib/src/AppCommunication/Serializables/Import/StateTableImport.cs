@@ -638,25 +638,25 @@ namespace CyroTix.Server.DbLayer.Api.Lib.AppCommunication.Serializables.Import
 
         public Guid Guid => Value<Guid>(FKenns.Guid);
 
-        public Guid PredecessorParentGuid => Value<Guid>(FKenns.PredParentGuid);
+        public Guid PredecessorParentGuid => Value<Guid>(FKenns.OtransParentGuid);
 
-        public int PredecessorParentTableNo => ValueInt(FKenns.PredParentTableNo);
+        public int PredecessorParentTableNo => ValueInt(FKenns.OtransParentTableNo);
 
-        public int PredecessorTableNo => ValueInt(FKenns.PredTableNo);
+        public int PredecessorTableNo => ValueInt(FKenns.OtransTableNo);
 
-        public Guid PredecessorGuid => Value<Guid>(FKenns.PredGuid);
+        public Guid PredecessorGuid => Value<Guid>(FKenns.OtransGuid);
 
-        public int PredecessorClient => ValueInt(FKenns.PredClient);
+        public int PredecessorClient => ValueInt(FKenns.OtransMandatorId);
 
-        public Guid SuccessorParentGuid => Value<Guid>(FKenns.SuccParentGuid);
+        public Guid SuccessorParentGuid => Value<Guid>(FKenns.ChildTransParentGuid);
 
-        public int SuccessorParentTableNo => ValueInt(FKenns.SuccParentTableNo);
+        public int SuccessorParentTableNo => ValueInt(FKenns.ChildTransParentTableNo);
 
-        public int SuccessorTableNo => ValueInt(FKenns.SuccTableNo);
+        public int SuccessorTableNo => ValueInt(FKenns.ChildTransTableNo);
 
-        public Guid SuccessorGuid => Value<Guid>(FKenns.SuccGuid);
+        public Guid SuccessorGuid => Value<Guid>(FKenns.ChildTransGuid);
 
-        public int SuccessorClient => ValueInt(FKenns.SuccClient);
+        public int SuccessorClient => ValueInt(FKenns.ChildTransMandatorId);
 
         /// <summary>
         /// Unlike GetTimeStamp, a string in field 7007 is not parsed here; the value must be a

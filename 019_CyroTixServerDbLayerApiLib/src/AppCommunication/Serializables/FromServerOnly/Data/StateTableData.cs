@@ -205,7 +205,7 @@ namespace CyroTix.Server.DbLayer.Api.Lib.AppCommunication.Serializables.FromServ
           // its unique id, and a missing record leaves it empty.
           if ((_fieldValueData == null) || (_fieldValueData.Count == 0))
           {
-            StateTableReader res = CallableFactory.Call<IRecordApi>().GetRecordByUniqueId(Key.DefDbTableNo, Key.UniqueId, null, null, CallSource.Auswertung, false);
+            StateTableReader res = CallableFactory.Call<IRecordApi>().GetRecordByUniqueId(Key.DefDbTableNo, Key.UniqueId, null, null, CallSource.Server, false);
             if (res != null)
               SetFieldDataDictionary(res.Inner);
           }

@@ -15,7 +15,7 @@ namespace CyroTix.Server.DbLayer.Api.Locking {
             // The flag is checked on every call, so switching it at run time takes effect at once.
             if (NetworkFlags.LockLogging)
             {
-                LogWrapper.Write("[Locking] " + message, LogCategories.Locking);
+                LogWrapper.Write("[Locking] " + message, LogCategories.Lock);
             }
         }
     }
