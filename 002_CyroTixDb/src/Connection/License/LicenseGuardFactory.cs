@@ -107,8 +107,8 @@ namespace CyroTix.Db.Connection.License
         {
             if (!IsValidLicense())
             {
-                LogWrapper.Write($"[INVALID LOGIN]: InstallId={InstallId}, Username={username}, MandantId={mandantId}, Reason=NoOpp", LogCategories.DbLog);
-                return LicenseLoginCheckResult.LicenseInvalid;
+                LogWrapper.Write($"[INVALID LOGIN]: InstallId={InstallId}, Username={username}, MandantId={mandantId}, Reason=NoOpp", LogCategories.Sql);
+                return LicenseLoginCheckResult.InvalidLicense;
             }
 
             // Statements use #table(n)# and #column(n, m)# placeholders that the pool resolves
@@ -131,7 +131,7 @@ namespace CyroTix.Db.Connection.License
                     while (rd.Read())
                     {
                         // if user is known returns without any error
-                        return LicenseLoginCheckResult.Ok;
+                        return LicenseLoginCheckResult.Success;
                     }
                 }
             }
@@ -153,24 +153,24 @@ namespace CyroTix.Db.Connection.License
                         // limited separately. A limit of 0 denies every new user of that source.
                         var actualCount = Convert.ToInt32(rd["licenseCount"]);
 
-                        if (source == TokenSource.Desktop)
+                        if (source == TokenSource.FatClient)
                         {
                             var limit = CurrentLicense.WindowsClientCount;
 
                             if (actualCount >= limit)
                             {
                                 // max count reached for specific source - denied
-                                return LicenseLoginCheckResult.LicenseLimitReached;
+                                return LicenseLoginCheckResult.UserLimitHit;
                             }
                         }
 
                         // Web and mobile also need their client feature licensed, checked before
                         // the limit; desktop has no feature check.
-                        if (source == TokenSource.Web)
+                        if (source == TokenSource.WebClient)
                         {
                             if (!FeatureLicensed(FeatureEnum.WebClient))
                             {
-                                return LicenseLoginCheckResult.FeatureUnlicensed;
+                                return LicenseLoginCheckResult.FeatureMissing;
                             }
 
                             var limit = CurrentLicense.WebClientCount;
@@ -178,7 +178,7 @@ namespace CyroTix.Db.Connection.License
                             if (actualCount >= limit)
                             {
                                 // max count reached for specific source - denied
-                                return LicenseLoginCheckResult.LicenseLimitReached;
+                                return LicenseLoginCheckResult.UserLimitHit;
                             }
                         }
 
@@ -186,7 +186,7 @@ namespace CyroTix.Db.Connection.License
                         {
                             if (!FeatureLicensed(FeatureEnum.MobileClient))
                             {
-                                return LicenseLoginCheckResult.FeatureUnlicensed;
+                                return LicenseLoginCheckResult.FeatureMissing;
                             }
 
                             var limit = CurrentLicense.MobileClientCount;
@@ -194,7 +194,7 @@ namespace CyroTix.Db.Connection.License
                             if (actualCount >= limit)
                             {
                                 // max count reached for specific source - denied
-                                return LicenseLoginCheckResult.LicenseLimitReached;
+                                return LicenseLoginCheckResult.UserLimitHit;
                             }
                         }
                     }
@@ -202,7 +202,7 @@ namespace CyroTix.Db.Connection.License
 
                 // Only these three sources consume seats. Other sources such as CustomPage pass
                 // without a record being written.
-                if (source == TokenSource.Web || source == TokenSource.Mobile || source == TokenSource.Desktop)
+                if (source == TokenSource.WebClient || source == TokenSource.Mobile || source == TokenSource.FatClient)
                 {
                     // max count not reached - add new user record
                     var firstName = "";
@@ -244,7 +244,7 @@ namespace CyroTix.Db.Connection.License
                 }
             }
 
-            return LicenseLoginCheckResult.Ok;
+            return LicenseLoginCheckResult.Success;
         }
 
         /// <summary>
@@ -253,12 +253,12 @@ namespace CyroTix.Db.Connection.License
         /// </summary>
         static string SourceToDefCat(TokenSource source)
         {
-            if (source == TokenSource.Desktop) return "Desktop";
-            if (source == TokenSource.Web) return "Web";
+            if (source == TokenSource.FatClient) return "Desktop";
+            if (source == TokenSource.WebClient) return "Web";
             if (source == TokenSource.Mobile) return "Mobile";
-            if (source == TokenSource.CustomPage) return "CustomPage";
-            if (source == TokenSource.CompactWeb) return "Compact Web";
-            if (source == TokenSource.CompactMobile) return "Compact Mobile";
+            if (source == TokenSource.WebCustomPage) return "CustomPage";
+            if (source == TokenSource.WebCompact) return "Compact Web";
+            if (source == TokenSource.MobileCompact) return "Compact Mobile";
             return string.Empty;
         }
 

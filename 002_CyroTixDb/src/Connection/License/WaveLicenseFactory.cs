@@ -28,7 +28,7 @@ namespace CyroTix.Db.Connection.License
             {
                 // Logged as fatal before rethrowing, so the failure is recorded even if a caller
                 // swallows the exception.
-                LogWrapper.LogException(e, "unable to read license from: " + path, LogCategories.Fatal);
+                LogWrapper.LogException(e, "unable to read license from: " + path, LogCategories.Error);
 
                 throw;
             }

@@ -45,7 +45,7 @@ namespace CyroTix.Db.Connectionlib.SQL
         /// </summary>
         public SqlWhereConditionSet And(ISqlWhereCondition other)
         {
-            return new SqlWhereConditionSet(JoinOperators.And, this)
+            return new SqlWhereConditionSet(JoinOperators.AND, this)
             {
                 other
             };
@@ -53,7 +53,7 @@ namespace CyroTix.Db.Connectionlib.SQL
 
         public SqlWhereConditionSet Or(ISqlWhereCondition other)
         {
-            return new SqlWhereConditionSet(JoinOperators.Or, this)
+            return new SqlWhereConditionSet(JoinOperators.OR, this)
             {
                 other
             };

@@ -44,7 +44,7 @@ namespace CyroTix.Db.Connectionlib.SQL
         /// <returns>A Condition set which contians this and the other conditions.</returns>
         public SqlWhereConditionSet And(ISqlWhereCondition other)
         {
-            return new SqlWhereConditionSet(JoinOperators.And, this) { other };
+            return new SqlWhereConditionSet(JoinOperators.AND, this) { other };
         }
         /// <summary>
         /// Union with any other condition by OR operator
@@ -53,7 +53,7 @@ namespace CyroTix.Db.Connectionlib.SQL
         /// <returns>A Condition set which contians this and the other conditions.</returns>
         public SqlWhereConditionSet Or(ISqlWhereCondition other)
         {
-            return new SqlWhereConditionSet(JoinOperators.Or, this) { other };
+            return new SqlWhereConditionSet(JoinOperators.OR, this) { other };
         }
 
         /// <summary>

@@ -42,7 +42,7 @@ namespace CyroTix.Db.Connectionlib.SQL
         /// <returns>A Condition set which contians this and the other conditions</returns>
         public SqlWhereConditionSet And(ISqlWhereCondition other)
         {
-            return new SqlWhereConditionSet(JoinOperators.And, this) { other };
+            return new SqlWhereConditionSet(JoinOperators.AND, this) { other };
         }
 
         /// <summary>
@@ -52,7 +52,7 @@ namespace CyroTix.Db.Connectionlib.SQL
         /// <returns>A Condition set which contians this and the other condition.</returns>
         public SqlWhereConditionSet Or(ISqlWhereCondition other)
         {
-            return new SqlWhereConditionSet(JoinOperators.Or, this) { other };
+            return new SqlWhereConditionSet(JoinOperators.OR, this) { other };
         }
 
         /// <summary>
