@@ -371,7 +371,7 @@ namespace CyroTix.DBLayer.Traditional.API
         public IList<KeyValuePair<string, JToken>> GetListFromJsonObject(IAppContext env, JObject obj)
         {
             // ReSharper disable once UseDeconstruction
-            return obj.Select(l => new KeyValuePair<string, JToken>(l.Key, l.Value)).ToList();
+            return ((IEnumerable<KeyValuePair<string, JToken>>)obj).Select(l => new KeyValuePair<string, JToken>(l.Key, l.Value)).ToList();
         }
 
         /// <summary>

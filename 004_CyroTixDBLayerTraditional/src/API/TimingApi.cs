@@ -119,7 +119,7 @@ namespace CyroTix.DBLayer.Traditional.API
                             if (minutes.Contains(nowUTC.Minute) || minutes.Contains(-1))
                             {
                                 LogWrapper.Write("running cron brick id: " + uniqueId + " should run at (UTC): (" + minute + "/" + hour + "/" + dayOfMonth + "/" + month + "/" + dayOfWeek + ")", LogCategories.Debug);
-                                RunThreaded(Tuple.Create(env, ruleNames), AppCounter.SCHEDULE_RULE_TIME, AppCounter.SCHEDULE_RULE_EXECUTE);
+                                RunThreaded(Tuple.Create(env, ruleNames), AppCounter.CronRulesTime, AppCounter.CronRulesCount);
                                 // Recorded only after a successful match, so non-matching minutes
                                 // keep being checked.
                                 LastCron[uniqueId] = nowUTC;
@@ -204,7 +204,7 @@ namespace CyroTix.DBLayer.Traditional.API
             // RunTimer.
             DateTime nowUTC = DateTime.Now;
             LogWrapper.Write("running hourly brick id: " + nowUTC + " should run at (UTC): " + minute, LogCategories.Debug);
-            RunThreaded(Tuple.Create(env, ruleNames), AppCounter.BEAT_HOURLY_RULE_TIME, AppCounter.BEAT_HOURLY_RULE_EXECUTE);
+            RunThreaded(Tuple.Create(env, ruleNames), AppCounter.HourlyRulesTime, AppCounter.HourlyRulesCount);
 
             return true;
         }
@@ -218,7 +218,7 @@ namespace CyroTix.DBLayer.Traditional.API
             if (!RunTimer(env, null, null, null, hour, minute, uniqueId, callIfMissed.Value)) return false;
 
             LogWrapper.Write("running daily brick id: " + uniqueId + " should run at (UTC): " + hour + ":" + minute, LogCategories.Debug);
-            RunThreaded(Tuple.Create(env, ruleNames), AppCounter.BEAT_DAILY_RULE_TIME, AppCounter.BEAT_DAILY_RULE_EXECUTE);
+            RunThreaded(Tuple.Create(env, ruleNames), AppCounter.DailyRulesTime, AppCounter.DailyRulesCount);
 
             return true;
         }
@@ -239,7 +239,7 @@ namespace CyroTix.DBLayer.Traditional.API
             if (!RunTimer(env, null, null, weekday, hour, minute, uniqueId, callIfMissed.Value)) return false;
 
             LogWrapper.Write("running weekly brick id: " + uniqueId + " should run at (UTC): " + weekday + " " + hour + ":" + minute, LogCategories.Debug);
-            RunThreaded(Tuple.Create(env, ruleNames), AppCounter.BEAT_WEEKLY_RULE_TIME, AppCounter.BEAT_WEEKLY_RULE_EXECUTE);
+            RunThreaded(Tuple.Create(env, ruleNames), AppCounter.WeeklyRulesTime, AppCounter.WeeklyRulesCount);
 
             return true;
         }
@@ -255,7 +255,7 @@ namespace CyroTix.DBLayer.Traditional.API
             if (!RunTimer(env, null, day, null, hour, minute, uniqueId, callIfMissed.Value)) return false;
 
             LogWrapper.Write("running monthly brick id: " + uniqueId + " should run at (UTC): " + day + " " + hour + ":" + minute, LogCategories.Debug);
-            RunThreaded(Tuple.Create(env, ruleNames), AppCounter.BEAT_MONTHLY_RULE_TIME, AppCounter.BEAT_MONTHLY_RULE_EXECUTE);
+            RunThreaded(Tuple.Create(env, ruleNames), AppCounter.MonthlyRulesTime, AppCounter.MonthlyRulesCount);
 
             return true;
         }
@@ -272,7 +272,7 @@ namespace CyroTix.DBLayer.Traditional.API
             if (!RunTimer(env, month, day, null, hour, minute, uniqueId, callIfMissed.Value)) return false;
 
             LogWrapper.Write("running yearly brick id: " + uniqueId + " should run at (UTC): " + day + "." + month + " " + hour + ":" + minute, LogCategories.Debug);
-            RunThreaded(Tuple.Create(env, ruleNames), AppCounter.BEAT_YEARLY_RULE_TIME, AppCounter.BEAT_YEARLY_RULE_EXECUTE);
+            RunThreaded(Tuple.Create(env, ruleNames), AppCounter.YearlyRulesTime, AppCounter.YearlyRulesCount);
 
             return true;
         }
@@ -305,7 +305,7 @@ namespace CyroTix.DBLayer.Traditional.API
                     }
                     finally
                     {
-                        LogWrapper.Write("[BeathThread: " + Thread.CurrentThread.ManagedThreadId + "] rule finished: " + rule + " on: " + token.UserId + "/" + token.InstallId + "/" + token.ClientId + " took: " + watch.ElapsedMilliseconds + " ms", LogCategories.Debug);
+                        LogWrapper.Write("[BeathThread: " + Thread.CurrentThread.ManagedThreadId + "] rule finished: " + rule + " on: " + token.UserId + "/" + token.InstallId + "/" + token.ClientId + " took: " + (watch.ElapsedTicks * 1000 / Stopwatch.Frequency) + " ms", LogCategories.Debug);
                     }
                 }
             }
@@ -334,7 +334,7 @@ namespace CyroTix.DBLayer.Traditional.API
 
             // The key combines install, package, tenant and id; it is also the TARGET row in the
             // configuration table, so changing its format orphans the stored last runs.
-            string sRelevant = SecurityToken.FromThread().InstallId + "_Timer." + env.Find(RuleArgNames.ENV_PACKAGE_NAME) + "#" + SecurityToken.FromThread().MandantId + "#" + uniqueId;
+            string sRelevant = SecurityToken.FromThread().InstallId + "_Timer." + env.Find(RuleArgNames.PackageId) + "#" + SecurityToken.FromThread().MandantId + "#" + uniqueId;
 
             if (!TimersRunCache.TryGetValue(sRelevant, out DateTime? lastRunTime))
             {
