@@ -7,18 +7,11 @@ using ZalroNor.APIDefinition.Attribute;
 using ZalroNor.Attr;
 using ZalroNor.Base;
 using ZalroNor.Context;
-using ZalroNor.Environment.Impl;
 using CyroTix.BrickSDK1.Attr;
-using CyroTix.DBLayer.Lib;
-using CyroTix.DBLayer.Traditional.API.Resources;
-using CyroTix.DBLayer.Traditional.API.UI;
 using CyroTix.DBLayer.Traditional.API.Xml;
-using CyroTix.Process.Lib.Language.DOM;
-using CyroTix.Process.Lib.Language.DOM.Interfaces;
 using CyroTix.Process.Lib.Language.Impl;
 using CyroTix.Server.DbLayer.Api.Lib.AppCommunication.Serializables.FromServerOnly;
 using CyroTix.Toolkit.Consts;
-using CyroTix.Toolkit.Tools.ValueAccessAdapter;
 
 namespace CyroTix.DBLayer.Traditional.API
 {
@@ -176,7 +169,7 @@ namespace CyroTix.DBLayer.Traditional.API
         bool SetFieldValueByXPath(
                     IAppContext env,
                     [ArgInfo("record", "Record to set value in", "Datensatz, in dem der Wert des Feldes gesetzt werden soll.", IsOptional = true)]
-                    [DefaultContextSource(RuleArgNames.RECORD, typeof(IRecord))] IRecord record,
+                    [DefaultContextSource(RuleArgNames.CurrentRecord, typeof(IRecord))] IRecord record,
                     [ArgInfo("document", "the xml to apply the xpath to", "XML Dokument, aus dem der Wert gelesen werden soll.", IsOptional = true)] LhXmlDocument doc,
                     [ArgInfo("xpath", "path of node", "Pfad des Knotens, von dem der Wert gelesen werden soll.")] string xpath,
                     [ArgInfo("fid", "fid of field to set value in.", "FId des Feldes, in das der Wert des Knotens gesetzt werden soll.")] int fid);
@@ -250,11 +243,11 @@ namespace CyroTix.DBLayer.Traditional.API
                 Categories = new string[] {"Coding.Xml" },
                 Side = WebExecutionSide.SERVER,
                 ContextUse = ContextUseFlag.READ,
-                ContextReadKeys = new[] {RuleArgNames.EXECUTION_CONTEXT, RuleArgNames.RECORD })]
+                ContextReadKeys = new[] {RuleArgNames.DataContext, RuleArgNames.CurrentRecord })]
         IRecord FillRecordWithXmlAndIniMapping(
                         IAppContext env,
                         [ArgInfo("record", "the record to fill with the given xml data", "Datensatz, dessen Felder gesetzt werden sollen.", IsOptional = false)]
-                        [DefaultContextSource(RuleArgNames.RECORD, typeof(IRecord))] IRecord record,
+                        [DefaultContextSource(RuleArgNames.CurrentRecord, typeof(IRecord))] IRecord record,
                         [ArgInfo("node", "the node that acts a root node to the relative xpathes used in the ini", "Basisknoten f�r relative Pfadangaben in der Definitionsdatei.", IsOptional = true)] IXmlNode node,
                         [ArgInfo("transformSection", "the name of the section in the ini that is used to fill the record", "Name des Anschnitts in der Transformationsdatei, der für die Zuweisung verwendet werden soll.", IsOptional = false)] string transformSection,
                         [ArgInfo("iniResourceName", "the name of the transform ini in the resources of a package", "Transformationsdatei, die die Feld-Knoten Zuordnung enthält", "VFMAPI_ResourcePicker", IsOptional = false)] string iniFileName,
@@ -308,7 +301,7 @@ namespace CyroTix.DBLayer.Traditional.API
                         Categories = new string[] {"Coding.Xml" },
                         Side = WebExecutionSide.SERVER,
                         ContextUse = ContextUseFlag.READ,
-                        ContextReadKeys = new[] {RuleArgNames.APP, RuleArgNames.RECORD, RuleArgNames.EXECUTION_CONTEXT })]
+                        ContextReadKeys = new[] {RuleArgNames.Context, RuleArgNames.CurrentRecord, RuleArgNames.DataContext })]
         string FillXmlWithErb(
                         IAppContext env,
                         [ArgInfo("xmlContent", "the xml content to transform", "XML Datei mit Ruby Programmcode", "BaseApiDefinition_IOResourceFileRead", IsOptional = false)] string xmlContent,
@@ -370,11 +363,11 @@ namespace CyroTix.DBLayer.Traditional.API
                        Categories = new string[] {"Coding.Xml" },
                        Side = WebExecutionSide.SERVER,
                        ContextUse = ContextUseFlag.READ,
-                       ContextReadKeys = new[] {RuleArgNames.APP, RuleArgNames.RECORD, RuleArgNames.EXECUTION_CONTEXT })]
+                       ContextReadKeys = new[] {RuleArgNames.Context, RuleArgNames.CurrentRecord, RuleArgNames.DataContext })]
         LhXmlDocument FillXmlWithRecordAndIniMapping(
                        IAppContext env,
                        [ArgInfo("record", "the record to fill with the given xml data", "Datensatz, aus dem die Feldwerte gelesen werden sollen.", IsOptional = false)]
-                       [DefaultContextSource(RuleArgNames.RECORD, typeof(IRecord))] IRecord record,
+                       [DefaultContextSource(RuleArgNames.CurrentRecord, typeof(IRecord))] IRecord record,
                        [ArgInfo("document", "the xml documen to fill with the given record", "XML Dokument, in das die Knotenwerte geschrieben werden", IsOptional = false)] LhXmlDocument document,
                        [ArgInfo("node", "the node that acts a root node to the relative xpathes used in the ini", "", IsOptional = true)] IXmlNode node,
                        [ArgInfo("transformSection", "the name of the section in the ini that is used to fill the record", "Abschnitt der TGransformationsdatei, der verwendet werden soll.", IsOptional = false)] string transformSection,
