@@ -4,12 +4,9 @@ using System.Diagnostics;
 using System.Reflection;
 using System.Web;
 using ZalroNor.Context;
-using CyroTix.DBLayer.Traditional.Stammdatenvorladen;
 using CyroTix.Framework.Authentication;
 using CyroTix.Framework.Session;
 using CyroTix.Server.Configuration.Lib;
-using CyroTix.Server.Configuration.Lib.Application;
-using CyroTix.Server.DbLayer.Api.Lib.InitClient;
 using CyroTix.Server.DbLayer.Api.Lib.Util;
 using CyroTix.Server.Network.Lib.AppCommunication;
 using CyroTix.Toolkit.Extension;
@@ -170,7 +167,7 @@ namespace CyroTix.DBLayer.Traditional.UrlForwarder
             {
                 var processPath = Assembly.GetEntryAssembly().Location;
                 var guid = UrlForwarder.SetStartArgsForSecondInstance(server, installId, userId, password, mandant, ruleencoded);
-                Process.Start(processPath, "-secondinstance " + PipeUtils.CreatePipeName(server, installId, userId, startMandant) + " -guid " + guid);
+                System.Diagnostics.Process.Start(processPath, "-secondinstance " + PipeUtils.CreatePipeName(server, installId, userId, startMandant) + " -guid " + guid);
                 // "OK" only means the process was started, not that the rule ran.
                 return "OK";
             }
