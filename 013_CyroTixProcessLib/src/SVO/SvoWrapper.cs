@@ -8,8 +8,6 @@ using CyroTix.MultiLang;
 using CyroTix.Server.Configuration.Lib.SvoTreeComponents.DynamicObjects;
 using CyroTix.Server.Configuration.Lib.SvoTreeComponents.Model;
 using CyroTix.Server.Configuration.Lib.Util;
-using CyroTix.Server.Coreapi.Lib.Configuration;
-using CyroTix.Server.Coreapi.Lib.Configuration.SvoConfiguration;
 
 namespace CyroTix.Process.Lib.SVO
 {
