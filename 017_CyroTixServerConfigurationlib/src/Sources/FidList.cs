@@ -55,16 +55,16 @@ namespace CyroTix.Server.Configuration.Lib.Sources {
                     defDbArray = availableTables.Invoke(DefTypes.None);
                     break;
                 case "-1":
-                    defDbArray = availableTables.Invoke(DefTypes.Stamm);
+                    defDbArray = availableTables.Invoke(DefTypes.Object | DefTypes.Catalog);
                     break;
                 case "-2":
                     defDbArray = availableTables.Invoke(DefTypes.Object);
                     break;
                 case "-3":
-                    defDbArray = availableTables.Invoke(DefTypes.Transaction);
+                    defDbArray = availableTables.Invoke(DefTypes.Trans);
                     break;
                 default:
-                    defDbArray = int.TryParse(tableNoString, out tableNo) && tableNo > 2 ? availableTables.Invoke(DefTypes.All).Where(t => t.TableNo == tableNo) : null;
+                    defDbArray = int.TryParse(tableNoString, out tableNo) && tableNo > 2 ? availableTables.Invoke(DefTypes.Object | DefTypes.Catalog | DefTypes.Trans | DefTypes.UTrans | DefTypes.Other).Where(t => t.TableNo == tableNo) : null;
                     break;
             }
 

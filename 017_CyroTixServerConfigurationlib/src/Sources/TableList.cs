@@ -45,7 +45,7 @@ namespace CyroTix.Server.Configuration.Lib.Sources {
             if (availableTables != null) {
                 // Only items made from a DefDb carry Table, which the Tag and Fid filters below
                 // dereference.
-                sourceItems.AddRange(availableTables(DefTypes.All).Select(tbl => new TableItem(tbl)));
+                sourceItems.AddRange(availableTables(DefTypes.Object | DefTypes.Catalog | DefTypes.Trans | DefTypes.UTrans | DefTypes.Other).Select(tbl => new TableItem(tbl)));
             }
             if (constraints !=null) {
                 if (constraints.ContainsKey("Tag")) {

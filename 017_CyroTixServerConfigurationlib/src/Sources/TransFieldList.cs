@@ -31,7 +31,7 @@ namespace CyroTix.Server.Configuration.Lib.Sources {
             if (string.IsNullOrEmpty(tableNoString)) {
                 return new List<SourceItemAdapter> { new TableItem(MultiLangString.Empty, 0, null) };
             }
-            sourceItems.AddRange(availableTables(DefTypes.Transaction).Select(tbl => new TableItem(tbl)));
+            sourceItems.AddRange(availableTables(DefTypes.Trans).Select(tbl => new TableItem(tbl)));
             if (orderBy != string.Empty) {
                 sourceItems = sourceItems.OrderBy(i => i.Value(orderBy)).ToList();
             }

@@ -8,6 +8,7 @@ using CyroTix.DefLib.Common.Enum;
 using CyroTix.DefLib.Core.Db;
 using CyroTix.Framework.Collection;
 using CyroTix.MultiLang;
+using DefDb = CyroTix.DefLib.Access.Db.DefDb;
 using CyroTix.Package.Helper;
 
 namespace CyroTix.Server.Configuration.Lib.Sources
@@ -60,7 +61,7 @@ namespace CyroTix.Server.Configuration.Lib.Sources
             if (int.TryParse(tableNoString, out var tableNo))
             {
                 var objCats =
-                    availableTables(DefTypes.DefObjCat);
+                    availableTables(DefTypes.Object | DefTypes.Catalog);
                 foreach (var entry in objCats)
                 {
                     if (entry.TableNo == tableNo)

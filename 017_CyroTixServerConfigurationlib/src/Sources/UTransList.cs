@@ -57,7 +57,7 @@ namespace CyroTix.Server.Configuration.Lib.Sources
                 {
                     if (availableTables != null)
                     {
-                        var objCats = availableTables(DefTypes.DefObjCat);
+                        var objCats = availableTables(DefTypes.Object | DefTypes.Catalog);
                         foreach (var objCat in objCats)
                         {
                             if (objCat.TableNo == objCatTableNo)
@@ -77,7 +77,7 @@ namespace CyroTix.Server.Configuration.Lib.Sources
                 {
                     // With a category but no valid transaction number, sub-transactions of every
                     // transaction in that category are listed, duplicates included.
-                    var objCats = availableTables(DefTypes.DefObjCat);
+                    var objCats = availableTables(DefTypes.Object | DefTypes.Catalog);
                     foreach (var objCat in objCats)
                     {
                         if (objCat.TableNo == objCatTableNo)

@@ -35,7 +35,7 @@ namespace CyroTix.Server.Configuration.Lib.Util
         }
         else
         {
-          avlb = col.Where(kvp => RightsSettings.GetRightSettings().CheckTableRight(TableRights.Combined, kvp.Key)).ToDictionary(kvp => kvp.Key, kvp => kvp.Value);
+          avlb = col.Where(kvp => RightsSettings.GetRightSettings().CheckTableRight(TableRights.View, kvp.Key)).ToDictionary(kvp => kvp.Key, kvp => kvp.Value);
         }
 
         // The licence is checked only when an entry is first built. A cached result keeps its
@@ -98,7 +98,7 @@ namespace CyroTix.Server.Configuration.Lib.Util
         else
         {
           avl = col
-            .Where(kvp => RightsSettings.GetRightSettings().CheckTableRight(TableRights.Combined, kvp.Key))
+            .Where(kvp => RightsSettings.GetRightSettings().CheckTableRight(TableRights.View, kvp.Key))
             .ToDictionary(kvp => kvp.Key, kvp => kvp.Value);
         }
 
@@ -139,7 +139,7 @@ namespace CyroTix.Server.Configuration.Lib.Util
               var rights = RightsSettings.GetRightSettings();
 
               avlb = tranList
-                .Where(defDbTrans => rights.CheckTableRight(TableRights.Combined, defDbTrans.TableNo))
+                .Where(defDbTrans => rights.CheckTableRight(TableRights.View, defDbTrans.TableNo))
                 .ToDictionary(d => d.TableNo, d => d);
 
               // When the catalog number is not in Tables, nothing is cached, and every call
@@ -153,7 +153,7 @@ namespace CyroTix.Server.Configuration.Lib.Util
             // a duplicate TableNo, which would make ToDictionary throw.
             avlb = defDbWorld.Transes.Values
               .Distinct()
-              .Where(value => RightsSettings.GetRightSettings().CheckTableRight(TableRights.Combined, value.TableNo))
+              .Where(value => RightsSettings.GetRightSettings().CheckTableRight(TableRights.View, value.TableNo))
               .ToDictionary(d => d.TableNo, d => d);
 
             defDbWorld.AvailableTranses.Add(key, avlb);
@@ -246,7 +246,7 @@ namespace CyroTix.Server.Configuration.Lib.Util
         }
       }
 
-      if ((type & DefTypes.Transes) == DefTypes.Transes)
+      if ((type & DefTypes.Trans) == DefTypes.Trans)
       {
         foreach (var item in defDbWorld.AvailableTranses(0, userid))
         {
@@ -254,7 +254,7 @@ namespace CyroTix.Server.Configuration.Lib.Util
         }
       }
 
-      if ((type & DefTypes.UTranses) == DefTypes.UTranses)
+      if ((type & DefTypes.UTrans) == DefTypes.UTrans)
       {
         foreach (var item in defDbWorld.AvailableUTranses(0, userid))
         {
@@ -283,7 +283,7 @@ namespace CyroTix.Server.Configuration.Lib.Util
         if (userid != null)
         {
           // This query is lazy. It runs again for each user transaction in the Where below.
-          var listOfUserTranses = transes.Where(defDbTrans => RightsSettings.GetRightSettings().CheckTableRight(TableRights.Combined, defDbTrans.Key));
+          var listOfUserTranses = transes.Where(defDbTrans => RightsSettings.GetRightSettings().CheckTableRight(TableRights.View, defDbTrans.Key));
 
           avlb = defDbWorld.UTranses.Values
             .Where(uTrans => listOfUserTranses.Any(t => uTrans.OTrans != null && t.Key == uTrans.OTrans.TableNo))
@@ -309,7 +309,7 @@ namespace CyroTix.Server.Configuration.Lib.Util
       if (userid != null)
       {
         // ToList evaluates the rights check once, not once per user transaction.
-        var listOfUserTranses = transes.Where(defDbTrans => RightsSettings.GetRightSettings().CheckTableRight(TableRights.Combined, defDbTrans.Key)).ToList();
+        var listOfUserTranses = transes.Where(defDbTrans => RightsSettings.GetRightSettings().CheckTableRight(TableRights.View, defDbTrans.Key)).ToList();
 
         return defDbWorld.UTranses.Values
           .Where(uTrans => listOfUserTranses.Any(t => uTrans.OTrans != null && t.Key == uTrans.OTrans.TableNo))

@@ -610,7 +610,7 @@ namespace CyroTix.Server.Configuration.Lib.Util
         /// </summary>
         private static Dictionary<LHLangs, Dictionary<string, string>> LoadFromServer(string installId)
         {
-            var localvaluesCollection = CallableFactory.Call<AppCommunication.IConfigurationApi>().Load(installId, CyroTix.Server.Network.Lib.Dispatcher.CallSource.UI_THREAD);
+            var localvaluesCollection = CallableFactory.Call<AppCommunication.IConfigurationApi>().Load(installId, CyroTix.Server.Network.Lib.Dispatcher.CallSource.Server);
             Dictionary<LHLangs, Dictionary<string, string>> copy = new Dictionary<LHLangs, Dictionary<string, string>>();
             foreach (var lang in localvaluesCollection.Keys)
             {

@@ -27,7 +27,7 @@ namespace CyroTix.Server.Configuration.Lib.SvoTreeComponents.Model
 	    {
             // The cached secure-path lists depend on package data, so the whole cache is cleared
             // whenever the package cache is invalidated.
-            CacheAggregator.Register(CacheType.Package, (token, s) =>
+            CacheAggregator.Register(CacheType.PackageSvo, (token, s) =>
             {
                 PackageEditors.Clear();
                 return;
@@ -143,7 +143,7 @@ namespace CyroTix.Server.Configuration.Lib.SvoTreeComponents.Model
             catch (Exception exc)
             {
                 LogWrapper.LogException(exc, "unable to deserialize DynamicConfigurationModel in package " +
-                    packageId + " xml: " + xmlString, LogCategories.Undefined);
+                    packageId + " xml: " + xmlString, LogCategories.None);
                 // The failure is logged together with the package and the XML, then rethrown so
                 // the caller still sees it.
                 throw;

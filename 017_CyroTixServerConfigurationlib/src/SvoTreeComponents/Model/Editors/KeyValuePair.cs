@@ -6,6 +6,7 @@ using CyroTix.Server.Configuration.Lib.Converter;
 using CyroTix.MultiLang;
 using CyroTix.Server.Configuration.Lib.SvoTreeComponents.Model.Designs;
 using CyroTix.Server.Configuration.Lib.Util;
+using CyroTix.Server.Configuration.SvoTreeComponents.BrickUtilities;
 
 namespace CyroTix.Server.Configuration.Lib.SvoTreeComponents.Model.Editors
 {
