@@ -23,7 +23,7 @@ namespace CyroTix.DBLayer.Traditional.API
     /// <summary>
     /// Purpose: Api-Definition for state table
     /// </summary>
-    public class LhStateTableApi : ILhStateTableApiScripting
+    public partial class LhStateTableApi : ILhStateTableApiScripting
     {
         /// <summary>
         /// A single shared instance is used. The class holds no fields, so all state comes from the
@@ -257,7 +257,7 @@ namespace CyroTix.DBLayer.Traditional.API
         /// <param name="locale">Siehe LhHostFuncApi - ArgInfoAttribute</param>
         /// <returns></returns>
         public bool IsInvoiced(IAppContext env, string value,
-            [DefaultContextSource(RuleArgNames.DefDbTableNo, typeof(int), -1)] int defNo,
+            [DefaultContextSource(RuleArgNames.DefDbNo, typeof(int), -1)] int defNo,
             [ArgInfo("locale", "locale setting", "Spracheinstellung",
                 "LhStateTableApi_CurrentUserLocale",
                 IsOptional = true)] string locale)
@@ -290,7 +290,7 @@ namespace CyroTix.DBLayer.Traditional.API
         /// <param name="locale">Siehe LhHostFuncApi - ArgInfoAttribute</param>
         /// <returns></returns>
         public bool IsCanceled(IAppContext env, string value,
-            [DefaultContextSource(RuleArgNames.DefDbTableNo, typeof(int), -1)] int defNo,
+            [DefaultContextSource(RuleArgNames.DefDbNo, typeof(int), -1)] int defNo,
             [ArgInfo("locale", "locale setting", "Spracheinstellung",
                 "LhStateTableApi_CurrentUserLocale",
                 IsOptional = true)] string locale)
