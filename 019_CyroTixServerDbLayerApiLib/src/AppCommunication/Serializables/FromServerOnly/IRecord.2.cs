@@ -1,0 +1,18 @@
+using System;
+using CyroTix.DefLib.Access.Db;
+using CyroTix.Server.DbLayer.Api.Lib.Util;
+using CyroTix.Toolkit.Session;
+
+namespace CyroTix.Server.DbLayer.Api.Lib.AppCommunication.Serializables.FromServerOnly
+{
+	// Members that name the change range, the key and the session: they come in with those classes.
+	public partial interface IRecord
+	{
+		/// <summary>Key (mandant, table, unique id) of the record.</summary>
+		StateTableKey Key { get; }
+		DateTime GetTimeStamp(ChangeRangeAdapter changeRange, IApiSession session);
+		void SetValueImplicit(ChangeRangeAdapter changeRange, IApiSession session, params FieldValue[] values);
+		T Value<T>(ChangeRangeAdapter cr, IField field, IApiSession session, RestrictionSet restrictionOptions = null) where T : class;
+		T ValueBefore<T>(ChangeRangeAdapter cr, IField field, IApiSession session, RestrictionSet restrictionOptions = null) where T : class;
+	}
+}
