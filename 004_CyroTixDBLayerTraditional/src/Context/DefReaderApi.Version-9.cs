@@ -78,7 +78,7 @@ namespace CyroTix.DBLayer.Traditional.Context
 			}
 
 			var ribbon = XmlSerializerCache.DeserializeFromFile<Ribbon>(path, null!);
-			var rightsSettings = new RightsSettingsFactory().CreateRightsSettings(SecurityToken.FromThread());
+			var rightsSettings = UnityBase.Resolve<IRightsSettingsFactory>().CreateRightsSettings(SecurityToken.FromThread());
 			// Only groups bound to a positive table number that the user may read are kept. Groups
 			// of any other type are dropped.
 			foreach (var ribbonTab in ribbon.RibbonTabs)
