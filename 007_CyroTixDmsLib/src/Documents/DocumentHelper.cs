@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using System.IO;
 using System.Linq;
 using CyroTix.DefLib.Access.Db;
-using CyroTix.Diagnostic.Log;
 using CyroTix.Dms.Lib.Api;
 using CyroTix.Server.Configuration.Lib.Util;
 using CyroTix.Server.CoreApi.Lib;

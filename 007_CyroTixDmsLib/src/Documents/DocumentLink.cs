@@ -1,11 +1,9 @@
 using CyroTix.DefLib.Access.Db;
-using CyroTix.DefLib.Access.DefLib;
 using CyroTix.DefLib.Common.Enum;
 using CyroTix.DefLib.Common.Interface;
 using CyroTix.Server.CoreApi.Lib;
 using CyroTix.Server.Configuration.Lib.Util;
 using CyroTix.Server.DbLayer.Api.Lib.AppCommunication;
-using CyroTix.Server.DbLayer.Api.Lib.AppCommunication.Serializables.FromClientOnly;
 using CyroTix.Server.DbLayer.Api.Lib.AppCommunication.Serializables.FromServerOnly;
 using System;
 

@@ -1,6 +1,5 @@
 using CyroTix.DefLib.Access.Db;
 using CyroTix.DefLib.Common.Enum;
-using CyroTix.Server.DbLayer.Api.Lib.AppCommunication.Serializables.FromClientOnly;
 using CyroTix.Server.DbLayer.Api.Lib.AppCommunication.Serializables.FromServerOnly;
 using CyroTix.Toolkit.DB;
 using System;
