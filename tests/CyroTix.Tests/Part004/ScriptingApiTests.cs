@@ -1,0 +1,74 @@
+using System;
+using System.Linq;
+using CyroTix.DBLayer.Traditional.API;
+using CyroTix.DBLayer.Traditional.API.Rest;
+using CyroTix.Toolkit.Consts;
+using Newtonsoft.Json;
+using Newtonsoft.Json.Linq;
+using Xunit;
+using ZalroNor.Context.Impl;
+
+namespace CyroTix.Tests.Part004
+{
+    /// <summary>
+    /// Script modules of this part as rules call them: JsonApi and the REST call module.
+    /// </summary>
+    public class ScriptingApiTests
+    {
+        [Fact]
+        public void JsonObject_IsListedAsKeyValuePairsInOrder()
+        {
+            var api = JsonApi.Instance;
+            var obj = api.CreateJsonObjFromString(null, "{\"name\":\"Pumpe\",\"count\":3}");
+
+            var list = api.GetListFromJsonObject(null, obj);
+
+            Assert.Equal(new[] { "name", "count" }, list.Select(p => api.GetKeyValuePairKey(null, p)));
+            Assert.Equal("Pumpe", api.GetStringValue(null, api.GetKeyValuePairValue(null, list[0])));
+        }
+
+        [Fact]
+        public void JsonTypeAtKey_TellsAMissingKeyFromAJsonNull()
+        {
+            var api = JsonApi.Instance;
+            var obj = api.CreateJsonObjFromString(null, "{\"a\":null}");
+
+            Assert.Equal(JsonApi.JsonTypeNull, api.GetJsonTypeAtKey(null, obj, "a"));
+            Assert.Equal(JsonApi.JsonTypeNone, api.GetJsonTypeAtKey(null, obj, "b"));
+            Assert.Equal("", api.GetStringValueAtKey(null, obj, "b"));
+        }
+
+        [Fact]
+        public void CreateJsonObjFromString_RejectsAnArray()
+        {
+            Assert.ThrowsAny<JsonException>(() => JsonApi.Instance.CreateJsonObjFromString(null, "[1,2]"));
+        }
+
+        [Fact]
+        public void RestCall_ReadsVerbAndPostedDataFromTheRuleContext()
+        {
+            var env = new DictionaryAppContext();
+            env.Add("POST", RuleArgNames.RestVerb);
+            env.Add("{\"id\":1}", RuleArgNames.RestPostData);
+            var api = new WaveRestCallApi();
+
+            Assert.Equal("POST", api.RestVerb(env));
+            Assert.Equal("{\"id\":1}", api.RestPostData(env));
+        }
+
+        [Fact]
+        public void RestArray_AddThenRemove_ChangesTheSameArray()
+        {
+            var api = new WaveRestCallApi();
+            var arr = new RestArray();
+
+            Assert.Same(arr, api.RestArrayAdd(null, arr, 1));
+            api.RestArrayAdd(null, arr, "x");
+            api.RestArrayRemoveAt(null, arr, 0);
+
+            Assert.Equal("x", (string)JArray.Parse(api.RestToJson(null, arr)).Single());
+            Assert.Equal("null", api.RestToJson(null, null));
+            Assert.Null(api.RestArrayAdd(null, null, 1));
+        }
+    }
+}
