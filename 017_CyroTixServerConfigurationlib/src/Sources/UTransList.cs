@@ -1,3 +1,4 @@
+using cyrotix.server.configuration.lib.Sources;
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -56,7 +57,7 @@ namespace CyroTix.Server.Configuration.Lib.Sources
                 {
                     if (availableTables != null)
                     {
-                        var objCats = availableTables(DefTypes.DefObjCat);
+                        var objCats = availableTables(DefTypes.Object | DefTypes.Catalog);
                         foreach (var objCat in objCats)
                         {
                             if (objCat.TableNo == objCatTableNo)
@@ -76,7 +77,7 @@ namespace CyroTix.Server.Configuration.Lib.Sources
                 {
                     // With a category but no valid transaction number, sub-transactions of every
                     // transaction in that category are listed, duplicates included.
-                    var objCats = availableTables(DefTypes.DefObjCat);
+                    var objCats = availableTables(DefTypes.Object | DefTypes.Catalog);
                     foreach (var objCat in objCats)
                     {
                         if (objCat.TableNo == objCatTableNo)

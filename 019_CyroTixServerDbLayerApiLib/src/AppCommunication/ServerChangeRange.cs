@@ -28,8 +28,6 @@ using CyroTix.MultiLang.LanguageEntities;
 using CyroTix.Server.Network.Lib.Callable;
 using CyroTix.Server.Network.Lib.Io.Dispatcher;
 using CyroTix.Server.Network.Lib.Util;
-using SecurityContext = CyroTix.Server.Network.Lib.Io.Dispatcher.SecurityContext;
-using static CyroTix.Server.DbLayer.Api.Lib.Util.PropertyAdmin;
 using CValue = System.Object;
 using CObject = System.Int32;
 
@@ -60,7 +58,7 @@ namespace CyroTix.Server.DbLayer.Api.Lib.AppCommunication
         {
             // Deep copy used as a scratch range for checks and commits, so a failed or rejected
             // run leaves this instance's containers untouched.
-            using (new AppWatch(AppCounter.ChangeRangeDeepCopy, AppCounter.Replication))
+            using (new AppWatch(AppCounter.ChangeRangeCloneTime, AppCounter.ChangeRangeCloneCounter))
             {
                 // Marks the copy so the finalizer skips it; the source instance keeps ownership of
                 // the locks.
@@ -178,7 +176,7 @@ namespace CyroTix.Server.DbLayer.Api.Lib.AppCommunication
             if (recs != null)
             {
                 int num = recs.Count;
-                AppStatistics.Increment(AppCounter.ChangeRangeCount);
+                AppStatistics.Increment(AppCounter.ServerChangeRangeCounter);
             }
         }
         
