@@ -11,7 +11,6 @@ using CyroTix.DBLayer.Traditional.Utils.TopologicalSorting;
 using CyroTix.DefLib.Access.Db;
 using CyroTix.DefLib.Access.Db.Impl;
 using CyroTix.DefLib.Common.Enum;
-using CyroTix.DefLib.Core2;
 using CyroTix.Framework;
 using CyroTix.Framework.Logging;
 using CyroTix.Framework.Session;

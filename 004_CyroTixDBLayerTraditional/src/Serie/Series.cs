@@ -7,7 +7,6 @@ using CyroTix.Db.Connectionlib.SQL;
 using CyroTix.MultiLang;
 using CyroTix.DefLib.Access.Db;
 using CyroTix.DefLib.Access.Db.Impl;
-using CyroTix.DefLib.Common.Attribute.DbAttribute;
 using CyroTix.DefLib.Common.Enum;
 using CyroTix.Framework.Session;
 using CyroTix.Server.DbLayer.Api.Lib;

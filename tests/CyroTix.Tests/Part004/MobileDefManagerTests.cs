@@ -54,7 +54,8 @@ namespace CyroTix.Tests.Part004
                 return worldName == "def" ? new List<CoreDefView> { View500() } : new List<CoreDefView>();
             }
 
-            public DefLib.Core.View.Ribbon.Ribbon ReadViewRibbon(string installId, string worldName) => null;
+            public DefLib.Core.View.Ribbon.Ribbon ReadViewRibbon(string installId, string worldName)
+                => worldName == "def" ? new DefLib.Core.View.Ribbon.Ribbon() : null;
             public DefLib.Core.View.Ribbon.Ribbon ReadViewRibbonFiltered(string installId, string worldName)
                 => worldName == "def" ? new DefLib.Core.View.Ribbon.Ribbon() : null;
             public string ReadDefGuid(string installId, bool isDefDb) => isDefDb ? DbGuid : "v_1";
@@ -211,6 +212,20 @@ namespace CyroTix.Tests.Part004
                 var world = manager.UserViewWorld(SecurityToken.FromThread(), "sales");
 
                 Assert.True(world.Tables(500).DefViewBase.IsVirtual);
+            });
+        }
+
+        [Fact]
+        public void ServerDefManager_ReadsTheDefinitionsOnEveryCreationWithoutCache()
+        {
+            Run(proxies =>
+            {
+                var first = new DefManagerFactory().Create(InstallId);
+                new DefManagerFactory().Create(InstallId);
+
+                Assert.True(first.DbWorld.Tables.ContainsKey(500));
+                Assert.Equal(2, proxies.Reader.ReadDefDbsCalls);
+                Assert.Empty(MemoryFileStore.Files);
             });
         }
     }
