@@ -3,10 +3,8 @@ namespace CyroTix.Selection.Common.Scripting
     using CyroTix.MultiLang;
     using CyroTix.Process.Lib.Api;
     using CyroTix.Selection.Common.Components;
-    using CyroTix.Selection.Common.Consts;
     using CyroTix.Selection.Common.Data;
     using CyroTix.Selection.Common.Output;
-    using CyroTix.Toolkit.Cal;
     using CyroTix.Toolkit.PersonnelFunction;
     using System;
 
@@ -14,7 +12,6 @@ namespace CyroTix.Selection.Common.Scripting
 
     using CyroTix.DefLib.Access;
     using CyroTix.DefLib.Access.FieldIdentifier;
-    using CyroTix.Rights.Lib;
     using CyroTix.Toolkit.Consts;
 
     public class BaseSelectionApi : IBaseSelectionApiScripting
@@ -37,7 +34,7 @@ namespace CyroTix.Selection.Common.Scripting
         {
             // The lookup result is discarded. This method always returns Guid.Empty, whatever the
             // arguments are.
-            env.Find<PersonnelFunction>(RuleArgNames.Selection);
+            env.Find<PersonnelFunction>(RuleArgNames.PersonnelFunction);
             // A null transDefFileNo is passed as 0.
             var selectionComponentTypeInfo = new SelectionComponentTypeInfo(objCatDefFileNo, transDefFileNo ?? 0);
 

@@ -60,7 +60,7 @@ namespace CyroTix.Selection.Common.Wrappers
             CheckedFields = checkedFields;
         }
 
-        public abstract TWrapper CreateItem(UniqueLhFieldIdentifier ident, AggregateFunction aggfunction = AggregateFunction.No);
+        public abstract TWrapper CreateItem(UniqueLhFieldIdentifier ident, AggregateFunction aggfunction = AggregateFunction.None);
 
         // weak event
         private class WeakContainer : WeakReference

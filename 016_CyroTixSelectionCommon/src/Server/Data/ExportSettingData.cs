@@ -4,7 +4,6 @@ namespace CyroTix.Selection.Common.Server.Data
 
     using JetBrains.Annotations;
 
-    using CyroTix.Selection.Common.Exceptions;
 
     /// <summary>
     /// The export setting data.

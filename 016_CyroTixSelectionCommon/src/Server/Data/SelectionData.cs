@@ -8,7 +8,6 @@ namespace CyroTix.Selection.Common.Server.Data
 
     using CyroTix.MultiLang;
     using CyroTix.Selection.Common.Components;
-    using CyroTix.Selection.Common.Exceptions;
 
     /// <summary>
     /// A selection which can have different filtersets and outputsets. Selects defined fields from a defined table structure

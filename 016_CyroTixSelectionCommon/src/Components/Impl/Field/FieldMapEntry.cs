@@ -129,7 +129,7 @@ namespace CyroTix.Selection.Common.Components.Impl.Field
 			return this.ColumnName + " :: " + this.Label;
 		}
 
-		public Field GetField()
+		public CyroTix.DefLib.Access.Db.Field GetField()
 		{
 			var identifier = new UniqueLhFieldIdentifier(this.ColumnName);
 			return identifier.Field(true);

@@ -1,0 +1,10 @@
+using System.Collections.ObjectModel;
+
+namespace CyroTix.Selection.Common.ServiceCoordinator
+{
+	/// <summary>A tree node that holds favourites and subgroups.</summary>
+	public interface IGroupInfo
+	{
+		ObservableCollection<IInfo> Children { get; set; }
+	}
+}
