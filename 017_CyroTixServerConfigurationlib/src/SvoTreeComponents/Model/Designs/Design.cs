@@ -10,11 +10,13 @@ namespace CyroTix.Server.Configuration.Lib.SvoTreeComponents.Model.Designs
     /// </summary>
     [Serializable]
     [XmlInclude(typeof(Node)), XmlInclude(typeof(Page)), XmlInclude(typeof(Table)), XmlInclude(typeof(Cell)),
+     XmlInclude(typeof(RadioButtonPanel)), XmlInclude(typeof(RadioButton)), XmlInclude(typeof(KeyValuePanel)),
      XmlInclude(typeof(ComboBoxPanel)), XmlInclude(typeof(BoolEditor)), XmlInclude(typeof(ColorEditor)),
      XmlInclude(typeof(ComboBoxDummyEditor)), XmlInclude(typeof(ComboBoxItem)), XmlInclude(typeof(DateEditor)),
      XmlInclude(typeof(FidSelectorEditor)), XmlInclude(typeof(IntEditor)), XmlInclude(typeof(IntListEditor)),
      XmlInclude(typeof(IntSelectorEditor)), XmlInclude(typeof(KeyValuePair)), XmlInclude(typeof(KeyValuePairListEditor)),
-     XmlInclude(typeof(NumberEditor))]
+     XmlInclude(typeof(NumberEditor)), XmlInclude(typeof(StringSelectorEditor)), XmlInclude(typeof(TextEditor)),
+     XmlInclude(typeof(TermsEditor)), XmlInclude(typeof(TransNumberEditor))]
     public abstract class Design
     {
         /// <summary>

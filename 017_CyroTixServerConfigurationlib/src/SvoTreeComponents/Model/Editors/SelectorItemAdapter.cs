@@ -1,4 +1,5 @@
 using System;
+using System.Xml.Serialization;
 using CyroTix.MultiLang;
 
 namespace CyroTix.Server.Configuration.Lib.SvoTreeComponents.Model.Editors
@@ -8,6 +9,7 @@ namespace CyroTix.Server.Configuration.Lib.SvoTreeComponents.Model.Editors
     /// it is the preselected one.
     /// </summary>
     [Serializable]
+    [XmlInclude(typeof(IntItem)), XmlInclude(typeof(StringItem))]
     public abstract class SelectorItemAdapter<T> : ISelectorItem
     {
         private MultiLangString _displayName;

@@ -2,6 +2,7 @@ using System;
 using System.Collections;
 using System.Collections.Generic;
 using System.Linq;
+using System.Xml.Serialization;
 using CyroTix.Server.Configuration.Lib.SvoTreeComponents.Model.Designs;
 
 namespace CyroTix.Server.Configuration.Lib.SvoTreeComponents.Model.Editors
@@ -28,6 +29,10 @@ namespace CyroTix.Server.Configuration.Lib.SvoTreeComponents.Model.Editors
 
         public SingleValueSelectorPanelType PanelType { get; set; }
 
+        /// <summary>
+        /// Same list as SelectionItems; not serialized a second time.
+        /// </summary>
+        [XmlIgnore]
         public IList ItemsAccess => SelectionItems;
 
         public IList<ISelectorItem> GetItems()
