@@ -191,5 +191,27 @@ namespace CyroTix.Tests.Part017
             Assert.False(item.IsValueEqual(null));
             Assert.Equal("7", item.GetStringValue());
         }
+
+        [Fact]
+        public void KeyValueConverter_SplitsAtTheFirstBarOnly_AndRefusesTextWithoutOne()
+        {
+            var converter = new KeyValueConverter();
+
+            Assert.Equal("k|v", converter.ValueToPersistor(new KeyValuePair<string, object>("k", "v")));
+            var pair = (KeyValuePair<string, object>)converter.ValueFromPersistor("a|b|c", null, LHLangs.German, null);
+            Assert.Equal("a", pair.Key);
+            Assert.Equal("b|c", pair.Value);
+            Assert.Throws<Exception>(() => converter.ValueFromPersistor("nobar", null, LHLangs.German, null));
+        }
+
+        [Fact]
+        public void BoolConverter_ReadsOnlyTrueOrFalse_AndStoresNullAsFalse()
+        {
+            var converter = new BoolConverter();
+
+            Assert.Equal(true, converter.ValueFromPersistor("TRUE", null, LHLangs.German, null));
+            Assert.Equal(false, converter.ValueFromPersistor("1", null, LHLangs.German, null));
+            Assert.Equal("False", converter.ValueToPersistor(null));
+        }
     }
 }
