@@ -14,6 +14,7 @@ using CyroTix.Server.CoreApi.Lib;
 using CyroTix.Server.DbLayer.Api.Lib.AppCommunication.Api;
 using CyroTix.Server.DbLayer.Api.Lib.Util;
 using CyroTix.Server.Network.Lib;
+using Callable = CyroTix.Server.Network.Lib.Callable;
 using CyroTix.Toolkit.DebugViewModels;
 using CyroTix.Toolkit.Lists;
 using CyroTix.Toolkit.Session;

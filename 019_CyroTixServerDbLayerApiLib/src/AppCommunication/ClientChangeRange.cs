@@ -765,8 +765,8 @@ namespace CyroTix.Server.DbLayer.Api.Lib.AppCommunication
 			// check if the user type is standard or interface.
 			// only those are subject to check the password guidelines.
 			TermEntry[] standardAndInterface = new TermEntry[] {
-				SvoAccessManager.Instance()[0].TermEntry("TermsDefinitions.General.Personal", LHLangs.DE),
-				SvoAccessManager.Instance()[0].TermEntry("TermsDefinitions.General.Interface", LHLangs.DE),
+				SvoAccessManager.Instance()[0].TermEntry("TermsDefinitions.General.Personal", LHLangs.German),
+				SvoAccessManager.Instance()[0].TermEntry("TermsDefinitions.General.Interface", LHLangs.German),
 			};
 
 			// Only the standard and interface user types fall under the policy. Any other type, or
@@ -811,7 +811,7 @@ namespace CyroTix.Server.DbLayer.Api.Lib.AppCommunication
 
 			// 3) Check if the password contains words of the black list
 			// The format of the list is "<word>;<word>;<word>"
-			string blackList = SvoAccessManager.Instance()[0].StringEntry("Security.RightsManagement.PwBlackList", LHLangs.DE);
+			string blackList = SvoAccessManager.Instance()[0].StringEntry("Security.RightsManagement.PwBlackList", LHLangs.German);
 			if (!string.IsNullOrEmpty(blackList))
 			{
 				// Each entry is compared as a substring, ignoring case, and the first match is

@@ -2,6 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.Text;
 using CyroTix.Server.DbLayer.Api.Lib.AppCommunication.Api;
+using CyroTix.Server.DbLayer.Api.Lib.AppCommunication.Enum;
 
 namespace CyroTix.Server.DbLayer.Api.Lib.AppCommunication
 {
@@ -48,9 +49,9 @@ namespace CyroTix.Server.DbLayer.Api.Lib.AppCommunication
             foreach (var pair in this)
             {
                 builder.Append(pair.FId.ToString());
-                // Every order other than ASC maps to D, so any further OrderType values share the
+                // Every order other than Asc maps to D, so any further DbOrder values share the
                 // D token.
-                builder.Append(pair.Order == OrderType.ASC ? "A" : "D");
+                builder.Append(pair.Order == DbOrder.Asc ? "A" : "D");
             }
 
             _orderHash = builder.ToString();

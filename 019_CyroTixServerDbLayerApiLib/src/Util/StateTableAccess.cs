@@ -51,7 +51,7 @@ namespace CyroTix.Server.DbLayer.Api.Lib.Util
         {
             // Returns null when env is null, when nothing is registered under the change-range
             // key, or when the registered change range is not a ChangeRangeAdapter.
-            return env?.Find<IChangeRange>(RuleArgNames.ChangeRangeIRange) as ChangeRangeAdapter;
+            return env?.Find<IChangeRange>(RuleArgNames.ChangeRange) as ChangeRangeAdapter;
         }
 
         /// <summary>
@@ -170,7 +170,7 @@ namespace CyroTix.Server.DbLayer.Api.Lib.Util
             // Without a change range, the only source is the server.
             if (cr == null)
             {
-                return CallableFactory.Call<IRecordApi>().GetRecordByUniqueId(defDbTableNo, uniqueId, restricts, session, CallSource.SelectStateTable);
+                return CallableFactory.Call<IRecordApi>().GetRecordByUniqueId(defDbTableNo, uniqueId, restricts, session, CallSource.Server);
             }
 
             // Both the modified-record and deletion lookups use the same GlobalKey (table number,
@@ -187,7 +187,7 @@ namespace CyroTix.Server.DbLayer.Api.Lib.Util
                 return deletionContainer.Record as StateTableReader;
             }
 
-            return CallableFactory.Call<IRecordApi>().GetRecordByUniqueId(defDbTableNo, uniqueId, restricts, session, CallSource.SelectStateTable);
+            return CallableFactory.Call<IRecordApi>().GetRecordByUniqueId(defDbTableNo, uniqueId, restricts, session, CallSource.Server);
         }
 
         /// <summary>
@@ -281,8 +281,8 @@ namespace CyroTix.Server.DbLayer.Api.Lib.Util
             ChangeRangeAdapter changeRange = null;
             if (env != null)
             {
-                session = env.Find<IApiSession>(RuleArgNames.ApiSession);
-                changeRange = env.Find<IChangeRange>(RuleArgNames.ChangeRangeIRange) as ChangeRangeAdapter;
+                session = env.Find<IApiSession>(RuleArgNames.Session);
+                changeRange = env.Find<IChangeRange>(RuleArgNames.ChangeRange) as ChangeRangeAdapter;
                 // The caller's record wins. The current record in env is used only as a fallback.
                 record ??= env.Find<IRecord>(RuleArgNames.CurrentRecord);
             }
@@ -321,8 +321,8 @@ namespace CyroTix.Server.DbLayer.Api.Lib.Util
 
             // The change range is looked up a second time here. It comes from the same key as
             // changeRange above.
-            var change = env.Find<ReversibleChange>(RuleArgNames.ReversibleChange);
-            var cr = env.Find<IChangeRange>(RuleArgNames.ChangeRangeIRange) as ChangeRangeAdapter;
+            var change = env.Find<ReversibleChange>(RuleArgNames.Change);
+            var cr = env.Find<IChangeRange>(RuleArgNames.ChangeRange) as ChangeRangeAdapter;
 
             // A pending value wins over the record's value. The cast throws if the record is not a
             // StateTableReader.
@@ -353,10 +353,10 @@ namespace CyroTix.Server.DbLayer.Api.Lib.Util
                 throw new ArgumentException(LangHelper.T("5236#Es wurde kein Datensatz gefunden"), nameof(record));
             }
 
-            var session = env.Find<IApiSession>(RuleArgNames.ApiSession);
+            var session = env.Find<IApiSession>(RuleArgNames.Session);
 
-            var changeRange = env.Find<IChangeRange>(RuleArgNames.ChangeRangeIRange) as ChangeRangeAdapter;
-            var reversibleChange = env.Find<ReversibleChange>(RuleArgNames.ReversibleChange);
+            var changeRange = env.Find<IChangeRange>(RuleArgNames.ChangeRange) as ChangeRangeAdapter;
+            var reversibleChange = env.Find<ReversibleChange>(RuleArgNames.Change);
             // Pending reversible changes are committed into the change range first, so the save
             // that follows includes them. Reversing these two steps would drop those edits.
             reversibleChange?.Commit(changeRange, session, RestrictionSet.GetRestrictionOptions(SecurityToken.FromThread()));
@@ -381,7 +381,7 @@ namespace CyroTix.Server.DbLayer.Api.Lib.Util
             ChangeRangeAdapter changeRange = null;
             if (env != null)
             {
-                session = env.Find<IApiSession>(RuleArgNames.ApiSession);
+                session = env.Find<IApiSession>(RuleArgNames.Session);
                 // Unlike GetFieldValue, this path reads the database value and never consults a
                 // pending reversible change.
                 changeRange = ChangeRangeFromEnv(env);
@@ -423,7 +423,7 @@ namespace CyroTix.Server.DbLayer.Api.Lib.Util
             ChangeRangeAdapter changeRange = null;
             if (env != null)
             {
-                session = env.Find<IApiSession>(RuleArgNames.ApiSession);
+                session = env.Find<IApiSession>(RuleArgNames.Session);
                 changeRange = ChangeRangeFromEnv(env);
             }
 
@@ -461,7 +461,7 @@ namespace CyroTix.Server.DbLayer.Api.Lib.Util
             IApiSession session = null;
             if (env != null)
             {
-                session = env.Find<IApiSession>(RuleArgNames.ApiSession);
+                session = env.Find<IApiSession>(RuleArgNames.Session);
             }
 
             if (record == null)
@@ -484,10 +484,10 @@ namespace CyroTix.Server.DbLayer.Api.Lib.Util
                 return default(T);
             }
 
-            var change = env.Find<ReversibleChange>(RuleArgNames.ReversibleChange);
+            var change = env.Find<ReversibleChange>(RuleArgNames.Change);
             // This looks up ChangeRangeAdapter directly, not IChangeRange cast, so it can differ
             // from ChangeRangeFromEnv if a different type is registered.
-            var changeRange = env.Find<ChangeRangeAdapter>(RuleArgNames.ChangeRangeIRange);
+            var changeRange = env.Find<ChangeRangeAdapter>(RuleArgNames.ChangeRange);
 
             if (change != null && change.TryGetValue(changeRange, record, (FKenns)fId, session, out var fieldValue))
             {
@@ -610,7 +610,7 @@ namespace CyroTix.Server.DbLayer.Api.Lib.Util
             }
 
             // The record fallback comes from env only after import and export have been handled.
-            var session = AppContextHelper.Find<IApiSession>(env, RuleArgNames.ApiSession);
+            var session = AppContextHelper.Find<IApiSession>(env, RuleArgNames.Session);
             var changeRange = ChangeRangeFromEnv(env);
 
             record ??= AppContextHelper.Find<StateTableReader>(env, RuleArgNames.CurrentRecord);
@@ -620,7 +620,7 @@ namespace CyroTix.Server.DbLayer.Api.Lib.Util
             }
 
             // evaluate function or this action is performed inside of a listen call and can use an upward changerange
-            var context = AppContextHelper.Find<IDataContext>(env, RuleArgNames.FunctionDataContext);
+            var context = AppContextHelper.Find<IDataContext>(env, RuleArgNames.DataContext);
             // A function data context in env takes precedence. Otherwise the change range's own
             // context is used.
             if (context == null && changeRange != null)
@@ -631,11 +631,11 @@ namespace CyroTix.Server.DbLayer.Api.Lib.Util
             // A fresh ReversibleChange replaces the outer one in env while Check runs, so nested
             // rule calls record into the inner change. The outer change is put back afterwards. If
             // Check or Commit throws, env keeps the inner change.
-            var change = AppContextHelper.Find<ReversibleChange>(env, RuleArgNames.ReversibleChange);
+            var change = AppContextHelper.Find<ReversibleChange>(env, RuleArgNames.Change);
             if (change != null)
             {
                 var rChange = new ReversibleChange();
-                env.Add(rChange, RuleArgNames.ReversibleChange);
+                env.Add(rChange, RuleArgNames.Change);
                 var setNewValue = rChange.Check(changeRange, context, (StateTableReader)record, session, RestrictionSet.GetRestrictionOptions(SecurityToken.FromThread()), newValues);
                 // The inner change is committed at once unless DelayStateTableCommit is set to
                 // true. The value is cast to bool, so a non-bool value throws.
@@ -651,7 +651,7 @@ namespace CyroTix.Server.DbLayer.Api.Lib.Util
                 // Watches are reported even when no value was set.
                 CheckWatchedValues(env, record, watchValues);
 
-                env.Add(change, RuleArgNames.ReversibleChange);
+                env.Add(change, RuleArgNames.Change);
                 return setNewValue;
             }
 
@@ -713,7 +713,7 @@ namespace CyroTix.Server.DbLayer.Api.Lib.Util
             RestrictionSet restrictionOptions = null;
             if (env != null)
             {
-                session = env.Find<IApiSession>(RuleArgNames.ApiSession);
+                session = env.Find<IApiSession>(RuleArgNames.Session);
                 restrictionOptions = RestrictionSet.GetRestrictionOptions(SecurityToken.FromThread());
             }
 
@@ -744,7 +744,7 @@ namespace CyroTix.Server.DbLayer.Api.Lib.Util
                 }
             }
 
-            var change = env.Find<ReversibleChange>(RuleArgNames.ReversibleChange);
+            var change = env.Find<ReversibleChange>(RuleArgNames.Change);
             // A pending reversible change takes the values unfiltered, including nulls, and
             // returns without touching the change range directly.
             if (change != null)
@@ -779,7 +779,7 @@ namespace CyroTix.Server.DbLayer.Api.Lib.Util
 
             // Drawn values are set on the record itself. env is dereferenced here, so a null env
             // throws even if a record was passed.
-            record.SetValueImplicit(env.Find<ChangeRangeAdapter>(RuleArgNames.ChangeRangeIRange), env.Find<IApiSession>(RuleArgNames.ApiSession), newValues);
+            record.SetValueImplicit(env.Find<ChangeRangeAdapter>(RuleArgNames.ChangeRange), env.Find<IApiSession>(RuleArgNames.Session), newValues);
         }
 
         /// <summary>
@@ -794,7 +794,7 @@ namespace CyroTix.Server.DbLayer.Api.Lib.Util
             RestrictionSet restrictionOptions = null;
             if (env != null)
             {
-                session = env.Find<IApiSession>(RuleArgNames.ApiSession);
+                session = env.Find<IApiSession>(RuleArgNames.Session);
                 restrictionOptions = RestrictionSet.GetRestrictionOptions(SecurityToken.FromThread());
             }
 
@@ -875,7 +875,7 @@ namespace CyroTix.Server.DbLayer.Api.Lib.Util
 
             // Error messages go to the pending reversible change when there is one. Otherwise they
             // go to the change range, which must then exist.
-            var change = env.Find<ReversibleChange>(RuleArgNames.ReversibleChange);
+            var change = env.Find<ReversibleChange>(RuleArgNames.Change);
             if (change == null)
             {
                 var changeRange = ChangeRangeFromEnv(env);
@@ -936,12 +936,12 @@ namespace CyroTix.Server.DbLayer.Api.Lib.Util
                 return false;
             }
 
-            var change = env.Find<ReversibleChange>(RuleArgNames.ReversibleChange);
+            var change = env.Find<ReversibleChange>(RuleArgNames.Change);
             if (change == null)
             {
                 // A missing change range is tolerated here: the method returns false instead of
                 // throwing.
-                var changeRange = env.Find<IChangeRange>(RuleArgNames.ChangeRangeIRange);
+                var changeRange = env.Find<IChangeRange>(RuleArgNames.ChangeRange);
                 if (changeRange == null)
                 {
                     return false;
@@ -982,7 +982,7 @@ namespace CyroTix.Server.DbLayer.Api.Lib.Util
                 throw new Exception("Dieser Baustein erfordert einen bestehenden ChangeRange");
             }
 
-            var session = env.Find<IApiSession>(RuleArgNames.ApiSession);
+            var session = env.Find<IApiSession>(RuleArgNames.Session);
             // The parent's mandant id is read through the change range so that an unsaved mandant
             // value is used.
             return changeRange.AddUTransParent(defDbTableNo, parent, utransRecord, position, parent.GetMandantId(changeRange, session), session, restrictionOptions);
@@ -1094,7 +1094,7 @@ namespace CyroTix.Server.DbLayer.Api.Lib.Util
                 throw new ArgumentException("env should never be empty", nameof(env));
             }
 
-            var session = env.Find<IApiSession>(RuleArgNames.ApiSession);
+            var session = env.Find<IApiSession>(RuleArgNames.Session);
 
             var changeRange = ChangeRangeFromEnv(env);
             var restrictionOptions = RestrictionSet.GetRestrictionOptions(SecurityToken.FromThread());
@@ -1123,7 +1123,7 @@ namespace CyroTix.Server.DbLayer.Api.Lib.Util
                 throw new ArgumentException("env should never be empty", nameof(env));
             }
 
-            var session = env.Find<IApiSession>(RuleArgNames.ApiSession);
+            var session = env.Find<IApiSession>(RuleArgNames.Session);
 
             var changeRange = ChangeRangeFromEnv(env);
             var restrictionOptions = RestrictionSet.GetRestrictionOptions(SecurityToken.FromThread());
@@ -1153,7 +1153,7 @@ namespace CyroTix.Server.DbLayer.Api.Lib.Util
                 throw new ArgumentException("env should never be empty", nameof(env));
             }
 
-            var session = env.Find<IApiSession>(RuleArgNames.ApiSession);
+            var session = env.Find<IApiSession>(RuleArgNames.Session);
 
             var changeRange = ChangeRangeFromEnv(env);
             var restrictionOptions = RestrictionSet.GetRestrictionOptions(SecurityToken.FromThread());
@@ -1185,7 +1185,7 @@ namespace CyroTix.Server.DbLayer.Api.Lib.Util
                 throw new ArgumentException("env should never be empty", nameof(env));
             }
 
-            var session = env.Find<IApiSession>(RuleArgNames.ApiSession);
+            var session = env.Find<IApiSession>(RuleArgNames.Session);
 
             var changeRange = ChangeRangeFromEnv(env);
             var restrictionOptions = RestrictionSet.GetRestrictionOptions(SecurityToken.FromThread());
@@ -1218,7 +1218,7 @@ namespace CyroTix.Server.DbLayer.Api.Lib.Util
                 throw new ArgumentException("env should never be empty", nameof(env));
             }
 
-            var session = env.Find<IApiSession>(RuleArgNames.ApiSession);
+            var session = env.Find<IApiSession>(RuleArgNames.Session);
 
             var changeRange = ChangeRangeFromEnv(env);
             var restrictionOptions = RestrictionSet.GetRestrictionOptions(SecurityToken.FromThread());
@@ -1249,7 +1249,7 @@ namespace CyroTix.Server.DbLayer.Api.Lib.Util
                 throw new ArgumentException("env should never be empty", nameof(env));
             }
 
-            var session = env.Find<IApiSession>(RuleArgNames.ApiSession);
+            var session = env.Find<IApiSession>(RuleArgNames.Session);
 
             var changeRange = ChangeRangeFromEnv(env);
             var restrictionOptions = RestrictionSet.GetRestrictionOptions(SecurityToken.FromThread());
@@ -1309,7 +1309,7 @@ namespace CyroTix.Server.DbLayer.Api.Lib.Util
             RestrictionSet restrictionOptions = null;
             if (env != null)
             {
-                session = env.Find<IApiSession>(RuleArgNames.ApiSession);
+                session = env.Find<IApiSession>(RuleArgNames.Session);
                 record ??= env.Find<StateTableReader>(RuleArgNames.CurrentRecord);
                 restrictionOptions = RestrictionSet.GetRestrictionOptions(SecurityToken.FromThread());
             }
@@ -1318,7 +1318,7 @@ namespace CyroTix.Server.DbLayer.Api.Lib.Util
             sw.Start();
             // The refresh result is discarded. Only the server-side refresh matters. record is
             // dereferenced here, so a null record with no env fallback throws.
-            CallableFactory.Call<IRecordApi>().GetRecordByUniqueId(record.Key.DefDbTableNo, record.Key.UniqueId, restrictionOptions, session, CallSource.SelectStateTable, refresh: true);
+            CallableFactory.Call<IRecordApi>().GetRecordByUniqueId(record.Key.DefDbTableNo, record.Key.UniqueId, restrictionOptions, session, CallSource.Server, refresh: true);
             // Statistics count one retrieval, with its elapsed ticks.
             AppStatistics.AddStateTableRetrieveCount(sw.ElapsedTicks, 1);
         }
@@ -1367,7 +1367,7 @@ namespace CyroTix.Server.DbLayer.Api.Lib.Util
                     transDefDb.TableNo,
                     transGuid.Value,
                     restrictions,
-                    env.Find<IApiSession>(RuleArgNames.ApiSession));
+                    env.Find<IApiSession>(RuleArgNames.Session));
 
                 if (otransRecord == null && cr != null)
                 {
@@ -1483,7 +1483,7 @@ namespace CyroTix.Server.DbLayer.Api.Lib.Util
                 objDefNo.Value,
                 objGuid.Value,
                 restrictions,
-                env.Find<IApiSession>(RuleArgNames.ApiSession));
+                env.Find<IApiSession>(RuleArgNames.Session));
 
             if (objRecord == null)
             {

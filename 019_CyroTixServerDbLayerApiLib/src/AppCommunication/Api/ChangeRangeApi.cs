@@ -151,12 +151,12 @@ namespace CyroTix.Server.DbLayer.Api.Lib.AppCommunication.Api
                     // A missing parent or child movement is only logged; locking goes on with a
                     // null key, and InternalLockUTrans skips null keys.
                     if (otrans == null)
-                        LogWrapper.Write(LangHelper.T("5853#Die Parent-Bewegung der Unterbewegung darf nicht null sein!", new object[0]), LogCategories.System);
+                        LogWrapper.Write(LangHelper.T("5853#Die Parent-Bewegung der Unterbewegung darf nicht null sein!", new object[0]), LogCategories.Info);
 
                     var trans = utrans.AsTrans(cr, session);
 
                     if (trans == null)
-                        LogWrapper.Write(LangHelper.T("5803#Die Child-Bewegung der Unterbewegung darf nicht null sein!", new object[0]), LogCategories.System);
+                        LogWrapper.Write(LangHelper.T("5803#Die Child-Bewegung der Unterbewegung darf nicht null sein!", new object[0]), LogCategories.Info);
 
                     // The call goes through CallableFactory rather than directly, so the lock is
                     // taken through whatever endpoint the factory resolves.
@@ -251,7 +251,7 @@ namespace CyroTix.Server.DbLayer.Api.Lib.AppCommunication.Api
             // Rights are checked only for calls from the network API; application-side calls rely
             // on their own checks. Insert rights apply to records created in this range, update
             // rights otherwise.
-            if (callSource == CallSource.Networkapi)
+            if (callSource == CallSource.Client)
             {
                 CheckTableRights(key.Key.DefDbTableNo, isCreated ? TableRights.Insert : TableRights.Update);
 
@@ -281,7 +281,7 @@ namespace CyroTix.Server.DbLayer.Api.Lib.AppCommunication.Api
 
             var isCreated = cr.IsRecordCreated(rec);
 
-            if (callSource == CallSource.Networkapi)
+            if (callSource == CallSource.Client)
             {
                 CheckTableRights(key.Key.DefDbTableNo, isCreated ? TableRights.Insert : TableRights.Update);
 
@@ -403,7 +403,7 @@ namespace CyroTix.Server.DbLayer.Api.Lib.AppCommunication.Api
             RestrictionSet restrictionOptions = null, int? clientId = null, CallSource callSource = CallSource.Client)
         {
             // Network API callers need insert rights on the table before anything is created.
-            if (callSource == CallSource.Networkapi)
+            if (callSource == CallSource.Client)
             {
                 if (!RightsSettings.GetRightSettings().CheckTableRight(TableRights.Insert, defDbNo))
                 {
@@ -476,7 +476,7 @@ namespace CyroTix.Server.DbLayer.Api.Lib.AppCommunication.Api
             // silently, not rejected.
             foreach (var keyDateTimePair in keys)
             {
-                if (callSource == CallSource.Networkapi)
+                if (callSource == CallSource.Client)
                 {
                     if (!RightsSettings.GetRightSettings().CheckTableRight(TableRights.Delete, keyDateTimePair.Key.DefDbTableNo))
                     {
@@ -1131,10 +1131,10 @@ namespace CyroTix.Server.DbLayer.Api.Lib.AppCommunication.Api
                 {
                     var context = new DictionaryAppContext();
 
-                    context.Add(wsRecord, RuleArgNames.STATE_TABLE_READER, Side.Client);
-                    context.Add(wsRecord.Key.DefDbTableNo, RuleArgNames.DEF_DB_NO, Side.Server);
-                    context.Add(cr, RuleArgNames.CHANGE_RANGE, Side.Client);
-                    context.Add(session, RuleArgNames.SESSION_CONTAINER, Side.Server);
+                    context.Add(wsRecord, RuleArgNames.CurrentRecord, Side.Client);
+                    context.Add(wsRecord.Key.DefDbTableNo, RuleArgNames.DefDbNo, Side.Server);
+                    context.Add(cr, RuleArgNames.ChangeRange, Side.Client);
+                    context.Add(session, RuleArgNames.Session, Side.Server);
 
                     // -1 stays as the parent table number when the record is neither a category, a
                     // movement nor a sub-movement.

@@ -47,7 +47,7 @@ namespace CyroTix.Server.DbLayer.Api.Lib.AppCommunication.Api
             if (defDbFieldValidationFilter != null)
             {
                 var allYesValues =
-                    SvoAccessManager.Instance()[0].TermEntry("TermsDefinitions.General.Yes", LHLangs.LCiD_EN).AllValues;
+                    SvoAccessManager.Instance()[0].TermEntry("TermsDefinitions.General.Yes", LHLangs.English).AllValues;
 
                 // A validation filter field exists but no "yes" term values are defined, so no
                 // record could pass the filter. The method returns false without querying rather
@@ -104,7 +104,7 @@ namespace CyroTix.Server.DbLayer.Api.Lib.AppCommunication.Api
                 argSet.AddRange(foundParamRecord.Item2);
 
                 foundRecords = CallableFactory.Call<IFilterApi>().InternalCount(defNoTrans, parentRecord.Key.DefDbTableNo,
-                                                sqlClause, argSet, env.Find<IApiSession>(RuleArgNames.CallerSession),
+                                                sqlClause, argSet, env.Find<IApiSession>(RuleArgNames.Session),
                                                 RestrictionSet.GetRestrictionOptions(SecurityToken.FromThread()));
 
             }
@@ -124,7 +124,7 @@ namespace CyroTix.Server.DbLayer.Api.Lib.AppCommunication.Api
 
             var argSet = new SqlArgSet();
 
-            IApiSession callerSession = env.Find<IApiSession>(RuleArgNames.CallerSession);
+            IApiSession callerSession = env.Find<IApiSession>(RuleArgNames.Session);
 
             if (String.IsNullOrEmpty(transName) == false && DefUtils.DefDb(defNoTrans).FieldsFId((int)FKenns.TransDescr) != null)
             {
@@ -142,7 +142,7 @@ namespace CyroTix.Server.DbLayer.Api.Lib.AppCommunication.Api
             if (defDbFieldValidationFilter != null)
             {
                 var allYesValues =
-                    SvoAccessManager.Instance()[0].TermEntry("TermsDefinitions.General.Yes", LHLangs.LCiD_EN).AllValues;
+                    SvoAccessManager.Instance()[0].TermEntry("TermsDefinitions.General.Yes", LHLangs.English).AllValues;
 
                 // With no "yes" values nothing can match, so an empty list is returned instead of
                 // running a query.
@@ -220,7 +220,7 @@ namespace CyroTix.Server.DbLayer.Api.Lib.AppCommunication.Api
 
             var argSet = new SqlArgSet();
 
-            IApiSession callerSession = env.Find<IApiSession>(RuleArgNames.CallerSession);
+            IApiSession callerSession = env.Find<IApiSession>(RuleArgNames.Session);
 
             if (String.IsNullOrEmpty(transName) == false && DefUtils.DefDb(defNoTrans).FieldsFId((int)FKenns.TransDescr) != null)
             {
@@ -238,7 +238,7 @@ namespace CyroTix.Server.DbLayer.Api.Lib.AppCommunication.Api
             if (defDbFieldValidationFilter != null)
             {
                 var allYesValues =
-                    SvoAccessManager.Instance()[0].TermEntry("TermsDefinitions.General.Yes", LHLangs.LCiD_EN).AllValues;
+                    SvoAccessManager.Instance()[0].TermEntry("TermsDefinitions.General.Yes", LHLangs.English).AllValues;
 
                 if (allYesValues == null || allYesValues.Count == 0)
                 {
@@ -298,7 +298,7 @@ namespace CyroTix.Server.DbLayer.Api.Lib.AppCommunication.Api
 
             var argSet = new SqlArgSet();
 
-            IApiSession callerSession = env.Find<IApiSession>(RuleArgNames.CallerSession);
+            IApiSession callerSession = env.Find<IApiSession>(RuleArgNames.Session);
 
             if (String.IsNullOrEmpty(transName) == false && DefUtils.DefDb(defNoTrans).FieldsFId((int)FKenns.TransDescr) != null)
             {
@@ -316,7 +316,7 @@ namespace CyroTix.Server.DbLayer.Api.Lib.AppCommunication.Api
             if (defDbFieldValidationFilter != null)
             {
                 var allYesValues =
-                    SvoAccessManager.Instance()[0].TermEntry("TermsDefinitions.General.Yes", LHLangs.LCiD_EN).AllValues;
+                    SvoAccessManager.Instance()[0].TermEntry("TermsDefinitions.General.Yes", LHLangs.English).AllValues;
 
                 if (allYesValues == null || allYesValues.Count == 0)
                 {
@@ -400,7 +400,7 @@ namespace CyroTix.Server.DbLayer.Api.Lib.AppCommunication.Api
 
             var argSet = new SqlArgSet();
 
-            IApiSession callerSession = env.Find<IApiSession>(RuleArgNames.CallerSession);
+            IApiSession callerSession = env.Find<IApiSession>(RuleArgNames.Session);
 
             if (String.IsNullOrEmpty(transName) == false && DefUtils.DefDb(defNoTrans).FieldsFId((int)FKenns.TransDescr) != null)
             {
@@ -418,7 +418,7 @@ namespace CyroTix.Server.DbLayer.Api.Lib.AppCommunication.Api
             if (defDbFieldValidationFilter != null)
             {
                 var allYesValues =
-                    SvoAccessManager.Instance()[0].TermEntry("TermsDefinitions.General.Yes", LHLangs.LCiD_EN).AllValues;
+                    SvoAccessManager.Instance()[0].TermEntry("TermsDefinitions.General.Yes", LHLangs.English).AllValues;
 
                 if (allYesValues == null || allYesValues.Count == 0)
                 {
@@ -468,7 +468,7 @@ namespace CyroTix.Server.DbLayer.Api.Lib.AppCommunication.Api
 
             var argSet = new SqlArgSet();
 
-            IApiSession callerSession = env.Find<IApiSession>(RuleArgNames.CallerSession);
+            IApiSession callerSession = env.Find<IApiSession>(RuleArgNames.Session);
 
             if (String.IsNullOrEmpty(transName) == false && DefUtils.DefDb(defNoTrans).FieldsFId((int)FKenns.TransDescr) != null)
             {
@@ -486,7 +486,7 @@ namespace CyroTix.Server.DbLayer.Api.Lib.AppCommunication.Api
             if (defDbFieldValidationFilter != null)
             {
                 var allYesValues =
-                    SvoAccessManager.Instance()[0].TermEntry("TermsDefinitions.General.Yes", LHLangs.LCiD_EN).AllValues;
+                    SvoAccessManager.Instance()[0].TermEntry("TermsDefinitions.General.Yes", LHLangs.English).AllValues;
 
                 if (allYesValues == null || allYesValues.Count == 0)
                 {
@@ -556,7 +556,7 @@ namespace CyroTix.Server.DbLayer.Api.Lib.AppCommunication.Api
             if (defDbFieldValidationFilter != null)
             {
                 var allYesValues =
-                    SvoAccessManager.Instance()[0].TermEntry("TermsDefinitions.General.Yes", LHLangs.LCiD_EN).AllValues;
+                    SvoAccessManager.Instance()[0].TermEntry("TermsDefinitions.General.Yes", LHLangs.English).AllValues;
 
                 if (allYesValues == null || allYesValues.Count == 0)
                 {
@@ -577,7 +577,7 @@ namespace CyroTix.Server.DbLayer.Api.Lib.AppCommunication.Api
 
             try
             {
-                var foundParamRecord = FilterApiHelper.BuildParentClause(defNoTrans, parentRecord, changeRange, env.Find<IApiSession>(RuleArgNames.CallerSession));
+                var foundParamRecord = FilterApiHelper.BuildParentClause(defNoTrans, parentRecord, changeRange, env.Find<IApiSession>(RuleArgNames.Session));
 
                 sqlClause += " AND " + foundParamRecord.Item1;
                 sqlClause += " AND " + FilterApiHelper.BuildNonTransTemplateClause(defNoTrans);
@@ -587,7 +587,7 @@ namespace CyroTix.Server.DbLayer.Api.Lib.AppCommunication.Api
                 // No order is given, so if several records are valid today, this code does not
                 // decide which one is returned.
                 return CallableFactory.Call<IFilterApi>().InternalRetrieveFirst(defNoTrans, -1, sqlClause, argSet, null,
-                                                                                env.Find<IApiSession>(RuleArgNames.CallerSession), restrictionOptions);
+                                                                                env.Find<IApiSession>(RuleArgNames.Session), restrictionOptions);
             }
             catch (Exception ex)
             {

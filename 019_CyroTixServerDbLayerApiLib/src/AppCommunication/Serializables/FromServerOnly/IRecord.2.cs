@@ -10,6 +10,7 @@ namespace CyroTix.Server.DbLayer.Api.Lib.AppCommunication.Serializables.FromServ
 	{
 		/// <summary>Key (mandant, table, unique id) of the record.</summary>
 		StateTableKey Key { get; }
+		int GetMandantId(ChangeRangeAdapter changeRange, IApiSession session);
 		DateTime GetTimeStamp(ChangeRangeAdapter changeRange, IApiSession session);
 		void SetValueImplicit(ChangeRangeAdapter changeRange, IApiSession session, params FieldValue[] values);
 		T Value<T>(ChangeRangeAdapter cr, IField field, IApiSession session, RestrictionSet restrictionOptions = null) where T : class;

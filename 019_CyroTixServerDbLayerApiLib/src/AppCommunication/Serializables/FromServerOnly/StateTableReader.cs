@@ -530,7 +530,7 @@ namespace CyroTix.Server.DbLayer.Api.Lib.AppCommunication.Serializables.FromServ
             IChangeRange changeRange = null;
             if (env is IAppContext context)
             {
-                changeRange = context.Find<IChangeRange>(RuleArgNames.changeRange);
+                changeRange = context.Find<IChangeRange>(RuleArgNames.ChangeRange);
             }
             var def = this.Key.DefDb();
             var ret = new DebugIRecordViewModel

@@ -141,6 +141,22 @@ namespace CyroTix.Server.DbLayer.Api.Lib.AppCommunication.Serializables.FromServ
 			return null;
 		}
 
+		/// <summary>
+		/// Current value of a value-type field, null when the field has no value.
+		/// </summary>
+		public T? ValueType<T>(ChangeRangeAdapter cr, IField field, IApiSession session) where T : struct
+		{
+			return (T?)this.Value<object>(cr, field, session);
+		}
+
+		/// <summary>
+		/// Mandant of the template, read from field 550; 0 when that field has no value (as StateTableReader).
+		/// </summary>
+		public int GetMandantId(ChangeRangeAdapter changeRange, IApiSession session)
+		{
+			return this.ValueType<int>(changeRange, DefUtils.Field(this.Key.DefDbTableNo, 550), session) ?? 0;
+		}
+
 		public T Value<T>(ChangeRangeAdapter cr, IField field, IApiSession session, RestrictionSet restrictionOptions = null) where T : class
 		{
 			lock (_data)
@@ -304,7 +320,7 @@ namespace CyroTix.Server.DbLayer.Api.Lib.AppCommunication.Serializables.FromServ
 			var def = Key.DefDb();
 			var appContext = env as ZalroNor.Context.IAppContext;
 			var cr = appContext?.Find<IChangeRange>(RuleArgNames.ChangeRange) as ChangeRangeAdapter;
-			var session = appContext?.Find<IApiSession>(RuleArgNames.ApiSession);
+			var session = appContext?.Find<IApiSession>(RuleArgNames.Session);
 			var viewModel = new DebugIRecordViewModel
 			{
 				TableNo = Key.DefDbTableNo,
