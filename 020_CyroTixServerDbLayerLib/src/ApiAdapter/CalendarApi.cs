@@ -177,7 +177,7 @@ namespace CyroTix.Server.DbLayer.Lib.ApiAdapter
             if (IsWeekend(testDate, calendar))
                 return CalendarDayType.Weekend;
 
-            return CalendarDayType.Business;
+            return CalendarDayType.BusinessDay;
         }
 
         public DayOfWeek GetFirstDayOfWeek(string calendar = null)

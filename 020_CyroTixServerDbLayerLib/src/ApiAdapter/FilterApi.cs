@@ -19,7 +19,6 @@ using CyroTix.Server.DbLayer.Api.Lib.AppCommunication;
 using CyroTix.Restricts.Option.Impl;
 using CyroTix.Toolkit.Session;
 using CyroTix.Server.DbLayer.Api.Lib.Cache;
-using CyroTix.Restricts.Lib.DefLib;
 
 using CyroTix.DefLib.Access.Db;
 using CyroTix.DefLib.Access.Db.Impl;
@@ -150,7 +149,7 @@ namespace CyroTix.Server.DbLayer.Lib.ApiAdapter
             }
 
             // fetch call rights via the first key tbl no
-            var call = Server.DbLayer.Api.Lib.StateTableManager.Instance().GetReader(keys.FirstOrDefault(x => x != null), null, null, CallSource.OutsideTransaction, false);
+            var call = Server.DbLayer.Api.Lib.StateTableManager.Instance().GetReader(keys.FirstOrDefault(x => x != null), null, null, CallSource.Server, false);
             if (call == null)
             {
                 return result;
@@ -217,7 +216,7 @@ namespace CyroTix.Server.DbLayer.Lib.ApiAdapter
 
                     var uniqueIdParameter = string.Format("@uniqueId{0}", uniqueIndex++);
 
-                    sb.AppendFormat("#ColumnName({0}, {1})# = {2}", defTblNo, FKenns.fi999uniqueid, uniqueIdParameter);
+                    sb.AppendFormat("#ColumnName({0}, {1})# = {2}", defTblNo, FKenns.UniqueId, uniqueIdParameter);
                     args.Add(new SqlArg(uniqueIdParameter, key.UniqueId));
                 }
 
@@ -655,7 +654,7 @@ namespace CyroTix.Server.DbLayer.Lib.ApiAdapter
             if (!orderBySet.Any() || orderBySet.All(oo => oo.FId != 999))
             {
                 // sort by unique id is the most fastest sort
-                orderBySet.Add(new FIdOrder((queryType == QueryType.Prev || queryType == QueryType.Last) ? DbOrder.Desc : DbOrder.Asc, FKenns.fi999uniqueid));
+                orderBySet.Add(new FIdOrder((queryType == QueryType.Prev || queryType == QueryType.Last) ? DbOrder.Desc : DbOrder.Asc, FKenns.UniqueId));
             }
 
             var defDb = DefUtils.DefDb(defTblNo);
@@ -808,7 +807,7 @@ namespace CyroTix.Server.DbLayer.Lib.ApiAdapter
             if (orderBySet.All(oo => oo.FId != 999))
             {
                 // sort by unique id is the most fastest sort
-                orderBySet.Add(new FIdOrder((queryType == QueryType.Prev || queryType == QueryType.Last) ? DbOrder.Desc : DbOrder.Asc, FKenns.fi999uniqueid));
+                orderBySet.Add(new FIdOrder((queryType == QueryType.Prev || queryType == QueryType.Last) ? DbOrder.Desc : DbOrder.Asc, FKenns.UniqueId));
             }
 
             var restAnd = string.Empty;
@@ -1185,7 +1184,7 @@ namespace CyroTix.Server.DbLayer.Lib.ApiAdapter
             try
             {
                 // parentIfTrans must be set to null in case no transaction is needed. only applicable for the first call!
-                if (((values?.FirstOrDefault(item => item.Key == "parentGuid")) != null && (values?.FirstOrDefault(item => item.Key == "parentTbl")) != null) || (values?.FirstOrDefault(item => (item is FIdArg && ((FIdArg)item).FId == FKenns.fi999uniqueid))) != null)
+                if (((values?.FirstOrDefault(item => item.Key == "parentGuid")) != null && (values?.FirstOrDefault(item => item.Key == "parentTbl")) != null) || (values?.FirstOrDefault(item => (item is FIdArg && ((FIdArg)item).FId == FKenns.UniqueId))) != null)
                 {
                     // if a pk is used, this parent hust be ignored
                     parentIfTrans = -1;
@@ -1239,7 +1238,7 @@ namespace CyroTix.Server.DbLayer.Lib.ApiAdapter
                         // The current record is loaded again by unique id, without a filter or
                         // parent, so its latest sort values drive the seek. If it no longer
                         // exists, the method falls back to the last record of the list.
-                        var resultCurrents = this.InternalRetrieveFirst(current.DefDbTableNo, -1, null, new SqlArgSet(new FIdArg(FKenns.fi999uniqueid, current.UniqueId)), null, session, restrictionOptions);
+                        var resultCurrents = this.InternalRetrieveFirst(current.DefDbTableNo, -1, null, new SqlArgSet(new FIdArg(FKenns.UniqueId, current.UniqueId)), null, session, restrictionOptions);
                         if (resultCurrents == null)
                         {
                             return this.InternalRetrieveLast(defTblNo, parentIfTrans, where, values, order, session, restrictionOptions);
@@ -1303,11 +1302,11 @@ namespace CyroTix.Server.DbLayer.Lib.ApiAdapter
         /// An array of ParsedFieldFormula objects or null.
         /// Null means that the provided key could not be resolved.
         /// </returns>
-        public ParsedFieldFormula[] LoadParsedFieldFormels(StateTableKey key, List<FieldFormula> formels, Guid? changeRangeId, IApiSession session = null, RestrictionSet restrictionOptions = null, CallSource callSource = CallSource.OutsideTransaction)
+        public ParsedFieldFormula[] LoadParsedFieldFormels(StateTableKey key, List<FieldFormula> formels, Guid? changeRangeId, IApiSession session = null, RestrictionSet restrictionOptions = null, CallSource callSource = CallSource.Server)
         {
             // The table right is only checked for calls coming from the client. Server-internal
             // callers skip it.
-            if (callSource == CallSource.FromClient)
+            if (callSource == CallSource.Client)
             {
                 var useTbl = key.DefDbTableNo;
                 if (!RightsSettings.GetRightSettings().CheckTableRight(TableRights.ConsumeService, useTbl))

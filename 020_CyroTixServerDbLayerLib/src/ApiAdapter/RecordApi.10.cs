@@ -5,51 +5,30 @@ using ZalroNor.Context;
 using CyroTix.DefLib.Access.Db;
 using CyroTix.DefLib.Access.Db.Impl;
 using CyroTix.DefLib.Common.Enum;
-using CyroTix.DLSJson.App.Rpc;
 using CyroTix.Framework.Currency;
-using CyroTix.Framework.Exception;
-using CyroTix.Framework.Exception.Impl;
 using CyroTix.Framework.Logging;
 using CyroTix.Framework.Session;
-using CyroTix.Restricts.Lib.Exceptions;
 using CyroTix.Db.Connectionlib.Connection;
 using CyroTix.Db.Connectionlib.Pool;
 using CyroTix.Db.Connectionlib.RecordSet.DataSet;
 using CyroTix.Db.Connectionlib.SQL;
-using CyroTix.Server.DbLayer.Lib.Api.Write;
 using CyroTix.Server.DbLayer.Lib.Db;
-using CyroTix.Server.DbLayer.Lib.DmsFnApi;
-using CyroTix.Server.DbLayer.Lib.NativeApi;
-using CyroTix.Server.DbLayer.Lib.Restricted;
 using CyroTix.Server.DbLayer.Lib.Util;
-using CyroTix.Server.DbLayer.Lib.Vfm;
 using CyroTix.Server.Configuration.Lib;
-using CyroTix.Server.DbLayer.Api.Lib.Access.DbEntry;
+using CyroTix.Server.DbLayer.Api.Lib.AppCommunication;
 using CyroTix.Server.DbLayer.Api.Lib.AppCommunication.Api;
-using CyroTix.Server.DbLayer.Api.Lib.AppCommunication.Api.Compare;
 using CyroTix.Server.DbLayer.Api.Lib.AppCommunication.Enum;
 using CyroTix.Server.DbLayer.Api.Lib.AppCommunication.Serializables;
 using CyroTix.Server.DbLayer.Api.Lib.AppCommunication.Serializables.FromServerOnly;
-using CyroTix.Server.DbLayer.Api.Lib.AppCommunication.Serializables.ToServerOnly;
-using CyroTix.Server.DbLayer.Api.Lib.AppCommunication.Serializables.Write;
 using CyroTix.Server.DbLayer.Api.Lib.Util;
-using CyroTix.Server.DbLayer.Lib.Db.Bases;
 using CyroTix.Server.Network.Lib;
 using CyroTix.Server.Network.Lib.Callable;
 using CyroTix.Server.Network.Lib.Dispatcher;
 using CyroTix.Toolkit.Session;
 using NodaTime;
-using ApiArgSet = CyroTix.Server.DbLayer.Api.Lib.AppCommunication.Api.FIdArgSet;
 using ArgSet = CyroTix.Db.Connectionlib.SQL.SqlArgSet;
-using ComparisonType = CyroTix.Server.DbLayer.Api.Lib.AppCommunication.Api.Compare.StateTableLogComparer.ComparisonType;
 using Field = CyroTix.DefLib.Access.Db.Field;
-using Info = CyroTix.Server.DbLayer.Api.Lib.AppCommunication.Serializables.RecordInfo;
 using RRList = System.Collections.Generic.List<CyroTix.Server.DbLayer.Api.Lib.AppCommunication.Serializables.FromServerOnly.StateTableReader>;
-using StateTable = CyroTix.DefLib.Access.Db.StateTable;
-using StateTableLog = CyroTix.DefLib.Access.Db.Impl.StateTableLog;
-using StateTableUTrans = CyroTix.DefLib.Access.Db.Impl.StateTableUTrans;
-using Table = CyroTix.Db.Connectionlib.SQL.Table;
-using TableRef = CyroTix.DefLib.Access.Db.TableRef;
 
 namespace CyroTix.Server.DbLayer.Lib.ApiAdapter
 {
@@ -64,7 +43,7 @@ namespace CyroTix.Server.DbLayer.Lib.ApiAdapter
         /// </summary>
         public StateTableUTransReader GetPrevUTrans(Guid currentUTrans, int utransTableNo, int otransTableNo,
        Guid otransGuid, FIdOrderSet order = null, RestrictionSet restrictions = null, IApiSession session = null,
-       CallSource callSource = CallSource.System)
+       CallSource callSource = CallSource.Server)
         {
             // Only client calls have their table rights checked, and only when the old API flag is
             // off. System calls always skip the check.
@@ -105,9 +84,9 @@ new Dictionary<string, object> { { "currTransId", currentUTrans }, { "otransGuid
                 return CallableFactory.Call<IFilterApi>().InternalRetrieveFirst(utransTableNo, -1,
              null, new ArgSet
             {
-                new FIdArg(FKenns.OtransRef, otransGuid),
-                new FIdArg(FKenns.OTableNo, otransTableNo),
-                new FIdArg(FKenns.Id, target)
+                new FIdArg(FKenns.OtransGuid, otransGuid),
+                new FIdArg(FKenns.OtransTableNo, otransTableNo),
+                new FIdArg(FKenns.UniqueId, target)
             }, null, session, restrictions) as StateTableUTransReader;
             }
         }

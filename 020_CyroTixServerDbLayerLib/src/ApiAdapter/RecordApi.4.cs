@@ -12,7 +12,6 @@ using CyroTix.Server.DbLayer.Api.Lib.AppCommunication.Interfaces;
 using CyroTix.Server.DbLayer.Api.Lib.AppCommunication.Serializables;
 using CyroTix.Server.DbLayer.Api.Lib.AppCommunication.Serializables.FromServerOnly;
 using CyroTix.Server.DbLayer.Api.Lib.Util;
-using CyroTix.Server.DbLayer.Api.Lib.Util.LocalizedStrings;
 using CyroTix.Server.DbLayer.Lib.Db;
 using CyroTix.Server.DbLayer.Lib.Util;
 using CyroTix.Toolkit.Session;

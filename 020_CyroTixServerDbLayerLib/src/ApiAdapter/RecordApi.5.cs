@@ -15,7 +15,6 @@ using CyroTix.Process.Lib.Server;
 using CyroTix.Restricts.Extension;
 using CyroTix.Server.CoreApi.Lib;
 using CyroTix.Server.DbLayer.Api.Lib;
-using CyroTix.Server.DbLayer.Api.Lib.Access;
 using CyroTix.Server.DbLayer.Api.Lib.AppCommunication;
 using CyroTix.Server.DbLayer.Api.Lib.AppCommunication.Api;
 using CyroTix.Server.DbLayer.Api.Lib.AppCommunication.Enum;
@@ -26,7 +25,6 @@ using CyroTix.Server.DbLayer.Api.Lib.Util;
 using CyroTix.Server.DbLayer.Lib.Db;
 using CyroTix.Server.DbLayer.Lib.Db.Helper;
 using CyroTix.Server.DbLayer.Lib.Util;
-using CyroTix.Server.DbLayer.Traditional.Lib;
 using CyroTix.Server.Network.Lib.Callable;
 using CyroTix.Toolkit.LifetimeCache;
 using CyroTix.Toolkit.PersonnelFunction;
@@ -377,8 +375,8 @@ namespace CyroTix.Server.DbLayer.Lib.ApiAdapter
                         AppRuntimeFactory.Instance(securityToken).ExecuteBaseOrSubRule(parm.Item2, env, parm.Item3.ToArray());
                         timer.Stop();
 
-                        LogWrapper.Write($"RuleExecuterThread: Rule {parm.Item2} was executed on Install Id {securityToken.InstallId} in {timer.ElapsedMilliseconds} ms", LogCategories.Trace);
-                        CyroTix.Process.Lib.Util.DebugLog.Log(env, LogCategories.Information, "ExecuteRuleOnServerAsync", $"Rule {parm.Item2} was executed on Install Id {securityToken.InstallId} in {timer.ElapsedMilliseconds} ms");
+                        LogWrapper.Write($"RuleExecuterThread: Rule {parm.Item2} was executed on Install Id {securityToken.InstallId} in {timer.ElapsedMilliseconds} ms", LogCategories.Debug);
+                        CyroTix.Process.Lib.Util.DebugLog.Log(env, LogCategories.Info, "ExecuteRuleOnServerAsync", $"Rule {parm.Item2} was executed on Install Id {securityToken.InstallId} in {timer.ElapsedMilliseconds} ms");
                     }
                 }
                 else
@@ -415,7 +413,7 @@ namespace CyroTix.Server.DbLayer.Lib.ApiAdapter
                 return new Tuple<object, ChangeRangeAdapter>(resultRecord, changeRange);
             }
 
-            LogWrapper.Write("only value types and records can be used as a result", LogCategories.Trace);
+            LogWrapper.Write("only value types and records can be used as a result", LogCategories.Debug);
             return new Tuple<object, ChangeRangeAdapter>(null, changeRange);
         }
 

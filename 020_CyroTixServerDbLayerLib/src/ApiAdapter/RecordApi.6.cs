@@ -1,10 +1,9 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
+using CyroTix.Server.DbLayer.Api.Lib.AppCommunication;
 using CyroTix.Server.DbLayer.Api.Lib.AppCommunication.Api;
-using CyroTix.Server.DbLayer.Api.Lib.AppCommunication.Catalog;
 using CyroTix.Server.DbLayer.Api.Lib.AppCommunication.Interfaces;
-using CyroTix.Server.DbLayer.Api.Lib.AppCommunication.Queries;
 using CyroTix.Server.DbLayer.Api.Lib.AppCommunication.Serializables;
 using CyroTix.Server.DbLayer.Api.Lib.AppCommunication.Serializables.FromServerOnly;
 using CyroTix.Server.DbLayer.Api.Lib.Util;
@@ -16,18 +15,13 @@ using CyroTix.Server.Network.Lib.Dispatcher;
 using CyroTix.Toolkit.Session;
 using System.Text;
 using Newtonsoft.Json;
-using CyroTix.Appstack.Lib;
-using CyroTix.Db.Connectionlib.Common;
 using CyroTix.Db.Connectionlib.SQL;
 using CyroTix.DefLib.Access.Db;
 using CyroTix.DefLib.Access.Db.Impl;
-using CyroTix.EntityApi.Lib;
 using CyroTix.Framework.Lib;
 using CyroTix.Framework.Session;
-using CyroTix.Log.Lib;
 using CyroTix.MultiLang;
 using CyroTix.Server.DbLayer.Api.Lib;
-using CyroTix.Server.Diagnostics.Lib.Trace;
 using CyroTix.Server.Network.Lib;
 using CyroTix.Db.Connectionlib;
 using CyroTix.DefLib.Common.Enum;
@@ -35,7 +29,6 @@ using CyroTix.DefLib.Core.Db;
 using CyroTix.DefLib.Core.Db.Enum;
 using CyroTix.DefLib.Core.Db.Ro;
 using CyroTix.DefLib.Core.Db.Status;
-using CyroTix.Queries;
 
 namespace CyroTix.Server.DbLayer.Lib.ApiAdapter
 {
@@ -115,11 +108,11 @@ namespace CyroTix.Server.DbLayer.Lib.ApiAdapter
         /// <param name="restriction">RestrictionsSet mit den restrictions davon gesetzt um bei allen Aufrufen mitgegeben zu werden</param>
         /// <param name="callSource">Kommt der Aufruf aus einem remoten Aufruf</param>
         public StateTableObjCatReader GetFirstObjCatByFIdValue(int tableNo, int fId, object value,
-            RestrictionSet restriction = null, IApiSession session = null, CallSource callSource = CallSource.None)
+            RestrictionSet restriction = null, IApiSession session = null, CallSource callSource = CallSource.Server)
         {
             // Rights are checked only for remote calls. Here the check also covers the field,
             // unlike the other lookups that check the table alone.
-            if (callSource == CallSource.Remote)
+            if (callSource == CallSource.Client)
                 CheckTableRightsCatalogOrView(tableNo, fId);
 
             // The table of the looked-up record is passed with -1 as parent table, meaning no
@@ -130,7 +123,7 @@ namespace CyroTix.Server.DbLayer.Lib.ApiAdapter
         }
 
         public StateTableObjCatReader GetObjCatByUniqueId(int tableNo, Guid uniqueId,
-            RestrictionSet restriction = null, IApiSession session = null, CallSource callSource = CallSource.None)
+            RestrictionSet restriction = null, IApiSession session = null, CallSource callSource = CallSource.Server)
         {
             // The global cache is tried first. This method never checks table rights, even for
             // remote calls.
@@ -156,9 +149,9 @@ namespace CyroTix.Server.DbLayer.Lib.ApiAdapter
         /// <param name="restriction">RestrictionsSet mit den restrictions davon gesetzt um bei allen Aufrufen mitgegeben zu werden</param>
         /// <param name="callSource">Kommt der Aufruf aus einem remoten Aufruf</param>
         public StateTableObjCatReader GetObjCatByObjCatId(int tableNo, object objcatId,
-            RestrictionSet restriction = null, IApiSession session = null, CallSource callSource = CallSource.None)
+            RestrictionSet restriction = null, IApiSession session = null, CallSource callSource = CallSource.Server)
         {
-            if (callSource == CallSource.Remote)
+            if (callSource == CallSource.Client)
                 CheckTableRights(tableNo);
 
             return CallableFactory.Call<IFilterApi>().InternalRetrieveFirst(tableNo, -1, null,
@@ -174,9 +167,9 @@ namespace CyroTix.Server.DbLayer.Lib.ApiAdapter
         /// <param name="restriction">RestrictionsSet mit den restrictions davon gesetzt um bei allen Aufrufen mitgegeben zu werden</param>
         /// <param name="callSource">Kommt der Aufruf aus einem remoten Aufruf</param>
         public StateTableObjCatReader[] GetObjCatByObjCatIdList(int tableNo, List<string> objcatIdList,
-            RestrictionSet restriction = null, IApiSession session = null, CallSource callSource = CallSource.None)
+            RestrictionSet restriction = null, IApiSession session = null, CallSource callSource = CallSource.Server)
         {
-            if (callSource == CallSource.Remote)
+            if (callSource == CallSource.Client)
                 CheckTableRights(tableNo);
 
             // A null or empty list returns null rather than an empty array, so callers must check
@@ -205,10 +198,10 @@ namespace CyroTix.Server.DbLayer.Lib.ApiAdapter
         }
 
         public StateTableObjCatReader GetCatByCatalogPkField(int tableNo, object value,
-            RestrictionSet restriction = null, IApiSession session = null, CallSource callSource = CallSource.None)
+            RestrictionSet restriction = null, IApiSession session = null, CallSource callSource = CallSource.Server)
         {
             // Remote calls need only view rights on this table.
-            if (callSource == CallSource.Remote)
+            if (callSource == CallSource.Client)
                 CheckTableRights(tableNo, TableRights.View);
             var db = DefUtils.DefDb(tableNo);
             // Tables without a definition or without a catalog key field yield null.
@@ -235,11 +228,11 @@ namespace CyroTix.Server.DbLayer.Lib.ApiAdapter
         /// <param name="restriction">RestrictionsSet mit den restrictions davon gesetzt um bei allen Aufrufen mitgegeben zu werden</param>
         /// <param name="callSource">Kommt der Aufruf aus einem remoten Aufruf</param>
         public StateTableObjCatReader GetTypeCatByCatalogPkField(int tableNo, object value,
-            RestrictionSet restriction = null, IApiSession session = null, CallSource callSource = CallSource.None)
+            RestrictionSet restriction = null, IApiSession session = null, CallSource callSource = CallSource.Server)
         {
             // Rights are checked on the given table, although the lookup below reads the type
             // catalog table.
-            if (callSource == CallSource.Remote)
+            if (callSource == CallSource.Client)
                 CheckTableRights(tableNo);
 
             // da es auch Katalogsätze von eigenen Tabellen geben kann, gibt es nich 
@@ -268,10 +261,10 @@ namespace CyroTix.Server.DbLayer.Lib.ApiAdapter
         /// <param name="callSource">Kommt der Aufruf aus einem remoten Aufruf</param>
         public StateTableTransReader GetFirstChildTransByFIdValue(int transTableNo, StateTableKey parent, int fId,
             object value,
-            RestrictionSet restriction = null, IApiSession session = null, CallSource callSource = CallSource.None)
+            RestrictionSet restriction = null, IApiSession session = null, CallSource callSource = CallSource.Server)
         {
             // Remote callers need rights on both the parent table and the child table.
-            if (callSource == CallSource.Remote)
+            if (callSource == CallSource.Client)
             {
                 CheckTableRights(parent.DefDbTableNo);
                 CheckTableRights(transTableNo);
@@ -291,9 +284,9 @@ namespace CyroTix.Server.DbLayer.Lib.ApiAdapter
         }
 
         public StateTableReader GetRecordByFIdValue(int tblNo, int fId, object value,
-            RestrictionSet restriction = null, IApiSession session = null, CallSource callSource = CallSource.None)
+            RestrictionSet restriction = null, IApiSession session = null, CallSource callSource = CallSource.Server)
         {
-            if (callSource == CallSource.Remote)
+            if (callSource == CallSource.Client)
                 CheckTableRights(tblNo);
 
             // For unique id lookups, the cache is tried first when the value parses as a Guid.
@@ -326,7 +319,7 @@ namespace CyroTix.Server.DbLayer.Lib.ApiAdapter
         /// <param name="restriction">RestrictionsSet mit den restrictions davon gesetzt um bei allen Aufrufen mitgegeben zu werden</param>
         /// <returns>Vorgänger, aktueller Satz und Nachfolger</returns>
         public PrevCurrNextSet<StateTableReader> GetSetByFIdValue(int tblNo, int fId, object value,
-            RestrictionSet restriction = null, IApiSession session = null, CallSource callSource = CallSource.None)
+            RestrictionSet restriction = null, IApiSession session = null, CallSource callSource = CallSource.Server)
         {
             var current = GetRecordByFIdValue(tblNo, fId, value, restriction, session, callSource);
             // Null is returned when no record matches, so no neighbour lookup is made.
@@ -334,7 +327,7 @@ namespace CyroTix.Server.DbLayer.Lib.ApiAdapter
         }
 
         public StateTableReader GetRecordByUniqueId(int tblNo, Guid uniqueId,
-            RestrictionSet restriction = null, IApiSession session = null, CallSource callSource = CallSource.None,
+            RestrictionSet restriction = null, IApiSession session = null, CallSource callSource = CallSource.Server,
             bool forceRefresh = false)
         {
             // Goes straight to the cache manager, with no rights check in this method.
@@ -344,9 +337,9 @@ namespace CyroTix.Server.DbLayer.Lib.ApiAdapter
 
 
         public IEnumerable<StateTableReader> GetAllObjCatByFIdValue(int tableNo, int fId, object value,
-            RestrictionSet restriction = null, IApiSession session = null, CallSource callSource = CallSource.None)
+            RestrictionSet restriction = null, IApiSession session = null, CallSource callSource = CallSource.Server)
         {
-            if (callSource == CallSource.Remote)
+            if (callSource == CallSource.Client)
                 CheckTableRights(tableNo);
             return CallableFactory.Call<IFilterApi>()
                        .InternalRetrieveAll(tableNo, -1, null, new SqlArgSet
@@ -356,9 +349,9 @@ namespace CyroTix.Server.DbLayer.Lib.ApiAdapter
         }
 
         public IEnumerable<StateTableReader> GetAllObjCat(int tableNo, FIdOrderSet order = null,
-            RestrictionSet restriction = null, IApiSession session = null, CallSource callSource = CallSource.None)
+            RestrictionSet restriction = null, IApiSession session = null, CallSource callSource = CallSource.Server)
         {
-            if (callSource == CallSource.Remote)
+            if (callSource == CallSource.Client)
                 CheckTableRights(tableNo);
             return CallableFactory.Call<IFilterApi>()
                        .InternalRetrieveAll(tableNo, -1, null, null, order, session, restriction);
@@ -367,9 +360,9 @@ namespace CyroTix.Server.DbLayer.Lib.ApiAdapter
 
         public IEnumerable<StateTableTransReader> GetTransChildren(int transTableNo, StateTableKey parent,
             FIdOrderSet order = null, RestrictionSet restrictions = null, IApiSession session = null,
-            CallSource callSource = CallSource.None)
+            CallSource callSource = CallSource.Server)
         {
-            if (callSource == CallSource.Remote)
+            if (callSource == CallSource.Client)
             {
                 CheckTableRights(parent.DefDbTableNo);
                 CheckTableRights(transTableNo);
@@ -394,11 +387,11 @@ namespace CyroTix.Server.DbLayer.Lib.ApiAdapter
 
 
         public StateTableReader GetPrevObjCat(StateTableKey current, RestrictionSet restrictions = null,
-            IApiSession session = null, CallSource callSource = CallSource.None)
+            IApiSession session = null, CallSource callSource = CallSource.Server)
         {
             // The previous record is taken from the current record's own table. The filter API
             // decides the ordering.
-            if (callSource == CallSource.Remote)
+            if (callSource == CallSource.Client)
                 CheckTableRights(current.DefDbTableNo);
 
             return
@@ -410,11 +403,11 @@ namespace CyroTix.Server.DbLayer.Lib.ApiAdapter
 
         public StateTableTransReader GetPrevTransChild(StateTableKey current, StateTableKey parent,
             RestrictionSet restrictions = null,
-            IApiSession session = null, CallSource callSource = CallSource.None)
+            IApiSession session = null, CallSource callSource = CallSource.Server)
         {
             // Unlike GetTransChildren, the rights check here covers the current record's table and
             // the parent's table.
-            if (callSource == CallSource.Remote)
+            if (callSource == CallSource.Client)
             {
                 CheckTableRights(current.DefDbTableNo);
                 CheckTableRights(parent.DefDbTableNo);

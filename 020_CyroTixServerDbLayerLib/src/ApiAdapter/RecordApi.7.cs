@@ -1,30 +1,19 @@
 using System;
 using CyroTix.DefLib.Access;
-using CyroTix.DefLib.Exceptions;
-using CyroTix.DefLib.Metadata;
-using CyroTix.Toolkit.CommonTypes;
-using CyroTix.Toolkit.CommonTypes.Base;
-using CyroTix.Toolkit.CommonTypes.Indexing;
-using CyroTix.Toolkit.Extensions;
 using CyroTix.Toolkit.Logging;
 using CyroTix.Toolkit.Session;
 using CyroTix.Server.DbLayer.Api.Lib;
 using CyroTix.Server.DbLayer.Api.Lib.AppCommunication.Api;
 using CyroTix.Server.DbLayer.Api.Lib.AppCommunication.Serializables.FromServerOnly;
-using CyroTix.Server.DbLayer.Lib.StateTables;
-using CyroTix.Server.DbLayer.Api.Lib.StateTable;
 using CyroTix.Server.Network.Lib.Callable;
 using CyroTix.Server.Network.Lib.Dispatcher;
 using CyroTix.DefLib.Common.Enum;
 using CyroTix.Server.Network.Lib;
-using CyroTix.Toolkit.Rights;
-using CyroTix.Toolkit.Tables;
 using CyroTix.Server.DbLayer.Api.Lib.AppCommunication;
 using CyroTix.Server.DbLayer.Api.Lib.AppCommunication.Serializables;
 using CyroTix.Server.DbLayer.Api.Lib.AppCommunication.Enum;
 using CyroTix.Server.DbLayer.Api.Lib.Util;
 using CyroTix.Server.Network.Lib.ApiBinding;
-using CyroTix.Toolkit.Process;
 using CyroTix.Db.Connectionlib.SQL;
 
 namespace CyroTix.Server.DbLayer.Lib.ApiAdapter
@@ -38,7 +27,7 @@ namespace CyroTix.Server.DbLayer.Lib.ApiAdapter
         #region ObjCat retrieval
 
         /// <inheritdoc />
-        public TransRecordAndPosition GetPrevTransChildAndPosition(StateTableKey current, StateTableKey parent, RestrictionSet restrictions = null, IApiSession session = null, CallSource callSource = CallSource.FromLocalAPI)
+        public TransRecordAndPosition GetPrevTransChildAndPosition(StateTableKey current, StateTableKey parent, RestrictionSet restrictions = null, IApiSession session = null, CallSource callSource = CallSource.Server)
         {
             StateTableTransReader dto = GetPrevTransChild(current, parent, restrictions, session, callSource);
             if (dto != null) { //Exists
@@ -57,9 +46,9 @@ namespace CyroTix.Server.DbLayer.Lib.ApiAdapter
         }
 
         /// <inheritdoc />
-        public StateTableReader GetNextObjCat(StateTableKey current, RestrictionSet restrictions = null, IApiSession session = null, CallSource callSource = CallSource.FromLocalAPI)
+        public StateTableReader GetNextObjCat(StateTableKey current, RestrictionSet restrictions = null, IApiSession session = null, CallSource callSource = CallSource.Server)
         {
-            if (callSource == CallSource.FromExternalAPI) {
+            if (callSource == CallSource.Client) {
                 CheckTableRights(current.DefDbTableNo, TableRights.SelectRight);
             }
 
@@ -69,9 +58,9 @@ namespace CyroTix.Server.DbLayer.Lib.ApiAdapter
         }
 
         /// <inheritdoc />
-        public StateTableTransReader GetNextTransChild(StateTableKey current, StateTableKey parent, RestrictionSet restrictions = null, IApiSession session = null, CallSource callSource = CallSource.FromLocalAPI)
+        public StateTableTransReader GetNextTransChild(StateTableKey current, StateTableKey parent, RestrictionSet restrictions = null, IApiSession session = null, CallSource callSource = CallSource.Server)
         {
-            if (callSource == CallSource.FromExternalAPI) {
+            if (callSource == CallSource.Client) {
                 CheckTableRights(current.DefDbTableNo, TableRights.SelectRight);
                 CheckTableRights(parent.DefDbTableNo, TableRights.SelectRight);
             }
@@ -92,7 +81,7 @@ namespace CyroTix.Server.DbLayer.Lib.ApiAdapter
         }
 
         /// <inheritdoc />
-        public TransRecordAndPosition GetNextTransChildAndPosition(StateTableKey current, StateTableKey parent, RestrictionSet restrictions = null, IApiSession session = null, CallSource callSource = CallSource.FromLocalAPI)
+        public TransRecordAndPosition GetNextTransChildAndPosition(StateTableKey current, StateTableKey parent, RestrictionSet restrictions = null, IApiSession session = null, CallSource callSource = CallSource.Server)
         {
             StateTableTransReader dto = GetNextTransChild(current, parent, restrictions, session, callSource);
             if (dto != null) { //Exists
@@ -108,9 +97,9 @@ namespace CyroTix.Server.DbLayer.Lib.ApiAdapter
         }
 
         /// <inheritdoc />
-        public StateTableReader GetFirstObjCat(int tblNo, RestrictionSet restrictions = null, IApiSession session = null, CallSource callSource = CallSource.FromLocalAPI)
+        public StateTableReader GetFirstObjCat(int tblNo, RestrictionSet restrictions = null, IApiSession session = null, CallSource callSource = CallSource.Server)
         {
-            if (callSource == CallSource.FromExternalAPI) {
+            if (callSource == CallSource.Client) {
                 CheckTableRights(tblNo, TableRights.SelectRight);
             }
             
@@ -119,13 +108,13 @@ namespace CyroTix.Server.DbLayer.Lib.ApiAdapter
 
 
         /// <inheritdoc />
-        public StateTableReader GetFirstUTransOfTrans(int transTblNo, Guid transGuid, int uTransTblNo, RestrictionSet restrictions = null, IApiSession session = null, CallSource callSource = CallSource.FromLocalAPI)
+        public StateTableReader GetFirstUTransOfTrans(int transTblNo, Guid transGuid, int uTransTblNo, RestrictionSet restrictions = null, IApiSession session = null, CallSource callSource = CallSource.Server)
         {
             return GetFirstOrLastUTransChild(transTblNo, transGuid, uTransTblNo, false, restrictions, session, callSource);
         }
 
         /// <inheritdoc />
-        public StateTableReader GetLastUTransOfTrans(int transTblNo, Guid transGuid, int uTransTblNo, RestrictionSet restrictions = null, IApiSession session = null, CallSource callSource = CallSource.FromLocalAPI)
+        public StateTableReader GetLastUTransOfTrans(int transTblNo, Guid transGuid, int uTransTblNo, RestrictionSet restrictions = null, IApiSession session = null, CallSource callSource = CallSource.Server)
         {
             return GetFirstOrLastUTransChild(transTblNo, transGuid, uTransTblNo, true, restrictions, session, callSource);
         }
@@ -135,9 +124,9 @@ namespace CyroTix.Server.DbLayer.Lib.ApiAdapter
         /// null when the owning transaction cannot be read under the given restrictions and
         /// session.
         /// </summary>
-        private static StateTableReader GetFirstOrLastUTransChild(int transTblNo, Guid transGuid, int uTransTblNo, bool last, RestrictionSet restrictions = null, IApiSession session = null, CallSource callSource = CallSource.FromLocalAPI)
+        private static StateTableReader GetFirstOrLastUTransChild(int transTblNo, Guid transGuid, int uTransTblNo, bool last, RestrictionSet restrictions = null, IApiSession session = null, CallSource callSource = CallSource.Server)
         {
-            if (callSource == CallSource.FromExternalAPI) {
+            if (callSource == CallSource.Client) {
                 CheckTableRights(transTblNo, TableRights.SelectRight);
                 CheckTableRights(uTransTblNo, TableRights.SelectRight);
             }
@@ -168,9 +157,9 @@ namespace CyroTix.Server.DbLayer.Lib.ApiAdapter
         }
 
         /// <inheritdoc />
-        public StateTableTransReader GetFirstTransChild(int tblNo, StateTableKey parent, RestrictionSet restrictions = null, IApiSession session = null, CallSource callSource = CallSource.FromLocalAPI)
+        public StateTableTransReader GetFirstTransChild(int tblNo, StateTableKey parent, RestrictionSet restrictions = null, IApiSession session = null, CallSource callSource = CallSource.Server)
         {
-            if (callSource == CallSource.FromExternalAPI) {
+            if (callSource == CallSource.Client) {
                 CheckTableRights(tblNo, TableRights.SelectRight);
                 CheckTableRights(parent.DefDbTableNo, TableRights.SelectRight);
             }
@@ -190,9 +179,9 @@ namespace CyroTix.Server.DbLayer.Lib.ApiAdapter
         }
 
         /// <inheritdoc />
-        public StateTableReader GetLastObjCat(int tblNo, RestrictionSet restrictions = null, IApiSession session = null, CallSource callSource = CallSource.FromLocalAPI)
+        public StateTableReader GetLastObjCat(int tblNo, RestrictionSet restrictions = null, IApiSession session = null, CallSource callSource = CallSource.Server)
         {
-            if (callSource == CallSource.FromExternalAPI) {
+            if (callSource == CallSource.Client) {
                 CheckTableRights(tblNo, TableRights.SelectRight);
             }
             // Mirrors GetFirstObjCat, reading from the other end of the same unfiltered ordering.
@@ -200,9 +189,9 @@ namespace CyroTix.Server.DbLayer.Lib.ApiAdapter
         }
 
         /// <inheritdoc />
-        public StateTableTransReader GetLastTransChild(int tblNo, StateTableKey parent, RestrictionSet restrictions = null, IApiSession session = null, CallSource callSource = CallSource.FromLocalAPI)
+        public StateTableTransReader GetLastTransChild(int tblNo, StateTableKey parent, RestrictionSet restrictions = null, IApiSession session = null, CallSource callSource = CallSource.Server)
         {
-            if (callSource == CallSource.FromExternalAPI) {
+            if (callSource == CallSource.Client) {
                 CheckTableRights(tblNo, TableRights.SelectRight);
                 CheckTableRights(parent.DefDbTableNo, TableRights.SelectRight);
             }
@@ -228,9 +217,9 @@ namespace CyroTix.Server.DbLayer.Lib.ApiAdapter
             StateTableKey current,
             RestrictionSet restrictions = null,
             IApiSession session = null,
-            CallSource callSource = CallSource.FromLocalAPI)
+            CallSource callSource = CallSource.Server)
         {
-            if (callSource == CallSource.FromExternalAPI) {
+            if (callSource == CallSource.Client) {
                 CheckTableRights(current.DefDbTableNo, TableRights.SelectRight);
             }
 
@@ -245,9 +234,9 @@ namespace CyroTix.Server.DbLayer.Lib.ApiAdapter
             StateTableKey parent,
             RestrictionSet restrictions = null,
             IApiSession session = null,
-            CallSource callSource = CallSource.FromLocalAPI)
+            CallSource callSource = CallSource.Server)
         {
-            if (callSource == CallSource.FromExternalAPI) {
+            if (callSource == CallSource.Client) {
                 CheckTableRights(current.DefDbTableNo, TableRights.SelectRight);
                 CheckTableRights(parent.DefDbTableNo, TableRights.SelectRight);
             }
@@ -269,9 +258,9 @@ namespace CyroTix.Server.DbLayer.Lib.ApiAdapter
             StateTableKey parentOtrans,
             RestrictionSet restrictions = null,
             IApiSession session = null,
-            CallSource callSource = CallSource.FromLocalAPI)
+            CallSource callSource = CallSource.Server)
         {
-            if (callSource == CallSource.FromExternalAPI) {
+            if (callSource == CallSource.Client) {
                 CheckTableRights(current.DefDbTableNo, TableRights.SelectRight);
                 CheckTableRights(parentOtrans.DefDbTableNo, TableRights.SelectRight);
             }
@@ -299,10 +288,10 @@ namespace CyroTix.Server.DbLayer.Lib.ApiAdapter
             RestrictionSet restrictions = null,
             IApiSession session = null,
             bool caseSensitive = false,
-            CallSource callSource = CallSource.FromLocalAPI)
+            CallSource callSource = CallSource.Server)
         {
             
-            if (callSource == CallSource.FromExternalAPI) {
+            if (callSource == CallSource.Client) {
                 CheckTableRights(objcatTblNo, TableRights.SelectRight);
             }
             
@@ -328,11 +317,11 @@ namespace CyroTix.Server.DbLayer.Lib.ApiAdapter
             return CallableFactory.Call<IFilterApi>().InternalCount(objcatTblNo, -1, whereClause, sqlArgs, session, restrictions);
         }
 
-        public StateTableUTransReader GetUTransRecordByUniqueId(int utransTblNo, Guid uniqueId, int oTransTblNo, Guid otransGuid, RestrictionSet restrictions = null, IApiSession session = null, CallSource callSource = CallSource.FromLocalAPI)
+        public StateTableUTransReader GetUTransRecordByUniqueId(int utransTblNo, Guid uniqueId, int oTransTblNo, Guid otransGuid, RestrictionSet restrictions = null, IApiSession session = null, CallSource callSource = CallSource.Server)
         {
             // External callers are only checked here when NetworkFlags.OldApi is false; local
             // callers and old-API callers are never checked.
-            if (callSource == CallSource.FromExternalAPI && !NetworkFlags.OldApi) {
+            if (callSource == CallSource.Client && !NetworkFlags.OldApi) {
                 CheckTableRights(utransTblNo, TableRights.SelectRight);
             }
 
@@ -344,8 +333,8 @@ namespace CyroTix.Server.DbLayer.Lib.ApiAdapter
             // result is the first sub-entry whose owning transaction table, transaction guid and
             // unique id all match, or null when none does.
             return CallableFactory.Call<IFilterApi>().InternalRetrieveFirst(utransTblNo, -1, whereClause: null, sqlArgs: new SqlArgSet {
-                new FIdArg(FKenns.OTransGuid, otransGuid),
-                new FIdArg(FKenns.OTransTblNo, oTransTblNo),
+                new FIdArg(FKenns.OtransGuid, otransGuid),
+                new FIdArg(FKenns.OtransTableNo, oTransTblNo),
                 new FIdArg(FKenns.UniqueId, uniqueId)
             }, order: null, session: session, restrictions: restrictions) as StateTableUTransReader;
         }

@@ -29,10 +29,10 @@ namespace CyroTix.Server.DbLayer.Lib.ApiAdapter
     {
         public object GetObjCatFieldValue(int defNo, int fId, string search, int searchFId = 5,
                                           Guid? crId = null, RestrictionSet restrictions = null,
-                                          IApiSession session = null, CallSource callSource = CallSource.Intern)
+                                          IApiSession session = null, CallSource callSource = CallSource.Server)
         {
             // Table rights are only checked for Puppet calls. Internal calls skip the check.
-            if (callSource == CallSource.Puppet)
+            if (callSource == CallSource.Client)
                 CheckTableRightsCatalogOrView(defNo, fId);
 
             DefDbObjCat defDb = DefUtils.DefDb(defNo) as DefDbObjCat;
@@ -73,7 +73,7 @@ namespace CyroTix.Server.DbLayer.Lib.ApiAdapter
 
         public ChangeRangeAdapter CopyDocumentLinks(IApiSession session, Guid? changeRangeGuid,
                                                     StateTableKey sourceKey, StateTableKey targetKey,
-                                                    CallSource callSource = CallSource.Intern)
+                                                    CallSource callSource = CallSource.Server)
         {
             // A missing or unknown change range ends the call with null. Links are only ever
             // written into an existing change range.
@@ -287,10 +287,10 @@ namespace CyroTix.Server.DbLayer.Lib.ApiAdapter
             return mandatorNo;
         }
 
-        public bool CatalogCleanUp(int catTblNo, Guid catGuid, string oldValue, string newValue, CallSource callSource = CallSource.Intern)
+        public bool CatalogCleanUp(int catTblNo, Guid catGuid, string oldValue, string newValue, CallSource callSource = CallSource.Server)
         {
             // Write rights are only checked for Puppet calls.
-            if (callSource == CallSource.Puppet)
+            if (callSource == CallSource.Client)
                 CheckTableRights(catTblNo, TableRights.Write);
 
             return CatalogHelper.CatalogCleanUp(catTblNo, catGuid, oldValue, newValue, new SqlExecutionHandle());

@@ -7,7 +7,6 @@ using System.Linq;
 using System.Security;
 using CyroTix.Db.Connectionlib;
 using CyroTix.Db.Connectionlib.Pool;
-using CyroTix.Db.Connectionlib.RecordSet.Bin;
 using CyroTix.Db.Connectionlib.RecordSet.DataSet;
 using CyroTix.Db.Connectionlib.SQL;
 using CyroTix.DefLib.Access.Db;
@@ -15,13 +14,6 @@ using CyroTix.DefLib.Access.Db.Impl;
 using CyroTix.DefLib.Access.View;
 using CyroTix.DefLib.Common;
 using CyroTix.DefLib.Common.Enum;
-using CyroTix.DefLib.CompiledViews;
-using CyroTix.DefLib.Compiler2.Core.CodeDom;
-using CyroTix.DefLib.Compiler2.Enum;
-using CyroTix.DefLib.Error;
-using CyroTix.DefLib.Generated;
-using CyroTix.Dms.Pcl.Interface;
-using CyroTix.Dms.Pcl.Interface.Enum;
 using CyroTix.Framework.Configuration;
 using CyroTix.Framework.Configuration.Wrapper;
 using CyroTix.Framework.Currency;
@@ -32,25 +24,17 @@ using CyroTix.Framework.Session;
 using CyroTix.Framework.StateTables;
 using CyroTix.Framework.Util.Extension.TypeExtension;
 using CyroTix.MultiLang;
-using CyroTix.RestrictionGroups.Api.Outgoing;
-using CyroTix.Server.Configuration.Lib.Api;
 using CyroTix.Server.Configuration.Lib.Util;
 using CyroTix.Server.CoreApi.Lib;
 using CyroTix.Server.DbLayer.Api.Lib;
 using CyroTix.Server.DbLayer.Api.Lib.AppCommunication;
 using CyroTix.Server.DbLayer.Api.Lib.AppCommunication.Api;
-using CyroTix.Server.DbLayer.Api.Lib.AppCommunication.Connector;
 using CyroTix.Server.DbLayer.Api.Lib.AppCommunication.Enum;
 using CyroTix.Server.DbLayer.Api.Lib.AppCommunication.Serializables;
 using CyroTix.Server.DbLayer.Api.Lib.AppCommunication.Serializables.FromServerOnly;
 using CyroTix.Server.DbLayer.Api.Lib.Util;
-using CyroTix.Server.DbLayer.Lib.Common;
-using CyroTix.Server.DbLayer.Lib.Common.Api;
-using CyroTix.Server.DbLayer.Lib.Definition;
 using CyroTix.Server.DbLayer.Lib.Util;
-using CyroTix.Server.DbLayer.Lib.Util.Rule;
-using CyroTix.Server.DbLayer.Lib.Util.StateTable;
-using CyroTix.Server.Layerlib.TraditionalDbLayer.Api.Lib.Util.Logging;
+using static CyroTix.Server.DbLayer.Lib.Util.StateTable;
 using CyroTix.Server.Network.Lib;
 using CyroTix.Server.Network.Lib.Callable;
 using CyroTix.Server.Network.Lib.Dispatcher;
@@ -60,8 +44,6 @@ using CyroTix.Server.Network.Lib.Server.Retro;
 using CyroTix.Server.Network.Lib.Server.Socket;
 using CyroTix.Server.Network.Lib.Server.Socket.Async;
 using CyroTix.Server.Network.Lib.Server.Ssl;
-using CyroTix.Toolkit.Attribute;
-using CyroTix.Toolkit.DotNet.Interfaces;
 using CyroTix.Toolkit.Extension;
 using CyroTix.Toolkit.Serialization;
 using CyroTix.Toolkit.Session;
@@ -347,10 +329,10 @@ namespace CyroTix.Server.DbLayer.Lib.ApiAdapter
         /// the parent GUID alone, and the filter API picks the first one.
         /// </summary>
         public StateTableUTransReader GetFirstUTrans(int utransTableNo, int otransTableNo, Guid otransGuid, FIdOrderSet order = null,
-            RestrictionSet restrictions = null, IApiSession session = null, CallSource callSource = CallSource.Inner)
+            RestrictionSet restrictions = null, IApiSession session = null, CallSource callSource = CallSource.Server)
         {
             // Rights are enforced only for outer calls, and never while the old API flag is set.
-            if (callSource == CallSource.Outer && !NetworkFlags.OldApi)
+            if (callSource == CallSource.Client && !NetworkFlags.OldApi)
             {
                 CheckTableRights(utransTableNo);
             }
@@ -358,14 +340,14 @@ namespace CyroTix.Server.DbLayer.Lib.ApiAdapter
             return CallableFactory.Call<IFilterApi>().InternalRetrieveFirst(utransTableNo, -1, null,
                 new SqlArgSet
                 {
-                    new FIdArg(FKenns._20000, otransGuid)
+                    new FIdArg(FKenns.OtransGuid, otransGuid)
                 }, null, session, restrictions) as StateTableUTransReader;
         }
 
         public StateTableUTransReader GetNextUTrans(Guid currentUTrans, int utransTableNo, int otransTableNo, Guid otransGuid, FIdOrderSet order = null,
-            RestrictionSet restrictions = null, IApiSession session = null, CallSource callSource = CallSource.Inner)
+            RestrictionSet restrictions = null, IApiSession session = null, CallSource callSource = CallSource.Server)
         {
-            if (callSource == CallSource.Outer && !NetworkFlags.OldApi)
+            if (callSource == CallSource.Client && !NetworkFlags.OldApi)
             {
                 CheckTableRights(utransTableNo);
             }
@@ -393,9 +375,9 @@ namespace CyroTix.Server.DbLayer.Lib.ApiAdapter
                 return CallableFactory.Call<IFilterApi>().InternalRetrieveFirst(utransTableNo, -1, null,
                     new SqlArgSet
                     {
-                        new FIdArg(FKenns._20000, otransGuid),
-                        new FIdArg(FKenns._20001, otransTableNo),
-                        new FIdArg(FKenns._999, guid)
+                        new FIdArg(FKenns.OtransGuid, otransGuid),
+                        new FIdArg(FKenns.OtransTableNo, otransTableNo),
+                        new FIdArg(FKenns.UniqueId, guid)
                     }, null, session, restrictions) as StateTableUTransReader;
             }
         }

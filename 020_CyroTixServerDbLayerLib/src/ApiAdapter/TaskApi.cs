@@ -3,8 +3,6 @@ using System.Collections.Generic;
 using System.Threading;
 using ZalroNor.Context;
 using CyroTix.Framework.Session;
-using CyroTix.Toolkit.Util.Primitive;
-using CyroTix.DBLayer.Limited.API;
 using CyroTix.Server.Network.Lib.Dispatcher;
 using CyroTix.Server.Configuration.Lib;
 using CyroTix.Server.DbLayer.Api.Lib.AppCommunication.Api;

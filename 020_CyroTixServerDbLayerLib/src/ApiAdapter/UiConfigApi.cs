@@ -52,7 +52,7 @@ namespace CyroTix.Server.DbLayer.Lib.ApiAdapter
             }
             catch (Exception e)
             {
-                LogWrapper.LogException(e, "UiConfigApi: CardLayoutExist failed.", LogCategories.DatabaseLayer, true);
+                LogWrapper.LogException(e, "UiConfigApi: CardLayoutExist failed.", LogCategories.Sql, true);
                 // Query failures are logged and reported as "not existing", so callers cannot tell
                 // an error from absence.
                 return false;
@@ -107,7 +107,7 @@ namespace CyroTix.Server.DbLayer.Lib.ApiAdapter
                     }
                     catch (Exception e)
                     {
-                        LogWrapper.LogException(e, "UiConfigApi: GetCardWideLayouts failed.", LogCategories.DatabaseLayer, true);
+                        LogWrapper.LogException(e, "UiConfigApi: GetCardWideLayouts failed.", LogCategories.Sql, true);
                     }
                 }
             }
@@ -164,7 +164,7 @@ namespace CyroTix.Server.DbLayer.Lib.ApiAdapter
                     }
                     catch (Exception e)
                     {
-                        LogWrapper.LogException(e, "UiConfigApi: GetCardWideLayouts failed.", LogCategories.DatabaseLayer, true);
+                        LogWrapper.LogException(e, "UiConfigApi: GetCardWideLayouts failed.", LogCategories.Sql, true);
                     }
                 }
             }
@@ -230,7 +230,7 @@ namespace CyroTix.Server.DbLayer.Lib.ApiAdapter
             }
             catch (Exception e)
             {
-                LogWrapper.LogException(e, "UiConfigApi: GetRoleLayouts failed.", LogCategories.DatabaseLayer, true);
+                LogWrapper.LogException(e, "UiConfigApi: GetRoleLayouts failed.", LogCategories.Sql, true);
             }
 
             return result;
@@ -500,7 +500,7 @@ namespace CyroTix.Server.DbLayer.Lib.ApiAdapter
                 }
                 catch (Exception e)
                 {
-                    LogWrapper.LogException(e, "unable to read configuration", LogCategories.General);
+                    LogWrapper.LogException(e, "unable to read configuration", LogCategories.None);
                     return null;
                 }
             }
@@ -574,7 +574,7 @@ namespace CyroTix.Server.DbLayer.Lib.ApiAdapter
                         }
                         catch (Exception e)
                         {
-                            LogWrapper.LogException(e, "unable to read configuration", LogCategories.General);
+                            LogWrapper.LogException(e, "unable to read configuration", LogCategories.None);
                             // A read error discards everything collected so far and returns an
                             // empty dictionary.
                             return new Dictionary<string, string>();
@@ -902,7 +902,7 @@ namespace CyroTix.Server.DbLayer.Lib.ApiAdapter
             }
             catch (Exception e)
             {
-                LogWrapper.LogException(e, "UiConfigApi: LoadUsingConfKey failed.", LogCategories.DatabaseLayer, true);
+                LogWrapper.LogException(e, "UiConfigApi: LoadUsingConfKey failed.", LogCategories.Sql, true);
                 return null;
             }
         }

@@ -4,7 +4,6 @@ using System.Linq;
 
 using CyroTix.Server.DbLayer.Api.Lib;
 using CyroTix.Server.DbLayer.Api.Lib.AppCommunication;
-using CyroTix.Server.DbLayer.Api.Lib.Debug;
 using CyroTix.Server.DbLayer.Api.Lib.AppCommunication.Interfaces;
 using CyroTix.Server.DbLayer.Api.Lib.AppCommunication.Serializables;
 using CyroTix.Server.DbLayer.Api.Lib.AppCommunication.Serializables.FromServerOnly;

@@ -2,7 +2,6 @@ using System;
 using System.Diagnostics;
 using CyroTix.Framework.Collection;
 using CyroTix.Server.DbLayer.Api.Lib.AppCommunication.Serializables;
-using CyroTix.Server.DbLayer.Api.Lib.Debug;
 using CyroTix.Server.DbLayer.Api.Lib.Util;
 
 namespace CyroTix.Server.DbLayer.Lib.Db

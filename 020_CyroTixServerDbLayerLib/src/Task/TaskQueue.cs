@@ -14,7 +14,6 @@ using CyroTix.Toolkit.Util.Performance;
 
 namespace CyroTix.Server.DbLayer.Lib.Task
 {
-    public delegate void TaskCompletedDelegated(TaskQueue queue, Guid id);
 
     /// <summary>
     /// One queue per installation, ordered by integer priority keys, with each add and removal
@@ -56,7 +55,7 @@ namespace CyroTix.Server.DbLayer.Lib.Task
             }
             catch (Exception e)
             {
-                LogWrapper.LogException(e, "unable to load existings task: " + _installId + " from T_TASK", LogCategories.Server);
+                LogWrapper.LogException(e, "unable to load existings task: " + _installId + " from T_TASK", LogCategories.Info);
             }
         }
 
@@ -161,7 +160,7 @@ namespace CyroTix.Server.DbLayer.Lib.Task
                 }
                 catch (Exception e)
                 {
-                    LogWrapper.LogException(e, "error while processing OnTaskComplete", LogCategories.Server);
+                    LogWrapper.LogException(e, "error while processing OnTaskComplete", LogCategories.Info);
                 }
             }
             finally
@@ -250,7 +249,7 @@ namespace CyroTix.Server.DbLayer.Lib.Task
             }
             catch (Exception e)
             {
-                LogWrapper.LogException(e, "unable to remove task: " + g, LogCategories.Server);
+                LogWrapper.LogException(e, "unable to remove task: " + g, LogCategories.Info);
                 return false;
             }
         }

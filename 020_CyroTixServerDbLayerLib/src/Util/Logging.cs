@@ -34,11 +34,11 @@ namespace CyroTix.Server.DbLayer.Lib.Util {
         #endregion
 
         internal static void Message(string securityToken, string installId, string callerFuncName, string message, params object[] funcArgs) {
-            LogWrapper.Write(callerFuncName + "(" + LogParseParamArray(funcArgs) + ") " + message, LogCategories.Information);
+            LogWrapper.Write(callerFuncName + "(" + LogParseParamArray(funcArgs) + ") " + message, LogCategories.Info);
         }
 
         internal static void MessageObj(string securityToken, string installId, string callerFuncName, object arg, string message, params object[] funcArgs) {
-            LogWrapper.Write(callerFuncName + "(" + LogParseParamArray(funcArgs) + ")" + message, LogCategories.Information);
+            LogWrapper.Write(callerFuncName + "(" + LogParseParamArray(funcArgs) + ")" + message, LogCategories.Info);
         }
 
         #region ZalroNor

@@ -14,12 +14,10 @@ using CyroTix.Server.DbLayer.Api.Lib.AppCommunication.Api;
 using CyroTix.Server.DbLayer.Api.Lib.AppCommunication.Enum;
 using CyroTix.Server.DbLayer.Api.Lib.AppCommunication.Serializables;
 using CyroTix.Server.DbLayer.Api.Lib.AppCommunication.Serializables.FromServerOnly;
-using CyroTix.Server.DbLayer.Api.Lib.CoreServices;
 using CyroTix.Server.DbLayer.Api.Lib.Util;
 using CyroTix.Server.DbLayer.Lib.ApiAdapter;
 using CyroTix.Server.DbLayer.Lib.Db;
 using CyroTix.Server.DbLayer.Lib.Db.Helper;
-using CyroTix.Server.DefLib.Access;
 using CyroTix.Server.Network.Lib.Callable;
 using CyroTix.Toolkit.Exceptions;
 using CyroTix.Toolkit.Session;
@@ -328,7 +326,7 @@ namespace CyroTix.Server.DbLayer.Lib.Util
             }
             catch (Exception e)
             {
-                LogWrapper.LogException(e, "error executing commit", LogCategories.Database);
+                LogWrapper.LogException(e, "error executing commit", LogCategories.Sql);
                 // A failed database commit is logged and reported as a rule abort naming the
                 // committing rule and the database message.
                 throw new AbortDataRuleException(ApiCallResult.Ok, LangHelper.T("5340#Beim Ausführen der Speichern-Regel '{0}' ist leider ein Fehler aufgetreten: {1}", "Data.Committing", e.Message), (int)RuleExceptionMessageCode.CatalogUpdate);

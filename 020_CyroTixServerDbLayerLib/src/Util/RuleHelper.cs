@@ -16,7 +16,6 @@ using CyroTix.Server.DbLayer.Api.Lib.AppCommunication.Api;
 using CyroTix.Server.DbLayer.Api.Lib.AppCommunication.Enum;
 using CyroTix.Server.DbLayer.Api.Lib.AppCommunication.Serializables;
 using CyroTix.Server.DbLayer.Api.Lib.AppCommunication.Serializables.FromServerOnly;
-using CyroTix.Server.DbLayer.Api.Lib.NodeExtension;
 using CyroTix.Server.DbLayer.Api.Lib.Util;
 using CyroTix.Server.DbLayer.Lib.ApiAdapter;
 using CyroTix.Server.Network.Lib.Callable;

@@ -1,6 +1,5 @@
 using System;
 using System.Collections.Generic;
-using CyroTix.Db.SplitData.Lib.Net;
 using CyroTix.DefLib.Access.Context;
 using CyroTix.DefLib.Access.Db;
 using CyroTix.DefLib.Access.Db.Impl;
@@ -11,7 +10,6 @@ using CyroTix.Server.DbLayer.Api.Lib.AppCommunication;
 using CyroTix.Server.DbLayer.Api.Lib.AppCommunication.Api;
 using CyroTix.Server.DbLayer.Api.Lib.AppCommunication.Serializables;
 using CyroTix.Server.DbLayer.Api.Lib.AppCommunication.Serializables.FromServerOnly;
-using CyroTix.Server.DbLayer.Api.Lib.Sqlgen;
 using CyroTix.Server.DbLayer.Api.Lib.Util;
 using CyroTix.Server.Network.Lib.Callable;
 using CyroTix.Server.Network.Lib.Dispatcher;
@@ -72,7 +70,7 @@ namespace CyroTix.Server.DbLayer.Lib.Util
                     ,   mandantid
                     ,   null
                     ,   session
-                    ,   CallSource.CallingApplicaation
+                    ,   CallSource.Server
                 );
                 
                 // If no record matches the tenant id, creation stops here, before anything is

@@ -17,7 +17,6 @@ using CyroTix.Server.DbLayer.Api.Lib.AppCommunication;
 using CyroTix.Server.DbLayer.Api.Lib.AppCommunication.Enum;
 using CyroTix.Server.DbLayer.Api.Lib.AppCommunication.Serializables;
 using CyroTix.Server.DbLayer.Api.Lib.AppCommunication.Serializables.FromServerOnly;
-using CyroTix.Server.DbLayer.Api.Lib.DefDb;
 using CyroTix.Server.DbLayer.Api.Lib.Util;
 using CyroTix.Toolkit.Session;
 using CyroTix.Toolkit.Util;

@@ -2,7 +2,6 @@ using System;
 using System.Collections.Generic;
 using CyroTix.Framework.Logging;
 using CyroTix.Server.DbLayer.Api.Lib.AppCommunication;
-using CyroTix.Server.DbLayer.Api.Lib.AppCommunication.Callables;
 using CyroTix.Server.DbLayer.Api.Lib.AppCommunication.Serializables.FromServerOnly;
 using CyroTix.Server.DbLayer.Api.Lib.Util;
 using CyroTix.Server.DbLayer.Lib.Db.Helper;
