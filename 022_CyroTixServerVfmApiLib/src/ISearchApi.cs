@@ -8,18 +8,18 @@ namespace CyroTix.Server.VfmApi.Lib
 
     public interface ISearchApi
     {
-        DataTableSurrogate SearchCatalog(int tableWithCatalog, int catalogFId, string searchText, int numberOfResults = 10, CallSource callSource = CallSource.Desktop);
+        DataTableSurrogate SearchCatalog(int tableWithCatalog, int catalogFId, string searchText, int numberOfResults = 10, CallSource callSource = CallSource.Client);
 
-        DataTableSurrogate Search(SearchContext searchContext, string searchText, int numberOfResults = 10, Dictionary<SearchTableAndField, string> likeFilter = null, bool selectionmode = false, string langNoIfSelectionmode = "", CallSource callSource = CallSource.Desktop, bool useClientGroup = false);
+        DataTableSurrogate Search(SearchContext searchContext, string searchText, int numberOfResults = 10, Dictionary<SearchTableAndField, string> likeFilter = null, bool selectionmode = false, string langNoIfSelectionmode = "", CallSource callSource = CallSource.Client, bool useClientGroup = false);
 
-        DataTableSurrogate GlobalSearchMobile(string searchText, bool objects, bool catalogs, bool transes, int numberOfResults, CallSource callSource = CallSource.Desktop);
+        DataTableSurrogate GlobalSearchMobile(string searchText, bool objects, bool catalogs, bool transes, int numberOfResults, CallSource callSource = CallSource.Client);
 
-        GlobalSearchResult GlobalSearch(string searchText, bool objects, bool catalogs, bool transes, int numberOfResults, CallSource callSource = CallSource.Desktop, bool removeTailingEmptyColumns = true);
+        GlobalSearchResult GlobalSearch(string searchText, bool objects, bool catalogs, bool transes, int numberOfResults, CallSource callSource = CallSource.Client, bool removeTailingEmptyColumns = true);
 
-        DataTableSurrogate SearchRoles(string searchText, int numberOfResults = 10, string likeFilter = null, bool getDataTable = false, SearchContext searchContext = null, bool selectionmode = false, bool removeMatchColumn = true, CallSource callSource = CallSource.Desktop);
+        DataTableSurrogate SearchRoles(string searchText, int numberOfResults = 10, string likeFilter = null, bool getDataTable = false, SearchContext searchContext = null, bool selectionmode = false, bool removeMatchColumn = true, CallSource callSource = CallSource.Client);
 
-        DataTableSurrogate CatalogData(SearchContext catContext, string searchText, IEnumerable<CatalogRowFilter> catRowFilter, string langNo = null, CallSource callSource = CallSource.Desktop, int numberOfRows = 100, bool forselection = false);
+        DataTableSurrogate CatalogData(SearchContext catContext, string searchText, IEnumerable<CatalogRowFilter> catRowFilter, string langNo = null, CallSource callSource = CallSource.Client, int numberOfRows = 100, bool forselection = false);
 
-        DataTableSurrogate SearchExact(SearchContext searchContext, string searchText, int numberOfResults = 10, CallSource callSource = CallSource.Desktop);
+        DataTableSurrogate SearchExact(SearchContext searchContext, string searchText, int numberOfResults = 10, CallSource callSource = CallSource.Client);
     }
 }

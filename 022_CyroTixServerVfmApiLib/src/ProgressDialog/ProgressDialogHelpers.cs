@@ -3,6 +3,7 @@ namespace CyroTix.Server.VfmApi.Lib.ProgressDialog
     using System;
     using CyroTix.Server.Network.Lib.Callable;
     using CyroTix.Server.Network.Lib.AppCommunication;
+    using CyroTix.DefLib.Access.View.Ribbon;
 
     public static class ProgressDialogHelpers
     {
