@@ -31,6 +31,14 @@ namespace CyroTix.Framework.Logging
         /// Diagnostic output for developers.
         /// </summary>
         Debug,
+        /// <summary>
+        /// An exception written as a message of its own.
+        /// </summary>
+        Exception,
+        /// <summary>
+        /// The runs of background tasks.
+        /// </summary>
+        TaskLog,
     }
 
     public interface ILanronoLogger
