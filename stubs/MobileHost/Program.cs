@@ -1,0 +1,87 @@
+// Stand-in for the Android head (010 MainActivity.OnCreate): does the host's part in its order,
+// then shows the app's pages as text and takes typed commands on standard input.
+using System;
+using System.IO;
+using System.Reflection;
+using System.Threading;
+using CyroTix.Mobile;
+using CyroTix.Mobile.Dependency;
+using CyroTix.Mobile.Interface.Helper;
+using CyroTix.Mobile.Interface.Media;
+using CyroTix.Mobile.Interface.Permission;
+using CyroTix.Mobile.Interface.Service;
+using CyroTix.Mobile.Interface.UI;
+using CyroTix.Mobile.Model.Environment;
+using cyrotix.mobile.Droid.Service;
+using Unity;
+using Unity.Injection;
+using Unity.Lifetime;
+using Xamarin.Forms;
+
+namespace CyroTix.MobileHost
+{
+	public static class Program
+	{
+		public static int Main(string[] args)
+		{
+			// The call table names its interfaces by the assembly names of the original libraries;
+			// every part is compiled into the one assembly now.
+			AppDomain.CurrentDomain.AssemblyResolve += (sender, e) =>
+				new AssemblyName(e.Name).Name.StartsWith("cyrotix.", StringComparison.OrdinalIgnoreCase) ? typeof(App).Assembly : null;
+
+			MainLoop.ThreadId = Thread.CurrentThread.ManagedThreadId;
+			SynchronizationContext.SetSynchronizationContext(new MainLoopContext());
+
+			var folder = Environment.GetEnvironmentVariable("CYROTIX_MOBILE_HOME")
+				?? Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.Personal), ".cyrotix-mobile");
+			RuntimeEnvironment.Platform = new ConsolePlatform(folder);
+			FormsPlatform.Init();
+			DependencyService.Register<IDialogService, ConsoleDialogService>();
+			DependencyService.Register<IPhoneDialer, ConsolePhoneDialer>();
+			DependencyService.Register<IClipboardService, ConsoleClipboardService>();
+			Screen.Init();
+
+			Bootstrapper.Run(RegisterPlatformTypes);
+			var app = new App();
+			app.SendStart();
+
+			var running = true;
+			while (running)
+			{
+				MainLoop.Pump(TimeSpan.FromMilliseconds(300));
+				Console.Write(Screen.Render());
+				Console.Write("> ");
+				var line = Console.ReadLine();
+				if (line == null)
+					break;
+				running = Screen.Execute(line);
+			}
+			MainLoop.Pump(TimeSpan.FromMilliseconds(300));
+			return 0;
+		}
+
+		/// <summary>MainActivity.RegisterPlatformTypes, with 010's own file and database services.</summary>
+		private static void RegisterPlatformTypes(IUnityContainer container)
+		{
+			container.RegisterType<CyroTix.Toolkit.FileStore.IFileStore, FileStoreService>("ImageCache",
+				new InjectionConstructor(new InjectionParameter(typeof(string), null), "ImageCache"));
+			container.RegisterType<CyroTix.Toolkit.FileStore.IFileStore, FileStoreService>("DefStore",
+				new InjectionConstructor(new InjectionParameter(typeof(string), null), "DefCache"));
+			container.RegisterType<CyroTix.Toolkit.FileStore.IFileStore, FileStoreService>("ScriptCache",
+				new InjectionConstructor(new InjectionParameter(typeof(string), null), "ScriptCache"));
+
+			container.RegisterType<ISQLite, SQLiteService>(new ContainerControlledLifetimeManager());
+			container.RegisterType<ITextMeter, ConsoleTextMeter>(new ContainerControlledLifetimeManager());
+			container.RegisterType<IProgress, ConsoleProgress>(new TransientLifetimeManager());
+			container.RegisterType<IMessagingService, ConsoleMessagingService>(new ContainerControlledLifetimeManager());
+			container.RegisterType<IPermissionManager, ConsolePermissionManager>(new ContainerControlledLifetimeManager());
+		}
+	}
+
+	/// <summary>Async continuations of UI code come back to the console's loop, as they do to a UI thread.</summary>
+	internal class MainLoopContext : SynchronizationContext
+	{
+		public override void Post(SendOrPostCallback d, object state) => MainLoop.Post(() => d(state));
+		public override SynchronizationContext CreateCopy() => this;
+	}
+}
