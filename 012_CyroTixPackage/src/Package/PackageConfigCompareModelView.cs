@@ -2,7 +2,6 @@ using System.ComponentModel;
 using System.Diagnostics;
 using System.Runtime.CompilerServices;
 using CyroTix.Package.Helper;
-using CyroTix.Toolkit.Events;
 
 namespace CyroTix.Package.Package
 {

@@ -2,7 +2,6 @@ using System;
 using System.ComponentModel;
 using System.Xml.Serialization;
 using CyroTix.MultiLang;
-using CyroTix.Toolkit.Events;
 
 namespace CyroTix.Package.Package
 {

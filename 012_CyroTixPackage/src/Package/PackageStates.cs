@@ -1,8 +1,6 @@
 using CyroTix.Framework.Serialization;
 using CyroTix.Toolkit.Extension;
 using CyroTix.MultiLang;
-using CyroTix.DefinitionLibraries.Core;
-using CyroTix.Toolkit.Khostlib; 
 
 namespace CyroTix.Package.Package
 {

@@ -5,7 +5,6 @@ using System.ComponentModel;
 using System.Runtime.CompilerServices;
 using System.Xml.Serialization;
 using CyroTix.DefLib.Core.Db;
-using CyroTix.Toolkit.Events;
 using CyroTix.Toolkit.Lists;
 
 namespace CyroTix.Package.Package

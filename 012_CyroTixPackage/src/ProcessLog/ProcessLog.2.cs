@@ -1,6 +1,5 @@
 using CyroTix.Framework.Serialization;
 using CyroTix.MultiLang;
-using CyroTix.DefinitionLibraries.Access;
 
 namespace CyroTix.Package.ProcessLog
 {

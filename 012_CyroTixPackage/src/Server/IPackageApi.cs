@@ -52,7 +52,7 @@ public interface IPackageApi
 	/// Read with the cache attribute, so a caller can be served an earlier cached structure until
 	/// that cache is refreshed.
 	/// </summary>
-	[Cache(CacheSecurityTokenBehavior.WriteWithCache)]
+	[Cache(CacheSecurityTokenBehavior.Ignore)]
 	PackageStructure GetPackageStructure(string installId);
 
 	#endregion
@@ -80,13 +80,13 @@ public interface IPackageApi
 	/// language is given.
 	/// </summary>
 	[DataManagementCustomizerPermission]
-	[Cache(CacheSecurityTokenBehavior.WriteWithCache)]
+	[Cache(CacheSecurityTokenBehavior.Ignore)]
 	PackageSvoConfiguration[] PackageSvoConfigurations(string installId, string displayLang = null);
 
 	string PackageSvoConfiguration(string installId, int packageId);
 
 
-	[Cache(CacheSecurityTokenBehavior.WriteWithCache)]
+	[Cache(CacheSecurityTokenBehavior.Ignore)]
 	ReadOnlyDictionary<int, string> PackageSvoConfigurationFromAllPackages(string installId);
 
 	#endregion
@@ -98,7 +98,7 @@ public interface IPackageApi
 	/// explicitly.
 	/// </summary>
 	[DataManagementCustomizerPermission]
-	bool PackageWrite(string installId, Config config, bool isNewPackage = false);
+	bool PackageWrite(string installId, Package.Config config, bool isNewPackage = false);
 
 	#endregion
 
@@ -194,7 +194,7 @@ public interface IPackageApi
 	/// Kontrolliert bei der Installation eines Updatepakets ob dieses Paket vorher
 	/// verfügbar sein muss (zb. wenn Fixes oder Ergänzungen darin beinhaltet sind).
 	/// </summary>
-	[Cache(CacheSecurityTokenBehavior.WriteWithCache)]
+	[Cache(CacheSecurityTokenBehavior.Ignore)]
 	bool PackageAvailable(string installId, int packageId);
 
 	/// <summary>
@@ -203,7 +203,7 @@ public interface IPackageApi
 	/// </summary>
 	void ClearPackageConfigCache(string installId);
 	
-	Config GetPackageConfig(string installId, int packageId);
+	Package.Config GetPackageConfig(string installId, int packageId);
 
 	List<PackageConfigCompareModel> GetAllPackagesFromRepository(string installId);
 
@@ -211,20 +211,20 @@ public interface IPackageApi
 	/// onlyLicensed defaults to true, so unlicensed packages are left out unless the caller passes
 	/// false.
 	/// </summary>
-	[Cache(CacheSecurityTokenBehavior.WriteWithCache)]
-	ReadOnlyDictionary<int, Config> GetAllPackageConfigs(string installId, bool onlyLicensed = true);
+	[Cache(CacheSecurityTokenBehavior.Ignore)]
+	ReadOnlyDictionary<int, Package.Config> GetAllPackageConfigs(string installId, bool onlyLicensed = true);
 	
 
 	/// <summary>
 	/// All, active and installed packages are separate cached lists of package ids.
 	/// </summary>
-	[Cache(CacheSecurityTokenBehavior.WriteWithCache)]
+	[Cache(CacheSecurityTokenBehavior.Ignore)]
 	List<int> GetAllPackages(string installId);
 
-	[Cache(CacheSecurityTokenBehavior.WriteWithCache)]
+	[Cache(CacheSecurityTokenBehavior.Ignore)]
 	List<int> GetActivePackages(string installId);
 
-	[Cache(CacheSecurityTokenBehavior.WriteWithCache)]
+	[Cache(CacheSecurityTokenBehavior.Ignore)]
 	List<int> GetInstalledPackages(string installId);
 
 	[DataManagementCustomizerPermission]
@@ -281,7 +281,7 @@ public interface IPackageApi
 	/// Cache handling for language texts is fully controlled rather than write-with-cache; when
 	/// lang is null no language is given explicitly.
 	/// </summary>
-	[Cache(CacheSecurityTokenBehavior.FullyControlled)]
+	[Cache(CacheSecurityTokenBehavior.Ignore)]
 	string GetLangValue(string installId, int packageId, int langId, LHLangs? lang = null);
 	
 
@@ -289,8 +289,8 @@ public interface IPackageApi
 	/// Keyed first by package id and then by language id; without an argument the German language
 	/// is used.
 	/// </summary>
-	[Cache(CacheSecurityTokenBehavior.FullyControlled)]
-	IReadOnlyDictionary<int, IReadOnlyDictionary<int, string>> GetLangValues(string installId, LHLangs lang = LHLangs.de);
+	[Cache(CacheSecurityTokenBehavior.Ignore)]
+	IReadOnlyDictionary<int, IReadOnlyDictionary<int, string>> GetLangValues(string installId, LHLangs lang = LHLangs.German);
 
 	#endregion
 
@@ -299,7 +299,7 @@ public interface IPackageApi
 	[DataManagementCustomizerPermission]
 	void SetPackageServerVersions(string installId);
 
-	[Cache(CacheSecurityTokenBehavior.WriteWithCache)]
+	[Cache(CacheSecurityTokenBehavior.Ignore)]
 	PackageWebserviceConfig[] GetAllActiveWebServiceConfigs(string installId);
 
 	#endregion
@@ -442,7 +442,7 @@ public interface IPackageApi
 	/// Loads all packages from the webpackage collection (also the non installed ones) verifies all
 	/// dependencies and builds finally the ordered collection.
 	/// </summary>
-	[Cache(CacheSecurityTokenBehavior.WriteWithCache)]
+	[Cache(CacheSecurityTokenBehavior.Ignore)]
 	IReadOnlyList<PackageDependency> MakeFullPackageDependencyCollection(string installId, bool thowException = false);
 
 	#endregion

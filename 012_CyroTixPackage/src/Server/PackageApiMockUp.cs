@@ -303,7 +303,7 @@ namespace CyroTix.Package.Server
             return (ReadOnlyDictionary<int, string>) _proxy.FakeInvoke("PackageSvoConfigurationFromAllPackages", installId);
         }
 
-        public bool PackageWrite(string installId, Config config, bool isNewPackage)
+        public bool PackageWrite(string installId, Package.Config config, bool isNewPackage)
         {
             return (bool) _proxy.FakeInvoke("PackageWrite", installId, config, isNewPackage);
         }
@@ -374,9 +374,9 @@ namespace CyroTix.Package.Server
             _proxy.FakeInvoke("ClearPackageConfigCache", installId);
         }
 
-        public Config GetPackageConfig(string installId, int packageId)
+        public Package.Config GetPackageConfig(string installId, int packageId)
         {
-            return (Config) _proxy.FakeInvoke("GetPackageConfig", installId, packageId);
+            return (Package.Config) _proxy.FakeInvoke("GetPackageConfig", installId, packageId);
         }
 
         public List<PackageConfigCompareModel> GetAllPackagesFromRepository(string installId)
@@ -388,9 +388,9 @@ namespace CyroTix.Package.Server
         /// This overload and the one taking onlyLicensed both send "GetAllPackageConfigs"; the
         /// proxy can only tell them apart by argument count, one argument here and two there.
         /// </summary>
-        public ReadOnlyDictionary<int, Config> GetAllPackageConfigs(string installId)
+        public ReadOnlyDictionary<int, Package.Config> GetAllPackageConfigs(string installId)
         {
-            return (ReadOnlyDictionary<int, Config>) _proxy.FakeInvoke("GetAllPackageConfigs", installId);
+            return (ReadOnlyDictionary<int, Package.Config>) _proxy.FakeInvoke("GetAllPackageConfigs", installId);
         }
 
         public bool PackagePathExists(string installId, int packageId)
@@ -596,11 +596,11 @@ namespace CyroTix.Package.Server
             return (bool) _proxy.FakeInvoke("IsPackageInStructure", installId, packageId);
         }
 
-        public ReadOnlyDictionary<int, Config> GetAllPackageConfigs(string installId, bool onlyLicensed = true)
+        public ReadOnlyDictionary<int, Package.Config> GetAllPackageConfigs(string installId, bool onlyLicensed = true)
         {
             // onlyLicensed defaults to true and is always sent, so a caller that omits it still
             // gives the proxy two arguments.
-            return (ReadOnlyDictionary<int, Config>) _proxy.FakeInvoke("GetAllPackageConfigs", installId, onlyLicensed);
+            return (ReadOnlyDictionary<int, Package.Config>) _proxy.FakeInvoke("GetAllPackageConfigs", installId, onlyLicensed);
         }
 
         public List<int> GetAllPackages(string installId)
