@@ -152,7 +152,7 @@ namespace CyroTix.Server.DbLayer.Api.Lib.AppCommunication
                 // field with the current UTC time and its previous value. This entry is added
                 // before the equality check below, so it is queued even if the date itself turns
                 // out unchanged.
-                if (field.FieldType == FieldType.DateTime && record.Key.DefDb().FieldsFId((FKenns)19602) != null)
+                if (field.FieldType == FieldType.Date && record.Key.DefDb().FieldsFId((FKenns)19602) != null)
                     {
                     DateTime? currentDate = record.ValueType<DateTime>(changeRange, (FKenns)19602, session);
                     valueCollection.Add(new FieldValueWithBeforeValue(InstanceId, new FieldValue(record.Key.DefDbTableNo, 19602, DateTime.UtcNow), currentDate));

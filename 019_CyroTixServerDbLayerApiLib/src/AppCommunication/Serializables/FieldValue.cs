@@ -21,7 +21,7 @@ namespace CyroTix.Server.DbLayer.Api.Lib.AppCommunication.Serializables
             Field field = iField as Field;
             // XmlData fields skip the compliance check. IsValueCompliant takes the value by ref,
             // so the value stored below is whatever it leaves there.
-            if (field != null && field.FieldType != FieldType.XmlData
+            if (field != null && field.FieldType != FieldType.Xml
                 && !field.IsValueCompliant(ref value))
                 throw new TypeComplianceException(field, value);
 
@@ -137,27 +137,27 @@ namespace CyroTix.Server.DbLayer.Api.Lib.AppCommunication.Serializables
                 case FieldType.String:
                 case FieldType.Memo:
                 case FieldType.Enum:
-                case FieldType.Icon:
+                case FieldType.Symbol:
                 case FieldType.Regex:
                 case FieldType.Formlet:
                 case FieldType.Url:
-                case FieldType.Pass:
+                case FieldType.Password:
                 case FieldType.VirtualFields:
                     return string.CompareOrdinal(Value.ToString(), fv.Value.ToString()) * iFactor;
-                case FieldType.Integer:
+                case FieldType.Number:
                 case FieldType.FId:
                 case FieldType.Grp:
                 case FieldType.DefTable:
                     // These casts require Value to hold a boxed Int32; any other runtime type
                     // throws InvalidCastException.
                     return ((Int32)Value).CompareTo((Int32)fv.Value) * iFactor;
-                case FieldType.Money:
+                case FieldType.Currency:
                 case FieldType.Decimal:
                     return ((Decimal)Value).CompareTo((Decimal)fv.Value) * iFactor;
-                case FieldType.DateTime:
+                case FieldType.Date:
                     return DateTime.Compare((DateTime)Value, (DateTime)fv.Value) * iFactor;
                 case FieldType.Time:
-                case FieldType.TimeSpan:
+                case FieldType.Duration:
                     return ((Intervall)Value).CompareTo((Intervall)fv.Value) * iFactor;
                 case FieldType.Guid:
                     return ((Guid)Value).CompareTo((Guid)fv.Value) * iFactor;

@@ -18,7 +18,7 @@ namespace CyroTix.Server.DbLayer.Api.Lib.AppCommunication.Serializables
         /// The timestamp is read once, through changeRange and session, at construction. Later
         /// changes to the record do not update it.
         /// </summary>
-        public KeyTimeStamp(IRecord record, ChangeRangeAdapter changeRange, IApiSession session)
+        public KeyTimeStamp(IRecord record, ChangeRangeAdapter changeRange, IApiSession session = null)
         {
             Key = record.Key;
             TimeStamp = record.GetTimeStamp(changeRange, session);

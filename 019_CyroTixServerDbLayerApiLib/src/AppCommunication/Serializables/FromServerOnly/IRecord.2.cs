@@ -13,7 +13,7 @@ namespace CyroTix.Server.DbLayer.Api.Lib.AppCommunication.Serializables.FromServ
 		int GetMandantId(ChangeRangeAdapter changeRange, IApiSession session);
 		DateTime GetTimeStamp(ChangeRangeAdapter changeRange, IApiSession session);
 		void SetValueImplicit(ChangeRangeAdapter changeRange, IApiSession session, params FieldValue[] values);
-		T Value<T>(ChangeRangeAdapter cr, IField field, IApiSession session, RestrictionSet restrictionOptions = null) where T : class;
+		T Value<T>(ChangeRangeAdapter cr, IField field, IApiSession session = null, RestrictionSet restrictionOptions = null) where T : class;
 		T ValueBefore<T>(ChangeRangeAdapter cr, IField field, IApiSession session, RestrictionSet restrictionOptions = null) where T : class;
 	}
 }

@@ -126,7 +126,7 @@ namespace CyroTix.Server.DbLayer.Api.Lib.AppCommunication.Serializables.FromServ
         }
 
 
-        public StateTableTransReader GetSuccessor(ChangeRangeAdapter changeRange, IApiSession session, RestrictionSet restrictionOptions)
+        public StateTableTransReader GetSuccessor(ChangeRangeAdapter changeRange, IApiSession session, RestrictionSet restrictionOptions = null)
         {
             var recId = ValueType<int>(changeRange, FKenns.ChildTransTableNo, session).Value;
             var otherTabId = ValueType<Guid>(changeRange, FKenns.ChildTransGuid, session).Value;
@@ -138,7 +138,7 @@ namespace CyroTix.Server.DbLayer.Api.Lib.AppCommunication.Serializables.FromServ
         }
 
 
-        public StateTableTransReader GetPredecessor(ChangeRangeAdapter changeRange, IApiSession session, RestrictionSet restrictionOptions)
+        public StateTableTransReader GetPredecessor(ChangeRangeAdapter changeRange, IApiSession session, RestrictionSet restrictionOptions = null)
         {
             var recId = ValueType<int>(changeRange, FKenns.OtransTableNo, session).Value;
             var otherTabId = ValueType<Guid>(changeRange, FKenns.OtransGuid, session).Value;

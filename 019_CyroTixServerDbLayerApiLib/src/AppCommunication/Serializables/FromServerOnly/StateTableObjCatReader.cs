@@ -63,7 +63,7 @@ namespace CyroTix.Server.DbLayer.Api.Lib.AppCommunication.Serializables.FromServ
         /// catalog, so the key is assumed to be an object definition; a catalog key fails the cast.
         /// </summary>
         public StateTableReader TypeCatalog(ChangeRangeAdapter changeRange, IApiSession session,
-            RestrictionSet restrictionOptions)
+            RestrictionSet restrictionOptions = null)
         {
             var defdb = Key.DefDb();
             var klassId = Value<object>(changeRange, defdb.FieldsFId(FKenns.OBJCAT_CATEGORIE), session, null);
@@ -77,7 +77,7 @@ namespace CyroTix.Server.DbLayer.Api.Lib.AppCommunication.Serializables.FromServ
         /// the session may not read are skipped silently; an object key yields an empty list.
         /// </summary>
         public IEnumerable<StateTableTransReader> Trans(ChangeRangeAdapter cr, IApiSession session,
-            RestrictionSet restrictions, int? transTblNo = null, FIdOrderSet orderSet = null)
+            RestrictionSet restrictions = null, int? transTblNo = null, FIdOrderSet orderSet = null)
         {
             var result = new List<StateTableTransReader>();
             if (transTblNo == null)

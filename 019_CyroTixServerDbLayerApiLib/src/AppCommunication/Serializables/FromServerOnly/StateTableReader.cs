@@ -372,7 +372,7 @@ namespace CyroTix.Server.DbLayer.Api.Lib.AppCommunication.Serializables.FromServ
         }
 
 
-        public bool IsTemplate(ChangeRangeAdapter changeRange, IApiSession session)
+        public bool IsTemplate(ChangeRangeAdapter changeRange, IApiSession session = null)
         {
             var value = ValueType<bool>(changeRange, this.Key.DefDb().FieldsFId(FKenns.FlagTemplate), session);
             // A missing kVorlage value counts as false.
@@ -621,7 +621,7 @@ namespace CyroTix.Server.DbLayer.Api.Lib.AppCommunication.Serializables.FromServ
             return this.Key.GetHashCode();
         }
 
-        public virtual void SetSyncWithWebClientFlag(bool flag, ChangeRangeAdapter changeRange, IApiSession session, RestrictionSet restrictionOptions)
+        public virtual void SetSyncWithWebClientFlag(bool flag, ChangeRangeAdapter changeRange, IApiSession session, RestrictionSet restrictionOptions = null)
         {
             _data.SyncWithWebClient = flag;
         }

@@ -977,7 +977,7 @@ namespace CyroTix.Server.DbLayer.Api.Lib.AppCommunication.Serializables.FromServ
         /// each other.
         /// </summary>
         public override void SetSyncWithWebClientFlag(bool flag, ChangeRangeAdapter changeRange, IApiSession session,
-            RestrictionSet restrictionOptions)
+            RestrictionSet restrictionOptions = null)
         {
             if (_data.SyncWithWebClient == flag)
             {

@@ -431,7 +431,7 @@ namespace CyroTix.Server.DbLayer.Api.Lib.AppCommunication.Serializables.FromServ
 
 		/// @AppAPI
 		public override void SetSyncWithWebClientFlag(bool flag, ChangeRangeAdapter changeRange, IApiSession session,
-			RestrictionSet restrictionOptions)
+			RestrictionSet restrictionOptions = null)
 		{
 			// The flag is copied to the child transaction only when it actually changes.
 			if (Data.SyncWithWebClient == flag)

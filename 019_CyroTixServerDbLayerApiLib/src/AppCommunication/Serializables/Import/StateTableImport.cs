@@ -215,8 +215,8 @@ namespace CyroTix.Server.DbLayer.Api.Lib.AppCommunication.Serializables.Import
 
             switch (field.FieldType)
             {
-                case FieldType.Char:
-                case FieldType.MemoChar:
+                case FieldType.String:
+                case FieldType.Memo:
                 case FieldType.Time:
                 case FieldType.File:
                 case FieldType.FileRef:
@@ -341,8 +341,8 @@ namespace CyroTix.Server.DbLayer.Api.Lib.AppCommunication.Serializables.Import
                 return "NULL";
             switch (DefDb.FieldsFId(fId).FieldType)
             {
-                case FieldType.Char:
-                case FieldType.MemoChar:
+                case FieldType.String:
+                case FieldType.Memo:
                     return "\"" + val + "\"";
                 case FieldType.Date:
                     DateTime date;
@@ -351,8 +351,6 @@ namespace CyroTix.Server.DbLayer.Api.Lib.AppCommunication.Serializables.Import
                         return date.ToShortDateString();
                     }
                     return string.Empty;
-                case FieldType.DateTime:
-                    return val.ToString();
                 default:
                     return val.ToString();
             }
