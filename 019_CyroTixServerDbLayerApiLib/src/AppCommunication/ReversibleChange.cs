@@ -419,7 +419,7 @@ namespace CyroTix.Server.DbLayer.Api.Lib.AppCommunication
                         record = ((StateTableUTransReader)record).AsTrans(changeRange, session, null);
                         fId = (FKenns)utransField.OriginField.FId;
                         break;
-                    case UTransFieldOrigin.Undefined:
+                    case UTransFieldOrigin.None:
                         return false;
                     default:
                         throw new ArgumentOutOfRangeException();
@@ -471,7 +471,7 @@ namespace CyroTix.Server.DbLayer.Api.Lib.AppCommunication
                         record = utransRecord.AsTrans(null, null, null);
                         field = field.OriginField;
                         break;
-                    case UTransFieldOrigin.Undefined:
+                    case UTransFieldOrigin.None:
                         return false;
                     default:
                         throw new ArgumentOutOfRangeException();

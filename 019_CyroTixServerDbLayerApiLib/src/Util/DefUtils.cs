@@ -47,7 +47,7 @@ namespace CyroTix.Server.DbLayer.Api.Lib.Util
             return DefDb(transTblNo) is DefDbTrans t && t.IsDoubleSidedTrans;
         }
 
-        public static DefDb DefDb(int defDbTableNo)
+        public static DefDb DefDb(this int defDbTableNo)
         {
             var defDbWorld = DbWorld();
             if (defDbWorld == null)
@@ -160,7 +160,7 @@ namespace CyroTix.Server.DbLayer.Api.Lib.Util
             return DbWorldCache.TryGetValueOrCreate(installId, () => DefDbWorld.CreateDefDbWorld(installId));
         }
 
-        public static Field Field(int defDbTableNo, int fieldId)
+        public static Field Field(this int defDbTableNo, int fieldId)
         {
             var table = DefDb(defDbTableNo);
             if (null != table)

@@ -1131,9 +1131,9 @@ namespace CyroTix.Server.DbLayer.Api.Lib.AppCommunication.Api
                 {
                     var context = new DictionaryAppContext();
 
-                    context.Add(wsRecord, RuleArgNames.CurrentRecord, Side.Client);
+                    context.Add(wsRecord, RuleArgNames.CurrentRecord, Side.ServerAndClient);
                     context.Add(wsRecord.Key.DefDbTableNo, RuleArgNames.DefDbNo, Side.Server);
-                    context.Add(cr, RuleArgNames.ChangeRange, Side.Client);
+                    context.Add(cr, RuleArgNames.ChangeRange, Side.ServerAndClient);
                     context.Add(session, RuleArgNames.Session, Side.Server);
 
                     // -1 stays as the parent table number when the record is neither a category, a

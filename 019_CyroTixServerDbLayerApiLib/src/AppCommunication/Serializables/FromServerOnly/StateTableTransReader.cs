@@ -305,7 +305,7 @@ namespace CyroTix.Server.DbLayer.Api.Lib.AppCommunication.Serializables.FromServ
             RestrictionSet restrictionOptions = null, bool sort = false, bool ignoreReOrderedUtranses = false,
             bool checkChangeRangeOnly = false)
         {
-            using (new AppWatch(AppCounter.UTransReaderGetter, AppCounter.UTransReaderGetterInternal))
+            using (new AppWatch(AppCounter.TransUTransTime, AppCounter.TransUTransCounter))
             {
                 List<StateTableUTransReader> list = new List<StateTableUTransReader>();
                 if (!checkChangeRangeOnly)
@@ -353,7 +353,7 @@ namespace CyroTix.Server.DbLayer.Api.Lib.AppCommunication.Serializables.FromServ
             IApiSession session, Tuple<string, SqlArgSet> filter, RestrictionSet restrictionOptions = null,
             bool sort = false, int startIndex = -1, int count = -1, FIdOrderSet order = null)
         {
-            using (new AppWatch(AppCounter.UTransReaderPagedRetriever, AppCounter.UTransReaderPagedRetrieverApi))
+            using (new AppWatch(AppCounter.TransUTransTime, AppCounter.TransUTransCounter))
             {
                 List<StateTableUTransReader> result = new List<StateTableUTransReader>();
                 List<StateTableUTransReader> localCache = new List<StateTableUTransReader>();
@@ -654,7 +654,7 @@ namespace CyroTix.Server.DbLayer.Api.Lib.AppCommunication.Serializables.FromServ
         /// </summary>
         public List<StateTableUTransReader> AssignedUTrans(ChangeRangeAdapter changeRange, IApiSession session, RestrictionSet restrictionOptions)
         {
-            using (new AppWatch(AppCounter.UTransReaderGetter, AppCounter.UTransReaderGetterInternal))
+            using (new AppWatch(AppCounter.TransUTransTime, AppCounter.TransUTransCounter))
             {
                 DefDbTrans defDb = (DefDbTrans)Key.DefDb();
                 List<StateTableUTransReader> result = new List<StateTableUTransReader>();
