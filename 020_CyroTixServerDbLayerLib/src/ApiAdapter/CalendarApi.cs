@@ -274,7 +274,7 @@ namespace CyroTix.Server.DbLayer.Lib.ApiAdapter
 
                 FIdOrderSet orderFId = new FIdOrderSet
                 {
-                    new FIdOrder(DbOrder.Ascending, (int) Fields.View_Holidays_Extended_Field_FHolidayStend)
+                    new FIdOrder(DbOrder.Asc, (int) Fields.View_Holidays_Extended_Field_FHolidayStend)
                 };
 
                 StateTableReader[] holidayCalendarDates = CallableFactory.Call<IFilterApi>().InternalRetrieveAll(
@@ -386,7 +386,7 @@ namespace CyroTix.Server.DbLayer.Lib.ApiAdapter
             foreach (StateTableReader reader in CallableFactory.Call<IFilterApi>().InternalRetrieveAll((int)DbObjects.Table_CyroTixHb_Calendar))
             {
                 string calendarName = reader.Value<string>(null, (int)Fields.Table_Calendar_Field_FShkCalendarIntName);
-                string firstDayOfWeekValue = reader.Value<string>(null, fieldFirstDay);
+                string firstDayOfWeekValue = reader.Value<string>(null, fieldFirstDay, session);
                 // The row holds the member's text, so the member key is found by comparing texts.
                 // The key is the position in the week.
                 int? firstDayOfWeekId = fieldFirstDay?.DefCat?.DefCatMembers?

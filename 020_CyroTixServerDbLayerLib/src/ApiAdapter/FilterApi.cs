@@ -163,9 +163,9 @@ namespace CyroTix.Server.DbLayer.Lib.ApiAdapter
             // If the table has a parent guid field, a positive parent on the record replaces a
             // different positive parentIfTrans. This way dependent records are queried within
             // their own parent.
-            if (call.Key.DefDb().FieldsFId(FKenns.fi4parentguid) != null)
+            if (call.Key.DefDb().FieldsFId(FKenns.ParentTableNo) != null)
             {
-                var parentGuid = call.ValueType<int>(null, FKenns.fi4parentguid);
+                var parentGuid = call.ValueType<int>(null, FKenns.ParentTableNo, session);
                 if (parentIfTrans > 0 && parentGuid.HasValue && parentGuid.Value > 0 && parentIfTrans != parentGuid.Value)
                 {
                     parentIfTrans = parentGuid.Value;
@@ -886,7 +886,7 @@ namespace CyroTix.Server.DbLayer.Lib.ApiAdapter
                     if (basic.Cast)
                     {
                         var field = DefDbWorld.CreateDefDbWorld().Tables[defTblNo].FieldsFId(basic.FId);
-                        complete += basic.Value is string && basic.Value != null && field.FieldType == FieldType.Text
+                        complete += basic.Value is string && basic.Value != null && field.FieldType == FieldType.String
                                         ? string.Format("#ColumnName({0}, {1})# = @{2}", defTblNo, basic.FId, basic.Key)
                                         : string.Format("#ColumnName({0}, {1}, {3})# = #ColumnValue({0}, {1}, @{2}, {3})#", defTblNo, basic.FId, basic.Key, field.DefaultValue());
                         continue;
@@ -1063,7 +1063,7 @@ namespace CyroTix.Server.DbLayer.Lib.ApiAdapter
                 var query = BuildQuery(defTblNo, where, values, " COUNT(*) ");
 
                 // Val2Int reads the COUNT(*) scalar. A null record set counts as 0.
-                return ExecSqlToDs(session, defTblNo, parentIfTrans, query, values, restrictionOptions)?.Val2Int() ?? 0;
+                return ExecSqlToDs(session, defTblNo, parentIfTrans, query, values, restrictionOptions)?.Val2Int(0, 0) ?? 0;
             }
             catch (Exception ex)
             {
@@ -1184,7 +1184,7 @@ namespace CyroTix.Server.DbLayer.Lib.ApiAdapter
             try
             {
                 // parentIfTrans must be set to null in case no transaction is needed. only applicable for the first call!
-                if (((values?.FirstOrDefault(item => item.Key == "parentGuid")) != null && (values?.FirstOrDefault(item => item.Key == "parentTbl")) != null) || (values?.FirstOrDefault(item => (item is FIdArg && ((FIdArg)item).FId == FKenns.UniqueId))) != null)
+                if (((values?.FirstOrDefault(item => item.Key == "parentGuid")) != null && (values?.FirstOrDefault(item => item.Key == "parentTbl")) != null) || (values?.FirstOrDefault(item => (item is FIdArg && ((FIdArg)item).FId == (int)FKenns.UniqueId))) != null)
                 {
                     // if a pk is used, this parent hust be ignored
                     parentIfTrans = -1;
@@ -1253,9 +1253,9 @@ namespace CyroTix.Server.DbLayer.Lib.ApiAdapter
                         }
 
                         // if one record is dependent from others just take the exact value
-                        if (resultCurrents.Key.DefDb().FieldsFId(FKenns.fi4parentguid) != null)
+                        if (resultCurrents.Key.DefDb().FieldsFId(FKenns.ParentTableNo) != null)
                         {
-                            var parentGuid = resultCurrents.ValueType<int>(null, FKenns.fi4parentguid);
+                            var parentGuid = resultCurrents.ValueType<int>(null, FKenns.ParentTableNo, session);
                             if (parentIfTrans > 0 && parentGuid.HasValue && parentGuid.Value > 0 && parentIfTrans != parentGuid.Value)
                             {
                                 parentIfTrans = parentGuid.Value;
@@ -1309,7 +1309,7 @@ namespace CyroTix.Server.DbLayer.Lib.ApiAdapter
             if (callSource == CallSource.Client)
             {
                 var useTbl = key.DefDbTableNo;
-                if (!RightsSettings.GetRightSettings().CheckTableRight(TableRights.ConsumeService, useTbl))
+                if (!RightsSettings.GetRightSettings().CheckTableRight(TableRights.Select, useTbl))
                 {
                     throw new System.Security.SecurityException(LangHelper.T("2166#Es fehlt Ihnen das Recht, diese Aktion durchführen zu können."));
                 }
@@ -1416,7 +1416,7 @@ namespace CyroTix.Server.DbLayer.Lib.ApiAdapter
                             // A BLOB value replaces the whole result with its Base64 text, not
                             // just the placeholder. If the value is not a byte array, the
                             // placeholder stays unreplaced.
-                            if (rightField.FieldType == FieldType.BLOB && value != null)
+                            if (rightField.FieldType == FieldType.Binary && value != null)
                             {
                                 try
                                 {

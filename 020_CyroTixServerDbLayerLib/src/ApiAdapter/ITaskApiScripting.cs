@@ -18,7 +18,7 @@ namespace CyroTix.Server.DbLayer.Lib.ApiAdapter
         /// and retryCount to 0. The documented maximum for retryCount is 10. errorRuleId defaults
         /// to null, and arguments comes last because it is a params array.
         /// </summary>
-        [BrickDefinition(Categories = new[] { "Modules.Task" }, Scope = BrickScope.Client, Side = WebExecutionSide.Client)]
+        [BrickDefinition(Categories = new[] { "Modules.Task" }, Scope = BrickScope.Client, Side = WebExecutionSide.ServerAndClient)]
         [ApiFunction(DisplayName = "QueueTask", Description = "Queues a task", DescriptionDe = "Fügt einen Task in für die parallele Ausführung ein",
             ReturnDescription = "The task id", ReturnDescriptionDe = "Die Id des Tasks")]
         Guid QueueTask(
@@ -37,7 +37,7 @@ namespace CyroTix.Server.DbLayer.Lib.ApiAdapter
         /// </summary>
         [ApiFunction(DisplayName = "WaitForTask", Description = "Waits for the completion of a task", DescriptionDe = "Wartet bis ein bestimmter Task fertig ist (oder die Timeout Zeit abgelaufen ist)",
             ReturnDescription = "true if the task was completed (or not found), false if the task took longer than the timeout", ReturnDescriptionDe = "true falls der Task abgearbeitet wurde (oder nicht gefunden wurde), false falls die Timeout Zeit erreicht wurde")]
-        [BrickDefinition(Categories = new[] { "Modules.Task" }, Scope = BrickScope.Client, Side = WebExecutionSide.Client)]
+        [BrickDefinition(Categories = new[] { "Modules.Task" }, Scope = BrickScope.Client, Side = WebExecutionSide.ServerAndClient)]
         bool WaitForTask(
             IAppContext context,
             [ArgInfo("taskId", "id of the task", "Id des Task", IsOptional = false)] Guid taskId,
@@ -47,7 +47,7 @@ namespace CyroTix.Server.DbLayer.Lib.ApiAdapter
         /// Takes the Guid returned by QueueTask.
         /// </summary>
         [ApiFunction(DisplayName = "RemoveTask", Description = "Queues a task", DescriptionDe = "Fügt einen Task in für die parallele Ausführung ein", ReturnDescription = "The task id", ReturnDescriptionDe = "Die Id des Tasks")]
-        [BrickDefinition(Categories = new[] { "Modules.Task" }, Scope = BrickScope.Client, Side = WebExecutionSide.Client)]
+        [BrickDefinition(Categories = new[] { "Modules.Task" }, Scope = BrickScope.Client, Side = WebExecutionSide.ServerAndClient)]
         bool RemoveTask(IAppContext context, Guid taskId);
     }
 }

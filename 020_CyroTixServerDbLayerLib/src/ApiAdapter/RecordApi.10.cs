@@ -49,13 +49,13 @@ namespace CyroTix.Server.DbLayer.Lib.ApiAdapter
             // off. System calls always skip the check.
             if (callSource == CallSource.Client && !NetworkFlags.OldApi)
             {
-                CheckTableRights(utransTableNo, TableRights.GetOldValues);
+                CheckTableRights(utransTableNo, TableRights.View);
             }
             // With no order given, the table's ascending order is used, so the "TOP 1" result is
             // the same every time.
             if (order == null || !order.Any())
             {
-                order = FilterApi.GetOrderSet(utransTableNo, DbOrder.Ascending);
+                order = FilterApi.GetOrderSet(utransTableNo, DbOrder.Asc);
             }
             // The subquery reads column 2853 of the current entry from table 2. Rows of this table
             // are kept only when that column is smaller than the current entry's value and they

@@ -163,7 +163,7 @@ namespace CyroTix.Server.DbLayer.Lib.ApiAdapter
             var start = PeriodPoint(current, cr, session, fidStartDate, fidStartTime, DateTime.MinValue);
             var end = PeriodPoint(current, cr, session, fidEndDate, fidEndTime, DateTime.MaxValue);
             return GetTransChildren(trans.DefDbTableNo, parent, null, restrictions, session, callSource)
-                .Where(x => x.UniqueId != trans.UniqueId
+                .Where(x => x.Key.UniqueId != trans.UniqueId
                             && PeriodPoint(x, cr, session, fidStartDate, fidStartTime, DateTime.MinValue) < end
                             && PeriodPoint(x, cr, session, fidEndDate, fidEndTime, DateTime.MaxValue) > start)
                 .ToArray();
@@ -172,7 +172,7 @@ namespace CyroTix.Server.DbLayer.Lib.ApiAdapter
         /// <summary>
         /// Date field plus the time of day of the time field; a missing date counts as open (whenMissing).
         /// </summary>
-        private static DateTime PeriodPoint(IRecord record, ChangeRangeAdapter cr, IApiSession session, int fidDate, int fidTime, DateTime whenMissing)
+        private static DateTime PeriodPoint(StateTableReader record, ChangeRangeAdapter cr, IApiSession session, int fidDate, int fidTime, DateTime whenMissing)
         {
             var date = record.ValueType<DateTime>(cr, (FKenns)fidDate, session);
             if (!date.HasValue)

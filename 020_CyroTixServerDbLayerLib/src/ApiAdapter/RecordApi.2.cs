@@ -20,6 +20,7 @@ using System;
 using System.Collections.Generic;
 using System.Data;
 using System.Linq;
+using Logging = CyroTix.Server.DbLayer.Lib.Util.Logging;
 
 #endregion
 
@@ -58,7 +59,7 @@ namespace CyroTix.Server.DbLayer.Lib.ApiAdapter
             // Only links where the given transaction is the left side (LTRG/LTRTBL) are followed;
             // the right side (RTRG/RTRTBL) gives the follower.
             var stmt = new Statement("SELECT RTRG, RTRTBL FROM T_TRANS_LINK WHERE LTRG = @field0 AND LTRTBL = @field1", restrictions, new Dictionary<string, object>() { { "@field0", sourceUniqueId }, { "@field1", sourceTblNo } });
-            var ds = session.SqlExecutionHandle.ExecuteQuery(stmt);
+            var ds = session.SqlExecutionHandle.ExecuteQuery(stmt, -1, -1);
 
             visited = visited ?? new HashSet<Guid>();
             // The source is marked before its links are read, so a link pointing back to it is
@@ -114,7 +115,7 @@ namespace CyroTix.Server.DbLayer.Lib.ApiAdapter
                 {
                     // A UTRANS base record is turned into its transaction with AsTrans; any other
                     // type must already be a transaction reader, or the method returns null.
-                    var p = (baseRecord.Type == StateTableType.UTRANS ? ((StateTableUTransReader)baseRecord).AsTrans() : baseRecord as StateTableTransReader);
+                    var p = (baseRecord.Type == StateTableType.UTrans ? ((StateTableUTransReader)baseRecord).AsTrans() : baseRecord as StateTableTransReader);
                     if (p == null)
                         return null;
                     var parentTrg = p.Parent(changeRange, session);
@@ -122,7 +123,7 @@ namespace CyroTix.Server.DbLayer.Lib.ApiAdapter
                     var uniqueid = Guid.NewGuid();
                     // The new sub-position records three owners: the transaction p, p's parent,
                     // and the given parent record, each with its table number and id.
-                    var userTrans = new StateTableUTransReader(utransDefDbTableNo, uniqueid, p.Key.DefDbTableNo, p.Key.UniqueId, parentTrg.Key.DefDbTableNo, parentTrg.Key.UniqueId, parentTrg.GetMandantId(), position, parent.Key.DefDbTableNo, parent.Key.UniqueId, parent.GetParentTableNo(session), parent.GetParentUniqueId(null, session), parent.GetMandantId(null, session), DateTime.Now, DateTime.Now);
+                    var userTrans = new StateTableUTransReader(utransDefDbTableNo, uniqueid, p.Key.DefDbTableNo, p.Key.UniqueId, parentTrg.Key.DefDbTableNo, parentTrg.Key.UniqueId, parentTrg.GetMandantId(changeRange, session), position, parent.Key.DefDbTableNo, parent.Key.UniqueId, parent.GetParentTableNo(session), parent.GetParentUniqueId(null, session), parent.GetMandantId(null, session), DateTime.Now, DateTime.Now, null, restrictionOptions);
 
                     // The new record is entered in the change range before the rules run, so
                     // RuleHelper.Create sees it there.

@@ -23,6 +23,7 @@ using CyroTix.Toolkit.Session;
 using System;
 using System.Collections.Generic;
 using System.Linq;
+using Logging = CyroTix.Server.DbLayer.Lib.Util.Logging;
 
 namespace CyroTix.Server.DbLayer.Lib.ApiAdapter
 {
@@ -114,12 +115,12 @@ namespace CyroTix.Server.DbLayer.Lib.ApiAdapter
                                     predecessorTransReader.Key.DefDbTableNo,
                                     predecessorParent.Key.UniqueId,
                                     predecessorParent.Key.DefDbTableNo,
-                                    predecessorTransReader.ValueType<int>(null, FKenns.Art) ?? 0,
+                                    predecessorTransReader.ValueType<int>(null, FKenns.AllType, session) ?? 0,
                                     resultTransReader.Key.UniqueId,
                                     resultTransReader.Key.DefDbTableNo,
                                     resultParent.Key.UniqueId,
                                     resultParent.Key.DefDbTableNo,
-                                    resultParent.ValueType<int>(null, FKenns.Art) ?? 0,
+                                    resultParent.ValueType<int>(null, FKenns.AllType, session) ?? 0,
                                     restrictionOptions, session, DateTime.Now, DateTime.Now);
                             // The link is added to the change range before the new record itself,
                             // so both are saved in the same change set.
@@ -138,7 +139,7 @@ namespace CyroTix.Server.DbLayer.Lib.ApiAdapter
                     // error carrying the save errors.
                     if (RuleHelper.Create(changeRange, session, restrictionOptions, result, predecessor))
                     {
-                        return new ReaderState<Tuple<ChangeRangeAdapter, StateTableReader>>(ApiCallResult.OK, 
+                        return new ReaderState<Tuple<ChangeRangeAdapter, StateTableReader>>(ApiCallResult.Success, 
                             new Tuple<ChangeRangeAdapter, StateTableReader>(changeRange, result));
                     }
                     else
@@ -217,12 +218,12 @@ namespace CyroTix.Server.DbLayer.Lib.ApiAdapter
                                     predecessorTransReader.Key.DefDbTableNo,
                                     predecessorParent.Key.UniqueId,
                                     predecessorParent.Key.DefDbTableNo,
-                                    predecessorTransReader.ValueType<int>(null, FKenns.Art) ?? 0,
+                                    predecessorTransReader.ValueType<int>(null, FKenns.AllType, session) ?? 0,
                                     resultTransReader.Key.UniqueId,
                                     resultTransReader.Key.DefDbTableNo,
                                     resultParent.Key.UniqueId,
                                     resultParent.Key.DefDbTableNo,
-                                    resultParent.ValueType<int>(null, FKenns.Art) ?? 0,
+                                    resultParent.ValueType<int>(null, FKenns.AllType, session) ?? 0,
                                     restrictionOptions, session, DateTime.Now, DateTime.Now);
                             changeRange.AddModification(session, link, new Dictionary<int, FieldValueWithBeforeValue>());
                         }
@@ -232,7 +233,7 @@ namespace CyroTix.Server.DbLayer.Lib.ApiAdapter
                     // returns the change range's save errors.
                     if (RuleHelper.CreatedSuccessor(changeRange, session, successor as StateTableReader, predecessor, restrictionOptions))
                     {
-                        return new ReaderState<Tuple<ChangeRangeAdapter, StateTableReader>>(ApiCallResult.OK,
+                        return new ReaderState<Tuple<ChangeRangeAdapter, StateTableReader>>(ApiCallResult.Success,
                        new Tuple<ChangeRangeAdapter, StateTableReader>(changeRange, result));
                     }
                     else

@@ -16,6 +16,7 @@ using CyroTix.Server.DbLayer.Lib.Db;
 using CyroTix.Server.DbLayer.Lib.Util;
 using CyroTix.Toolkit.Session;
 using CyroTix.MultiLang;
+using Logging = CyroTix.Server.DbLayer.Lib.Util.Logging;
 
 namespace CyroTix.Server.DbLayer.Lib.ApiAdapter
 {
@@ -44,7 +45,7 @@ namespace CyroTix.Server.DbLayer.Lib.ApiAdapter
                         result.Errors.Add(new SysError(null, -1, LangHelper.T("5811#In der FieldChanged-Regel ist ein Fehler aufgetreten"), "", null, null, null));
                         return result;
                     }
-                    var returnValue = new ReaderState<ReversibleChange>(ApiCallResult.Ok, newChange);
+                    var returnValue = new ReaderState<ReversibleChange>(ApiCallResult.Success, newChange);
                     // On success the checked record is added to the returned state with an empty
                     // key list.
                     returnValue.Add(changeRange, session, false, new List<StateTableReader> { record }, new StateTableKey[] { });
@@ -88,7 +89,7 @@ namespace CyroTix.Server.DbLayer.Lib.ApiAdapter
                     // when the move returned Ok, so a rejected move persists nothing.
                     var result = MoveTransInternal(changeRange, trans, newParent, session, change, false, restrictionOptions);
 
-                    if (result.Result == ApiCallResult.Ok)
+                    if (result.Result == ApiCallResult.Success)
                     {
                         change.Commit(changeRange, session, restrictionOptions);
                     }
@@ -134,10 +135,10 @@ namespace CyroTix.Server.DbLayer.Lib.ApiAdapter
             // implicit change, so the record never points at one parent with another parent's
             // client.
             change.SetValueImplicit(trans, changeRange, session, restrictionOptions,
-                                    new FieldValue(tbl.FieldsFId(FKenns.FehlOrder), newParent.Value<object>(changeRange, newParentPk, session, null)),
-                                    new FieldValue(tbl.FieldsFId(FKenns.Dtuid), newParent.Key.UniqueId),
-                                    new FieldValue(tbl.FieldsFId(FKenns.DtDbTableNo), newParent.Key.DefDbTableNo),
-                                    new FieldValue(tbl.FieldsFId(FKenns.MandantId), newMandant));
+                                    new FieldValue(tbl.FieldsFId(FKenns.ParentId), newParent.Value<object>(changeRange, newParentPk, session, null)),
+                                    new FieldValue(tbl.FieldsFId(FKenns.ParentUniqueId), newParent.Key.UniqueId),
+                                    new FieldValue(tbl.FieldsFId(FKenns.ParentTableNo), newParent.Key.DefDbTableNo),
+                                    new FieldValue(tbl.FieldsFId(FKenns.MandatorId), newMandant));
 
             // Links where this record is the predecessor now name the new parent as predecessor.
             // Links where it is the successor get the successor fields, so both link directions
@@ -145,15 +146,15 @@ namespace CyroTix.Server.DbLayer.Lib.ApiAdapter
             foreach (var link in child.GetLinkReaderForPredecessor(changeRange, session))
             {
                 change.SetValueImplicit(link, changeRange, session, restrictionOptions,
-                                        new FieldValue(link.Key.DefDb().FieldsFId(FKenns.PredecUId), newParent.Key.UniqueId),
-                                        new FieldValue(link.Key.DefDb().FieldsFId(FKenns.PredecDbTableNo), newParent.Key.DefDbTableNo));
+                                        new FieldValue(link.Key.DefDb().FieldsFId(FKenns.OtransGuid), newParent.Key.UniqueId),
+                                        new FieldValue(link.Key.DefDb().FieldsFId(FKenns.OtransTableNo), newParent.Key.DefDbTableNo));
             }
 
             foreach (var link in child.GetLinkReaderForSuccessor(changeRange, session))
             {
                 change.SetValueImplicit(link, changeRange, session, restrictionOptions,
-                                        new FieldValue(link.Key.DefDb().FieldsFId(FKenns.SuccUId), newParent.Key.UniqueId),
-                                        new FieldValue(link.Key.DefDb().FieldsFId(FKenns.SuccDbTableNo), newParent.Key.DefDbTableNo));
+                                        new FieldValue(link.Key.DefDb().FieldsFId(FKenns.ChildTransGuid), newParent.Key.UniqueId),
+                                        new FieldValue(link.Key.DefDb().FieldsFId(FKenns.ChildTransTableNo), newParent.Key.DefDbTableNo));
             }
 
             // Assigned items store this record in their successor fields, while the items from
@@ -162,15 +163,15 @@ namespace CyroTix.Server.DbLayer.Lib.ApiAdapter
             foreach (var uTrans in trans.AssignedUTrans(changeRange, session, restrictionOptions))
             {
                 change.SetValueImplicit(uTrans, changeRange, session, restrictionOptions,
-                                        new FieldValue(uTrans.Key.DefDb().FieldsFId(FKenns.SuccUId), newParent.Key.UniqueId),
-                                        new FieldValue(uTrans.Key.DefDb().FieldsFId(FKenns.SuccDbTableNo), newParent.Key.DefDbTableNo));
+                                        new FieldValue(uTrans.Key.DefDb().FieldsFId(FKenns.ChildTransGuid), newParent.Key.UniqueId),
+                                        new FieldValue(uTrans.Key.DefDb().FieldsFId(FKenns.ChildTransTableNo), newParent.Key.DefDbTableNo));
             }
 
             foreach (var uTrans in trans.UTrans(changeRange, session, restrictionOptions, false))
             {
                 change.SetValueImplicit(uTrans, changeRange, session, restrictionOptions,
-                                        new FieldValue(uTrans.Key.DefDb().FieldsFId(FKenns.PredecUId), newParent.Key.UniqueId),
-                                        new FieldValue(uTrans.Key.DefDb().FieldsFId(FKenns.PredecDbTableNo), newParent.Key.DefDbTableNo));
+                                        new FieldValue(uTrans.Key.DefDb().FieldsFId(FKenns.OtransGuid), newParent.Key.UniqueId),
+                                        new FieldValue(uTrans.Key.DefDb().FieldsFId(FKenns.OtransTableNo), newParent.Key.DefDbTableNo));
             }
 
             // The record, its old parent and its new parent are all registered as modified,
@@ -182,7 +183,7 @@ namespace CyroTix.Server.DbLayer.Lib.ApiAdapter
             // finished move in the same change.
             RuleHelper.Moved(changeRange, session, trans, oldParent, newParent, change, restrictionOptions);
 
-            return new ReaderState<ChangeRangeAdapter>(ApiCallResult.Ok, changeRange);
+            return new ReaderState<ChangeRangeAdapter>(ApiCallResult.Success, changeRange);
         }
 
         public IReaderState<ApiCallResult> InternalCommit(ChangeRangeAdapter changeRange, RestrictionSet restrictionOptions, IDataContext dataContext, string pcName,

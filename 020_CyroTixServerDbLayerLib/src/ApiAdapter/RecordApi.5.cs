@@ -40,6 +40,7 @@ using ZalroNor;
 using ZalroNor.Context;
 using CyroTix.Db.Connectionlib.SQL;
 using CyroTix.Db.Connectionlib.RecordSet.DataSet;
+using Logging = CyroTix.Server.DbLayer.Lib.Util.Logging;
 
 
 namespace CyroTix.Server.DbLayer.Lib.ApiAdapter
@@ -75,7 +76,7 @@ namespace CyroTix.Server.DbLayer.Lib.ApiAdapter
                         throw new CheckErrorException(LangHelper.T("9913#Validierungsfehler"), errors);
                     }
                     var niceNamespace = RuleNamespaceManager.GetNiceNamespace(perscase);
-                    throw new AbortDataRuleException(ApiCallResult.Error, string.IsNullOrEmpty(niceNamespace) ? perscase : niceNamespace);
+                    throw new AbortDataRuleException(ApiCallResult.Error, string.IsNullOrEmpty(niceNamespace) ? perscase : niceNamespace, 0);
                 }
 
                 //ifTrans Optimization 
@@ -104,7 +105,7 @@ namespace CyroTix.Server.DbLayer.Lib.ApiAdapter
                 {
                     failedRecord = item;
 
-                    if (item.Type == StateTableType.Trans && changeRange.TryGetValue(item, FKenns.Deleted, out var value))
+                    if (item.Type == StateTableType.Trans && changeRange.TryGetValue(item, FKenns.FlagDeleted, out var value))
                     {
                         var transReader = (StateTableTransReader)item;
                         object before = value?.Value ?? false; // if it not has a value return false -> already deleted
@@ -137,7 +138,7 @@ namespace CyroTix.Server.DbLayer.Lib.ApiAdapter
 
                 var newCommitts = new List<StateTableReader>(changeRange.Records.Except(changeRange.GetExcludedRecords()));
                 newCommitts.AddRange(changeRange.Deletions);
-                newCommitts.RemoveAll(r => r.Type == StateTableType.View && newCommitts.Count(rr => rr.Key.UniqueId == r.Key.UniqueId) > 1);
+                newCommitts.RemoveAll(r => r.Type == StateTableType.Generic && newCommitts.Count(rr => rr.Key.UniqueId == r.Key.UniqueId) > 1);
                 session.RemoveModification(changeRange.Deletions);
 
                 session.CommittingMark(newCommitts);
@@ -172,7 +173,7 @@ namespace CyroTix.Server.DbLayer.Lib.ApiAdapter
 
                 if (!NewRuleHelper.Committing(changeRange, session, out var namespaceInRule, restrictionOptions))
                 {
-                    throw new AbortDataRuleException(ApiCallResult.Error, namespaceInRule);
+                    throw new AbortDataRuleException(ApiCallResult.Error, namespaceInRule, 0);
                 }
 
                 success = ApiCallResult.Success;
@@ -263,7 +264,7 @@ namespace CyroTix.Server.DbLayer.Lib.ApiAdapter
 
                 var readerState = new ReaderState<ApiCallResult>(ApiCallResult.Success, ApiCallResult.Success);
 
-                Logging.Rule(ruleName, RuleHelper.BuildRecordContext(record.Key, changeRange, record, session, restrictionOptions), new object[] { "record", record, "preresult", preresult }, RuleHelper.RuleRedirector(session, changeRange, record, (cr, k, r) => RuleHelper.BuildRecordContext(k, cr, r, session, restrictionOptions), restrictionOptions), record);
+                Logging.Rule(ruleName, RuleHelper.BuildRecordContext(record.Key, changeRange, record, session, restrictionOptions), new object[] { "record", record, "preresult", preresult }, RuleHelper.RuleRedirector(session, changeRange, record, (cr, k, r) => RuleHelper.BuildRecordContext(k, cr, r, session, restrictionOptions), restrictionOptions, false), record);
                 return readerState;
             }
         }
@@ -276,7 +277,7 @@ namespace CyroTix.Server.DbLayer.Lib.ApiAdapter
             RecordApiGuard.SecureServerRuleId(ruleName);
 
             var installId = SecurityToken.InstallIdFromThread();
-            var packageName = env.Find<string>(RuleArgNames.currentSubPackage);
+            var packageName = env.Find<string>(RuleArgNames.PackageId);
 
             if (!(packageName == null || CallableFactory.Call<IPackageApi>().CanExecute(installId, packageName, ruleName)))
             {
@@ -290,14 +291,14 @@ namespace CyroTix.Server.DbLayer.Lib.ApiAdapter
             }
                        
             
-            var crId = env.Find<Nullable<Guid>>(RuleArgNames.changeRangeId);
+            var crId = env.Find<Nullable<Guid>>(RuleArgNames.ChangeRangeId);
             if (!crId.HasValue)
             {
                 return AppRuntimeFactory.Instance().ExecuteBaseOrSubRule( ruleName, env, args);
             }
 
             ServerChangeRange cr = ChangeRangeManager.GetChangeRange(crId.Value);
-            env.Add(cr, RuleArgNames.changeRange, Side.Server);
+            env.Add(cr, RuleArgNames.ChangeRange, Side.Server);
 
 
             return AppRuntimeFactory.Instance().ExecuteBaseOrSubRule(ruleName, env, args);
@@ -371,7 +372,7 @@ namespace CyroTix.Server.DbLayer.Lib.ApiAdapter
 
                         var env = new DictionaryAppContext();
                         //Needed for Environment.UserEnv().Gid 
-                        env.Add(PersonnelFunctionFactory.GetOrCreatePersonnelFunction(null), RuleArgNames.currentUserGid, Side.Client);
+                        env.Add(PersonnelFunctionFactory.GetOrCreatePersonnelFunction(null), RuleArgNames.PersonnelFunction, Side.ServerAndClient);
                         AppRuntimeFactory.Instance(securityToken).ExecuteBaseOrSubRule(parm.Item2, env, parm.Item3.ToArray());
                         timer.Stop();
 
@@ -402,8 +403,8 @@ namespace CyroTix.Server.DbLayer.Lib.ApiAdapter
 
             var changeRange = ChangeRangeManager.GetChangeRange(crId);
             var env = new DictionaryAppContext();
-            env.Add(currentRecord, RuleArgNames.currentRecordReader, Side.Client);
-            env.Add(changeRange, RuleArgNames.changeRange, Side.Client);
+            env.Add(currentRecord, RuleArgNames.CurrentRecord, Side.ServerAndClient);
+            env.Add(changeRange, RuleArgNames.ChangeRange, Side.ServerAndClient);
 
             ChangeRangeAdapter.PushChangeRange(changeRange);
             object resultRecord = AppRuntimeFactory.Instance().Execute(null, null, ruleName, env, false, args);

@@ -155,7 +155,7 @@ namespace CyroTix.Server.DbLayer.Lib.ApiAdapter
                 CheckTableRights(tableNo);
 
             return CallableFactory.Call<IFilterApi>().InternalRetrieveFirst(tableNo, -1, null,
-                new SqlArgSet { new FIdArg(FKenns.ObjectCatId, objcatId) }, null, session, restriction) as StateTableObjCatReader;
+                new SqlArgSet { new FIdArg(FKenns.ObjCatId, objcatId) }, null, session, restriction) as StateTableObjCatReader;
 
         }
 
@@ -183,7 +183,7 @@ namespace CyroTix.Server.DbLayer.Lib.ApiAdapter
                 // Each id is compared as a quoted string literal with single quotes doubled, and
                 // the clauses are joined by OR. For ids "A" and "B'C" the text becomes "
                 // #ColumnName(t, f)# = 'A' OR #ColumnName(t, f)# = 'B''C'".
-                sb.AppendFormat(" #ColumnName({0}, {1})# = '{2}' OR", tableNo, (int)FKenns.ObjectCatId, objcatId?.Replace("'", "''"));
+                sb.AppendFormat(" #ColumnName({0}, {1})# = '{2}' OR", tableNo, (int)FKenns.ObjCatId, objcatId?.Replace("'", "''"));
             }
             // Drops the trailing "OR" left after the last id; the list was checked non-empty
             // above, so at least one clause exists.

@@ -49,7 +49,7 @@ namespace CyroTix.Server.DbLayer.Lib.ApiAdapter
         public StateTableReader GetNextObjCat(StateTableKey current, RestrictionSet restrictions = null, IApiSession session = null, CallSource callSource = CallSource.Server)
         {
             if (callSource == CallSource.Client) {
-                CheckTableRights(current.DefDbTableNo, TableRights.SelectRight);
+                CheckTableRights(current.DefDbTableNo, TableRights.Select);
             }
 
             // -1 is passed as the parent table number because catalogue records are read without a
@@ -61,8 +61,8 @@ namespace CyroTix.Server.DbLayer.Lib.ApiAdapter
         public StateTableTransReader GetNextTransChild(StateTableKey current, StateTableKey parent, RestrictionSet restrictions = null, IApiSession session = null, CallSource callSource = CallSource.Server)
         {
             if (callSource == CallSource.Client) {
-                CheckTableRights(current.DefDbTableNo, TableRights.SelectRight);
-                CheckTableRights(parent.DefDbTableNo, TableRights.SelectRight);
+                CheckTableRights(current.DefDbTableNo, TableRights.Select);
+                CheckTableRights(parent.DefDbTableNo, TableRights.Select);
             }
 
             //vom aktuellen Datensatz der Vorgaenger
@@ -100,7 +100,7 @@ namespace CyroTix.Server.DbLayer.Lib.ApiAdapter
         public StateTableReader GetFirstObjCat(int tblNo, RestrictionSet restrictions = null, IApiSession session = null, CallSource callSource = CallSource.Server)
         {
             if (callSource == CallSource.Client) {
-                CheckTableRights(tblNo, TableRights.SelectRight);
+                CheckTableRights(tblNo, TableRights.Select);
             }
             
             return CallableFactory.Call<IFilterApi>().InternalRetrieveFirst(tblNo, -1, null, null, null, session, restrictions);
@@ -127,8 +127,8 @@ namespace CyroTix.Server.DbLayer.Lib.ApiAdapter
         private static StateTableReader GetFirstOrLastUTransChild(int transTblNo, Guid transGuid, int uTransTblNo, bool last, RestrictionSet restrictions = null, IApiSession session = null, CallSource callSource = CallSource.Server)
         {
             if (callSource == CallSource.Client) {
-                CheckTableRights(transTblNo, TableRights.SelectRight);
-                CheckTableRights(uTransTblNo, TableRights.SelectRight);
+                CheckTableRights(transTblNo, TableRights.Select);
+                CheckTableRights(uTransTblNo, TableRights.Select);
             }
 
             //get parent trans record
@@ -160,8 +160,8 @@ namespace CyroTix.Server.DbLayer.Lib.ApiAdapter
         public StateTableTransReader GetFirstTransChild(int tblNo, StateTableKey parent, RestrictionSet restrictions = null, IApiSession session = null, CallSource callSource = CallSource.Server)
         {
             if (callSource == CallSource.Client) {
-                CheckTableRights(tblNo, TableRights.SelectRight);
-                CheckTableRights(parent.DefDbTableNo, TableRights.SelectRight);
+                CheckTableRights(tblNo, TableRights.Select);
+                CheckTableRights(parent.DefDbTableNo, TableRights.Select);
             }
             
             //get parent record
@@ -182,7 +182,7 @@ namespace CyroTix.Server.DbLayer.Lib.ApiAdapter
         public StateTableReader GetLastObjCat(int tblNo, RestrictionSet restrictions = null, IApiSession session = null, CallSource callSource = CallSource.Server)
         {
             if (callSource == CallSource.Client) {
-                CheckTableRights(tblNo, TableRights.SelectRight);
+                CheckTableRights(tblNo, TableRights.Select);
             }
             // Mirrors GetFirstObjCat, reading from the other end of the same unfiltered ordering.
             return CallableFactory.Call<IFilterApi>().InternalRetrieveLast(tblNo, -1, null, null, null, session, restrictions);
@@ -192,8 +192,8 @@ namespace CyroTix.Server.DbLayer.Lib.ApiAdapter
         public StateTableTransReader GetLastTransChild(int tblNo, StateTableKey parent, RestrictionSet restrictions = null, IApiSession session = null, CallSource callSource = CallSource.Server)
         {
             if (callSource == CallSource.Client) {
-                CheckTableRights(tblNo, TableRights.SelectRight);
-                CheckTableRights(parent.DefDbTableNo, TableRights.SelectRight);
+                CheckTableRights(tblNo, TableRights.Select);
+                CheckTableRights(parent.DefDbTableNo, TableRights.Select);
             }
             
             //get parent trans record
@@ -220,7 +220,7 @@ namespace CyroTix.Server.DbLayer.Lib.ApiAdapter
             CallSource callSource = CallSource.Server)
         {
             if (callSource == CallSource.Client) {
-                CheckTableRights(current.DefDbTableNo, TableRights.SelectRight);
+                CheckTableRights(current.DefDbTableNo, TableRights.Select);
             }
 
             // The result is the zero-based index that the AndPosition methods convert to a
@@ -237,8 +237,8 @@ namespace CyroTix.Server.DbLayer.Lib.ApiAdapter
             CallSource callSource = CallSource.Server)
         {
             if (callSource == CallSource.Client) {
-                CheckTableRights(current.DefDbTableNo, TableRights.SelectRight);
-                CheckTableRights(parent.DefDbTableNo, TableRights.SelectRight);
+                CheckTableRights(current.DefDbTableNo, TableRights.Select);
+                CheckTableRights(parent.DefDbTableNo, TableRights.Select);
             }
 
             //vom aktuellen Datensatz der Vorgaenger
@@ -261,8 +261,8 @@ namespace CyroTix.Server.DbLayer.Lib.ApiAdapter
             CallSource callSource = CallSource.Server)
         {
             if (callSource == CallSource.Client) {
-                CheckTableRights(current.DefDbTableNo, TableRights.SelectRight);
-                CheckTableRights(parentOtrans.DefDbTableNo, TableRights.SelectRight);
+                CheckTableRights(current.DefDbTableNo, TableRights.Select);
+                CheckTableRights(parentOtrans.DefDbTableNo, TableRights.Select);
             }
 
             //get current UTrans record
@@ -275,7 +275,7 @@ namespace CyroTix.Server.DbLayer.Lib.ApiAdapter
             SqlArgSet sqlArgSet = parentClause.Item2;
             // Sub-entries are ranked by ascending Seq; the other position methods pass no order
             // and use the filter layer's default.
-            FIdOrderSet order = new FIdOrderSet(new FIdOrder(DbOrder.Ascending, FKenns.Seq));
+            FIdOrderSet order = new FIdOrderSet(new FIdOrder(DbOrder.Asc, FKenns.UtransSortOrder));
 
             return CallableFactory.Call<IFilterApi>().InternalIndex(current.DefDbTableNo, parentOtrans.DefDbTableNo, current, whereClause, sqlArgSet, order, session, restrictions);
         }
@@ -292,7 +292,7 @@ namespace CyroTix.Server.DbLayer.Lib.ApiAdapter
         {
             
             if (callSource == CallSource.Client) {
-                CheckTableRights(objcatTblNo, TableRights.SelectRight);
+                CheckTableRights(objcatTblNo, TableRights.Select);
             }
             
             // " 1=1 " gives a valid clause when there is no search value, so the optional LIKE
@@ -322,7 +322,7 @@ namespace CyroTix.Server.DbLayer.Lib.ApiAdapter
             // External callers are only checked here when NetworkFlags.OldApi is false; local
             // callers and old-API callers are never checked.
             if (callSource == CallSource.Client && !NetworkFlags.OldApi) {
-                CheckTableRights(utransTblNo, TableRights.SelectRight);
+                CheckTableRights(utransTblNo, TableRights.Select);
             }
 
             // These guards run after the rights check, so an external caller without select rights
@@ -332,11 +332,11 @@ namespace CyroTix.Server.DbLayer.Lib.ApiAdapter
             // Matching uses only the three FIdArg values with no where-clause string, so the
             // result is the first sub-entry whose owning transaction table, transaction guid and
             // unique id all match, or null when none does.
-            return CallableFactory.Call<IFilterApi>().InternalRetrieveFirst(utransTblNo, -1, whereClause: null, sqlArgs: new SqlArgSet {
+            return CallableFactory.Call<IFilterApi>().InternalRetrieveFirst(utransTblNo, -1, where: null, values: new SqlArgSet {
                 new FIdArg(FKenns.OtransGuid, otransGuid),
                 new FIdArg(FKenns.OtransTableNo, oTransTblNo),
                 new FIdArg(FKenns.UniqueId, uniqueId)
-            }, order: null, session: session, restrictions: restrictions) as StateTableUTransReader;
+            }, order: null, session: session, restrictionOptions: restrictions) as StateTableUTransReader;
         }
         #endregion
     }

@@ -48,7 +48,7 @@ namespace CyroTix.Server.DbLayer.Lib.ApiAdapter
             // first match is the lowest value.
             search                = search.ToLowerInvariant();
             StateTableReader item = CallableFactory.Call<IFilterApi>()
-                    .InternalRetrieveFirst(defNo, -1, null, new SqlArgSet { new FIdArg(searchFId, search, true) }, new FIdOrderSet { new FIdOrder(DbOrder.ASC, searchFId) }, session, restrictions);
+                    .InternalRetrieveFirst(defNo, -1, null, new SqlArgSet { new FIdArg(searchFId, search, true) }, new FIdOrderSet { new FIdOrder(DbOrder.Asc, searchFId) }, session, restrictions);
             if (item == null)
             {
                 return null;
@@ -107,7 +107,7 @@ namespace CyroTix.Server.DbLayer.Lib.ApiAdapter
                 {
                     new FIdArg((FKenns) 9201, mnd, null, false),
                     new FIdArg((FKenns) 9202, sourceKey.DefDbTableNo, null, false),
-                    new FIdArg((FKenns) 9204, record.ValueType<Guid>(changeRange, (FKenns) 999), null, false),
+                    new FIdArg((FKenns) 9204, record.ValueType<Guid>(changeRange, (FKenns) 999, session), null, false),
                     new FIdArg((FKenns) 9021, "V", null, false)
                 };
                 string filter = FilterApiHelper.BuildAnd(349, args.Cast<FIdArg>().ToArray());
@@ -154,7 +154,7 @@ namespace CyroTix.Server.DbLayer.Lib.ApiAdapter
                 {
                     new FIdArg((FKenns) 9201, mnd, null, false),
                     new FIdArg((FKenns) 9202, targetKey.DefDbTableNo, null, false),
-                    new FIdArg((FKenns) 9204, targetRecord.ValueType<Guid>(changeRange, (FKenns) 999), null, false),
+                    new FIdArg((FKenns) 9204, targetRecord.ValueType<Guid>(changeRange, (FKenns) 999, session), null, false),
                     new FIdArg((FKenns) 9021, "V", null, false)
                 };
                 string filter = FilterApiHelper.BuildAnd(349, args.Cast<FIdArg>().ToArray());
@@ -185,7 +185,7 @@ namespace CyroTix.Server.DbLayer.Lib.ApiAdapter
             switch (targetRecord.Type)
             {
                 case StateTableType.Catalog:
-                case StateTableType.ObjCat:
+                case StateTableType.Object:
                     fieldFKeyTarget  = DefUtils.Field(targetKey.DefDbTableNo, 5);
                     targetParentGuid = targetRecord.ValueType<Guid>(changeRange, fieldObjGuidTarget, session);
                     break;
@@ -241,7 +241,7 @@ namespace CyroTix.Server.DbLayer.Lib.ApiAdapter
                         new FieldValue(DefUtils.Field(349, 138), accessedOnTime),
                         new FieldValue(DefUtils.Field(349, 148), new Intervall(accessedOnTime.Hour, accessedOnTime.Minute)),
                         new FieldValue(DefUtils.Field(349, 9021), "V"),
-                        new FieldValue(DefUtils.Field(349, 9203), targetRecord.Value<string>(changeRange, fieldFKeyTarget)),
+                        new FieldValue(DefUtils.Field(349, 9203), targetRecord.Value<string>(changeRange, fieldFKeyTarget, session)),
                         new FieldValue(DefUtils.Field(349, 9225), targetParentGuid));
                 }
             }
@@ -261,7 +261,7 @@ namespace CyroTix.Server.DbLayer.Lib.ApiAdapter
             "SELECT TOP 1 " + db.FieldsFId((FKenns) 550).ColumnName + " FROM " + db.DbTable + " WHERE "
                     + db.FieldsFId(fid).ColumnName + " = " + "@p0",
                 new Dictionary<string, object> { { "@p0", search } });
-            using (DataSetRecordSet recordSet = CallableFactory.Call<IRecordApi>().InternalExecuteQuery(statement, null))
+            using (DataSetRecordSet recordSet = CallableFactory.Call<IRecordApi>().InternalExecuteQuery(statement, null, -1, -1, false))
             {
                 // No matching row gives 0, the same number that global tables use. Callers cannot
                 // tell the two apart.
@@ -291,7 +291,7 @@ namespace CyroTix.Server.DbLayer.Lib.ApiAdapter
         {
             // Write rights are only checked for Puppet calls.
             if (callSource == CallSource.Client)
-                CheckTableRights(catTblNo, TableRights.Write);
+                CheckTableRights(catTblNo, TableRights.Update);
 
             return CatalogHelper.CatalogCleanUp(catTblNo, catGuid, oldValue, newValue, new SqlExecutionHandle());
         }

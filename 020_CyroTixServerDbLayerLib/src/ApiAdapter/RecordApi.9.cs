@@ -50,6 +50,7 @@ using CyroTix.Toolkit.Session;
 using CyroTix.Vfm.Common.StateTables;
 using Newtonsoft.Json;
 using NodaTime.Extensions;
+using Logging = CyroTix.Server.DbLayer.Lib.Util.Logging;
 
 #endregion
 
@@ -76,7 +77,7 @@ namespace CyroTix.Server.DbLayer.Lib.ApiAdapter
             }
 
             var toRead = new List<IRecord>();
-            if (record.Type == StateTableType.TransactionsHeader)
+            if (record.Type == StateTableType.Trans)
             {
                 toRead.Add(record);
                 // Sub-transactions are collected only when the header card changed or the record
@@ -85,14 +86,14 @@ namespace CyroTix.Server.DbLayer.Lib.ApiAdapter
                 if (changeRange != null && (changeRange.IsCardChanged(record) || changeRange.IsRecordCreated(record)))
                 {
                     var defDb = (DefDbTrans) record.Key.DefDb();
-                    toRead.AddRange(defDb.UTranses.SelectMany(utrDefNo => ((StateTableTransReader)record).UTrans(changeRange, utrDefNo.UTrans.TableNo, options: SecurityToken.FromThread().GetRestrictionOptions())));
+                    toRead.AddRange(defDb.UTranses.SelectMany(utrDefNo => ((StateTableTransReader)record).UTrans(changeRange, utrDefNo.UTrans.TableNo, null, SecurityToken.FromThread().GetRestrictionOptions())));
 
                     // Sub-transactions assigned to other transaction records in the same change
                     // range are also checked, so one call covers every transaction the range
                     // touches.
                     foreach (var newRecord in changeRange.Records.Where(rec => rec is StateTableTransReader && rec!=record).Cast<StateTableTransReader>())
                     {
-                        toRead.AddRange(newRecord.AssignedUTrans(changeRange, options: SecurityToken.FromThread().GetRestrictionOptions()));
+                        toRead.AddRange(newRecord.AssignedUTrans(changeRange, null, SecurityToken.FromThread().GetRestrictionOptions()));
                     }
                 }
             }
@@ -253,7 +254,7 @@ namespace CyroTix.Server.DbLayer.Lib.ApiAdapter
                         var key = new GlobalKey(record.Key);
                         if (changeRange.ModifiedRecordsCollection.ModificationContainers.TryGetValue(key, out var modificationContainer))
                         {
-                            if (modificationContainer.Modifications.All(x => x.Key != (int) FIds._1300_CurrencyReferenceField))
+                            if (modificationContainer.Modifications.All(x => x.Key != 1300 /* currency reference field */))
                             {
                                 currValue = false;
                             }
@@ -315,7 +316,7 @@ namespace CyroTix.Server.DbLayer.Lib.ApiAdapter
                 return;
             }
 
-            message = CheckTableRightsMessage(tblNo, TableRights.OverviewCardViewFields);
+            message = CheckTableRightsMessage(tblNo, TableRights.View);
             if (!string.IsNullOrEmpty(message))
             {
                 throw new SecurityException(message);

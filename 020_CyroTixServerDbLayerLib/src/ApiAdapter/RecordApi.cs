@@ -24,6 +24,7 @@ using CyroTix.Framework.Unity;
 using CyroTix.Server.DbLayer.Lib.Util;
 using CyroTix.Server.Network.Lib.Dispatcher;
 using CyroTix.Toolkit.Session;
+using Logging = CyroTix.Server.DbLayer.Lib.Util.Logging;
 
 namespace CyroTix.Server.DbLayer.Lib.ApiAdapter
 {
@@ -170,10 +171,10 @@ namespace CyroTix.Server.DbLayer.Lib.ApiAdapter
           }
 
           // No unsaved predecessors available, check the DB
-          var dsParams = new SqlArgSet { new FIdArg(FKenns.Fld_STCFDLink_RightStateTableFid, currentRecordUniqueId) };
+          var dsParams = new SqlArgSet { new FIdArg(FKenns.ChildTransGuid, currentRecordUniqueId) };
           // defno narrows the link search to links whose right side has that table type.
           if (defno.HasValue)
-            dsParams.Add(new FIdArg(FKenns.Fld_STCFDLink_RightDefDbTableNo, defno));
+            dsParams.Add(new FIdArg(FKenns.ChildTransTableNo, defno));
 
           var dsResult = CallableFactory.Call<IFilterApi>().InternalRetrieveFirst(1, -1, null, dsParams, null, session, restrictionOptions, false);
 
@@ -193,7 +194,7 @@ namespace CyroTix.Server.DbLayer.Lib.ApiAdapter
                   "field1", currentRecordTblNo
                 }
               });
-          var ds = session.SqlExecutionHandle.ExecuteQuery(statement);
+          var ds = session.SqlExecutionHandle.ExecuteQuery(statement, -1, -1);
 
           // No link row pointing at this record means it has no predecessor.
           if (ds.Tables[0].Rows.Count <= 0)
@@ -296,13 +297,13 @@ namespace CyroTix.Server.DbLayer.Lib.ApiAdapter
                     "@field1", currentRecordTblNo
                   }
                 });
-            var ds = session.SqlExecutionHandle.ExecuteQuery(statement);
+            var ds = session.SqlExecutionHandle.ExecuteQuery(statement, -1, -1);
 
             foreach (DataRow row in ds.Tables[0].Rows)
             {
               var rtrg = Guid.Parse(row[0].ToString());
               var rtrtbl = int.Parse(row[1].ToString());
-              var result = CallableFactory.Call<IFilterApi>().InternalRetrieveAll(rtrtbl, -1, null, new SqlArgSet { new FIdArg(FKenns.Fld_UniqueId, rtrg) }, null, session, restrictionOptions);
+              var result = CallableFactory.Call<IFilterApi>().InternalRetrieveAll(rtrtbl, -1, null, new SqlArgSet { new FIdArg(FKenns.UniqueId, rtrg) }, null, session, restrictionOptions);
               // Saved followers already found among pending links are not added twice.
               followers.AddRange(result.Where(r => !followers.Contains(r)));
             }
@@ -349,8 +350,8 @@ namespace CyroTix.Server.DbLayer.Lib.ApiAdapter
       else if (r is StateTableUTransReader)
       {
         var uTransR = (StateTableUTransReader)r;
-        var defno = uTransR.ValueType<int>(null, uTransR.Key.DefDb().FieldsFId(FKenns.Fld_UTRANSDefNo), session) ?? -1;
-        var uniqueId = uTransR.ValueType<Guid>(null, uTransR.Key.DefDb().FieldsFId(FKenns.Fld_UTRANSUniqueId), session) ?? Guid.Empty;
+        var defno = uTransR.ValueType<int>(null, uTransR.Key.DefDb().FieldsFId(FKenns.OtransTableNo), session) ?? -1;
+        var uniqueId = uTransR.ValueType<Guid>(null, uTransR.Key.DefDb().FieldsFId(FKenns.OtransGuid), session) ?? Guid.Empty;
 
         // -1 and Guid.Empty mark a missing def number or unique id. Without both, no neighbours
         // are looked up.

@@ -37,7 +37,7 @@ namespace CyroTix.Server.DbLayer.Lib.ApiAdapter
 
 			// With no explicit package, the package is taken from the rule id of the calling
 			// context.
-			int pkg = pkgId ?? AppRuntime.PackageIdFromRuleId(context.Find<String>(RuleArgNames.RuleId));
+			int pkg = pkgId ?? AppRuntime.PackageIdFromRuleId(context.Find<String>(RuleArgNames.RuleName));
 			// This is an upsert inside one snapshot transaction. It updates the row if it exists
 			// and inserts it otherwise. The new id and the cached flag only take effect on insert,
 			// so an existing row keeps its original cached flag.
@@ -79,7 +79,7 @@ COMMIT TRANSACTION;", new Dictionary<string, object>
 				return false;
 			}
 
-			int pkg = pkgId ?? AppRuntime.PackageIdFromRuleId(context.Find<String>(RuleArgNames.RuleId));
+			int pkg = pkgId ?? AppRuntime.PackageIdFromRuleId(context.Find<String>(RuleArgNames.RuleName));
 			var val = JsonApi.Instance.DeserializeFromJson(null, jObj);
 			StorageMemoryCache.WriteToCache(pkg, key, val);
 			return true;
@@ -89,7 +89,7 @@ COMMIT TRANSACTION;", new Dictionary<string, object>
 		{
 			using (new AppWatch(AppCounter.FunctionStatement, AppCounter.UserFunction))
 			{
-				int pkg = pkgId ?? AppRuntime.PackageIdFromRuleId(context.Find<String>(RuleArgNames.RuleId));
+				int pkg = pkgId ?? AppRuntime.PackageIdFromRuleId(context.Find<String>(RuleArgNames.RuleName));
 				// A cache hit returns without touching the database. Values stored only in memory
 				// are therefore visible here.
 				if (StorageMemoryCache.ReadFromCache(pkg, key, out Object oVal))
@@ -113,7 +113,7 @@ COMMIT TRANSACTION;", new Dictionary<string, object>
 		}
 		public bool RemoveValue(IAppContext context, string key, int? pkgId)
 		{
-			int pkg = pkgId ?? AppRuntime.PackageIdFromRuleId(context.Find<String>(RuleArgNames.RuleId));
+			int pkg = pkgId ?? AppRuntime.PackageIdFromRuleId(context.Find<String>(RuleArgNames.RuleName));
 			Statement cmd = new Statement("DELETE FROM T_STORAGE WHERE pkg = @pkg AND storagekey = @storagekey", new Dictionary<string, object>
 			{
 				{"pkg", pkg},
@@ -128,7 +128,7 @@ COMMIT TRANSACTION;", new Dictionary<string, object>
 
 		public bool ClearValues(IAppContext context, int? pkgId)
 		{
-			int pkg = pkgId ?? AppRuntime.PackageIdFromRuleId(context.Find<String>(RuleArgNames.RuleId));
+			int pkg = pkgId ?? AppRuntime.PackageIdFromRuleId(context.Find<String>(RuleArgNames.RuleName));
 			Statement cmd = new Statement("DELETE FROM T_STORAGE WHERE pkg = @pkg", new Dictionary<string, object>
 			{
 				{"pkg", pkg}

@@ -335,7 +335,7 @@ namespace CyroTix.Server.DbLayer.Lib.Db
         /// </summary>
         public IReaderState<T> Commit<T>(T data, ChangeRangeAdapter changeRange, bool commitTransaction, bool reloadChangedRecords)
         {
-            var result = new ReaderState<T>(ApiCallResult.Ok, data);
+            var result = new ReaderState<T>(ApiCallResult.Success, data);
             // SQL
             if (commitTransaction)
             {
@@ -352,7 +352,7 @@ namespace CyroTix.Server.DbLayer.Lib.Db
 
         public IReaderState<T> RecursiveCommit<T>(T data, ChangeRangeAdapter changeRange)
         {
-            var result = new ReaderState<T>(ApiCallResult.Ok, data);
+            var result = new ReaderState<T>(ApiCallResult.Success, data);
 
             result.Add(changeRange, this, false, Modifications);   // Rückgabe alle Datensätze, welche geändert wurden
             return result;

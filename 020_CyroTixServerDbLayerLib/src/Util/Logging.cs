@@ -111,9 +111,9 @@ namespace CyroTix.Server.DbLayer.Lib.Util {
 
                         if (rule.Item4) {
                             // vyhodnoteni insert/update vet
-                            var updateRecords = rule.Item3.Find<IRecord>(RuleArgNames.Update) as StateTableUTransReader;
-                            var changeRange = rule.Item3.Find<ChangeRangeAdapter>(RuleArgNames.UserMetadata);
-                            var apiSession = rule.Item3.Find<IApiSession>(RuleArgNames.ApiSession);
+                            var updateRecords = rule.Item3.Find<IRecord>(RuleArgNames.CurrentRecord) as StateTableUTransReader;
+                            var changeRange = rule.Item3.Find<ChangeRangeAdapter>(RuleArgNames.ChangeRange);
+                            var apiSession = rule.Item3.Find<IApiSession>(RuleArgNames.Session);
                             var restrictionSet = RestrictionSet.GetRestrictionOptions(SecurityToken.FromThread());
                             // A flagged sub-rule is skipped when its update records yield no
                             // transaction under the current restrictions; a missing or differently

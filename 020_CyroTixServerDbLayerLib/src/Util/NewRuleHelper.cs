@@ -80,7 +80,7 @@ namespace CyroTix.Server.DbLayer.Lib.Util
                     // requeue it.
                     prepared.Add(r.Item2);
                     IAppContext context = RuleHelper.BuildCheckContext(r.Item2.Key, changeRange, r.Item2, change, session, false, restrictionOptions);
-                    var options = RuleHelper.RuleRedirector(session, changeRange, r.Item2, (cr, key, RecordState) => RuleHelper.BuildCheckContext(key, cr, RecordState, change, session, false, restrictionOptions), null, r.Item2.Type != StateTableType.Unlinking, null, true);
+                    var options = RuleHelper.RuleRedirector(session, changeRange, r.Item2, (cr, key, RecordState) => RuleHelper.BuildCheckContext(key, cr, RecordState, change, session, false, restrictionOptions), null, r.Item2.Type != StateTableType.Link, null, true);
 
                     Logging.Rule(r.Item1, context, null, options);
                 }
@@ -122,8 +122,8 @@ namespace CyroTix.Server.DbLayer.Lib.Util
                 // Order is fixed: all saves, then real deletions, then unlinks.
                 List<Tuple<string, StateTableReader>> toValidateRule = new List<Tuple<string, StateTableReader>>();
                 toValidateRule.AddRange(save.Select(r => new Tuple<string, StateTableReader>("0.Data.Saving", r)));
-                toValidateRule.AddRange(delete.Where(r => r.Type != StateTableType.Unlinking).Select(r => new Tuple<string, StateTableReader>("0.Data.Deleting", r)));
-                toValidateRule.AddRange(delete.Where(r => r.Type == StateTableType.Unlinking).Select(r => new Tuple<string, StateTableReader>("0.Data.Unlinking", r)));
+                toValidateRule.AddRange(delete.Where(r => r.Type != StateTableType.Link).Select(r => new Tuple<string, StateTableReader>("0.Data.Deleting", r)));
+                toValidateRule.AddRange(delete.Where(r => r.Type == StateTableType.Link).Select(r => new Tuple<string, StateTableReader>("0.Data.Unlinking", r)));
 
 
                 foreach (var r in toValidateRule)
@@ -153,7 +153,7 @@ namespace CyroTix.Server.DbLayer.Lib.Util
                             }
 
                             var context = RuleHelper.BuildCheckContext(r.Item2.Key, changeRange, r.Item2, change, session, false, null);
-                            var options2 = RuleHelper.RuleRedirector(session, changeRange, r.Item2, (cr, key, RecordState) => RuleHelper.BuildCheckContext(key, cr, RecordState, change, session, false, null), null, r.Item2.Type != StateTableType.Unlinking, null, r.Item1 == "0.Data.Deleting");
+                            var options2 = RuleHelper.RuleRedirector(session, changeRange, r.Item2, (cr, key, RecordState) => RuleHelper.BuildCheckContext(key, cr, RecordState, change, session, false, null), null, r.Item2.Type != StateTableType.Link, null, r.Item1 == "0.Data.Deleting");
 
                             // The rule name reported back is whatever rule the logging call names
                             // as failing, which may differ from the top-level rule.
@@ -188,7 +188,7 @@ namespace CyroTix.Server.DbLayer.Lib.Util
                                     // concatenation treats as empty.
                                     m += string.Format("{0}\r\n", err.ErrorString);
                                 }
-                                throw new AbortDataRuleException(ApiCallResult.Ok, m, (int)RuleExceptionMessageCode.RuleAborted);
+                                throw new AbortDataRuleException(ApiCallResult.Success, m, (int)RuleExceptionMessageCode.RuleAborted);
                             }
 
                             if (!success)
@@ -309,7 +309,7 @@ namespace CyroTix.Server.DbLayer.Lib.Util
             if (!CatalogHelper.CatalogUpdate(changeRange, session, session.SqlExecutionHandle, restrictionOptions))
             {
                 ruleName = "CatalogUpdate";
-                throw new AbortDataRuleException(ApiCallResult.Ok, LangHelper.T("1845#Unerwarteter Fehler im Katalogupdate."), (int)RuleExceptionMessageCode.CatalogUpdate);
+                throw new AbortDataRuleException(ApiCallResult.Success, LangHelper.T("1845#Unerwarteter Fehler im Katalogupdate."), (int)RuleExceptionMessageCode.CatalogUpdate);
             }
 
             // Back to root mode before the final commit so later rules may commit again.
@@ -329,7 +329,7 @@ namespace CyroTix.Server.DbLayer.Lib.Util
                 LogWrapper.LogException(e, "error executing commit", LogCategories.Sql);
                 // A failed database commit is logged and reported as a rule abort naming the
                 // committing rule and the database message.
-                throw new AbortDataRuleException(ApiCallResult.Ok, LangHelper.T("5340#Beim Ausführen der Speichern-Regel '{0}' ist leider ein Fehler aufgetreten: {1}", "Data.Committing", e.Message), (int)RuleExceptionMessageCode.CatalogUpdate);
+                throw new AbortDataRuleException(ApiCallResult.Success, LangHelper.T("5340#Beim Ausführen der Speichern-Regel '{0}' ist leider ein Fehler aufgetreten: {1}", "Data.Committing", e.Message), (int)RuleExceptionMessageCode.CatalogUpdate);
             }
             ruleName = string.Empty;
             return true;
@@ -377,9 +377,9 @@ namespace CyroTix.Server.DbLayer.Lib.Util
                     // Context is rebuilt so the second rule sees the state after the unlinked rule
                     // and its saved-marking.
                     context = RuleHelper.BuildRecordContext(data.Key, changeRange, data, savedSession, restrictionOptions);
-                    var options = RuleHelper.RuleRedirector(session, changeRange, data, (cr, key, RecordState) => RuleHelper.BuildRecordContext(key, cr, RecordState, savedSession, restrictionOptions), restrictionOptions, data.Type != StateTableType.Unlinking, session.ToSaved, false);
+                    var options = RuleHelper.RuleRedirector(session, changeRange, data, (cr, key, RecordState) => RuleHelper.BuildRecordContext(key, cr, RecordState, savedSession, restrictionOptions), restrictionOptions, data.Type != StateTableType.Link, session.ToSaved, false);
                     session.Saved(data);
-                    if (data.Type == StateTableType.Unlinking && !changeRange.IsRecordDeleted(data, null))
+                    if (data.Type == StateTableType.Link && !changeRange.IsRecordDeleted(data, null))
                     {
                         if (null != ((StateTableUTransReader)data).AsTrans(changeRange, session, restrictionOptions))
                         {
@@ -388,7 +388,7 @@ namespace CyroTix.Server.DbLayer.Lib.Util
                     }
                     else
                     {
-                        if (data.Type != StateTableType.Unlinking)
+                        if (data.Type != StateTableType.Link)
                         {
                             // A record the session deleted but the range does not count as deleted
                             // is marked deleted in the follow-up session too.
@@ -408,7 +408,7 @@ namespace CyroTix.Server.DbLayer.Lib.Util
                         }
                     }
 
-                    if (data.Type != StateTableType.Unlinking)
+                    if (data.Type != StateTableType.Link)
                     {
                         // Saved records take their current values as the new database baseline;
                         // unlink records are left untouched.

@@ -75,13 +75,13 @@ namespace CyroTix.Server.DbLayer.Lib.Util
 			var appContext = new DictionaryAppContext();
 			// Adds the item as the Before side only, because a check must not treat the record as
 			// changed.
-			appContext.Add(r, RuleArgNames.Item, ZalroNor.Context.Side.Before); //before, because this callback is used for "checkRecord" checks
-			appContext.Add(CreateSequenceNumber(key), RuleArgNames.SequenceNumber);
-			appContext.Add(changeRange, RuleArgNames.VirtualRecord, ZalroNor.Context.Side.Before);
-			appContext.Add(key.DefDbTableNo, RuleArgNames.DefDbTableNo);
+			appContext.Add(r, RuleArgNames.CurrentRecord, ZalroNor.Context.Side.Server); //before, because this callback is used for "checkRecord" checks
+			appContext.Add(CreateSequenceNumber(key), RuleArgNames.SequenceNumberDefinition);
+			appContext.Add(changeRange, RuleArgNames.ChangeRange, ZalroNor.Context.Side.Server);
+			appContext.Add(key.DefDbTableNo, RuleArgNames.DefDbNo);
 			appContext.Add(session.DataContext, RuleArgNames.DataContext);
-			appContext.Add(session.SqlExecutionHandle, RuleArgNames.SqlHandle);
-			appContext.Add(session, RuleArgNames.CallerSession);
+			appContext.Add(session.SqlExecutionHandle, RuleArgNames.TransactionHandle);
+			appContext.Add(session, RuleArgNames.Session);
 			return appContext;
 		}
 
@@ -101,20 +101,20 @@ namespace CyroTix.Server.DbLayer.Lib.Util
 		public static DictionaryAppContext BuildRecordContext(this StateTableKey key, ChangeRangeAdapter changeRange, StateTableReader record, IApiSession session, RestrictionSet restrictionOptions = null)
 		{
 			var appContext = new DictionaryAppContext();
-			appContext.Add(record, RuleArgNames.Item, ZalroNor.Context.Side.Before); //before, because this callback is used for "checkRecord" checks
-			appContext.Add(CreateSequenceNumber(key), RuleArgNames.SequenceNumber);
-			appContext.Add(key.DefDbTableNo, RuleArgNames.DefDbTableNo);
+			appContext.Add(record, RuleArgNames.CurrentRecord, ZalroNor.Context.Side.Server); //before, because this callback is used for "checkRecord" checks
+			appContext.Add(CreateSequenceNumber(key), RuleArgNames.SequenceNumberDefinition);
+			appContext.Add(key.DefDbTableNo, RuleArgNames.DefDbNo);
 			// The session is optional here. Without a session the context has no data context, SQL
 			// handle or caller session, and rules that need them cannot run against the database.
 			if (session != null)
 			{
 				appContext.Add(session.DataContext, RuleArgNames.DataContext);
-				appContext.Add(session.SqlExecutionHandle, RuleArgNames.SqlHandle);
-				appContext.Add(session, RuleArgNames.CallerSession);
+				appContext.Add(session.SqlExecutionHandle, RuleArgNames.TransactionHandle);
+				appContext.Add(session, RuleArgNames.Session);
 			}
 			if (changeRange != null)
 			{
-				appContext.Add(changeRange, RuleArgNames.VirtualRecord, ZalroNor.Context.Side.Before);
+				appContext.Add(changeRange, RuleArgNames.ChangeRange, ZalroNor.Context.Side.Server);
 			}
 			return appContext;
 		}
@@ -138,10 +138,10 @@ namespace CyroTix.Server.DbLayer.Lib.Util
 			// SqlHandle and CallerSession are set again. This needs a non-null session even though
 			// BuildRecordContext allows null.
 			var c2 = new DictionaryAppContext();
-			c2.Add(change, RuleArgNames.VirtualChangeAppContext);
-			c2.Add(session.SqlExecutionHandle, RuleArgNames.SqlHandle);
-			c2.Add(session, RuleArgNames.CallerSession);
-			c2.Add(template, RuleArgNames.SeriesTemplate, ZalroNor.Context.Side.Before);
+			c2.Add(change, RuleArgNames.Change);
+			c2.Add(session.SqlExecutionHandle, RuleArgNames.TransactionHandle);
+			c2.Add(session, RuleArgNames.Session);
+			c2.Add(template, RuleArgNames.SerieTemplate, ZalroNor.Context.Side.Server);
 			c.Include(c2);
 			return c;
 		}
@@ -162,13 +162,13 @@ namespace CyroTix.Server.DbLayer.Lib.Util
 		{
 			var c = BuildRecordContext(key, changeRange, record, session, restrictionOptions);
 			var c2 = new DictionaryAppContext();
-			c2.Add(change, RuleArgNames.VirtualChangeAppContext);
+			c2.Add(change, RuleArgNames.Change);
 			c2.Add(isFieldChange, RuleArgNames.IsFieldChange);
-			c2.Add(session.SqlExecutionHandle, RuleArgNames.SqlHandle);
-			c2.Add(session, RuleArgNames.CallerSession);
+			c2.Add(session.SqlExecutionHandle, RuleArgNames.TransactionHandle);
+			c2.Add(session, RuleArgNames.Session);
 			// VirtualRecord is set again even though BuildRecordContext may already have added it.
 			// If changeRange is null, this line still adds it as null.
-			c2.Add(changeRange, RuleArgNames.VirtualRecord, ZalroNor.Context.Side.Before);
+			c2.Add(changeRange, RuleArgNames.ChangeRange, ZalroNor.Context.Side.Server);
 			c.Include(c2);
 			return c;
 		}
@@ -187,7 +187,7 @@ namespace CyroTix.Server.DbLayer.Lib.Util
 		{
 			var c = BuildRecordContext(key, changeRange, record, session, restrictionOptions);
 			var c2 = new DictionaryAppContext();
-			c2.Add(changeRange, RuleArgNames.VirtualRecord, ZalroNor.Context.Side.Before);
+			c2.Add(changeRange, RuleArgNames.ChangeRange, ZalroNor.Context.Side.Server);
 			c.Include(c2);
 			return c;
 		}
@@ -236,7 +236,7 @@ namespace CyroTix.Server.DbLayer.Lib.Util
 						if (toSaved == null || !toSaved.Contains(asUTrans))
 						{
 							// -1 stands in when the utrans has no object number.
-							var objNo = asUTrans.ValueType<int>(changeRange, FKenns.TransObjNo, session) ?? -1;
+							var objNo = asUTrans.ValueType<int>(changeRange, FKenns.AllType, session) ?? -1;
 							returnValues.Add(new Tuple<int, int?, ZalroNor.Context.IAppContext, bool>(objNo, asUTrans.Key.DefDbTableNo, contextBuildUp(changeRange, asUTrans.Key, asUTrans), true));
 						}
 					}
@@ -258,13 +258,13 @@ namespace CyroTix.Server.DbLayer.Lib.Util
 						{
 							returnValues.Add(new Tuple<int, int?, ZalroNor.Context.IAppContext, bool>(asTrans.GetParentTableNo(session), asTrans.Key.DefDbTableNo, contextBuildUp(changeRange, asTrans.Key, asTrans), false));
 						}
-						var objNo = record.ValueType<int>(changeRange, FKenns.TransObjNo, session) ?? -1;
+						var objNo = record.ValueType<int>(changeRange, FKenns.AllType, session) ?? -1;
 						var returnValue = new Tuple<int, int?, ZalroNor.Context.IAppContext, bool>(objNo, record.Key.DefDbTableNo, contextBuildUp(changeRange, record.Key, record), true);
 						returnValues.Add(returnValue);
 					}
 					else
 					{
-						returnValues.Add(new Tuple<int, int?, ZalroNor.Context.IAppContext, bool>(record.ValueType<int>(changeRange, FKenns.TransObjNo, session) ?? -1, record.Key.DefDbTableNo, contextBuildUp(changeRange, record.Key, record), true));
+						returnValues.Add(new Tuple<int, int?, ZalroNor.Context.IAppContext, bool>(record.ValueType<int>(changeRange, FKenns.AllType, session) ?? -1, record.Key.DefDbTableNo, contextBuildUp(changeRange, record.Key, record), true));
 					}
 					return returnValues.ToArray();
 				}
@@ -315,7 +315,7 @@ namespace CyroTix.Server.DbLayer.Lib.Util
 					//fill out cache speeding up columns
 					foreach (var fv in checkValues)
 					{
-						if (fv.FId == (int) FKenns.ObjType)
+						if (fv.FId == (int) FKenns.AllType)
 						{
 							FixSpeedUpColumns(session, checkedRecord, restrictionOptions);
 						}
@@ -553,7 +553,7 @@ namespace CyroTix.Server.DbLayer.Lib.Util
 				{
 					if (transTypeObjCat == null)
 					{
-						var objNo = record.Value<object>(null, defDb.FieldsFId(FKenns.ObjType), session);
+						var objNo = record.Value<object>(null, defDb.FieldsFId(FKenns.AllType), session);
 						transTypeObjCat = CallableFactory.Call<IRecordApi>().GetTypeCatByCatalogPkField(td.TableNo, objNo, restrictionOptions, session);
 						if (transTypeObjCat == null)
 						{

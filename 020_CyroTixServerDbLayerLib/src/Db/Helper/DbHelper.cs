@@ -436,10 +436,10 @@ namespace CyroTix.Server.DbLayer.Lib.Db.Helper
                     }
 
                     // 73271 vzObjTMgm Anfang
-                    int? valueTypeMain = !isDoubleSidedTransAndParentChange ? transRecord.ValueType<int>(changeRange, transTableDef.FieldsFId(FKenns.Fkiva), session) : transRecord.ValueType<int>(changeRange, transTableDef.FieldsFId((FKenns)7010), session);
-                    Guid? uniqueIdMain = !isDoubleSidedTransAndParentChange ? transRecord.ValueType<Guid>(changeRange, transTableDef.FieldsFId(FKenns.Fkkey), session) : transRecord.ValueType<Guid>(changeRange, transTableDef.FieldsFId((FKenns)7008), session);
-                    int? valueTypeMainDb = !isDoubleSidedTransAndParentChange ? transRecord.DbValueType<int>(changeRange, transTableDef.FieldsFId(FKenns.Fkiva), session) : transRecord.DbValueType<int>(changeRange, transTableDef.FieldsFId((FKenns)7010), session);
-                    Guid? uniqueIdMainDb = !isDoubleSidedTransAndParentChange ? transRecord.DbValueType<Guid>(changeRange, transTableDef.FieldsFId(FKenns.Fkkey), session) : transRecord.DbValueType<Guid>(changeRange, transTableDef.FieldsFId((FKenns)7008), session);
+                    int? valueTypeMain = !isDoubleSidedTransAndParentChange ? transRecord.ValueType<int>(changeRange, transTableDef.FieldsFId(FKenns.ParentTableNo), session) : transRecord.ValueType<int>(changeRange, transTableDef.FieldsFId((FKenns)7010), session);
+                    Guid? uniqueIdMain = !isDoubleSidedTransAndParentChange ? transRecord.ValueType<Guid>(changeRange, transTableDef.FieldsFId(FKenns.ParentUniqueId), session) : transRecord.ValueType<Guid>(changeRange, transTableDef.FieldsFId((FKenns)7008), session);
+                    int? valueTypeMainDb = !isDoubleSidedTransAndParentChange ? transRecord.DbValueType<int>(changeRange, transTableDef.FieldsFId(FKenns.ParentTableNo), session) : transRecord.DbValueType<int>(changeRange, transTableDef.FieldsFId((FKenns)7010), session);
+                    Guid? uniqueIdMainDb = !isDoubleSidedTransAndParentChange ? transRecord.DbValueType<Guid>(changeRange, transTableDef.FieldsFId(FKenns.ParentUniqueId), session) : transRecord.DbValueType<Guid>(changeRange, transTableDef.FieldsFId((FKenns)7008), session);
 
                     int defDbTableNo =
                         isDoubleSidedTransAndParentChange ? transRecord.TransRecordOtherSide.Key.DefDbTableNo : transRecord.Key.DefDbTableNo;
@@ -552,10 +552,10 @@ namespace CyroTix.Server.DbLayer.Lib.Db.Helper
             }
             var defDb = utrans.Key.DefDb();
             var ifTableB = utrans
-                .ValueType<int>(changeRange, defDb.FieldsFId(FKenns.FkiIfDeftableNoO), session);
+                .ValueType<int>(changeRange, defDb.FieldsFId(FKenns.OtransTableNo), session);
             var ifKeyB = utrans
-                .ValueType<Guid>(changeRange, defDb.FieldsFId(FKenns.FkiIfTransGuidO), session);
-            var ifObjCatTableNo = utrans.ValueType<int>(changeRange, defDb.FieldsFId(FKenns.FkiIfDefdbjcat), session);
+                .ValueType<Guid>(changeRange, defDb.FieldsFId(FKenns.OtransGuid), session);
+            var ifObjCatTableNo = utrans.ValueType<int>(changeRange, defDb.FieldsFId(FKenns.OtransParentTableNo), session);
             if (!ifKeyB.HasValue || !ifTableB.HasValue || !ifObjCatTableNo.HasValue)
             {
                 throw new Exception("StateTableType.UTrans sollte eine OTrans haben");
@@ -577,8 +577,8 @@ namespace CyroTix.Server.DbLayer.Lib.Db.Helper
                 throw new Exception("StateTableType.Trans sollte StateTableTransReader ergeben");
             }
             var defDb = trans.Key.DefDb();
-            var ifTableB = trans.ValueType<int>(changeRange, defDb.FieldsFId(FKenns.Fkiva), session);
-            var ifKeyB = trans.ValueType<Guid>(changeRange, defDb.FieldsFId(FKenns.Fkkey), session);
+            var ifTableB = trans.ValueType<int>(changeRange, defDb.FieldsFId(FKenns.ParentTableNo), session);
+            var ifKeyB = trans.ValueType<Guid>(changeRange, defDb.FieldsFId(FKenns.ParentUniqueId), session);
 
             if (!ifTableB.HasValue || !ifKeyB.HasValue)
             {
@@ -602,9 +602,9 @@ namespace CyroTix.Server.DbLayer.Lib.Db.Helper
             }
             var defDb = trans.Key.DefDb();
             var ifTableB = trans
-                .DbValueType<int>(changeRange, defDb.FieldsFId(FKenns.Fkiva), session);
+                .DbValueType<int>(changeRange, defDb.FieldsFId(FKenns.ParentTableNo), session);
             var ifKeyB = trans
-                .DbValueType<Guid>(changeRange, defDb.FieldsFId(FKenns.Fkkey), session);
+                .DbValueType<Guid>(changeRange, defDb.FieldsFId(FKenns.ParentUniqueId), session);
 
             if (!ifTableB.HasValue || !ifKeyB.HasValue)
             {

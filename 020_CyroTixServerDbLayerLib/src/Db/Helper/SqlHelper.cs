@@ -703,7 +703,7 @@ namespace CyroTix.Server.DbLayer.Lib.Db.Helper
 				// Field 999 is added ascending as the last sort key, unless it is already present.
 				if (foundOrderBy.All(oo => oo.Value != 999))
 				{
-					foundOrderBy.Add(new KeyValuePair<DbOrder, Int32>(DbOrder.Ascending, 999));
+					foundOrderBy.Add(new KeyValuePair<DbOrder, Int32>(DbOrder.Asc, 999));
 				}
 
 				DefDb defDb = DefUtils.DefDb(defDbTableNo);
