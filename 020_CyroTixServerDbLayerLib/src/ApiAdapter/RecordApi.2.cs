@@ -2,6 +2,8 @@
 
 using CyroTix.Db.Connectionlib.RecordSet;
 using CyroTix.Db.Connectionlib.RecordSet.DataSet;
+using CyroTix.DefLib.Common.Enum;
+using CyroTix.Server.Network.Lib.Callable;
 using CyroTix.Db.Connectionlib.SQL;
 using CyroTix.Framework.Lib.Records;
 using CyroTix.MultiLang;
@@ -67,12 +69,12 @@ namespace CyroTix.Server.DbLayer.Lib.ApiAdapter
             visited.Add(sourceUniqueId);
 
             var otransDict = new List<StateTableReader>();
-            // One link row can yield several readers from Serialize; each is filtered against
+            // One link row can yield several readers from the retrieve; each is filtered against
             // visited separately.
             var followers = from row in ds.Tables[0].Rows.OfType<DataRow>()
                             let uid = (Guid)row[0]
                             let id = Convert.ToInt32(row[1])
-                            let transReaders = new { Uid = uid, Id = id }.Serialize(session)
+                            let transReaders = CallableFactory.Call<IFilterApi>().InternalRetrieveAll(id, -1, null, new SqlArgSet { new FIdArg(FKenns.UniqueId, uid) }, null, session, restrictions)
                             from reader in transReaders
                             where !visited.Contains(reader.Key.UniqueId)
                             select reader;

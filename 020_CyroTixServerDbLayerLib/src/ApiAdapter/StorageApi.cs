@@ -56,7 +56,7 @@ COMMIT TRANSACTION;", new Dictionary<string, object>
 				{"value", jObj.ToString(Newtonsoft.Json.Formatting.None)},
 				{ "cached", cached ? 1 : 0 }
 			});
-			DbConnectionPool.Pool().ExecuteNonQuery(cmd, autoCommit: false, cascadedLob: false);
+			DbConnectionPool.Pool().ExecuteNonQuery(cmd);
 			if (cached)
 			{
 				// The cache holds the value after a JSON round trip rather than the caller's
@@ -87,7 +87,7 @@ COMMIT TRANSACTION;", new Dictionary<string, object>
 
 		public Object RetrieveValue(IAppContext context, string key, int? pkgId)
 		{
-			using (new AppWatch(AppCounter.FunctionStatement, AppCounter.UserFunction))
+			using (new AppWatch(AppCounter.StorageApiRetrieveTime, AppCounter.StorageApiRetrieveCount))
 			{
 				int pkg = pkgId ?? AppRuntime.PackageIdFromRuleId(context.Find<String>(RuleArgNames.RuleName));
 				// A cache hit returns without touching the database. Values stored only in memory

@@ -149,7 +149,7 @@ namespace CyroTix.Server.DbLayer.Lib.Task
 
             try
             {
-                using (new AppWatch(AppCounter.AvgTimeTaskCall, AppCounter.AvgTimeTaskCallBase))
+                using (new AppWatch(AppCounter.TaskProcessedTime, AppCounter.TaskProcessedCount))
                 {
                     processCallback(task);
                 }
@@ -177,7 +177,7 @@ namespace CyroTix.Server.DbLayer.Lib.Task
         /// </summary>
         public void Queue(Task task, bool insertAtBeginning = false)
         {
-            AppStatistics.Increment(AppCounter.TasksAll);
+            AppStatistics.Increment(AppCounter.TaskQueuedCount);
 
             _taskQueue.WriteLock(() =>
             {

@@ -43,11 +43,11 @@ namespace CyroTix.Server.DbLayer.Lib.Util
 				var db = key.DefDb();
 				if (db is DefDbObject)
 				{
-					return SvoAccessManager.Instance(null)[0].StringEntry("ObjectNumberAssignment.Object#0.NumberTemplate", LHLangs.Deutsch, db.TableNo, null);
+					return SvoAccessManager.Instance(null)[0].StringEntry("ObjectNumberAssignment.Object#0.NumberTemplate", LHLangs.German, db.TableNo, null);
 				}
 				if (db is DefDbTrans || db is DefDbUTrans)
 				{
-					return SvoAccessManager.Instance(null)[0].StringEntry("TransNumberAssignment.Trans#0.NumberTemplate", LHLangs.Deutsch, db.TableNo, null);
+					return SvoAccessManager.Instance(null)[0].StringEntry("TransNumberAssignment.Trans#0.NumberTemplate", LHLangs.German, db.TableNo, null);
 				}
 				return "#####";
 			}
@@ -207,7 +207,7 @@ namespace CyroTix.Server.DbLayer.Lib.Util
 			switch (record.Type)
 			{
 				case StateTableType.Object:
-				case StateTableType.Struc:
+				case StateTableType.Generic:
 				{
 					return new[]
 					{
@@ -330,7 +330,7 @@ namespace CyroTix.Server.DbLayer.Lib.Util
 					var defDb = DefUtils.DefDb(uTrans.GetParentDefDbTableNo(changeRange, session));
 					foreach (var fv in checkValues)
 					{
-						if (DefUtils.Field(uTrans.Key.DefDbTableNo, fv.FId).CoreFId == (int) FKenns.Catalog)
+						if (DefUtils.Field(uTrans.Key.DefDbTableNo, fv.FId).CoreFId == (int) FKenns.CatKeyNo)
 						{
 							var category = CallableFactory.Call<IRecordApi>().GetCatByCatalogPkField(defDb.TableNo, fv.Value, restrictionOptions, session);
 							var trans = uTrans.AsTrans(null, null, restrictionOptions);
@@ -341,7 +341,7 @@ namespace CyroTix.Server.DbLayer.Lib.Util
 								// ignored.
 								break;
 							}
-							throw new RuleException("FieldChanging", new SysError(null, -2, "Bewegung verschieben verboten"));
+							throw new RuleException("FieldChanging", new[] { new SysError(null, -2, "Bewegung verschieben verboten") });
 						}
 					}
 				}
@@ -549,7 +549,7 @@ namespace CyroTix.Server.DbLayer.Lib.Util
 				StateTableReader transTypeObjCat = null;
 				// Only trans with a catalog mode other than None get a cached column. The type
 				// catalog record is looked up once, for the first such trans, and then reused.
-				foreach (var tc in td.Transes.Where(tc => tc.TransFromTypeCatalog != TransFromTypeCatalogMode.None))
+				foreach (var tc in td.Transes.Where(tc => tc.TransFromTypeCatalog != TransFromTypeCatalogMode.Self))
 				{
 					if (transTypeObjCat == null)
 					{
@@ -571,7 +571,7 @@ namespace CyroTix.Server.DbLayer.Lib.Util
 					decimal? catNo;
 					// Only the direct-child mode is handled here. Any other mode that is not None
 					// throws.
-					if (mode == TransFromTypeCatalogMode.OnlyDirectChild)
+					if (mode == TransFromTypeCatalogMode.TypeCatalog)
 					{
 						var roots = transTypeObjCat.ValueType<int>(null, root, session);
 						catNo = roots == null ? null : (decimal?) roots.Value;

@@ -398,7 +398,7 @@ namespace CyroTix.Server.DbLayer.Lib.Db.Helper
 
 			if (record.Key.DefDb() is DefDbUTrans)
 			{
-				AppStatistics.Increment(AppCounter.DbUTransChangeRange_RecordUpdated);
+				AppStatistics.Increment(AppCounter.UTransUpdated);
 
 				// 1a. UTrans nachführen
 				string sql;
@@ -463,11 +463,11 @@ namespace CyroTix.Server.DbLayer.Lib.Db.Helper
 
 			if (DefUtils.IsTrans(record.Key.DefDbTableNo, false))
 			{
-				AppStatistics.Increment(AppCounter.DbTableChangeRange_RecordUpdatedTrans);
+				AppStatistics.Increment(AppCounter.TransUpdated);
 			}
 			else
 			{
-				AppStatistics.Increment(AppCounter.DbTableChangeRange_RecordUpdatedTable);
+				AppStatistics.Increment(AppCounter.ObjCatUpdated);
 			}
 
 			foreach (FieldValue fv in setValues)
@@ -482,8 +482,7 @@ namespace CyroTix.Server.DbLayer.Lib.Db.Helper
 				switch (fieldType)
 				{
 					// Binary fields get an explicit VarBinary parameter type.
-					case FieldType.VariableBinary:
-					case FieldType.FixedBinary:
+					case FieldType.Binary:
 						explicitParameterTypes.Add(string.Format("@field{0}", args.Count), SqlDbType.VarBinary);
 						break;
 				}
@@ -537,7 +536,7 @@ namespace CyroTix.Server.DbLayer.Lib.Db.Helper
 			// returns right after.
 			if (utrRecord != null)
 			{
-				AppStatistics.Increment(AppCounter.DbUTransChangeRange_RecordInserted);
+				AppStatistics.Increment(AppCounter.UTransCreated);
 
 				DefDb defDb = DefUtils.DefDb(utrRecord.Key.DefDbTableNo);
 
@@ -604,11 +603,11 @@ namespace CyroTix.Server.DbLayer.Lib.Db.Helper
 			// 1. SQL-Statement für RecordInsert Datensatz bauen....
 			if (recordDefDb is DefDbTrans)
 			{
-				AppStatistics.Increment(AppCounter.DbTableChangeRange_RecordInsertedTrans);
+				AppStatistics.Increment(AppCounter.TransCreated);
 			}
 			else
 			{
-				AppStatistics.Increment(AppCounter.DbTableChangeRange_RecordInsertedTable);
+				AppStatistics.Increment(AppCounter.ObjCatCreated);
 			}
 
 			// 1. die Datensatzfelder
@@ -628,7 +627,7 @@ namespace CyroTix.Server.DbLayer.Lib.Db.Helper
 			foreach (Field field in recordDefDb.Fields)
 			{
 				// Insert-counter fields are never written, so the database value stays in place.
-				if (field == null || field.FieldType == FieldType.StateTableInsertCounter)
+				if (field == null || field.FieldType == FieldType.AutoIncrement)
 				{
 					continue;
 				}

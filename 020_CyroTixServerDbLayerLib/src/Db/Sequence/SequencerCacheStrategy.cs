@@ -15,9 +15,9 @@ namespace CyroTix.Server.DbLayer.Lib.Db.Sequence
     {
         public override void RecordEvent(ChangeRangeAdapter cr, IApiSession session, IRecord record, EventType eventType)
         {
-            if (eventType == EventType.Insert || eventType == EventType.Update)
+            if (eventType == EventType.OnInserted || eventType == EventType.OnUpdated)
             {
-                using (new AppWatch(AppCounter.SequencerCacheStrategy, AppCounter.SequenceUpdate, "SequenceUpdate took: "))
+                using (new AppWatch(AppCounter.SequenceCacheStrategyTime, AppCounter.SequenceCacheStrategyCount, "SequenceUpdate took: "))
                 {
                     AutoSequencer.UpdateCache(cr, session, record);
                 }
