@@ -412,7 +412,7 @@ namespace CyroTix.Server.DbLayer.Lib.Util
                     {
                         // Saved records take their current values as the new database baseline;
                         // unlink records are left untouched.
-                        data.UpdateDbValues(changeRange, null, false);
+                        data.UpdateDbValues(changeRange, (IDictionary<int, object>) null, false);
                     }
                     foreach (var mod in savedSession.Modifications)
                     {

@@ -8,6 +8,7 @@ using CyroTix.Server.DbLayer.Api.Lib.AppCommunication.Serializables;
 using CyroTix.Server.DbLayer.Api.Lib.AppCommunication.Serializables.FromServerOnly;
 using CyroTix.Server.DbLayer.Api.Lib.Util;
 using CyroTix.Server.Network.Lib.Callable;
+using CyroTix.Toolkit.Strings;
 
 namespace CyroTix.Server.DbLayer.Lib.Db.Sequence
 {
