@@ -19,7 +19,6 @@ using CyroTix.Server.DbLayer.Api.Lib.AppCommunication;
 using CyroTix.Restricts.Option.Impl;
 using CyroTix.Toolkit.Session;
 using CyroTix.Server.DbLayer.Api.Lib.Cache;
-using CyroTix.Restricts.Lib.DefLib;
 
 using CyroTix.DefLib.Access.Db;
 using CyroTix.DefLib.Access.Db.Impl;
@@ -150,7 +149,7 @@ namespace CyroTix.Server.DbLayer.Lib.ApiAdapter
             }
 
             // fetch call rights via the first key tbl no
-            var call = Server.DbLayer.Api.Lib.StateTableManager.Instance().GetReader(keys.FirstOrDefault(x => x != null), null, null, CallSource.OutsideTransaction, false);
+            var call = Server.DbLayer.Api.Lib.StateTableManager.Instance().GetReader(keys.FirstOrDefault(x => x != null), null, null, CallSource.Server, false);
             if (call == null)
             {
                 return result;
@@ -164,9 +163,9 @@ namespace CyroTix.Server.DbLayer.Lib.ApiAdapter
             // If the table has a parent guid field, a positive parent on the record replaces a
             // different positive parentIfTrans. This way dependent records are queried within
             // their own parent.
-            if (call.Key.DefDb().FieldsFId(FKenns.fi4parentguid) != null)
+            if (call.Key.DefDb().FieldsFId(FKenns.ParentTableNo) != null)
             {
-                var parentGuid = call.ValueType<int>(null, FKenns.fi4parentguid);
+                var parentGuid = call.ValueType<int>(null, FKenns.ParentTableNo, session);
                 if (parentIfTrans > 0 && parentGuid.HasValue && parentGuid.Value > 0 && parentIfTrans != parentGuid.Value)
                 {
                     parentIfTrans = parentGuid.Value;
@@ -217,7 +216,7 @@ namespace CyroTix.Server.DbLayer.Lib.ApiAdapter
 
                     var uniqueIdParameter = string.Format("@uniqueId{0}", uniqueIndex++);
 
-                    sb.AppendFormat("#ColumnName({0}, {1})# = {2}", defTblNo, FKenns.fi999uniqueid, uniqueIdParameter);
+                    sb.AppendFormat("#ColumnName({0}, {1})# = {2}", defTblNo, FKenns.UniqueId, uniqueIdParameter);
                     args.Add(new SqlArg(uniqueIdParameter, key.UniqueId));
                 }
 
@@ -655,7 +654,7 @@ namespace CyroTix.Server.DbLayer.Lib.ApiAdapter
             if (!orderBySet.Any() || orderBySet.All(oo => oo.FId != 999))
             {
                 // sort by unique id is the most fastest sort
-                orderBySet.Add(new FIdOrder((queryType == QueryType.Prev || queryType == QueryType.Last) ? DbOrder.Desc : DbOrder.Asc, FKenns.fi999uniqueid));
+                orderBySet.Add(new FIdOrder((queryType == QueryType.Prev || queryType == QueryType.Last) ? DbOrder.Desc : DbOrder.Asc, FKenns.UniqueId));
             }
 
             var defDb = DefUtils.DefDb(defTblNo);
@@ -808,7 +807,7 @@ namespace CyroTix.Server.DbLayer.Lib.ApiAdapter
             if (orderBySet.All(oo => oo.FId != 999))
             {
                 // sort by unique id is the most fastest sort
-                orderBySet.Add(new FIdOrder((queryType == QueryType.Prev || queryType == QueryType.Last) ? DbOrder.Desc : DbOrder.Asc, FKenns.fi999uniqueid));
+                orderBySet.Add(new FIdOrder((queryType == QueryType.Prev || queryType == QueryType.Last) ? DbOrder.Desc : DbOrder.Asc, FKenns.UniqueId));
             }
 
             var restAnd = string.Empty;
@@ -887,7 +886,7 @@ namespace CyroTix.Server.DbLayer.Lib.ApiAdapter
                     if (basic.Cast)
                     {
                         var field = DefDbWorld.CreateDefDbWorld().Tables[defTblNo].FieldsFId(basic.FId);
-                        complete += basic.Value is string && basic.Value != null && field.FieldType == FieldType.Text
+                        complete += basic.Value is string && basic.Value != null && field.FieldType == FieldType.String
                                         ? string.Format("#ColumnName({0}, {1})# = @{2}", defTblNo, basic.FId, basic.Key)
                                         : string.Format("#ColumnName({0}, {1}, {3})# = #ColumnValue({0}, {1}, @{2}, {3})#", defTblNo, basic.FId, basic.Key, field.DefaultValue());
                         continue;
@@ -1064,7 +1063,7 @@ namespace CyroTix.Server.DbLayer.Lib.ApiAdapter
                 var query = BuildQuery(defTblNo, where, values, " COUNT(*) ");
 
                 // Val2Int reads the COUNT(*) scalar. A null record set counts as 0.
-                return ExecSqlToDs(session, defTblNo, parentIfTrans, query, values, restrictionOptions)?.Val2Int() ?? 0;
+                return ExecSqlToDs(session, defTblNo, parentIfTrans, query, values, restrictionOptions)?.Val2Int(0, 0) ?? 0;
             }
             catch (Exception ex)
             {
@@ -1185,7 +1184,7 @@ namespace CyroTix.Server.DbLayer.Lib.ApiAdapter
             try
             {
                 // parentIfTrans must be set to null in case no transaction is needed. only applicable for the first call!
-                if (((values?.FirstOrDefault(item => item.Key == "parentGuid")) != null && (values?.FirstOrDefault(item => item.Key == "parentTbl")) != null) || (values?.FirstOrDefault(item => (item is FIdArg && ((FIdArg)item).FId == FKenns.fi999uniqueid))) != null)
+                if (((values?.FirstOrDefault(item => item.Key == "parentGuid")) != null && (values?.FirstOrDefault(item => item.Key == "parentTbl")) != null) || (values?.FirstOrDefault(item => (item is FIdArg && ((FIdArg)item).FId == (int)FKenns.UniqueId))) != null)
                 {
                     // if a pk is used, this parent hust be ignored
                     parentIfTrans = -1;
@@ -1239,7 +1238,7 @@ namespace CyroTix.Server.DbLayer.Lib.ApiAdapter
                         // The current record is loaded again by unique id, without a filter or
                         // parent, so its latest sort values drive the seek. If it no longer
                         // exists, the method falls back to the last record of the list.
-                        var resultCurrents = this.InternalRetrieveFirst(current.DefDbTableNo, -1, null, new SqlArgSet(new FIdArg(FKenns.fi999uniqueid, current.UniqueId)), null, session, restrictionOptions);
+                        var resultCurrents = this.InternalRetrieveFirst(current.DefDbTableNo, -1, null, new SqlArgSet(new FIdArg(FKenns.UniqueId, current.UniqueId)), null, session, restrictionOptions);
                         if (resultCurrents == null)
                         {
                             return this.InternalRetrieveLast(defTblNo, parentIfTrans, where, values, order, session, restrictionOptions);
@@ -1254,9 +1253,9 @@ namespace CyroTix.Server.DbLayer.Lib.ApiAdapter
                         }
 
                         // if one record is dependent from others just take the exact value
-                        if (resultCurrents.Key.DefDb().FieldsFId(FKenns.fi4parentguid) != null)
+                        if (resultCurrents.Key.DefDb().FieldsFId(FKenns.ParentTableNo) != null)
                         {
-                            var parentGuid = resultCurrents.ValueType<int>(null, FKenns.fi4parentguid);
+                            var parentGuid = resultCurrents.ValueType<int>(null, FKenns.ParentTableNo, session);
                             if (parentIfTrans > 0 && parentGuid.HasValue && parentGuid.Value > 0 && parentIfTrans != parentGuid.Value)
                             {
                                 parentIfTrans = parentGuid.Value;
@@ -1303,14 +1302,14 @@ namespace CyroTix.Server.DbLayer.Lib.ApiAdapter
         /// An array of ParsedFieldFormula objects or null.
         /// Null means that the provided key could not be resolved.
         /// </returns>
-        public ParsedFieldFormula[] LoadParsedFieldFormels(StateTableKey key, List<FieldFormula> formels, Guid? changeRangeId, IApiSession session = null, RestrictionSet restrictionOptions = null, CallSource callSource = CallSource.OutsideTransaction)
+        public ParsedFieldFormula[] LoadParsedFieldFormels(StateTableKey key, List<FieldFormula> formels, Guid? changeRangeId, IApiSession session = null, RestrictionSet restrictionOptions = null, CallSource callSource = CallSource.Server)
         {
             // The table right is only checked for calls coming from the client. Server-internal
             // callers skip it.
-            if (callSource == CallSource.FromClient)
+            if (callSource == CallSource.Client)
             {
                 var useTbl = key.DefDbTableNo;
-                if (!RightsSettings.GetRightSettings().CheckTableRight(TableRights.ConsumeService, useTbl))
+                if (!RightsSettings.GetRightSettings().CheckTableRight(TableRights.Select, useTbl))
                 {
                     throw new System.Security.SecurityException(LangHelper.T("2166#Es fehlt Ihnen das Recht, diese Aktion durchführen zu können."));
                 }
@@ -1417,7 +1416,7 @@ namespace CyroTix.Server.DbLayer.Lib.ApiAdapter
                             // A BLOB value replaces the whole result with its Base64 text, not
                             // just the placeholder. If the value is not a byte array, the
                             // placeholder stays unreplaced.
-                            if (rightField.FieldType == FieldType.BLOB && value != null)
+                            if (rightField.FieldType == FieldType.Binary && value != null)
                             {
                                 try
                                 {

@@ -2,31 +2,27 @@
 
 using CyroTix.Db.Connectionlib.RecordSet;
 using CyroTix.Db.Connectionlib.RecordSet.DataSet;
+using CyroTix.DefLib.Common.Enum;
+using CyroTix.Server.Network.Lib.Callable;
 using CyroTix.Db.Connectionlib.SQL;
 using CyroTix.Framework.Lib.Records;
 using CyroTix.MultiLang;
-using CyroTix.Rights.Lib.Rights;
 using CyroTix.Server.DbLayer.Api.Lib.AppCommunication;
 using CyroTix.Server.DbLayer.Api.Lib.AppCommunication.Api;
 using CyroTix.Server.DbLayer.Api.Lib.AppCommunication.Enum;
 using CyroTix.Server.DbLayer.Api.Lib.AppCommunication.Interfaces;
-using CyroTix.Server.DbLayer.Api.Lib.AppCommunication.InternalRestrictionsAdapter;
 using CyroTix.Server.DbLayer.Api.Lib.AppCommunication.Serializables;
 using CyroTix.Server.DbLayer.Api.Lib.AppCommunication.Serializables.FromServerOnly;
 using CyroTix.Server.DbLayer.Api.Lib.Util;
-using CyroTix.Server.DbLayer.Lib.CrudOperators;
-using CyroTix.Server.DbLayer.Lib.DbTreeIterators.Definition;
-using CyroTix.Server.DbLayer.Lib.DbTreeIterators.State;
-using CyroTix.Server.DbLayer.Lib.DbTreeIterators.Visitor;
 using CyroTix.Server.DbLayer.Lib.Util;
 using CyroTix.Toolkit.Session;
-using CyroTix.Toolkit.String;
 using CyroTix.Vfm.Common.StateTables;
 using Newtonsoft.Json;
 using System;
 using System.Collections.Generic;
 using System.Data;
 using System.Linq;
+using Logging = CyroTix.Server.DbLayer.Lib.Util.Logging;
 
 #endregion
 
@@ -65,7 +61,7 @@ namespace CyroTix.Server.DbLayer.Lib.ApiAdapter
             // Only links where the given transaction is the left side (LTRG/LTRTBL) are followed;
             // the right side (RTRG/RTRTBL) gives the follower.
             var stmt = new Statement("SELECT RTRG, RTRTBL FROM T_TRANS_LINK WHERE LTRG = @field0 AND LTRTBL = @field1", restrictions, new Dictionary<string, object>() { { "@field0", sourceUniqueId }, { "@field1", sourceTblNo } });
-            var ds = session.SqlExecutionHandle.ExecuteQuery(stmt);
+            var ds = session.SqlExecutionHandle.ExecuteQuery(stmt, -1, -1);
 
             visited = visited ?? new HashSet<Guid>();
             // The source is marked before its links are read, so a link pointing back to it is
@@ -73,12 +69,12 @@ namespace CyroTix.Server.DbLayer.Lib.ApiAdapter
             visited.Add(sourceUniqueId);
 
             var otransDict = new List<StateTableReader>();
-            // One link row can yield several readers from Serialize; each is filtered against
+            // One link row can yield several readers from the retrieve; each is filtered against
             // visited separately.
             var followers = from row in ds.Tables[0].Rows.OfType<DataRow>()
                             let uid = (Guid)row[0]
                             let id = Convert.ToInt32(row[1])
-                            let transReaders = new { Uid = uid, Id = id }.Serialize(session)
+                            let transReaders = CallableFactory.Call<IFilterApi>().InternalRetrieveAll(id, -1, null, new SqlArgSet { new FIdArg(FKenns.UniqueId, uid) }, null, session, restrictions)
                             from reader in transReaders
                             where !visited.Contains(reader.Key.UniqueId)
                             select reader;
@@ -121,7 +117,7 @@ namespace CyroTix.Server.DbLayer.Lib.ApiAdapter
                 {
                     // A UTRANS base record is turned into its transaction with AsTrans; any other
                     // type must already be a transaction reader, or the method returns null.
-                    var p = (baseRecord.Type == StateTableType.UTRANS ? ((StateTableUTransReader)baseRecord).AsTrans() : baseRecord as StateTableTransReader);
+                    var p = (baseRecord.Type == StateTableType.UTrans ? ((StateTableUTransReader)baseRecord).AsTrans() : baseRecord as StateTableTransReader);
                     if (p == null)
                         return null;
                     var parentTrg = p.Parent(changeRange, session);
@@ -129,7 +125,7 @@ namespace CyroTix.Server.DbLayer.Lib.ApiAdapter
                     var uniqueid = Guid.NewGuid();
                     // The new sub-position records three owners: the transaction p, p's parent,
                     // and the given parent record, each with its table number and id.
-                    var userTrans = new StateTableUTransReader(utransDefDbTableNo, uniqueid, p.Key.DefDbTableNo, p.Key.UniqueId, parentTrg.Key.DefDbTableNo, parentTrg.Key.UniqueId, parentTrg.GetMandantId(), position, parent.Key.DefDbTableNo, parent.Key.UniqueId, parent.GetParentTableNo(session), parent.GetParentUniqueId(null, session), parent.GetMandantId(null, session), DateTime.Now, DateTime.Now);
+                    var userTrans = new StateTableUTransReader(utransDefDbTableNo, uniqueid, p.Key.DefDbTableNo, p.Key.UniqueId, parentTrg.Key.DefDbTableNo, parentTrg.Key.UniqueId, parentTrg.GetMandantId(changeRange, session), position, parent.Key.DefDbTableNo, parent.Key.UniqueId, parent.GetParentTableNo(session), parent.GetParentUniqueId(null, session), parent.GetMandantId(null, session), DateTime.Now, DateTime.Now, null, restrictionOptions);
 
                     // The new record is entered in the change range before the rules run, so
                     // RuleHelper.Create sees it there.

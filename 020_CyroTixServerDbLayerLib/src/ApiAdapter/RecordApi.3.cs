@@ -6,8 +6,6 @@ using CyroTix.Framework.Logging;
 using CyroTix.Framework.Session;
 using CyroTix.MultiLang;
 using CyroTix.Server.CoreApi.Lib;
-using CyroTix.Server.CoreApi.Lib.ApiController;
-using CyroTix.Server.CoreApi.Lib.db.Connection;
 using CyroTix.Server.DbLayer.Api.Lib;
 using CyroTix.Server.DbLayer.Api.Lib.AppCommunication;
 using CyroTix.Server.DbLayer.Api.Lib.AppCommunication.Api;
@@ -15,20 +13,17 @@ using CyroTix.Server.DbLayer.Api.Lib.AppCommunication.Enum;
 using CyroTix.Server.DbLayer.Api.Lib.AppCommunication.Interfaces;
 using CyroTix.Server.DbLayer.Api.Lib.AppCommunication.Serializables;
 using CyroTix.Server.DbLayer.Api.Lib.AppCommunication.Serializables.FromServerOnly;
-using CyroTix.Server.DbLayer.Api.Lib.Communication;
 using CyroTix.Server.DbLayer.Api.Lib.Util;
 using CyroTix.Server.DbLayer.Lib.Db;
-using CyroTix.Server.DbLayer.Lib.Serializables.FromServerOnly;
 using CyroTix.Server.DbLayer.Lib.Util;
 using CyroTix.Server.Network.Lib;
 using CyroTix.Server.Network.Lib.Communication;
-using CyroTix.Toolkit.Crypt.Interface;
 using CyroTix.Toolkit.Exceptions;
-using CyroTix.Toolkit.Extensions;
 using CyroTix.Toolkit.Session;
 using System;
 using System.Collections.Generic;
 using System.Linq;
+using Logging = CyroTix.Server.DbLayer.Lib.Util.Logging;
 
 namespace CyroTix.Server.DbLayer.Lib.ApiAdapter
 {
@@ -120,12 +115,12 @@ namespace CyroTix.Server.DbLayer.Lib.ApiAdapter
                                     predecessorTransReader.Key.DefDbTableNo,
                                     predecessorParent.Key.UniqueId,
                                     predecessorParent.Key.DefDbTableNo,
-                                    predecessorTransReader.ValueType<int>(null, FKenns.Art) ?? 0,
+                                    predecessorTransReader.ValueType<int>(null, FKenns.AllType, session) ?? 0,
                                     resultTransReader.Key.UniqueId,
                                     resultTransReader.Key.DefDbTableNo,
                                     resultParent.Key.UniqueId,
                                     resultParent.Key.DefDbTableNo,
-                                    resultParent.ValueType<int>(null, FKenns.Art) ?? 0,
+                                    resultParent.ValueType<int>(null, FKenns.AllType, session) ?? 0,
                                     restrictionOptions, session, DateTime.Now, DateTime.Now);
                             // The link is added to the change range before the new record itself,
                             // so both are saved in the same change set.
@@ -144,7 +139,7 @@ namespace CyroTix.Server.DbLayer.Lib.ApiAdapter
                     // error carrying the save errors.
                     if (RuleHelper.Create(changeRange, session, restrictionOptions, result, predecessor))
                     {
-                        return new ReaderState<Tuple<ChangeRangeAdapter, StateTableReader>>(ApiCallResult.OK, 
+                        return new ReaderState<Tuple<ChangeRangeAdapter, StateTableReader>>(ApiCallResult.Success, 
                             new Tuple<ChangeRangeAdapter, StateTableReader>(changeRange, result));
                     }
                     else
@@ -223,12 +218,12 @@ namespace CyroTix.Server.DbLayer.Lib.ApiAdapter
                                     predecessorTransReader.Key.DefDbTableNo,
                                     predecessorParent.Key.UniqueId,
                                     predecessorParent.Key.DefDbTableNo,
-                                    predecessorTransReader.ValueType<int>(null, FKenns.Art) ?? 0,
+                                    predecessorTransReader.ValueType<int>(null, FKenns.AllType, session) ?? 0,
                                     resultTransReader.Key.UniqueId,
                                     resultTransReader.Key.DefDbTableNo,
                                     resultParent.Key.UniqueId,
                                     resultParent.Key.DefDbTableNo,
-                                    resultParent.ValueType<int>(null, FKenns.Art) ?? 0,
+                                    resultParent.ValueType<int>(null, FKenns.AllType, session) ?? 0,
                                     restrictionOptions, session, DateTime.Now, DateTime.Now);
                             changeRange.AddModification(session, link, new Dictionary<int, FieldValueWithBeforeValue>());
                         }
@@ -238,7 +233,7 @@ namespace CyroTix.Server.DbLayer.Lib.ApiAdapter
                     // returns the change range's save errors.
                     if (RuleHelper.CreatedSuccessor(changeRange, session, successor as StateTableReader, predecessor, restrictionOptions))
                     {
-                        return new ReaderState<Tuple<ChangeRangeAdapter, StateTableReader>>(ApiCallResult.OK,
+                        return new ReaderState<Tuple<ChangeRangeAdapter, StateTableReader>>(ApiCallResult.Success,
                        new Tuple<ChangeRangeAdapter, StateTableReader>(changeRange, result));
                     }
                     else

@@ -1,30 +1,19 @@
 using System;
 using CyroTix.DefLib.Access;
-using CyroTix.DefLib.Exceptions;
-using CyroTix.DefLib.Metadata;
-using CyroTix.Toolkit.CommonTypes;
-using CyroTix.Toolkit.CommonTypes.Base;
-using CyroTix.Toolkit.CommonTypes.Indexing;
-using CyroTix.Toolkit.Extensions;
 using CyroTix.Toolkit.Logging;
 using CyroTix.Toolkit.Session;
 using CyroTix.Server.DbLayer.Api.Lib;
 using CyroTix.Server.DbLayer.Api.Lib.AppCommunication.Api;
 using CyroTix.Server.DbLayer.Api.Lib.AppCommunication.Serializables.FromServerOnly;
-using CyroTix.Server.DbLayer.Lib.StateTables;
-using CyroTix.Server.DbLayer.Api.Lib.StateTable;
 using CyroTix.Server.Network.Lib.Callable;
 using CyroTix.Server.Network.Lib.Dispatcher;
 using CyroTix.DefLib.Common.Enum;
 using CyroTix.Server.Network.Lib;
-using CyroTix.Toolkit.Rights;
-using CyroTix.Toolkit.Tables;
 using CyroTix.Server.DbLayer.Api.Lib.AppCommunication;
 using CyroTix.Server.DbLayer.Api.Lib.AppCommunication.Serializables;
 using CyroTix.Server.DbLayer.Api.Lib.AppCommunication.Enum;
 using CyroTix.Server.DbLayer.Api.Lib.Util;
 using CyroTix.Server.Network.Lib.ApiBinding;
-using CyroTix.Toolkit.Process;
 using CyroTix.Db.Connectionlib.SQL;
 
 namespace CyroTix.Server.DbLayer.Lib.ApiAdapter
@@ -38,7 +27,7 @@ namespace CyroTix.Server.DbLayer.Lib.ApiAdapter
         #region ObjCat retrieval
 
         /// <inheritdoc />
-        public TransRecordAndPosition GetPrevTransChildAndPosition(StateTableKey current, StateTableKey parent, RestrictionSet restrictions = null, IApiSession session = null, CallSource callSource = CallSource.FromLocalAPI)
+        public TransRecordAndPosition GetPrevTransChildAndPosition(StateTableKey current, StateTableKey parent, RestrictionSet restrictions = null, IApiSession session = null, CallSource callSource = CallSource.Server)
         {
             StateTableTransReader dto = GetPrevTransChild(current, parent, restrictions, session, callSource);
             if (dto != null) { //Exists
@@ -57,10 +46,10 @@ namespace CyroTix.Server.DbLayer.Lib.ApiAdapter
         }
 
         /// <inheritdoc />
-        public StateTableReader GetNextObjCat(StateTableKey current, RestrictionSet restrictions = null, IApiSession session = null, CallSource callSource = CallSource.FromLocalAPI)
+        public StateTableReader GetNextObjCat(StateTableKey current, RestrictionSet restrictions = null, IApiSession session = null, CallSource callSource = CallSource.Server)
         {
-            if (callSource == CallSource.FromExternalAPI) {
-                CheckTableRights(current.DefDbTableNo, TableRights.SelectRight);
+            if (callSource == CallSource.Client) {
+                CheckTableRights(current.DefDbTableNo, TableRights.Select);
             }
 
             // -1 is passed as the parent table number because catalogue records are read without a
@@ -69,11 +58,11 @@ namespace CyroTix.Server.DbLayer.Lib.ApiAdapter
         }
 
         /// <inheritdoc />
-        public StateTableTransReader GetNextTransChild(StateTableKey current, StateTableKey parent, RestrictionSet restrictions = null, IApiSession session = null, CallSource callSource = CallSource.FromLocalAPI)
+        public StateTableTransReader GetNextTransChild(StateTableKey current, StateTableKey parent, RestrictionSet restrictions = null, IApiSession session = null, CallSource callSource = CallSource.Server)
         {
-            if (callSource == CallSource.FromExternalAPI) {
-                CheckTableRights(current.DefDbTableNo, TableRights.SelectRight);
-                CheckTableRights(parent.DefDbTableNo, TableRights.SelectRight);
+            if (callSource == CallSource.Client) {
+                CheckTableRights(current.DefDbTableNo, TableRights.Select);
+                CheckTableRights(parent.DefDbTableNo, TableRights.Select);
             }
 
             //vom aktuellen Datensatz der Vorgaenger
@@ -92,7 +81,7 @@ namespace CyroTix.Server.DbLayer.Lib.ApiAdapter
         }
 
         /// <inheritdoc />
-        public TransRecordAndPosition GetNextTransChildAndPosition(StateTableKey current, StateTableKey parent, RestrictionSet restrictions = null, IApiSession session = null, CallSource callSource = CallSource.FromLocalAPI)
+        public TransRecordAndPosition GetNextTransChildAndPosition(StateTableKey current, StateTableKey parent, RestrictionSet restrictions = null, IApiSession session = null, CallSource callSource = CallSource.Server)
         {
             StateTableTransReader dto = GetNextTransChild(current, parent, restrictions, session, callSource);
             if (dto != null) { //Exists
@@ -108,10 +97,10 @@ namespace CyroTix.Server.DbLayer.Lib.ApiAdapter
         }
 
         /// <inheritdoc />
-        public StateTableReader GetFirstObjCat(int tblNo, RestrictionSet restrictions = null, IApiSession session = null, CallSource callSource = CallSource.FromLocalAPI)
+        public StateTableReader GetFirstObjCat(int tblNo, RestrictionSet restrictions = null, IApiSession session = null, CallSource callSource = CallSource.Server)
         {
-            if (callSource == CallSource.FromExternalAPI) {
-                CheckTableRights(tblNo, TableRights.SelectRight);
+            if (callSource == CallSource.Client) {
+                CheckTableRights(tblNo, TableRights.Select);
             }
             
             return CallableFactory.Call<IFilterApi>().InternalRetrieveFirst(tblNo, -1, null, null, null, session, restrictions);
@@ -119,13 +108,13 @@ namespace CyroTix.Server.DbLayer.Lib.ApiAdapter
 
 
         /// <inheritdoc />
-        public StateTableReader GetFirstUTransOfTrans(int transTblNo, Guid transGuid, int uTransTblNo, RestrictionSet restrictions = null, IApiSession session = null, CallSource callSource = CallSource.FromLocalAPI)
+        public StateTableReader GetFirstUTransOfTrans(int transTblNo, Guid transGuid, int uTransTblNo, RestrictionSet restrictions = null, IApiSession session = null, CallSource callSource = CallSource.Server)
         {
             return GetFirstOrLastUTransChild(transTblNo, transGuid, uTransTblNo, false, restrictions, session, callSource);
         }
 
         /// <inheritdoc />
-        public StateTableReader GetLastUTransOfTrans(int transTblNo, Guid transGuid, int uTransTblNo, RestrictionSet restrictions = null, IApiSession session = null, CallSource callSource = CallSource.FromLocalAPI)
+        public StateTableReader GetLastUTransOfTrans(int transTblNo, Guid transGuid, int uTransTblNo, RestrictionSet restrictions = null, IApiSession session = null, CallSource callSource = CallSource.Server)
         {
             return GetFirstOrLastUTransChild(transTblNo, transGuid, uTransTblNo, true, restrictions, session, callSource);
         }
@@ -135,11 +124,11 @@ namespace CyroTix.Server.DbLayer.Lib.ApiAdapter
         /// null when the owning transaction cannot be read under the given restrictions and
         /// session.
         /// </summary>
-        private static StateTableReader GetFirstOrLastUTransChild(int transTblNo, Guid transGuid, int uTransTblNo, bool last, RestrictionSet restrictions = null, IApiSession session = null, CallSource callSource = CallSource.FromLocalAPI)
+        private static StateTableReader GetFirstOrLastUTransChild(int transTblNo, Guid transGuid, int uTransTblNo, bool last, RestrictionSet restrictions = null, IApiSession session = null, CallSource callSource = CallSource.Server)
         {
-            if (callSource == CallSource.FromExternalAPI) {
-                CheckTableRights(transTblNo, TableRights.SelectRight);
-                CheckTableRights(uTransTblNo, TableRights.SelectRight);
+            if (callSource == CallSource.Client) {
+                CheckTableRights(transTblNo, TableRights.Select);
+                CheckTableRights(uTransTblNo, TableRights.Select);
             }
 
             //get parent trans record
@@ -168,11 +157,11 @@ namespace CyroTix.Server.DbLayer.Lib.ApiAdapter
         }
 
         /// <inheritdoc />
-        public StateTableTransReader GetFirstTransChild(int tblNo, StateTableKey parent, RestrictionSet restrictions = null, IApiSession session = null, CallSource callSource = CallSource.FromLocalAPI)
+        public StateTableTransReader GetFirstTransChild(int tblNo, StateTableKey parent, RestrictionSet restrictions = null, IApiSession session = null, CallSource callSource = CallSource.Server)
         {
-            if (callSource == CallSource.FromExternalAPI) {
-                CheckTableRights(tblNo, TableRights.SelectRight);
-                CheckTableRights(parent.DefDbTableNo, TableRights.SelectRight);
+            if (callSource == CallSource.Client) {
+                CheckTableRights(tblNo, TableRights.Select);
+                CheckTableRights(parent.DefDbTableNo, TableRights.Select);
             }
             
             //get parent record
@@ -190,21 +179,21 @@ namespace CyroTix.Server.DbLayer.Lib.ApiAdapter
         }
 
         /// <inheritdoc />
-        public StateTableReader GetLastObjCat(int tblNo, RestrictionSet restrictions = null, IApiSession session = null, CallSource callSource = CallSource.FromLocalAPI)
+        public StateTableReader GetLastObjCat(int tblNo, RestrictionSet restrictions = null, IApiSession session = null, CallSource callSource = CallSource.Server)
         {
-            if (callSource == CallSource.FromExternalAPI) {
-                CheckTableRights(tblNo, TableRights.SelectRight);
+            if (callSource == CallSource.Client) {
+                CheckTableRights(tblNo, TableRights.Select);
             }
             // Mirrors GetFirstObjCat, reading from the other end of the same unfiltered ordering.
             return CallableFactory.Call<IFilterApi>().InternalRetrieveLast(tblNo, -1, null, null, null, session, restrictions);
         }
 
         /// <inheritdoc />
-        public StateTableTransReader GetLastTransChild(int tblNo, StateTableKey parent, RestrictionSet restrictions = null, IApiSession session = null, CallSource callSource = CallSource.FromLocalAPI)
+        public StateTableTransReader GetLastTransChild(int tblNo, StateTableKey parent, RestrictionSet restrictions = null, IApiSession session = null, CallSource callSource = CallSource.Server)
         {
-            if (callSource == CallSource.FromExternalAPI) {
-                CheckTableRights(tblNo, TableRights.SelectRight);
-                CheckTableRights(parent.DefDbTableNo, TableRights.SelectRight);
+            if (callSource == CallSource.Client) {
+                CheckTableRights(tblNo, TableRights.Select);
+                CheckTableRights(parent.DefDbTableNo, TableRights.Select);
             }
             
             //get parent trans record
@@ -228,10 +217,10 @@ namespace CyroTix.Server.DbLayer.Lib.ApiAdapter
             StateTableKey current,
             RestrictionSet restrictions = null,
             IApiSession session = null,
-            CallSource callSource = CallSource.FromLocalAPI)
+            CallSource callSource = CallSource.Server)
         {
-            if (callSource == CallSource.FromExternalAPI) {
-                CheckTableRights(current.DefDbTableNo, TableRights.SelectRight);
+            if (callSource == CallSource.Client) {
+                CheckTableRights(current.DefDbTableNo, TableRights.Select);
             }
 
             // The result is the zero-based index that the AndPosition methods convert to a
@@ -245,11 +234,11 @@ namespace CyroTix.Server.DbLayer.Lib.ApiAdapter
             StateTableKey parent,
             RestrictionSet restrictions = null,
             IApiSession session = null,
-            CallSource callSource = CallSource.FromLocalAPI)
+            CallSource callSource = CallSource.Server)
         {
-            if (callSource == CallSource.FromExternalAPI) {
-                CheckTableRights(current.DefDbTableNo, TableRights.SelectRight);
-                CheckTableRights(parent.DefDbTableNo, TableRights.SelectRight);
+            if (callSource == CallSource.Client) {
+                CheckTableRights(current.DefDbTableNo, TableRights.Select);
+                CheckTableRights(parent.DefDbTableNo, TableRights.Select);
             }
 
             //vom aktuellen Datensatz der Vorgaenger
@@ -269,11 +258,11 @@ namespace CyroTix.Server.DbLayer.Lib.ApiAdapter
             StateTableKey parentOtrans,
             RestrictionSet restrictions = null,
             IApiSession session = null,
-            CallSource callSource = CallSource.FromLocalAPI)
+            CallSource callSource = CallSource.Server)
         {
-            if (callSource == CallSource.FromExternalAPI) {
-                CheckTableRights(current.DefDbTableNo, TableRights.SelectRight);
-                CheckTableRights(parentOtrans.DefDbTableNo, TableRights.SelectRight);
+            if (callSource == CallSource.Client) {
+                CheckTableRights(current.DefDbTableNo, TableRights.Select);
+                CheckTableRights(parentOtrans.DefDbTableNo, TableRights.Select);
             }
 
             //get current UTrans record
@@ -286,7 +275,7 @@ namespace CyroTix.Server.DbLayer.Lib.ApiAdapter
             SqlArgSet sqlArgSet = parentClause.Item2;
             // Sub-entries are ranked by ascending Seq; the other position methods pass no order
             // and use the filter layer's default.
-            FIdOrderSet order = new FIdOrderSet(new FIdOrder(DbOrder.Ascending, FKenns.Seq));
+            FIdOrderSet order = new FIdOrderSet(new FIdOrder(DbOrder.Asc, FKenns.UtransSortOrder));
 
             return CallableFactory.Call<IFilterApi>().InternalIndex(current.DefDbTableNo, parentOtrans.DefDbTableNo, current, whereClause, sqlArgSet, order, session, restrictions);
         }
@@ -299,11 +288,11 @@ namespace CyroTix.Server.DbLayer.Lib.ApiAdapter
             RestrictionSet restrictions = null,
             IApiSession session = null,
             bool caseSensitive = false,
-            CallSource callSource = CallSource.FromLocalAPI)
+            CallSource callSource = CallSource.Server)
         {
             
-            if (callSource == CallSource.FromExternalAPI) {
-                CheckTableRights(objcatTblNo, TableRights.SelectRight);
+            if (callSource == CallSource.Client) {
+                CheckTableRights(objcatTblNo, TableRights.Select);
             }
             
             // " 1=1 " gives a valid clause when there is no search value, so the optional LIKE
@@ -328,12 +317,12 @@ namespace CyroTix.Server.DbLayer.Lib.ApiAdapter
             return CallableFactory.Call<IFilterApi>().InternalCount(objcatTblNo, -1, whereClause, sqlArgs, session, restrictions);
         }
 
-        public StateTableUTransReader GetUTransRecordByUniqueId(int utransTblNo, Guid uniqueId, int oTransTblNo, Guid otransGuid, RestrictionSet restrictions = null, IApiSession session = null, CallSource callSource = CallSource.FromLocalAPI)
+        public StateTableUTransReader GetUTransRecordByUniqueId(int utransTblNo, Guid uniqueId, int oTransTblNo, Guid otransGuid, RestrictionSet restrictions = null, IApiSession session = null, CallSource callSource = CallSource.Server)
         {
             // External callers are only checked here when NetworkFlags.OldApi is false; local
             // callers and old-API callers are never checked.
-            if (callSource == CallSource.FromExternalAPI && !NetworkFlags.OldApi) {
-                CheckTableRights(utransTblNo, TableRights.SelectRight);
+            if (callSource == CallSource.Client && !NetworkFlags.OldApi) {
+                CheckTableRights(utransTblNo, TableRights.Select);
             }
 
             // These guards run after the rights check, so an external caller without select rights
@@ -343,11 +332,11 @@ namespace CyroTix.Server.DbLayer.Lib.ApiAdapter
             // Matching uses only the three FIdArg values with no where-clause string, so the
             // result is the first sub-entry whose owning transaction table, transaction guid and
             // unique id all match, or null when none does.
-            return CallableFactory.Call<IFilterApi>().InternalRetrieveFirst(utransTblNo, -1, whereClause: null, sqlArgs: new SqlArgSet {
-                new FIdArg(FKenns.OTransGuid, otransGuid),
-                new FIdArg(FKenns.OTransTblNo, oTransTblNo),
+            return CallableFactory.Call<IFilterApi>().InternalRetrieveFirst(utransTblNo, -1, where: null, values: new SqlArgSet {
+                new FIdArg(FKenns.OtransGuid, otransGuid),
+                new FIdArg(FKenns.OtransTableNo, oTransTblNo),
                 new FIdArg(FKenns.UniqueId, uniqueId)
-            }, order: null, session: session, restrictions: restrictions) as StateTableUTransReader;
+            }, order: null, session: session, restrictionOptions: restrictions) as StateTableUTransReader;
         }
         #endregion
     }
