@@ -357,7 +357,7 @@ namespace CyroTix.Process.Lib.SVO {
 
                 return Expression.Call(null, Method, args.ToArray());
             }
-            catch (Exception e)
+            catch (System.Exception e)
             {
                 LogWrapper.LogException(e, "unable to compile SvoApiDefinition", LogCategories.None);
                 throw;

@@ -39,12 +39,12 @@ namespace CyroTix.Process.Lib.SVO
         public static object GetOptionValueWithPackageIdBrick(IAppContext ctxt, string targetString, int packageId,
             object additionalInfo, string langString, DynamicConfigurationModel conf = null)
         {
-            // An empty or null language falls back to LHLangs.de, and the main language is folded
+            // An empty or null language falls back to LHLangs.Default, and the main language is folded
             // onto it as well, so both share one cache entry.
-            var lang = string.IsNullOrEmpty(langString) ? LHLangs.de : LangHelper.FromString(langString);
+            var lang = string.IsNullOrEmpty(langString) ? LHLangs.Default : LangHelper.FromString(langString);
             if (lang == LangHelper.MainLang())
             {
-                lang = LHLangs.de;
+                lang = LHLangs.Default;
             }
 
             string parameterString = additionalInfo != null ? additionalInfo.ToString() : null;
@@ -73,10 +73,10 @@ namespace CyroTix.Process.Lib.SVO
         public static object GetClassicSvoGenValueBrick(IAppContext ctxt, string targetString, int packageId,
             object additionalInfo, string langString, DynamicConfigurationModel conf = null)
         {
-            var lang = string.IsNullOrEmpty(langString) ? LHLangs.de : LangHelper.FromString(langString);
+            var lang = string.IsNullOrEmpty(langString) ? LHLangs.Default : LangHelper.FromString(langString);
             if (lang == LangHelper.MainLang())
             {
-                lang = LHLangs.de;
+                lang = LHLangs.Default;
             }
 
             string parameterString = additionalInfo != null ? additionalInfo.ToString() : null;

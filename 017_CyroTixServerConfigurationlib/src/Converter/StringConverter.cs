@@ -44,9 +44,9 @@ namespace CyroTix.Server.Configuration.Lib.Converter
             }
 
             LHLang lhLang;
-            // LastLanguage resolves to the install's main language, using the thread's install
+            // Default resolves to the install's main language, using the thread's install
             // when none is given.
-            if (lang == LHLangs.LastLanguage)
+            if (lang == LHLangs.Default)
             {
                 lhLang = LHLang.Instance(Network.Lib.Callable.CallableFactory.Call<IAdminApi>().GetMainLanguage(installId ?? SecurityToken.InstallIdFromThread()));
             }

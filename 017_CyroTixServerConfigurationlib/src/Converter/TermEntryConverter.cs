@@ -43,10 +43,10 @@ namespace CyroTix.Server.Configuration.Lib.Converter
       // The install's own main language is fetched through the remote admin API when an install id
       // is given; otherwise the local default main language is used.
       var mainLang = !string.IsNullOrEmpty(installId) ? CallableFactory.Call<IAdminApi>().GetMainLanguage(installId) : LangHelper.MainLang();
-      lang = lang == LHLangs.Undef ? mainLang : lang;
+      lang = lang == LHLangs.Default ? mainLang : lang;
 
       // Never use default main lang for translations!
-      if (lang == LHLangs.Undef)
+      if (lang == LHLangs.Default)
         throw new ArgumentException("language should be specific and not queried with default");
 
       // The language check above runs first, so even an empty stored value throws when no specific
