@@ -1,0 +1,54 @@
+using System.Linq;
+using CyroTix.Framework.Serialization;
+using CyroTix.MultiLang;
+using CyroTix.Server.Configuration.Lib.SvoTreeComponents.Model;
+using CyroTix.Server.Configuration.Lib.SvoTreeComponents.Model.Designs;
+using CyroTix.Server.Configuration.Lib.SvoTreeComponents.Model.Editors;
+using CyroTix.Server.Configuration.Lib.Util.Upgrade;
+using Xunit;
+
+namespace CyroTix.Tests.Part017
+{
+    public class SvoUpgradeTests
+    {
+        private static string SvoXml(params Design[] pageItems)
+        {
+            var page = new Page();
+            page.Items.AddRange(pageItems);
+            var node = new Node { Name = new MultiLangString("Allgemein", false) };
+            node.Items.Add(page);
+            var model = new DynamicConfigurationModel();
+            model.Nodes.Add(node);
+            return XmlSerializerCache.Serialize(model);
+        }
+
+        [Fact]
+        public void ComboBoxPanelIsUpgradedToStringSelectorAndSurvivesXmlRoundTrip()
+        {
+            var combo = new ComboBoxPanel { GlobalTarget = "Opt.Mode", DefaultValue = "b" };
+            combo.Items.Add(new ComboBoxItem { DefaultValue = "a" });
+            combo.Items.Add(new ComboBoxItem { DefaultValue = "b" });
+
+            var upgrade = SvoUpgrade.LoadAndCorrectPackageSvo(SvoXml(combo));
+
+            Assert.True(upgrade.Changed);
+            var reloaded = DynamicConfigurationModel.LoadFromXmlString(0, upgrade.XmlContent);
+            var page = (Page)reloaded.Nodes.Single().Items.Single();
+            var selector = Assert.IsType<StringSelectorEditor>(page.Items.Single());
+            Assert.Equal("Opt.Mode", selector.TargetString);
+            Assert.Equal(new[] { "a", "b" }, selector.SelectionItems.Select(i => i.Value));
+            Assert.Equal("b", selector.SelectionItems.Single(i => i.IsSelected).Value);
+        }
+
+        [Fact]
+        public void UnchangedSvoKeepsTheInputXml()
+        {
+            var xml = SvoXml(new TextEditor { TargetString = "Opt.Text", DefaultValue = "x" });
+
+            var upgrade = SvoUpgrade.LoadAndCorrectPackageSvo(xml);
+
+            Assert.False(upgrade.Changed);
+            Assert.Same(xml, upgrade.XmlContent);
+        }
+    }
+}
