@@ -55,8 +55,8 @@ namespace CyroTix.Dms.Lib.Documents
 
             ReaderDocument = readerDocument;
             DocumentGuid = readerDocument.Key.UniqueId;
-            DocumentId = readerDocument.Value<string>(null, DefUtils.Field(readerDocument.Key.DefDbTableNo, 5));
-            String originalFilePath = readerDocument.Value<string>(null, DefUtils.Field(readerDocument.Key.DefDbTableNo, 9030));
+            DocumentId = readerDocument.Value<string>(null, DefUtils.Field(readerDocument.Key.DefDbTableNo, 5), null);
+            String originalFilePath = readerDocument.Value<string>(null, DefUtils.Field(readerDocument.Key.DefDbTableNo, 9030), null);
             // Six fixed variable/directory pairs from configuration; pairs with an empty part are
             // skipped by ReplaceVariableWithRealPath.
             List<Tuple<string, string>> varList = new List<Tuple<string, string>>()
@@ -82,8 +82,8 @@ namespace CyroTix.Dms.Lib.Documents
             };
             OriginalFilePath = DocumentHelper.ReplaceVariableWithRealPath(originalFilePath, varList);
 
-            String fileNameWithoutExtension = readerDocument.Value<string>(null, DefUtils.Field(readerDocument.Key.DefDbTableNo, 9023));
-            String originalFileName = readerDocument.Value<string>(null, DefUtils.Field(readerDocument.Key.DefDbTableNo, 9003));
+            String fileNameWithoutExtension = readerDocument.Value<string>(null, DefUtils.Field(readerDocument.Key.DefDbTableNo, 9023), null);
+            String originalFileName = readerDocument.Value<string>(null, DefUtils.Field(readerDocument.Key.DefDbTableNo, 9003), null);
 
             // Without an original file name, FileName, Link, FilePath, DocumentType and Order
             // remain unset.
@@ -105,7 +105,7 @@ namespace CyroTix.Dms.Lib.Documents
 
             // Link must be set after FileName, since a link name replaces the name just built.
             Link = link;
-            OriginalFileName = ReaderDocument.Value<string>(null, DefUtils.Field(ReaderDocument.Key.DefDbTableNo, 9003));
+            OriginalFileName = ReaderDocument.Value<string>(null, DefUtils.Field(ReaderDocument.Key.DefDbTableNo, 9003), null);
 
             String configurationPath = svoAccess.StringEntry("DMS.Options.DocumentPath", LHLangs.German);
             // An empty setting or the literal "DMS" falls back to the install's data path plus
@@ -116,14 +116,14 @@ namespace CyroTix.Dms.Lib.Documents
             FilePath = Path.Combine(dataPath, DocumentGuid.ToString());
             DisplayedFilePath = "";
 
-            string docType = readerDocument.Value<string>(null, DefUtils.Field(readerDocument.Key.DefDbTableNo, 9021));
+            string docType = readerDocument.Value<string>(null, DefUtils.Field(readerDocument.Key.DefDbTableNo, 9021), null);
             if (!string.IsNullOrEmpty(docType))
             {
                 // Enum.Parse throws when the stored text matches no DocumentType member.
                 DocumentType = (DocumentType)System.Enum.Parse(typeof(DocumentType), docType);
             }
 
-            string order = readerDocument.Value<string>(null, DefUtils.Field(readerDocument.Key.DefDbTableNo, 9027));
+            string order = readerDocument.Value<string>(null, DefUtils.Field(readerDocument.Key.DefDbTableNo, 9027), null);
             if (!string.IsNullOrEmpty(order))
             {
                 // Convert.ToInt32 throws on non-numeric text.
@@ -191,14 +191,14 @@ namespace CyroTix.Dms.Lib.Documents
             {
                 _link = value;
 
-                object linkFileName = _link?.ReaderLink.Value<object>(null, _link.ReaderLink.Key.DefDb().FieldsFId(FKenns.DocLnk_lnkdoc_name));
+                object linkFileName = _link?.ReaderLink.Value<object>(null, _link.ReaderLink.Key.DefDb().FieldsFId(FKenns.DocLnk_lnkdoc_name), null);
                 // A null or nameless link keeps the current FileName.
                 if (linkFileName == null || string.IsNullOrEmpty(linkFileName.ToString()))
                 {
                     return;
                 }
 
-                string originalFileName = ReaderDocument.Value<string>(null, DefUtils.Field(ReaderDocument.Key.DefDbTableNo, 9003));
+                string originalFileName = ReaderDocument.Value<string>(null, DefUtils.Field(ReaderDocument.Key.DefDbTableNo, 9003), null);
                 if (string.IsNullOrEmpty(originalFileName))
                 {
                     return;
