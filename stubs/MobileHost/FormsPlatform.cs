@@ -20,7 +20,8 @@ namespace CyroTix.MobileHost
 	internal static class MainLoop
 	{
 		private static readonly BlockingCollection<Action> Queue = new BlockingCollection<Action>();
-		internal static int ThreadId = Thread.CurrentThread.ManagedThreadId;
+		/// <summary>Set by the start to its own thread.</summary>
+		internal static int ThreadId;
 
 		public static void Post(Action action) => Queue.Add(action);
 

@@ -117,17 +117,17 @@ namespace CyroTix.MobileHost
 			return null;
 		}
 
-		private static List<(Element Element, string Name, string Text, int Depth)> Lines(Page page)
+		private static List<(Element Element, string Name, string Text)> Lines(Page page)
 		{
 			var elements = Walk(page).ToList();
 			var names = Names(elements);
-			var lines = new List<(Element, string, string, int)>();
+			var lines = new List<(Element, string, string)>();
 			foreach (var e in elements)
 			{
 				names.TryGetValue(e, out var name);
 				var text = Describe(e, name);
 				if (text != null)
-					lines.Add((e, name, text, 0));
+					lines.Add((e, name, text));
 			}
 			return lines;
 		}
