@@ -846,14 +846,18 @@ namespace CyroTix.DbLayer.Lib.Parser.MsSql.Generated
 		}
 
 		/// <summary>
-		/// column = expression of an UPDATE's SET list.
+		/// column = expression (or column.modify(...)) of an UPDATE's SET list.
 		/// </summary>
 		Node FieldExprValue()
 		{
 			var node = new Node(NodeIdent.FieldExprValue);
 			if (!(IsName(la.kind) || la.kind == _lbrack || la.kind == _lhsqlDelim || la.kind == _at))
 				SynErr(362);
-			node.AddChild(FieldExpr());
+			var column = FieldExpr();
+			node.AddChild(column);
+			// column.modify('...') changes the xml value in place and has no "= value"
+			if (la.kind != _equal && column.GetDescendant(NodeIdent.XPathModifyFunction) != null)
+				return node;
 			if (la.kind == _equal)
 				Add(node, NodeIdent.EqualToken);
 			else
@@ -1427,7 +1431,19 @@ namespace CyroTix.DbLayer.Lib.Parser.MsSql.Generated
 			else if (la.kind == _at)
 				node.AddChild(PreparedVariable());
 			else if (IsName(la.kind) || la.kind == _lbrack)
-				node.AddChild(TableName());
+			{
+				var name = TableName();
+				node.AddChild(name);
+				// The spaces after the name stand beside it, so a TableName replaced by a whole
+				// expression (Restricts) still keeps its distance to the next word.
+				var last = name.ChildNodes[name.ChildNodes.Count - 1];
+				var trimmed = last.Value.TrimEnd();
+				if (trimmed.Length < last.Value.Length)
+				{
+					node.AddChild(NodeIdent.SpaceToken, last.Value.Substring(trimmed.Length));
+					last.Value = trimmed;
+				}
+			}
 			else
 				SynErr(328);
 			if (alias)
@@ -1848,7 +1864,7 @@ namespace CyroTix.DbLayer.Lib.Parser.MsSql.Generated
 		}
 
 		/// <summary>
-		/// name[.name...] directly followed by "(".
+		/// name[.name...] directly followed by "(" (not an xml method column.query(...) etc.).
 		/// </summary>
 		bool IsUserFunction()
 		{
@@ -1864,6 +1880,9 @@ namespace CyroTix.DbLayer.Lib.Parser.MsSql.Generated
 				if (Peek(i) == _dot)
 				{
 					i++;
+					var method = Peek(i);
+					if ((method == _query || method == _value || method == _exist || method == _modify) && Peek(i + 1) == _lpar)
+						return false;
 					continue;
 				}
 				return Peek(i) == _lpar;
