@@ -48,6 +48,14 @@ namespace CyroTix.Toolkit.Util
         }
 
         /// <summary>
+        /// Whether this process is the application server itself (no server address set), not a client of it.
+        /// </summary>
+        public static bool IsLanrono()
+        {
+            return !CyroTix.Server.Network.Lib.Callable.CallableFactory.IsClient;
+        }
+
+        /// <summary>
         /// Version of the running product.
         /// </summary>
         public static Version GetProductVersion()
