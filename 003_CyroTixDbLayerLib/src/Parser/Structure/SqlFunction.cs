@@ -4,7 +4,7 @@ using System.Linq;
 namespace CyroTix.DbLayer.Lib.Parser.Structure
 {
     /// <summary>
-    /// A meta function call of the form {Name(arg1, arg2, ...)} as the parser builds it (LHSQLExpr
+    /// A meta function call of the form #Name(arg1, arg2, ...)# as the parser builds it (LHSQLExpr
     /// node): the function name and its arguments as text, ready for an ISqlFunctionResolver.
     /// </summary>
     public class SqlFunction
