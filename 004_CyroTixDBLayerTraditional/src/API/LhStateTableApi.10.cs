@@ -1,8 +1,6 @@
 using ZalroNor.Context;
 using ZalroNor.Parameter;
 using ZalroNor.Util;
-using CyroTix.DBLayer.Traditional.API.Import;
-using CyroTix.DBLayer.Traditional.API.Options;
 using CyroTix.DefLib.Access.Db;
 using CyroTix.Framework.Logging;
 using CyroTix.MultiLang;

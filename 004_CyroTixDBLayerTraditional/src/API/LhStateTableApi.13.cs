@@ -16,7 +16,6 @@ using CyroTix.MultiLang;
 using CyroTix.Process.Lib.Util;
 using CyroTix.Server.Network.Lib.Callable;
 using CyroTix.Server.DbLayer.Api.Lib.Util;
-using CyroTix.Server.VfmApi.References;
 using CyroTix.Toolkit.Consts;
 using CyroTix.Toolkit.DB;
 using CyroTix.Toolkit.Session;

@@ -20,7 +20,6 @@ using CyroTix.Toolkit;
 using CyroTix.Toolkit.Consts;
 using CyroTix.Toolkit.Exceptions;
 using CyroTix.Toolkit.Session;
-using CyroTix.Vfm.Common.Static;
 
 namespace CyroTix.DBLayer.Traditional.API
 {

@@ -2,12 +2,10 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using ZalroNor.Context;
-using CyroTix.DBLayer.Traditional.Core;
 using CyroTix.DBLayer.Traditional.Utils;
 using CyroTix.DefLib.Access.Db;
 using CyroTix.DefLib.Access.Db.Impl;
 using CyroTix.DefLib.Common.Enum;
-using CyroTix.DefLib.Control;
 using CyroTix.Framework.Logging;
 using CyroTix.Framework.Session;
 using CyroTix.Server.DbLayer.Api.Lib.AppCommunication;
@@ -24,12 +22,8 @@ using CyroTix.Toolkit.Session;
 using Db = CyroTix.Db.Connectionlib;
 using CyroTix.Db.Connectionlib.SQL;
 using CyroTix.Server.DbLayer.Api.Lib;
-using CyroTix.DefLib.Control.Interfaces;
-using CyroTix.DefLib.Control.Model;
 using CyroTix.MultiLang;
 using CyroTix.Process.Lib.Util;
-using CyroTix.Server.Configuration.Model.Enum;
-using CyroTix.Server.DbLayer.Api.Lib.Util.Debug.Model;
 
 
 namespace CyroTix.DBLayer.Traditional.API

@@ -18,7 +18,6 @@ namespace CyroTix.DBLayer.Traditional.API
   using CyroTix.DefLib.Access.Db.Impl;
   using CyroTix.DefLib.Core.Rights;
   using CyroTix.DefLib.Common.Enum;
-  using CyroTix.DefLib.Parameter;
 
   using CyroTix.DBLayer.Traditional.Utils;
 
@@ -39,7 +38,6 @@ namespace CyroTix.DBLayer.Traditional.API
   using CyroTix.Server.DbLayer.Api.Lib.AppCommunication;
   using CyroTix.Server.DbLayer.Api.Lib.AppCommunication.Api;
   using CyroTix.Server.DbLayer.Api.Lib.AppCommunication.Enum;
-  using CyroTix.Server.DbLayer.Api.Lib.AppCommunication.Ext;
   using CyroTix.Server.DbLayer.Api.Lib.AppCommunication.Serializables.FromServerOnly;
   using CyroTix.Server.DbLayer.Api.Lib.Util;
   using CyroTix.Server.Network.Lib.Callable;

@@ -23,7 +23,6 @@ using CyroTix.Server.DbLayer.Api.Lib.AppCommunication.Api;
 using CyroTix.Server.DbLayer.Api.Lib.AppCommunication.Serializables.FromServerOnly;
 using CyroTix.Server.DbLayer.Api.Lib.Util;
 using CyroTix.Server.Network.Lib.Callable;
-using CyroTix.Server.VFM.Api;
 using CyroTix.Toolkit;
 using CyroTix.Toolkit.Consts;
 using CyroTix.Toolkit.Extension;

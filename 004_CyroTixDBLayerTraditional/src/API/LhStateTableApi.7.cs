@@ -14,7 +14,6 @@ using CyroTix.Server.DbLayer.Api.Lib.AppCommunication.Enum;
 using CyroTix.Server.DbLayer.Api.Lib.AppCommunication.Serializables;
 using CyroTix.Server.DbLayer.Api.Lib.AppCommunication.Serializables.FromServerOnly;
 using CyroTix.Server.DbLayer.Api.Lib.Util;
-using CyroTix.Toolkit.ContextSession;
 using CyroTix.Toolkit.Consts;
 using CyroTix.Toolkit.Session;
 using CyroTix.Vfm.Common;

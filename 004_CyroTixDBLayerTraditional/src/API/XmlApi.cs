@@ -3,23 +3,17 @@ using System.Collections.Generic;
 using System.IO;
 using System.Linq;
 using System.Text;
-using System.Web.Services.Protocols;
 using System.Xml;
 using CyroTix.DBLayer.Traditional.API.Xml;
 using CyroTix.Framework.Logging;
 using CyroTix.Framework.Session;
-using CyroTix.Input.Files;
-using CyroTix.Input.Files.Ft;
-using CyroTix.Input.Files.X12;
 using CyroTix.MultiLang;
-using CyroTix.PcLib;
 using CyroTix.Process.Lib.Util;
 using CyroTix.Server.CoreApi.Lib;
 using CyroTix.Server.DbLayer.Api.Lib.AppCommunication;
 using CyroTix.Server.DbLayer.Api.Lib.AppCommunication.Serializables.FromServerOnly;
 using CyroTix.Server.DbLayer.Api.Lib.Util;
 using CyroTix.Server.Network.Lib.Callable;
-using CyroTix.Server.VFm.Lib.Callable;
 using CyroTix.Toolkit.Consts;
 using ZalroNor.APIDefinition.Attribute;
 using ZalroNor.Context;
@@ -762,6 +756,24 @@ namespace CyroTix.DBLayer.Traditional.API
         public static void ProcessIniMapping(ChangeRangeAdapter cr, IRecord record, IApiSession session, IXmlNode node,
             string transformSection, string iniFileName, ProcessSetValue processMappingCallback, IEnumerable<KeyValuePair<string, object>> variables)
         {
+        }
+
+        /// <summary>
+        /// Placeholder brick for the document of an XmlDocument block: the innermost document pushed on
+        /// this thread (null outside a block, or inside an XPathForEach, whose current node is no document).
+        /// </summary>
+        public LhXmlDocument XmlDocumentPlaceHolder(IAppContext env)
+        {
+            return PassedOrCurrentNode(null) as LhXmlDocument;
+        }
+
+        /// <summary>
+        /// Placeholder brick for the current node of an XPathForEach run: the innermost node pushed on
+        /// this thread (null when none is).
+        /// </summary>
+        public IXmlNode XPathForEachPlaceHolder(IAppContext env)
+        {
+            return PassedOrCurrentNode(null);
         }
 
         /// <summary>

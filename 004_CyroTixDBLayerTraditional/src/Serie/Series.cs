@@ -10,16 +10,12 @@ using CyroTix.DefLib.Access.Db.Impl;
 using CyroTix.DefLib.Common.Enum;
 using CyroTix.Framework.Session;
 using CyroTix.Server.DbLayer.Api.Lib;
-using CyroTix.Server.DbLayer.Api.Lib.Access;
 using CyroTix.Server.DbLayer.Api.Lib.AppCommunication;
 using CyroTix.Server.DbLayer.Api.Lib.AppCommunication.Api;
 using CyroTix.Server.DbLayer.Api.Lib.AppCommunication.Enum;
-using CyroTix.Server.DbLayer.Api.Lib.AppCommunication.Impl;
 using CyroTix.Server.DbLayer.Api.Lib.AppCommunication.Interfaces;
 using CyroTix.Server.DbLayer.Api.Lib.AppCommunication.Serializables;
-using CyroTix.Server.DbLayer.Api.Lib.AppCommunication.Serializables.FromClientOnly;
 using CyroTix.Server.DbLayer.Api.Lib.AppCommunication.Serializables.FromServerOnly;
-using CyroTix.Server.DbLayer.Api.Lib.Interfaces;
 using CyroTix.Server.DbLayer.Api.Lib.Util;
 
 using CyroTix.Server.Configuration.Lib.Editors;
@@ -30,19 +26,13 @@ using CyroTix.Toolkit.DB;
 using CyroTix.Toolkit.Session;
 using CyroTix.Toolkit.Consts;
 using CyroTix.Toolkit.Serialization;
-using CyroTix.Toolkit.Scripting.Rules;
 using CyroTix.Toolkit.Exceptions;
-using CyroTix.Toolkit.Files;
-using CyroTix.Toolkit.Extensions;
-using CyroTix.Toolkit.Fields;
 
 using CyroTix.Vfm.Common.Types;
 using CyroTix.Vfm.Common.StateTables;
 using CyroTix.Vfm.Common.Series;
 
-using CyroTix.Restricts.Lib.Impl;
 
-using CyroTix.Rights.Lib;
 
 
 using NodaTime;

@@ -2,7 +2,6 @@ using ZalroNor.Context;
 using CyroTix.DefLib.Access.Db;
 using CyroTix.Server.DbLayer.Api.Lib.AppCommunication;
 using CyroTix.Server.DbLayer.Api.Lib.AppCommunication.Serializables.FromServerOnly;
-using CyroTix.Server.DbLayer.Api.Lib.DbOperator;
 using CyroTix.Server.DbLayer.Api.Lib.Util;
 
 namespace CyroTix.DBLayer.Traditional.API.Xml
