@@ -27,7 +27,7 @@ namespace CyroTix.Mobile.Scripting
 
 		public bool AddMenuItem(IAppContext env, string label, string image, string actionrule, int index, string additionalLabel, params KeyValuePair<string, object>[] arguments)
 		{
-			var page = env.Find(RuleArgNames.PageField) as NavPage;
+			var page = env.Find(RuleArgNames.CurrentMobilePage) as NavPage;
 			if (page == null)
 			{
 				DebugLog.Log(env, default(LogCategories), "AddMenuItem", "no mobile custom button list found. used in the wrong trigger/rule?");
@@ -47,7 +47,7 @@ namespace CyroTix.Mobile.Scripting
 
 		public bool AddMenuSeparator(IAppContext env, int index)
 		{
-			var page = env.Find(RuleArgNames.PageField) as NavPage;
+			var page = env.Find(RuleArgNames.CurrentMobilePage) as NavPage;
 			if (page == null)
 			{
 				DebugLog.Log(env, default(LogCategories), "AddMenuSeparator", "no mobile custom button list found. used in the wrong trigger/rule?");

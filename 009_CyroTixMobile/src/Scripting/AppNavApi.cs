@@ -50,7 +50,7 @@ namespace CyroTix.Mobile.Scripting
 		#region sourceYAML -> C#	public bool ShowTableSearch(int TableNo, RuleArgType.string InitSearchValue, RuleArgType.bool ShowAsRoot, Nullable<RuleArgType.Int> ParentTableNo, Nullable<RuleArgType.Guid> ParentKey)
 		public bool ShowTableSearch(IAppContext env, int tableNo, string initSearchValue, bool showAsRoot, Nullable<int> parentTableNo, Nullable<Guid> parentKey)
 		{
-			var currentPage = env.Find(RuleArgNames.PageField) as NavPage;
+			var currentPage = env.Find(RuleArgNames.CurrentMobilePage) as NavPage;
 
 			NavigationHelper.ShowPage(currentPage,
 				() =>
@@ -74,7 +74,7 @@ namespace CyroTix.Mobile.Scripting
 		#region sourceYAML -> C#	public bool ShowCard(int TableNo, int Fid, string Search, bool ShowAsRoot)
 		public bool ShowCard(IAppContext env, int tableNo, int fId, string search, bool showAsRoot)
 		{
-			var currentPage = env.Find(RuleArgNames.PageField) as NavPage;
+			var currentPage = env.Find(RuleArgNames.CurrentMobilePage) as NavPage;
 
 			NavigationHelper.ShowPage(currentPage,
 			     () =>
@@ -96,7 +96,7 @@ namespace CyroTix.Mobile.Scripting
 		#region sourceYAML -> C#	public bool ShowGlobalSearch(RuleArgType.string InitSearchValue, RuleArgType.bool ShowAsRoot)
 		public bool ShowGlobalSearch(IAppContext env, string initSearchValue, bool showAsRoot)
 		{
-			var currentPage = env.Find(RuleArgNames.PageField) as NavPage;
+			var currentPage = env.Find(RuleArgNames.CurrentMobilePage) as NavPage;
 
 			if (showAsRoot)
 			{
@@ -118,7 +118,7 @@ namespace CyroTix.Mobile.Scripting
 		#region sourceYAML -> C#	public bool ShowServiceCoordinator(RuleArgType.bool ShowAsRoot)
 		public bool ShowServiceCoordinator(IAppContext env, bool showAsRoot)
 		{
-			var currentPage = env.Find(RuleArgNames.PageField) as NavPage;
+			var currentPage = env.Find(RuleArgNames.CurrentMobilePage) as NavPage;
 
 			if (showAsRoot)
 			{
@@ -140,7 +140,7 @@ namespace CyroTix.Mobile.Scripting
 		#region sourceYAML -> C#	public bool ShowObjectCatalogOverview(RuleArgType.bool ShowAsRoot)
 		public bool ShowObjectCatalogOverview(IAppContext env, bool showAsRoot)
 		{
-			var currentPage = env.Find(RuleArgNames.PageField) as NavPage;
+			var currentPage = env.Find(RuleArgNames.CurrentMobilePage) as NavPage;
 
 			if (showAsRoot)
 			{
@@ -160,7 +160,7 @@ namespace CyroTix.Mobile.Scripting
 
 		public bool ShowCompactOverview(IAppContext env, bool showAsRoot)
 		{
-			var currentPage = env.Find(RuleArgNames.PageField) as NavPage;
+			var currentPage = env.Find(RuleArgNames.CurrentMobilePage) as NavPage;
 
 			if (showAsRoot)
 			{
@@ -183,7 +183,7 @@ namespace CyroTix.Mobile.Scripting
 		#region sourceYAML -> C#	public bool ShowSelection(RuleArgType.Guid SelectionId, RuleArgType.bool ShowAsRoot)
 		public bool ShowSelection(IAppContext env, Guid selectionId, bool showAsRoot)
 		{
-			var currentPage = env.Find(RuleArgNames.PageField) as NavPage;
+			var currentPage = env.Find(RuleArgNames.CurrentMobilePage) as NavPage;
 
 			if (showAsRoot)
 			{
@@ -206,7 +206,7 @@ namespace CyroTix.Mobile.Scripting
 		#region sourceYAML -> C#	public bool ShowInfo(RuleArgType.bool ShowAsRoot)
 		public bool ShowInfo(IAppContext env, bool showAsRoot)
 		{
-			var currentPage = env.Find(RuleArgNames.PageField) as NavPage;
+			var currentPage = env.Find(RuleArgNames.CurrentMobilePage) as NavPage;
 
 			if (showAsRoot)
 			{
@@ -230,7 +230,7 @@ namespace CyroTix.Mobile.Scripting
 		{
 			// Only acts when the current page is itself a browser page; from any other page the
 			// call returns false and nothing is navigated.
-			var page = env.Find(RuleArgNames.PageField) as BrowserPage;
+			var page = env.Find(RuleArgNames.CurrentMobilePage) as BrowserPage;
 			if (page != null)
 			{
 				page.View.Browser.Source = (string)url;
@@ -245,7 +245,7 @@ namespace CyroTix.Mobile.Scripting
 		public bool LogOff(IAppContext env)
 		{
 			NavigationHelper.ShowLogin(
-                env.Find(RuleArgNames.PageField) as NavPage,
+                env.Find(RuleArgNames.CurrentMobilePage) as NavPage,
                 () =>
                 {
                     // Logoff clears the stored reauth entry, the server-side token, the client
@@ -266,7 +266,7 @@ namespace CyroTix.Mobile.Scripting
 			// The change range is passed into every card model built below and may be null if the
 			// context holds none.
 			var changeRange = env.Find(RuleArgNames.ChangeRange) as ChangeRangeAdapter;
-			var currentPage = env.Find(RuleArgNames.PageField) as NavPage;
+			var currentPage = env.Find(RuleArgNames.CurrentMobilePage) as NavPage;
 
 			// Object and catalogue records open as object/catalog cards.
 			if (record.Type == StateTableType.Object || record.Type == StateTableType.Catalog)
@@ -344,7 +344,7 @@ namespace CyroTix.Mobile.Scripting
 		#region sourceYAML -> C#	public bool ShowNewRecord(RuleArgType.Int TableNo, Serializables.FromServerOnly.IRecord Parent, RuleArgType.bool ShowAsRoot)
 		public bool ShowNewRecord(IAppContext env, int tableNo, IRecord parent, bool showAsRoot)
 		{
-			var currentPage = env.Find(RuleArgNames.PageField) as NavPage;
+			var currentPage = env.Find(RuleArgNames.CurrentMobilePage) as NavPage;
 
 			// The table number is looked up by indexer, not ContainsKey, so the null check below
 			// covers only a stored null.
@@ -426,7 +426,7 @@ namespace CyroTix.Mobile.Scripting
 				}
 			}
 
-			var currentPage = env.Find(RuleArgNames.PageField) as NavPage;
+			var currentPage = env.Find(RuleArgNames.CurrentMobilePage) as NavPage;
 
 			NavPage nav;
 			// An empty list maps to -1, so it falls through to the object/catalog card page.
@@ -460,7 +460,7 @@ namespace CyroTix.Mobile.Scripting
 				url = url.Replace("localhost", userManager.GetLatestUsedServerAddress()?.Address);
 			}
 
-			var parent = env.Find(RuleArgNames.PageField) as NavPage;
+			var parent = env.Find(RuleArgNames.CurrentMobilePage) as NavPage;
 			var browserPage = new BrowserPage(parent);
 			// The url is set through a callback that NavigationHelper receives with the page,
 			// rather than before the page is shown.
@@ -483,7 +483,7 @@ namespace CyroTix.Mobile.Scripting
 
 		public bool ShowLoadingOverlay(IAppContext env, string message, object action)
 		{
-			var parent = env.Find(RuleArgNames.PageField) as NavPage;
+			var parent = env.Find(RuleArgNames.CurrentMobilePage) as NavPage;
 			if (parent == null) { return false; }
 			// The action must be a Func<object>; any other object, or no current page, returns
 			// false and shows no overlay.

@@ -21,7 +21,7 @@ namespace CyroTix.Mobile.Scripting
         {
             // The list exists only for rule kinds that collect hidden field IDs. Other rules get
             // null here and the call just logs. Adding an ID twice leaves a duplicate.
-            var inv = env.Find<List<int>>(RuleArgNames.InvisibleFieldIDs);
+            var inv = env.Find<List<int>>(RuleArgNames.Hiddenfieldlist);
             if (inv == null)
             {
                 DebugLog.Log(env, CyroTix.Framework.Logging.LogCategories.Application, "HideField", LangHelper.T("3574#Dieser Baustein wird in einer Regel benutzt, die nicht dazu geeignet ist, ihn zu verwenden."));
@@ -35,7 +35,7 @@ namespace CyroTix.Mobile.Scripting
         public bool DisableField(IAppContext env, int fId)
         {
             // Same pattern as HideField, but for the read-only ID list.
-            var inv = env.Find<List<int>>(RuleArgNames.ReadonlyFieldIDs);
+            var inv = env.Find<List<int>>(RuleArgNames.DisabledFieldList);
             if (inv == null)
             {
                 DebugLog.Log(env, CyroTix.Framework.Logging.LogCategories.Application, "DisableField", LangHelper.T("3574#Dieser Baustein wird in einer Regel benutzt, die nicht dazu geeignet ist, ihn zu verwenden."));
@@ -53,7 +53,7 @@ namespace CyroTix.Mobile.Scripting
             {
                 return false;
             }
-            var cardPage = env.Find(RuleArgNames.Page) as ICardPage;
+            var cardPage = env.Find(RuleArgNames.CurrentMobilePage) as ICardPage;
             if (cardPage != null)
             {
                 // A field whose control cannot take table items is reported as missing.
@@ -76,7 +76,7 @@ namespace CyroTix.Mobile.Scripting
 
         public bool IsCardContentChanged(IAppContext env)
         {
-            var cardPage = env.Find(RuleArgNames.Page) as ICardPage;
+            var cardPage = env.Find(RuleArgNames.CurrentMobilePage) as ICardPage;
             if (cardPage != null)
             {
                 // False outside a card page and whenever the view or model is null.
@@ -87,7 +87,7 @@ namespace CyroTix.Mobile.Scripting
 
         public bool SetCardContentChanged(IAppContext env)
         {
-            var cardPage = env.Find(RuleArgNames.Page) as ICardPage;
+            var cardPage = env.Find(RuleArgNames.CurrentMobilePage) as ICardPage;
             if (cardPage != null)
             {
                 // Returns true on any card page, even when a null view or model means nothing was

@@ -13,7 +13,7 @@ namespace CyroTix.Mobile.Scripting {
         /// MobileCustomButtons; outside such a rule the call logs and does nothing.
         /// </summary>
         public bool AddButton(IAppContext ctx, string label, string image, string actionRule, int index, params KeyValuePair<string, object>[] arguments) {
-            if (!(ctx.Find(RuleArgNames.MobileCustomButtons) is List<CustomButtonModel> modal)) {
+            if (!(ctx.Find(RuleArgNames.MobileCustomButtonList) is List<CustomButtonModel> modal)) {
                 DebugLog.Log(ctx, CyroTix.Framework.Logging.LogCategories.Brick, "AddButton", "no mobile custom button list found. used in the wrong trigger/rule?");
                 return false;
             }

@@ -9,10 +9,10 @@ namespace CyroTix.Mobile.Scripting {
     public class MobilePageApi : IMobilePageApiScripting {
         public static readonly IMobilePageApiScripting Instance = new MobilePageApi();
         public bool Alert(IAppContext env, string title, string message) {
-            // Needs the page stored under PageNavPage; without it nothing is shown and false comes
+            // Needs the page stored under CurrentMobilePage; without it nothing is shown and false comes
             // back.
-            if (!(env.Find(RuleArgNames.PageNavPage) is Page page)) {
-                LogWrapper.Write($"unable to show Alert: {message} because no {RuleArgNames.PageNavPage} was found in the environment");
+            if (!(env.Find(RuleArgNames.CurrentMobilePage) is Page page)) {
+                LogWrapper.Write($"unable to show Alert: {message} because no {RuleArgNames.CurrentMobilePage} was found in the environment");
                 return false;
             }
 
@@ -29,8 +29,8 @@ namespace CyroTix.Mobile.Scripting {
         /// value does not say which button was picked.
         /// </summary>
         public int Action(IAppContext env, string title, string message, string accept, string cancel) {
-            if (!(env.Find(RuleArgNames.PageNavPage) is Page page)) {
-                LogWrapper.Write($"unable to show Alert: {message} because no {RuleArgNames.PageNavPage} was found in the environment");
+            if (!(env.Find(RuleArgNames.CurrentMobilePage) is Page page)) {
+                LogWrapper.Write($"unable to show Alert: {message} because no {RuleArgNames.CurrentMobilePage} was found in the environment");
                 return 0;
             }
 

@@ -34,7 +34,7 @@ namespace CyroTix.Mobile.Scripting {
             bool isUTrans = false) {
             try {
                 var env = new DictionaryAppContext();
-                env.Add(navpage, RuleArgNames.PageNavPage);
+                env.Add(navpage, RuleArgNames.CurrentMobilePage);
                 navpage.ExtendedRuleContext(env);
 
                 ExecuteBaseOrSubRule(MobileRuleNames.GeneralCustomMenu, env);
@@ -58,10 +58,10 @@ namespace CyroTix.Mobile.Scripting {
                 var env = new DictionaryAppContext();
                 // The list must be stored under this key before any rule runs, otherwise AddButton
                 // finds nothing.
-                env.Add(customButtonList, RuleArgNames.MobileCustomButtons);
-                env.Add(page, RuleArgNames.PageNavPage);
+                env.Add(customButtonList, RuleArgNames.MobileCustomButtonList);
+                env.Add(page, RuleArgNames.CurrentMobilePage);
                 var parameters = new ParameterContext();
-                env.Add(parameters, RuleArgNames.GenericParameters);
+                env.Add(parameters, RuleArgNames.RuleParameters);
 
                 // Lets the page add its own entries; it comes after the fixed ones so it can add
                 // to the same context.
@@ -85,7 +85,7 @@ namespace CyroTix.Mobile.Scripting {
             KeyValuePair<string, object>[] arguments = null) {
             try {
                 var env = new DictionaryAppContext();
-                env.Add(currentPage, RuleArgNames.PageNavPage);
+                env.Add(currentPage, RuleArgNames.CurrentMobilePage);
                 currentPage.ExtendedRuleContext(env);
 
                 object[] args = null;
@@ -125,7 +125,7 @@ namespace CyroTix.Mobile.Scripting {
         public static bool HomePage(Page currentPage) {
             try {
                 var env = new DictionaryAppContext();
-                env.Add(currentPage, RuleArgNames.PageNavPage);
+                env.Add(currentPage, RuleArgNames.CurrentMobilePage);
                 Execute(null, null, MobileRuleNames.NavigationHomePage, env, false);
             } catch (Exception e) {
                 LogWrapper.LogException(e, "unable to trigger: " + MobileRuleNames.NavigationHomePage);
@@ -144,7 +144,7 @@ namespace CyroTix.Mobile.Scripting {
                 try {
                     var env = new DictionaryAppContext();
                     env.Add(tabs, RuleArgNames.MobileOverviewPageGroups);
-                    env.Add(overviewPage, RuleArgNames.PageNavPage);
+                    env.Add(overviewPage, RuleArgNames.CurrentMobilePage);
 
                     Execute(null, null, MobileRuleNames.OverviewOpening, env, false);
                 } catch (Exception e) {
@@ -158,7 +158,7 @@ namespace CyroTix.Mobile.Scripting {
                 try {
                     var env = new DictionaryAppContext();
                     env.Add(tabs, RuleArgNames.MobileOverviewPageGroups);
-                    env.Add(overviewPage, RuleArgNames.PageNavPage);
+                    env.Add(overviewPage, RuleArgNames.CurrentMobilePage);
 
                     Execute(null, null, MobileRuleNames.OverviewOpened, env, false);
                 } catch (Exception e) {
@@ -171,7 +171,7 @@ namespace CyroTix.Mobile.Scripting {
             using (new DebugWatch("rule: " + MobileRuleNames.CompactOverviewOpening)) {
                 try {
                     var env = new DictionaryAppContext();
-                    env.Add(overviewPage, RuleArgNames.PageNavPage);
+                    env.Add(overviewPage, RuleArgNames.CurrentMobilePage);
 
                     Execute(null, null, MobileRuleNames.CompactOverviewOpening, env, false);
                 } catch (Exception e) {
@@ -184,7 +184,7 @@ namespace CyroTix.Mobile.Scripting {
             using (new DebugWatch("rule: " + MobileRuleNames.CompactOverviewOpened)) {
                 try {
                     var env = new DictionaryAppContext();
-                    env.Add(overviewPage, RuleArgNames.PageNavPage);
+                    env.Add(overviewPage, RuleArgNames.CurrentMobilePage);
 
                     Execute(null, null, MobileRuleNames.CompactOverviewOpened, env, false);
                 } catch (Exception e) {
@@ -198,7 +198,7 @@ namespace CyroTix.Mobile.Scripting {
                 try {
                     var env = new DictionaryAppContext();
                     env.Add(tabs, RuleArgNames.MobileOverviewPageGroups);
-                    env.Add(overviewPage, RuleArgNames.PageNavPage);
+                    env.Add(overviewPage, RuleArgNames.CurrentMobilePage);
 
                     Execute(null, null, MobileRuleNames.SelectionOpening, env, false);
                 } catch (Exception e) {
@@ -211,7 +211,7 @@ namespace CyroTix.Mobile.Scripting {
             using (new DebugWatch("rule: " + MobileRuleNames.SelectionOpened)) {
                 try {
                     var env = new DictionaryAppContext();
-                    env.Add(selectionPage, RuleArgNames.PageNavPage);
+                    env.Add(selectionPage, RuleArgNames.CurrentMobilePage);
 
                     Execute(null, null, MobileRuleNames.SelectionOpened, env, false);
                 } catch (Exception e) {
@@ -242,9 +242,9 @@ namespace CyroTix.Mobile.Scripting {
 
         private static DictionaryAppContext CreateEnvironmentWithParameters(IRecord record, List<int> hiddenFields, List<int> disabledFields, IChangeRange cr, Page currentPage = null) {
             var env = GetEnv(record.Key.DefDbTableNo, record, currentPage);
-            env.Add(hiddenFields, RuleArgNames.CardProcessedHiddenFields);
-            env.Add(disabledFields, RuleArgNames.CardProcessedDisabledFields);
-            env.Add(cr, RuleArgNames.CardProcessedChangeRange);
+            env.Add(hiddenFields, RuleArgNames.Hiddenfieldlist);
+            env.Add(disabledFields, RuleArgNames.DisabledFieldList);
+            env.Add(cr, RuleArgNames.ChangeRange);
             return env;
         }
 
@@ -274,9 +274,9 @@ namespace CyroTix.Mobile.Scripting {
                 }
             }
             
-            env.Add(currentPage, RuleArgNames.PageNavPage);
-            env.Add(tableNo, RuleArgNames.CardProcessedTableNo);
-            env.Add(record, RuleArgNames.CardProcessedRecord);
+            env.Add(currentPage, RuleArgNames.CurrentMobilePage);
+            env.Add(tableNo, RuleArgNames.DefDbNo);
+            env.Add(record, RuleArgNames.CurrentRecord);
             return env;
         }
 
@@ -284,7 +284,7 @@ namespace CyroTix.Mobile.Scripting {
             using (new DebugWatch("rule: " + MobileRuleNames.DmsOpening)) {
                 try {
                     var env = new DictionaryAppContext();
-                    env.Add(documentsPage, RuleArgNames.PageNavPage);
+                    env.Add(documentsPage, RuleArgNames.CurrentMobilePage);
 
                     Execute(null, null, MobileRuleNames.DmsOpening, env, false);
                 } catch (Exception e) {
@@ -297,7 +297,7 @@ namespace CyroTix.Mobile.Scripting {
             using (new DebugWatch("rule: " + MobileRuleNames.DmsOpened)) {
                 try {
                     var env = new DictionaryAppContext();
-                    env.Add(documentsPage, RuleArgNames.PageNavPage);
+                    env.Add(documentsPage, RuleArgNames.CurrentMobilePage);
 
                     Execute(null, null, MobileRuleNames.DmsOpened, env, false);
                 } catch (Exception e) {

@@ -498,7 +498,37 @@ namespace CyroTix.Toolkit.Consts {
         /// Because this is the last member and takes the highest value, new members should be added
         /// after it.
         /// </summary>
-        MobileCustomButtonList
+        MobileCustomButtonList,
+
+        PackageName,
+
+        ComplexReferenceLibrary,
+
+        PackageRequestedInForm,
+
+        ClosingFollowsGlobalBrackets,
+
+        FollowsGlobalBrackets,
+
+        GlobalBracketType,
+
+        Hermes,
+
+        FollowsGlobalNavigation,
+
+        ContainerId,
+
+        FormNavigationProperties,
+
+        FormNavigationList,
+
+        JumpMarkReceiver,
+
+        FormNavigationJumpMarks,
+
+        FormNavigationCurrentJumpMark,
+
+        AgentMessage
 
         #endregion Standard arguments.
     }

@@ -106,8 +106,8 @@ namespace CyroTix.Mobile.UI.Pages
             using (new AppWatch(AppCounter.MobileMenuBuildTime, AppCounter.MobileMenuBuildCount,"menu build took: "))
             {
                 MenuItems = new List<MasterMenuItem>();
-                // Registers this page under RuleArgNames.Page before the rules in CustomMenu run.
-                new DictionaryAppContext().Add(this, RuleArgNames.Page);
+                // Registers this page under RuleArgNames.CurrentMobilePage before the rules in CustomMenu run.
+                new DictionaryAppContext().Add(this, RuleArgNames.CurrentMobilePage);
                 CustomMenu();
             }
         }

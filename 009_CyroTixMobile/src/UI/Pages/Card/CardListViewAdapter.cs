@@ -103,7 +103,7 @@ namespace CyroTix.Mobile.UI.Pages.Card
         public void ExtendedRuleContext(IAppContext env)
         {
             env.Add(CurrentActiveView.InnerModel.ChangeRange, RuleArgNames.ChangeRange);
-            env.Add(CurrentActiveView.InnerModel.ModelRecord, RuleArgNames.RecordKey);
+            env.Add(CurrentActiveView.InnerModel.ModelRecord, RuleArgNames.CurrentRecord);
         }
 
         public void CustomMenu()

@@ -53,8 +53,8 @@ namespace CyroTix.Mobile.UI.Pages.Card
             base.ExtendedRuleContext(env);
             // Both the change range and the record are exposed to rules, so scripts see the same
             // data the card is editing.
-            env.Add(InnerModel.ChangeRange, RuleArgNames.ChgRng);
-            env.Add(InnerModel.ModelRecord, RuleArgNames.Table);
+            env.Add(InnerModel.ChangeRange, RuleArgNames.ChangeRange);
+            env.Add(InnerModel.ModelRecord, RuleArgNames.CurrentRecord);
         }
 
         public override void CustomMenu()

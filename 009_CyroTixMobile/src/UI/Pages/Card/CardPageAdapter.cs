@@ -101,8 +101,8 @@ namespace CyroTix.Mobile.UI.Pages.Card
         public override void ExtendedRuleContext(IAppContext env)
         {
             base.ExtendedRuleContext(env);
-            env.Add(Model.ChangeRange, RuleArgNames.ChgRng);
-            env.Add(Model.ModelRecord, RuleArgNames.Table);
+            env.Add(Model.ChangeRange, RuleArgNames.ChangeRange);
+            env.Add(Model.ModelRecord, RuleArgNames.CurrentRecord);
         }
 
         /// <summary>

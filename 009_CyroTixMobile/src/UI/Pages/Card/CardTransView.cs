@@ -69,8 +69,8 @@ namespace CyroTix.Mobile.UI.Pages.Card
         public override void ExtendedRuleContext(IAppContext env)
         {
             base.ExtendedRuleContext(env);
-            env.Add(InnerModel.ChangeRange, RuleArgNames.ChgRng);
-            env.Add(InnerModel.ModelRecord, RuleArgNames.Table);
+            env.Add(InnerModel.ChangeRange, RuleArgNames.ChangeRange);
+            env.Add(InnerModel.ModelRecord, RuleArgNames.CurrentRecord);
         }
 
         public override void CustomMenu()

@@ -1126,7 +1126,7 @@ namespace CyroTix.Process.UI.API
         {
             // Let values are read from the LetStackContext in the environment. Outside a let scope
             // the result is null.
-            var me = (env.Find(RuleArgNames.LetTypedValueVariable) as LetStackContext);
+            var me = (env.Find(RuleArgNames.LetVariableContext) as LetStackContext);
 
             return me?.Find(arg1);
         }
@@ -1789,7 +1789,7 @@ namespace CyroTix.Process.UI.API
         public Object Argument(IAppContext env, String argumentName)
         {
             // Arguments are read from the ParameterContext. A missing context or name gives null.
-            return (env.Find(RuleArgNames.Parameter) as ParameterContext)?.Find(argumentName);
+            return (env.Find(RuleArgNames.RuleParameters) as ParameterContext)?.Find(argumentName);
         }
 
         [BaseApiDefinitionMember(BaseApiDefinitionCategories.FunctionsArgumentHandling, false, "ruleName", true, "securityToken", true, "arguments", true)]
@@ -1842,12 +1842,12 @@ namespace CyroTix.Process.UI.API
             }
             catch (Exception ex)
             {
-                var callstack = fallbackContext.Find<List<string>>(RuleArgNames.RuleExecutionCallStack);
+                var callstack = fallbackContext.Find<List<string>>(RuleArgNames.ExceptionRuleCallStack);
 
                 if (callstack == null)
                 {
                     callstack = new List<string>();
-                    fallbackContext.Add(callstack, RuleArgNames.RuleExecutionCallStack);
+                    fallbackContext.Add(callstack, RuleArgNames.ExceptionRuleCallStack);
                 }
                 callstack.Add(tmpRuleName);
 
@@ -1907,12 +1907,12 @@ namespace CyroTix.Process.UI.API
             catch (Exception ex)
             {
 
-                var callstack = env.Find<List<string>>(RuleArgNames.RuleExecutionCallStack);
+                var callstack = env.Find<List<string>>(RuleArgNames.ExceptionRuleCallStack);
 
                 if (callstack == null)
                 {
                     callstack = new List<string>();
-                    env.Add(callstack, RuleArgNames.RuleExecutionCallStack);
+                    env.Add(callstack, RuleArgNames.ExceptionRuleCallStack);
                 }
                 callstack.Add(ruleName);
 
@@ -1984,7 +1984,7 @@ namespace CyroTix.Process.UI.API
                     // appears twice.
                     var whitelistVariables = new List<RuleArgNames>
                     {
-                        RuleArgNames.Parameter,
+                        RuleArgNames.RuleParameters,
                         RuleArgNames.PackageName,
                         RuleArgNames.PackageRequestedInForm,
                         RuleArgNames.ComplexReferenceLibrary,
@@ -2013,7 +2013,7 @@ namespace CyroTix.Process.UI.API
                     // to the client's change operation.
                     var tmpRange = newEnv.Find<ChangeRangeAdapter>(RuleArgNames.ChangeRange);
                     if (tmpRange != null)
-                        newEnv.Add(tmpRange.InstanceId, RuleArgNames.ChangeInstanceId);
+                        newEnv.Add(tmpRange.InstanceId, RuleArgNames.ChangeRangeId);
                     // The calling rule name is set explicitly on the new environment, since the
                     // server permission check reads ComplexReferenceLibrary.
                     newEnv.Add(env.Find<String>(RuleArgNames.ComplexReferenceLibrary), RuleArgNames.ComplexReferenceLibrary);
@@ -2058,12 +2058,12 @@ namespace CyroTix.Process.UI.API
             {
                 DebugLog.Log(env, ex, nameof(ExecuteRuleOnServer), LangHelper.T("3570#Regelausführung\n" + ex.StackTrace));
                 LogWrapper.Write("InternalExecuteRule: " + ex.Message + "\n" + ex.StackTrace, LogCategories.Error);
-                var callstack = env.Find<List<string>>(RuleArgNames.RuleExecutionCallStack);
+                var callstack = env.Find<List<string>>(RuleArgNames.ExceptionRuleCallStack);
 
                 if (callstack == null)
                 {
                     callstack = new List<string>();
-                    env.Add(callstack, RuleArgNames.RuleExecutionCallStack);
+                    env.Add(callstack, RuleArgNames.ExceptionRuleCallStack);
                 }
                 // The failing rule name is appended to a call stack list kept in the context, so
                 // outer rule calls add their own names as the exception propagates.
@@ -2155,7 +2155,7 @@ namespace CyroTix.Process.UI.API
             {
                 // A critical error carries the call stack on the exception itself. The list is
                 // taken from the context if present, but a new list is not stored back.
-                var callstack = env.Find<List<string>>(RuleArgNames.RuleExecutionCallStack) ?? new List<string>();
+                var callstack = env.Find<List<string>>(RuleArgNames.ExceptionRuleCallStack) ?? new List<string>();
                 callstack.Add(tmpRuleName);
                 ex.Callstack = callstack.ToArray();
 
@@ -2171,12 +2171,12 @@ namespace CyroTix.Process.UI.API
 
                 // Unlike the critical path, this registers the call stack list in the context, so
                 // outer callers keep appending rule names to the same list.
-                var callstack = env.Find<List<string>>(RuleArgNames.RuleExecutionCallStack);
+                var callstack = env.Find<List<string>>(RuleArgNames.ExceptionRuleCallStack);
 
                 if (callstack == null)
                 {
                     callstack = new List<string>();
-                    env.Add(callstack, RuleArgNames.RuleExecutionCallStack);
+                    env.Add(callstack, RuleArgNames.ExceptionRuleCallStack);
                 }
                 callstack.Add(tmpRuleName);
 
@@ -2253,7 +2253,7 @@ namespace CyroTix.Process.UI.API
         [BaseApiDefinitionMember(BaseApiDefinitionCategories.FunctionsRuleApi)]
         public Object CallBaseScript(IAppContext env, Object o)
         {
-            var callStack = env.Find<List<string>>(RuleArgNames.BaseScriptStack);
+            var callStack = env.Find<List<string>>(RuleArgNames.RuleBaseName);
 
             if (callStack != null && callStack.Count > 0)
             {
@@ -2282,7 +2282,7 @@ namespace CyroTix.Process.UI.API
         {
             // Only sets a flag on the stopper in the context. Without one in env, the call does
             // nothing and returns null.
-            var dependencyStopper = env.Find(RuleArgNames.PackageProgressionStopper) as PackageProgressionStopper;
+            var dependencyStopper = env.Find(RuleArgNames.PackageProgressionStop) as PackageProgressionStopper;
             if (dependencyStopper != null)
                 dependencyStopper.StopPackageProgression = true;
 
@@ -3660,7 +3660,7 @@ namespace CyroTix.Process.UI.API
                 return true;
             }
              
-            var context = env.Find(RuleArgNames.Parameter) as ParameterContext;
+            var context = env.Find(RuleArgNames.RuleParameters) as ParameterContext;
             if (context == null)
             {
                 return false;
@@ -3689,7 +3689,7 @@ namespace CyroTix.Process.UI.API
             }
 
             // Must use the same prefix as SetValue to find values stored there.
-            return (env.Find(RuleArgNames.Parameter) as ParameterContext)?.Find("SecretParameterValuePrefix_kjhlfdsaghblkujdfshgk_" + arg1);
+            return (env.Find(RuleArgNames.RuleParameters) as ParameterContext)?.Find("SecretParameterValuePrefix_kjhlfdsaghblkujdfshgk_" + arg1);
         }
 
         #region Tests

@@ -85,7 +85,7 @@ namespace CyroTix.Process.UI.API
 		public object DebugPrintParameters(IAppContext env, object executionpath, string prefix,
 			params string[] parameterName)
 		{
-			var paramContext = (ParameterContext) env.Find(RuleArgNames.ParameterContext);
+			var paramContext = (ParameterContext) env.Find(RuleArgNames.RuleParameters);
 			if (paramContext != null)
 			{
 				var pref = string.IsNullOrEmpty(prefix) ? "" : prefix;

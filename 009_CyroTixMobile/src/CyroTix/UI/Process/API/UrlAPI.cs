@@ -181,7 +181,7 @@ namespace CyroTix.UI.Process.API {
 			return packageId + "#" + imageName;
 		}
 		public String ImageFromPackage(IAppContext env, String imageName) { 
-			string packageName = env.Find(RuleArgNames.Package) as string;
+			string packageName = env.Find(RuleArgNames.PackageName) as string;
 			if(string.IsNullOrEmpty(packageName)) {
 				return imageName;
 			}
