@@ -24,7 +24,7 @@ namespace CyroTix.Mobile.Scripting
             var inv = env.Find<List<int>>(RuleArgNames.Hiddenfieldlist);
             if (inv == null)
             {
-                DebugLog.Log(env, CyroTix.Framework.Logging.LogCategories.Application, "HideField", LangHelper.T("3574#Dieser Baustein wird in einer Regel benutzt, die nicht dazu geeignet ist, ihn zu verwenden."));
+                DebugLog.Log(env, CyroTix.Framework.Logging.LogCategories.Info, "HideField", LangHelper.T("3574#Dieser Baustein wird in einer Regel benutzt, die nicht dazu geeignet ist, ihn zu verwenden."));
                 return false;
             }
 
@@ -38,7 +38,7 @@ namespace CyroTix.Mobile.Scripting
             var inv = env.Find<List<int>>(RuleArgNames.DisabledFieldList);
             if (inv == null)
             {
-                DebugLog.Log(env, CyroTix.Framework.Logging.LogCategories.Application, "DisableField", LangHelper.T("3574#Dieser Baustein wird in einer Regel benutzt, die nicht dazu geeignet ist, ihn zu verwenden."));
+                DebugLog.Log(env, CyroTix.Framework.Logging.LogCategories.Info, "DisableField", LangHelper.T("3574#Dieser Baustein wird in einer Regel benutzt, die nicht dazu geeignet ist, ihn zu verwenden."));
                 return false;
             }
 
@@ -60,7 +60,7 @@ namespace CyroTix.Mobile.Scripting
                 var ctrl = cardPage.InnerView.GetControl(fId) as ISetTableItems;
                 if (ctrl == null)
                 {
-                    DebugLog.Log(env, CyroTix.Framework.Logging.LogCategories.Application, "FillTableSelector", LangHelper.T("3682#Das Feld mit der FId {0} existiert nicht auf der DefDb {1}", fId.ToString(), cardPage.TableNo));
+                    DebugLog.Log(env, CyroTix.Framework.Logging.LogCategories.Info, "FillTableSelector", LangHelper.T("3682#Das Feld mit der FId {0} existiert nicht auf der DefDb {1}", fId.ToString(), cardPage.TableNo));
                     return false;
                 }
 
@@ -70,7 +70,7 @@ namespace CyroTix.Mobile.Scripting
                 return true;
 
             }
-            DebugLog.Log(env, CyroTix.Framework.Logging.LogCategories.Application, "FillTableSelector", LangHelper.T("3574#Dieser Baustein wird in einer Regel benutzt, die nicht dazu geeignet ist, ihn zu verwenden."));
+            DebugLog.Log(env, CyroTix.Framework.Logging.LogCategories.Info, "FillTableSelector", LangHelper.T("3574#Dieser Baustein wird in einer Regel benutzt, die nicht dazu geeignet ist, ihn zu verwenden."));
             return false;
         }
 

@@ -254,7 +254,7 @@ namespace CyroTix.Mobile.UI.Controls.Catalog
             }
             catch (Exception ex)
             {
-                LogWrapper.LogException(ex, "Method: DeleteOnTapped", LogCategories.General);
+                LogWrapper.LogException(ex, "Method: DeleteOnTapped", LogCategories.Info);
             }
         }
 
@@ -281,7 +281,7 @@ namespace CyroTix.Mobile.UI.Controls.Catalog
             }
             catch (Exception ex)
             {
-                LogWrapper.LogException(ex, "Method: OnSearchClicked", LogCategories.General);
+                LogWrapper.LogException(ex, "Method: OnSearchClicked", LogCategories.Info);
             }
         }
 
@@ -315,7 +315,7 @@ namespace CyroTix.Mobile.UI.Controls.Catalog
             }
             catch (Exception ex)
             {
-                LogWrapper.LogException(ex, "Method: OnEntryClicked", LogCategories.General);
+                LogWrapper.LogException(ex, "Method: OnEntryClicked", LogCategories.Info);
             }
         }
 
@@ -334,7 +334,7 @@ namespace CyroTix.Mobile.UI.Controls.Catalog
             }
             catch (Exception ex)
             {
-                LogWrapper.LogException(ex, "Method: ListView_ItemTapped", LogCategories.General);
+                LogWrapper.LogException(ex, "Method: ListView_ItemTapped", LogCategories.Info);
             }
         }
 
@@ -385,7 +385,7 @@ namespace CyroTix.Mobile.UI.Controls.Catalog
             }
             catch (Exception ex)
             {
-                LogWrapper.LogException(ex, "Method: SetValue", LogCategories.General);
+                LogWrapper.LogException(ex, "Method: SetValue", LogCategories.Info);
                 // Only exceptions thrown while starting the update land here. Failures inside the
                 // background load do not.
                 NavPage containerPage = Card.ContainerPage;

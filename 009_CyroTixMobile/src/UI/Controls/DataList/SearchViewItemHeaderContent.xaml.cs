@@ -7,7 +7,6 @@ using CyroTix.Mobile.UI.Pages;
 using CyroTix.Mobile.Interface.UI;
 using CyroTix.Mobile.UI.Controls.DataList;
 using CyroTix.Mobile.Helper.UI;
-using CyroTix.Mobile.UI.Controls.Catalog;
 using CyroTix.DefLib.Access;
 using CyroTix.DefLib.Access.View.Mobile;
 using CyroTix.DefLib.Access.View;

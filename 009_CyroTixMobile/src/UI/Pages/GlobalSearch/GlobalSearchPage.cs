@@ -83,7 +83,7 @@ namespace CyroTix.Mobile.UI.Pages.GlobalSearch
 			try
 			{
 				// An empty search string skips the server call; at most 10 hits are requested.
-				Result = string.IsNullOrEmpty(SearchString) ? new DataTableSurrogate() : CallableFactory.Call<ISearchApi>().GlobalSearchMobile(SearchString, SearchForObjects, SearchForCatalogues, SearchForTranses, 10, CallSource.ClientApp);
+				Result = string.IsNullOrEmpty(SearchString) ? new DataTableSurrogate() : CallableFactory.Call<ISearchApi>().GlobalSearchMobile(SearchString, SearchForObjects, SearchForCatalogues, SearchForTranses, 10, CallSource.Client);
 				if (Result == null) Result = new DataTableSurrogate();
 				SetColumnNames();
 			}

@@ -38,7 +38,7 @@ namespace CyroTix.Process.UI.API
 			}
 			finally
 			{
-				DebugLog.Log(env, LogCategories.Trace, "Performance", message + " took: " + sw.ElapsedMilliseconds + " ms");
+				DebugLog.Log(env, LogCategories.Debug, "Performance", message + " took: " + sw.ElapsedMilliseconds + " ms");
 			}
 			return true;
 		}
@@ -112,7 +112,7 @@ namespace CyroTix.Process.UI.API
 		{
 			// The message is passed as a format argument rather than as the format itself, so
 			// braces in it are not read as placeholders.
-			DebugLog.Log(env, LogCategories.Trace, nameof(DebugLogInfo), "{0}", message);
+			DebugLog.Log(env, LogCategories.Debug, nameof(DebugLogInfo), "{0}", message);
 			return message;
 		}
 
@@ -130,7 +130,7 @@ namespace CyroTix.Process.UI.API
 
 		public object LogInfo(IAppContext env, string message)
 		{
-			LogWrapper.Write(message, LogCategories.Trace);
+			LogWrapper.Write(message, LogCategories.Debug);
 			return message;
 		}
 

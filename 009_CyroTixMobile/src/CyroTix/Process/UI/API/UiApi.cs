@@ -96,7 +96,7 @@ namespace CyroTix.Process.UI.API
 					.Select(a => string.Format("{0}:{1,10}:{2}", pref, a.parameter, a.p == null ? "NULL" : a.p.ToString()));
 				foreach (var parameter in query)
 				{
-					DebugLog.Log(env, LogCategories.Application, nameof(DebugPrintParameters), parameter);
+					DebugLog.Log(env, LogCategories.Info, nameof(DebugPrintParameters), parameter);
 				}
 			}
 			// The execution path is handed back unchanged so the call can be chained inside a
@@ -108,7 +108,7 @@ namespace CyroTix.Process.UI.API
 		{
 			var rulename = env.Find(RuleArgNames.RuleName) as string;
 			// The log entry is filed under the DebugPrintParameters source name, not Trace.
-			DebugLog.Log(env, LogCategories.Application, "DebugPrintParameters", "3670#Fehlerprotokollierung der Regel".T() + (string.IsNullOrEmpty(rulename) ? "<Unknown rule>" : rulename) + ": " + msg);
+			DebugLog.Log(env, LogCategories.Info, "DebugPrintParameters", "3670#Fehlerprotokollierung der Regel".T() + (string.IsNullOrEmpty(rulename) ? "<Unknown rule>" : rulename) + ": " + msg);
 			return executiontree;
 		}
 	}

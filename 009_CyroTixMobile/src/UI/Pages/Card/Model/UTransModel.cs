@@ -349,7 +349,7 @@ namespace CyroTix.Mobile.UI.Pages.Card.Model
 
             var bindongs = new DictionaryAppContext();
             // The rule context marks the call as client-side for the creation rules.
-            bindongs.Add(ChangeRange, RuleArgNames.ChangeRange, ZalroNor.Context.Side.Client);
+            bindongs.Add(ChangeRange, RuleArgNames.ChangeRange, ZalroNor.Context.Side.ServerAndClient);
 
             // When creation returns no utrans reader, the model stays a template and a later
             // mandatory write tries again.
