@@ -10,7 +10,7 @@ namespace CyroTix.Mobile.Scripting {
         public static readonly IMobileCustomButtonsApiScripting Instance = new MobileCustomButtonsApi();
         /// <summary>
         /// Scripts get a button only when the caller put the target list into the context under
-        /// MobileCustomButtons; outside such a rule the call logs and does nothing.
+        /// MobileCustomButtonList; outside such a rule the call logs and does nothing.
         /// </summary>
         public bool AddButton(IAppContext ctx, string label, string image, string actionRule, int index, params KeyValuePair<string, object>[] arguments) {
             if (!(ctx.Find(RuleArgNames.MobileCustomButtonList) is List<CustomButtonModel> modal)) {
