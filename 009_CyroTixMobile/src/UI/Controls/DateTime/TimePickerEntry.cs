@@ -11,7 +11,6 @@ using CyroTix.Mobile.UI.Controls.Primitive;
 using CyroTix.Mobile.UI.Pages.Card;
 using CyroTix.Mobile.UI.Pages.Card.Model;
 using CyroTix.Mobile.UI.Settings;
-using CyroTix.Server.DbLayer.Api.Lib.Access;
 using System;
 using System.Globalization;
 using Xamarin.Forms;

@@ -198,7 +198,7 @@ namespace CyroTix.Mobile.UI.Pages.Card
         private bool CanUpdateModel()
         {
             return _model.IsNew ||
-                   RightsSettings.GetRightSettings().CheckTableRight(TableRights.Write, _model.TableNo);
+                   RightsSettings.GetRightSettings().CheckTableRight(TableRights.Update, _model.TableNo);
         }
 
         protected async void CardDeleteTap(object sender, EventArgs e)

@@ -578,7 +578,7 @@ namespace CyroTix.Mobile.UI.Pages.Card
             try
             {
                 // Without read rights nothing is loaded or rendered and no message is shown.
-                if (!RightsSettings.GetRightSettings().CheckTableRight(TableRights.Read, _stateTableKey.DefDbTableNo))
+                if (!RightsSettings.GetRightSettings().CheckTableRight(TableRights.View, _stateTableKey.DefDbTableNo))
                 {
                     return;
                 }

@@ -67,7 +67,7 @@ namespace CyroTix.Mobile.UI.Pages.Overview
 
             var compactTabs = new List<CompactTabViewModel>();
 
-            ICompactMenu compactmenu =
+            CompactMainMenu compactmenu =
                 CallableFactory.Call<CyroTix.Process.Lib.Server.IProcessApi>()
                     .GetCompactOverviewMenu(false);
 

@@ -35,7 +35,7 @@ namespace CyroTix.Mobile.UI.Pages.Search
             Dictionary<SearchTableAndField, string> searchFields = null;
             // Parent filters apply only to transaction tables; for other tables both parent
             // arguments are ignored.
-            if (tableNo.IsTrans(false))
+            if (DefUtils.IsTrans(tableNo, false))
             {
                 if (parentTblNo != null)
                 {

@@ -48,9 +48,9 @@ namespace CyroTix.Mobile.UI.Pages.ServiceCoordinator
                     return;
                 }
 
-                // ContainerPage must be a UI.NavPage here; otherwise the `as` casts pass null.
-                NavigationHelper.ShowPage(page.ContainerPage as UI.NavPage,
-                    () => new SelectionPage(page.ContainerPage as UI.NavPage, FavoriteInfo.SelId,
+                // ContainerPage must be a NavPage here; otherwise the `as` casts pass null.
+                NavigationHelper.ShowPage(page.ContainerPage as NavPage,
+                    () => new SelectionPage(page.ContainerPage as NavPage, FavoriteInfo.SelId,
                         FavoriteInfo.Name));
             };
 

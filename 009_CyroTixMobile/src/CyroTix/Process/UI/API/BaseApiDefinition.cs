@@ -49,7 +49,6 @@ using ZalroNor.Converter;
 using CyroTix.Framework.Session;
 using CyroTix.Server.Configuration;
 using CyroTix.Process.Lib.Util.CustomTuple;
-using static CyroTix.Selection.Common.SelectionExtensions;
 using CyroTix.Vfm.Common;
 
 namespace CyroTix.Process.UI.API
@@ -1214,7 +1213,7 @@ namespace CyroTix.Process.UI.API
 
             // With recurseCollect, the message covers the whole chain of inner exceptions.
             // Otherwise only the outer message is used.
-            var msg = recurseCollect ? exception.FormatAllExceptions4Logging(true) : exception.Message;
+            var msg = recurseCollect ? Log4NetLogger.FormatAllExceptions4Logging(exception, true) : exception.Message;
 
             var err = new SysError(exception, 34, msg);
             retErrors.Add(err);

@@ -35,12 +35,12 @@ namespace CyroTix.Mobile.UI.Pages.Card.Carousel.SelectionBasedCarousel
         /// </summary>
         CardModelAdapter GetModel(int rowIndex)
         {
-            if (rowIndex == _selectionViewModel.UniqueIdColumn.RecordCount)
+            if (rowIndex == _selectionViewModel.UniqueIdColumn.Values.Length)
             {
                 _selectionViewModel.LoadMoreData();
             }
 
-            if (rowIndex == _selectionViewModel.UniqueIdColumn.RecordCount)
+            if (rowIndex == _selectionViewModel.UniqueIdColumn.Values.Length)
                 return null;
 
             // Checked after the load step; -1 never equals a count, so it never triggers a load.
