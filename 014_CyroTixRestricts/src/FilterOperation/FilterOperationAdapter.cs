@@ -42,13 +42,13 @@ namespace CyroTix.Restricts.FilterOperation
             Type = type;
             for (int i = 0; i < openBrackets; i++)
             {
-                ChildNodes.Add(new Node(NodeIdent.BracketOpen, "("));
+                ChildNodes.Add(new Node(NodeIdent.OpeningBracketToken, "("));
             }
             LeftOperand = leftOperant;
 
             ChildNodes.Add(LeftOperand);
             FilterOperator = filteroperator;
-            if (filteroperator.Ident == NodeIdent.FilterOperator)
+            if (filteroperator.Ident == NodeIdent.IdentToken)
             {
                 // Add spaces to string to prevent an empty patten
                 filteroperator.Value = string.Format(" {0} ", filteroperator.Value.Trim());
@@ -61,7 +61,7 @@ namespace CyroTix.Restricts.FilterOperation
             }
             for (int i = 0; i < closeBrackets; i++)
             {
-                ChildNodes.Add(new Node(NodeIdent.BracketClose, ")"));
+                ChildNodes.Add(new Node(NodeIdent.ClosingBracketToken, ")"));
             }
         }
 

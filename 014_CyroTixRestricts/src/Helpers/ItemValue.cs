@@ -192,7 +192,7 @@ namespace CyroTix.Restricts.Helpers
                 return new FilterCompareOperation(fieldOperant, CompOp, literalOperant, openBrackets, closeBrackets);
             }
             // subselect case
-            if (CompOp == CompareOperators.IsIn || CompOp == CompareOperators.NotIn)
+            if (CompOp == CompareOperators.In || CompOp == CompareOperators.NotIn)
             {
                 var fieldOperant = new FilterFieldOperand(TableNo, Fid);
                 FilterOperandAdapter subselectOperant = new FilterSubselectOperand(CompVal);
@@ -289,7 +289,7 @@ namespace CyroTix.Restricts.Helpers
         }
 
         /// <summary>
-        /// Returns null for a null or empty value. Integer and Float fields are wrapped in an
+        /// Returns null for a null or empty value. Time and Duration fields (minutes) are wrapped in an
         /// Intervall built from the text, and other field types return the input unchanged.
         /// </summary>
         public static object FormatDbValueToLhFormat(Field field, object dbFormatValue)
@@ -300,8 +300,8 @@ namespace CyroTix.Restricts.Helpers
 
             switch (field.FieldType)
             {
-                case DefLib.Common.Enum.FieldType.Integer:
-                case DefLib.Common.Enum.FieldType.Float:
+                case DefLib.Common.Enum.FieldType.Time:
+                case DefLib.Common.Enum.FieldType.Duration:
                     result = new Intervall(dbFormatValue.ToString());
                     break;
             }

@@ -84,7 +84,7 @@ namespace CyroTix.Restricts.Helpers
 
             foreach (INode childNode in node.ChildNodes)
             {
-                if (childNode.Type == NodeType.Block)
+                if (childNode.Type == NodeType.Expression)
                 {
                     if (first)
                     {
@@ -100,16 +100,16 @@ namespace CyroTix.Restricts.Helpers
                     first = true;
                     switch (childNode.Ident)
                     {
-                        case NodeIdent.FilterOperatorAnd:
+                        case NodeIdent.FilterAndOparator:
                             itemValue.JoinOp = JoinOperators.AND;
                             break;
-                        case NodeIdent.FilterOperatorOr:
+                        case NodeIdent.FilterOrOparator:
                             itemValue.JoinOp = JoinOperators.OR;
                             break;
-                        case NodeIdent.BracketOpen:
+                        case NodeIdent.OpeningBracketToken:
                             itemValue.OpenBrackets += "(";
                             break;
-                        case NodeIdent.FilterField:
+                        case NodeIdent.FilterFieldOperand:
                             // parse values
                             int tableNo;
                             int fid;
@@ -118,19 +118,19 @@ namespace CyroTix.Restricts.Helpers
                             itemValue.TableNo = tableNo;
                             itemValue.Fid = fid;
                             break;
-                        case NodeIdent.FilterOperator:
+                        case NodeIdent.IdentToken:
                             string value = childNode.Value;
                             itemValue.CompOp = CompareOperatorExtensions.GetCompareOperator(value);
                             break;
-                        case NodeIdent.FilterLiteral:
+                        case NodeIdent.FilterLiteralOperand:
                             // Surrounding single and double quotes are removed, so 'abc' is stored
                             // as abc.
                             itemValue.CompVal = childNode.Value?.Trim('\'', '\"');
                             break;
-                        case NodeIdent.FilterFormula:
+                        case NodeIdent.FilterFormulaOperand:
                             itemValue.Formula = childNode.Value?.Trim();
                             break;
-                        case NodeIdent.BracketClose:
+                        case NodeIdent.ClosingBracketToken:
                             itemValue.CloseBrackets += ")";
                             break;
                         default:

@@ -3,6 +3,7 @@ using System.Collections.Generic;
 using System.Linq;
 using CyroTix.DefLib.Access.Db;
 using CyroTix.DefLib.Access.DbModel;
+using CyroTix.DefLib.Common.Enum;
 using CyroTix.DbLayer.Lib.Parser;
 using CyroTix.Framework.Exceptions;
 using CyroTix.Restricts.FilterOperation;
@@ -48,7 +49,7 @@ namespace CyroTix.Restricts.Manager
                 foreach (var tbl in tblList)
                     if (restriction.Filter != null && restriction.IsRestrictionTarget(tbl.Value))
                     {
-                        var filter = restriction.Filter.Copy(true, DefDbWorld.CreateDefDbWorld().TryFindDefDb(tbl.Value), UTransFieldOrigin.Bottom, returnColumnName);
+                        var filter = restriction.Filter.Copy(true, DefDbWorld.CreateDefDbWorld().TryFindDefDb(tbl.Value), UTransFieldOrigin.Current, returnColumnName);
                         // Several restrictions on one node are AND-combined in the order the
                         // restrictions were created.
                         if (f.ContainsKey(tbl.Key))

@@ -62,7 +62,7 @@ namespace CyroTix.Restricts.Restriction
 
             // Each statement goes through all three transforms; each returns at once unless its
             // own statement kind is present.
-            foreach (INode sqlStmt in structure[0].GetChilds(NodeIdent.sqlStmt))
+            foreach (INode sqlStmt in structure[0].GetChilds(NodeIdent.SQLStmt))
             {
                 // Statements with UNION, GROUP BY, ORDER BY, LIMIT or MINUS are passed over
                 // unrestricted.
@@ -87,7 +87,7 @@ namespace CyroTix.Restricts.Restriction
         #region Hilfsmethoden
         public INode TransformSelectStmt(INode sqlStmt, RestrictionSet restrictionOptions)
         {
-            if (!sqlStmt.ChildExists(NodeIdent.selectStmt))
+            if (!sqlStmt.ChildExists(NodeIdent.SelectStmt))
             {
                 return sqlStmt;
             }
@@ -112,7 +112,7 @@ namespace CyroTix.Restricts.Restriction
 
         public INode TransformUpdateStmt(INode sqlStmt, RestrictionSet restrictionOptions)
         {
-            if (!sqlStmt.ChildExists(NodeIdent.updateStmt))
+            if (!sqlStmt.ChildExists(NodeIdent.UpdateStmt))
             {
                 return sqlStmt;
             }
@@ -130,7 +130,7 @@ namespace CyroTix.Restricts.Restriction
 
         public INode TransformDeleteStmt(INode sqlStmt, RestrictionSet restrictionOptions)
         {
-            if (!sqlStmt.ChildExists(NodeIdent.deleteStmt))
+            if (!sqlStmt.ChildExists(NodeIdent.DeleteStmt))
             {
                 return sqlStmt;
             }
@@ -206,31 +206,31 @@ namespace CyroTix.Restricts.Restriction
         {
             // Table expressions without a tableIdent child yield null, which the caller filters
             // out.
-            IEnumerable<INode> tblExpr = node.GetNodes(NodeIdent.tableExpr);
-            IEnumerable<INode> tables = tblExpr.Select(tblExprNode => tblExprNode.GetChild(NodeIdent.tableIdent));
+            IEnumerable<INode> tblExpr = node.GetNodes(NodeIdent.TblExpr);
+            IEnumerable<INode> tables = tblExpr.Select(tblExprNode => tblExprNode.GetChild(NodeIdent.TableName));
 
             return tables.ToList();
         }
 
         private static Boolean CheckConstraints(INode node)
         {
-            return !node.ChildExists(NodeIdent.unionOp) && // UNION
-                   !node.ChildExists(NodeIdent.groupByClause) && // GROUP BY
-                   !node.ChildExists(NodeIdent.orderByClause) && // ORDER BY
-                   !node.ChildExists(NodeIdent.limitClause) && // LIMIT
-                   !node.ChildExists(NodeIdent.minusClause); // MINUS
+            return !node.ChildExists(NodeIdent.UnionExpr) && // UNION
+                   !node.ChildExists(NodeIdent.GroupByExpr) && // GROUP BY
+                   !node.ChildExists(NodeIdent.OrderByExpr) && // ORDER BY
+                   !node.ChildExists(NodeIdent.LimitStmt) && // LIMIT
+                   !node.ChildExists(NodeIdent.MinusToken); // MINUS
         }
 
         private static void AddSelectRestriction(INode table, INode filterOperation)
         {
-            table.Type = NodeType.Element;
+            table.Type = NodeType.Token;
 
             // E.g. table xy with filter a=1 becomes "(SELECT * FROM xy WHERE a=1 ) xy", keeping
             // the name usable as an alias.
             var sb = new StringBuilder(String.Format("(SELECT * FROM {0} WHERE {1} ) ", table.GenerateValue().Trim(), filterOperation.GenerateValue()));
 
             // The name is only appended as an alias when no explicit table sibling exists.
-            if (table.GetSibling(NodeIdent.table) == null)
+            if (table.GetSibling(NodeIdent.TableAlias) == null)
             {
                 sb.Append(" ");
                 sb.Append(table.GenerateValue());
@@ -241,23 +241,23 @@ namespace CyroTix.Restricts.Restriction
 
         private static void AddWhereRestriction(INode sqlStmt, INode filterOperation)
         {
-            if (sqlStmt[0].GetDescendant(NodeIdent.whereClause) != null)
+            if (sqlStmt[0].GetDescendant(NodeIdent.WhereExpr) != null)
             {
-                INode whereClause = sqlStmt[0].GetDescendant(NodeIdent.whereClause);
+                INode whereClause = sqlStmt[0].GetDescendant(NodeIdent.WhereExpr);
 
                 // The existing condition is wrapped in parentheses before AND, so an OR in it
                 // cannot bypass the filter.
-                whereClause.ChildNodes.Insert(0, new Node(NodeIdent.lParen, "("));
-                whereClause.AddChild(new Node(NodeIdent.rParen, ")"));
+                whereClause.ChildNodes.Insert(0, new Node(NodeIdent.OpeningBracketToken, "("));
+                whereClause.AddChild(new Node(NodeIdent.ClosingBracketToken, ")"));
 
-                whereClause.AddChild(NodeIdent.andOp, " AND ");
+                whereClause.AddChild(NodeIdent.AndToken, " AND ");
                 whereClause.AddChild(filterOperation);
             }
             else
             {
                 // Without a WHERE clause a new one is appended holding just the filter.
-                var whereClause = new Node(NodeIdent.whereClause);
-                whereClause.AddChild(NodeIdent.whereKeyword, " WHERE ");
+                var whereClause = new Node(NodeIdent.WhereExpr);
+                whereClause.AddChild(NodeIdent.WhereToken, " WHERE ");
                 whereClause.AddChild(filterOperation);
 
                 sqlStmt.AddChild(whereClause);

@@ -169,7 +169,7 @@ namespace CyroTix.Restricts.Restriction
         {
             // A one-table list stands in for a parsed statement, so the restriction manager can be
             // reused without parsing SQL.
-            INode node1 = new Node(NodeIdent.tableExpr, tablename);
+            INode node1 = new Node(NodeIdent.TblExpr, tablename);
             var tables = new List<KeyValuePair<INode, String>>
                 {
                     // simuliert die keyvaluepairs
@@ -181,7 +181,7 @@ namespace CyroTix.Restricts.Restriction
             var cols = new List<String>();
             foreach (KeyValuePair<INode, FilterOperationAdapter> restriction in restrictionsToApply)
             {
-                cols.AddRange(restriction.Value.GetNodes(NodeIdent.fieldIdent).Select(ffo => ffo.Value));
+                cols.AddRange(restriction.Value.GetNodes(NodeIdent.FilterFieldOperand).Select(ffo => ffo.Value));
             }
 
             return cols;
@@ -190,7 +190,7 @@ namespace CyroTix.Restricts.Restriction
         public string GetRestrictionClauseVerbose(string tablename, RestrictionSet restrictionOptions)
         {
             string retval = "";
-            INode node1 = new Node(NodeIdent.tableExpr, tablename);
+            INode node1 = new Node(NodeIdent.TblExpr, tablename);
             var tables = new List<KeyValuePair<INode, String>>
                 {
                     // simuliert die keyvaluepairs

@@ -19,7 +19,7 @@ namespace CyroTix.Restricts.Restriction
             Cache = new ConcurrentDictionary<string, RestrictsDbLayer>();
 
             // create cache invoke function
-            CacheAggregator.Register(CacheType.Lib, (SecurityToken token, string installId) =>
+            CacheAggregator.Register(CacheType.Other, (SecurityToken token, string installId) =>
             {
                 // A null or empty installId clears every cached layer.
                 if (string.IsNullOrEmpty(installId))

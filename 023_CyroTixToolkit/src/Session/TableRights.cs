@@ -75,5 +75,14 @@ namespace CyroTix.Toolkit.Session
         /// </summary>
         [Lang("1412#Dokument löschen")]
         DmsDelete = 0x00000800,
+        /// <summary>
+        /// Right on the effective views: the parents of a movement are taken from the selection
+        /// views of the loaded view world instead of the table world.
+        /// </summary>
+        RIGHT_EFFVIEWS = 0x00001000,
+        /// <summary>
+        /// Right to read records: the same right as <see cref="View"/>.
+        /// </summary>
+        Read = View,
     }
 }

@@ -21,7 +21,7 @@ namespace CyroTix.Restricts.FilterOperand.Impl
         public FilterFieldOperand() : base() { }
 
         private FilterFieldOperand(string fieldName)
-            : base(NodeIdent.NestedFunction, NodeType.NoneWhitespace, fieldName) { }
+            : base(NodeIdent.FilterFieldOperand, NodeType.Token, fieldName) { }
 
         /**
          * Initialization of [Restrict_FilterOperand].[Value] with function ColumnName.
@@ -34,7 +34,7 @@ namespace CyroTix.Restricts.FilterOperand.Impl
          * origin has no relevant meaning to unique trans values, is important for update trans values  
          */
         public FilterFieldOperand(int tblno, int fid, UTransFieldOrigin origin = UTransFieldOrigin.Current) :
-            base(NodeIdent.NestedFunction, NodeType.NoneWhitespace, CreateColumnNameFunction(tblno, fid, origin)) { }
+            base(NodeIdent.FilterFieldOperand, NodeType.Token, CreateColumnNameFunction(tblno, fid, origin)) { }
 
         /**
          * Copy annhand a given DefDb

@@ -12,7 +12,7 @@ namespace CyroTix.Restricts.FilterOperand.Impl
         /// </summary>
         public FilterFormulaOperand() : base() { }
 
-        public FilterFormulaOperand(string value) : base(NodeIdent.Formula, NodeType.NoneWhitespace, value) { }
+        public FilterFormulaOperand(string value) : base(NodeIdent.FilterFormulaOperand, NodeType.Token, value) { }
 
         public override FilterOperandAdapter Copy(DefLib.Access.Db.DefDb defdb, DefLib.Common.Enum.UTransFieldOrigin origin = DefLib.Common.Enum.UTransFieldOrigin.Current, bool returnColumnName = false)
         {

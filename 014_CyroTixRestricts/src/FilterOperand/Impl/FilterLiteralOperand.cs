@@ -14,18 +14,18 @@ namespace CyroTix.Restricts.FilterOperand.Impl
         /// <summary>
         /// Strings are escaped with Sqlify and quoted, so the stored Value is already SQL text.
         /// </summary>
-        public FilterLiteralOperand(string value) : base(NodeIdent.Literal, NodeType.NoneWhitespace, string.Format("'{0}'", value.Sqlify())) { }
+        public FilterLiteralOperand(string value) : base(NodeIdent.FilterLiteralOperand, NodeType.Token, string.Format("'{0}'", value.Sqlify())) { }
 
         /// <summary>
         /// Invariant culture keeps negative numbers free of culture-specific signs.
         /// </summary>
-        public FilterLiteralOperand(int value) : base(NodeIdent.Literal, NodeType.NoneWhitespace, value.ToString(CultureInfo.InvariantCulture)) { }
+        public FilterLiteralOperand(int value) : base(NodeIdent.FilterLiteralOperand, NodeType.Token, value.ToString(CultureInfo.InvariantCulture)) { }
 
         /// <summary>
         /// Stores the value as given; Copy uses it so an already quoted literal is not quoted
         /// twice.
         /// </summary>
-        public FilterLiteralOperand(string value, bool dum) : base(NodeIdent.Literal, NodeType.NoneWhitespace, value) { }
+        public FilterLiteralOperand(string value, bool dum) : base(NodeIdent.FilterLiteralOperand, NodeType.Token, value) { }
 
         public override FilterOperandAdapter Copy(DefLib.Access.Db.DefDb defdb, DefLib.Common.Enum.UTransFieldOrigin origin = DefLib.Common.Enum.UTransFieldOrigin.Current, bool returnColumnName = false)
         {

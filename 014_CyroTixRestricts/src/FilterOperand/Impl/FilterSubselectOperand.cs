@@ -10,7 +10,7 @@ namespace CyroTix.Restricts.FilterOperand.Impl
         public FilterSubselectOperand() : base() { }
 
         public FilterSubselectOperand(string value)
-            : base(NodeIdent.InclosedFunction, NodeType.NoneWhitespace, value.ToUpper().Replace(" ", "").StartsWith("(SELECT") ? " " + value.Trim() : " (" + value.Trim() + ")") { }
+            : base(NodeIdent.FilterSubselectOperand, NodeType.Token, value.ToUpper().Replace(" ", "").StartsWith("(SELECT") ? " " + value.Trim() : " (" + value.Trim() + ")") { }
 
         public override FilterOperandAdapter Copy(DefLib.Access.Db.DefDb defdb, DefLib.Common.Enum.UTransFieldOrigin origin = DefLib.Common.Enum.UTransFieldOrigin.Current, bool returnColumnName = false)
         {

@@ -23,7 +23,7 @@ namespace CyroTix.Restricts.FilterOperation.Impl
         }
 
         public FilterAndOperation(FilterOperandAdapter leftOperant, FilterOperandAdapter rightOperant, int openBrackets, int closeBrackets)
-            : base(NodeIdent.FilterAnd, NodeType.Block, leftOperant, new Node(NodeIdent.FilterOperatorAnd, " AND "), rightOperant, openBrackets, closeBrackets)
+            : base(NodeIdent.FilterAndOperation, NodeType.Expression, leftOperant, new Node(NodeIdent.FilterAndOparator, " AND "), rightOperant, openBrackets, closeBrackets)
         {
             OpenBrackets = openBrackets;
             CloseBrackets = closeBrackets;

@@ -25,7 +25,7 @@ namespace CyroTix.Restricts.FilterOperation.Impl
         /// IsNull and IsNotNull never get a right operand, even if one is passed.
         /// </summary>
         public FilterCompareOperation(FilterOperandAdapter leftOperant, CompareOperators compareOperator, FilterOperandAdapter rightOperant, int openBrackets, int closeBrackets)
-            : base(NodeIdent.FilterCompare, NodeType.Block, leftOperant, new Node(NodeIdent.FilterOperator, compareOperator.GetNameAttribute()), (compareOperator == CompareOperators.IsNull || compareOperator == CompareOperators.IsNotNull) ? null : rightOperant, openBrackets, closeBrackets)
+            : base(NodeIdent.FilterCompareOperation, NodeType.Expression, leftOperant, new Node(NodeIdent.IdentToken, compareOperator.GetNameAttribute()), (compareOperator == CompareOperators.IsNull || compareOperator == CompareOperators.IsNotNull) ? null : rightOperant, openBrackets, closeBrackets)
         {
             OpenBrackets = openBrackets;
             CloseBrackets = closeBrackets;
@@ -66,8 +66,9 @@ namespace CyroTix.Restricts.FilterOperation.Impl
                 rightOperand = this.RightOperand?.Copy(defdb, origin, returnColumnName);
             }
 
-            // IsContained becomes CHARINDEX(',' + left + ',', ',' + right + ',') - 1 > 0, and
-            // IsNotContained becomes the same expression < 0. Wrapping both sides in commas keeps
+            // IsContained becomes CHARINDEX(',' + left + ',', ',' + right + ',') - 1 >= 0 (a 0-based
+            // index, as IndexOf in CreateIsContainedExpression), and IsNotContained becomes the
+            // same expression < 0. Wrapping both sides in commas keeps
             // whole list items from matching partial items, e.g. "1" does not match inside
             // "10,11". The copied operands are changed in place.
             if (returnColumnName)
@@ -79,7 +80,7 @@ namespace CyroTix.Restricts.FilterOperation.Impl
                         // hack for Microsoft Dynamic CRM - Which treats commas as seperation and not as comma
                         string newLeftOperand = "(CHARINDEX(',' + " + leftOperand.Value.Trim() + " + ',', ',' + " + rightOperand.Value.Trim() + " + ',') - 1)";
                         leftOperand.Value = newLeftOperand;
-                        compOp = compOp == CompareOperators.IsContained ? CompareOperators.Greater : CompareOperators.Less;
+                        compOp = compOp == CompareOperators.IsContained ? CompareOperators.GreaterThanOrEqual : CompareOperators.LessThan;
                         rightOperand.Value = "0";
                     }
                 }

@@ -22,7 +22,7 @@ namespace CyroTix.Restricts.FilterOperation.Impl
         }
 
         public FilterOrOperation(FilterOperandAdapter leftOperant, FilterOperandAdapter rightOperant, int openBrackets, int closeBrackets)
-            : base(NodeIdent.FilterOr, NodeType.Block, leftOperant, new Node(NodeIdent.FilterOperatorOr, " OR "), rightOperant, openBrackets, closeBrackets)
+            : base(NodeIdent.FilterOrOperation, NodeType.Expression, leftOperant, new Node(NodeIdent.FilterOrOparator, " OR "), rightOperant, openBrackets, closeBrackets)
         {
             OpenBrackets = openBrackets;
             CloseBrackets = closeBrackets;

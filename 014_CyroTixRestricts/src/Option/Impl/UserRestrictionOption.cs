@@ -22,7 +22,7 @@ namespace CyroTix.Restricts.Option.Impl
         public UserRestrictionOption(UserRestriction userRestriction, DefDbWorld world)
         {
             TargetTablename = userRestriction.TargetTablename;
-            Filter = userRestriction.Filter.Copy(true, world.TryFindDefDb(TargetTablename), UTransFieldOrigin.Bottom, false);
+            Filter = userRestriction.Filter.Copy(true, world.TryFindDefDb(TargetTablename), UTransFieldOrigin.Current, false);
         }
 
         public string TargetTablename { get; set; }

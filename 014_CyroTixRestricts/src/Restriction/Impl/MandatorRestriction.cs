@@ -29,7 +29,7 @@ namespace CyroTix.Restricts.Restriction.Impl
         public MandatorRestriction(string installId)
         {
             Ident = (NodeIdent)606;
-            Type = NodeType.Function;
+            Type = NodeType.Expression;
             RestrictionTarget = new DefDbWorldRestrictionTarget(false);
             _installId = installId;
         }
@@ -47,13 +47,13 @@ namespace CyroTix.Restricts.Restriction.Impl
             // Tenant 0 marks shared global records; it is included for the non-tenant variant or
             // when global data is shown for this install.
             if (NonMandator || ShowGlobalData(_installId))
-                result = new FilterCompareOperation(new FilterFieldOperand(0, 550, UTransFieldOrigin.FIELD_ORIGIN_MST), CompareOperators.CO_EQUAL, new FilterLiteralOperand(0));
+                result = new FilterCompareOperation(new FilterFieldOperand(0, 550, UTransFieldOrigin.Current), CompareOperators.Equal, new FilterLiteralOperand(0));
             // Ids of 0 or below are skipped, so an option holding only such ids adds no clause and
             // may leave the filter null.
             if (NonMandator == false)
                 foreach (int mandatorId in options.OfType<MandatorRestrictionOption>().SelectMany(opts => opts.MandatorIds).Where(id => id > 0))
                 {
-                    var comp = new FilterCompareOperation(new FilterFieldOperand(0, 550, UTransFieldOrigin.FIELD_ORIGIN_MST), CompareOperators.CO_EQUAL, new FilterLiteralOperand(mandatorId));
+                    var comp = new FilterCompareOperation(new FilterFieldOperand(0, 550, UTransFieldOrigin.Current), CompareOperators.Equal, new FilterLiteralOperand(mandatorId));
                     // Each tenant id is ORed onto the previous result, e.g. ids 3 and 5 give
                     // (550=0 OR 550=3) OR 550=5 when global data is shown.
                     result = result == null ? comp : new FilterOrOperation(result, comp);

@@ -25,7 +25,7 @@ namespace CyroTix.Restricts.Restriction.Impl
         {
             _nonMandator = nonMandator;
             Ident = (NodeIdent)608;
-            Type = NodeType.Function;
+            Type = NodeType.Expression;
             RestrictionTarget = new DefDbWorldUtransViewsRestrictionTarget(nonMandator);
         }
 
@@ -54,11 +54,11 @@ namespace CyroTix.Restricts.Restriction.Impl
         private FilterOperationAdapter CreateOneFilter(int id)
         {
             var comp1 = new FilterCompareOperation(
-                new FilterFieldOperand(0, 550, UTransFieldOrigin.FIELD_ORIGIN_FROMMST),
-                CompareOperators.CO_EQUAL, new FilterLiteralOperand(id));
+                new FilterFieldOperand(0, 550, UTransFieldOrigin.Parent),
+                CompareOperators.Equal, new FilterLiteralOperand(id));
             var comp2 = new FilterCompareOperation(
-                new FilterFieldOperand(0, 550, UTransFieldOrigin.FIELD_ORIGIN_TOMST),
-                CompareOperators.CO_EQUAL, new FilterLiteralOperand(id));
+                new FilterFieldOperand(0, 550, UTransFieldOrigin.Child),
+                CompareOperators.Equal, new FilterLiteralOperand(id));
             // Both the from and the to master must carry the id, so a view row linking two
             // different tenants never passes.
             return new FilterAndOperation(comp1, comp2);

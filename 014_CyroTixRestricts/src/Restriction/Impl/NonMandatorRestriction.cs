@@ -16,7 +16,7 @@ namespace CyroTix.Restricts.Restriction.Impl
             // there.
             NonMandator = true;
             Ident = (NodeIdent) 607;
-            Type = NodeType.Function;
+            Type = NodeType.Expression;
             RestrictionTarget = new DefDbWorldRestrictionTarget(true);
             }
     }

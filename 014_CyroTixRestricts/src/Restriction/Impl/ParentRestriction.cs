@@ -39,7 +39,7 @@ namespace CyroTix.Restricts.Restriction.Impl
         public ParentRestriction(string targetTablename, IEnumerable<DefLib.Access.Db.Impl.DefDbObjCat> parents, RestrictionSet options, int transDefno, string installId)
         {
             Ident = (NodeIdent)609;
-            Type = NodeType.Function;
+            Type = NodeType.Expression;
             RestrictionTarget = new DbTableRestrictionTarget(targetTablename);
             Filter = CreateFilter(parents, options, transDefno, installId);
         }
@@ -95,7 +95,7 @@ namespace CyroTix.Restricts.Restriction.Impl
                     var res = UnityRestrictsDbLayerFactory.Create(SecurityToken.FromThread().InstallId, true).Transform(select, options);
                     var comp = new FilterCompareOperation(
                         new FilterSubselectOperand(res.ReplaceFirst("SELECT * FROM", "SELECT G FROM")),
-                        CompareOperators.CO_GREATER_THAN, new FilterLiteralOperand(0));
+                        CompareOperators.GreaterThan, new FilterLiteralOperand(0));
                     result = result == null ? comp : new FilterOrOperation(result, comp);
                 }
                 else // Parentobjekt/Parentkatalog wurde nicht per Option übersteuert (Normaler Filter)
@@ -105,8 +105,8 @@ namespace CyroTix.Restricts.Restriction.Impl
                     if (parentDefDbObjCat.IsGlobal)
                     {
                         andifglobal = new FilterCompareOperation(
-                            new FilterFieldOperand(transDefno, 550, UTransFieldOrigin.FIELD_ORIGIN_MST),
-                            CompareOperators.CO_EQUAL, new FilterLiteralOperand(0));
+                            new FilterFieldOperand(transDefno, 550, UTransFieldOrigin.Current),
+                            CompareOperators.Equal, new FilterLiteralOperand(0));
                     }
                     else
                     {
@@ -114,27 +114,27 @@ namespace CyroTix.Restricts.Restriction.Impl
                             foreach (var mandatorId in mandotorOption.MandatorIds.Where(m => m != 0))
                             {
                                 var comp = new FilterCompareOperation(
-                                    new FilterFieldOperand(transDefno, 550, UTransFieldOrigin.FIELD_ORIGIN_MST),
-                                    CompareOperators.CO_EQUAL, new FilterLiteralOperand(mandatorId));
+                                    new FilterFieldOperand(transDefno, 550, UTransFieldOrigin.Current),
+                                    CompareOperators.Equal, new FilterLiteralOperand(mandatorId));
                                 andifglobal = andifglobal == null ? comp : new FilterOrOperation(andifglobal, comp);
                             }
                         // Global rows are added only when at least one tenant clause exists; with
                         // no tenant ids the parent is matched without any tenant condition.
                         if (andifglobal != null && ShowGlobalData(installId))
                             andifglobal = new FilterOrOperation(new FilterCompareOperation(
-                                new FilterFieldOperand(transDefno, 550, UTransFieldOrigin.FIELD_ORIGIN_MST),
-                                CompareOperators.CO_EQUAL, new FilterLiteralOperand(0)), andifglobal);
+                                new FilterFieldOperand(transDefno, 550, UTransFieldOrigin.Current),
+                                CompareOperators.Equal, new FilterLiteralOperand(0)), andifglobal);
                     }
 
                     // Field 4 must hold the parent table number, tying the row to this parent.
                     FilterOperationAdapter comp2 = new FilterCompareOperation(
-                        new FilterFieldOperand(transDefno, 4, UTransFieldOrigin.FIELD_ORIGIN_MST),
-                        CompareOperators.CO_EQUAL, new FilterLiteralOperand(parentDefDbObjCat.TableNo));
+                        new FilterFieldOperand(transDefno, 4, UTransFieldOrigin.Current),
+                        CompareOperators.Equal, new FilterLiteralOperand(parentDefDbObjCat.TableNo));
                     if (andifglobal != null)
                     {
                         // The tenant condition is copied before being combined, so each parent
                         // gets its own operand tree.
-                        andifglobal = andifglobal.Copy(true, null, UTransFieldOrigin.FIELD_ORIGIN_MST, false);
+                        andifglobal = andifglobal.Copy(true, null, UTransFieldOrigin.Current, false);
                         comp2 = new FilterAndOperation(comp2, andifglobal, 1, 1);
                     }
                     result = result == null ? comp2 : new FilterOrOperation(result, comp2);

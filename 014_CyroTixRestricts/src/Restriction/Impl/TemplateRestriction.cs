@@ -24,8 +24,8 @@ namespace CyroTix.Restricts.Restriction.Impl
 
         public TemplateRestriction()
         {
-            Ident = NodeIdent.Restriction_Template;
-            Type = NodeType.Restriction;
+            Ident = NodeIdent.TemplateRestriction;
+            Type = NodeType.Expression;
             RestrictionTarget = new DefDbWorldTemplateRestrictionTarget();
         }
 
@@ -57,10 +57,10 @@ namespace CyroTix.Restricts.Restriction.Impl
                 {
                     FilterOperationAdapter ff;
                     if (r.ShowTemplates)
-                        ff = new FilterCompareOperation(new FilterFieldOperand(table.TableNo, (int)x, UTransFieldOrigin.Bottom), CompareOperators.EQUAL, new FilterLiteralOperand(1));
+                        ff = new FilterCompareOperation(new FilterFieldOperand(table.TableNo, (int)x, UTransFieldOrigin.Current), CompareOperators.Equal, new FilterLiteralOperand(1));
                     else
-                        ff = new FilterOrOperation(new FilterCompareOperation(new FilterFieldOperand(table.TableNo, (int)x, UTransFieldOrigin.Bottom), CompareOperators.EQUAL, new FilterLiteralOperand(0)),
-                                                            new FilterCompareOperation(new FilterFieldOperand(table.TableNo, (int)x, UTransFieldOrigin.Bottom), CompareOperators.IS_NULL, new FilterLiteralOperand((string)null)), 1, 1);
+                        ff = new FilterOrOperation(new FilterCompareOperation(new FilterFieldOperand(table.TableNo, (int)x, UTransFieldOrigin.Current), CompareOperators.Equal, new FilterLiteralOperand(0)),
+                                                            new FilterCompareOperation(new FilterFieldOperand(table.TableNo, (int)x, UTransFieldOrigin.Current), CompareOperators.IsNull, new FilterLiteralOperand((string)null)), 1, 1);
                     f = f == null ? ff : new FilterAndOperation(f, ff);
                 }
 
@@ -85,7 +85,7 @@ namespace CyroTix.Restricts.Restriction.Impl
                                               Filter = CreateFilter(defDb, templateOptions)
                                           }));
 
-            var dvt = new DefDbWorldUtransViewsRestrictionTarget();
+            var dvt = new DefDbWorldUtransViewsRestrictionTarget(null);
             var world = DefDbWorld.CreateDefDbWorld();
             // For a joined view the child's filter and the parent's filter are each rewritten onto
             // the view's columns, giving up to two restrictions per view.
@@ -101,7 +101,7 @@ namespace CyroTix.Restricts.Restriction.Impl
                     restrictions.Add(new UserRestriction
                     {
                         RestrictionTarget = new DbTableRestrictionTarget(utrans.DbTable),
-                        Filter = f.Copy(false, utrans, UTransFieldOrigin.Utrans, false),
+                        Filter = f.Copy(false, utrans, UTransFieldOrigin.Child, false),
                     });
 
                 // zugehöriger Parent

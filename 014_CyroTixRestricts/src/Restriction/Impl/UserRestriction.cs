@@ -22,8 +22,8 @@ namespace CyroTix.Restricts.Restriction.Impl
     {
         public UserRestriction()
         {
-            Ident = NodeIdent.Restriction_User;
-            Type = NodeType.Restriction;
+            Ident = NodeIdent.UserRestriction;
+            Type = NodeType.Expression;
         }
 
         /// <summary>
@@ -66,10 +66,10 @@ namespace CyroTix.Restricts.Restriction.Impl
                                                                                                               userRestrictionOption
                                                                                                                           .TargetTablename),
                                                                                                           Filter =
-                                                                                                              userRestrictionOption.Filter.Copy(false, null, UTransFieldOrigin.Bottom, false)
+                                                                                                              userRestrictionOption.Filter.Copy(false, null, UTransFieldOrigin.Current, false)
                                                                                                       }).ToList();
 
-            var dvt = new DefDbWorldUtransViewsRestrictionTarget();
+            var dvt = new DefDbWorldUtransViewsRestrictionTarget(null);
 
             // Views are matched by name here, independent of the first step, so a view can also
             // get filters from options naming the view itself.
@@ -87,7 +87,7 @@ namespace CyroTix.Restricts.Restriction.Impl
                                                                                         new DbTableRestrictionTarget(utrans.DbTable),
                                                                     Filter =
                                                                                         userRestrictionOption.Filter.Copy(
-                                                                                        false, utrans, UTransFieldOrigin.Utrans, false)
+                                                                                        false, utrans, UTransFieldOrigin.Child, false)
                                                                 }));
 
                     // zugehöriger Parent
