@@ -59,36 +59,30 @@ namespace CyroTix.Vfm.Common.StateTables
 			// numbers and '' for text.
 			switch (field.FieldType)
 			{
-				case FieldType.MONEY:
-				case FieldType.DECIMAL:
-				case FieldType.INTEGER:
-				case FieldType.Callnr:
-				case FieldType.Macro:
-				case FieldType.Decision:
+				case FieldType.Currency:
+				case FieldType.Decimal:
+				case FieldType.Number:
+				case FieldType.AutoIncrement:
+				case FieldType.SmallNumber:
 					return "'0'";
-				case FieldType.NUMERIC:
-				case FieldType.EURO:
 				case FieldType.Memo:
-				case FieldType.TEXT:
-				case FieldType.CURRENCY:
-				case FieldType.SYMBOL:
-				case FieldType.Email:
-				case FieldType.SQLVAR:
-				case FieldType.Html:
+				case FieldType.String:
+				case FieldType.Symbol:
+				case FieldType.EMail:
 				case FieldType.Telephone:
 					return "''";
-				case FieldType.DATETIME:
+				case FieldType.Date:
 					return "'1753.01.01'";
-				case FieldType.TIME:
+				case FieldType.Time:
 					return "0";
-				case FieldType.DURATION:
+				case FieldType.Duration:
 					return "0";
-				case FieldType.NEWID:
+				case FieldType.Guid:
 					return "newid()";
-				case FieldType.IMAGE:
-				case FieldType.FILE:
+				case FieldType.Image:
+				case FieldType.Binary:
 					return "NULL";
-				case FieldType.LogicToggle:
+				case FieldType.Bool:
 					return "0";
 				default:
 					throw new ArgumentOutOfRangeException(field.FieldType + " unbekannter Feldtyp");
@@ -126,36 +120,31 @@ namespace CyroTix.Vfm.Common.StateTables
 
 			switch (field.FieldType)
 			{
-				case FieldType.MONEY:
-				case FieldType.DECIMAL:
+				case FieldType.Currency:
+				case FieldType.Decimal:
 					return typeof(decimal?);
-				case FieldType.NUMERIC:
-				case FieldType.EURO:
 				case FieldType.Memo:
-				case FieldType.TEXT:
-				case FieldType.CURRENCY:
-				case FieldType.SYMBOL:
-				case FieldType.Email:
-				case FieldType.SQLVAR:
-				case FieldType.Html:
+				case FieldType.String:
+				case FieldType.Symbol:
+				case FieldType.EMail:
 				case FieldType.Telephone:
 					return typeof(string);
-				case FieldType.DATETIME:
+				case FieldType.Date:
 					return typeof(DateTime?);
-				case FieldType.TIME:
-				case FieldType.DURATION:
+				case FieldType.Time:
+				case FieldType.Duration:
 					return typeof(Intervall?);
-				case FieldType.NEWID:
+				case FieldType.Guid:
 					return typeof(Guid?);
-				case FieldType.INTEGER:
+				case FieldType.Number:
 					return typeof(long?);
-				case FieldType.Callnr:
-				case FieldType.Decision:
+				case FieldType.AutoIncrement:
+				case FieldType.SmallNumber:
 					return typeof(int?);
-				case FieldType.LogicToggle:
+				case FieldType.Bool:
 					return typeof(bool?);
-				case FieldType.IMAGE:
-				case FieldType.FILE:
+				case FieldType.Image:
+				case FieldType.Binary:
 					return typeof(byte[]);
 				default:
 					throw new ArgumentOutOfRangeException(field.FieldType + " unbekannter Feldtyp");
@@ -187,39 +176,33 @@ namespace CyroTix.Vfm.Common.StateTables
 
 			switch (field.FieldType)
 			{
-				case FieldType.MONEY:
-				case FieldType.DECIMAL:
+				case FieldType.Currency:
+				case FieldType.Decimal:
 					return CheckDecimalIsValueCompliant(field, ref value);
-				case FieldType.INTEGER:
+				case FieldType.Number:
 					return CheckNumberIsValueCompliant(ref value);
-				case FieldType.Callnr:
-				case FieldType.Decision:
-				case FieldType.Macro:
+				case FieldType.AutoIncrement:
+				case FieldType.SmallNumber:
 					return CheckSmallNumberIsValueCompliant(ref value);
-				case FieldType.LogicToggle:
+				case FieldType.Bool:
 					return CheckBoolIsValueCompliant(ref value);
-				case FieldType.NUMERIC:
-				case FieldType.EURO:
 				case FieldType.Memo:
-				case FieldType.TEXT:
-				case FieldType.CURRENCY:
-				case FieldType.SYMBOL:
-				case FieldType.SQLVAR:
-				case FieldType.Html:
+				case FieldType.String:
+				case FieldType.Symbol:
 					return CheckSymbolIsValueCompliant(ref value);
 				case FieldType.Telephone:
 					return CheckTelephoneIsValueCompliant(ref value);
-				case FieldType.Email:
+				case FieldType.EMail:
 					return CheckEmailIsValueCompliant(ref value);
-				case FieldType.DATETIME:
+				case FieldType.Date:
 					return CheckDateIsValueCompliant(ref value);
-				case FieldType.TIME:
-				case FieldType.DURATION:
+				case FieldType.Time:
+				case FieldType.Duration:
 					return CheckDurationIsValueCompliant(field, ref value);
-				case FieldType.NEWID:
+				case FieldType.Guid:
 					return CheckGuidIsValueCompliant(ref value);
-				case FieldType.IMAGE:
-				case FieldType.FILE:
+				case FieldType.Image:
+				case FieldType.Binary:
 					return CheckBinaryIsValueCompliant(ref value);
 				default:
 					throw new ArgumentOutOfRangeException(field.FieldType + " unbekannter Feldtyp");
@@ -324,7 +307,7 @@ namespace CyroTix.Vfm.Common.StateTables
 			}
 
 			// TIME only allows up to 1440 minutes (24:00); DURATION has no upper limit here.
-			if (field.FieldType == FieldType.TIME && iv.TotalMinutes > 1440)
+			if (field.FieldType == FieldType.Time && iv.TotalMinutes > 1440)
 			{
 				return false;
 			}
@@ -588,7 +571,7 @@ namespace CyroTix.Vfm.Common.StateTables
 		[SuppressMessage("Microsoft.Maintainability", "CA1502:AvoidExcessiveComplexity")]
 		public static bool ValueEquals(this Field field, object value1, object value2)
 		{
-			if (field.FieldType == FieldType.NUMERIC || field.FieldType == FieldType.EURO || field.FieldType == FieldType.Memo || field.FieldType == FieldType.TEXT || field.FieldType == FieldType.CURRENCY || field.FieldType == FieldType.SYMBOL || field.FieldType == FieldType.Email || field.FieldType == FieldType.SQLVAR || field.FieldType == FieldType.Telephone)
+			if (field.FieldType == FieldType.Memo || field.FieldType == FieldType.String || field.FieldType == FieldType.Symbol || field.FieldType == FieldType.EMail || field.FieldType == FieldType.Telephone)
 			{
 				// The cast throws InvalidCastException if a text field is given a value that is
 				// not a string.
@@ -622,7 +605,7 @@ namespace CyroTix.Vfm.Common.StateTables
 
 			// Decimal or Integer
 			// Convert both values to double and subtract values and take absolute to compare to epsilon
-			if (field.FieldType == FieldType.DECIMAL || field.FieldType == FieldType.MONEY || field.FieldType == FieldType.DURATION || field.FieldType == FieldType.Callnr)
+			if (field.FieldType == FieldType.Decimal || field.FieldType == FieldType.Currency || field.FieldType == FieldType.Duration || field.FieldType == FieldType.AutoIncrement)
 			{
 				// Values are compared as doubles with a tolerance of 1e-10; the text of each value
 				// is parsed with the current culture.
@@ -701,7 +684,7 @@ namespace CyroTix.Vfm.Common.StateTables
 				return 0;
 			}
 
-			if (field.FieldType == FieldType.DATETIME)
+			if (field.FieldType == FieldType.Date)
 			{
 				// Null sorts before every date.
 				if (value1 == null)
@@ -735,12 +718,12 @@ namespace CyroTix.Vfm.Common.StateTables
 		/// <returns>true wenn ja, sonst false</returns>
 		public static bool IsNumeric(this Field field)
 		{
-			if (FieldType.MONEY == field.FieldType
-				|| FieldType.DECIMAL == field.FieldType
-				|| FieldType.INTEGER == field.FieldType
-				|| FieldType.TIME == field.FieldType
-				|| FieldType.DURATION == field.FieldType
-				|| FieldType.Decision == field.FieldType)
+			if (FieldType.Currency == field.FieldType
+				|| FieldType.Decimal == field.FieldType
+				|| FieldType.Number == field.FieldType
+				|| FieldType.Time == field.FieldType
+				|| FieldType.Duration == field.FieldType
+				|| FieldType.SmallNumber == field.FieldType)
 			{
 				return true;
 			}
@@ -806,7 +789,7 @@ namespace CyroTix.Vfm.Common.StateTables
 				return true;
 			}
 
-			if (field.FieldType == FieldType.DURATION)
+			if (field.FieldType == FieldType.Duration)
 			{
 				// A DURATION of zero minutes counts as empty; the cast throws if the value is not
 				// an Intervall.
@@ -938,8 +921,8 @@ namespace CyroTix.Vfm.Common.StateTables
 
 			switch (field.FieldType)
 			{
-				case FieldType.TIME:
-				case FieldType.DURATION:
+				case FieldType.Time:
+				case FieldType.Duration:
 					val = new Intervall(dbFormatValue.ToString());
 					break;
 			}
@@ -1029,11 +1012,11 @@ namespace CyroTix.Vfm.Common.StateTables
 
 			switch (field.FieldType)
 			{
-				case FieldType.DATETIME:
+				case FieldType.Date:
 					// Only the date part is stored; the time of day is dropped.
 					return ((DateTime)value).Date;
-				case FieldType.TIME:
-				case FieldType.DURATION:
+				case FieldType.Time:
+				case FieldType.Duration:
 					// TIME and DURATION are stored as the invariant text of the total minutes, for
 					// example 90 minutes becomes "90".
 					return ((Intervall?)value).Value.TotalMinutes.ToString(CultureInfo.InvariantCulture).Trim();
@@ -1070,7 +1053,7 @@ namespace CyroTix.Vfm.Common.StateTables
 			{
 				// Entfernt das Geldsymbol und hängt Tausender Trennzeichen ab wie es beim Ausdruck
 				// gefordert ist
-				case FieldType.MONEY:
+				case FieldType.Currency:
 					decimal valD;
 					// Only thousands separators are allowed, so a minus sign or a decimal point in
 					// the value's text makes parsing fail and throw.
@@ -1123,7 +1106,7 @@ namespace CyroTix.Vfm.Common.StateTables
 
 			switch (field.FieldType)
 			{
-				case FieldType.MONEY:
+				case FieldType.Currency:
 					// Standard currency format; the precision is added only with
 					// FillDecimalDigits, for example "C2".
 					string pattern = "C";
@@ -1134,7 +1117,7 @@ namespace CyroTix.Vfm.Common.StateTables
 
 					return pattern;
 
-				case FieldType.DECIMAL:
+				case FieldType.Decimal:
 					// inhalt for 0
 					string decP = string.Empty;
 					// With FillDecimalDigits the digits are fixed zeros; otherwise they are
@@ -1161,11 +1144,11 @@ namespace CyroTix.Vfm.Common.StateTables
 
 					return rPattern;
 
-				case FieldType.DATETIME:
+				case FieldType.Date:
 					return "d";
 
-				case FieldType.INTEGER:
-				case FieldType.Decision: // hat kein Nachkomma
+				case FieldType.Number:
+				case FieldType.SmallNumber: // hat kein Nachkomma
 					return "#0";
 
 				default: // TEXT or more
@@ -1199,7 +1182,7 @@ namespace CyroTix.Vfm.Common.StateTables
 
 			switch (field.FieldType)
 			{
-				case FieldType.MONEY:
+				case FieldType.Currency:
 					// The culture is cloned so that removing the currency symbol and group
 					// separator does not change the caller's CultureInfo.
 					var ci = (CultureInfo)cultureInfo.Clone();
@@ -1215,11 +1198,11 @@ namespace CyroTix.Vfm.Common.StateTables
 					// leave a trailing space, which is trimmed here.
 					return ((decimal?)value).Value.ToString(field.FieldPattern(ci), ci).TrimEnd(' ');
 
-				case FieldType.DECIMAL:
+				case FieldType.Decimal:
 					return ((decimal?)value).Value.ToString(field.FieldPattern(cultureInfo), cultureInfo);
 
-				case FieldType.INTEGER:
-				case FieldType.LogicToggle:
+				case FieldType.Number:
+				case FieldType.Bool:
 					long l;
 
 					if (!long.TryParse(value.ToString(), out l))
@@ -1229,7 +1212,7 @@ namespace CyroTix.Vfm.Common.StateTables
 
 					return l.ToString("#0", cultureInfo);
 
-				case FieldType.Decision:
+				case FieldType.SmallNumber:
 					int i;
 
 					if (!int.TryParse(value.ToString(), out i))
@@ -1240,31 +1223,26 @@ namespace CyroTix.Vfm.Common.StateTables
 					return i.ToString("#0", cultureInfo);
 
 				// für diese Felder keine Umwandlung in cultureInfo
-				case FieldType.NUMERIC:
-				case FieldType.EURO:
 				case FieldType.Memo:
-				case FieldType.TEXT:
-				case FieldType.CURRENCY:
-				case FieldType.SYMBOL:
-				case FieldType.Email:
-				case FieldType.SQLVAR:
-				case FieldType.Html:
+				case FieldType.String:
+				case FieldType.Symbol:
+				case FieldType.EMail:
 				case FieldType.Telephone:
 					return value.ToString();
 
-				case FieldType.DATETIME:
+				case FieldType.Date:
 					return ((DateTime?)value).Value.ToString("d", cultureInfo);
 
-				case FieldType.TIME:
-				case FieldType.DURATION:
+				case FieldType.Time:
+				case FieldType.Duration:
 					// This is the Nullable ToString, which is never null here because IsFilled has
 					// already returned false for null.
 					return ((Intervall?)value).ToString();
 
-				case FieldType.NEWID:
+				case FieldType.Guid:
 					return ((Guid?)value).ToString();
 
-				case FieldType.Callnr:
+				case FieldType.AutoIncrement:
 					int val;
 
 					if (!int.TryParse(value.ToString(), out val))
@@ -1303,42 +1281,37 @@ namespace CyroTix.Vfm.Common.StateTables
 
 			switch (field.FieldType)
 			{
-				case FieldType.MONEY:
-				case FieldType.DECIMAL:
+				case FieldType.Currency:
+				case FieldType.Decimal:
 					// Parse throws FormatException or OverflowException on bad input instead of
 					// returning a failure.
 					val = decimal.Parse(userFormatValue, cultureInfo);
 					break;
 
-				case FieldType.LogicToggle:
+				case FieldType.Bool:
 					// LogicToggle is parsed as an int and then becomes a bool in IsValueCompliant:
 					// 0 gives false, 1 gives true, and anything else fails.
 					val = int.Parse(userFormatValue, cultureInfo);
 					break;
 
-				case FieldType.INTEGER:
+				case FieldType.Number:
 					val = long.Parse(userFormatValue, cultureInfo);
 					break;
 
-				case FieldType.Callnr:
-				case FieldType.Decision:
+				case FieldType.AutoIncrement:
+				case FieldType.SmallNumber:
 					val = int.Parse(userFormatValue, cultureInfo);
 					break;
 
-				case FieldType.NUMERIC:
-				case FieldType.EURO:
 				case FieldType.Memo:
-				case FieldType.TEXT:
-				case FieldType.CURRENCY:
-				case FieldType.SYMBOL:
-				case FieldType.Email:
-				case FieldType.SQLVAR:
-				case FieldType.Html:
+				case FieldType.String:
+				case FieldType.Symbol:
+				case FieldType.EMail:
 				case FieldType.Telephone:
 					val = userFormatValue;
 					break;
 
-				case FieldType.DATETIME:
+				case FieldType.Date:
 					// A date that cannot be parsed leaves val null, which is compliant, so bad
 					// dates become null instead of throwing.
 					if (DateTime.TryParse(userFormatValue, cultureInfo, DateTimeStyles.None, out var dt))
@@ -1348,16 +1321,16 @@ namespace CyroTix.Vfm.Common.StateTables
 
 					break;
 
-				case FieldType.DURATION:
-				case FieldType.TIME:
+				case FieldType.Duration:
+				case FieldType.Time:
 					val = new Intervall(userFormatValue);
 					break;
 
-				case FieldType.NEWID:
+				case FieldType.Guid:
 					val = Guid.Parse(userFormatValue);
 					break;
-				case FieldType.IMAGE:
-				case FieldType.FILE:
+				case FieldType.Image:
+				case FieldType.Binary:
 					val = userFormatValue;
 					break;
 
