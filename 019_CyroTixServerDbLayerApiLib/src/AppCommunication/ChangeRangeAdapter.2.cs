@@ -223,10 +223,10 @@ public abstract partial class ChangeRangeAdapter : IDisposable, ISerializable, I
 
         StateTableAccess.SetValueImplicit(this, session, restrictionOptions, utransToAdd, new FieldValue[]
             {
-                new FieldValue(utransToAdd.Key.DefDb().FieldsFId(FKenns.fUniqueId_otrans), otrans.Key.UniqueId),
-                new FieldValue(utransToAdd.Key.DefDb().FieldsFId(FKenns.fDefDbTableNo_otrans), otrans.Key.DefDbTableNo),
-                new FieldValue(utransToAdd.Key.DefDb().FieldsFId(FKenns.fUniqueId_otransParent), otrans.Parent(this, session).Key.UniqueId),
-                new FieldValue(utransToAdd.Key.DefDb().FieldsFId(FKenns.fDefDbTableNo_otransParent), otrans.Parent(this, session).Key.DefDbTableNo)
+                new FieldValue(utransToAdd.Key.DefDb().FieldsFId(FKenns.OtransGuid), otrans.Key.UniqueId),
+                new FieldValue(utransToAdd.Key.DefDb().FieldsFId(FKenns.OtransTableNo), otrans.Key.DefDbTableNo),
+                new FieldValue(utransToAdd.Key.DefDb().FieldsFId(FKenns.OtransParentGuid), otrans.Parent(this, session).Key.UniqueId),
+                new FieldValue(utransToAdd.Key.DefDb().FieldsFId(FKenns.OtransParentTableNo), otrans.Parent(this, session).Key.DefDbTableNo)
             });
     }
 
@@ -334,16 +334,16 @@ public abstract partial class ChangeRangeAdapter : IDisposable, ISerializable, I
             {
                 TransChild transChild = db.Transes.FirstOrDefault(tc => tc.Trans.TableNo == (defDb as DefDbTrans)?.TableNo);
 
-                if (transChild != null && transChild.TransFromTypeCatalog == TransFromTypeCatalogMode.Copy)
+                if (transChild != null && transChild.TransFromTypeCatalog == TransFromTypeCatalogMode.TypeCatalog)
                 {
                     IFilterApi fv = CallableFactory.Call<IFilterApi>();
 
-                    int ktableno = ((DefDbCat)db.TypeCat).TableNo;
+                    int ktableno = ((DefDbObjCat)db.TypeCat).TableNo;
                     int id = -1;
 
                     SqlArgSet @if = new SqlArgSet
                     {
-                        new FIdArg(FKenns.f_Id, parent.Value<object>(this, db.FieldsFId(FKenns.fTypeFromTypeCatId), session))
+                        new FIdArg(FKenns.ObjCatId, parent.Value<object>(this, db.FieldsFId(FKenns.AllType), session))
                     };
 
                     // The catalog record is looked up by the id stored in the parent's
@@ -406,8 +406,8 @@ public abstract partial class ChangeRangeAdapter : IDisposable, ISerializable, I
                     throw new ArgumentException(LangHelper.T("5203#ifDoubleSidedOtherParent muss bei Doppelseitigen Bewegungen übergeben werden"), nameof(ifDoubleSidedOtherParent));
                 }
 
-                Field objCatIdField = db.FieldsFId(FKenns.fObjectId_Parent);
-                Field objCatIdFieldX = ifDoubleSidedOtherParent.Key.DefDb().FieldsFId(FKenns.fObjectId_Parent);
+                Field objCatIdField = db.FieldsFId(FKenns.ObjCatId);
+                Field objCatIdFieldX = ifDoubleSidedOtherParent.Key.DefDb().FieldsFId(FKenns.ObjCatId);
 
                 parentDefinition = new DoubledSidedTransParentDefinition
                 {
@@ -423,7 +423,7 @@ public abstract partial class ChangeRangeAdapter : IDisposable, ISerializable, I
             }
             else if (db is DefDbObjCat)
             {
-                Field objCatIdField = db.FieldsFId(FKenns.fObjectId_Parent);
+                Field objCatIdField = db.FieldsFId(FKenns.ObjCatId);
 
                 parentDefinition = new TransParentDefinition
                 {
@@ -440,7 +440,7 @@ public abstract partial class ChangeRangeAdapter : IDisposable, ISerializable, I
                 // Its mandant id is set to 0 and the movement's mandant goes into TransMandatorId.
                 if (parent is StateTableTransReader otrans)
                 {
-                    Field objCatIdFieldParent = otrans.Parent(this, session).Key.DefDb().FieldsFId(FKenns.fObjectId_Parent);
+                    Field objCatIdFieldParent = otrans.Parent(this, session).Key.DefDb().FieldsFId(FKenns.ObjCatId);
 
                     parentDefinition = new UTransParentDefinition
                     {
@@ -514,12 +514,12 @@ public abstract partial class ChangeRangeAdapter : IDisposable, ISerializable, I
                 .Where(rec => rec != nrecordCreated)
                 .ToList();
 
-            Field utransCount = DefUtils.DefDb(nrecordCreated.Key.DefDbTableNo).FieldsFId(FKenns.fLayoutCount);
+            Field utransCount = DefUtils.DefDb(nrecordCreated.Key.DefDbTableNo).FieldsFId(FKenns.UtransSortOrder);
 
             // The new record's layout count is the highest existing count plus one, and a missing
             // count counts as 0. For example, with existing counts 1 and 3 the new one gets 4.
             // With no siblings it gets 1.
-            int laycount = unless?.Count > 0 ? unless.Max(x => x.ValueType<int>(this, FKenns.fLayoutCount, session) ?? 0) : 0;
+            int laycount = unless?.Count > 0 ? unless.Max(x => x.ValueType<int>(this, FKenns.UtransSortOrder, session) ?? 0) : 0;
 
             SetValueImplicit(nrecordCreated, session, new FieldValue(utransCount, laycount + 1));
         }

@@ -96,7 +96,7 @@ namespace CyroTix.Server.DbLayer.Api.Lib.AppCommunication
                         // In UseId mode the transaction hangs under the type catalog record, so
                         // the parent is replaced by the catalog record whose personal id matches
                         // the object's type catalog table number field.
-                        if (transChild != null && transChild.TransFromTypeCatalog == TransFromTypeCatalogMode.UseId)
+                        if (transChild != null && transChild.TransFromTypeCatalog == TransFromTypeCatalogMode.TypeCatalog)
                         {
                             IFilterApi filterApi = Callable.CallableFactory.Call<IFilterApi>();
                                 parent =
@@ -104,8 +104,8 @@ namespace CyroTix.Server.DbLayer.Api.Lib.AppCommunication
                                         sqlargs: new SqlArgSet
                                         {
                                             new FIdArg(
-                                                FKenns.fPersonalId,
-                                                parent.Value<object>(this, objDb.FieldsFId(FKenns.fTypeCatTableNo),
+                                                FKenns.ObjCatId,
+                                                parent.Value<object>(this, objDb.FieldsFId(FKenns.AllType),
                                                     session))
                                         })
                                     ?? throw new ArgumentException(
@@ -213,8 +213,8 @@ namespace CyroTix.Server.DbLayer.Api.Lib.AppCommunication
             var linkRecord = predecessor.GetLinkReaderForPredecessor(this, session)
                 .FirstOrDefault(l =>
                 {
-                    var tableNoSucc = l.ValueType<int>(this, FKenns.fTgtTableNo, session);
-                    var uniqueIdSucc = l.ValueType<Guid>(this, FKenns.fTgtGuid, session);
+                    var tableNoSucc = l.ValueType<int>(this, FKenns.ChildTransTableNo, session);
+                    var uniqueIdSucc = l.ValueType<Guid>(this, FKenns.ChildTransGuid, session);
                     // Links with no target table or target id never match.
                     if (tableNoSucc == null || uniqueIdSucc == null)
                         return false;
@@ -254,7 +254,7 @@ namespace CyroTix.Server.DbLayer.Api.Lib.AppCommunication
                 // deleted.
                 if(record.Key.DefDbTableNo == 126)
                 {
-                    if (record.Value<string>(this, FKenns.fPersonalId, session) ==
+                    if (record.Value<string>(this, FKenns.ObjCatId, session) ==
                         SecurityToken.FromThread().UserId)
                     {
                         throw new Exception(LangHelper.T(

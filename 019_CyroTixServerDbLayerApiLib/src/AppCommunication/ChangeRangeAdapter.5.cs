@@ -157,9 +157,6 @@ namespace CyroTix.Server.DbLayer.Api.Lib.AppCommunication {
                 }
 
                 foreach (Field field in defDb.Fields) {
-                    //Keine Prüfungen für die History-Felder von UTrans
-                    if (checkRecord.Type == StateTableType.UTrans && field.Origin == UTransFieldOrigin.History)
-                        continue;
                     // Every field is checked for mandatory content even if it was not modified.
                     // The value it returns is reused for the user-entry and catalog checks.
                     object value = CheckFilledMandatoryFields(session, checkRecord, field, defDb);
@@ -179,7 +176,7 @@ namespace CyroTix.Server.DbLayer.Api.Lib.AppCommunication {
                         foreach (NonExistingCatalogFId nonExistingCatalogFid in nonExistingMandatoryCatalogFIds) {
                             Field checkedField = DefUtils.Field(defDb.TableNo, nonExistingCatalogFid.FId);
                             AddMessage(checkRecord, nonExistingCatalogFid.FId,
-                                new FieldCheckMessage(true, (int)CheckerId.ychr_CCheckFilled, checkedField, $"{LangHelper.T("1821#Pflichtkatalogeintrag nicht im Katalog vorhanden")}" +
+                                new FieldCheckMessage(true, FieldCheckMessage.MandatoryCatalogEntryDoesNotExist, checkedField, $"{LangHelper.T("1821#Pflichtkatalogeintrag nicht im Katalog vorhanden")}" +
                                     $"({checkedField.Table.Name}.{checkedField.Name}: \"{checkedField.FormatLhToDb(nonExistingCatalogFid.Value)}\" / {checkedField.Catalog.Name} ({checkedField.Table.TableNo}.{checkedField.FId}/{nonExistingCatalogFid.TableNo}))"));
                         }
                     }
@@ -229,25 +226,25 @@ namespace CyroTix.Server.DbLayer.Api.Lib.AppCommunication {
                     if (modification.FId > 2000000) //Alle Katalogmerkmale, aber noch nicht Random-Felder (ändert 2000000er FIds auf 65x.2000000-FIds um
                         continue;
                     Field field = DefUtils.Field(defDb.TableNo, modification.FId);
-                    if (field == null || field.FieldType != FieldType.Enum)
+                    if (field == null || field.FieldType != FieldType.DefCat)
                         continue;
                     Field valueField = field.IsMultiLang ? DefUtils.LangField(defDb.TableNo, field.CoreFId) : field;
                     object fieldValue = modification.Value;
-                    LocaleId coreLang = LHLang.LangFromNo("");
+                    LHLangs coreLang = LHLang.LangFromNo("");
                     // The value for the same core field in the language from LHLang.LangFromNo("")
                     // is also searched among the mods. It is taken into account together with the
                     // enum value itself.
-                    FieldValueWithBeforeValue fievald = mods.Values.FirstOrDefault(fvbv => fvbv.FId == coreLang.Multilanglike(valueField.CoreFId) && fvbv.Value != null);
+                    FieldValueWithBeforeValue fievald = mods.Values.FirstOrDefault(fvbv => fvbv.FId == valueField.CoreFId + LangHelper.GetLangOffset(coreLang) && fvbv.Value != null);
                     object langValue = fievald != null && fievald.Value != null ? fievald.Value : null;
-                    bool fieldValueContainer = fieldValue != null && fieldValue.ToString() != string.Empty && valueField.DefCat.DefCatMembers.FirstOrDefault(dcm => Equals(dcm.ID, fieldValue)) == null;
-                    bool langValueContainer = langValue != null && langValue.ToString() != string.Empty && valueField.DefCat.DefCatMembers.FirstOrDefault(dcm => Equals(dcm.ID, langValue)) == null;
+                    bool fieldValueContainer = fieldValue != null && fieldValue.ToString() != string.Empty && valueField.DefCat.DefCatMembers.FirstOrDefault(dcm => Equals(dcm.Key, fieldValue)) == null;
+                    bool langValueContainer = langValue != null && langValue.ToString() != string.Empty && valueField.DefCat.DefCatMembers.FirstOrDefault(dcm => Equals(dcm.Key, langValue)) == null;
                     // A message is raised when the enum value is null while a language value is
                     // set. It is also raised when both values are non-empty and neither is a
                     // member of the Def catalog. A single unknown value alone is not reported.
                     if ((fieldValue == null && langValue != null && langValue.ToString() != string.Empty) ||
                         (fieldValueContainer && langValueContainer)) {
                         AddMessage(checkRecord, valueField.FId,
-                            new FieldCheckMessage(true, (int)CheckerId.ychr_CheckCatExists, valueField, 
+                            new FieldCheckMessage(true, FieldCheckMessage.DoesNotExistInDefCatalog, valueField, 
                                 LangHelper.T("4994#Wert \"{0}\" nicht in Feldvorgaben (Def-Katalog) von \"{1}.{2}\" vorhanden", langValue ?? fieldValue, valueField.Table.Name, valueField.Name)));
                     }
                 }

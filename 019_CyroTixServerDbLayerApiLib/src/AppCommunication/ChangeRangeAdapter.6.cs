@@ -365,7 +365,7 @@ namespace CyroTix.Server.DbLayer.Api.Lib.AppCommunication
 					value == null
 						? "#ColumnName({0},{1})# IS NULL AND #ColumnName({2},{3})# = #ColumnValue({2},{3}, @mandatorid)# AND #ColumnName({4},{5})# != #ColumnValue({4},{5}, @uniqueid)#"
 						: "#ColumnName({0},{1})# = #ColumnValue({0},{1}, @cvvalue)# AND #ColumnName({2},{3})# = #ColumnValue({2},{3}, @mandatorid)# AND #ColumnName({4},{5})# != #ColumnValue({4},{5}, @uniqueid)#",
-					field.Table.TableNo, field.FId, tableNo, (int) FKenns.MandatorId, tableNo, (int) FKenns.Unique);
+					field.Table.TableNo, field.FId, tableNo, (int) FKenns.MandatorId, tableNo, (int) FKenns.UniqueId);
 
 			var filter = CallableFactory.Call<IFilterApi>();
 			var first = filter.InternalRetrieveFirst(tableNo, -1, innerSql, new SqlArgSet
@@ -410,7 +410,7 @@ namespace CyroTix.Server.DbLayer.Api.Lib.AppCommunication
 				}
 			}
 			
-			if (field.IsMandatory && field.FId != (int) FKenns.Id)
+			if (field.IsMandatory && field.FId != (int) FKenns.ObjCatId)
 			{
 				if (!field.IsFilled(value))
 				{
@@ -488,7 +488,7 @@ namespace CyroTix.Server.DbLayer.Api.Lib.AppCommunication
 			// primary-key field of the same language.
 			if (field.IsMultiLang && field.FId != field.CoreFId)
 			{
-				string lang = field.FId.GetLangFromFId(field.CoreFId).GetLangNo();
+				string lang = LHLang.GetLangNo(LangHelper.GetLangFromFId(field.FId, field.CoreFId));
 				pkField = field.Catalog.FieldsFId(pkField.GetLangFId(lang));
 			}
 
@@ -530,7 +530,7 @@ namespace CyroTix.Server.DbLayer.Api.Lib.AppCommunication
 		private void CheckUserEntry(StateTableReader record, int fId, object value)
 		{
 			Field field = DefUtils.Field(record.Key.DefDbTableNo, fId);
-			if (field == null || field.FieldType == FieldType.UserForm)
+			if (field == null)
 				return;
 
 			// IsValueCompliant may rewrite value through ref. Any exception, including the
@@ -614,7 +614,7 @@ namespace CyroTix.Server.DbLayer.Api.Lib.AppCommunication
 
 		public virtual void SetOption(int packageId, string key, object value, IRecord record)
 		{
-			using (new AppWatch(AppCounter.Function, AppCounter.ChangeRange_SetOption))
+			using (new AppWatch(AppCounter.DataOptionsSetTime, AppCounter.DataOptionsSetCounter))
 			{
 				// Without a record, options are stored under the shared key (0, Guid.Empty).
 				var globalKey = record != null ? new GlobalKey(record) : new GlobalKey(0, Guid.Empty);

@@ -64,7 +64,7 @@ namespace CyroTix.Server.DbLayer.Api.Lib.AppCommunication
 			// The clone reuses the source's InstanceId, so both objects point at the same
 			// server-side range. Its data context and session are the same references as the
 			// source's, not copies.
-			using (new AppWatch(AppCounter.SrvClicr, AppCounter.Dblay))
+			using (new AppWatch(AppCounter.ChangeRangeCloneTime, AppCounter.ChangeRangeCloneCounter))
 			{
 				// Setting this flag at the start means _isClone travels with the clone through
 				// serialization, in bit 7 of the flag byte.
@@ -151,7 +151,7 @@ namespace CyroTix.Server.DbLayer.Api.Lib.AppCommunication
 			if (info.GetValue("i", typeof(IList<StateTableReader>)) is IList<StateTableReader> affectedRecords)
 			{
 				long count = affectedRecords.Count;
-				AppStatistics.Book(AppCounter.SrvNofrr, count);
+				AppStatistics.Book(AppCounter.AffectedRecords, count);
 			}
 		}
 
@@ -302,13 +302,13 @@ namespace CyroTix.Server.DbLayer.Api.Lib.AppCommunication
 			// Personal records get a password policy check. It runs when a new password is
 			// supplied or when the stored password is empty, so a staff member cannot be left
 			// without a compliant password.
-			if (record.Key.DefDbTableNo == V.Personal.DefinitionInfos.Id && values != null)
+			if (record.Key.DefDbTableNo == NamedTables.ObjStaff && values != null)
 			{
-				var password = values.FirstOrDefault(v => v.FId == V.Personal.Passwort.Id);
-				var userType = values.FirstOrDefault(v => v.FId == V.Personal.Anwendertyp.Id);
+				var password = values.FirstOrDefault(v => v.FId == (int)FKenns.PersonalPassword);
+				var userType = values.FirstOrDefault(v => v.FId == (int)FKenns.PersonalUserType);
 				// When no new password is supplied but the stored one is empty, the check runs
 				// against "", so a policy with a minimum length reports the missing password.
-				if (password != null || string.IsNullOrEmpty(record.Value<string>(this, record.Key.DefDb().FieldsFId(V.Personal.Passwort.Id), session)))
+				if (password != null || string.IsNullOrEmpty(record.Value<string>(this, record.Key.DefDb().FieldsFId((int)FKenns.PersonalPassword), session)))
 					passwordMessage = CheckPasswordGuideLines(record, password != null ? password.Value : "", userType);
 
 				// Hashing has to follow the policy check, because the check needs the plain text.
@@ -339,27 +339,27 @@ namespace CyroTix.Server.DbLayer.Api.Lib.AppCommunication
 			// message shows.
 			Replace(res.ChangeRange, session, true);
 
-			if (record.Key.DefDbTableNo == V.Personal.DefinitionInfos.Id)
+			if (record.Key.DefDbTableNo == NamedTables.ObjStaff)
 			{
 				// RemoveMessage clears both the local message and the server's copy, so an old
 				// policy message does not stay after the password is fixed.
-				RemoveMessage(record, V.Personal.Passwort.Id);
+				RemoveMessage(record, (int)FKenns.PersonalPassword);
 			}
 
 			if (passwordMessage != null)
 			{
-				AddMessage(record, V.Personal.Passwort.Id, passwordMessage);
+				AddMessage(record, (int)FKenns.PersonalPassword, passwordMessage);
 			}
 
 			// The steps after this one only run for a Personal record whose new password passed
 			// the policy, and they remove any password message still held locally.
-			if (passwordMessage != null || record.Key.DefDbTableNo != V.Personal.DefinitionInfos.Id || values == null)
+			if (passwordMessage != null || record.Key.DefDbTableNo != NamedTables.ObjStaff || values == null)
 			{
 				return res.Status;
 			}
 
 			// If we lose the password, we should refresh the state of the server ChangeRange
-			if (values.FirstOrDefault(v => v.FId == V.Personal.Passwort.Id) == null)
+			if (values.FirstOrDefault(v => v.FId == (int)FKenns.PersonalPassword) == null)
 			{
 				return res.Status;
 			}
@@ -371,7 +371,7 @@ namespace CyroTix.Server.DbLayer.Api.Lib.AppCommunication
 				return res.Status;
 			}
 
-			container.Messages?.Remove(V.Personal.Passwort.Id);
+			container.Messages?.Remove((int)FKenns.PersonalPassword);
 
 			return res.Status;
 		}
@@ -393,11 +393,11 @@ namespace CyroTix.Server.DbLayer.Api.Lib.AppCommunication
 			#region Passwort- und Expireprüfung
 			FieldCheckMessage passwordMessage = null;
 
-			if (record.Key.DefDbTableNo == V.Personal.DefinitionInfos.Id && values != null)
+			if (record.Key.DefDbTableNo == NamedTables.ObjStaff && values != null)
 			{
-				var password = values.FirstOrDefault(v => v.FId == V.Personal.Passwort.Id);
-				var userType = values.FirstOrDefault(v => v.FId == V.Personal.Anwendertyp.Id);
-				if (password != null || string.IsNullOrEmpty(record.Value<string>(this, V.Personal.Passwort, session)))
+				var password = values.FirstOrDefault(v => v.FId == (int)FKenns.PersonalPassword);
+				var userType = values.FirstOrDefault(v => v.FId == (int)FKenns.PersonalUserType);
+				if (password != null || string.IsNullOrEmpty(record.Value<string>(this, FKenns.PersonalPassword, session)))
 					passwordMessage = CheckPasswordGuideLines(record, password != null ? password.Value : "", userType);
 
 				if (!string.IsNullOrEmpty(password?.Value?.ToString()))
@@ -412,23 +412,23 @@ namespace CyroTix.Server.DbLayer.Api.Lib.AppCommunication
 				_dataContext, checkUniqueFields, restrictionOptions, commitChangesIfError, forceCheckRecord, rulename, CallSource.Client, values);
 			Replace(res.ChangeRange, session, true);
 
-			if (record.Key.DefDbTableNo == V.Personal.DefinitionInfos.Id)
+			if (record.Key.DefDbTableNo == NamedTables.ObjStaff)
 			{
-				RemoveMessage(record, V.Personal.Passwort.Id);
+				RemoveMessage(record, (int)FKenns.PersonalPassword);
 			}
 
 			if (passwordMessage != null)
 			{
-				AddMessage(record, V.Personal.Passwort.Id, passwordMessage);
+				AddMessage(record, (int)FKenns.PersonalPassword, passwordMessage);
 			}
 
-			if (passwordMessage != null || record.Key.DefDbTableNo != V.Personal.DefinitionInfos.Id || values == null)
+			if (passwordMessage != null || record.Key.DefDbTableNo != NamedTables.ObjStaff || values == null)
 			{
 				return res.Status;
 			}
 
 			// If we lose the password, we should refresh the state of the server ChangeRange
-			if (values.FirstOrDefault(v => v.FId == V.Personal.Passwort.Id) == null)
+			if (values.FirstOrDefault(v => v.FId == (int)FKenns.PersonalPassword) == null)
 			{
 				return res.Status;
 			}
@@ -440,7 +440,7 @@ namespace CyroTix.Server.DbLayer.Api.Lib.AppCommunication
 				return res.Status;
 			}
 
-			container.Messages?.Remove(V.Personal.Passwort.Id);
+			container.Messages?.Remove((int)FKenns.PersonalPassword);
 
 			return res.Status;
 		}
@@ -760,7 +760,7 @@ namespace CyroTix.Server.DbLayer.Api.Lib.AppCommunication
 			DefDb db = record.Key.DefDb();
 			// A user type in the current edit takes priority over the stored one, so changing the
 			// type and the password together is checked against the new type.
-			object userType = newUserType != null ? newUserType.Value : record.Value<string>(this, record.Key.DefDb().FieldsFId(V.Personal.Anwendertyp.Id));
+			object userType = newUserType != null ? newUserType.Value : record.Value<string>(this, record.Key.DefDb().FieldsFId((int)FKenns.PersonalUserType));
 
 			// check if the user type is standard or interface.
 			// only those are subject to check the password guidelines.
@@ -782,7 +782,7 @@ namespace CyroTix.Server.DbLayer.Api.Lib.AppCommunication
 				return null;
 			}
 
-			Field passwordField = db.FieldsFId(V.Personal.Passwort.Id);
+			Field passwordField = db.FieldsFId((int)FKenns.PersonalPassword);
 
 			// A null password is treated as "", so an empty password is measured as length 0.
 			string password = newValue != null ? newValue.ToString() : "";
@@ -891,8 +891,8 @@ namespace CyroTix.Server.DbLayer.Api.Lib.AppCommunication
 
 			// Nothing is edited here, so the policy is only applied when the stored password is
 			// empty.
-			if (record.Key.DefDbTableNo == V.Personal.DefinitionInfos.Id &&
-				string.IsNullOrEmpty(record.Value<string>(this, DefUtils.Field(V.Personal.DefinitionInfos.Id, V.Personal.Passwort.Id), session)))
+			if (record.Key.DefDbTableNo == NamedTables.ObjStaff &&
+				string.IsNullOrEmpty(record.Value<string>(this, DefUtils.Field(NamedTables.ObjStaff, (int)FKenns.PersonalPassword), session)))
 			{
 				passwordMessage = CheckPasswordGuideLines(record, "", null);
 			}
@@ -902,17 +902,17 @@ namespace CyroTix.Server.DbLayer.Api.Lib.AppCommunication
 			var changeRange = CallableFactory.Call<IChangeRangeApi>().ClearOldAndCheckNewRecord(changeRangesToRemove, InstanceId, new KeyTimeStamp(record, this, session), restrictionOptions, session);
 			Replace(changeRange.ChangeRange, session, true);
 
-			if (record.Key.DefDbTableNo == V.Personal.DefinitionInfos.Id)
+			if (record.Key.DefDbTableNo == NamedTables.ObjStaff)
 			{
-				RemoveMessage(record, V.Personal.Passwort.Id);
+				RemoveMessage(record, (int)FKenns.PersonalPassword);
 			}
 
 			if (passwordMessage != null)
 			{
-				AddMessage(record, V.Personal.Passwort.Id, passwordMessage);
+				AddMessage(record, (int)FKenns.PersonalPassword, passwordMessage);
 			}
 
-			if (passwordMessage != null || record.Key.DefDbTableNo != V.Personal.DefinitionInfos.Id)
+			if (passwordMessage != null || record.Key.DefDbTableNo != NamedTables.ObjStaff)
 			{
 				return;
 			}
@@ -924,7 +924,7 @@ namespace CyroTix.Server.DbLayer.Api.Lib.AppCommunication
 				return;
 			}
 
-			container.Messages?.Remove(V.Personal.Passwort.Id);
+			container.Messages?.Remove((int)FKenns.PersonalPassword);
 		}
 
 		public override void ClearLocks()

@@ -51,7 +51,7 @@ namespace CyroTix.Server.DbLayer.Api.Lib.AppCommunication
 		{
 			// Copy constructor. Containers are rebuilt with fresh keys, deletion containers are
 			// shared by reference, and the record list is copied.
-			using (new AppWatch(AppCounter.Duplicate_I, AppCounter.Duplicate_O))
+			using (new AppWatch(AppCounter.ChangeRangeCloneTime, AppCounter.ChangeRangeCloneCounter))
 			{
 				this.InstanceId = cloneMe.InstanceId;
 				this._dataContext = cloneMe._dataContext;
@@ -132,7 +132,7 @@ namespace CyroTix.Server.DbLayer.Api.Lib.AppCommunication
 			{
 				var cnt = records.Count;
 				AppStatistics.Book(
-					AppCounter.Select_O,
+					AppCounter.AffectedRecords,
 					cnt);
 			}
 		}
@@ -1069,7 +1069,7 @@ namespace CyroTix.Server.DbLayer.Api.Lib.AppCommunication
 			{
 				return new FieldCheckMessage(
 					true,
-					(int)SystemErrorClass.PasswordPolicyViolation,
+					10004,
 					defField,
 					LangHelper.T("6218#Personal-Passwort-Länge mindestens {0} Zeichen", minPwLength) + defField.Name + " (" + defUser.Name + ")");
 			}
@@ -1084,7 +1084,7 @@ namespace CyroTix.Server.DbLayer.Api.Lib.AppCommunication
 				{
 					return new FieldCheckMessage(
 						true,
-						(int)SystemErrorClass.PasswordPolicyViolation,
+						10004,
 						defField,
 						LangHelper.T("7616#Das Passwort darf nicht den Loginnamen enthalten.") + defField.Name + " (" + defUser.Name + ")");
 				}
@@ -1103,7 +1103,7 @@ namespace CyroTix.Server.DbLayer.Api.Lib.AppCommunication
 					{
 						return new FieldCheckMessage(
 							true,
-							(int) SystemErrorClass.PasswordPolicyViolation,
+							10004,
 							defField,
 							LangHelper.T("8908#Das Passwort darf nicht den Begriff '{0}' enthalten.", term) + defField.Name + " (" + defUser.Name + ")");
 					}
@@ -1136,7 +1136,7 @@ namespace CyroTix.Server.DbLayer.Api.Lib.AppCommunication
 				{
 					return new FieldCheckMessage(
 						true,
-						(int)SystemErrorClass.PasswordPolicyViolation,
+						10004,
 						defField,
 						LangHelper.T("7615#Das Passwort entspricht nicht den Komplexitätsrichtlinien. Bedingung {0} nicht erfüllt.", failedRules) + defField.Name + " (" + defUser.Name + ")");
 				}

@@ -59,7 +59,7 @@ namespace CyroTix.Server.DbLayer.Api.Lib.AppCommunication {
         // Mandatory check on the record's current values, done before the per-field checks, with
         // field 1000 left out.
         if (field.IsMandatory&&field.FId!=1000&&!field.IsFilled(firstOrReNullRecValue))
-          AddMessage(record, field.FId, new FieldCheckMessage(true, CheckingCodes.MandatoryFieldNotFilled, field, LangHelper.T("1820#Pflichtfeld nicht gefüllt: ")+field.Name+" ("+record.Key.DefDb().Name+")"));
+          AddMessage(record, field.FId, new FieldCheckMessage(true, FieldCheckMessage.MandatoryFieldNotFilled, field, LangHelper.T("1820#Pflichtfeld nicht gefüllt: ")+field.Name+" ("+record.Key.DefDb().Name+")"));
       }
       var noneExistingCatalogFids=new List<NonExistingCatalogFId>();
       foreach (var fieldToCheck in record.Key.DefDb().Fields) {
@@ -81,7 +81,7 @@ namespace CyroTix.Server.DbLayer.Api.Lib.AppCommunication {
           if (fieldDef.HasLength()) {
             if (fieldDef.Length.HasValue) {
               if (strValueForChecking.Length>fieldDef.Length.Value)
-                AddMessage(record, fieldDef.FId, new FieldCheckMessage(true, CheckingCodes.StringFieldTooLong, fieldDef, LangHelper.T("5056#Feldinhalt \"{0}\" von Feld \"{1}.{2}\" ({3}.{4}) zu lang. Erlaubt sind {5} Zeichen.", strValueForChecking, fieldDef.Table.Name.ToString(), fieldDef.Name.ToString(), fieldDef.Table.TableNo, fieldDef.FId, fieldDef.Length.Value)));
+                AddMessage(record, fieldDef.FId, new FieldCheckMessage(true, FieldCheckMessage.FieldContentTooLong, fieldDef, LangHelper.T("5056#Feldinhalt \"{0}\" von Feld \"{1}.{2}\" ({3}.{4}) zu lang. Erlaubt sind {5} Zeichen.", strValueForChecking, fieldDef.Table.Name.ToString(), fieldDef.Name.ToString(), fieldDef.Table.TableNo, fieldDef.FId, fieldDef.Length.Value)));
             }
           }
           if (fieldDef.HasMinMax()) {
@@ -89,9 +89,9 @@ namespace CyroTix.Server.DbLayer.Api.Lib.AppCommunication {
             // parse gets no range message here, only whatever CheckUserEntry reported.
             if (decimal.TryParse(modifiedField.Value.ToString(), out decimal numericValue)) {
               if (fieldDef.Minimum.HasValue&&numericValue<fieldDef.Minimum.GetValueOrDefault()&&fieldDef.Minimum.HasValue)
-                AddMessage(record, fieldDef.FId, new FieldCheckMessage(true, CheckingCodes.NumericFieldTooSmall, fieldDef, LangHelper.T("5057#Feldinhalt \\\"{0}\\\" von Feld \"{1}.{2}\" ({3}.{4}) zu klein. Er muß mindestens ({5}) betragen.", numericValue, fieldDef.Table.Name.ToString(), fieldDef.Name.ToString(), fieldDef.Table.TableNo, fieldDef.FId, fieldDef.Minimum.Value)));
+                AddMessage(record, fieldDef.FId, new FieldCheckMessage(true, FieldCheckMessage.FieldContentTooShort, fieldDef, LangHelper.T("5057#Feldinhalt \\\"{0}\\\" von Feld \"{1}.{2}\" ({3}.{4}) zu klein. Er muß mindestens ({5}) betragen.", numericValue, fieldDef.Table.Name.ToString(), fieldDef.Name.ToString(), fieldDef.Table.TableNo, fieldDef.FId, fieldDef.Minimum.Value)));
               if (fieldDef.Maximum.HasValue&&numericValue>fieldDef.Maximum.GetValueOrDefault()&&fieldDef.Maximum.HasValue)
-                AddMessage(record, fieldDef.FId, new FieldCheckMessage(true, CheckingCodes.StringFieldTooLong, fieldDef, LangHelper.T("5058#Feldinhalt \"{0}\" von Feld \"{1}.{2}\" ({3}.{4}) zu groß. Er darf höchstens ({5}) betragen.", numericValue, fieldDef.Table.Name.ToString(), fieldDef.Name.ToString(), fieldDef.Table.TableNo, fieldDef.FId, fieldDef.Maximum.Value)));
+                AddMessage(record, fieldDef.FId, new FieldCheckMessage(true, FieldCheckMessage.FieldContentTooLong, fieldDef, LangHelper.T("5058#Feldinhalt \"{0}\" von Feld \"{1}.{2}\" ({3}.{4}) zu groß. Er darf höchstens ({5}) betragen.", numericValue, fieldDef.Table.Name.ToString(), fieldDef.Name.ToString(), fieldDef.Table.TableNo, fieldDef.FId, fieldDef.Maximum.Value)));
             }
           }
           if (modifiedField.FId<=2_000_000) { // Feld-ID, die höchstens 2 Mio. ist,..
@@ -107,7 +107,7 @@ namespace CyroTix.Server.DbLayer.Api.Lib.AppCommunication {
               // The value is compared with the catalog members as strings, using the core
               // language's form of each member, so a match depends on identical string formatting.
               if (nonLangFieldDef.FieldType==FieldType.Catalog &&nonLangFieldDef.IsFilled(modifiedField.Value)&& nonLangFieldDef.DefCat.DefCatMembers.FirstOrDefault(defcat => defcat.Value.ToString(coreLang, false) == mf.Value.ToString())==null) {
-                AddMessage(record, nonLangFieldDef.FId, new FieldCheckMessage(true, CheckingCodes.CatalogValueNotFoundInDefCats, nonLangFieldDef, LangHelper.T("4994#Wert \"{0}\" nicht in Feldvorgaben (Def-Katalog) von \"{1}.{2}\" vorhanden", mf.Value, nonLangFieldDef.Table.Name, nonLangFieldDef.Name)));
+                AddMessage(record, nonLangFieldDef.FId, new FieldCheckMessage(true, FieldCheckMessage.DoesNotExistInDefCatalog, nonLangFieldDef, LangHelper.T("4994#Wert \"{0}\" nicht in Feldvorgaben (Def-Katalog) von \"{1}.{2}\" vorhanden", mf.Value, nonLangFieldDef.Table.Name, nonLangFieldDef.Name)));
               }
             }
           }
@@ -122,7 +122,7 @@ namespace CyroTix.Server.DbLayer.Api.Lib.AppCommunication {
         // Überprüfungsreturn hat Fehler gefunden:
         for (int j=0; j<checkResult.Length; j++) {
           var field=DefUtils.Field(defDb.TableNo, checkResult[j].FId);
-          AddMessage(record, field.FId, new FieldCheckMessage(true, CheckingCodes.MandatoryCatalogEntryNotFound, field, LangHelper.T("1821#Pflichtkatalogeintrag nicht im Katalog vorhanden")+"("+field.Table.Name+"."+field.Name+": \""+checkResult[j].Value+"\" / "+field.Catalog.Name+" ("+field.Table.TableNo+"."+field.FId+"/"+field.Catalog.TableNo+"))"));
+          AddMessage(record, field.FId, new FieldCheckMessage(true, FieldCheckMessage.MandatoryCatalogEntryDoesNotExist, field, LangHelper.T("1821#Pflichtkatalogeintrag nicht im Katalog vorhanden")+"("+field.Table.Name+"."+field.Name+": \""+checkResult[j].Value+"\" / "+field.Catalog.Name+" ("+field.Table.TableNo+"."+field.FId+"/"+field.Catalog.TableNo+"))"));
         }
       }
       return true;
@@ -147,7 +147,7 @@ namespace CyroTix.Server.DbLayer.Api.Lib.AppCommunication {
 #pragma warning restore RCS1245 // Use Equals() for value type.
       } catch (sy::Exception ex) {
         var errorMessage=LangHelper.T("6574#Feld von Typ {0} ist nicht kompatibel mit dem Wert {1}", fieldDef.FieldType, value);
-        AddMessage(record, fieldDef.FId, new FieldCheckMessage(true, CheckingCodes.ValueCheckError, fieldDef, errorMessage, ex.Message));
+        AddMessage(record, fieldDef.FId, new FieldCheckMessage(true, FieldCheckMessage.WrongUserEntry, fieldDef, errorMessage, ex.Message));
       }
     }
 

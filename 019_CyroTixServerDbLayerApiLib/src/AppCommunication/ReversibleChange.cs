@@ -136,7 +136,7 @@ namespace CyroTix.Server.DbLayer.Api.Lib.AppCommunication
                 // Enum and option values are matched case-insensitively and replaced with the
                 // member's own spelling, e.g. "open" becomes "Open". The first match wins;
                 // unmatched values pass through.
-                if (field.FieldType == FieldType.Enum || field.FieldType == FieldType.Option)
+                if (field.FieldType == FieldType.DefCat)
                     {
                     if (field.DefCat != null && value.Value != null)
                         {
@@ -415,7 +415,7 @@ namespace CyroTix.Server.DbLayer.Api.Lib.AppCommunication
                         record = ((StateTableUTransReader)record).GetParent(changeRange, session);
                         fId = (FKenns)utransField.OriginField.FId;
                         break;
-                    case UTransFieldOrigin.Backward:
+                    case UTransFieldOrigin.Child:
                         record = ((StateTableUTransReader)record).AsTrans(changeRange, session, null);
                         fId = (FKenns)utransField.OriginField.FId;
                         break;
@@ -467,7 +467,7 @@ namespace CyroTix.Server.DbLayer.Api.Lib.AppCommunication
                         record = utransRecord.GetParent(changeRange, session);
                         field = field.OriginField;
                         break;
-                    case UTransFieldOrigin.Backward:
+                    case UTransFieldOrigin.Child:
                         record = utransRecord.AsTrans(null, null, null);
                         field = field.OriginField;
                         break;

@@ -435,7 +435,7 @@ namespace CyroTix.Server.DbLayer.Api.Lib.AppCommunication
         /// </summary>
         public override bool ReorderUtranses(int utransTableNo, StateTableKey otransKey)
         {
-            var mainPosField = DefUtils.Field(utransTableNo, (int)FKenns.PF);
+            var mainPosField = DefUtils.Field(utransTableNo, (int)FKenns.UtransSortOrder);
 
             var otrans =
                 (CallableFactory.Call<IRecordApi>().GetRecordByUniqueId(otransKey.DefDbTableNo, otransKey.UniqueId,
@@ -462,7 +462,7 @@ namespace CyroTix.Server.DbLayer.Api.Lib.AppCommunication
                 if (record.Type != StateTableType.UTrans || !IsRecordCreated(record))
                     continue;
 
-                changedUtrans.Add(record.Key, record.ValueType<int>(this, FKenns.PF).Value);
+                changedUtrans.Add(record.Key, record.ValueType<int>(this, FKenns.UtransSortOrder).Value);
             }
 
             foreach (var change in changedUtrans)

@@ -1339,7 +1339,7 @@ namespace CyroTix.Server.DbLayer.Api.Lib.Util
             // template. Any missing value aborts with the same message.
             if (otransRecord == null)
             {
-                var tableNo = utransTemplate.ValueType<int>(cr, utransTemplate.Key.DefDb().FieldsFId(FKenns.UTransOTransTableNo), session);
+                var tableNo = utransTemplate.ValueType<int>(cr, utransTemplate.Key.DefDb().FieldsFId(FKenns.OtransTableNo), session);
 
                 if (!tableNo.HasValue)
                 {
@@ -1347,13 +1347,13 @@ namespace CyroTix.Server.DbLayer.Api.Lib.Util
                 }
 
                 var transDefDb = DefUtils.DefDb(tableNo.Value);
-                var transGuid = utransTemplate.ValueType<Guid>(cr, utransTemplate.Key.DefDb().FieldsFId(FKenns.UTransOTransUniqueId), session);
+                var transGuid = utransTemplate.ValueType<Guid>(cr, utransTemplate.Key.DefDb().FieldsFId(FKenns.OtransGuid), session);
                 if (!transGuid.HasValue)
                 {
                     throw new NullReferenceException(LangHelper.T("5992#Es wurden keine Bewegunginformationen an diesem Unterbewegungstemplate gefunden."));
                 }
 
-                var clientId = utransTemplate.ValueType<int>(cr, utransTemplate.Key.DefDb().FieldsFId(FKenns.UTransOTransClientId), session);
+                var clientId = utransTemplate.ValueType<int>(cr, utransTemplate.Key.DefDb().FieldsFId(FKenns.OtransMandatorId), session);
 
                 if (!clientId.HasValue)
                 {
@@ -1625,13 +1625,13 @@ namespace CyroTix.Server.DbLayer.Api.Lib.Util
                 return parentRecord;
             }
 
-            var utransCatalogValue = utransTemplate.Value<object>(cr, utransDefDb.FieldsFId(FKenns.ParentCatalog), session);
+            var utransCatalogValue = utransTemplate.Value<object>(cr, utransDefDb.FieldsFId(FKenns.ParentId), session);
             if (session != null)
             {
                 // Matches are by parent table and equal catalog value, and the first match is
                 // taken.
                 parentRecord = session.ToSaved
-                    .FirstOrDefault(s => s.Key.DefDbTableNo == utransDefDb.Parent.TableNo && Equals(s.Value<object>(cr, FKenns.ParentCatalog, session), utransCatalogValue)) as StateTableObjCatReader;
+                    .FirstOrDefault(s => s.Key.DefDbTableNo == utransDefDb.Parent.TableNo && Equals(s.Value<object>(cr, FKenns.ObjCatId, session), utransCatalogValue)) as StateTableObjCatReader;
             }
 
             if (parentRecord != null)
@@ -1641,7 +1641,7 @@ namespace CyroTix.Server.DbLayer.Api.Lib.Util
 
             if (cr != null)
             {
-                parentRecord = cr.Records.FirstOrDefault(s => s.Key.DefDbTableNo == utransDefDb.Parent.TableNo && Equals(s.Value<object>(cr, FKenns.ParentCatalog, session), utransCatalogValue)) as StateTableObjCatReader;
+                parentRecord = cr.Records.FirstOrDefault(s => s.Key.DefDbTableNo == utransDefDb.Parent.TableNo && Equals(s.Value<object>(cr, FKenns.ObjCatId, session), utransCatalogValue)) as StateTableObjCatReader;
             }
 
             if (parentRecord != null)
@@ -1651,7 +1651,7 @@ namespace CyroTix.Server.DbLayer.Api.Lib.Util
 
             if (cr?.AffectedRecords != null)
             {
-                parentRecord = cr.AffectedRecords.FirstOrDefault(s => s.Key.DefDbTableNo == utransDefDb.Parent.TableNo && Equals(s.Value<object>(cr, FKenns.ParentCatalog, session), utransCatalogValue)) as StateTableObjCatReader;
+                parentRecord = cr.AffectedRecords.FirstOrDefault(s => s.Key.DefDbTableNo == utransDefDb.Parent.TableNo && Equals(s.Value<object>(cr, FKenns.ObjCatId, session), utransCatalogValue)) as StateTableObjCatReader;
             }
 
             // The server lookup runs without restrictions, since null is passed for them.

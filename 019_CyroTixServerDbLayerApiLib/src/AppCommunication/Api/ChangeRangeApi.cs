@@ -812,7 +812,7 @@ namespace CyroTix.Server.DbLayer.Api.Lib.AppCommunication.Api
             if (StateTableFlags.DisableLocking)
                 return new Tuple<bool, LockResult>(true, null);
 
-            using (new AppWatch(AppCounter.Locking, AppCounter.Locking_InternalLock))
+            using (new AppWatch(AppCounter.LockTime, AppCounter.LockCounter))
             {
                 if (LockManager.Instance.AlreadyLocked(crId, key))
                     return new Tuple<bool, LockResult>(true, null);
@@ -915,7 +915,7 @@ namespace CyroTix.Server.DbLayer.Api.Lib.AppCommunication.Api
             {
                 try
                 {
-                    var lastRecordChangeTimeStr = rec.Inner.GetFieldValue((int)FKenns.Fremdschl);
+                    var lastRecordChangeTimeStr = rec.Inner.GetFieldValue((int)FKenns.TimeStamp);
                     // The field value may be a boxed DateTime, null or something else; the "as
                     // DateTime?" cast yields null for anything that is not a DateTime, so null and
                     // wrong-typed values are told apart on the next lines.
@@ -952,7 +952,7 @@ namespace CyroTix.Server.DbLayer.Api.Lib.AppCommunication.Api
             try
             {
                 var defDb = key.DefDb();
-                var timestampField = defDb.FieldsFId(FKenns.Fremdschl);
+                var timestampField = defDb.FieldsFId(FKenns.TimeStamp);
                 var fieldGuid = defDb.FieldsFId(FKenns.UniqueId);
 
                 var sql = $"SELECT #column({defDb.TableNo}, {timestampField.FId})# " +

@@ -44,7 +44,7 @@ namespace CyroTix.Server.DbLayer.Api.Lib.AppCommunication.Api
         {
             // A row only counts as a non-template when its template reference is NULL or 0; both
             // states are treated alike.
-            return $" (#ColumnName({defTblNo}, {(int) FKenns.FklTemplateFor})# IS NULL OR #ColumnName({defTblNo}, {(int) FKenns.FklTemplateFor})# = 0)";
+            return $" (#ColumnName({defTblNo}, {(int) FKenns.FlagTemplate})# IS NULL OR #ColumnName({defTblNo}, {(int) FKenns.FlagTemplate})# = 0)";
         }
 
         public static string BuildOr(int defTblNo, FIdArg[] args)
@@ -75,24 +75,24 @@ namespace CyroTix.Server.DbLayer.Api.Lib.AppCommunication.Api
                 throw new System.ArgumentException(LangHelper.T("9530#Parent Datensatz nicht vorhanden."));
 
             var parentDefDb = parent.Key.DefDb();
-            var field = DefUtils.Field(parent.Key.DefDbTableNo, (int) FKenns.FklObj);
+            var field = DefUtils.Field(parent.Key.DefDbTableNo, (int) FKenns.UniqueId);
             var parGuid = parent.ValueType<System.Guid>(cr, field, session);
             // If the parent's table reaches defTblNo through a trans that is taken from the type
             // catalog, the filter targets the catalog record rather than the parent itself.
             if (parentDefDb is DefDbObject objDef)
             {
                 var trans = objDef.Transes.FirstOrDefault(tc => tc.Trans.TableNo == defTblNo);
-                if (trans != null && trans.TransFromTypeCatalog != TransFromTypeCatalogMode.NotTrans)
+                if (trans != null && trans.TransFromTypeCatalog != TransFromTypeCatalogMode.Self)
                 {
                     // This cast throws InvalidCastException for any parent that is not a
                     // StateTableObjCatReader.
                     var parCat = ((StateTableObjCatReader) parent).TypeCatalog(cr, session);
                     if (parCat != null)
                     {
-                        field = DefUtils.Field(parCat.Key.DefDbTableNo, (int) FKenns.FklObj);
+                        field = DefUtils.Field(parCat.Key.DefDbTableNo, (int) FKenns.UniqueId);
                         switch (trans.TransFromTypeCatalog)
                         {
-                            case TransFromTypeCatalogMode.ByFKenn:
+                            case TransFromTypeCatalogMode.TypeCatalog:
                             {
                                 parGuid = parCat.ValueType<System.Guid>(cr, field, session);
                                 parentDefDb = parCat.Key.DefDb();
@@ -112,14 +112,14 @@ namespace CyroTix.Server.DbLayer.Api.Lib.AppCommunication.Api
             // simply matches rows whose parent object is Guid.Empty.
             var parGuidVal = parGuid != null ? parGuid.Value : System.Guid.Empty;
             var fkMasterFId = (int) FKenns.ParentTableNo;
-            var fkParentFId = (int) FKenns.FklParentObj;
+            var fkParentFId = (int) FKenns.ParentUniqueId;
 
             // Tables for which IsUTrans holds point to their owner through the master columns, not
             // the parent columns.
             if (DefUtils.IsUTrans(defTblNo))
             {
-                fkMasterFId = (int) FKenns.FklMasterTbl;
-                fkParentFId = (int) FKenns.FklMasterObj;
+                fkMasterFId = (int) FKenns.OtransTableNo;
+                fkParentFId = (int) FKenns.OtransGuid;
             }
 
             // The parameter names here must stay the same as the keys of the FIdArg entries below.

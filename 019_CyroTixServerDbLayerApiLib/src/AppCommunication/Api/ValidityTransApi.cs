@@ -38,7 +38,7 @@ namespace CyroTix.Server.DbLayer.Api.Lib.AppCommunication.Api
 
             if (ignoreRecordGuid != null)
             {
-                sqlClause += " AND " + FilterApiHelper.BuildCompare(defNoTrans, (int)FKenns.Fken_Key, "ignoreRecordGuid", "!="); ;
+                sqlClause += " AND " + FilterApiHelper.BuildCompare(defNoTrans, (int)FKenns.UniqueId, "ignoreRecordGuid", "!="); ;
                 argSet.Add(new SqlArg("ignoreRecordGuid", ignoreRecordGuid));
 
             }
@@ -134,7 +134,7 @@ namespace CyroTix.Server.DbLayer.Api.Lib.AppCommunication.Api
 
             if (ignoreRecordGuid != null)
             {
-                sqlClause += " AND " + FilterApiHelper.BuildCompare(defNoTrans, (int)FKenns.Fken_Key, "ignoreRecordGuid", "!=");
+                sqlClause += " AND " + FilterApiHelper.BuildCompare(defNoTrans, (int)FKenns.UniqueId, "ignoreRecordGuid", "!=");
                 argSet.Add(new SqlArg("ignoreRecordGuid", ignoreRecordGuid));
             }
 
@@ -230,7 +230,7 @@ namespace CyroTix.Server.DbLayer.Api.Lib.AppCommunication.Api
 
             if (ignoreRecordGuid != null)
             {
-                sqlClause += " AND " + FilterApiHelper.BuildCompare(defNoTrans, (int)FKenns.Fken_Key, "ignoreRecordGuid", "!=");
+                sqlClause += " AND " + FilterApiHelper.BuildCompare(defNoTrans, (int)FKenns.UniqueId, "ignoreRecordGuid", "!=");
                 argSet.Add(new SqlArg("ignoreRecordGuid", ignoreRecordGuid));
             }
 
@@ -308,7 +308,7 @@ namespace CyroTix.Server.DbLayer.Api.Lib.AppCommunication.Api
 
             if (ignoreRecordGuid != null)
             {
-                sqlClause += " AND " + FilterApiHelper.BuildCompare(defNoTrans, (int)FKenns.Fken_Key, "ignoreRecordGuid", "!=");
+                sqlClause += " AND " + FilterApiHelper.BuildCompare(defNoTrans, (int)FKenns.UniqueId, "ignoreRecordGuid", "!=");
                 argSet.Add(new SqlArg("ignoreRecordGuid", ignoreRecordGuid));
             }
 
@@ -410,7 +410,7 @@ namespace CyroTix.Server.DbLayer.Api.Lib.AppCommunication.Api
 
             if (ignoreRecordGuid != null)
             {
-                sqlClause += " AND " + FilterApiHelper.BuildCompare(defNoTrans, (int)FKenns.Fken_Key, "ignoreRecordGuid", "!=");
+                sqlClause += " AND " + FilterApiHelper.BuildCompare(defNoTrans, (int)FKenns.UniqueId, "ignoreRecordGuid", "!=");
                 argSet.Add(new SqlArg("ignoreRecordGuid", ignoreRecordGuid));
             }
 
@@ -478,7 +478,7 @@ namespace CyroTix.Server.DbLayer.Api.Lib.AppCommunication.Api
 
             if (ignoreRecordGuid != null)
             {
-                sqlClause += " AND " + FilterApiHelper.BuildCompare(defNoTrans, (int)FKenns.Fken_Key, "ignoreRecordGuid", "!=");
+                sqlClause += " AND " + FilterApiHelper.BuildCompare(defNoTrans, (int)FKenns.UniqueId, "ignoreRecordGuid", "!=");
                 argSet.Add(new SqlArg("ignoreRecordGuid", ignoreRecordGuid));
             }
 

@@ -136,18 +136,12 @@ namespace CyroTix.Server.DbLayer.Api.Lib.AppCommunication.Serializables
             {
                 case FieldType.String:
                 case FieldType.Memo:
-                case FieldType.Enum:
+                case FieldType.DefCat:
                 case FieldType.Symbol:
-                case FieldType.Regex:
-                case FieldType.Formlet:
                 case FieldType.Url:
                 case FieldType.Password:
-                case FieldType.VirtualFields:
                     return string.CompareOrdinal(Value.ToString(), fv.Value.ToString()) * iFactor;
                 case FieldType.Number:
-                case FieldType.FId:
-                case FieldType.Grp:
-                case FieldType.DefTable:
                     // These casts require Value to hold a boxed Int32; any other runtime type
                     // throws InvalidCastException.
                     return ((Int32)Value).CompareTo((Int32)fv.Value) * iFactor;
@@ -162,7 +156,6 @@ namespace CyroTix.Server.DbLayer.Api.Lib.AppCommunication.Serializables
                 case FieldType.Guid:
                     return ((Guid)Value).CompareTo((Guid)fv.Value) * iFactor;
                 case FieldType.Bool:
-                case FieldType.Const:
                     // Bool and Const values are only tested for equality. Any difference returns
                     // iFactor, whichever side is larger.
                     return Value.Equals(fv.Value) ? 0 : iFactor;

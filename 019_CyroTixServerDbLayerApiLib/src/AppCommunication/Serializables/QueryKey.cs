@@ -85,8 +85,8 @@ namespace CyroTix.Server.DbLayer.Api.Lib.AppCommunication.Serializables {
       );
       SqlWhereParameters = sqlParams;
       var orderList = orderBy.ToList();
-      if (orderList.All(fv => fv.Value.FId != (int)FKenns.ChangeDbtab)) {
-        orderList.Add(new KeyValuePair<DbOrder, Field>(DbOrder.Asc, DefUtils.Field(defDbTableNo, (int)FKenns.ChangeDbtab)));
+      if (orderList.All(fv => fv.Value.FId != (int)FKenns.UniqueId)) {
+        orderList.Add(new KeyValuePair<DbOrder, Field>(DbOrder.Asc, DefUtils.Field(defDbTableNo, (int)FKenns.UniqueId)));
       }
       OrderBy = orderList.Where(kv => kv.Value.FId != (int)FKenns.Index)
         .Select(kv => new KeyValuePair<DbOrder, int>(kv.Key, kv.Value.FId))
@@ -97,7 +97,7 @@ namespace CyroTix.Server.DbLayer.Api.Lib.AppCommunication.Serializables {
     public QueryKey(int defTableNo, Guid uniqueId) : this(
       defTableNo, new FilterConstraint[] {
 #pragma warning disable CS0618 // Typ oder Element ist veraltet
-        new FieldValueFilter(DefDbWorld.CreateDefDbWorld().Tables[defTableNo].FieldsFId(FKenns.ChangeDbtab), uniqueId),
+        new FieldValueFilter(DefDbWorld.CreateDefDbWorld().Tables[defTableNo].FieldsFId(FKenns.UniqueId), uniqueId),
 #pragma warning restore CS0618 // Typ oder Element ist veraltet
       }, null
     ) { }
@@ -188,15 +188,15 @@ namespace CyroTix.Server.DbLayer.Api.Lib.AppCommunication.Serializables {
           new List<KeyValuePair<DbOrder, int>>() :
           OrderBy.Where(o => o.Value != (int)FKenns.Index).ToList();
       if (orderBy.Count > 0) {
-        if (orderBy.All(oo => oo.Value != (int)FKenns.ChangeDbtab)) {
-          orderBy.Add(new KeyValuePair<DbOrder, int>(DbOrder.Asc, (int)FKenns.ChangeDbtab));
+        if (orderBy.All(oo => oo.Value != (int)FKenns.UniqueId)) {
+          orderBy.Add(new KeyValuePair<DbOrder, int>(DbOrder.Asc, (int)FKenns.UniqueId));
         }
 
         var dd = DefUtils.DefDb(DefDbTableNo);
         string orderStr = orderBy.Aggregate(
           "",
           (current, o) => 
-            (o.Value == (int) FKenns.ChangeDbtab)
+            (o.Value == (int) FKenns.UniqueId)
               ? $"{current} #COLUMNNAME({DefDbTableNo}, {o.Value})# {o.Key}, "
               : $"{current} #COLUMNNAME({DefDbTableNo}, {o.Value}, {dd.FieldsFId(o.Value).DefaultValue()})# {o.Key}, "
         );

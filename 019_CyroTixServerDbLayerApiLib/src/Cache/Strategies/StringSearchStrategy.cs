@@ -118,10 +118,8 @@ namespace CyroTix.Server.DbLayer.Api.Lib.Cache.Strategies
             if (field == null)
                 return null;
 
-            // Object catalog tables qualify on any string field, while a RBeltPositionsSearch
-            // field qualifies on any table.
-            if ((defDb is DefDbObjCat && field.FieldType == FieldType.String) ||
-                field.FieldType == FieldType.RBeltPositionsSearch)
+            // Object catalog tables qualify on any string field.
+            if (defDb is DefDbObjCat && field.FieldType == FieldType.String)
                 return argument;
 
             return null;

@@ -41,7 +41,7 @@ namespace CyroTix.Server.DbLayer.Api.Lib.Cache.Strategies
             if (order != null)
                 return false;
 
-            var argument = QueryCacheHelper.IsArg(where, values, FKenns.UIdTRefVal);
+            var argument = QueryCacheHelper.IsArg(where, values, FKenns.OtransGuid);
 
             if (argument == null)
                 return false;
@@ -71,7 +71,7 @@ namespace CyroTix.Server.DbLayer.Api.Lib.Cache.Strategies
             if (order != null)
                 return;
 
-            var argument = QueryCacheHelper.IsArg(where, arguments, FKenns.UIdTRefVal);
+            var argument = QueryCacheHelper.IsArg(where, arguments, FKenns.OtransGuid);
 
             if (argument == null)
                 return;
@@ -98,7 +98,7 @@ namespace CyroTix.Server.DbLayer.Api.Lib.Cache.Strategies
             // The reference id is read from the changed record itself, so only the list for that
             // id is dropped.
             var uniqueId = (Guid) StateTableAccess.GetFieldValue<object>(session, cr, (ReversibleChange) null,
-                (int) FKenns.UIdTRefVal, record);
+                (int) FKenns.OtransGuid, record);
             // Unlike UniqueKeySearchStrategy, the table number is not mapped, so the key matches
             // the one used on store.
             UTransKeyCache.Remove(new GlobalKey(record.Key.DefDbTableNo, uniqueId));

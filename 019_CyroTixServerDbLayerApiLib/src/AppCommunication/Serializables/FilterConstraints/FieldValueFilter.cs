@@ -45,7 +45,7 @@ namespace CyroTix.Server.DbLayer.Api.Lib.AppCommunication.Serializables.FilterCo
 
       // Encrypted fields are compared by the Base64 SHA-256 of the value's UTF-8 text, so the
       // filter matches the stored hash rather than plain text.
-      if (field.FieldType == FieldType.Encrypted && value != null)
+      if (field.FieldType == FieldType.Password && value != null)
       {
         var efs = value.ToString();
         var Key = Encoding.UTF8.GetBytes(efs);

@@ -66,7 +66,7 @@ namespace CyroTix.Server.DbLayer.Api.Lib.AppCommunication.Serializables.FromServ
             RestrictionSet restrictionOptions = null)
         {
             var defdb = Key.DefDb();
-            var klassId = Value<object>(changeRange, defdb.FieldsFId(FKenns.OBJCAT_CATEGORIE), session, null);
+            var klassId = Value<object>(changeRange, defdb.FieldsFId(FKenns.AllType), session, null);
             var catalog = ((DefDbObject)defdb).TypeCat;
             return CallableFactory.Call<IRecordApi>().GetObjCatByObjCatId(catalog.TableNo, klassId,
                 restrictionOptions, session);

@@ -734,7 +734,7 @@ namespace CyroTix.Server.DbLayer.Api.Lib.AppCommunication.Serializables.FromServ
         /// </summary>
         public List<StateTableTransReader> GetSeriesRecords(ChangeRangeAdapter changeRange, IApiSession session, RestrictionSet restrictionOptions)
         {
-            Field seriesIdField = Key.DefDb().FieldsFId((int)FKenns.FK_BOIC_SERI_ID);
+            Field seriesIdField = Key.DefDb().FieldsFId((int)FKenns.TransSeriesGuid);
 
             Guid? value = ValueType<Guid>(changeRange, seriesIdField, session);
             if (!value.HasValue)
@@ -743,7 +743,7 @@ namespace CyroTix.Server.DbLayer.Api.Lib.AppCommunication.Serializables.FromServ
             }
 
             List<StateTableTransReader> list = CallableFactory.Call<IRecordApi>().GetTransRecords(
-                GetParentTableNo(session), Key.DefDbTableNo, (int)FKenns.FK_BOIC_SERI_ID,
+                GetParentTableNo(session), Key.DefDbTableNo, (int)FKenns.TransSeriesGuid,
                 value.Value, restrictionOptions, session).ToList();
 
             if (changeRange == null)
@@ -824,7 +824,7 @@ namespace CyroTix.Server.DbLayer.Api.Lib.AppCommunication.Serializables.FromServ
             DefDbTrans mirrorDefDb = ((DefDbTrans)record.Key.DefDb()).MirroredTrans;
 
             SecurityToken.FromThread();            
-            return new StateTableKey(mirrorDefDb, (DefDbObjCat)record.ValueType<int>(null, record.Key.DefDb().FieldsFId(FKenns.FK_MUE_BUCHUNGSANWEISUNGNO), 0, session).DefDb(), record.Key.UniqueId);
+            return new StateTableKey(mirrorDefDb, (DefDbObjCat)record.ValueType<int>(null, record.Key.DefDb().FieldsFId(FKenns.XparentTableNo), 0, session).DefDb(), record.Key.UniqueId);
         }
 
         /// <summary>
@@ -840,7 +840,7 @@ namespace CyroTix.Server.DbLayer.Api.Lib.AppCommunication.Serializables.FromServ
             }
 
             DefDb defDb = record.Key.DefDb();
-            Field seriesField = defDb.FieldsFId(FKenns.FK_BOIC_SERI_ID);
+            Field seriesField = defDb.FieldsFId(FKenns.TransSeriesGuid);
             if (seriesField == null)
             {
                 return null;
@@ -858,7 +858,7 @@ namespace CyroTix.Server.DbLayer.Api.Lib.AppCommunication.Serializables.FromServ
                 {
                     if (cre.Key.DefDbTableNo == record.Key.DefDbTableNo)
                     {
-                        Guid? innerValue = cre.ValueType<Guid>(changeRange, defDb.FieldsFId(FKenns.FK_BOIC_SERI_ID), session);
+                        Guid? innerValue = cre.ValueType<Guid>(changeRange, defDb.FieldsFId(FKenns.TransSeriesGuid), session);
                         bool isTemplate = cre.IsTemplate(changeRange, session);
                         if (innerValue.HasValue && innerValue.Value == value && isTemplate)
                         {
@@ -894,7 +894,7 @@ namespace CyroTix.Server.DbLayer.Api.Lib.AppCommunication.Serializables.FromServ
 
             // Both field lookups use newValue's table. A null newValue therefore throws here,
             // after the record null check.
-            Field seriesIdField = DefUtils.Field(newValue.Key.DefDbTableNo, (int)FKenns.FK_BOIC_SERI_ID);
+            Field seriesIdField = DefUtils.Field(newValue.Key.DefDbTableNo, (int)FKenns.TransSeriesGuid);
 
             if(seriesIdField == null ||
                 (record.Type != StateTableType.Trans && record.Type != StateTableType.UTrans))
@@ -902,7 +902,7 @@ namespace CyroTix.Server.DbLayer.Api.Lib.AppCommunication.Serializables.FromServ
                 return false;
             }
 
-            Field templateField = DefUtils.Field(newValue.Key.DefDbTableNo, (int)FKenns.FK_BOIC_SERI_TEMPLATE);
+            Field templateField = DefUtils.Field(newValue.Key.DefDbTableNo, (int)FKenns.FlagTemplate);
 
             // check if new series instance is template, if not, cosntruct template and set template (send by proxy to the server)
             if (!newValue.IsTemplate(changeRange, session))
@@ -1040,7 +1040,7 @@ namespace CyroTix.Server.DbLayer.Api.Lib.AppCommunication.Serializables.FromServ
             var readers = CallableFactory.Call<IFilterApi>().InternalRetrieveAll(
                 1, -1, null, new SqlArgSet
                 {
-                    new FIdArg(FKenns.FK_LINK_PREDECESSOR, Key.UniqueId)
+                    new FIdArg(FKenns.OtransGuid, Key.UniqueId)
                 }, null, session, null);
 
             if (readers != null)
@@ -1078,7 +1078,7 @@ namespace CyroTix.Server.DbLayer.Api.Lib.AppCommunication.Serializables.FromServ
 
             StateTableLinkReader reader = CallableFactory.Call<IFilterApi>().InternalRetrieveFirst(1, -1, null, new SqlArgSet
             {
-                {new FIdArg(FKenns.FK_LINK_SUCCESSOR, Key.UniqueId)}
+                {new FIdArg(FKenns.ChildTransGuid, Key.UniqueId)}
             }, null, session, null) as StateTableLinkReader;
 
             if (reader != null && !result.Contains(reader))

@@ -31,7 +31,7 @@ namespace CyroTix.Server.DbLayer.Api.Lib.AppCommunication.Serializables.FromServ
 			Key = new StateTableKey(defDb, parent.Key.DefDb() as DefDbObjCat, ukey);
 			// Set with no change range or session, so this write is not tracked as a user change.
 			SetValueImplicit(null, null,
-				new FieldValue(defDb.FieldsFId(FKenns.UTransGuid), ukey));
+				new FieldValue(defDb.FieldsFId(FKenns.UniqueId), ukey));
 
 			// A parent that is already a template is kept as an object; its table, id and objcat
 			// values do not exist yet and are not copied below.

@@ -60,7 +60,7 @@ namespace CyroTix.Server.DbLayer.Api.Lib.AppCommunication.Serializables.FromServ
 			
 			// Field values are written straight into Data, not through SetValueImplicit, so they
 			// are not recorded as changes.
-			Data.SetFieldValue((int)FKenns.UTransGuid, g);
+			Data.SetFieldValue((int)FKenns.UniqueId, g);
 			Data.SetFieldValue((int)FKenns.ChildTransGuid, childTransGuid);
 			Data.SetFieldValue((int)FKenns.ChildTransMandatorId, childTransMandantId);
 			Data.SetFieldValue((int)FKenns.ChildTransParentGuid, childParentGuid);
@@ -74,7 +74,7 @@ namespace CyroTix.Server.DbLayer.Api.Lib.AppCommunication.Serializables.FromServ
 			Data.SetFieldValue((int)FKenns.OtransTableNo, otransTblNo);
 			Data.SetFieldValue((int)FKenns.TimeStamp, timeStamp);
 			Data.SetFieldValue((int)FKenns.CrTimeStamp, crTimeStamp);
-			Data.SetFieldValue((int)FKenns.OutdoorName, outdoor);
+			Data.SetFieldValue((int)FKenns.OutdoorSign, outdoor);
 		}
 		#endregion
 
@@ -130,7 +130,7 @@ namespace CyroTix.Server.DbLayer.Api.Lib.AppCommunication.Serializables.FromServ
 						return GetParent(cr, session).Value<T>(cr, uTransField.OriginField, session);
 					case UTransFieldOrigin.Child:
 						return AsTrans(cr, session).Value<T>(cr, uTransField.OriginField, session, restrictionOptions);
-					case UTransFieldOrigin.Own:
+					case UTransFieldOrigin.Link:
 						return base.ValueBefore<T>(cr, field, session, restrictionOptions);
 					default:
 						throw new ArgumentOutOfRangeException();
@@ -228,7 +228,7 @@ namespace CyroTix.Server.DbLayer.Api.Lib.AppCommunication.Serializables.FromServ
 						return GetParent(cr, session).DbValueBefore<T>(cr, uTransField.OriginField, session);
 					case UTransFieldOrigin.Child:
 						return AsTrans(cr, session).DbValueBefore<T>(cr, uTransField.OriginField, session);
-					case UTransFieldOrigin.Own:
+					case UTransFieldOrigin.Link:
 						return base.DbValueBefore<T>(cr, field, session);
 					default:
 						throw new ArgumentOutOfRangeException();
@@ -252,7 +252,7 @@ namespace CyroTix.Server.DbLayer.Api.Lib.AppCommunication.Serializables.FromServ
 						return GetParent(cr, session).DbValue<T>(cr, uTransField.OriginField, session);
 					case UTransFieldOrigin.Child:
 						return AsTrans(cr, session).DbValue<T>(cr, uTransField.OriginField, session);
-					case UTransFieldOrigin.Own:
+					case UTransFieldOrigin.Link:
 						return base.DbValue<T>(cr, field, session);
 					default:
 						return AsTrans(cr, session).DbValue<T>(cr, field, session);
@@ -273,7 +273,7 @@ namespace CyroTix.Server.DbLayer.Api.Lib.AppCommunication.Serializables.FromServ
 		/// @AppAPI
 		public StateTableTransReader GetOTrans([NotNull] ChangeRangeAdapter changeRange, IApiSession session)
 		{
-			using (new AppWatch(AppCounter.StateTableUTransReader_GetOTrans, AppCounter.ServerApi_GetOTrans))
+			using (new AppWatch(AppCounter.UTransGetOTransTime, AppCounter.UTransGetOTransCounter))
 			{
 				var g = Key.DefDb();
 				var otransTblNo = ValueType<Int32>(changeRange, g.FieldsFId(FKenns.OtransTableNo), session);
@@ -352,7 +352,7 @@ namespace CyroTix.Server.DbLayer.Api.Lib.AppCommunication.Serializables.FromServ
 		/// @AppAPI
 		public StateTableTransReader AsTrans(ChangeRangeAdapter cr = null, IApiSession session = null, RestrictionSet restrictionOptions = null)
 		{
-			using (new AppWatch(AppCounter.StateTableUTransReader_AsTrans, AppCounter.ServerApi))
+			using (new AppWatch(AppCounter.UTransAsTransTime, AppCounter.UTransAsTransCounter))
 			{
 				var def = Key.DefDb();
 				// -1 and Guid.Empty mark a missing link field; each is logged and makes the method

@@ -218,9 +218,6 @@ namespace CyroTix.Server.DbLayer.Api.Lib.AppCommunication.Serializables.Import
                 case FieldType.String:
                 case FieldType.Memo:
                 case FieldType.Time:
-                case FieldType.File:
-                case FieldType.FileRef:
-                case FieldType.TextEnum:
                     // Text-like types never end up null: a null input becomes an empty string, and
                     // the error branch below cannot fire for them.
                     value = value ?? string.Empty;

@@ -37,7 +37,7 @@ namespace CyroTix.Server.DbLayer.Api.Lib.AppCommunication.Serializables.FilterCo
         var transChild = axObject.Transes.FirstOrDefault(tc => tc.Trans.TableNo == requested.TableNo);
         // When the child table is reached through the parent's type catalog, the filter targets
         // the catalog record instead.
-        if (transChild != null && transChild.TransFromTypeCatalog != TransFromTypeCatalogMode.Unknown)
+        if (transChild != null && transChild.TransFromTypeCatalog != TransFromTypeCatalogMode.Self)
         {
           var typeCatalog = ((StateTableObjCatReader)parent).TypeCatalog(changeRange, session);
           // Without a type catalog the object itself stays the parent and the wrong-parent check
@@ -53,7 +53,7 @@ namespace CyroTix.Server.DbLayer.Api.Lib.AppCommunication.Serializables.FilterCo
 
           switch (transChild.TransFromTypeCatalog)
           {
-            case TransFromTypeCatalogMode.Accept:
+            case TransFromTypeCatalogMode.TypeCatalog:
 
               uid = typeCatalog.ValueType<Guid>(changeRange, idField, session);
               parentDefDb = typeCatalog.Key.DefDb();
