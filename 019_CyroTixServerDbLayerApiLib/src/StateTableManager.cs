@@ -272,7 +272,7 @@ namespace CyroTix.Server.DbLayer.Api.Lib {
 
             ThreadPool.QueueUserWorkItem(unusedObj => {
                 try {
-                    using (new TaskWatch("StateTableManager.Instance().Scaffold")) {
+                    using (new CallWatch("StateTableManager.Instance()", "Scaffold")) {
                         using (token.Bind(false)) {
                             // TryEnter rather than Enter, so a queued pass that overlaps a running
                             // one is dropped instead of waiting.

@@ -58,7 +58,7 @@ namespace CyroTix.Server.DbLayer.Api.Lib.AppCommunication
             // Walks up the predecessor chain, so each earlier transaction's references are written
             // too; it stops only when GetPredecessor returns null, so a cyclic chain would never
             // end.
-            var predecessorSecondary = Callable.CallableFactory.Call<IRecordApi>().GetPredecessor(predecessor.Key.UniqueId, predecessor.Key.DefDbTableNo, this, session: session);
+            var predecessorSecondary = Callable.CallableFactory.Call<IRecordApi>().GetPredecessor(predecessor.Key.UniqueId, predecessor.Key.DefDbTableNo, this, null, false, session, null);
             SetPredecessorIds(session, predecessorSecondary, record, changeRange);
         }
 
@@ -101,7 +101,7 @@ namespace CyroTix.Server.DbLayer.Api.Lib.AppCommunication
                             IFilterApi filterApi = Callable.CallableFactory.Call<IFilterApi>();
                                 parent =
                                     filterApi.InternalRetrieveFirst(objDb.TypeCat.TableNo, -1, session: session,
-                                        sqlargs: new SqlArgSet
+                                        where: null, values: new SqlArgSet
                                         {
                                             new FIdArg(
                                                 FKenns.ObjCatId,
@@ -133,7 +133,7 @@ namespace CyroTix.Server.DbLayer.Api.Lib.AppCommunication
             // Errors are stored even on success so callers always see the latest result.
             SaveErrors = saveDataResult.Errors;
 
-            if (saveDataResult.Result == SaveDataResultMode.CheckFailed)
+            if (saveDataResult.Result == ApiCallResult.Error)
                 return null;
 
 
@@ -206,7 +206,7 @@ namespace CyroTix.Server.DbLayer.Api.Lib.AppCommunication
                 throw new Exception(LangHelper.T("5866#Ohne ChangeRange bzw. SaveContext können keine Änderungen an einem Datensatz gesetzt werden!"));
 
             var predecessor = Callable.CallableFactory.Call<IFilterApi>()
-                .InternalRetrieveFirst(predecessorDefno, -1, sqlargs: new SqlArgSet { new FIdArg(FKenns.UniqueId, predecessorGuid), }, session: session,
+                .InternalRetrieveFirst(predecessorDefno, -1, where: null, values: new SqlArgSet { new FIdArg(FKenns.UniqueId, predecessorGuid), }, session: session,
                                     restrictionOptions: restrictions) as StateTableTransReader;
             if (predecessor == null)
                 return false;
@@ -226,7 +226,7 @@ namespace CyroTix.Server.DbLayer.Api.Lib.AppCommunication
 
 
             var successor = Callable.CallableFactory.Call<IFilterApi>()
-                .InternalRetrieveFirst(successorDefno, -1, sqlargs: new SqlArgSet { new FIdArg(FKenns.UniqueId, successorGuid), }, session: session,
+                .InternalRetrieveFirst(successorDefno, -1, where: null, values: new SqlArgSet { new FIdArg(FKenns.UniqueId, successorGuid), }, session: session,
                                     restrictionOptions: restrictions) as StateTableTransReader;
             if (successor == null)
                 return true;

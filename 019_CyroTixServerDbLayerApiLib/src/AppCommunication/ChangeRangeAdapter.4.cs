@@ -59,7 +59,7 @@ namespace CyroTix.Server.DbLayer.Api.Lib.AppCommunication
                         // others stay in the list.
                         if (db.FieldIds.Contains(col))
                         {
-                            if (rec.Value<object>(changeRange, col) != null)
+                            if (rec.Value<object>(changeRange, col, null) != null)
                             {
                                 spcols.Item2.Remove(col);
                             }
@@ -450,7 +450,7 @@ namespace CyroTix.Server.DbLayer.Api.Lib.AppCommunication
             }
 
             // Without a recorded original, the record's current database value is used.
-            return record.DbValue<object>(null, field);
+            return record.DbValue<object>(null, field, null);
         }
 
         /// <summary>

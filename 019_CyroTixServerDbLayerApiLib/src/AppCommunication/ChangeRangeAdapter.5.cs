@@ -118,7 +118,7 @@ namespace CyroTix.Server.DbLayer.Api.Lib.AppCommunication {
             IEnumerable<StateTableReader> records = change != null && change.ForceCheckRecord ? statesToCheck : checkRecords.Concat(statesToCheck).Distinct();
             // The current record is appended only if no record with the same Handle is already in
             // the set, so it is never validated twice.
-            if (currentRecord != null && records.FirstOrDefault(mRec => mRec.Handle == currentRecord.Handle) == null)
+            if (currentRecord != null && records.FirstOrDefault(mRec => mRec.Key == currentRecord.Key) == null)
                 records = records.Concat(new[] { currentRecord as StateTableReader });
             // Drops the record of table 2 whose UniqueId equals NoteCoins.NoMandantId, so that
             // record is never checked here.
@@ -168,7 +168,7 @@ namespace CyroTix.Server.DbLayer.Api.Lib.AppCommunication {
                 // The catalog existence lookup is skipped only when all three conditions hold: an
                 // import lock, the import option to save despite missing catalog entries, and the
                 // install running in service mode.
-                bool checkCatalogFiledsForExistentValue = LockPriority != LockPriority.Import || !SvoAccessManager.Instance()[0].BoolEntry("LhImport.Options.SaveDespiteMissingMandatoryCatalogEntries", false)
+                bool checkCatalogFiledsForExistentValue = LockPriority != LockPriority.Import || !SvoAccessManager.Instance()[0].BoolEntry("LhImport.Options.SaveDespiteMissingMandatoryCatalogEntries", defaultValue: false)
                     || !CallableFactory.Call<IAdminApi>().IsInstallIdInServiceMode(SecurityToken.FromThread().InstallId);
                 if (checkCatalogFields.Count > 0 && checkCatalogFiledsForExistentValue) {
                     NonExistingCatalogFId[] nonExistingMandatoryCatalogFIds = CallableFactory.Call<IFilterApi>().RetrieveNoneExistingCatalogFids(checkCatalogFields.ToArray(), session, restrictionOptions);

@@ -479,7 +479,7 @@ namespace CyroTix.Server.DbLayer.Api.Lib.AppCommunication
 			try
 			{
 				ChangeRangeAdapter changeRange2 = CallableFactory.Call<IChangeRangeApi>().Locking(changeRange.InstanceId, record.Key, record.GetTimeStamp(changeRange, session), session, rulename);
-				changeRange.Insert(changeRange2, session);
+				changeRange.Insert(changeRange2, session, null);
 			}
 			catch (LockingException)
 			{

@@ -1,4 +1,5 @@
 using CyroTix.DefLib.Access.Db;
+using CyroTix.DefLib.Access.Extensions;
 using CyroTix.DefLib.Common.Enum;
 using CyroTix.MultiLang;
 using CyroTix.Server.DbLayer.Api.Lib.AppCommunication.Api;

@@ -184,7 +184,7 @@ namespace CyroTix.Server.DbLayer.Api.Lib.AppCommunication
             var inspectionResult = CallableFactory.Call<IRecordApi>().Check(changeRange, session ,record, this, dataContext, restrictionOptions, valueCollection.Cast<FieldValue>().ToArray());
             // On failure, the modifications already synced stay queued. Only Errors and the
             // returned messages are recorded.
-            if (inspectionResult.Result == CallResult.Failed)
+            if (inspectionResult.Result == ApiCallResult.Error)
                 {
                 Errors = inspectionResult.Errors;
                 if (inspectionResult.Payload != null && inspectionResult.Payload.Messages != null)
@@ -287,7 +287,7 @@ namespace CyroTix.Server.DbLayer.Api.Lib.AppCommunication
                 // its name in the target language is read. If no row matches, the default-language
                 // form of the input is used.
                 int catalogMasterNameFId = field.Catalog.CatalogPkField.GetLangFId(originalLangNo);
-                StateTableObjCatReader record = CallableFactory.Call<IRecordApi>().GetFirstObjCatByFIdValue(field.Catalog.TableNo, catalogMasterNameFId, value, null, session, CallSource.Internal);
+                StateTableObjCatReader record = CallableFactory.Call<IRecordApi>().GetFirstObjCatByFIdValue(field.Catalog.TableNo, catalogMasterNameFId, value, null, session, CallSource.Server);
                 if (record != null)
                     currentLangValue = record.Value<object>(changeRange, field.Catalog.CatalogPkField.GetLangFId(currentLangNo), session);
                 else

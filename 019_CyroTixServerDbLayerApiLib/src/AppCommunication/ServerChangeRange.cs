@@ -462,7 +462,7 @@ namespace CyroTix.Server.DbLayer.Api.Lib.AppCommunication
                 if (record.Type != StateTableType.UTrans || !IsRecordCreated(record))
                     continue;
 
-                changedUtrans.Add(record.Key, record.ValueType<int>(this, FKenns.UtransSortOrder).Value);
+                changedUtrans.Add(record.Key, record.ValueType<int>(this, FKenns.UtransSortOrder, _session).Value);
             }
 
             foreach (var change in changedUtrans)

@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Linq;
 using CyroTix.Framework.Session;
 using CyroTix.Server.DbLayer.Api.Lib.Util;
 using CyroTix.Toolkit.Session;
@@ -228,7 +229,7 @@ namespace CyroTix.Server.DbLayer.Api.Lib.Cache
 
                 if (set != null)
                 {
-                    key += set.UniqueDescription;
+                    key += string.Join("|", set.Select(o => o.Description));
                 }
             
                 // ADD Security Token to the complex key ;)

@@ -207,6 +207,15 @@ namespace CyroTix.Server.DbLayer.Api.Lib.Util
         }
 
         /// <summary>
+        /// Value-type counterpart of GetFieldValue: the same lookup (record, pending change), unboxed.
+        /// </summary>
+        public static T? GetFieldValueType<T>(IAppContext env, int fId, IRecord record = null)
+            where T : struct
+        {
+            return (T?)GetFieldValue<object>(env, fId, record);
+        }
+
+        /// <summary>
         /// get a fieldvalue as reference type
         /// </summary>
         /// <typeparam name="T">type of the value</typeparam>
@@ -244,7 +253,7 @@ namespace CyroTix.Server.DbLayer.Api.Lib.Util
             var defDb = record.Key.DefDb();
             // Drawn fields are kept apart from regular fields, so both are searched. The regular
             // field wins when both define fId.
-            var defField = defDb.FieldsFId(fId) ?? defDb.DrawnFieldsFId(fId);
+            var defField = (IField)defDb.FieldsFId(fId) ?? defDb.DrawnFieldsFId(fId);
             var value = record.Value<T>(cr, defField, session, null);
 
             // Template, import and export records store their values directly, so pending
@@ -297,7 +306,7 @@ namespace CyroTix.Server.DbLayer.Api.Lib.Util
             var defDb = record.Key.DefDb();
 
             // if the field can't be found, it might be a drawn field!
-            var field = defDb.FieldsFId(fId) ?? defDb.DrawnFieldsFId(fId);
+            var field = (IField)defDb.FieldsFId(fId) ?? defDb.DrawnFieldsFId(fId);
             // An unknown field id yields null instead of an exception.
             if (field == null)
             {
@@ -662,7 +671,7 @@ namespace CyroTix.Server.DbLayer.Api.Lib.Util
 
             // Without a reversible change, values go straight through the change range with
             // template validation on and force off.
-            var retVal = changeRange.Check(session, (StateTableReader)record, true, RestrictionSet.GetRestrictionOptions(SecurityToken.FromThread()), templateValidation: true, force: false, exceptionToStore: string.Empty, newValues);
+            var retVal = changeRange.Check(session, (StateTableReader)record, true, RestrictionSet.GetRestrictionOptions(SecurityToken.FromThread()), commitChangesIfError: true, forceCheckRecord: false, rulename: string.Empty, newValues);
 
             CheckWatchedValues(env, record, watchValues);
 
@@ -1279,7 +1288,7 @@ namespace CyroTix.Server.DbLayer.Api.Lib.Util
         public static StateTableReader CreateTransLinkRecord(ChangeRangeAdapter cr, IApiSession session, RestrictionSet restrictions, int defDbTableNo, IRecord successor, StateTableReader parent = null, StateTableReader predecessor = null, int? clientId = null)
         {
             var db = DefUtils.DefDb(defDbTableNo);
-            return cr.CreateTransLinkRecord(db, session, successor, parent: parent, predecessor: predecessor, restrictions: restrictions, clientId: clientId);
+            return cr.CreateTransLinkRecord(db, session, successor, parent: parent, predecessor: predecessor, restrictionOptions: restrictions, clientId: clientId);
         }
 
         /// <summary>
@@ -1318,7 +1327,7 @@ namespace CyroTix.Server.DbLayer.Api.Lib.Util
             sw.Start();
             // The refresh result is discarded. Only the server-side refresh matters. record is
             // dereferenced here, so a null record with no env fallback throws.
-            CallableFactory.Call<IRecordApi>().GetRecordByUniqueId(record.Key.DefDbTableNo, record.Key.UniqueId, restrictionOptions, session, CallSource.Server, refresh: true);
+            CallableFactory.Call<IRecordApi>().GetRecordByUniqueId(record.Key.DefDbTableNo, record.Key.UniqueId, restrictionOptions, session, CallSource.Server, forceRefresh: true);
             // Statistics count one retrieval, with its elapsed ticks.
             AppStatistics.AddStateTableRetrieveCount(sw.ElapsedTicks, 1);
         }

@@ -15,5 +15,7 @@ namespace CyroTix.Server.DbLayer.Api.Lib.AppCommunication.Serializables.FromServ
 		void SetValueImplicit(ChangeRangeAdapter changeRange, IApiSession session, params FieldValue[] values);
 		T Value<T>(ChangeRangeAdapter cr, IField field, IApiSession session = null, RestrictionSet restrictionOptions = null) where T : class;
 		T ValueBefore<T>(ChangeRangeAdapter cr, IField field, IApiSession session, RestrictionSet restrictionOptions = null) where T : class;
+		/// <summary>Current value of a value-type field, null when the field has no value (as the readers' ValueType).</summary>
+		T? ValueType<T>(ChangeRangeAdapter cr, IField field, IApiSession session) where T : struct => (T?)Value<object>(cr, field, session);
 	}
 }

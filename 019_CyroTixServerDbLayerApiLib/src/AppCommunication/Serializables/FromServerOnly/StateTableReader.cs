@@ -379,6 +379,15 @@ namespace CyroTix.Server.DbLayer.Api.Lib.AppCommunication.Serializables.FromServ
             return value != null && value.Value;
         }
 
+        /// <summary>
+        /// Database value of a value-type field without the change range's pending values, null when
+        /// the field has no value.
+        /// </summary>
+        public T? DbValueType<T>(ChangeRangeAdapter changeRange, IField field, IApiSession session) where T : struct
+        {
+            return (T?)this.DbValue<object>(changeRange, field, session);
+        }
+
         public bool IsTemplateInDb(ChangeRangeAdapter changeRange, IApiSession session)
         {
             var value = this.DbValueType<bool>(changeRange, this.Key.DefDb().FieldsFId(FKenns.FlagTemplate), session);

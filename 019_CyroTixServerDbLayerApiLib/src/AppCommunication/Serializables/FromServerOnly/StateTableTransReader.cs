@@ -464,7 +464,7 @@ namespace CyroTix.Server.DbLayer.Api.Lib.AppCommunication.Serializables.FromServ
                     // Old owner is the stored owning transaction, new owner is the one in the
                     // change range. The branches below compare the two to find items that joined
                     // or left this transaction.
-                    StateTableTransReader oldOTrans = uTrans.GetOTrans();
+                    StateTableTransReader oldOTrans = uTrans.GetOTrans(null, null);
                     StateTableTransReader newOTrans = uTrans.GetOTrans(changeRange, session);
                     if (oldOTrans == null)
                     {
@@ -571,7 +571,7 @@ namespace CyroTix.Server.DbLayer.Api.Lib.AppCommunication.Serializables.FromServ
                 {
                     continue;
                 }
-                StateTableTransReader oldOTrans = uTrans.GetOTrans();
+                StateTableTransReader oldOTrans = uTrans.GetOTrans(null, null);
                 StateTableTransReader newOTrans = uTrans.GetOTrans(changeRange, session);
                 if (oldOTrans == null)
                 {
@@ -943,7 +943,7 @@ namespace CyroTix.Server.DbLayer.Api.Lib.AppCommunication.Serializables.FromServ
                     // On the client, tables without select rights are skipped. On the server every
                     // child table is processed.
                     if (!CallableFactory.IsClient ||
-                        rSettings.CheckTableRight(TableRights.R_SELECT, tableNo))
+                        rSettings.CheckTableRight(TableRights.Select, tableNo))
                     {
 
                         IEnumerable<StateTableUTransReader> utrans = transReader.UTrans(changeRange, tableNo, session);
