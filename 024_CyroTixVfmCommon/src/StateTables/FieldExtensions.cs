@@ -294,7 +294,7 @@ namespace CyroTix.Vfm.Common.StateTables
 
 		private static bool CheckDurationIsValueCompliant(Field field, ref object value)
 		{
-			// A value like "90:" is turned into "01:30" so that Intervall.TryParse gets an
+			// A value like "90:" is turned into "90:00" so that Intervall.TryParse gets an
 			// hours:minutes form.
 			if (value.ToString().EndsWith(":"))
 			{
