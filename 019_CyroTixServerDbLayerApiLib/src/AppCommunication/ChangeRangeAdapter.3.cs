@@ -58,7 +58,7 @@ namespace CyroTix.Server.DbLayer.Api.Lib.AppCommunication
             // Walks up the predecessor chain, so each earlier transaction's references are written
             // too; it stops only when GetPredecessor returns null, so a cyclic chain would never
             // end.
-            var predecessorSecondary = Callable.CallableFactory.Call<IRecordApi>().GetPredecessor(predecessor.Key.UniqueId, predecessor.Key.DefDbTableNo, this, session: session);
+            var predecessorSecondary = Callable.CallableFactory.Call<IRecordApi>().GetPredecessor(predecessor.Key.UniqueId, predecessor.Key.DefDbTableNo, this, null, false, session, null);
             SetPredecessorIds(session, predecessorSecondary, record, changeRange);
         }
 
@@ -96,16 +96,16 @@ namespace CyroTix.Server.DbLayer.Api.Lib.AppCommunication
                         // In UseId mode the transaction hangs under the type catalog record, so
                         // the parent is replaced by the catalog record whose personal id matches
                         // the object's type catalog table number field.
-                        if (transChild != null && transChild.TransFromTypeCatalog == TransFromTypeCatalogMode.UseId)
+                        if (transChild != null && transChild.TransFromTypeCatalog == TransFromTypeCatalogMode.TypeCatalog)
                         {
                             IFilterApi filterApi = Callable.CallableFactory.Call<IFilterApi>();
                                 parent =
                                     filterApi.InternalRetrieveFirst(objDb.TypeCat.TableNo, -1, session: session,
-                                        sqlargs: new SqlArgSet
+                                        where: null, values: new SqlArgSet
                                         {
                                             new FIdArg(
-                                                FKenns.fPersonalId,
-                                                parent.Value<object>(this, objDb.FieldsFId(FKenns.fTypeCatTableNo),
+                                                FKenns.ObjCatId,
+                                                parent.Value<object>(this, objDb.FieldsFId(FKenns.AllType),
                                                     session))
                                         })
                                     ?? throw new ArgumentException(
@@ -133,7 +133,7 @@ namespace CyroTix.Server.DbLayer.Api.Lib.AppCommunication
             // Errors are stored even on success so callers always see the latest result.
             SaveErrors = saveDataResult.Errors;
 
-            if (saveDataResult.Result == SaveDataResultMode.CheckFailed)
+            if (saveDataResult.Result == ApiCallResult.Error)
                 return null;
 
 
@@ -206,15 +206,15 @@ namespace CyroTix.Server.DbLayer.Api.Lib.AppCommunication
                 throw new Exception(LangHelper.T("5866#Ohne ChangeRange bzw. SaveContext können keine Änderungen an einem Datensatz gesetzt werden!"));
 
             var predecessor = Callable.CallableFactory.Call<IFilterApi>()
-                .InternalRetrieveFirst(predecessorDefno, -1, sqlargs: new SqlArgSet { new FIdArg(FKenns.UniqueId, predecessorGuid), }, session: session,
+                .InternalRetrieveFirst(predecessorDefno, -1, where: null, values: new SqlArgSet { new FIdArg(FKenns.UniqueId, predecessorGuid), }, session: session,
                                     restrictionOptions: restrictions) as StateTableTransReader;
             if (predecessor == null)
                 return false;
             var linkRecord = predecessor.GetLinkReaderForPredecessor(this, session)
                 .FirstOrDefault(l =>
                 {
-                    var tableNoSucc = l.ValueType<int>(this, FKenns.fTgtTableNo, session);
-                    var uniqueIdSucc = l.ValueType<Guid>(this, FKenns.fTgtGuid, session);
+                    var tableNoSucc = l.ValueType<int>(this, FKenns.ChildTransTableNo, session);
+                    var uniqueIdSucc = l.ValueType<Guid>(this, FKenns.ChildTransGuid, session);
                     // Links with no target table or target id never match.
                     if (tableNoSucc == null || uniqueIdSucc == null)
                         return false;
@@ -226,7 +226,7 @@ namespace CyroTix.Server.DbLayer.Api.Lib.AppCommunication
 
 
             var successor = Callable.CallableFactory.Call<IFilterApi>()
-                .InternalRetrieveFirst(successorDefno, -1, sqlargs: new SqlArgSet { new FIdArg(FKenns.UniqueId, successorGuid), }, session: session,
+                .InternalRetrieveFirst(successorDefno, -1, where: null, values: new SqlArgSet { new FIdArg(FKenns.UniqueId, successorGuid), }, session: session,
                                     restrictionOptions: restrictions) as StateTableTransReader;
             if (successor == null)
                 return true;
@@ -254,7 +254,7 @@ namespace CyroTix.Server.DbLayer.Api.Lib.AppCommunication
                 // deleted.
                 if(record.Key.DefDbTableNo == 126)
                 {
-                    if (record.Value<string>(this, FKenns.fPersonalId, session) ==
+                    if (record.Value<string>(this, FKenns.ObjCatId, session) ==
                         SecurityToken.FromThread().UserId)
                     {
                         throw new Exception(LangHelper.T(
