@@ -35,19 +35,19 @@ namespace CyroTix.Mobile.UI.Pages.Card.Carousel.SelectionBasedCarousel
         /// </summary>
         CardModelAdapter GetModel(int rowIndex)
         {
-            if (rowIndex == _selectionViewModel.UniqueIdColumn.RecordCount)
+            if (rowIndex == _selectionViewModel.UniqueIdColumn.Values.Length)
             {
                 _selectionViewModel.LoadMoreData();
             }
 
-            if (rowIndex == _selectionViewModel.UniqueIdColumn.RecordCount)
+            if (rowIndex == _selectionViewModel.UniqueIdColumn.Values.Length)
                 return null;
 
             // Checked after the load step; -1 never equals a count, so it never triggers a load.
             if (rowIndex < 0)
                 return null;
 
-            _selectionViewModel.Result.FindUniqueOfRecord(FindUniqueOfRecordDefTypes.AnyPrimaryDbUnique, rowIndex,
+            _selectionViewModel.Result.FindUniqueOfRecord(FindUniqueOfRecordDefTypes.Highest, rowIndex,
                 out string _, out var tableNo, out var _, false);
             object uniqueIdObj = _selectionViewModel.UniqueIdColumn[rowIndex];
             Guid uniqueId;
