@@ -30,7 +30,7 @@ namespace CyroTix.DBLayer.Traditional.API {
         public bool SetFieldValuesByList(IAppContext env, IRecord record, IList<int> fieldFids, string locale, object expr) {
             var result = true;
             if (record == null || null == record.Key || null == record.Key.DefDb()) {
-                DebugLog.Log(env, LogCategories.error, "SetFieldValuesByList", LangHelper.T("3621#Der reingereichte Datensatz ist null"));
+                DebugLog.Log(env, LogCategories.Error, "SetFieldValuesByList", LangHelper.T("3621#Der reingereichte Datensatz ist null"));
                 // Records without a key or definition are logged and reported as success, not
                 // failure.
                 return true;
@@ -93,7 +93,7 @@ namespace CyroTix.DBLayer.Traditional.API {
                 DebugLog.Log(env, rangeEx, "SetFieldValuesByList", LangHelper.T("5874#Für DefDb {0}, können die Werte nicht gesetzt werden.", record.Key.DefDbTableNo.ToString(CultureInfo.InvariantCulture)) + rangeEx.Lang);
                 // A range violation is turned into a RuleException for the current rule instead of
                 // returning false like other exceptions.
-                throw new RuleException(env.Find<String>(RuleArgNames.csRuleName), 0, LangHelper.T(rangeEx.Lang));
+                throw new RuleException(env.Find<String>(RuleArgNames.RuleName), 0, LangHelper.T(rangeEx.Lang));
             } catch (Exception ex) {
                 DebugLog.Log(env, ex, "SetFieldValuesByList", LangHelper.T("3584#Beim Ausführen des Bausteins ist ein Fehler aufgetreten"));
                 LogWrapper.Write(ex.Message + "\n" + ex.StackTrace);
@@ -128,7 +128,7 @@ namespace CyroTix.DBLayer.Traditional.API {
                 field = defDb.FieldsFId(fId);
             }
             if (field == null) {
-                DebugLog.Log(env, LogCategories.error, "FieldValueItem", LangHelper.T("3639#Das Feld mit der FId {0} existiert nicht auf der DefDb {1}. Es kann kein FieldValueItem erzeugt werden", fId.ToString(), defno.ToString(), value == null ? "" : value.ToString()));
+                DebugLog.Log(env, LogCategories.Error, "FieldValueItem", LangHelper.T("3639#Das Feld mit der FId {0} existiert nicht auf der DefDb {1}. Es kann kein FieldValueItem erzeugt werden", fId.ToString(), defno.ToString(), value == null ? "" : value.ToString()));
                 return new FieldValue(0, fId, value);
             }
             FieldValue fieldValueItem;
@@ -136,7 +136,7 @@ namespace CyroTix.DBLayer.Traditional.API {
             if (fieldValueItem != null) {
                 return fieldValueItem;
             } else {
-                DebugLog.Log(env, LogCategories.error, "FieldValueItem", LangHelper.T("3640#Das Feld mit der FId {0} kann den Wert {1} nicht annehmen. Es kann kein FieldValueItem erzeugt werden",
+                DebugLog.Log(env, LogCategories.Error, "FieldValueItem", LangHelper.T("3640#Das Feld mit der FId {0} kann den Wert {1} nicht annehmen. Es kann kein FieldValueItem erzeugt werden",
                     fId.ToString(), value == null ? "" : value.ToString(), defno.ToString()));
                 fieldValueItem = new FieldValue(0, fId, value);
                 return fieldValueItem;
@@ -155,7 +155,7 @@ namespace CyroTix.DBLayer.Traditional.API {
         public bool SaveRecord(IAppContext env, IRecord record) {
             // Only StateTableReader records can be saved; a null record also fails this check.
             if (!(record is StateTableReader)) {
-                DebugLog.Log(env, LogCategories.error, "DefFileNo", LangHelper.T("3622#Der reingereichte Datensatz ist null oder der Typ ist nicht korrekt"));
+                DebugLog.Log(env, LogCategories.Error, "DefFileNo", LangHelper.T("3622#Der reingereichte Datensatz ist null oder der Typ ist nicht korrekt"));
                 return false;
             }
             return StateTableAccess.Save(env, (StateTableReader)record);
@@ -202,17 +202,17 @@ namespace CyroTix.DBLayer.Traditional.API {
             // and yields null rather than an error list.
             var modCallalbeFunc = modificationsTree as Func<Object>;
             if (modCallalbeFunc == null) {
-                LogWrapper.Write("savecontext modCallalbeFunc is empty value: " + (modificationsTree != null ? modificationsTree.GetType().FullName : ""), LogCategories.error);
+                LogWrapper.Write("savecontext modCallalbeFunc is empty value: " + (modificationsTree != null ? modificationsTree.GetType().FullName : ""), LogCategories.Error);
                 return null;
             }
 
-            var import = env.Find<IStateTableImportResult>(RuleArgNames.ImportResult);
+            var import = env.Find<IStateTableImportResult>(RuleArgNames.StateTableImportResult);
             // An import result in the context raises the lock priority to Import; otherwise the
             // context is opened with Normal priority.
             SaveContextBeginData beginData = SaveContextBegin(env, (import != null ? LockPriority.Import : LockPriority.Normal));
 
             if (beginData.Current == null) {
-                LogWrapper.Write("savecontext beginData.current is empty", LogCategories.error);
+                LogWrapper.Write("savecontext beginData.current is empty", LogCategories.Error);
                 return null;
             }
 
@@ -222,7 +222,7 @@ namespace CyroTix.DBLayer.Traditional.API {
                 try {
                     sucsess = modCallalbeFunc().ReturnToBool();
                 } catch (Exception exceptionEx) {
-                    LogWrapper.LogException(exceptionEx, "exception while calling savecontext callback. Rule: " + env.Find(RuleArgNames.csRuleName), LogCategories.error, true);
+                    LogWrapper.LogException(exceptionEx, "exception while calling savecontext callback. Rule: " + env.Find(RuleArgNames.RuleName), LogCategories.Error, true);
                     exception = exceptionEx;
                 }
                 var current = beginData.Current;
@@ -263,7 +263,7 @@ namespace CyroTix.DBLayer.Traditional.API {
                 }
                 return errors;
             } catch (RuleException rufex) {
-                LogWrapper.LogException(rufex, "unable to execute savecontext callback. Rule: " + env.Find(RuleArgNames.csRuleName), LogCategories.error, true);
+                LogWrapper.LogException(rufex, "unable to execute savecontext callback. Rule: " + env.Find(RuleArgNames.RuleName), LogCategories.Error, true);
                 DebugLog.Log(env, rufex.InnerException, "SaveContext", LangHelper.T("3584#Beim Ausführen des Bausteins ist ein Fehler aufgetreten"));
                 List<SysError> errList = new List<SysError>();
                 LogWrapper.Write(rufex.Message + "\n" + rufex.StackTrace);
@@ -363,17 +363,17 @@ namespace CyroTix.DBLayer.Traditional.API {
                     // record's; the method returns true even when nothing was reverted.
                     changeRange.ClearWithDbOldValues();
                 } else {
-                    DebugLog.Log(env, LogCategories.error, "SaveContext", LangHelper.T("3679#Der ChangeRange für diesen Datensatz ist null"));
+                    DebugLog.Log(env, LogCategories.Error, "SaveContext", LangHelper.T("3679#Der ChangeRange für diesen Datensatz ist null"));
                 }
             } else {
-                DebugLog.Log(env, LogCategories.error, "RevertRecord", LangHelper.T("3622#Der reingereichte Datensatz ist null oder der Typ ist nicht korrekt"));
+                DebugLog.Log(env, LogCategories.Error, "RevertRecord", LangHelper.T("3622#Der reingereichte Datensatz ist null oder der Typ ist nicht korrekt"));
             }
             return true;
         }
 
         public IList<IRecord> TransRecordsForSeriesTemplate(IAppContext env, IRecord template) {
             if (template == null) {
-                DebugLog.Log(env, LogCategories.error, "GetAllTransRecordsOfASeries", LangHelper.T("3621#Der reingereichte Datensatz ist null"));
+                DebugLog.Log(env, LogCategories.Error, "GetAllTransRecordsOfASeries", LangHelper.T("3621#Der reingereichte Datensatz ist null"));
                 return null;
             }
             // A template has no series records of its own here, so an empty list is returned.
@@ -383,7 +383,7 @@ namespace CyroTix.DBLayer.Traditional.API {
             var changeRange = env.Find<IChangeRange>(RuleArgNames.ChangeRange) as ChangeRangeAdapter;
             // Any record that is neither null nor a StateTableTemplate is cast to
             // StateTableTransReader.
-            return ((StateTableTransReader)template).GetSeriesRecords(changeRange, env.Find<IApiSession>(RuleArgNames.ApiSession), RestrictionSet.GetRestrictionOptions(CyroTix.Framework.Session.SecurityToken.FromThread())).Select(r => (IRecord)r).ToList();
+            return ((StateTableTransReader)template).GetSeriesRecords(changeRange, env.Find<IApiSession>(RuleArgNames.Session), RestrictionSet.GetRestrictionOptions(CyroTix.Framework.Session.SecurityToken.FromThread())).Select(r => (IRecord)r).ToList();
         }
 
         public bool CopyFieldsFromOneRecordToManyRecords(IAppContext env, IRecord source, IList<IRecord> destination, IList<FIdPair> fIdPairs) {
@@ -394,12 +394,12 @@ namespace CyroTix.DBLayer.Traditional.API {
 
         public bool CopyFieldsFromOneRecordToAnotherRecord(IAppContext env, IRecord source, IRecord destination, IList<FIdPair> fIdPairs) {
             if (source == null) {
-                DebugLog.Log(env, LogCategories.error, "CopyFieldsFromOneRecordToAnotherRecord", LangHelper.T("3621#Der reingereichte Datensatz ist null") + ": (source)");
+                DebugLog.Log(env, LogCategories.Error, "CopyFieldsFromOneRecordToAnotherRecord", LangHelper.T("3621#Der reingereichte Datensatz ist null") + ": (source)");
                 LogWrapper.Write("CopyFieldsFromOneRecordToAnotherRecord - source is null");
                 return false;
             }
             if (destination == null) {
-                DebugLog.Log(env, LogCategories.error, "CopyFieldsFromOneRecordToAnotherRecord", LangHelper.T("3621#Der reingereichte Datensatz ist null") + ": (destination)");
+                DebugLog.Log(env, LogCategories.Error, "CopyFieldsFromOneRecordToAnotherRecord", LangHelper.T("3621#Der reingereichte Datensatz ist null") + ": (destination)");
                 LogWrapper.Write("CopyFieldsFromOneRecordToAnotherRecord - destination is null");
                 return false;
             }
@@ -411,7 +411,7 @@ namespace CyroTix.DBLayer.Traditional.API {
             DefDb fromDefDb = source.Key.DefDb();
             DefDb toDefDb = destination.Key.DefDb();
             if (fIdPairs == null || fIdPairs.Count == 0) {
-                DebugLog.Log(env, LogCategories.error, "CopyFieldsFromOneRecordToAnotherRecord", LangHelper.T("3631#Die reingereichte Liste ist leer"));
+                DebugLog.Log(env, LogCategories.Error, "CopyFieldsFromOneRecordToAnotherRecord", LangHelper.T("3631#Die reingereichte Liste ist leer"));
                 Logging.Message("CopyFieldsFromOneRecordToAnotherRecord", "FIdPair-List is empty!");
                 return false;
             }

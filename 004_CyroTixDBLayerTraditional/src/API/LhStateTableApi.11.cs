@@ -230,23 +230,23 @@ namespace CyroTix.DBLayer.Traditional.API
 
             try
             {
-                if (record.Type == StateTableType.OTrans || record.Type == StateTableType.OBackup)
+                if (record.Type == StateTableType.Object || record.Type == StateTableType.Catalog)
                     return record;
 
-                var range = env.Find<IChangeRange>(RuleArgNames.CurrentChangeRange) as ChangeRangeAdapter;
-                // Type and runtime class are both checked; a record that reports OTransUTrans but
+                var range = env.Find<IChangeRange>(RuleArgNames.ChangeRange) as ChangeRangeAdapter;
+                // Type and runtime class are both checked; a record that reports Trans but
                 // is not a StateTableTransReader throws here and ends in the catch, returning
                 // null.
-                if (record.Type == StateTableType.OTransUTrans && record is StateTableReader transResult)
-                    return ((StateTableTransReader)transResult).Parent(range, env.Find<IApiSession>(RuleArgNames.CurrentSession));
+                if (record.Type == StateTableType.Trans && record is StateTableReader transResult)
+                    return ((StateTableTransReader)transResult).Parent(range, env.Find<IApiSession>(RuleArgNames.Session));
 
-                if (record.Type == StateTableType.UTransOTrans && record is StateTableReader utransResult)
-                    return ((StateTableUTransReader)utransResult).GetObject(range, env.Find<IApiSession>(RuleArgNames.CurrentSession));
+                if (record.Type == StateTableType.UTrans && record is StateTableReader utransResult)
+                    return ((StateTableUTransReader)utransResult).GetObject(range, env.Find<IApiSession>(RuleArgNames.Session));
 
                 // Templates are checked by class, not by Type, so any template value of Type
                 // reaches this branch.
                 if (record is StateTableUTransTemplate utransTemplateResult)
-                    return utransTemplateResult.GetOTransParent(range, env.Find<IApiSession>(RuleArgNames.CurrentSession));
+                    return utransTemplateResult.GetOTransParent(range, env.Find<IApiSession>(RuleArgNames.Session));
 
                 DebugLog.Log(env, LogCategories.Debug, nameof(LhStateTableApi.ParentObjCatRecord), LangHelper.T("3623#Der Typ des reingereichten Datensatzes ist nicht korrekt"));
                 return null;
@@ -272,21 +272,21 @@ namespace CyroTix.DBLayer.Traditional.API
                 return 0;
             }
 
-            var range = env.Find<IChangeRange>(RuleArgNames.CurrentChangeRange) as ChangeRangeAdapter;
+            var range = env.Find<IChangeRange>(RuleArgNames.ChangeRange) as ChangeRangeAdapter;
             try
             {
-                if (record.Type == StateTableType.OTrans || record.Type == StateTableType.OBackup)
+                if (record.Type == StateTableType.Object || record.Type == StateTableType.Catalog)
                     return record.Key.DefDbTableNo;
 
                 if (record is StateTableReader reader)
                 {
-                    // For OTransUTrans the number comes from the PrKenn field, for UTransOTrans
+                    // For Trans the number comes from the PrKenn field, for UTrans
                     // from ObjCategory, read through the current change range and session.
-                    if (record.Type == StateTableType.OTransUTrans)
-                        return reader.ValueType<int>(range, record.Key.DefDb().FieldsFId(FKenns.PrKenn), env.Find<IApiSession>(RuleArgNames.CurrentSession)) ?? -1;
+                    if (record.Type == StateTableType.Trans)
+                        return reader.ValueType<int>(range, record.Key.DefDb().FieldsFId(FKenns.PrKenn), env.Find<IApiSession>(RuleArgNames.Session)) ?? -1;
 
-                    if (record.Type == StateTableType.UTransOTrans)
-                        return reader.ValueType<int>(range, record.Key.DefDb().FieldsFId(FKenns.ObjCategory), env.Find<IApiSession>(RuleArgNames.CurrentSession)) ?? -1;
+                    if (record.Type == StateTableType.UTrans)
+                        return reader.ValueType<int>(range, record.Key.DefDb().FieldsFId(FKenns.ObjCategory), env.Find<IApiSession>(RuleArgNames.Session)) ?? -1;
                 }
 
                 if (record is StateTableUTransTemplate template)
@@ -302,12 +302,12 @@ namespace CyroTix.DBLayer.Traditional.API
         }
 
         /// <summary>
-        /// Only a StateTableReader of Type UTransOTrans is accepted; anything else returns null
+        /// Only a StateTableReader of Type UTrans is accepted; anything else returns null
         /// without a lookup.
         /// </summary>
         public IRecord UTransObjCatRecord(IAppContext env, IRecord record)
         {
-            if (record == null || !(record is StateTableReader) || record.Type != StateTableType.UTransOTrans)
+            if (record == null || !(record is StateTableReader) || record.Type != StateTableType.UTrans)
             {
                 DebugLog.Log(env,
                              LogCategories.Debug,
@@ -318,8 +318,8 @@ namespace CyroTix.DBLayer.Traditional.API
 
             try
             {
-                var range = env.Find<IChangeRange>(RuleArgNames.CurrentChangeRange) as ChangeRangeAdapter;
-                var transResult = ((StateTableUTransReader)record).GetParent(range, env.Find<IApiSession>(RuleArgNames.CurrentSession));
+                var range = env.Find<IChangeRange>(RuleArgNames.ChangeRange) as ChangeRangeAdapter;
+                var transResult = ((StateTableUTransReader)record).GetParent(range, env.Find<IApiSession>(RuleArgNames.Session));
                 return transResult;
             }
             catch (Exception ex)
@@ -344,7 +344,7 @@ namespace CyroTix.DBLayer.Traditional.API
         {
             if (record == null || record is StateTableTemplate)
             {
-                var placeholder = env.Find<IRecord>(RuleArgNames.CurrentThread);
+                var placeholder = env.Find<IRecord>(RuleArgNames.CurrentRecord);
                 if (placeholder != null)
                     return placeholder;
 
@@ -358,17 +358,17 @@ namespace CyroTix.DBLayer.Traditional.API
             {
                 // Object records have no owning transaction, so they return null instead of
                 // themselves.
-                case StateTableType.OTrans:
-                case StateTableType.OBackup:
+                case StateTableType.Object:
+                case StateTableType.Catalog:
                     DebugLog.Log(env, LogCategories.Debug, "GetCurrentTransRecord", LangHelper.T("3623#Der Typ des reingereichten Datensatzes ist nicht korrekt") + ": " + record.Type);
                     return null;
-                case StateTableType.OTransUTrans:
+                case StateTableType.Trans:
                     return record;
-                case StateTableType.UTransOTrans:
-                    var range = env.Find<IChangeRange>(RuleArgNames.CurrentChangeRange) as ChangeRangeAdapter;
-                    // The cast assumes every UTransOTrans record is a StateTableUTransReader. This
+                case StateTableType.UTrans:
+                    var range = env.Find<IChangeRange>(RuleArgNames.ChangeRange) as ChangeRangeAdapter;
+                    // The cast assumes every UTrans record is a StateTableUTransReader. This
                     // branch has no try, so a failed cast or lookup reaches the caller.
-                    return ((StateTableUTransReader)record).GetOTrans(range, env.Find<IApiSession>(RuleArgNames.CurrentSession));
+                    return ((StateTableUTransReader)record).GetOTrans(range, env.Find<IApiSession>(RuleArgNames.Session));
                 default:
                     DebugLog.Log(env, LogCategories.Debug, "GetCurrentTransRecord", LangHelper.T("3623#Der Typ des reingereichten Datensatzes ist nicht korrekt") + ": " + record.GetType());
                     return null;

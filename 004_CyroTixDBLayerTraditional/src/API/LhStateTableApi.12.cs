@@ -95,7 +95,7 @@ namespace CyroTix.DBLayer.Traditional.API
                         ,
                                     default(int?),
                                     CallableFactory.IsClient,
-                                    env.Find<IApiSession>(RuleArgNames.ApiSession),
+                                    env.Find<IApiSession>(RuleArgNames.Session),
                                     RestrictionSet.GetRestrictionOptions(SecurityToken.FromThread())
                                    );
                 // Stops when there is no predecessor or when the lookup returns the same key, so a
@@ -123,7 +123,7 @@ namespace CyroTix.DBLayer.Traditional.API
                         StateTableAccess.ChangeRangeFromEnv(env),
                         default(int?),
                         CallableFactory.IsClient,
-                        env.Find<IApiSession>(RuleArgNames.ApiSession),
+                        env.Find<IApiSession>(RuleArgNames.Session),
                         RestrictionSet.GetRestrictionOptions(SecurityToken.FromThread()),
                         null);
 
@@ -201,7 +201,7 @@ namespace CyroTix.DBLayer.Traditional.API
             // The change range is taken only if the context holds a ChangeRangeAdapter; otherwise
             // null is passed on to the delete.
             ChangeRangeAdapter changeRange = env.Find<IChangeRange>(RuleArgNames.ChangeRange) as ChangeRangeAdapter;
-            IApiSession session = env.Find<IApiSession>(RuleArgNames.ApiSession);
+            IApiSession session = env.Find<IApiSession>(RuleArgNames.Session);
             RestrictionSet restrictions = RestrictionSet.GetRestrictionOptions(SecurityToken.FromThread());
 
             return StateTableAccess.DeleteLink(changeRange, session, restrictions,

@@ -387,7 +387,7 @@ namespace CyroTix.DBLayer.Traditional.API
             DateTime currentDateTime = CallableFactory.Call<IAdminApi>().GetCurrentDateTime();
             // The change time is written first; the change range is flagged only when one is
             // present, and the result reflects only the write.
-            var fieldsetFId = StateTableAccess.SetValue(env, rec, new FieldValue(rec.Key.DefDb().FieldsFId(FKenns.CardChanged), currentDateTime));
+            var fieldsetFId = StateTableAccess.SetValue(env, rec, new FieldValue(rec.Key.DefDb().FieldsFId(FKenns.TimeStamp), currentDateTime));
             ChangeRangeAdapter rangeadapter = env.Find(RuleArgNames.ChangeRange) as ChangeRangeAdapter;
             if (rangeadapter != null)
             {
@@ -428,7 +428,7 @@ namespace CyroTix.DBLayer.Traditional.API
             // The time comes from the admin API and not the local clock, so stamps follow the
             // server's notion of current time.
             DateTime currentDateTime = CallableFactory.Call<IAdminApi>().GetCurrentDateTime();
-            return StateTableAccess.SetValue(env, rec, new FieldValue(rec.Key.DefDb().FieldsFId(FKenns.CardChanged), currentDateTime));
+            return StateTableAccess.SetValue(env, rec, new FieldValue(rec.Key.DefDb().FieldsFId(FKenns.TimeStamp), currentDateTime));
         }
 
         /// <summary>

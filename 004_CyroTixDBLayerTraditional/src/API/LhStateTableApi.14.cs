@@ -248,26 +248,26 @@ namespace CyroTix.DBLayer.Traditional.API
 		{
 			if(record == null)
 			{
-				DebugLog.Log(env, LogCategories.Error, "ReorderUTransRecords", "No record passed to " + RuleArgNames.record);
+				DebugLog.Log(env, LogCategories.Error, "ReorderUTransRecords", "No record passed to " + RuleArgNames.CurrentRecord);
 				return false;
 			}
 			if(record.Type != StateTableType.UTrans || !(record.Key.DefDb() is DefDbTrans))
 			{
-				DebugLog.Log(env, LogCategories.Error, "ReorderUTransRecords", RuleArgNames.record + " argument is not a " + RuleArgNames.record);
+				DebugLog.Log(env, LogCategories.Error, "ReorderUTransRecords", RuleArgNames.CurrentRecord + " argument is not a " + RuleArgNames.CurrentRecord);
 				return false;
 			}
 			var defDb = DefUtils.DefDb(defno);
 			// defno must be one of the UTrans tables declared on the record's own transaction def.
 			if(null == defDb || ((DefDbTrans) record.Key.DefDb()).UTranses == null || ((DefDbTrans) record.Key.DefDb()).UTranses.All(u => u.UTrans.TableNo != defno))
 			{
-				DebugLog.Log(env, LogCategories.Error, "ReorderUTransRecords", RuleArgNames.defNo + " " + defno + " is not a valid UTrans of " + RuleArgNames.record + " " + RuleArgNames.defNo + " " + record.Key.DefDb().TableNo);
+				DebugLog.Log(env, LogCategories.Error, "ReorderUTransRecords", RuleArgNames.DefDbNo + " " + defno + " is not a valid UTrans of " + RuleArgNames.CurrentRecord + " " + RuleArgNames.DefDbNo + " " + record.Key.DefDb().TableNo);
 				return false;
 			}
 			// Without explicit field ids, the running number field is the only one checked for
 			// existence.
 			if(fieldIds == null || fieldIds.Length == 0)
 			{
-				fieldIds = new[] { (int)FKenns.LbfdNr };
+				fieldIds = new[] { (int)FKenns.UtransSortOrder };
 			}
 			var allFields = new List<Field>();
 			foreach(var fieldId in fieldIds)
@@ -290,7 +290,7 @@ namespace CyroTix.DBLayer.Traditional.API
 				// Running numbers restart at 1 and follow the order GetAllUTransRecords returns;
 				// only records whose value differs are written and marked changed.
 				decimal count = 1;
-				var tabNoField = defDb.FieldsFId(FKenns.LbfdNr);
+				var tabNoField = defDb.FieldsFId(FKenns.UtransSortOrder);
 				foreach(var utransRecord in uTransRecords)
 				{
 					var lfdNoVal = StateTableAccess.GetFieldValueType<int>(env, tabNoField.FId, utransRecord);
@@ -327,7 +327,7 @@ namespace CyroTix.DBLayer.Traditional.API
 		/// <returns>if it has</returns>
 		public bool HasError(IAppContext env)
 		{
-			var record = env.Find<IRecord>(RuleArgNames.record);
+			var record = env.Find<IRecord>(RuleArgNames.CurrentRecord);
 			if(record == null)
 			{
 				DebugLog.Log(env, LogCategories.Error, "HasRecordError", LangHelper.T("3621#Der reingereichte Datensatz ist null"));
@@ -359,7 +359,7 @@ namespace CyroTix.DBLayer.Traditional.API
 		/// <returns>if it has</returns>
 		public bool HasRecordWarning(IAppContext env)
 		{
-			var record = env.Find<IRecord>(RuleArgNames.record);
+			var record = env.Find<IRecord>(RuleArgNames.CurrentRecord);
 			if(record == null)
 			{
 				DebugLog.Log(env, LogCategories.Error, "HasRecordWarning", LangHelper.T("3621#Der reingereichte Datensatz ist null"));

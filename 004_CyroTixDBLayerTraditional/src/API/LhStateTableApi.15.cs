@@ -51,7 +51,7 @@ namespace CyroTix.DBLayer.Traditional.API
 			var objDefDbTableNo = env.Find (RuleArgNames.DefDbNo);
 			if (objDefDbTableNo == null)
 			{
-				DebugLog.Log(env, LogCategories.ERROR, "FillHiraFields",
+				DebugLog.Log(env, LogCategories.Error, "FillHiraFields",
 					LangHelper.T("3681#Die DefDb {0} ist nicht in der DefDbWorld vorhanden", 0));
 				return false;
 			}
@@ -61,14 +61,14 @@ namespace CyroTix.DBLayer.Traditional.API
 			var defDb = Util.DefUtils.DefDb(defDbTableNo);
 			if (defDb == null)
 			{
-				DebugLog.Log(env, LogCategories.ERROR, "FillHiraFields",
+				DebugLog.Log(env, LogCategories.Error, "FillHiraFields",
 					LangHelper.T("3681#Die DefDb {0} ist nicht in der DefDbWorld vorhanden", defDbTableNo));
 				return false;
 			}
 			var field = defDb.FieldsFId(fId);
 			if (null == field)
 			{
-				DebugLog.Log(env, LogCategories.ERROR, "FillHiraFields",
+				DebugLog.Log(env, LogCategories.Error, "FillHiraFields",
 					LangHelper.T("3682#Das Feld mit der FId {0} existiert nicht auf der DefDb {1}", fId.ToString(),
 						defDb.TableNo.ToString()));
 				return false;
@@ -82,10 +82,10 @@ namespace CyroTix.DBLayer.Traditional.API
 			//*******************************************************************************************
 			// Das ist das Versandtyp Feld welches den Anschriften beinhaltet also den mit dem Folgesatz!
 			//*******************************************************************************************
-			var record = env.Find<IRecord>(RuleArgNames.Record);
+			var record = env.Find<IRecord>(RuleArgNames.CurrentRecord);
 			if (record == null)
 			{
-				DebugLog.Log(env, LogCategories.ERROR, "FillHiraFields", LangHelper.T("3630#Der aktuelle Datensatz ist null"));
+				DebugLog.Log(env, LogCategories.Error, "FillHiraFields", LangHelper.T("3630#Der aktuelle Datensatz ist null"));
 				return false;
 			}
 			//Feszustellen wert der aktuellen Adresse : Der im Folgesatz
@@ -103,7 +103,7 @@ namespace CyroTix.DBLayer.Traditional.API
       // rngListTemplate is the catalog row matching the selected value; the parent fields further
       // down are copied from this row.
       var rngListTemplate = apiFilter.InternalRetrieveFirst(catDefDb.TableNo, -1, null, new SqlArgSet {
-				new FIdArg(FKenns.Value, fValue) }, null, env.Find<IApiSession>(RuleArgNames.ApiSession), restrictionSet, false, false);
+				new FIdArg(FKenns.ObjCatId, fValue) }, null, env.Find<IApiSession>(RuleArgNames.Session), restrictionSet, false, false);
 			if (rngListTemplate == null)
 				return false;
 
@@ -140,7 +140,7 @@ namespace CyroTix.DBLayer.Traditional.API
 							//die passende EntryInfo holen: Nächstenthalter,....
 							var callable = CallableFactory.Call<IFilterApi>();
 							var rngListNaechstenthalter = callable.InternalRetrieveFirst(child.DefDb.TableNo, -1, null, new SqlArgSet {
-								new FIdArg(FKenns.Value, fieldValue) }, null, env.Find<IApiSession>(RuleArgNames.ApiSession), restrictionSet, false, false);
+								new FIdArg(FKenns.ObjCatId, fieldValue) }, null, env.Find<IApiSession>(RuleArgNames.Session), restrictionSet, false, false);
 
 							// The child's field is kept, and the inner loop left, only when the
 							// child catalog has an entry for the field's current value, that
@@ -191,7 +191,7 @@ namespace CyroTix.DBLayer.Traditional.API
 		{
 			if (record == null)
 			{
-				DebugLog.Log(env, LogCategories.ERROR, "CheckHiraStructures", LangHelper.T("3621#Der reingereichte Datensatz ist null"));
+				DebugLog.Log(env, LogCategories.Error, "CheckHiraStructures", LangHelper.T("3621#Der reingereichte Datensatz ist null"));
 				return null;
 			}
 			// Both branches return null; callers cannot tell a null record from a record that
@@ -205,7 +205,7 @@ namespace CyroTix.DBLayer.Traditional.API
 			// methods below.
 			if (record == null || record is CyroTix.Server.DbLayer.Api.Lib.AppCommunication.Serializables.FromServerOnly.StateTableTemplate)
 			{
-				DebugLog.Log(env, LogCategories.ERROR ,"AllMandatoriesFilled",LangHelper.T("3622#Der reingereichte Datensatz ist null oder der Typ ist nicht korrekt"));
+				DebugLog.Log(env, LogCategories.Error ,"AllMandatoriesFilled",LangHelper.T("3622#Der reingereichte Datensatz ist null oder der Typ ist nicht korrekt"));
 				return false;
 			}
 			int defDbTableNo = record.Key.DefDbTableNo;
@@ -233,13 +233,13 @@ namespace CyroTix.DBLayer.Traditional.API
 		{
 			if (record == null || record is StateTableTemplate)
 			{
-				DebugLog.Log(env, LogCategories.ERROR, "IsRecordSaveable",
+				DebugLog.Log(env, LogCategories.Error, "IsRecordSaveable",
 					LangHelper.T("3622#Der reingereichte Datensatz ist null oder der Typ ist nicht korrekt"));
 				return false;
 			}
 
 
-			var apiSession = env.Find<IApiSession>(RuleArgNames.ApiSession);
+			var apiSession = env.Find<IApiSession>(RuleArgNames.Session);
 			var changeRng = env.Find<IChangeRange>(RuleArgNames.ChangeRange) as ChangeRangeAdapter;
 			// Without a change range adapter the record is treated as not saveable.
 			if (changeRng == null) return false;
@@ -251,7 +251,7 @@ namespace CyroTix.DBLayer.Traditional.API
 		{
 			if (record == null || record is StateTableTemplate)
 			{
-				DebugLog.Log(env, LogCategories.ERROR, "ErrorDescription", LangHelper.T("3622#Der reingereichte Datensatz ist null oder der Typ ist nicht korrekt"));
+				DebugLog.Log(env, LogCategories.Error, "ErrorDescription", LangHelper.T("3622#Der reingereichte Datensatz ist null oder der Typ ist nicht korrekt"));
 				return string.Empty;
 			}
 			var changeRng = env.Find<IChangeRange>(RuleArgNames.ChangeRange) as ChangeRangeAdapter;
@@ -293,10 +293,10 @@ namespace CyroTix.DBLayer.Traditional.API
 		{
 			bool allEntriesInDBFields = true;
 
-			var record = env.Find<IRecord>(RuleArgNames.Record);
+			var record = env.Find<IRecord>(RuleArgNames.CurrentRecord);
 			if (record == null)
 			{
-				DebugLog.Log(env, LogCategories.ERROR, "AllCatEntriesInCat", LangHelper.T("3621#Der reingereichte Datensatz ist null"));
+				DebugLog.Log(env, LogCategories.Error, "AllCatEntriesInCat", LangHelper.T("3621#Der reingereichte Datensatz ist null"));
 				return false;
 			}
 			foreach (var fieldValuePair in
@@ -331,7 +331,7 @@ namespace CyroTix.DBLayer.Traditional.API
 					// This lookup is made without a session or restriction options, unlike the
 					// lookups in FillHiraFields.
 					if (null == callable.InternalRetrieveFirst(field.Catalog.TableNo, -1, null, new SqlArgSet {
-						new FIdArg(FKenns.Value, csv) }, null, null, null, false, false))
+						new FIdArg(FKenns.ObjCatId, csv) }, null, null, null, false, false))
 					{
 						// A value missing from a catalog that is not mandatory only adds an info
 						// message and does not fail the check.
@@ -372,7 +372,7 @@ namespace CyroTix.DBLayer.Traditional.API
 				return !theField.IsFilled(val);
 			}
 
-			DebugLog.Log(env, LogCategories.ERROR, "IsFieldEmpty",
+			DebugLog.Log(env, LogCategories.Error, "IsFieldEmpty",
 				LangHelper.T("3682#Das Feld mit der FId {0} existiert nicht auf der DefDb {1}", fId.ToString(),
 					defDbTableNo.ToString()));
 			// An unknown field counts as empty.
@@ -383,7 +383,7 @@ namespace CyroTix.DBLayer.Traditional.API
 		{
 			if (record == null)
 			{
-				DebugLog.Log(env, LogCategories.ERROR, "IsFieldFilled", LangHelper.T("3621#Der reingereichte Datensatz ist null"));
+				DebugLog.Log(env, LogCategories.Error, "IsFieldFilled", LangHelper.T("3621#Der reingereichte Datensatz ist null"));
 				return false;
 			}
 			var theField = Util.DefUtils.Field(record.Key.DefDbTableNo, fId);
@@ -394,7 +394,7 @@ namespace CyroTix.DBLayer.Traditional.API
 			}
 			if (theField == null)
 			{
-				DebugLog.Log(env, LogCategories.ERROR, "IsFieldFilled",
+				DebugLog.Log(env, LogCategories.Error, "IsFieldFilled",
 				LangHelper.T("3682#Das Feld mit der FId {0} existiert nicht auf der DefDb {1}", fId.ToString(),
 					record.Key.DefDbTableNo.ToString()));
 			}
@@ -407,12 +407,12 @@ namespace CyroTix.DBLayer.Traditional.API
 		{
 			if (record == null || record is StateTableTemplate)
 			{
-				DebugLog.Log(env, LogCategories.ERROR, "IsFieldChanged", LangHelper.T("3622#Der reingereichte Datensatz ist null oder der Typ ist nicht korrekt"));
+				DebugLog.Log(env, LogCategories.Error, "IsFieldChanged", LangHelper.T("3622#Der reingereichte Datensatz ist null oder der Typ ist nicht korrekt"));
 				return false;
 
 			}
 
-			var apiSession = env.Find<IApiSession>(RuleArgNames.ApiSession);
+			var apiSession = env.Find<IApiSession>(RuleArgNames.Session);
 			var rc = env.Find<ReversibleChange>(RuleArgNames.ReversibleChange);
 			var changeRng = env.Find<IChangeRange>(RuleArgNames.ChangeRange) as ChangeRangeAdapter;
 		    return Util.StateTableAccess.IsChanged(env, fId, (StateTableReader) (record), changeRng, apiSession, rc);
@@ -422,7 +422,7 @@ namespace CyroTix.DBLayer.Traditional.API
 		{
 			if (record == null || record is StateTableTemplate)
 			{
-				DebugLog.Log(env, LogCategories.ERROR, "IsRecordChanged",
+				DebugLog.Log(env, LogCategories.Error, "IsRecordChanged",
 					LangHelper.T("3622#Der reingereichte Datensatz ist null oder der Typ ist nicht korrekt"));
 				return false;
 
@@ -439,7 +439,7 @@ namespace CyroTix.DBLayer.Traditional.API
 			var reader = record as StateTableReader;
 			if (reader == null)
 			{
-				DebugLog.Log(env, LogCategories.ERROR, "IsRecordChanged",
+				DebugLog.Log(env, LogCategories.Error, "IsRecordChanged",
 					LangHelper.T("3622#Der reingereichte Datensatz ist null oder der Typ ist nicht korrekt"));
 				return false;
 			}

@@ -26,12 +26,6 @@ namespace CyroTix.DBLayer.Traditional.API
     public partial class LhStateTableApi : ILhStateTableApiScripting
     {
         /// <summary>
-        /// A single shared instance is used. The class holds no fields, so all state comes from the
-        /// passed context.
-        /// </summary>
-        public static readonly LhStateTableApi Instance = new LhStateTableApi();
-
-        /// <summary>
         /// Prueft, ob Datensatz in der Datenbank existiert und zum gueltigen changerange gehört. Trans/Log Datensätze werden nicht geprüft. (IApiSession)
         /// </summary>
         /// <param name="record">the record</param>
@@ -53,7 +47,7 @@ namespace CyroTix.DBLayer.Traditional.API
             // only the change range is asked.
             List<Guid> newCreatedRecords = env.Find<List<Guid>>(RuleArgNames.CreatedRecordInCurrentCommit);
             ChangeRangeAdapter changeRange = env.Find<IChangeRange>(RuleArgNames.ChangeRange) as ChangeRangeAdapter;
-            var apiSession = env.Find<IApiSession>(RuleArgNames.ApiSession);
+            var apiSession = env.Find<IApiSession>(RuleArgNames.Session);
             if (null != newCreatedRecords)
             {
                 // Field 999 of the record's own table is read as the record's Guid. Only when that
@@ -96,11 +90,11 @@ namespace CyroTix.DBLayer.Traditional.API
         /// </summary>
         private static void RecurseFindRuleName(IAppContext context, List<string> ruleList)
         {
-            ruleList.Add(context.Find<string>(RuleArgNames.RuleDefName));
+            ruleList.Add(context.Find<string>(RuleArgNames.RuleName));
 
             foreach (var addOn in context.AddOns)
             {
-                ruleList.Add(addOn.Find<string>(RuleArgNames.RuleDefName));
+                ruleList.Add(addOn.Find<string>(RuleArgNames.RuleName));
                 RecurseFindRuleName(addOn, ruleList);
             }
         }
@@ -122,7 +116,7 @@ namespace CyroTix.DBLayer.Traditional.API
                 return true;
 
             ChangeRangeAdapter changeRange = env.Find<IChangeRange>(RuleArgNames.ChangeRange) as ChangeRangeAdapter;
-            var apiSession = env.Find<IApiSession>(RuleArgNames.ApiSession);
+            var apiSession = env.Find<IApiSession>(RuleArgNames.Session);
 
             List<Guid> newCreatedRecords = env.Find<List<Guid>>(RuleArgNames.CreatedRecordInCurrentCommit);
             if (null != newCreatedRecords)
@@ -153,7 +147,7 @@ namespace CyroTix.DBLayer.Traditional.API
             ChangeRangeAdapter changeRange = env.Find<IChangeRange>(RuleArgNames.ChangeRange) as ChangeRangeAdapter;
 
             // Without a ChangeRangeAdapter in the context, a record is never reported as deleted.
-            return null != changeRange && changeRange.IsRecordDeleted(record, env.Find<IApiSession>(RuleArgNames.ApiSession));
+            return null != changeRange && changeRange.IsRecordDeleted(record, env.Find<IApiSession>(RuleArgNames.Session));
         }
 
         /// <summary>
@@ -177,7 +171,7 @@ namespace CyroTix.DBLayer.Traditional.API
                 return false;
             }
 
-            IApiSession apiSession = env.Find<IApiSession>(RuleArgNames.ApiSession);
+            IApiSession apiSession = env.Find<IApiSession>(RuleArgNames.Session);
 
             // Restriction options come from the security token of the current thread, not from the
             // passed context. The call must therefore run on the thread that carries the caller's

@@ -48,7 +48,7 @@ namespace CyroTix.DBLayer.Traditional.API
             if (record == null)
             {
                 LogWrapper.Write("InvoiceLineItemSummary: record is null");
-                DebugLog.Log(env, LogCategories.SecondLevel, "InvoiceLineItem", LangHelper.T("3621#Der reingereichte Datensatz ist null"));
+                DebugLog.Log(env, LogCategories.Debug, "InvoiceLineItem", LangHelper.T("3621#Der reingereichte Datensatz ist null"));
                 return false;
             }
 
@@ -75,7 +75,7 @@ namespace CyroTix.DBLayer.Traditional.API
                         // explicitly. An empty field whose sum is zero goes through the implicit
                         // set instead. For example, a discount of 0 on a blank discount field is
                         // written implicitly, while 0 over an existing 5.00 is written explicitly.
-                        if (field.IsFilled(record.Value(changeRange, field, env.Find<IApiSession>(RuleArgNames.ApiSessionInternal), null))
+                        if (field.IsFilled(record.Value(changeRange, field, env.Find<IApiSession>(RuleArgNames.Session), null))
                             || invoiceLineItemSummary.SumAmount != 0)
                         {
                             setValueList.Add(fieldToSetSumAmount);
@@ -90,7 +90,7 @@ namespace CyroTix.DBLayer.Traditional.API
                     {
                         var field = DefUtils.Field(record.Key.DefDbTableNo, fIdSumDiscount);
 
-                        if (field.IsFilled(record.Value(changeRange, field, env.Find<IApiSession>(RuleArgNames.ApiSessionInternal), null))
+                        if (field.IsFilled(record.Value(changeRange, field, env.Find<IApiSession>(RuleArgNames.Session), null))
                             || invoiceLineItemSummary.SumDiscount != 0)
                         {
                             setValueList.Add(fieldToSetSumDiscount);
@@ -105,7 +105,7 @@ namespace CyroTix.DBLayer.Traditional.API
                     {
                         var field = DefUtils.Field(record.Key.DefDbTableNo, fIdSumTradeDiscount);
 
-                        if (field.IsFilled(record.Value(changeRange, field, env.Find<IApiSession>(RuleArgNames.ApiSessionInternal), null))
+                        if (field.IsFilled(record.Value(changeRange, field, env.Find<IApiSession>(RuleArgNames.Session), null))
                             || invoiceLineItemSummary.SumTradeDiscount != 0)
                         {
                             setValueList.Add(fieldToSetSumTradeDiscount);
@@ -120,7 +120,7 @@ namespace CyroTix.DBLayer.Traditional.API
                     {
                         var field = DefUtils.Field(record.Key.DefDbTableNo, fIdSumNet);
 
-                        if (field.IsFilled(record.Value(changeRange, field, env.Find<IApiSession>(RuleArgNames.ApiSessionInternal), null))
+                        if (field.IsFilled(record.Value(changeRange, field, env.Find<IApiSession>(RuleArgNames.Session), null))
                             || invoiceLineItemSummary.SumNet != 0)
                         {
                             setValueList.Add(fieldToSetSumNet);
@@ -135,7 +135,7 @@ namespace CyroTix.DBLayer.Traditional.API
                     {
                         var field = DefUtils.Field(record.Key.DefDbTableNo, fIdSumVat);
 
-                        if (field.IsFilled(record.Value(changeRange, field, env.Find<IApiSession>(RuleArgNames.ApiSessionInternal), null))
+                        if (field.IsFilled(record.Value(changeRange, field, env.Find<IApiSession>(RuleArgNames.Session), null))
                             || invoiceLineItemSummary.SumVat != 0)
                         {
                             setValueList.Add(fieldToSetSumVat);
@@ -150,7 +150,7 @@ namespace CyroTix.DBLayer.Traditional.API
                     {
                         var field = DefUtils.Field(record.Key.DefDbTableNo, fIdSumGross);
 
-                        if (field.IsFilled(record.Value(changeRange, field, env.Find<IApiSession>(RuleArgNames.ApiSessionInternal), null))
+                        if (field.IsFilled(record.Value(changeRange, field, env.Find<IApiSession>(RuleArgNames.Session), null))
                             || invoiceLineItemSummary.SumGross != 0)
                         {
                             setValueList.Add(fieldToSetSumGross);
@@ -253,7 +253,7 @@ namespace CyroTix.DBLayer.Traditional.API
         /// </summary>
         public StateTableReader FindRecord(IAppContext env, int defDbTableNo, int fId, object value)
         {
-            var session = env.Find<IApiSession>(RuleArgNames.ApiSessionInternal);
+            var session = env.Find<IApiSession>(RuleArgNames.Session);
 
             var cr = StateTableAccess.ChangeRangeFromEnv(env);
             var restrictionSet = RestrictionSet.GetRestrictionOptions(SecurityToken.FromThread());
@@ -263,7 +263,7 @@ namespace CyroTix.DBLayer.Traditional.API
             // An unknown table or field id yields null before anything is searched.
             if (field == null)
             {
-                DebugLog.Log(env, LogCategories.SecondLevel, "FindRecord", "missing field");
+                DebugLog.Log(env, LogCategories.Debug, "FindRecord", "missing field");
                 return null;
             }
 
@@ -401,13 +401,13 @@ namespace CyroTix.DBLayer.Traditional.API
             // The type test also rejects null, so both parents must be object/catalog readers.
             if (!(parent is StateTableObjCatReader readerParent))
             {
-                DebugLog.Log(env, LogCategories.SecondLevel, "CreateDoubleSidedTransRecord", LangHelper.T("3622#Der reingereichte Datensatz ist null oder der Typ ist nicht korrekt"));
+                DebugLog.Log(env, LogCategories.Debug, "CreateDoubleSidedTransRecord", LangHelper.T("3622#Der reingereichte Datensatz ist null oder der Typ ist nicht korrekt"));
                 return null;
             }
 
             if (!(secondParent is StateTableObjCatReader readerSecondParent))
             {
-                DebugLog.Log(env, LogCategories.SecondLevel, "CreateDoubleSidedTransRecord", LangHelper.T("3622#Der reingereichte Datensatz ist null oder der Typ ist nicht korrekt"));
+                DebugLog.Log(env, LogCategories.Debug, "CreateDoubleSidedTransRecord", LangHelper.T("3622#Der reingereichte Datensatz ist null oder der Typ ist nicht korrekt"));
                 return null;
             }
 
@@ -451,7 +451,7 @@ namespace CyroTix.DBLayer.Traditional.API
             }
 
             // This is reached when no candidate links the two parents; the caller then gets null.
-            DebugLog.Log(env, LogCategories.SecondLevel, "CreateDoubleSidedTransRecord",
+            DebugLog.Log(env, LogCategories.Debug, "CreateDoubleSidedTransRecord",
                 LangHelper.T("3575#Bewegungen können nur zu Objekten/Katalogen angelegt werden " +
                              "wenn diese in der DefDb-Datei definiert und über die Opp " +
                              "freigeschaltet sind."));

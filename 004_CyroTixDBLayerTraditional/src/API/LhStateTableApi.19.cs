@@ -46,7 +46,7 @@ namespace CyroTix.DBLayer.Traditional.API
       // thrown.
       if (cat == null)
       {
-        DebugLog.Log(env, LogCategories.RelaxedDebug, nameof(IsCatalogTermInUse), "given defDbTableNo is not a catalog");
+        DebugLog.Log(env, LogCategories.Debug, nameof(IsCatalogTermInUse), "given defDbTableNo is not a catalog");
         return false;
       }
 
@@ -57,7 +57,7 @@ namespace CyroTix.DBLayer.Traditional.API
 
       // Use FId=Filter by client only for non-global catalogs!
       // The idea is to speed up the query
-      if (! cat.IsGlobal) args.Add(new FIdArg(FKenns.CLIENT_ID, clientId.Value));
+      if (! cat.IsGlobal) args.Add(new FIdArg(FKenns.MandatorId, clientId.Value));
 
       // Collect every field in every table whose catalog points at this table. A value is in use
       // if any one of these fields holds it.
@@ -204,7 +204,7 @@ namespace CyroTix.DBLayer.Traditional.API
     {
       if (errors == null)
       {
-        DebugLog.Log(env, LogCategories.RelaxedDebug, nameof(ErrorMessageEx), LangHelper.T("3691#Die reingereichte Fehlerliste ist null"));
+        DebugLog.Log(env, LogCategories.Debug, nameof(ErrorMessageEx), LangHelper.T("3691#Die reingereichte Fehlerliste ist null"));
         return string.Empty;
       }
 
@@ -252,7 +252,7 @@ namespace CyroTix.DBLayer.Traditional.API
     {
       if (errors == null)
       {
-        DebugLog.Log(env, LogCategories.RelaxedDebug, nameof(ErrorDescriptionEx), LangHelper.T("3691#Die reingereichte Fehlerliste ist null"));
+        DebugLog.Log(env, LogCategories.Debug, nameof(ErrorDescriptionEx), LangHelper.T("3691#Die reingereichte Fehlerliste ist null"));
         return string.Empty;
       }
 
@@ -303,12 +303,12 @@ namespace CyroTix.DBLayer.Traditional.API
         // With no outer change range the options start empty, so SetOptions always gets a
         // dictionary.
         var origDataOptions = origChangeRange == null ? new Dictionary<GlobalKey, Dictionary<string, object>>() : origChangeRange.DataOptions;
-        var dataCtx = env.Find<IDataContext>(RuleArgNames.ObjectModel_DataContext);
+        var dataCtx = env.Find<IDataContext>(RuleArgNames.DataContext);
 
         var loginSession = env.Find<IApiSession>(RuleArgNames.Session);
         // A session that does not allow saving is only logged. The change range is still built.
         if (loginSession != null && !loginSession.AllowSave)
-          DebugLog.Log(env, LogCategories.RelaxedDebug, nameof(SaveContext), "error: session does not allow saving");
+          DebugLog.Log(env, LogCategories.Debug, nameof(SaveContext), "error: session does not allow saving");
 
         ChangeRangeAdapter changeRange;
         if (CallableFactory.IsClient)
@@ -317,7 +317,7 @@ namespace CyroTix.DBLayer.Traditional.API
           changeRange = new ServerChangeRange(dataCtx, loginSession, lockPriority, true);
         // The range currently in the context is pushed before the new one replaces it, so it can
         // be restored afterwards.
-        ChangeRangeAdapter.PushChangeRange(env.Find<IChangeRange>(RuleArgNames.ContextChangeRange) as ChangeRangeAdapter);
+        ChangeRangeAdapter.PushChangeRange(env.Find<IChangeRange>(RuleArgNames.ChangeRange) as ChangeRangeAdapter);
 
         if (origChangeRange != null)
         {
@@ -335,7 +335,7 @@ namespace CyroTix.DBLayer.Traditional.API
           }
         }
 
-        env.Set(RuleArgNames.ContextChangeRange, changeRange);
+        env.Set(RuleArgNames.ChangeRange, changeRange);
         changeRange.SetOptions(origDataOptions);
 
         return new SaveContextBeginData(changeRange, origChangeRange, origDataOptions);

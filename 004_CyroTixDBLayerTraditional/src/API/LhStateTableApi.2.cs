@@ -78,13 +78,13 @@ namespace CyroTix.DBLayer.Traditional.API
         // A defNo that is not a physical child of the parent table yields an empty list, not null.
         if (objCatRecord != null && !((DefDbObjCat)objCatRecord.Key.DefDb()).IsTransPhysicalChild(defNo))
         {
-          LogWrapper.Write("Rule " + env.Find<string>(RuleArgNames.CurrentRule) + " uses " + defNo + ", which does not exist (not licensed, not valid, not existing)", LogCategories.Error);
+          LogWrapper.Write("Rule " + env.Find<string>(RuleArgNames.RuleName) + " uses " + defNo + ", which does not exist (not licensed, not valid, not existing)", LogCategories.Error);
           return transRecordList;
         }
         var cr = env.Find<IChangeRange>(RuleArgNames.ChangeRange) as ChangeRangeAdapter;
         if (DefUtils.DefDb(defNo) == null)
         {
-          LogWrapper.Write("Rule " + env.Find<string>(RuleArgNames.CurrentRule) + " uses " + defNo + ", which does not exist (not licensed, not valid, not existing)", LogCategories.Error);
+          LogWrapper.Write("Rule " + env.Find<string>(RuleArgNames.RuleName) + " uses " + defNo + ", which does not exist (not licensed, not valid, not existing)", LogCategories.Error);
           return transRecordList;
         }
 
@@ -98,7 +98,7 @@ namespace CyroTix.DBLayer.Traditional.API
           restriction = restriction.CloneAndChangeMandatorRestriction(newClientId);
         }
 
-        var apiSession = env.Find<IApiSession>(RuleArgNames.ApiSession);
+        var apiSession = env.Find<IApiSession>(RuleArgNames.Session);
 
         SqlArgSet whereClauseArgs = null;
         string where;
@@ -164,7 +164,7 @@ namespace CyroTix.DBLayer.Traditional.API
       if (DefUtils.DefDb(defNo) as DefDbObjCat == null)
       {
         DebugLog.Log(env, LogCategories.Error, "GetObjCatRecordSet", "defNo is not a obj/cat table");
-        LogWrapper.Write("Rule " + env.Find<string>(RuleArgNames.CurrentRule) + " uses " + defNo + ", which does not exist (not licensed, not valid, not existing)", LogCategories.Error);
+        LogWrapper.Write("Rule " + env.Find<string>(RuleArgNames.RuleName) + " uses " + defNo + ", which does not exist (not licensed, not valid, not existing)", LogCategories.Error);
         return new List<IRecord>();
       }
       try
@@ -173,7 +173,7 @@ namespace CyroTix.DBLayer.Traditional.API
 
         int cid = (clientId == null) ? SecurityToken.FromThread().MandantId : (int)clientId;
 
-        var apiSession = env.Find<IApiSession>(RuleArgNames.ApiSession);
+        var apiSession = env.Find<IApiSession>(RuleArgNames.Session);
 
         // The restriction is always switched to the chosen client, so records of other clients are
         // not returned.
@@ -198,7 +198,7 @@ namespace CyroTix.DBLayer.Traditional.API
       {
         DebugLog.Log(env, x, "GetObjCatRecordSet", "unable to get recordset");
         LogWrapper.LogException(x,
-          "Rule " + env.Find<string>(RuleArgNames.CurrentRule) +
+          "Rule " + env.Find<string>(RuleArgNames.RuleName) +
           " crashed in Brick LhStateTableApi_GetObjCatRecordSet");
       }
       return new List<IRecord>();
@@ -209,7 +209,7 @@ namespace CyroTix.DBLayer.Traditional.API
       if (DefUtils.DefDb(transTableNo) as DefDbTrans == null)
       {
         DebugLog.Log(env, LogCategories.Error, "GetTransRecordSet", "defNo is not a trans table");
-        LogWrapper.Write("Rule " + env.Find<string>(RuleArgNames.CurrentRule) + " uses " + transTableNo + ", which does not exist (not licensed, not valid, not existing)", LogCategories.Error);
+        LogWrapper.Write("Rule " + env.Find<string>(RuleArgNames.RuleName) + " uses " + transTableNo + ", which does not exist (not licensed, not valid, not existing)", LogCategories.Error);
         return new List<IRecord>();
       }
       // A null client falls back to the session client; -1 is treated the same way, so mandantId
@@ -228,7 +228,7 @@ namespace CyroTix.DBLayer.Traditional.API
         // Client restrictions are dropped from the restriction set because this method adds its
         // own client condition to the where clause further down.
         restriction = restriction.CloneAndRemoveMandatorRestrictions();
-        var apiSession = env.Find<IApiSession>(RuleArgNames.ApiSession);
+        var apiSession = env.Find<IApiSession>(RuleArgNames.Session);
 
         // The argument set is never null here, because the client branches below add to it.
         var filter = whereClause == null ? new Tuple<string, SqlArgSet>(null, new SqlArgSet()) : whereClause.GetStatementArgSet();
@@ -287,7 +287,7 @@ namespace CyroTix.DBLayer.Traditional.API
       {
         DebugLog.Log(env, x, "GetTransRecordSet", "unable to get recordset");
         LogWrapper.LogException(x,
-          "Rule " + env.Find<string>(RuleArgNames.CurrentRule) +
+          "Rule " + env.Find<string>(RuleArgNames.RuleName) +
           " crashed in Brick LhStateTableApi_GetObjCatRecordSet");
       }
       return new List<IRecord>(transRecordsR ?? new StateTableReader[] { });
@@ -389,7 +389,7 @@ namespace CyroTix.DBLayer.Traditional.API
         var api = CallableFactory.Call<IFilterApi>();
         // Only the time-of-day is removed from date, so any time on a day matches the same
         // records. The transType argument is always passed, even when the clause does not use it.
-        IRecord statetableReader = api.InternalRetrieveFirst(defNoTrans, objCatRecord.Key.DefDbTableNo, where, new SqlArgSet { new SqlArg("parg", parg), new SqlArg("transType", transType), new SqlArg("dt", date.Date) }, null, env.Find<IApiSession>(RuleArgNames.ApiSession), restriction, false, false);
+        IRecord statetableReader = api.InternalRetrieveFirst(defNoTrans, objCatRecord.Key.DefDbTableNo, where, new SqlArgSet { new SqlArg("parg", parg), new SqlArg("transType", transType), new SqlArg("dt", date.Date) }, null, env.Find<IApiSession>(RuleArgNames.Session), restriction, false, false);
         return statetableReader;
       }
       catch (Exception x)

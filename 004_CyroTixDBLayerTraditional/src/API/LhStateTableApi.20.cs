@@ -27,7 +27,7 @@ namespace CyroTix.DBLayer.Traditional.API
             List<SysError> errors = new List<SysError>();
             try
             {
-                var api = env.Find<IApiSession>(RuleArgNames.ApiSession);
+                var api = env.Find<IApiSession>(RuleArgNames.Session);
                 if (callableResult)
                 {
                     // Nothing is pending and no SQL statements are queued, so no save is run, but

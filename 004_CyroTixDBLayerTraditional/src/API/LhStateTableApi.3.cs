@@ -41,9 +41,9 @@ namespace CyroTix.DBLayer.Traditional.API
             // && binds tighter than ||, so this rejects a record whose type is neither Database
             // nor Catalogue, and also any record that is not a StateTableReader whatever its type.
             // The cast in the call below relies on this check.
-            if ((objCatRecord.Type != StateTableType.Database) && (objCatRecord.Type != StateTableType.Catalogue) || !(objCatRecord is StateTableReader))
+            if ((objCatRecord.Type != StateTableType.Object) && (objCatRecord.Type != StateTableType.Catalog) || !(objCatRecord is StateTableReader))
             {
-                DebugLog.Log(env, LogCategories.ImplementationError, "GetFirstValidityTransRecord", LangHelper.T("3622#Der reingereichte Datensatz ist null oder der Typ ist nicht korrekt"));
+                DebugLog.Log(env, LogCategories.Error, "GetFirstValidityTransRecord", LangHelper.T("3622#Der reingereichte Datensatz ist null oder der Typ ist nicht korrekt"));
                 return null;
             }
 
@@ -52,7 +52,7 @@ namespace CyroTix.DBLayer.Traditional.API
             var objCatDeflib = objCatRecord.Key.DefDb() as DefDbObjCat;
             if (null == objCatDeflib)
             {
-                DebugLog.Log(env, LogCategories.ImplementationError, "GetFirstValidityTransRecord", LangHelper.T("3622#Der reingereichte Datensatz ist null oder der Typ ist nicht korrekt"));
+                DebugLog.Log(env, LogCategories.Error, "GetFirstValidityTransRecord", LangHelper.T("3622#Der reingereichte Datensatz ist null oder der Typ ist nicht korrekt"));
                 return null;
             }
 
@@ -60,7 +60,7 @@ namespace CyroTix.DBLayer.Traditional.API
             // null is returned before any lookup is made.
             if (!objCatDeflib.IsTransPhysicalChild(defNoTrans))
             {
-                DebugLog.Log(env, LogCategories.ImplementationError, "GetFirstValidityTransRecord",
+                DebugLog.Log(env, LogCategories.Error, "GetFirstValidityTransRecord",
                     LangHelper.T("5940#Die gewünschte Bewegung ({0}) ist keine Bewegung dieses Objekts oder Katalogs ({1})", defNoTrans, objCatDeflib.TableNo));
                 return null;
             }
@@ -89,22 +89,22 @@ namespace CyroTix.DBLayer.Traditional.API
         /// <returns>ein StateTableReader</returns>
         public IRecord GetActiveValidityTransRecord(IAppContext env, IRecord objCatRecord, int defNoTrans, string transName)
         {
-            if ((objCatRecord.Type != StateTableType.Database) && (objCatRecord.Type != StateTableType.Catalogue) || !(objCatRecord is StateTableReader))
+            if ((objCatRecord.Type != StateTableType.Object) && (objCatRecord.Type != StateTableType.Catalog) || !(objCatRecord is StateTableReader))
             {
-                DebugLog.Log(env, LogCategories.ImplementationError, "GetActiveValidityTransRecord", LangHelper.T("3622#Der reingereichte Datensatz ist null oder der Typ ist nicht korrekt"));
+                DebugLog.Log(env, LogCategories.Error, "GetActiveValidityTransRecord", LangHelper.T("3622#Der reingereichte Datensatz ist null oder der Typ ist nicht korrekt"));
                 return null;
             }
 
             var objCatDeflib = objCatRecord.Key.DefDb() as DefDbObjCat;
             if (null == objCatDeflib)
             {
-                DebugLog.Log(env, LogCategories.ImplementationError, "GetActiveValidityTransRecord", LangHelper.T("3622#Der reingereichte Datensatz ist null oder der Typ ist nicht korrekt"));
+                DebugLog.Log(env, LogCategories.Error, "GetActiveValidityTransRecord", LangHelper.T("3622#Der reingereichte Datensatz ist null oder der Typ ist nicht korrekt"));
                 return null;
             }
 
             if (!objCatDeflib.IsTransPhysicalChild(defNoTrans))
             {
-                DebugLog.Log(env, LogCategories.ImplementationError, "GetActiveValidityTransRecord",
+                DebugLog.Log(env, LogCategories.Error, "GetActiveValidityTransRecord",
                     LangHelper.T("5940#Die gewünschte Bewegung ({0}) ist keine Bewegung dieses Objekts oder Katalogs ({1})", defNoTrans, objCatDeflib.TableNo));
                 return null;
             }
@@ -147,22 +147,22 @@ namespace CyroTix.DBLayer.Traditional.API
         /// <returns>ein StateTableReader</returns>
         public IRecord GetNextValidityTransRecordEx(IAppContext env, IRecord objCatRecord, int defNoTrans, DateTime startDate, string transName, Guid? ignoreGuid)
         {
-            if ((objCatRecord.Type != StateTableType.Database) && (objCatRecord.Type != StateTableType.Catalogue) || !(objCatRecord is StateTableReader))
+            if ((objCatRecord.Type != StateTableType.Object) && (objCatRecord.Type != StateTableType.Catalog) || !(objCatRecord is StateTableReader))
             {
-                DebugLog.Log(env, LogCategories.ImplementationError, "GetPreviousValidityRecord", LangHelper.T("3622#Der reingereichte Datensatz ist null oder der Typ ist nicht korrekt"));
+                DebugLog.Log(env, LogCategories.Error, "GetPreviousValidityRecord", LangHelper.T("3622#Der reingereichte Datensatz ist null oder der Typ ist nicht korrekt"));
                 return null;
             }
 
             var objCatDeflib = objCatRecord.Key.DefDb() as DefDbObjCat;
             if (null == objCatDeflib)
             {
-                DebugLog.Log(env, LogCategories.ImplementationError, "GetNextValidityTransRecord", LangHelper.T("3622#Der reingereichte Datensatz ist null oder der Typ ist nicht korrekt"));
+                DebugLog.Log(env, LogCategories.Error, "GetNextValidityTransRecord", LangHelper.T("3622#Der reingereichte Datensatz ist null oder der Typ ist nicht korrekt"));
                 return null;
             }
 
             if (!objCatDeflib.IsTransPhysicalChild(defNoTrans))
             {
-                DebugLog.Log(env, LogCategories.ImplementationError, "GetNextValidityTransRecord",
+                DebugLog.Log(env, LogCategories.Error, "GetNextValidityTransRecord",
                     LangHelper.T("5940#Die gewünschte Bewegung ({0}) ist keine Bewegung dieses Objekts oder Katalogs ({1})", defNoTrans, objCatDeflib.TableNo));
                 return null;
             }
@@ -199,22 +199,22 @@ namespace CyroTix.DBLayer.Traditional.API
         /// </summary>
         public IRecord GetPreviousValidityRecordEx(IAppContext env, IRecord objCatRecord, int defNoTrans, DateTime startDate, string transName, Guid? ignoreGuid)
         {
-            if ((objCatRecord.Type != StateTableType.Database) && (objCatRecord.Type != StateTableType.Catalogue) || !(objCatRecord is StateTableReader))
+            if ((objCatRecord.Type != StateTableType.Object) && (objCatRecord.Type != StateTableType.Catalog) || !(objCatRecord is StateTableReader))
             {
-                DebugLog.Log(env, LogCategories.ImplementationError, "GetPreviousValidityRecord", LangHelper.T("3622#Der reingereichte Datensatz ist null oder der Typ ist nicht korrekt"));
+                DebugLog.Log(env, LogCategories.Error, "GetPreviousValidityRecord", LangHelper.T("3622#Der reingereichte Datensatz ist null oder der Typ ist nicht korrekt"));
                 return null;
             }
 
             var objCatDeflib = objCatRecord.Key.DefDb() as DefDbObjCat;
             if (null == objCatDeflib)
             {
-                DebugLog.Log(env, LogCategories.ImplementationError, "GetPreviousValidityTransRecord", LangHelper.T("3622#Der reingereichte Datensatz ist null oder der Typ ist nicht korrekt"));
+                DebugLog.Log(env, LogCategories.Error, "GetPreviousValidityTransRecord", LangHelper.T("3622#Der reingereichte Datensatz ist null oder der Typ ist nicht korrekt"));
                 return null;
             }
 
             if (!objCatDeflib.IsTransPhysicalChild(defNoTrans))
             {
-                DebugLog.Log(env, LogCategories.ImplementationError, "GetPreviousValidityTransRecord",
+                DebugLog.Log(env, LogCategories.Error, "GetPreviousValidityTransRecord",
                     LangHelper.T("5940#Die gewünschte Bewegung ({0}) ist keine Bewegung dieses Objekts oder Katalogs ({1})", defNoTrans, objCatDeflib.TableNo));
                 return null;
             }
@@ -295,7 +295,7 @@ namespace CyroTix.DBLayer.Traditional.API
             }
 
             // The API session is taken from the context and passed on to the retrieval below.
-            var api = env.Find<IApiSession>(RuleArgNames.ApiSession);
+            var api = env.Find<IApiSession>(RuleArgNames.Session);
 
             var firstname = pfList[0].Name;
             // The first entry's name is always the leading condition. Every further condition is
@@ -346,7 +346,7 @@ namespace CyroTix.DBLayer.Traditional.API
             // passes through and yields an empty list.
             if (records == null)
             {
-                DebugLog.Log(env, LogCategories.ImplementationError, "OrderRecordSet", LangHelper.T("3631#Die reingereichte Liste ist leer"));
+                DebugLog.Log(env, LogCategories.Error, "OrderRecordSet", LangHelper.T("3631#Die reingereichte Liste ist leer"));
                 return null;
             }
 
@@ -370,7 +370,7 @@ namespace CyroTix.DBLayer.Traditional.API
         {
             if (recordSet == null)
             {
-                DebugLog.Log(env, LogCategories.ImplementationError, "FilterRecordSet", LangHelper.T("3631#Die reingereichte Liste ist leer"));
+                DebugLog.Log(env, LogCategories.Error, "FilterRecordSet", LangHelper.T("3631#Die reingereichte Liste ist leer"));
                 return null;
             }
 
@@ -447,7 +447,7 @@ namespace CyroTix.DBLayer.Traditional.API
 
             if (null == record || record is StateTableTemplate)
             {
-                DebugLog.Log(env, LogCategories.ImplementationError, "GetTransRecordPredecessor", LangHelper.T("3622#Der reingereichte Datensatz ist null oder der Typ ist nicht korrekt"));
+                DebugLog.Log(env, LogCategories.Error, "GetTransRecordPredecessor", LangHelper.T("3622#Der reingereichte Datensatz ist null oder der Typ ist nicht korrekt"));
                 return null;
             }
 
@@ -456,7 +456,7 @@ namespace CyroTix.DBLayer.Traditional.API
             // The lookup goes by the record's unique id and table number. It uses the context's
             // change range, the client flag, the API session and the thread's restrictions.
             return CallableFactory.Call<IRecordApi>()
-                .GetPredecessor(record.Key.UniqueId, record.Key.DefDbTableNo, crRaw, defno, CallableFactory.IsClient, env.Find<IApiSession>(RuleArgNames.ApiSession), RestrictionSet.GetRestrictionOptions(SecurityToken.FromThread()));
+                .GetPredecessor(record.Key.UniqueId, record.Key.DefDbTableNo, crRaw, defno, CallableFactory.IsClient, env.Find<IApiSession>(RuleArgNames.Session), RestrictionSet.GetRestrictionOptions(SecurityToken.FromThread()));
         }
 
         /// <summary>
@@ -469,14 +469,14 @@ namespace CyroTix.DBLayer.Traditional.API
 
             if (null == record || record is StateTableTemplate)
             {
-                DebugLog.Log(env, LogCategories.ImplementationError, "GetTransRecordSuccessors", LangHelper.T("3622#Der reingereichte Datensatz ist null oder der Typ ist nicht korrekt"));
+                DebugLog.Log(env, LogCategories.Error, "GetTransRecordSuccessors", LangHelper.T("3622#Der reingereichte Datensatz ist null oder der Typ ist nicht korrekt"));
                 return null;
             }
 
             // The change range here comes from StateTableAccess.ChangeRangeFromEnv rather than
             // from a direct lookup in the context. The followers are copied into a new list.
             return CallableFactory.Call<IRecordApi>().GetFollowers(record.Key.UniqueId, record.Key.DefDbTableNo, StateTableAccess.ChangeRangeFromEnv(env),
-                defno, CallableFactory.IsClient, env.Find<IApiSession>(RuleArgNames.ApiSession), RestrictionSet.GetRestrictionOptions(SecurityToken.FromThread()), null).ToList();
+                defno, CallableFactory.IsClient, env.Find<IApiSession>(RuleArgNames.Session), RestrictionSet.GetRestrictionOptions(SecurityToken.FromThread()), null).ToList();
         }
 
 

@@ -45,7 +45,7 @@ namespace CyroTix.DBLayer.Traditional.API
 
                 if (defNo <= 0)
                 {
-                    DebugLog.Log(env, LogCategories.LHGeneral, "GetRecord", LangHelper.T("3965#Parameter {0} ist nicht gesetzt.", RuleArgNames.defNo));
+                    DebugLog.Log(env, LogCategories.None, "GetRecord", LangHelper.T("3965#Parameter {0} ist nicht gesetzt.", RuleArgNames.DefDbNo));
 
                     return null;
                 }
@@ -54,12 +54,12 @@ namespace CyroTix.DBLayer.Traditional.API
 
                 if (null == db)
                 {
-                    DebugLog.Log(env, LogCategories.LHGeneral, "GetRecord", @"Brick called with invalid DefFileNo=" + defNo);
+                    DebugLog.Log(env, LogCategories.None, "GetRecord", @"Brick called with invalid DefFileNo=" + defNo);
 
                     return null;
                 }
 
-                ChangeRangeAdapter? cr = env.Find<IChangeRange>(RuleArgNames.changeRange) as ChangeRangeAdapter;
+                ChangeRangeAdapter? cr = env.Find<IChangeRange>(RuleArgNames.ChangeRange) as ChangeRangeAdapter;
 
                 // #21078: Gib Stammsätze zurück, wenn dies aufgrund der Transaktionshierarchie erlaubt ist
                 // Ihr stellt euch jetzt die Frage, ob damit die komplette StateTables-Konzept umgeworfen wird. Nein, tut es nicht.
@@ -85,7 +85,7 @@ namespace CyroTix.DBLayer.Traditional.API
                     rs = rs.CloneAndRemoveUserRestrictions();
                 }
                     
-                IApiSession? session = env.Find<IApiSession>(RuleArgNames.apiSession);
+                IApiSession? session = env.Find<IApiSession>(RuleArgNames.Session);
 
                 // With a locale, fId is switched to the language-specific field. This happens
                 // before both the pending-change search and the query, so the search value is
@@ -178,7 +178,7 @@ namespace CyroTix.DBLayer.Traditional.API
                     if (ifTransObjCatDefNo != null)
                     {
                         qArgs.Add(new SqlArg("parentTblNo", ifTransObjCatDefNo.Value));
-                        sqlStmt += " AND " + FilterApiHelper.BuildCompare(defNo, FKenns.kennExtId_2, "parentTblNo", "=", false);
+                        sqlStmt += " AND " + FilterApiHelper.BuildCompare(defNo, FKenns.ParentTableNo, "parentTblNo", "=", false);
                     }
 
                     // For field 999 no tenant condition is added.
@@ -191,12 +191,12 @@ namespace CyroTix.DBLayer.Traditional.API
                         {
                             qArgs.Add(new SqlArg("global", 0));
                             qArgs.Add(new SqlArg("mandantid", actualClientId));
-                            sqlStmt += $" AND ({FilterApiHelper.BuildCompare(defNo, FKenns.kennMndlok, "mandantid", "=", true)} OR {FilterApiHelper.BuildCompare(defNo, FKenns.kennMndlok, "global", "=", true)})";
+                            sqlStmt += $" AND ({FilterApiHelper.BuildCompare(defNo, FKenns.MandatorId, "mandantid", "=", true)} OR {FilterApiHelper.BuildCompare(defNo, FKenns.MandatorId, "global", "=", true)})";
                         }
                         else
                         {
                             qArgs.Add(new SqlArg("mandantid", actualClientId));
-                            sqlStmt += $" AND {FilterApiHelper.BuildCompare(defNo, FKenns.kennMndlok, "mandantid", "=", false)}";
+                            sqlStmt += $" AND {FilterApiHelper.BuildCompare(defNo, FKenns.MandatorId, "mandantid", "=", false)}";
                         }
                         
                     }
@@ -215,7 +215,7 @@ namespace CyroTix.DBLayer.Traditional.API
                         // to 0.
                         if (db is DefDbObjCat and { IsGlobal: true })
                         {
-                            qArgs.Add(new FIdArg(FKenns.kennMndlok, 0));
+                            qArgs.Add(new FIdArg(FKenns.MandatorId, 0));
                         } 
                         else if(showGlobalData)
                         {
@@ -225,11 +225,11 @@ namespace CyroTix.DBLayer.Traditional.API
                             qArgs.Add(new SqlArg("search", search));
                             qArgs.Add(new SqlArg("global", 0));
                             qArgs.Add(new SqlArg("mandantid", actualClientId));
-                            sqlStmt += $" AND ({FilterApiHelper.BuildCompare(defNo, FKenns.kennMndlok, "mandantid", "=", true)} OR {FilterApiHelper.BuildCompare(defNo, FKenns.kennMndlok, "global", "=", true)})";
+                            sqlStmt += $" AND ({FilterApiHelper.BuildCompare(defNo, FKenns.MandatorId, "mandantid", "=", true)} OR {FilterApiHelper.BuildCompare(defNo, FKenns.MandatorId, "global", "=", true)})";
                         }
                         else
                         {
-                            qArgs.Add(new FIdArg(FKenns.kennMndlok, actualClientId));
+                            qArgs.Add(new FIdArg(FKenns.MandatorId, actualClientId));
                         }
                     }
                 }
@@ -241,9 +241,9 @@ namespace CyroTix.DBLayer.Traditional.API
             }
             catch (Exception e)
             {
-                LogWrapper.LogException(e, @"Rule " + env.Find<string>(RuleArgNames.name) + " crashed in Brick LhStateTableAPI_GetRecordNew", LogCategories.General);
+                LogWrapper.LogException(e, @"Rule " + env.Find<string>(RuleArgNames.RuleName) + " crashed in Brick LhStateTableAPI_GetRecordNew", LogCategories.None);
 
-                DebugLog.Log(env, LogCategories.General, "GetRecord", @"Brick crashed: " + e.Message);
+                DebugLog.Log(env, LogCategories.None, "GetRecord", @"Brick crashed: " + e.Message);
             }
 
             return null;
@@ -264,13 +264,13 @@ namespace CyroTix.DBLayer.Traditional.API
 
             if (null == p)
             {
-                DebugLog.Log(env, LogCategories.LHGeneral, "GetCatalogFieldValue", $"defdb {defNo} not exists");
+                DebugLog.Log(env, LogCategories.None, "GetCatalogFieldValue", $"defdb {defNo} not exists");
 
                 return null;
             }
 
-            IApiSession? session = env.Find<IApiSession>(RuleArgNames.apiSession);
-            IChangeRange? cr = env.Find<IChangeRange>(RuleArgNames.changeRange);
+            IApiSession? session = env.Find<IApiSession>(RuleArgNames.Session);
+            IChangeRange? cr = env.Find<IChangeRange>(RuleArgNames.ChangeRange);
             Guid? instanceId = cr?.InstanceId;
 
             RestrictionSet? rs = RestrictionSet.GetRestrictionOptions(SecurityToken.FromThread());
@@ -293,8 +293,8 @@ namespace CyroTix.DBLayer.Traditional.API
 
         public object GetCatalogValueByGuid(IAppContext env, int defNo, Guid search, int fId, int? maxageseconds)
         {
-            IApiSession? session = env.Find<IApiSession>(RuleArgNames.apiSession);
-            IChangeRange? cr = env.Find<IChangeRange>(RuleArgNames.changeRange);
+            IApiSession? session = env.Find<IApiSession>(RuleArgNames.Session);
+            IChangeRange? cr = env.Find<IChangeRange>(RuleArgNames.ChangeRange);
             Guid? instanceId = cr?.InstanceId;
             RestrictionSet? restrictionSet = RestrictionSet.GetRestrictionOptions(SecurityToken.FromThread());
 
@@ -411,7 +411,7 @@ namespace CyroTix.DBLayer.Traditional.API
                         // field 7 by key field 5.
                         if (fId == 1 || fId == 7)
                         {
-                            if (record.Type != StateTableType.Transaction)
+                            if (record.Type != StateTableType.Trans)
                             {
                                 return LhStateTableApi.EvalReturnStatement(ignoreBogus, ref value, defaultValue);
                             }
@@ -428,7 +428,7 @@ namespace CyroTix.DBLayer.Traditional.API
                         }
                         else if (fId == 7008 || fId == 7009) // newObjcatId, newObjcatName
                         {
-                            if (record.Type != StateTableType.Transaction)
+                            if (record.Type != StateTableType.Trans)
                             {
                                 return LhStateTableApi.EvalReturnStatement(ignoreBogus, ref value, defaultValue);
                             }
@@ -458,8 +458,8 @@ namespace CyroTix.DBLayer.Traditional.API
                             return LhStateTableApi.EvalReturnStatement(ignoreBogus, ref value, defaultValue);
                         }
 
-                        IApiSession? session = env.Find<IApiSession>(RuleArgNames.apiSession);
-                        IChangeRange? cr = env.Find<IChangeRange>(RuleArgNames.changeRange);
+                        IApiSession? session = env.Find<IApiSession>(RuleArgNames.Session);
+                        IChangeRange? cr = env.Find<IChangeRange>(RuleArgNames.ChangeRange);
                         Guid? instanceId = cr?.InstanceId;
                         RestrictionSet? rs = RestrictionSet.GetRestrictionOptions(SecurityToken.FromThread());
                         fIdValue = CallableFactory.Call<IRecordApi>().GetObjCatFieldValue(defDb.TableNo, fId, fIdValue.ToString(), fIdForLookup, instanceId,

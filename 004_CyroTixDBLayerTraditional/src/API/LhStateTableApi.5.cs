@@ -52,7 +52,7 @@ namespace CyroTix.DBLayer.Traditional.API
 			DefDbObjCat objcat = DefUtils.DefDb(objCatDefNo) as DefDbObjCat;
 			if(objcat == null)
 			{
-				DebugLog.Log(env, LogCategories.Application, "GetValidityTransFieldValue",
+				DebugLog.Log(env, LogCategories.Info, "GetValidityTransFieldValue",
 					LangHelper.T("3681#Die DefDb {0} ist nicht in der DefDbWorld vorhanden", objCatDefNo.ToString(CultureInfo.InvariantCulture)));
 				return null;
 			}
@@ -60,33 +60,33 @@ namespace CyroTix.DBLayer.Traditional.API
 			TransChild childTrans = objcat.Transes.FirstOrDefault(t => t.Trans.TableNo == transDefNo);
 			if(childTrans == null)
 			{
-				DebugLog.Log(env, LogCategories.Application, "GetValidityTransFieldValue",
+				DebugLog.Log(env, LogCategories.Info, "GetValidityTransFieldValue",
 					LangHelper.T("3681#Die DefDb {0} ist nicht in der DefDbWorld vorhanden", transDefNo.ToString(CultureInfo.InvariantCulture)));
 				return null;
 			}
 
 			DefDbTrans trans = childTrans.Trans;
-			Field validFrom = trans.FieldsFId(FKenns.ValidFrom);
+			Field validFrom = trans.FieldsFId(FKenns.TransStartDate);
 			if (validFrom == null)
 			{
-				DebugLog.Log(env, LogCategories.Application, "GetValidityTransFieldValue",
-					LangHelper.T("3682#Das Feld mit der FId {0} existiert nicht auf der DefDb {1}", ((int) FKenns.ValidFrom).ToString(CultureInfo.InvariantCulture)));
+				DebugLog.Log(env, LogCategories.Info, "GetValidityTransFieldValue",
+					LangHelper.T("3682#Das Feld mit der FId {0} existiert nicht auf der DefDb {1}", ((int) FKenns.TransStartDate).ToString(CultureInfo.InvariantCulture)));
 				return null;
 			}
 
-			Field validTo = trans.FieldsFId(FKenns.ValidTo);
+			Field validTo = trans.FieldsFId(FKenns.TransEndDate);
 			if (validTo == null)
 			{
-				DebugLog.Log(env, LogCategories.Application, "GetValidityTransFieldValue",
-					LangHelper.T("3682#Das Feld mit der FId {0} existiert nicht auf der DefDb {1}", ((int) FKenns.ValidTo).ToString(CultureInfo.InvariantCulture)));
+				DebugLog.Log(env, LogCategories.Info, "GetValidityTransFieldValue",
+					LangHelper.T("3682#Das Feld mit der FId {0} existiert nicht auf der DefDb {1}", ((int) FKenns.TransEndDate).ToString(CultureInfo.InvariantCulture)));
 				return null;
 			}
 
-			Field transTypeField = trans.FieldsFId(FKenns.TransType);
+			Field transTypeField = trans.FieldsFId(FKenns.TransDescr);
 			if (!string.IsNullOrEmpty(transType) && transTypeField == null)
 			{
-				DebugLog.Log(env, LogCategories.Application, "GetValidityTransFieldValue",
-					LangHelper.T("3682#Das Feld mit der FId {0} existiert nicht auf der DefDb {1}", ((int)FKenns.TransType).ToString(CultureInfo.InvariantCulture)));
+				DebugLog.Log(env, LogCategories.Info, "GetValidityTransFieldValue",
+					LangHelper.T("3682#Das Feld mit der FId {0} existiert nicht auf der DefDb {1}", ((int)FKenns.TransDescr).ToString(CultureInfo.InvariantCulture)));
 				return null;
 			}
 
@@ -110,15 +110,15 @@ namespace CyroTix.DBLayer.Traditional.API
 
 			StateTableReader objCatSheet = CallableFactory.Call<IFilterApi>().InternalRetrieveFirst(objCatDefNo, -1,
 				null,
-				new SqlArgSet(new FIdArg(FKenns.Id, objCatId, null)),
-				null, env.Find<IApiSession>(RuleArgNames.ApiSession), restrictions);
+				new SqlArgSet(new FIdArg(FKenns.ObjCatId, objCatId, null)),
+				null, env.Find<IApiSession>(RuleArgNames.Session), restrictions);
 			if (objCatSheet == null)
 				return null;
 
 			// The sheet's Guid is read from field 999 and is matched against the parent Guid
 			// column of the transaction table.
 			Field field = DefUtils.Field(objCatSheet.Key.DefDbTableNo, 999);
-			Guid? guidOfObjCatSheet = objCatSheet.ValueType<Guid>(changeRangeAdapter, field, env.Find<IApiSession>(RuleArgNames.ApiSession));
+			Guid? guidOfObjCatSheet = objCatSheet.ValueType<Guid>(changeRangeAdapter, field, env.Find<IApiSession>(RuleArgNames.Session));
 
 			StateTableReader transDatum;
 			string query;
@@ -128,16 +128,16 @@ namespace CyroTix.DBLayer.Traditional.API
 			{
 				query = string.Format("#ColumnName({0}, {1})# = @parenttbl AND #ColumnName({0}, {2})# = @parentguid AND "
 									  + " #ColumnName({0}, {3})# <= @dt AND "
-									  + " #ColumnName({0}, {4})# >= @dt", trans.TableNo, (int)FKenns.RefParentTableNo
-					, (int)FKenns.RefParentGuid, validFrom.FId, validTo.FId);
+									  + " #ColumnName({0}, {4})# >= @dt", trans.TableNo, (int)FKenns.ParentTableNo
+					, (int)FKenns.ParentUniqueId, validFrom.FId, validTo.FId);
 			}
 			else
 			{
 				query = string.Format("#ColumnName({0}, {1})# = @parenttbl AND #ColumnName({0}, {2})# = @parentguid AND "
 									  + " #ColumnName({0}, {3})# <= @dt AND "
 									  + " #ColumnName({0}, {4})# >= @dt AND "
-									  + " #ColumnName({0}, {5})# = @transType ", trans.TableNo, (int)FKenns.RefParentTableNo
-					, (int)FKenns.RefParentGuid, validFrom.FId, validTo.FId, transTypeField.FId);
+									  + " #ColumnName({0}, {5})# = @transType ", trans.TableNo, (int)FKenns.ParentTableNo
+					, (int)FKenns.ParentUniqueId, validFrom.FId, validTo.FId, transTypeField.FId);
 			}
 
 			// Picks the first transaction record of the object whose validity range holds the
@@ -148,7 +148,7 @@ namespace CyroTix.DBLayer.Traditional.API
 											  new SqlArg("dt", searchDate.HasValue ? searchDate.Value.Date : searchDate)
 											  ,
 											  new SqlArg("transType", transType)
-							), null, env.Find<IApiSession>(RuleArgNames.ApiSession), RestrictionSet.GetRestrictionOptions(SecurityToken.FromThread()));
+							), null, env.Find<IApiSession>(RuleArgNames.Session), RestrictionSet.GetRestrictionOptions(SecurityToken.FromThread()));
 
 			if (transDatum == null)
 				return null;
@@ -181,7 +181,7 @@ namespace CyroTix.DBLayer.Traditional.API
 		{
 			if(record == null)
 			{
-				DebugLog.Log(env, LogCategories.Application, "GetNextRecord", LangHelper.T("3621#Der reingereichte Datensatz ist null"));
+				DebugLog.Log(env, LogCategories.Info, "GetNextRecord", LangHelper.T("3621#Der reingereichte Datensatz ist null"));
 				return null;
 			}
 
@@ -192,7 +192,7 @@ namespace CyroTix.DBLayer.Traditional.API
 		{
 			if(record == null)
 			{
-				DebugLog.Log(env, LogCategories.Application, "GetNextRecord", LangHelper.T("3621#Der reingereichte Datensatz ist null"));
+				DebugLog.Log(env, LogCategories.Info, "GetNextRecord", LangHelper.T("3621#Der reingereichte Datensatz ist null"));
 				return null;
 			}
 
@@ -270,10 +270,10 @@ namespace CyroTix.DBLayer.Traditional.API
 			// A field id the table does not have gives 0, the same as no match, and is logged.
 			IField filterField = DefUtils.IField(defNo, fId);
 			if (filterField != null)
-				return CallableFactory.Call<IRecordApi>().CountObjCatRecords(defNo, fId, search, rset, env.Find<IApiSession>(RuleArgNames.ApiSession));
+				return CallableFactory.Call<IRecordApi>().CountObjCatRecords(defNo, fId, search, rset, env.Find<IApiSession>(RuleArgNames.Session));
 
 			LogWrapper.Write("LhStateTableApi_GetRecordCountNew: Table " + defNo + " does not contain field with ID " + fId);
-			DebugLog.Log(env, LogCategories.Application, "LhStateTableApi_GetRecordCountNew", "Table {0} does not contain field with ID {1}",
+			DebugLog.Log(env, LogCategories.Info, "LhStateTableApi_GetRecordCountNew", "Table {0} does not contain field with ID {1}",
 				defNo, fId);
 			return 0;
 		}
@@ -284,24 +284,24 @@ namespace CyroTix.DBLayer.Traditional.API
 			// StateTableReader.
 			if(record == null || record is StateTableTemplate)
 			{
-				DebugLog.Log(env, LogCategories.Application, "RecordContainsErrorNumber", LangHelper.T("3622#Der reingereichte Datensatz ist null oder der Typ ist nicht korrekt"));
+				DebugLog.Log(env, LogCategories.Info, "RecordContainsErrorNumber", LangHelper.T("3622#Der reingereichte Datensatz ist null oder der Typ ist nicht korrekt"));
 				return false;
 			}
 
 			return StateTableAccess.ContainsMessageNumber(env.Find<ChangeRangeAdapter>(RuleArgNames.ChangeRange),
-				env.Find<IApiSession>(RuleArgNames.ApiSession), messageNumber, (StateTableReader)record, RestrictionSet.GetRestrictionOptions(SecurityToken.FromThread()));
+				env.Find<IApiSession>(RuleArgNames.Session), messageNumber, (StateTableReader)record, RestrictionSet.GetRestrictionOptions(SecurityToken.FromThread()));
 		}
 
 		public bool HasTransRecordSuccessors(IAppContext env, IRecord record, int? defno, object filterTree)
 		{
 			if(record == null || record is StateTableTemplate)
 			{
-				DebugLog.Log(env, LogCategories.Application, "HasTransRecordSuccessors", LangHelper.T("3622#Der reingereichte Datensatz ist null oder der Typ ist nicht korrekt"));
+				DebugLog.Log(env, LogCategories.Info, "HasTransRecordSuccessors", LangHelper.T("3622#Der reingereichte Datensatz ist null oder der Typ ist nicht korrekt"));
 				return false;
 			}
 
 			StateTableReader[] followers = CallableFactory.Call<IRecordApi>().GetFollowers(record.Key.UniqueId, record.Key.DefDbTableNo
-				, StateTableAccess.ChangeRangeFromEnv(env), defno, CallableFactory.IsClient, env.Find<IApiSession>(RuleArgNames.ApiSession), RestrictionSet.GetRestrictionOptions(SecurityToken.FromThread()));
+				, StateTableAccess.ChangeRangeFromEnv(env), defno, CallableFactory.IsClient, env.Find<IApiSession>(RuleArgNames.Session), RestrictionSet.GetRestrictionOptions(SecurityToken.FromThread()));
 
 			List<IRecord> datasets = new List<IRecord>();
 
@@ -337,14 +337,14 @@ namespace CyroTix.DBLayer.Traditional.API
 		{
 			if(record == null || record is StateTableTemplate)
 			{
-				DebugLog.Log(env, LogCategories.Application, "HasTransRecordPredecessor", LangHelper.T("3622#Der reingereichte Datensatz ist null oder der Typ ist nicht korrekt"));
+				DebugLog.Log(env, LogCategories.Info, "HasTransRecordPredecessor", LangHelper.T("3622#Der reingereichte Datensatz ist null oder der Typ ist nicht korrekt"));
 				return false;
 			}
 
 			ChangeRangeAdapter changeRange = env.Find<IChangeRange>(RuleArgNames.ChangeRange) as ChangeRangeAdapter;
 			// With a null defno a predecessor in any transaction table counts.
 			StateTableReader predecessor = CallableFactory.Call<IRecordApi>().GetPredecessor(record.Key.UniqueId, record.Key.DefDbTableNo, changeRange,
-				defno, CallableFactory.IsClient, env.Find<IApiSession>(RuleArgNames.ApiSession), RestrictionSet.GetRestrictionOptions(SecurityToken.FromThread()));
+				defno, CallableFactory.IsClient, env.Find<IApiSession>(RuleArgNames.Session), RestrictionSet.GetRestrictionOptions(SecurityToken.FromThread()));
 
 			return predecessor != null;
 		}
@@ -357,7 +357,7 @@ namespace CyroTix.DBLayer.Traditional.API
 			Func<object, object> expr = expression as Func<object, object>;
 			if(expr == null)
 			{
-				DebugLog.Log(env, LogCategories.Application, "UseRestrictions", "expression unzureichend");
+				DebugLog.Log(env, LogCategories.Info, "UseRestrictions", "expression unzureichend");
 				return null;
 			}
 

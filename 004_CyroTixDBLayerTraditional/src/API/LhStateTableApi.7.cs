@@ -36,7 +36,7 @@ namespace CyroTix.DBLayer.Traditional.API
 
             if (otransTemplate == null)
             {
-                DebugLog.Log(env, LogCategories.WorldSpnLog, "CreateUTransTemplate",
+                DebugLog.Log(env, LogCategories.Info, "CreateUTransTemplate",
                     LangHelper.T("4421#Der reingereichte Datensatz ist keine Bewegungsvorlage"));
                 return null;
             }
@@ -46,7 +46,7 @@ namespace CyroTix.DBLayer.Traditional.API
             if (objCatRecord == null || ((!(objCatRecord is StateTableObjCatTemplate) && !(objCatRecord is StateTableReader)))
                 && ( (objCatRecord.Type == StateTableType.Object) || (objCatRecord.Type == StateTableType.Catalog)))
             {
-                DebugLog.Log(env, LogCategories.WorldSpnLog, "CreateUTransTemplate",
+                DebugLog.Log(env, LogCategories.Info, "CreateUTransTemplate",
                     LangHelper.T("4421#Der reingereichte Datensatz ist kein Objekt- oder Katalogdatensatz"));
                 return null;
             }
@@ -54,7 +54,7 @@ namespace CyroTix.DBLayer.Traditional.API
             var defdbutrans = DefUtils.DefDb(defNo);
             if (!(defdbutrans is DefDbUTrans))
             {
-                DebugLog.Log(env, LogCategories.WorldSpnLog, "CreateUTransTemplate",
+                DebugLog.Log(env, LogCategories.Info, "CreateUTransTemplate",
                     LangHelper.T("4422#Die reingereichte Tabellennr. ist keine Bewegungstabellennr."));
                 return null;
             }
@@ -71,14 +71,14 @@ namespace CyroTix.DBLayer.Traditional.API
                         ((StateTableTransTemplate)otransTemplate).ParentObject.Key.
                             DefDbTableNo;
                 if (otransTemplate is StateTableTransReader)
-                    defdbtables_no = ((StateTableTransReader)otransTemplate).GetParentTableNo(env.Find<IApiSession>(RuleArgNames.DBAccessor));
+                    defdbtables_no = ((StateTableTransReader)otransTemplate).GetParentTableNo(env.Find<IApiSession>(RuleArgNames.Session));
             }
 
             //vorbelegen des oTrans-records wird schon hier gemacht, um den recFilter der utrans gleichermaßen damit zu initialisieren
             FieldValue[] fvRecord = new FieldValue[]{
                             new FieldValue(((StateTableTemplate) utrans).Key.DefDb().FieldsFId(FKenns.ParentUniqueId),otransTemplate.Key.UniqueId),
                             new FieldValue(((StateTableTemplate) utrans).Key.DefDb().FieldsFId(FKenns.ParentTableNo),otransTemplate.Key.DefDbTableNo),
-                            new FieldValue(((StateTableTemplate) utrans).Key.DefDb().FieldsFId(FKenns.DefDbTables_NoRef),defdbtables_no),
+                            new FieldValue(((StateTableTemplate) utrans).Key.DefDb().FieldsFId(FKenns.OtransParentTableNo),defdbtables_no),
             };
             ((StateTableTemplate)utrans).SetValueImplicit(null, null, fvRecord);
 
@@ -101,7 +101,7 @@ namespace CyroTix.DBLayer.Traditional.API
             // before its key is read.
             if (objCatTemplate == null || !(objCatTemplate.Key.DefDb() is DefDbObjCat))
             {
-                DebugLog.Log(env, LogCategories.WorldSpnLog, "CreateTransTemplate",
+                DebugLog.Log(env, LogCategories.Info, "CreateTransTemplate",
                     LangHelper.T("4421#Der reingereichte Datensatz ist kein Objekt- oder Katalogvorlagendatensatz"));
                 return null;
             }
@@ -110,7 +110,7 @@ namespace CyroTix.DBLayer.Traditional.API
             var defdbtrans = DefUtils.DefDb(defNo);
             if (!(defdbtrans is DefDbTrans))
             {
-                DebugLog.Log(env, LogCategories.WorldSpnLog, "CreateTransTemplate",
+                DebugLog.Log(env, LogCategories.Info, "CreateTransTemplate",
                     LangHelper.T("4422#Die reingereichte Tabellennr. ist keine Bewegungstabellennr."));
                 return null;
             }
@@ -121,7 +121,7 @@ namespace CyroTix.DBLayer.Traditional.API
             // movement.
             if (!parentDefDbObjCat.IsTransPhysicalChild(defNo))
             {
-                DebugLog.Log(env, LogCategories.WorldSpnLog, "CreateTransTemplate",
+                DebugLog.Log(env, LogCategories.Info, "CreateTransTemplate",
                     LangHelper.T("5940#Die gewünschte Bewegung ({0}) ist keine Bewegung dieses Objekts oder Katalogs ({1})", defNo, parentDefDbObjCat.TableNo));
                 return null;
             }
@@ -133,8 +133,8 @@ namespace CyroTix.DBLayer.Traditional.API
             var pDefdb = ((StateTableTemplate) trans).Key.DefDb();
             FieldValue[] fvRecord = new[]
             {
-                new FieldValue(pDefdb.FieldsFId(FKenns.DefDbTables_Ref), objCatTemplate.Key.DefDbTableNo),
-                new FieldValue(pDefdb.FieldsFId(FKenns.DefDb_UniqueIdRef), objCatTemplate.Key.UniqueId)
+                new FieldValue(pDefdb.FieldsFId(FKenns.ParentTableNo), objCatTemplate.Key.DefDbTableNo),
+                new FieldValue(pDefdb.FieldsFId(FKenns.ParentUniqueId), objCatTemplate.Key.UniqueId)
             };
             ((StateTableTemplate)trans).SetValueImplicit(null, null, fvRecord);
 
@@ -154,14 +154,14 @@ namespace CyroTix.DBLayer.Traditional.API
             DefDbTrans defDbTrans = DefUtils.DefDb(defDbTableNo) as DefDbTrans;
             if (defDbTrans == null)
             {
-                DebugLog.Log(env, LogCategories.WorldSpnLog, "CreateDoubleSidedTransRecordTemplate",
+                DebugLog.Log(env, LogCategories.Info, "CreateDoubleSidedTransRecordTemplate",
                     LangHelper.T("9039#Parameter defno ist keine Bewegung."));
                 return null;
             }
             // Only movements with a mirrored counterpart can take two parents.
             if (defDbTrans.MirroredTrans == null)
             {
-                DebugLog.Log(env, LogCategories.WorldSpnLog, "CreateDoubleSidedTransRecordTemplate",
+                DebugLog.Log(env, LogCategories.Info, "CreateDoubleSidedTransRecordTemplate",
                     LangHelper.T("9040#Diese Bewegung ist keine Spiegelbewegung."));
                 return null;
             }
@@ -174,7 +174,7 @@ namespace CyroTix.DBLayer.Traditional.API
             }
             catch (Exception ex)
             {
-                DebugLog.Log(env, LogCategories.WorldSpnLog, "CreateDoubleSidedTransRecordTemplate",
+                DebugLog.Log(env, LogCategories.Info, "CreateDoubleSidedTransRecordTemplate",
                     LangHelper.T("9041#Es ist eine Fehler aufgetreten: " + Environment.NewLine + ex.Message));
                 return null;
             }
@@ -231,7 +231,7 @@ namespace CyroTix.DBLayer.Traditional.API
         {
             if (!(DefUtils.DefDb(defNo) is DefDbObjCat))
             {
-                DebugLog.Log(env, LogCategories.WorldSpnLog, "CreateObjCatRecord",
+                DebugLog.Log(env, LogCategories.Info, "CreateObjCatRecord",
                     LangHelper.T("3683#Die reingereichte DefNo ist weder ein Objekt noch ein Katalog"));
                 return null;
             }
@@ -241,9 +241,9 @@ namespace CyroTix.DBLayer.Traditional.API
             }
             // The context may be null; the change range, session and restriction set then reach
             // the access layer as null.
-            var changeRange = env?.Find<IChangeRange>(RuleArgNames.ChangeCtrl) as ChangeRangeAdapter;
-            var apiSession = env?.Find<IApiSession>(RuleArgNames.DBAccessor);
-            var restrictionSet = env?.Find<RestrictionSet>(RuleArgNames.RestrictionsCtrl);
+            var changeRange = env?.Find<IChangeRange>(RuleArgNames.ChangeRange) as ChangeRangeAdapter;
+            var apiSession = env?.Find<IApiSession>(RuleArgNames.Session);
+            var restrictionSet = env?.Find<RestrictionSet>(RuleArgNames.RestrictionOptions);
             return StateTableAccess.CreateObjCat(changeRange, apiSession, restrictionSet, defNo, guid,
                 clientId);
         }
@@ -253,7 +253,7 @@ namespace CyroTix.DBLayer.Traditional.API
         {
             if (!(record is StateTableTransReader))
             {
-                DebugLog.Log(env, LogCategories.WorldSpnLog, "GetAllUTransRecords",
+                DebugLog.Log(env, LogCategories.Info, "GetAllUTransRecords",
                     LangHelper.T("3622#Der reingereichte Datensatz ist null oder der Typ ist nicht korrekt"));
                 // Unlike the template lookups, a bad input here yields an empty list rather than
                 // null.
@@ -263,7 +263,7 @@ namespace CyroTix.DBLayer.Traditional.API
             var worldDbDef = DefDbWorld.CreateDefDbWorld();
             if (!worldDbDef.UTranses.ContainsKey(defNo))
             {
-                DebugLog.Log(env, LogCategories.WorldSpnLog, "GetAllUTransRecords",
+                DebugLog.Log(env, LogCategories.Info, "GetAllUTransRecords",
                     LangHelper.T("2819#Unterbewegung {0} nicht gefunden", defNo));
                 return new List<IRecord>();
             }
@@ -273,13 +273,13 @@ namespace CyroTix.DBLayer.Traditional.API
             var trans = worldDbDef.Transes.Where(t => t.Key == record.Key.DefDbTableNo).FirstOrDefault().Value;
             if (trans.UTranses == null || trans.UTranses.All(u => u.UTrans.TableNo != defNo))
             {
-                DebugLog.Log(env, LogCategories.WorldSpnLog, "GetAllUTransRecords",
+                DebugLog.Log(env, LogCategories.Info, "GetAllUTransRecords",
                     LangHelper.T("3699#Die Oberbewegung hat keine Range für die Unterbewegung", defNo));
                 return new List<IRecord>();
             }
 
-            var apiSession = env.Find<IApiSession>(RuleArgNames.DBAccessor);
-            var changeRange = env.Find<IChangeRange>(RuleArgNames.ChangeCtrl) as ChangeRangeAdapter;
+            var apiSession = env.Find<IApiSession>(RuleArgNames.Session);
+            var changeRange = env.Find<IChangeRange>(RuleArgNames.ChangeRange) as ChangeRangeAdapter;
             // Restrictions come from the current thread's security token, not from the context.
             var restrictionSet = RestrictionSet.GetRestrictionOptions(SecurityToken.FromThread());
 
@@ -291,7 +291,7 @@ namespace CyroTix.DBLayer.Traditional.API
         {
             if (record == null)
             {
-                DebugLog.Log(env, LogCategories.WorldSpnLog, "GetOTransRecordFromUTransRecord",
+                DebugLog.Log(env, LogCategories.Info, "GetOTransRecordFromUTransRecord",
                     LangHelper.T("3622#Der reingereichte Datensatz ist null oder der Typ ist nicht korrekt"));
                 return null;
             }
@@ -309,11 +309,11 @@ namespace CyroTix.DBLayer.Traditional.API
             // types fall through and give null.
             if (record.Type == StateTableType.UTrans)
             {
-                var changeRange = env.Find<IChangeRange>(RuleArgNames.ChangeCtrl) as ChangeRangeAdapter;
-                return ((StateTableUTransReader)record).GetOTrans(changeRange, env.Find<IApiSession>(RuleArgNames.DBAccessor));
+                var changeRange = env.Find<IChangeRange>(RuleArgNames.ChangeRange) as ChangeRangeAdapter;
+                return ((StateTableUTransReader)record).GetOTrans(changeRange, env.Find<IApiSession>(RuleArgNames.Session));
             }
 
-            DebugLog.Log(env, LogCategories.WorldSpnLog, "GetOTransRecordFromUTransRecord",
+            DebugLog.Log(env, LogCategories.Info, "GetOTransRecordFromUTransRecord",
                 LangHelper.T("3623#Der Typ des reingereichten Datensatzes ist nicht korrekt"));
             return null;
 

@@ -36,12 +36,12 @@ namespace CyroTix.DBLayer.Traditional.API
             // sub-entries".
             if (!(record is StateTableTransReader iRecord))
             {
-                DebugLog.Log(env, LogCategories.CallFunc, "GetOTransRecordFromUTransRecord", LangHelper.T("3623#Der Typ des reingereichten Datensatzes ist nicht korrekt")); //LngDefaultText
+                DebugLog.Log(env, LogCategories.Brick, "GetOTransRecordFromUTransRecord", LangHelper.T("3623#Der Typ des reingereichten Datensatzes ist nicht korrekt")); //LngDefaultText
                 return null;
             }
 
             var changeRange = env.Find<IChangeRange>(RuleArgNames.ChangeRange) as ChangeRangeAdapter;
-            var session = env.Find<IApiSession>(RuleArgNames.ApiSession);
+            var session = env.Find<IApiSession>(RuleArgNames.Session);
 
             // The restriction options come from the security token of the current thread, so the
             // list only holds the sub-entries this caller may see.
@@ -61,19 +61,19 @@ namespace CyroTix.DBLayer.Traditional.API
             // be built from real records.
             if (predecessor == null || predecessor is StateTableTemplate || parent == null || parent is StateTableTemplate)
             {
-                DebugLog.Log(env, LogCategories.CallFunc, "CreateUTransRecordSuccessor",
+                DebugLog.Log(env, LogCategories.Brick, "CreateUTransRecordSuccessor",
                     LangHelper.T("3622#Der reingereichte Datensatz ist null oder der Typ ist nicht korrekt")); //LngDefaultText
                 return null;
             }
 
             if (!(DefUtils.DefDb(defDbTableNo) is DefDbUTrans))
             {
-                DebugLog.Log(env, LogCategories.CallFunc, "CreateUTransRecordSuccessor",
+                DebugLog.Log(env, LogCategories.Brick, "CreateUTransRecordSuccessor",
                     LangHelper.T("3684#Die reingereichte DefNo ist keine Unterbewegung")); //LngDefaultText
                 return null;
             }
 
-            var apiSession = env.Find<IApiSession>(RuleArgNames.ApiSession);
+            var apiSession = env.Find<IApiSession>(RuleArgNames.Session);
             var changeRange = StateTableAccess.ChangeRangeFromEnv(env);
 
             // This cast throws for any predecessor that passed the checks above but is not a
@@ -108,7 +108,7 @@ namespace CyroTix.DBLayer.Traditional.API
             if (otrans == null)
             {
                 // es wurde null reingereicht.
-                DebugLog.Log(env, LogCategories.CallFunc, "GetNextFreeUTransSortValue",
+                DebugLog.Log(env, LogCategories.Brick, "GetNextFreeUTransSortValue",
                     LangHelper.T("3621#Der reingereichte Datensatz ist null")); //LngDefaultText
                 LogWrapper.Write("GetNextFreeUTransSortValue: " + LangHelper.T("3621#Der reingereichte Datensatz ist null"), // ReSharper disable once LocalizableElement
                     LogCategories.Error);
@@ -118,7 +118,7 @@ namespace CyroTix.DBLayer.Traditional.API
             if (!(otrans is StateTableReader iRecord))
             {
                 // es ist die falsche Instanz. Vermutlich wurde die Erweiterungsklasse Falsch definiert.
-                DebugLog.Log(env, LogCategories.CallFunc, "GetNextFreeUTransSortValue",
+                DebugLog.Log(env, LogCategories.Brick, "GetNextFreeUTransSortValue",
                     LangHelper.T("3623#Der Typ des reingereichten Datensatzes ist nicht korrekt")); //LngDefaultText
 
                 // ReSharper disable once LocalizableElement
@@ -128,7 +128,7 @@ namespace CyroTix.DBLayer.Traditional.API
             }
 
             var changeRange = env.Find<IChangeRange>(RuleArgNames.ChangeRange) as ChangeRangeAdapter;
-            var session = env.Find<IApiSession>(RuleArgNames.ApiSession);
+            var session = env.Find<IApiSession>(RuleArgNames.Session);
 
             // The next value is the visible child count plus one, for example 3 children give 4.
             // This equals the next free position only while the positions run 1..n without gaps.
@@ -153,14 +153,14 @@ namespace CyroTix.DBLayer.Traditional.API
             // Check input records
             if (parent == null)
             {
-                DebugLog.Log(env, LogCategories.CallFunc, "AddUTransToOTrans",
-                    LangHelper.T("3621#Der reingereichte Datensatz ist null") + ": " + RuleArgNames.Parent);
+                DebugLog.Log(env, LogCategories.Brick, "AddUTransToOTrans",
+                    LangHelper.T("3621#Der reingereichte Datensatz ist null") + ": " + RuleArgNames.ParentRecord);
                 return null;
             }
 
             if (utransRecord == null)
             {
-                DebugLog.Log(env, LogCategories.CallFunc, "AddUTransToOTrans",
+                DebugLog.Log(env, LogCategories.Brick, "AddUTransToOTrans",
                     LangHelper.T("3621#Der reingereichte Datensatz ist null") + ": " + RuleArgNames.TransRecord);
                 return null;
             }
@@ -169,14 +169,14 @@ namespace CyroTix.DBLayer.Traditional.API
             // before it is cast later.
             if ((parent.Type != StateTableType.Trans) || !(parent is StateTableReader))
             {
-                DebugLog.Log(env, LogCategories.CallFunc, "AddUTransToOTrans",
-                    LangHelper.T("3622#Der reingereichte Datensatz ist null oder der Typ ist nicht korrekt") + ": " + RuleArgNames.Parent);
+                DebugLog.Log(env, LogCategories.Brick, "AddUTransToOTrans",
+                    LangHelper.T("3622#Der reingereichte Datensatz ist null oder der Typ ist nicht korrekt") + ": " + RuleArgNames.ParentRecord);
                 return null;
             }
 
             if (!(utransRecord is StateTableReader))
             {
-                DebugLog.Log(env, LogCategories.CallFunc, "AddUTransToOTrans",
+                DebugLog.Log(env, LogCategories.Brick, "AddUTransToOTrans",
                     LangHelper.T("3622#Der reingereichte Datensatz ist null oder der Typ ist nicht korrekt") + ": " + RuleArgNames.TransRecord);
                 return null;
             }
@@ -184,14 +184,14 @@ namespace CyroTix.DBLayer.Traditional.API
             if (!(DefUtils.DefDb(defDbTableNo) is DefDbUTrans))
             {
                 // The defDbTableNo is not pointing to an unterbewegung defdb object
-                DebugLog.Log(env, LogCategories.CallFunc, "AddUTransToOTrans",
+                DebugLog.Log(env, LogCategories.Brick, "AddUTransToOTrans",
                     LangHelper.T("3684#Die reingereichte DefNo ist keine Unterbewegung")); //LngDefaultText
                 return null;
             }
 
             // Get references to environment objects
             var changeRange = env.Find<IChangeRange>(RuleArgNames.ChangeRange) as ChangeRangeAdapter;
-            var session = env.Find<IApiSession>(RuleArgNames.ApiSession);
+            var session = env.Find<IApiSession>(RuleArgNames.Session);
 
             // Get t the vertical rest searching filter
             var restrictionOptions = RestrictionSet.GetRestrictionOptions(SecurityToken.FromThread());
@@ -203,7 +203,7 @@ namespace CyroTix.DBLayer.Traditional.API
             if ((utransDefDb == null) || (utransDefDb.UTrans.TableNo != defDbTableNo))
             {
                 //LngDefaultText
-                DebugLog.Log(env, LogCategories.CallFunc, "AddUTransToOTrans",
+                DebugLog.Log(env, LogCategories.Brick, "AddUTransToOTrans",
                     LangHelper.T("3579#Unterbewegungen können nur zu Bewegungen angelegt werden, wenn diese in der DefDb-Datei definiert sind und deren Objekt/Katalog diese Bewegung über die Opp freigeschaltet hat."));
                 return null;
             }
@@ -266,7 +266,7 @@ namespace CyroTix.DBLayer.Traditional.API
                 // entry is stamped on one time base.
                 var dTStandImFreienVorgang = CallableFactory.Call<IAdminApi>().GetCurrentDateTime();
                 StateTableAccess.SetValue(env, stateTransParent,
-                    new FieldValue(stateTransParent.Key.DefDb().FieldsFId(FKenns.AdminCDateTime),
+                    new FieldValue(stateTransParent.Key.DefDb().FieldsFId(FKenns.TimeStamp),
                         dTStandImFreienVorgang)); // updates admin data automatically
 
 
@@ -296,14 +296,14 @@ namespace CyroTix.DBLayer.Traditional.API
         {
             if (!(parent is StateTableReader))
             {
-                DebugLog.Log(env, LogCategories.CallFunc, "CreateUTransRecord",
+                DebugLog.Log(env, LogCategories.Brick, "CreateUTransRecord",
                     LangHelper.T("3622#Der reingereichte Datensatz ist null oder der Typ ist nicht korrekt")); //LngDefaultText
                 return null;
             }
 
             if (parent.Type != StateTableType.Trans)
             {
-                DebugLog.Log(env, LogCategories.CallFunc, "CreateUTransRecord",
+                DebugLog.Log(env, LogCategories.Brick, "CreateUTransRecord",
                     LangHelper.T("3623#Der Typ des reingereichten Datensatzes ist nicht korrekt")); //LngDefaultText
                 return null;
             }
@@ -312,7 +312,7 @@ namespace CyroTix.DBLayer.Traditional.API
             // instead of returning null. The error reaches the caller as an exception.
             if (parentObjCat == null)
             {
-                DebugLog.Log(env, LogCategories.CallFunc, "CreateUTransRecord",
+                DebugLog.Log(env, LogCategories.Brick, "CreateUTransRecord",
                     LangHelper.T(
                         "9644#Der Objekt-/Katalogdatensatz der hinterliegenden Bewegung ist nicht vorhanden oder konnte nicht geladen werden.")); //LngDefaultText
                 throw new Exception(LangHelper.T(
@@ -321,13 +321,13 @@ namespace CyroTix.DBLayer.Traditional.API
 
             if (!(DefUtils.DefDb(defDbTableNo) is DefDbUTrans))
             {
-                DebugLog.Log(env, LogCategories.CallFunc, "CreateUTransRecord",
+                DebugLog.Log(env, LogCategories.Brick, "CreateUTransRecord",
                     LangHelper.T("3684#Die reingereichte DefNo ist keine Unterbewegung")); //LngDefaultText
                 return null;
             }
 
             var changeRange = env.Find<IChangeRange>(RuleArgNames.ChangeRange) as ChangeRangeAdapter;
-            var session = env.Find<IApiSession>(RuleArgNames.ApiSession);
+            var session = env.Find<IApiSession>(RuleArgNames.Session);
             var restrictionOptions = RestrictionSet.GetRestrictionOptions(SecurityToken.FromThread());
 
             // This is the same definition check as in AddUTransToOTrans. The sub-entry table must
@@ -336,7 +336,7 @@ namespace CyroTix.DBLayer.Traditional.API
                 utrDefDb.UTrans.TableNo == defDbTableNo);
             if ((utransDefDb == null) || (utransDefDb.UTrans.TableNo != defDbTableNo))
             { //LngDefaultText
-                DebugLog.Log(env, LogCategories.CallFunc, "CreateUTransRecord",
+                DebugLog.Log(env, LogCategories.Brick, "CreateUTransRecord",
                     LangHelper.T("3579#Unterbewegungen können nur zu Bewegungen angelegt werden, wenn diese in der DefDb-Datei definiert sind und deren Objekt/Katalog diese Bewegung über die Opp freigeschaltet hat."));
                 return null;
             }

@@ -35,7 +35,7 @@ namespace CyroTix.DBLayer.Traditional.API
             {
                 DebugLog.Log(
                     env,
-                    LogCategories.API,
+                    LogCategories.Brick,
                     "MoveTrans",
                     LangHelper.T("3621#Der reingereichte Datensatz ist null"));
                 return false;
@@ -47,7 +47,7 @@ namespace CyroTix.DBLayer.Traditional.API
             {
                 DebugLog.Log(
                     env,
-                    LogCategories.API,
+                    LogCategories.Brick,
                     "MoveTrans",
                     LangHelper.T("3623#Der Typ des reingereichten Datensatzes ist nicht korrekt"));
                 return false;
@@ -57,7 +57,7 @@ namespace CyroTix.DBLayer.Traditional.API
             // otherwise the move is refused before any change range is touched.
             if (!((DefDbObjCat)newParent.Key.DefDb()).IsTransPhysicalChild(trans.Key.DefDb().TableNo))
             {
-                DebugLog.Log(env, LogCategories.API, "MoveTrans",
+                DebugLog.Log(env, LogCategories.Brick, "MoveTrans",
                     LangHelper.T("5940#Die gewünschte Bewegung ({0}) ist keine Bewegung dieses Objekts oder Katalogs ({1})",
                         trans.Key.DefDb().TableNo, newParent.Key.DefDb().TableNo));
 
@@ -78,7 +78,7 @@ namespace CyroTix.DBLayer.Traditional.API
             return changeRange.Move(
                 trans as StateTableTransReader,
                 parent,
-                env.Find<IApiSession>(RuleArgNames.ApiSession),
+                env.Find<IApiSession>(RuleArgNames.Session),
                 RestrictionSet.GetRestrictionOptions(SecurityToken.FromThread()));
         }
 
@@ -102,7 +102,7 @@ namespace CyroTix.DBLayer.Traditional.API
             {
                 DebugLog.Log(
                     env,
-                    LogCategories.API,
+                    LogCategories.Brick,
                     "FieldValue",
                     LangHelper.T("3621#Der reingereichte Datensatz ist null"));
                 return null;
@@ -135,7 +135,7 @@ namespace CyroTix.DBLayer.Traditional.API
             {
                 DebugLog.Log(
                     env,
-                    LogCategories.API,
+                    LogCategories.Brick,
                     "FieldValue",
                     LangHelper.T("3636#Das Feld mit der FId {0} existiert nicht auf der DefDb {1}. Es kann kein Wert zurückgegeben werden",
                         fId.ToString(CultureInfo.InvariantCulture),
@@ -148,7 +148,7 @@ namespace CyroTix.DBLayer.Traditional.API
             var changeRange = env.Find<IChangeRange>(RuleArgNames.ChangeRange) as ChangeRangeAdapter;
             var reversibleChange = env.Find<ReversibleChange>(RuleArgNames.ReversibleChange);
 
-            var value = StateTableAccess.GetFieldValue<object>(env.Find<IApiSession>(RuleArgNames.ApiSession), changeRange, reversibleChange, fId, record);
+            var value = StateTableAccess.GetFieldValue<object>(env.Find<IApiSession>(RuleArgNames.Session), changeRange, reversibleChange, fId, record);
 
             if (value != null)
             {
@@ -217,7 +217,7 @@ namespace CyroTix.DBLayer.Traditional.API
             }
 
             var changeRange = StateTableAccess.ChangeRangeFromEnv(env);
-            var session = env.Find<IApiSession>(RuleArgNames.ApiSession);
+            var session = env.Find<IApiSession>(RuleArgNames.Session);
 
             // A record that is not a StateTableReader reaches Locking as null through the "as"
             // cast.
@@ -225,7 +225,7 @@ namespace CyroTix.DBLayer.Traditional.API
                 changeRange,
                 record as StateTableReader,
                 session,
-                env.Find<string>(RuleArgNames.Rule));
+                env.Find<string>(RuleArgNames.RuleName));
 
             // GetValue applies the locale rules, so a null locale resolves a multi-language field
             // to its default language field.
@@ -245,13 +245,13 @@ namespace CyroTix.DBLayer.Traditional.API
             }
 
             var changeRange = StateTableAccess.ChangeRangeFromEnv(env);
-            var session = env.Find<IApiSession>(RuleArgNames.ApiSession);
+            var session = env.Find<IApiSession>(RuleArgNames.Session);
 
             ChangeRangeAdapter.Locking(
                 changeRange,
                 record as StateTableReader,
                 session,
-                env.Find<string>(RuleArgNames.Rule));
+                env.Find<string>(RuleArgNames.RuleName));
 
             return record;
         }
@@ -276,7 +276,7 @@ namespace CyroTix.DBLayer.Traditional.API
             {
                 DebugLog.Log(
                     env,
-                    LogCategories.API,
+                    LogCategories.Brick,
                     "FieldOldValue",
                     LangHelper.T("3621#Der reingereichte Datensatz ist null"));
                 return null;
@@ -286,7 +286,7 @@ namespace CyroTix.DBLayer.Traditional.API
             {
                 DebugLog.Log(
                     env,
-                    LogCategories.API,
+                    LogCategories.Brick,
                     "FieldOldValue",
                     LangHelper.T("3623#Der Typ des reingereichten Datensatzes ist nicht korrekt"));
                 return null;
@@ -308,7 +308,7 @@ namespace CyroTix.DBLayer.Traditional.API
             {
                 DebugLog.Log(
                     env,
-                    LogCategories.API,
+                    LogCategories.Brick,
                     "FieldOldValue",
                     LangHelper.T("3636#Das Feld mit der FId {0} existiert nicht auf der DefDb {1}. Es kann kein Wert zurückgegeben werden",
                         fId.ToString(),
@@ -334,7 +334,7 @@ namespace CyroTix.DBLayer.Traditional.API
             {
                 DebugLog.Log(
                     env,
-                    LogCategories.API,
+                    LogCategories.Brick,
                     "FieldDbValue",
                     LangHelper.T("3621#Der reingereichte Datensatz ist null"));
                 return null;
@@ -344,7 +344,7 @@ namespace CyroTix.DBLayer.Traditional.API
             {
                 DebugLog.Log(
                     env,
-                    LogCategories.API,
+                    LogCategories.Brick,
                     "FieldDbValue",
                     LangHelper.T("3623#Der Typ des reingereichten Datensatzes ist nicht korrekt"));
                 return null;
@@ -363,7 +363,7 @@ namespace CyroTix.DBLayer.Traditional.API
             {
                 DebugLog.Log(
                     env,
-                    LogCategories.API,
+                    LogCategories.Brick,
                     "FieldDbValue",
                     LangHelper.T("3636#Das Feld mit der FId {0} existiert nicht auf der DefDb {1}. Es kann kein Wert zurückgegeben werden",
                         fId.ToString(),
@@ -388,7 +388,7 @@ namespace CyroTix.DBLayer.Traditional.API
             {
                 DebugLog.Log(
                     env,
-                    LogCategories.API,
+                    LogCategories.Brick,
                     "FieldDbOldValue",
                     LangHelper.T("3621#Der reingereichte Datensatz ist null"));
                 return null;
@@ -398,7 +398,7 @@ namespace CyroTix.DBLayer.Traditional.API
             {
                 DebugLog.Log(
                     env,
-                    LogCategories.API,
+                    LogCategories.Brick,
                     "FieldDbOldValue",
                     LangHelper.T("3623#Der Typ des reingereichten Datensatzes ist nicht korrekt"));
                 return null;
@@ -417,7 +417,7 @@ namespace CyroTix.DBLayer.Traditional.API
             {
                 DebugLog.Log(
                     env,
-                    LogCategories.API,
+                    LogCategories.Brick,
                     "FieldDbOldValue",
                     LangHelper.T("3636#Das Feld mit der FId {0} existiert nicht auf der DefDb {1}. Es kann kein Wert zurückgegeben werden",
                         fId.ToString(),
@@ -450,7 +450,7 @@ namespace CyroTix.DBLayer.Traditional.API
             {
                 DebugLog.Log(
                     env,
-                    LogCategories.API,
+                    LogCategories.Brick,
                     "SetFieldValue",
                     LangHelper.T("3621#Der reingereichte Datensatz ist null"));
                 return true;
@@ -461,7 +461,7 @@ namespace CyroTix.DBLayer.Traditional.API
             {
                 DebugLog.Log(
                     env,
-                    LogCategories.API,
+                    LogCategories.Brick,
                     "SetFieldValue",
                     LangHelper.T("3637#Das Feld mit der FId {0} existiert nicht auf der DefDb {1}. Es kann kein Wert gesetzt werden",
                         fId.ToString(),
@@ -525,7 +525,7 @@ namespace CyroTix.DBLayer.Traditional.API
             {
                 DebugLog.Log(
                     env,
-                    LogCategories.API,
+                    LogCategories.Brick,
                     "SetFieldValue",
                     ex.Message);
                 return false;
@@ -548,7 +548,7 @@ namespace CyroTix.DBLayer.Traditional.API
             {
                 DebugLog.Log(
                     env,
-                    LogCategories.API,
+                    LogCategories.Brick,
                     "SetFieldValue",
                     LangHelper.T("3638#Für das Feld mit der FId {0}, DefDb {1}, kann der Wert {2} nicht gesetzt werden.") +
                     "\r\n" +
@@ -577,10 +577,10 @@ namespace CyroTix.DBLayer.Traditional.API
                         "5643#Für das Feld mit der FId {0}, DefDb {1}, kann der Wert {2} da der Datensatz nicht für exklusive Änderungen gesperrt werden konnte.",
                         fId.ToString(CultureInfo.InvariantCulture),
                         record.Key.DefDbTableNo.ToString(CultureInfo.InvariantCulture),
-                        value == null ? "" : value.ToString()) + " Rule: " + env.Find(RuleArgNames.Rule));
+                        value == null ? "" : value.ToString()) + " Rule: " + env.Find(RuleArgNames.RuleName));
 
                 // 100412 is the rule error code used when the exclusive lock could not be taken.
-                throw new RuleException(env.Find<string>(RuleArgNames.Rule), 100412, LangHelper.T(ex.Message), true);
+                throw new RuleException(env.Find<string>(RuleArgNames.RuleName), 100412, LangHelper.T(ex.Message), true);
             }
             catch (ChangeRangeException ex)
             {
@@ -596,7 +596,7 @@ namespace CyroTix.DBLayer.Traditional.API
                         ex.Lang));
 
                 // Change range failures carry code 0 and the exception's language text.
-                throw new RuleException(env.Find<string>(RuleArgNames.Rule), 0, LangHelper.T(ex.Lang));
+                throw new RuleException(env.Find<string>(RuleArgNames.RuleName), 0, LangHelper.T(ex.Lang));
             }
             catch (Exception ex)
             {
@@ -622,7 +622,7 @@ namespace CyroTix.DBLayer.Traditional.API
             {
                 DebugLog.Log(
                     env,
-                    LogCategories.API,
+                    LogCategories.Brick,
                     "SetDrawnFieldValue",
                     LangHelper.T("3621#Der reingereichte Datensatz ist null"));
                 return true;
@@ -637,7 +637,7 @@ namespace CyroTix.DBLayer.Traditional.API
 
             DebugLog.Log(
                 env,
-                LogCategories.API,
+                LogCategories.Brick,
                 "SetDrawnFieldValue",
                 LangHelper.T("3638#Für das Feld mit der FId {0}, DefDb {1}, kann der Wert {2} nicht gesetzt werden.",
                     fId.ToString(CultureInfo.InvariantCulture),

@@ -33,7 +33,7 @@ namespace CyroTix.DBLayer.Traditional.API
             // empty list.
             if (record == null || record is FromServerOnly.StateTableTemplate)
             {
-                DebugLog.Log(env, LogCategories.ErrorAll, "GetTransRecordSuccessors", LangHelper.T("3622#Der reingereichte Datensatz ist null oder der Typ ist nicht korrekt"));
+                DebugLog.Log(env, LogCategories.Error, "GetTransRecordSuccessors", LangHelper.T("3622#Der reingereichte Datensatz ist null oder der Typ ist nicht korrekt"));
                 return null;
             }
 
@@ -45,7 +45,7 @@ namespace CyroTix.DBLayer.Traditional.API
                 StateTableAccess.ChangeRangeFromEnv(env),
                 defno,
                 CallableFactory.IsClient,
-                env.Find<IApiSession>(RuleArgNames.ApiSession),
+                env.Find<IApiSession>(RuleArgNames.Session),
                 RestrictionSet.GetRestrictionOptions(SecurityToken.FromThread())
             );
             var ret = new List<FromServerOnly.IRecord>();
@@ -83,13 +83,13 @@ namespace CyroTix.DBLayer.Traditional.API
             // with its own message (3623) instead of the generic one.
             if (parent is FromServerOnly.StateTableTemplate)
             {
-                DebugLog.Log(env, LogCategories.ErrorAll, "CreateTransRecordWithValues", LangHelper.T("3623#Der Typ des reingereichten Datensatzes ist nicht korrekt"));
+                DebugLog.Log(env, LogCategories.Error, "CreateTransRecordWithValues", LangHelper.T("3623#Der Typ des reingereichten Datensatzes ist nicht korrekt"));
                 return null;
             }
 
             if (parent == null || (parent.Type != StateTableType.Object && parent.Type != StateTableType.Catalog))
             {
-                DebugLog.Log(env, LogCategories.ErrorAll, "CreateTransRecordWithValues", LangHelper.T("3622#Der reingereichte Datensatz ist null oder der Typ ist nicht korrekt"));
+                DebugLog.Log(env, LogCategories.Error, "CreateTransRecordWithValues", LangHelper.T("3622#Der reingereichte Datensatz ist null oder der Typ ist nicht korrekt"));
                 return null;
             }
 
@@ -150,7 +150,7 @@ namespace CyroTix.DBLayer.Traditional.API
                 }
             }
 
-            DebugLog.Log(env, LogCategories.ErrorAll, "CreateTransRecordWithValues", LangHelper.T("3575#Bewegungen können nur zu Objekten/Katalogen angelegt werden wenn diese in der DefDb-Datei definiert und über die Opp freigeschaltet sind."));
+            DebugLog.Log(env, LogCategories.Error, "CreateTransRecordWithValues", LangHelper.T("3575#Bewegungen können nur zu Objekten/Katalogen angelegt werden wenn diese in der DefDb-Datei definiert und über die Opp freigeschaltet sind."));
             return null;
         }
 
@@ -158,7 +158,7 @@ namespace CyroTix.DBLayer.Traditional.API
         {
             if (parent == null || (parent.Type != StateTableType.Object && parent.Type != StateTableType.Catalog))
             {
-                DebugLog.Log(env, LogCategories.ErrorAll, "CreateTransRecord", LangHelper.T("3622#Der reingereichte Datensatz ist null oder der Typ ist nicht korrekt"));
+                DebugLog.Log(env, LogCategories.Error, "CreateTransRecord", LangHelper.T("3622#Der reingereichte Datensatz ist null oder der Typ ist nicht korrekt"));
                 return null;
             }
 
@@ -173,7 +173,7 @@ namespace CyroTix.DBLayer.Traditional.API
                 }
             }
 
-            DebugLog.Log(env, LogCategories.ErrorAll, "CreateTransRecord", LangHelper.T("3575#Bewegungen können nur zu Objekten/Katalogen angelegt werden wenn diese in der DefDb-Datei definiert und über die Opp freigeschaltet sind."));
+            DebugLog.Log(env, LogCategories.Error, "CreateTransRecord", LangHelper.T("3575#Bewegungen können nur zu Objekten/Katalogen angelegt werden wenn diese in der DefDb-Datei definiert und über die Opp freigeschaltet sind."));
             return null;
         }
 
@@ -193,7 +193,7 @@ namespace CyroTix.DBLayer.Traditional.API
                     null,
                     new SqlArgSet { new FIdArg(fId, search) },
                     null,
-                    env.Find<IApiSession>(RuleArgNames.ApiSession),
+                    env.Find<IApiSession>(RuleArgNames.Session),
                     null,
                     false,
                     false
@@ -223,7 +223,7 @@ namespace CyroTix.DBLayer.Traditional.API
                 null,
                 new SqlArgSet { new FIdArg(fId, search) },
                 null,
-                env.Find<IApiSession>(RuleArgNames.ApiSession),
+                env.Find<IApiSession>(RuleArgNames.Session),
                 currentRestriction,
                 false,
                 false

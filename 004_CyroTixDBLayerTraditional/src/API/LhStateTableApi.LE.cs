@@ -51,7 +51,7 @@ namespace CyroTix.DBLayer.Traditional.API
                     "5940#Die gewünschte Bewegung ({0}) ist keine Bewegung dieses Objekts oder Katalogs ({1})", defno, defDb.TableNo);
                 return null;
             }
-            var changeRange = env.Find<IChangeRange>(RuleArgNames.RecordCollection) as ChangeRangeAdapter;
+            var changeRange = env.Find<IChangeRange>(RuleArgNames.ChangeRange) as ChangeRangeAdapter;
             var apiSession = env.Find<IApiSession>(RuleArgNames.Session);
             var restrictions = RestrictionSet.GetRestrictionOptions(SecurityToken.FromThread());
 
@@ -373,7 +373,7 @@ namespace CyroTix.DBLayer.Traditional.API
                 // With no SQL text, the object table number is passed as an Id argument instead of
                 // being appended as a clause.
                 if (ifTransObjCatTableNo != null && string.IsNullOrEmpty(whereClauseImpl.Item1))
-                    newArgs.Add(new FIdArg(FKenns.Id, ifTransObjCatTableNo.Value));
+                    newArgs.Add(new FIdArg(FKenns.ParentTableNo, ifTransObjCatTableNo.Value));
             
                 var apiSession = env.Find<IApiSession>(RuleArgNames.Session);
                 IList<IRecord> result = null;
@@ -397,7 +397,7 @@ namespace CyroTix.DBLayer.Traditional.API
                         // Appends the object table filter as a named parameter,
                         // "ifTransObjCatTableNo", rather than inlining the value.
                         vSqlStatement = vSqlStatement +
-                                        " AND " + FilterApiHelper.BuildCompare(defNo, FKenns.Id, "ifTransObjCatTableNo", "=", false);
+                                        " AND " + FilterApiHelper.BuildCompare(defNo, FKenns.ParentTableNo, "ifTransObjCatTableNo", "=", false);
                         newArgs.Add(new SqlArg("ifTransObjCatTableNo", ifTransObjCatTableNo.Value));
                     }
                 

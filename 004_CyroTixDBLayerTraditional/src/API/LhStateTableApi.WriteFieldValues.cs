@@ -43,14 +43,14 @@ namespace CyroTix.DBLayer.Traditional.API
         {
             if (record == null)
             {
-                DebugLog.Log(env, LogCategories.DEV, "SetDrawnFieldValueWithCatalogValue", LangHelper.T("3621#Der reingereichte Datensatz ist null"));
+                DebugLog.Log(env, LogCategories.Debug, "SetDrawnFieldValueWithCatalogValue", LangHelper.T("3621#Der reingereichte Datensatz ist null"));
                 return false;
             }
             var defDb = record.Key.DefDb();
             var drawnField = defDb.IFieldsFId(drawnFieldFid);
             if (drawnField == null)
             {
-                DebugLog.Log(env, LogCategories.DEV, "SetDrawnFieldValueWithCatalogValue", LangHelper.T("3637#Das Feld mit der FId {0} existiert nicht auf der DefDb {1}. Es kann kein Wert gesetzt werden"
+                DebugLog.Log(env, LogCategories.Debug, "SetDrawnFieldValueWithCatalogValue", LangHelper.T("3637#Das Feld mit der FId {0} existiert nicht auf der DefDb {1}. Es kann kein Wert gesetzt werden"
                     , drawnFieldFid.ToString(CultureInfo.InvariantCulture), record.Key.DefDbTableNo.ToString(CultureInfo.InvariantCulture)));
                 return false;
             }
@@ -66,13 +66,13 @@ namespace CyroTix.DBLayer.Traditional.API
             }
             if (null == dataField)
             {
-                DebugLog.Log(env, LogCategories.DEV, "SetDrawnFieldValueWithCatalogValue", LangHelper.T("3637#Das Feld mit der FId {0} existiert nicht auf der DefDb {1}. Es kann kein Wert gesetzt werden"
+                DebugLog.Log(env, LogCategories.Debug, "SetDrawnFieldValueWithCatalogValue", LangHelper.T("3637#Das Feld mit der FId {0} existiert nicht auf der DefDb {1}. Es kann kein Wert gesetzt werden"
                     , dataFieldFid.ToString(), record.Key.DefDbTableNo.ToString()));
                 return false;
             }
             if (dataField.Catalog == null)
             {
-                DebugLog.Log(env, LogCategories.DEV, "SetDrawnFieldValueWithCatalogValue", LangHelper.T("3685#Dem Feld mit der FId {0} ist kein Katalog hinterlegt"
+                DebugLog.Log(env, LogCategories.Debug, "SetDrawnFieldValueWithCatalogValue", LangHelper.T("3685#Dem Feld mit der FId {0} ist kein Katalog hinterlegt"
                     , dataField.ToString()));
                 return false;
             }
@@ -87,7 +87,7 @@ namespace CyroTix.DBLayer.Traditional.API
             }
             if (catalogField == null)
             {
-                DebugLog.Log(env, LogCategories.DEV, "SetDrawnFieldValueWithCatalogValue", LangHelper.T("3637#Das Feld mit der FId {0} existiert nicht auf der DefDb {1}. Es kann kein Wert gesetzt werden"
+                DebugLog.Log(env, LogCategories.Debug, "SetDrawnFieldValueWithCatalogValue", LangHelper.T("3637#Das Feld mit der FId {0} existiert nicht auf der DefDb {1}. Es kann kein Wert gesetzt werden"
                     , catalogFieldFid.ToString(CultureInfo.InvariantCulture), record.Key.DefDbTableNo.ToString()));
                 return false;
             }
@@ -118,7 +118,7 @@ namespace CyroTix.DBLayer.Traditional.API
         {
             if (record == null)
             {
-                DebugLog.Log(env, LogCategories.DEV, "SetDrawnFieldLabelAndValueWithCatalogLabelAndValue", LangHelper.T("3621#Der reingereichte Datensatz ist null"));
+                DebugLog.Log(env, LogCategories.Debug, "SetDrawnFieldLabelAndValueWithCatalogLabelAndValue", LangHelper.T("3621#Der reingereichte Datensatz ist null"));
                 return false;
             }
             // The label part and the value part run independently, so a failing label part does
@@ -129,7 +129,7 @@ namespace CyroTix.DBLayer.Traditional.API
                 var drawnFieldLabel = record.Key.DefDb().IFieldsFId((int)drawnFieldFidLabel);
                 if (drawnFieldLabel == null)
                 {
-                    DebugLog.Log(env, LogCategories.DEV, "SetDrawnFieldLabelAndValueWithCatalogLabelAndValue", LangHelper.T("3637#Das Feld mit der FId {0} existiert nicht auf der DefDb {1}. Es kann kein Wert gesetzt werden"
+                    DebugLog.Log(env, LogCategories.Debug, "SetDrawnFieldLabelAndValueWithCatalogLabelAndValue", LangHelper.T("3637#Das Feld mit der FId {0} existiert nicht auf der DefDb {1}. Es kann kein Wert gesetzt werden"
                         , drawnFieldFidLabel.Value.ToString(), record.Key.DefDbTableNo.ToString()));
                     result = false;
                 }
@@ -141,12 +141,12 @@ namespace CyroTix.DBLayer.Traditional.API
                     var dataField = record.Key.DefDb().FieldsFId(dataFieldFid);
                     if (dataField == null)
                     {
-                        DebugLog.Log(env, LogCategories.DEV, "SetDrawnFieldLabelAndValueWithCatalogLabelAndValue", LangHelper.T("3637#Das Feld mit der FId {0} existiert nicht auf der DefDb {1}. Es kann kein Wert gesetzt werden"
+                        DebugLog.Log(env, LogCategories.Debug, "SetDrawnFieldLabelAndValueWithCatalogLabelAndValue", LangHelper.T("3637#Das Feld mit der FId {0} existiert nicht auf der DefDb {1}. Es kann kein Wert gesetzt werden"
                             , dataFieldFid.ToString(), record.Key.DefDbTableNo.ToString()));
                     }
                     else if (dataField.Catalog == null)
                     {
-                        DebugLog.Log(env, LogCategories.DEV, "SetDrawnFieldLabelAndValueWithCatalogLabelAndValue", LangHelper.T("3685#Dem Feld mit der FId {0} ist kein Katalog hinterlegt"
+                        DebugLog.Log(env, LogCategories.Debug, "SetDrawnFieldLabelAndValueWithCatalogLabelAndValue", LangHelper.T("3685#Dem Feld mit der FId {0} ist kein Katalog hinterlegt"
                             , dataField.ToString()));
                     }
                     else
@@ -161,7 +161,7 @@ namespace CyroTix.DBLayer.Traditional.API
                         }
                         else
                         {
-                            DebugLog.Log(env, LogCategories.DEV, "SetDrawnFieldLabelAndValueWithCatalogLabelAndValue", LangHelper.T("3637#Das Feld mit der FId {0} existiert nicht auf der DefDb {1}. Es kann kein Wert gesetzt werden"
+                            DebugLog.Log(env, LogCategories.Debug, "SetDrawnFieldLabelAndValueWithCatalogLabelAndValue", LangHelper.T("3637#Das Feld mit der FId {0} existiert nicht auf der DefDb {1}. Es kann kein Wert gesetzt werden"
                                 , catalogFieldFid.ToString(), record.Key.DefDbTableNo.ToString()));
                         }
                     }
@@ -174,7 +174,7 @@ namespace CyroTix.DBLayer.Traditional.API
             var drawnFieldValue = record.Key.DefDb().IFieldsFId((int)drawnFieldFidValue);
             if (drawnFieldValue == null)
             {
-                DebugLog.Log(env, LogCategories.DEV, "SetDrawnFieldLabelAndValueWithCatalogLabelAndValue", LangHelper.T("3637#Das Feld mit der FId {0} existiert nicht auf der DefDb {1}. Es kann kein Wert gesetzt werden"
+                DebugLog.Log(env, LogCategories.Debug, "SetDrawnFieldLabelAndValueWithCatalogLabelAndValue", LangHelper.T("3637#Das Feld mit der FId {0} existiert nicht auf der DefDb {1}. Es kann kein Wert gesetzt werden"
                     , drawnFieldFidValue.Value.ToString(), record.Key.DefDbTableNo.ToString()));
                 result = false;
             }
@@ -183,19 +183,19 @@ namespace CyroTix.DBLayer.Traditional.API
                 var dataField = record.Key.DefDb().FieldsFId(dataFieldFid);
                 if (null == dataField)
                 {
-                    DebugLog.Log(env, LogCategories.DEV, "SetDrawnFieldLabelAndValueWithCatalogLabelAndValue", LangHelper.T("3637#Das Feld mit der FId {0} existiert nicht auf der DefDb {1}. Es kann kein Wert gesetzt werden"
+                    DebugLog.Log(env, LogCategories.Debug, "SetDrawnFieldLabelAndValueWithCatalogLabelAndValue", LangHelper.T("3637#Das Feld mit der FId {0} existiert nicht auf der DefDb {1}. Es kann kein Wert gesetzt werden"
                         , dataFieldFid.ToString(), record.Key.DefDbTableNo.ToString()));
                     result = false;
                 }
                 else if (dataField.Catalog == null)
                 {
-                    DebugLog.Log(env, LogCategories.DEV, "SetDrawnFieldLabelAndValueWithCatalogLabelAndValue", LangHelper.T("3685#Dem Feld mit der FId {0} ist kein Katalog hinterlegt"
+                    DebugLog.Log(env, LogCategories.Debug, "SetDrawnFieldLabelAndValueWithCatalogLabelAndValue", LangHelper.T("3685#Dem Feld mit der FId {0} ist kein Katalog hinterlegt"
                         , dataField.ToString()));
                     result = false;
                 }
                 else if (dataField.Catalog.FieldsFId(catalogFieldFid) == null)
                 {
-                    DebugLog.Log(env, LogCategories.DEV, "SetDrawnFieldLabelAndValueWithCatalogLabelAndValue", LangHelper.T("3637#Das Feld mit der FId {0} existiert nicht auf der DefDb {1}. Es kann kein Wert gesetzt werden"
+                    DebugLog.Log(env, LogCategories.Debug, "SetDrawnFieldLabelAndValueWithCatalogLabelAndValue", LangHelper.T("3637#Das Feld mit der FId {0} existiert nicht auf der DefDb {1}. Es kann kein Wert gesetzt werden"
                         , catalogFieldFid.ToString(), record.Key.DefDbTableNo.ToString()));
                     result = false;
                 }
@@ -228,33 +228,33 @@ namespace CyroTix.DBLayer.Traditional.API
         {
             if (record == null)
             {
-                DebugLog.Log(env, LogCategories.DEV, "SetDrawnFieldValueWithCatalogLabel", LangHelper.T("3621#Der reingereichte Datensatz ist null"));
+                DebugLog.Log(env, LogCategories.Debug, "SetDrawnFieldValueWithCatalogLabel", LangHelper.T("3621#Der reingereichte Datensatz ist null"));
                 return false;
             }
             var drawnField = record.Key.DefDb().IFieldsFId(drawnFieldFid);
             if (drawnField == null)
             {
-                DebugLog.Log(env, LogCategories.DEV, "SetDrawnFieldLabelAndValueWithCatalogLabelAndValue", LangHelper.T("3637#Das Feld mit der FId {0} existiert nicht auf der DefDb {1}. Es kann kein Wert gesetzt werden"
+                DebugLog.Log(env, LogCategories.Debug, "SetDrawnFieldLabelAndValueWithCatalogLabelAndValue", LangHelper.T("3637#Das Feld mit der FId {0} existiert nicht auf der DefDb {1}. Es kann kein Wert gesetzt werden"
                     , drawnFieldFid.ToString(CultureInfo.InvariantCulture), record.Key.DefDbTableNo.ToString()));
                 return false;
             }
             var dataField = record.Key.DefDb().FieldsFId(dataFieldFid);
             if (dataField == null)
             {
-                DebugLog.Log(env, LogCategories.DEV, "SetDrawnFieldLabelAndValueWithCatalogLabelAndValue", LangHelper.T("3637#Das Feld mit der FId {0} existiert nicht auf der DefDb {1}. Es kann kein Wert gesetzt werden"
+                DebugLog.Log(env, LogCategories.Debug, "SetDrawnFieldLabelAndValueWithCatalogLabelAndValue", LangHelper.T("3637#Das Feld mit der FId {0} existiert nicht auf der DefDb {1}. Es kann kein Wert gesetzt werden"
                     , dataFieldFid.ToString(CultureInfo.InvariantCulture), record.Key.DefDbTableNo.ToString()));
                 return false;
             }
             if (dataField.Catalog == null)
             {
-                DebugLog.Log(env, LogCategories.DEV, "SetDrawnFieldValueWithCatalogLabel", LangHelper.T("3685#Dem Feld mit der FId {0} ist kein Katalog hinterlegt"
+                DebugLog.Log(env, LogCategories.Debug, "SetDrawnFieldValueWithCatalogLabel", LangHelper.T("3685#Dem Feld mit der FId {0} ist kein Katalog hinterlegt"
                     , dataField.ToString()));
                 return false;
             }
             var catalogField = dataField.Catalog.FieldsFId(catalogFieldFid);
             if (catalogField == null)
             {
-                DebugLog.Log(env, LogCategories.DEV, "SetDrawnFieldLabelAndValueWithCatalogLabelAndValue", LangHelper.T("3637#Das Feld mit der FId {0} existiert nicht auf der DefDb {1}. Es kann kein Wert gesetzt werden"
+                DebugLog.Log(env, LogCategories.Debug, "SetDrawnFieldLabelAndValueWithCatalogLabelAndValue", LangHelper.T("3637#Das Feld mit der FId {0} existiert nicht auf der DefDb {1}. Es kann kein Wert gesetzt werden"
                     , catalogFieldFid.ToString(CultureInfo.InvariantCulture), record.Key.DefDbTableNo.ToString()));
                 return false;
             }
@@ -287,7 +287,7 @@ namespace CyroTix.DBLayer.Traditional.API
             // written; only the log shows the problem.
             if (record == null)
             {
-                DebugLog.Log(env, LogCategories.DEV, "SetFieldValues", LangHelper.T("3621#Der reingereichte Datensatz ist null"));
+                DebugLog.Log(env, LogCategories.Debug, "SetFieldValues", LangHelper.T("3621#Der reingereichte Datensatz ist null"));
                 return true;
             }
             var collectedItems = new List<FieldValue>();
@@ -312,7 +312,7 @@ namespace CyroTix.DBLayer.Traditional.API
                         && !string.IsNullOrEmpty(LangHelper.DataLangNo)
                         && DefUtils.CardField(record.Key.DefDbTableNo, f.FId) != null)
                     {
-                        DebugLog.Log(env, LogCategories.DEV, "SetFieldValue", LangHelper.T("7856#Das Feld mit der Kennung {0} in {1} ist sprachabhängig. Sie sollten den Baustein SetFieldValue mit gesetztem locale Parameter verwenden. Betroffene Regel: {2}"
+                        DebugLog.Log(env, LogCategories.Debug, "SetFieldValue", LangHelper.T("7856#Das Feld mit der Kennung {0} in {1} ist sprachabhängig. Sie sollten den Baustein SetFieldValue mit gesetztem locale Parameter verwenden. Betroffene Regel: {2}"
                             , f.FId, record.Key.DefDbTableNo, ruleName));
                     }
                     // A table number of 0 on the item means "use the record's table", so only a
@@ -320,7 +320,7 @@ namespace CyroTix.DBLayer.Traditional.API
                     // and skipped.
                     if (cfiValue.DefDbTableNo != record.Key.DefDbTableNo && cfiValue.DefDbTableNo != 0)
                     {
-                        DebugLog.Log(env, LogCategories.DEV, "SetFieldValue", LangHelper.T("7855#Die Tabellennummer des FieldValueItems ({0}) stimmt nicht mit der des Records ({1}) überein. Das Feld {2} konnte nicht auf den Wert {3} gesetzt werden. Betroffene Regel: {4}"
+                        DebugLog.Log(env, LogCategories.Debug, "SetFieldValue", LangHelper.T("7855#Die Tabellennummer des FieldValueItems ({0}) stimmt nicht mit der des Records ({1}) überein. Das Feld {2} konnte nicht auf den Wert {3} gesetzt werden. Betroffene Regel: {4}"
                             , cfiValue.DefDbTableNo, record.Key.DefDbTableNo, f.FId, cfiValue.Value, ruleName));
                         continue;
                     }
@@ -354,7 +354,7 @@ namespace CyroTix.DBLayer.Traditional.API
             }
             catch (Exception ex)
             {
-                DebugLog.Log(env, LogCategories.DEV, "SetFieldValues", ex.Message);
+                DebugLog.Log(env, LogCategories.Debug, "SetFieldValues", ex.Message);
                 return false;
             }
 
@@ -378,7 +378,7 @@ namespace CyroTix.DBLayer.Traditional.API
             // too. A null entry makes item.FId throw here, outside the try block.
             foreach (var item in values)
             {
-                DebugLog.Log(env, LogCategories.DEV, "SetFieldValues", LangHelper.T("3638#Für das Feld mit der FId {0}, DefDb {1}, kann der Wert {2} nicht gesetzt werden."
+                DebugLog.Log(env, LogCategories.Debug, "SetFieldValues", LangHelper.T("3638#Für das Feld mit der FId {0}, DefDb {1}, kann der Wert {2} nicht gesetzt werden."
                     , item.FId.ToString(), record.Key.DefDbTableNo.ToString(), item.ToString())
                 + "\r\n" + LangHelper.T("5809#Ein Datensatz darf nach dem Löschen nicht mehr geändert werden."));
             }
@@ -405,7 +405,7 @@ namespace CyroTix.DBLayer.Traditional.API
             // As in SetValues, a null record counts as success and only leaves a log entry.
             if (record == null)
             {
-                DebugLog.Log(env, LogCategories.DEV, "SetFieldValuesIfNotEmpty", LangHelper.T("3621#Der reingereichte Datensatz ist null"));
+                DebugLog.Log(env, LogCategories.Debug, "SetFieldValuesIfNotEmpty", LangHelper.T("3621#Der reingereichte Datensatz ist null"));
                 return true;
             }
 
@@ -425,7 +425,7 @@ namespace CyroTix.DBLayer.Traditional.API
 
                 foreach (var item in values)
                 {
-                    DebugLog.Log(env, LogCategories.DEV, "SetFieldValues", LangHelper.T("3638#Für das Feld mit der FId {0}, DefDb {1}, kann der Wert {2} nicht gesetzt werden."
+                    DebugLog.Log(env, LogCategories.Debug, "SetFieldValues", LangHelper.T("3638#Für das Feld mit der FId {0}, DefDb {1}, kann der Wert {2} nicht gesetzt werden."
                         , item.FId.ToString(), record.Key.DefDbTableNo.ToString(), item.ToString())
                     + "\r\n" + LangHelper.T("5809#Ein Datensatz darf nach dem Löschen nicht mehr geändert werden."));
                 }
@@ -445,7 +445,7 @@ namespace CyroTix.DBLayer.Traditional.API
                     && DefUtils.CardField(record.Key.DefDbTableNo, f.FId) != null)
                 {
                     var ruleName = env.Find(RuleArgNames.RuleName);
-                    DebugLog.Log(env, LogCategories.DEV, "SetFieldValue", LangHelper.T("6261#Das Feld mit der Kennung {0} in {1} ist Sprachabhängig. Sie sollten der Baustein SetFieldValueLang verwenden. Betroffene Regel: {2}"
+                    DebugLog.Log(env, LogCategories.Debug, "SetFieldValue", LangHelper.T("6261#Das Feld mit der Kennung {0} in {1} ist Sprachabhängig. Sie sollten der Baustein SetFieldValueLang verwenden. Betroffene Regel: {2}"
                         , f.FId, record.Key.DefDbTableNo, ruleName));
                 }
                 // The multi-language warning above is still logged for a field whose value is

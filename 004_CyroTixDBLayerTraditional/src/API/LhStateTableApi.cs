@@ -154,7 +154,7 @@ namespace CyroTix.DBLayer.Traditional.API
         {
              if (record == null)
             {
-                DebugLog.Log(env, LogCategories.Settings, "RefreshRecord",
+                DebugLog.Log(env, LogCategories.Info, "RefreshRecord",
                     LangHelper.T("3621#Der reingereichte Datensatz ist null"));
                 return false;
             }
@@ -203,7 +203,7 @@ namespace CyroTix.DBLayer.Traditional.API
                     return val;
                 }
 
-                DebugLog.Log(env, LogCategories.Settings, "GetDataRuleOption", LangHelper.T("3627#Der Schlüssel wurde nicht gefunden"));
+                DebugLog.Log(env, LogCategories.Info, "GetDataRuleOption", LangHelper.T("3627#Der Schlüssel wurde nicht gefunden"));
 
                 return null;
             }
@@ -304,7 +304,7 @@ public IList<int> GetMandators(IAppContext env, string userId)
             // instead of asking the rights service.
             if (string.IsNullOrEmpty(userId))
             {
-                DebugLog.Log(env, LogCategories.Settings, "GetMandators",
+                DebugLog.Log(env, LogCategories.Info, "GetMandators",
                     LangHelper.T("3628#Der Benutzer konnte nicht ausgelesen werden"));
                 return new List<int>();
             }
@@ -342,7 +342,7 @@ public IList<int> GetMandators(IAppContext env, string userId)
             }
             if (mandatorId == null || mandatorId < 0)
             {
-                DebugLog.Log(env, LogCategories.Settings, "GetMandatorName",
+                DebugLog.Log(env, LogCategories.Info, "GetMandatorName",
                     LangHelper.T("3629#Es wurde keine Id eingegeben"));
                 return "";
             }
@@ -431,13 +431,13 @@ public IList<int> GetMandators(IAppContext env, string userId)
 
         public IList<FIdPair> GetFIdPairsFromCheckedFields(IAppContext env, IRecord record)
         {
-            DebugLog.Log(env, LogCategories.Settings, "GetFIdPairsFromCheckedFields", "Bricks not more in use.");
+            DebugLog.Log(env, LogCategories.Info, "GetFIdPairsFromCheckedFields", "Bricks not more in use.");
             return new List<FIdPair>();
         }
 
         public bool HasRecordCheckedField(IAppContext env, IRecord record)
         {
-            DebugLog.Log(env, LogCategories.Settings, "HasRecordCheckedField", "Bricks not more in use.");
+            DebugLog.Log(env, LogCategories.Info, "HasRecordCheckedField", "Bricks not more in use.");
             return false;
         }
 
@@ -445,7 +445,7 @@ public IList<int> GetMandators(IAppContext env, string userId)
         {
             if (record == null)
             {
-                DebugLog.Log(env, LogCategories.Settings, "IsRecordTemplate",
+                DebugLog.Log(env, LogCategories.Info, "IsRecordTemplate",
                     LangHelper.T("3621#Der reingereichte Datensatz ist null"));
                 return false;
             }
@@ -465,7 +465,7 @@ public IList<int> GetMandators(IAppContext env, string userId)
         {
             if (record == null)
             {
-                DebugLog.Log(env, LogCategories.Settings, "GetOTransRecordSet",
+                DebugLog.Log(env, LogCategories.Info, "GetOTransRecordSet",
                     LangHelper.T("3621#Der reingereichte Datensatz ist null"));
                 return new List<IRecord>();
             }
@@ -478,7 +478,7 @@ public IList<int> GetMandators(IAppContext env, string userId)
                 return new List<IRecord>();
             }
 
-            IApiSession session = env.Find<IApiSession>(RuleArgNames.ApiSession);
+            IApiSession session = env.Find<IApiSession>(RuleArgNames.Session);
             ChangeRangeAdapter cr = env.Find<IChangeRange>(RuleArgNames.ChangeRange) as ChangeRangeAdapter;
 
             // For each assigned UTrans record under the current user's restrictions, its OTrans

@@ -200,14 +200,14 @@ namespace CyroTix.DBLayer.Traditional.API
         {
             try
             {
-                var currentRecord = env.Find<StateTableReader>(RuleArgNames.StateTableRecord);
+                var currentRecord = env.Find<StateTableReader>(RuleArgNames.CurrentRecord);
                 if (currentRecord == null)
                 {
                     DebugLog.Log(env, LogCategories.Error, "CompleteUserCreation", LangHelper.T("3630#Der aktuelle Datensatz ist null"));
                     return false;
                 }
 
-                var changeRangeAdapter = env.Find<IChangeRange>(RuleArgNames.PluginConnection) as ChangeRangeAdapter;
+                var changeRangeAdapter = env.Find<IChangeRange>(RuleArgNames.ChangeRange) as ChangeRangeAdapter;
                 var session = env.Find<IApiSession>(RuleArgNames.Session);
                 // When the plugin connection reports that the record already existed, this is an
                 // update: only the cache is cleared, and no standard role is added.
@@ -351,7 +351,7 @@ namespace CyroTix.DBLayer.Traditional.API
         {
             try
             {
-                var currentRecord = env.Find<StateTableReader>(RuleArgNames.StateTableRecord);
+                var currentRecord = env.Find<StateTableReader>(RuleArgNames.CurrentRecord);
                 if (currentRecord == null)
                 {
                     DebugLog.Log(env, LogCategories.Error, "AddPersonalFunctionGroupRole", LangHelper.T("3630#Der aktuelle Datensatz ist null"));
@@ -431,7 +431,7 @@ namespace CyroTix.DBLayer.Traditional.API
                 // restriction object is built.
                 if (restTbl is DefDbUTrans)
                 {
-                    DebugLog.Log(env, LogCategories.Standard, "CreateUserRestriction",
+                    DebugLog.Log(env, LogCategories.Info, "CreateUserRestriction",
                         LangHelper.T("5839#Für Unterbewegungen können keine Restriktionen vergeben werden."));
                     LogWrapper.Write(
                         "CreateUserRestriction failed. Für Unterbewegungen können keine Restriktionen vergeben werden.");
@@ -702,7 +702,7 @@ namespace CyroTix.DBLayer.Traditional.API
             // take Func<object, object>. Anything else throws instead of returning null.
             if (!(executeExpression is Func<object> exec))
             {
-                DebugLog.Log(env, LogCategories.Standard, "ExecuteWithoutUserRestrictions",
+                DebugLog.Log(env, LogCategories.Info, "ExecuteWithoutUserRestrictions",
                     LangHelper.T("5910#LambdaPlaceHolder ist nicht korrekt"));
                 LogWrapper.Write("LamdbaPlaceHolder in ExecuteWithoutUserRestrictions is buggy");
                 throw new Exception("LamdbaPlaceHolder in ExecuteWithoutUserRestrictions is buggy");
@@ -1005,12 +1005,12 @@ namespace CyroTix.DBLayer.Traditional.API
                     return false;
 
                 var session = env.Find<IApiSession>(RuleArgNames.Session);
-                var changeRangeAdapter = env.Find<IChangeRange>(RuleArgNames.PluginConnection) as ChangeRangeAdapter;
+                var changeRangeAdapter = env.Find<IChangeRange>(RuleArgNames.ChangeRange) as ChangeRangeAdapter;
 
                 // A circular reference exists when the group being saved, identified by its number
                 // field, turns up as its own parent or as any ancestor of its parent.
                 if (RecursiveCheck(stateTable.Parent(changeRangeAdapter, session),
-                    stateTable.Value<string>(changeRangeAdapter, FKenns.Fnr, session), changeRangeAdapter, session))
+                    stateTable.Value<string>(changeRangeAdapter, FKenns.ObjCatId, session), changeRangeAdapter, session))
                     return true;
 
                 return false;
@@ -1026,15 +1026,15 @@ namespace CyroTix.DBLayer.Traditional.API
             ChangeRangeAdapter changeRange, IApiSession session)
         {
             // The recursion stops when the parent object itself is the group being checked.
-            if (parentObject.Value<string>(changeRange, FKenns.FKennung, session) == groupNameToCheck) return true;
+            if (parentObject.Value<string>(changeRange, FKenns.ObjCatId, session) == groupNameToCheck) return true;
 
             // For each trans record that links the current parent object, the search moves up to
             // that record's parent and continues from there. A cycle that does not pass through
             // groupNameToCheck would keep recursing.
-            foreach (var transRecord in CallableFactory.Call<IRecordApi>().GetTransRecords((int)DefValue.DEF_TBLUSROBJUSR, (int)DefValue.DEF_TBLUSROBJCAT, 11, parentObject.Value<string>(changeRange, FKenns.FKennung, session)))
+            foreach (var transRecord in CallableFactory.Call<IRecordApi>().GetTransRecords((int)DefValue.DEF_TBLUSROBJUSR, (int)DefValue.DEF_TBLUSROBJCAT, 11, parentObject.Value<string>(changeRange, FKenns.ObjCatId, session)))
             {
                 var parent = transRecord.Parent(changeRange, session);
-                if (parent.Value<string>(changeRange, FKenns.FKennung, session) == groupNameToCheck)
+                if (parent.Value<string>(changeRange, FKenns.ObjCatId, session) == groupNameToCheck)
                     return true;
                 if (RecursiveCheck(parent, groupNameToCheck, changeRange, session))
                     return true;
@@ -1073,7 +1073,7 @@ string filtervalue, string filterOperator)
                 // The same sub-transaction rule as in CreateUserRestriction applies to deletion.
                 if (restTbl is DefDbUTrans)
                 {
-                    DebugLog.Log(env, LogCategories.Standard, "DeleteUserRestriction",
+                    DebugLog.Log(env, LogCategories.Info, "DeleteUserRestriction",
                         LangHelper.T("10061#Für Unterbewegungen können keine Restriktionen vergeben oder gelöscht werden."));
                     LogWrapper.Write(
                         "DeleteUserRestriction failed. Für Unterbewegungen können keine Restriktionen vergeben oder gelöscht werden.");

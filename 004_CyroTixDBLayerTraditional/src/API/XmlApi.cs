@@ -175,7 +175,7 @@ namespace CyroTix.DBLayer.Traditional.API
             // node with an empty stack throws on the call above.
             if (n == null)
             {
-                DebugLog.Log(env, LogCategories.Default, "XPath", "nothing found for the xpath: {0}", xpath);
+                DebugLog.Log(env, LogCategories.None, "XPath", "nothing found for the xpath: {0}", xpath);
             }
             return n;
         }
@@ -187,7 +187,7 @@ namespace CyroTix.DBLayer.Traditional.API
             {
                 // Returns null when neither a node was passed nor one is current on this thread's
                 // stack.
-                DebugLog.Log(env, LogCategories.Default, "SetNodeText", "node passed to the SetNotText was empty");
+                DebugLog.Log(env, LogCategories.None, "SetNodeText", "node passed to the SetNotText was empty");
                 return null;
             }
 

@@ -144,7 +144,7 @@ namespace CyroTix.DBLayer.Traditional.Serie {
 			try {
 				var dacInnerCtx = new DictionaryAppContext();
 				var dacInner = dacInnerCtx;
-				dacInner.Add(newRecord1, RuleArgNames.Record, Side.Both);
+				dacInner.Add(newRecord1, RuleArgNames.CurrentRecord, Side.Both);
 				dacInner.Add(newRecord1.Key.DefDbTableNo, RuleArgNames.TransTableNo, Side.Client);
 				// The local context carries the new record. Include(env) adds the outer context
 				// behind it.
@@ -1496,7 +1496,7 @@ namespace CyroTix.DBLayer.Traditional.Serie {
 		}
 
 		public static bool UpdateSeriesElement(IAppContext env, StateTableReader seriesTemplate) {
-			var record = env.Find<IRecord>(RuleArgNames.Record);
+			var record = env.Find<IRecord>(RuleArgNames.CurrentRecord);
 			var changeRange = env.Find<IChangeRange>(RuleArgNames.ChangeRange) as ChangeRangeAdapter;
 			var session = env.Find<IApiSession>(RuleArgNames.Session);
 			var (objTableNo, transTableNo) = GetObjectTransDefNo(changeRange, record, session);
@@ -1763,7 +1763,7 @@ namespace CyroTix.DBLayer.Traditional.Serie {
 			}
 
 			DictionaryAppContext dictCtx = new DictionaryAppContext();
-			dictCtx.Add(record, RuleArgNames.Record, Side.Both);
+			dictCtx.Add(record, RuleArgNames.CurrentRecord, Side.Both);
 			dictCtx.Add(tmpl, RuleArgNames.SeriesTemplate, Side.Both);
 			dictCtx.Include(env);
 			object[] parameters = {"seriestemplate", tmpl};
