@@ -16,6 +16,7 @@ namespace CyroTix.DBLayer.Traditional.API
     using CyroTix.Server.DbLayer.Api.Lib.AppCommunication.Serializables.FromServerOnly;
     using CyroTix.Server.DbLayer.Api.Lib.Util;
     using CyroTix.Server.Network.Lib.Callable;
+    using CyroTix.Toolkit.Consts;
     using CyroTix.Toolkit.DB;
     using CyroTix.Vfm.Common.StateTables;
     using CyroTix.Vfm.Common.Types;
@@ -412,7 +413,7 @@ namespace CyroTix.DBLayer.Traditional.API
 
                 FieldValue fieldValue;
 
-                ChangeRangeAdapter crAdapter = env.Find<IChangeRange>() as ChangeRangeAdapter;
+                ChangeRangeAdapter crAdapter = env.Find<IChangeRange>(RuleArgNames.ChangeRange) as ChangeRangeAdapter;
                 
                 // TryGetFieldValue fails when the field id does not exist on the table, in which
                 // case net is neither read nor written.
@@ -421,7 +422,7 @@ namespace CyroTix.DBLayer.Traditional.API
                     Field fieldNet = DefUtils.Field(record.Key.DefDbTableNo, fIdNet);
                     // A field that already holds a value, or a non-zero result, is set explicitly;
                     // only a still-empty field receiving zero goes through the implicit path.
-                    if (fieldNet.IsFilled(record.Value<object>(crAdapter, fieldNet, env.Find<IApiSession>()))
+                    if (fieldNet.IsFilled(record.Value<object>(crAdapter, fieldNet, env.Find<IApiSession>(RuleArgNames.Session)))
                         || li.Net != 0)
                     {
                         // if net contain already a value we set it explicit
@@ -437,7 +438,7 @@ namespace CyroTix.DBLayer.Traditional.API
                 if (FieldValue.TryGetFieldValue(record.Key.DefDbTableNo, fIdGross, li.Gross, out fieldValue))
                 {
                     Field fieldGross = DefUtils.Field(record.Key.DefDbTableNo, fIdGross);
-                    if (fieldGross.IsFilled(record.Value<object>(crAdapter, fieldGross, env.Find<IApiSession>()))
+                    if (fieldGross.IsFilled(record.Value<object>(crAdapter, fieldGross, env.Find<IApiSession>(RuleArgNames.Session)))
                         || li.Gross != 0)
                     {
                         // if gross contain already a value we set it explicit

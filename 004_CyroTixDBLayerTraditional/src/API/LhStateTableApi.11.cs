@@ -163,7 +163,7 @@ namespace CyroTix.DBLayer.Traditional.API
                 // The rule is called once per non-virtual source field; any return that converts
                 // to 0 means "skip this field", so a rule cannot map a source field onto a
                 // destination FId of 0.
-                var dstFId = lambdaExpression(source, destination, new DefField(sourceDb, sourceField.FId)).ReturnToInt();
+                var dstFId = Helper.ReturnToInt(lambdaExpression(source, destination, new DefField(sourceDb, sourceField.FId)));
                 if (dstFId != 0)
                 {
                     var dstField = destinationDb.FieldsFId(dstFId);

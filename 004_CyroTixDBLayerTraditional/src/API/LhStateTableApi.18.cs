@@ -302,15 +302,15 @@ namespace CyroTix.DBLayer.Traditional.API
             // The server lookup filters on this single field only and returns the first row it
             // finds, or whatever InternalRetrieveFirst gives when nothing matches.
             return CallableFactory.Call<IFilterApi>().InternalRetrieveFirst(
-                defDbTableNo: defDbTableNo,
-                clientId: -1,
-                statementSeq: null,
-                whereArgSet: new SqlArgSet { new FIdArg(fId, value) },
-                fIdBasedOrderRegularOrderPart: null,
+                defTblNo: defDbTableNo,
+                parentIfTrans: -1,
+                where: null,
+                values: new SqlArgSet { new FIdArg(fId, value) },
+                order: null,
                 session: session,
-                restrictionSet: restrictionSet, 
-                transWhole: false, 
-                hintAlwaysInsert: false);
+                restrictionOptions: restrictionSet, 
+                noSort: false, 
+                forceRefresh: false);
         }
 
         public IRecord CreateDoubleSidedTransRecordWithValues(

@@ -267,13 +267,13 @@ namespace CyroTix.DBLayer.Traditional.API
         {
           filter.Item2.Add(new SqlArg("global", 0));
           filter.Item2.Add(new SqlArg("mandantid", mandantId));
-          where += " AND (" + FilterApiHelper.BuildCompare(transTableNo, FkColumnNames.Mandantid, "mandantid", "=", true)
-          + " OR " + FilterApiHelper.BuildCompare(transTableNo, FkColumnNames.Mandantid, "global", "=", true) + ")";
+          where += " AND (" + FilterApiHelper.BuildCompare(transTableNo, FKenns.MandatorId, "mandantid", "=", true)
+          + " OR " + FilterApiHelper.BuildCompare(transTableNo, FKenns.MandatorId, "global", "=", true) + ")";
         }
         else
         {
           filter.Item2.Add(new SqlArg("mandantid", mandantId));
-          where += " AND " + FilterApiHelper.BuildCompare(transTableNo, FkColumnNames.Mandantid, "mandantid", "=", false);
+          where += " AND " + FilterApiHelper.BuildCompare(transTableNo, FKenns.MandatorId, "mandantid", "=", false);
         }
 
 
@@ -382,7 +382,7 @@ namespace CyroTix.DBLayer.Traditional.API
       // compared with <= and the FromDate column with >=, so the stored column contents decide
       // which end is which. The trans type condition is added only when transType is non-empty.
       var where = string.Format(
-            "#ColumnName({0}, {1})# = @parg" + (!string.IsNullOrEmpty(transType) ? " AND #ColumnName({0}, {2})# = @transType " : "") + " AND #ColumnName({0}, {3})# <= @dt AND #ColumnName({0}, {4})# >= @dt", defNoTrans, (int)LTKTrans.ParentGuid, (int)LTKTransTyp.EntireTransTypName, (int)LTKTrans.ToDate, (int)LTKTrans.FromDate);
+            "#ColumnName({0}, {1})# = @parg" + (!string.IsNullOrEmpty(transType) ? " AND #ColumnName({0}, {2})# = @transType " : "") + " AND #ColumnName({0}, {3})# <= @dt AND #ColumnName({0}, {4})# >= @dt", defNoTrans, (int)FKenns.ParentUniqueId, (int)FKenns.TransDescr, (int)FKenns.TransEndDate, (int)FKenns.TransStartDate);
 
       try
       {

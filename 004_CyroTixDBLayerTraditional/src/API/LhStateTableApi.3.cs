@@ -476,7 +476,7 @@ namespace CyroTix.DBLayer.Traditional.API
             // The change range here comes from StateTableAccess.ChangeRangeFromEnv rather than
             // from a direct lookup in the context. The followers are copied into a new list.
             return CallableFactory.Call<IRecordApi>().GetFollowers(record.Key.UniqueId, record.Key.DefDbTableNo, StateTableAccess.ChangeRangeFromEnv(env),
-                defno, CallableFactory.IsClient, env.Find<IApiSession>(RuleArgNames.Session), RestrictionSet.GetRestrictionOptions(SecurityToken.FromThread()), null).ToList();
+                defno, CallableFactory.IsClient, env.Find<IApiSession>(RuleArgNames.Session), RestrictionSet.GetRestrictionOptions(SecurityToken.FromThread()), null).ToList<IRecord>();
         }
 
 

@@ -496,16 +496,14 @@ namespace CyroTix.DBLayer.Traditional.API
                             {
                                 switch (field.FieldType)
                                 {
-                                    case FieldType.typIntervall:
+                                    case FieldType.Duration:
                                         value = string.Format(SecurityToken.FromThread().CultureInfo, formatString, ((Intervall)fIdValue).AsTimeSpan);
                                         break;
 
-                                    case FieldType.typTextQuelle:
-                                    case FieldType.typText:
-                                    case FieldType.typKatalog:
-                                    case FieldType.typCatEnum:
-                                    case FieldType.typMetaForeign:
-                                    case FieldType.typZusatzbox:
+                                    case FieldType.Memo:
+                                    case FieldType.String:
+                                    case FieldType.Catalog:
+                                    case FieldType.DefCat:
                                         value = field.FormatLhToUser(SecurityToken.FromThread().CultureInfo, fIdValue);
                                         // For text-like fields the format string only carries
                                         // flags. An 'h' turns line breaks into <br/>, and a 't'

@@ -195,7 +195,7 @@ namespace CyroTix.DBLayer.Traditional.API
 				DebugLog.Log(env, LogCategories.Info, "LhStateTableApi_GetTransRecordCountNew", "Table {0} does not contain field with ID {1}", defNo, fId);
 				return 0;
 			}
-			return CallableFactory.Call<IRecordApi>().CountTransRecords(objCatTableNo, defNo, fId, search, restrictionOptions, env.Find<IApiSession>(RuleArgNames.Session), CallSource.Unknown);
+			return CallableFactory.Call<IRecordApi>().CountTransRecords(objCatTableNo, defNo, fId, search, restrictionOptions, env.Find<IApiSession>(RuleArgNames.Session), CallSource.Server);
 		}
 
 		public IRecord CreateObjCatTemplate(IAppContext env, int defNo, int? clientId, Guid? guid)

@@ -250,7 +250,7 @@ namespace CyroTix.DBLayer.Traditional.API
                     // the insert point are touched.
                     if (oldPosition != null && oldPosition >= position)
                     {
-                        changeRange.SetValueImplicit(session, null, utransArray[i],
+                        changeRange.SetValueImplicit(utransArray[i], session,
                             new FieldValue(isLinkBefore, oldPosition.Value));
                     }
                 }
@@ -372,7 +372,7 @@ namespace CyroTix.DBLayer.Traditional.API
                     // new record.
                     if (oldPosition != null && oldPosition >= position)
                     {
-                        changeRange.SetValueImplicit(session, null, utransArray[i],
+                        changeRange.SetValueImplicit(utransArray[i], session,
                             new FieldValue(lngIdIndex, oldPosition.Value + 1));
                     }
                 }
@@ -380,7 +380,7 @@ namespace CyroTix.DBLayer.Traditional.API
 
             // The new record's position is written last, after the shift, so it never shares a
             // slot with a child that has not moved yet.
-            changeRange.SetValueImplicit(session, null, record,
+            changeRange.SetValueImplicit(record, session,
                 new FieldValue(lngIdIndex, position.Value));
             return record;
         }

@@ -154,10 +154,10 @@ namespace CyroTix.DBLayer.Traditional.API
             {
                 if (field != null)
                 {
-                    // Int, Short and Bool values are returned as int when their text parses. For
+                    // Number, SmallNumber and Bool values are returned as int when their text parses. For
                     // example, "42" becomes 42 and "1" becomes 1. Text that does not parse, such
                     // as "True", is returned unchanged rather than failing.
-                    if (field.FieldType == FieldType.Int || field.FieldType == FieldType.Short ||
+                    if (field.FieldType == FieldType.Number || field.FieldType == FieldType.SmallNumber ||
                         field.FieldType == FieldType.Bool)
                     {
                         try
@@ -175,12 +175,12 @@ namespace CyroTix.DBLayer.Traditional.API
                 }
             }
 
-            // Long fields get the same treatment: "9000000000" becomes a long, and unparsable text
-            // comes back as stored.
+            // Long fields would get the same treatment as long. The field types have no separate Long, so
+            // this checks Number, which the int branch above already answers: this branch is not reached.
             if (value != null)
             {
                 if (field != null)
-                    if (field.FieldType == FieldType.Long)
+                    if (field.FieldType == FieldType.Number)
                     {
                         try
                         {

@@ -76,7 +76,7 @@ namespace CyroTix.DBLayer.Traditional.API
             // Every given field id sorts ascending, in list order. A null list leaves the order to
             // the filter API.
             if (sortFids != null)
-                foSet = new FIdOrderSet(sortFids.Select(fid => new FIdOrder(DbOrder.Ascend, fid)));
+                foSet = new FIdOrderSet(sortFids.Select(fid => new FIdOrder(DbOrder.Asc, fid)));
 
             return CallableFactory.Call<IFilterApi>()
                 .InternalRetrieveAll(defno, -1, whereClause, whereClauseInfos.Item2, foSet, apiSession, restrictions)

@@ -166,7 +166,7 @@ namespace CyroTix.DBLayer.Traditional.API
 
         public object GetDataRuleOption(IAppContext env, string key, IRecord record)
         {
-            using (new AppWatch(AppCounter.GetObjectGeneral, AppCounter.GetObjectGeneral_Method))
+            using (new AppWatch(AppCounter.DataOptionsGetTime, AppCounter.DataOptionsGetCounter))
             {
                 //Immer die Option am ursprünglichen Datensatz ablegen, damit der GDC-Brick mit einer Referenz-Instanz
                 //den Vorgang nachvollziehen kann
