@@ -75,7 +75,7 @@ namespace CyroTix.DBLayer.Traditional.API
                         // explicitly. An empty field whose sum is zero goes through the implicit
                         // set instead. For example, a discount of 0 on a blank discount field is
                         // written implicitly, while 0 over an existing 5.00 is written explicitly.
-                        if (field.IsFilled(record.Value(changeRange, field, env.Find<IApiSession>(RuleArgNames.Session), null))
+                        if (field.IsFilled(record.Value<object>(changeRange, field, env.Find<IApiSession>(RuleArgNames.Session), null))
                             || invoiceLineItemSummary.SumAmount != 0)
                         {
                             setValueList.Add(fieldToSetSumAmount);
@@ -90,7 +90,7 @@ namespace CyroTix.DBLayer.Traditional.API
                     {
                         var field = DefUtils.Field(record.Key.DefDbTableNo, fIdSumDiscount);
 
-                        if (field.IsFilled(record.Value(changeRange, field, env.Find<IApiSession>(RuleArgNames.Session), null))
+                        if (field.IsFilled(record.Value<object>(changeRange, field, env.Find<IApiSession>(RuleArgNames.Session), null))
                             || invoiceLineItemSummary.SumDiscount != 0)
                         {
                             setValueList.Add(fieldToSetSumDiscount);
@@ -105,7 +105,7 @@ namespace CyroTix.DBLayer.Traditional.API
                     {
                         var field = DefUtils.Field(record.Key.DefDbTableNo, fIdSumTradeDiscount);
 
-                        if (field.IsFilled(record.Value(changeRange, field, env.Find<IApiSession>(RuleArgNames.Session), null))
+                        if (field.IsFilled(record.Value<object>(changeRange, field, env.Find<IApiSession>(RuleArgNames.Session), null))
                             || invoiceLineItemSummary.SumTradeDiscount != 0)
                         {
                             setValueList.Add(fieldToSetSumTradeDiscount);
@@ -120,7 +120,7 @@ namespace CyroTix.DBLayer.Traditional.API
                     {
                         var field = DefUtils.Field(record.Key.DefDbTableNo, fIdSumNet);
 
-                        if (field.IsFilled(record.Value(changeRange, field, env.Find<IApiSession>(RuleArgNames.Session), null))
+                        if (field.IsFilled(record.Value<object>(changeRange, field, env.Find<IApiSession>(RuleArgNames.Session), null))
                             || invoiceLineItemSummary.SumNet != 0)
                         {
                             setValueList.Add(fieldToSetSumNet);
@@ -135,7 +135,7 @@ namespace CyroTix.DBLayer.Traditional.API
                     {
                         var field = DefUtils.Field(record.Key.DefDbTableNo, fIdSumVat);
 
-                        if (field.IsFilled(record.Value(changeRange, field, env.Find<IApiSession>(RuleArgNames.Session), null))
+                        if (field.IsFilled(record.Value<object>(changeRange, field, env.Find<IApiSession>(RuleArgNames.Session), null))
                             || invoiceLineItemSummary.SumVat != 0)
                         {
                             setValueList.Add(fieldToSetSumVat);
@@ -150,7 +150,7 @@ namespace CyroTix.DBLayer.Traditional.API
                     {
                         var field = DefUtils.Field(record.Key.DefDbTableNo, fIdSumGross);
 
-                        if (field.IsFilled(record.Value(changeRange, field, env.Find<IApiSession>(RuleArgNames.Session), null))
+                        if (field.IsFilled(record.Value<object>(changeRange, field, env.Find<IApiSession>(RuleArgNames.Session), null))
                             || invoiceLineItemSummary.SumGross != 0)
                         {
                             setValueList.Add(fieldToSetSumGross);
@@ -276,7 +276,7 @@ namespace CyroTix.DBLayer.Traditional.API
                     {
                         // The value is read through the change range, so a pending edit is matched
                         // by its new value.
-                        if (field.ValueEquals(stateTableReader.Value(cr, field, session, null), value))
+                        if (field.ValueEquals(stateTableReader.Value<object>(cr, field, session, null), value))
                         {
                             return stateTableReader;
                         }
@@ -291,7 +291,7 @@ namespace CyroTix.DBLayer.Traditional.API
                     && transDefDb.IsMirroringTrans)
                 {
                     if (cr.Records.FirstOrDefault(r => r.Key.DefDbTableNo == transDefDb.UnmirroredTrans.TableNo &&
-                            Equals(r.Value(cr, field, session, null), value)) is StateTableTransReader stateTableTransReader &&
+                            Equals(r.Value<object>(cr, field, session, null), value)) is StateTableTransReader stateTableTransReader &&
                         stateTableTransReader.TransRecordOtherSide != null)
                     {
                         return stateTableTransReader.TransRecordOtherSide;

@@ -184,9 +184,9 @@ namespace CyroTix.DBLayer.Traditional.API
         var sql = String.Format("UPDATE #TABLE({0})# SET {1}=@newvalue {2} {3}", defDbTableNo,
           "A", keyword, clause.Item1);
 
-        clause.Item2.Add(new Db.SQL.SqlArg("@newvalue", value));
+        clause.Item2.Add(new Db.Connectionlib.SQL.SqlArg("@newvalue", value));
 
-        Db.Pool.DbConnectionPool.Pool().ExecuteNonQuery(new Db.SQL.Statement(sql, null, clause.Item2.ToArray()), true);
+        Db.Connectionlib.Pool.DbConnectionPool.Pool().ExecuteNonQuery(new Db.Connectionlib.SQL.Statement(sql, null, clause.Item2.ToArray()), true);
 
         return true;
       }

@@ -417,7 +417,7 @@ namespace CyroTix.DBLayer.Traditional.API
             // Delete and insert keep exactly one row per key; the timeout argument is 0.
             DbConnectionPool.Pool().ExecuteNonQuery(
                 new Statement("DELETE FROM T_CONF WHERE TARGET=@target; INSERT INTO T_CONF (M0, TARGET, VAL) VALUES (-1, @target, @now)", new Dictionary<string, object> { { "@target", sRelevant }, { "@now", time } }),
-                timeOutSeconds: 0);
+                timeout: 0);
 
             // The cache is updated only after the database write succeeds, so a failed write
             // leaves the old time in place.
