@@ -483,10 +483,10 @@ namespace CyroTix.DBLayer.Traditional.API
                 return null;
             }
 
-            // RunAsUser requires the Developer global right, checked against the caller's own
+            // RunAsUser requires the Administrator global right, checked against the caller's own
             // token before any identity switch. Without it the method logs and returns null
             // without running anything.
-            if (!RightsSettings.GetRightSettings(SecurityToken.FromThread()).CheckGlobalRight(GlobalRights.Developer))
+            if (!RightsSettings.GetRightSettings(SecurityToken.FromThread()).CheckGlobalRight(GlobalRights.Administrator))
             {
                 DebugLog.Log(env, LogCategories.Error, "RunAsUser", "Benutzer hat nicht die erforderlichen Rechte");
                 return null;
@@ -515,9 +515,9 @@ namespace CyroTix.DBLayer.Traditional.API
                     // The personnel function is rebuilt after binding so that the context reflects
                     // the impersonated user while the expression runs.
                     env.Add(
-                        PersonnelFunctionFactory.GetOrCreatePersonnelFunction(),
+                        PersonnelFunctionFactory.GetOrCreatePersonnelFunction(null),
                         RuleArgNames.PersonnelFunction,
-                        Side.FromAngular);
+                        Side.ServerAndClient);
 
                     return func(args);
                 }
@@ -545,9 +545,9 @@ namespace CyroTix.DBLayer.Traditional.API
                 // This runs after the using block has unbound the token, so the personnel function
                 // is rebuilt for the caller's identity again.
                 env.Add(
-                    PersonnelFunctionFactory.GetOrCreatePersonnelFunction(),
+                    PersonnelFunctionFactory.GetOrCreatePersonnelFunction(null),
                     RuleArgNames.PersonnelFunction,
-                    Side.FromAngular);
+                    Side.ServerAndClient);
             }
         }
 
@@ -591,9 +591,9 @@ namespace CyroTix.DBLayer.Traditional.API
                 using (token.Bind(false))
                 {
                     env.Add(
-                        PersonnelFunctionFactory.GetOrCreatePersonnelFunction(),
+                        PersonnelFunctionFactory.GetOrCreatePersonnelFunction(null),
                         RuleArgNames.PersonnelFunction,
-                        Side.FromAngular);
+                        Side.ServerAndClient);
 
                     return func(args);
                 }
@@ -609,9 +609,9 @@ namespace CyroTix.DBLayer.Traditional.API
                 // Restores the personnel function for the caller after the client token has been
                 // unbound, including when the expression threw.
                 env.Add(
-                    PersonnelFunctionFactory.GetOrCreatePersonnelFunction(),
+                    PersonnelFunctionFactory.GetOrCreatePersonnelFunction(null),
                     RuleArgNames.PersonnelFunction,
-                    Side.FromAngular);
+                    Side.ServerAndClient);
             }
         }
 
@@ -769,9 +769,9 @@ namespace CyroTix.DBLayer.Traditional.API
                 using (guestToken.Bind(false))
                 {
                     env.Add(
-                        PersonnelFunctionFactory.GetOrCreatePersonnelFunction(),
+                        PersonnelFunctionFactory.GetOrCreatePersonnelFunction(null),
                         RuleArgNames.PersonnelFunction,
-                        Side.FromAngular);
+                        Side.ServerAndClient);
 
                     return func(args);
                 }
@@ -788,9 +788,9 @@ namespace CyroTix.DBLayer.Traditional.API
             {
                 ClientSecurityAuthenticator.Instance.RemoveSecurityToken(SecurityToken.FromThread().Secret, true);
                 env.Add(
-                    PersonnelFunctionFactory.GetOrCreatePersonnelFunction(),
+                    PersonnelFunctionFactory.GetOrCreatePersonnelFunction(null),
                     RuleArgNames.PersonnelFunction,
-                    Side.FromAngular);
+                    Side.ServerAndClient);
             }
         }
 
@@ -897,7 +897,7 @@ namespace CyroTix.DBLayer.Traditional.API
                     // message.
                     var settingValue =
                         SvoAccessManager.Instance()[0].StringEntry(
-                            "Security.RightsManagement.PwBlackList", LHLangs.Shared);
+                            "Security.RightsManagement.PwBlackList", LHLangs.Default);
                     if (!string.IsNullOrEmpty(settingValue))
                         foreach (var forbiddenTerm in settingValue.Split(';'))
                             if (newPw.ToLower().Contains(forbiddenTerm.ToLower()))
@@ -1119,15 +1119,15 @@ string filtervalue, string filterOperator)
                 if (session == null)
                     continue;
 
-                // TokenSource.Invalid acts as a wildcard for the source filter, just as clientId
+                // TokenSource.Unknown acts as a wildcard for the source filter, just as clientId
                 // -1 does for the mandant filter.
-                if (tokenSource != TokenSource.Invalid && session.TokenSource != tokenSource)
+                if (tokenSource != TokenSource.Unknown && session.TokenSource != tokenSource)
                     continue;
 
                 if (clientId != -1 && clientId != session.MandantId)
                     continue;
 
-                if (excludeChildSessions && tokenSource == TokenSource.Datamanagent)
+                if (excludeChildSessions && tokenSource == TokenSource.FatClient)
                     continue;
 
                 if (excludeSystemSessions && tokenSource == TokenSource.System)
