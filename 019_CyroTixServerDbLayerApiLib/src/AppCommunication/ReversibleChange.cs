@@ -136,7 +136,7 @@ namespace CyroTix.Server.DbLayer.Api.Lib.AppCommunication
                 // Enum and option values are matched case-insensitively and replaced with the
                 // member's own spelling, e.g. "open" becomes "Open". The first match wins;
                 // unmatched values pass through.
-                if (field.FieldType == FieldType.Enum || field.FieldType == FieldType.Option)
+                if (field.FieldType == FieldType.DefCat)
                     {
                     if (field.DefCat != null && value.Value != null)
                         {
@@ -184,7 +184,7 @@ namespace CyroTix.Server.DbLayer.Api.Lib.AppCommunication
             var inspectionResult = CallableFactory.Call<IRecordApi>().Check(changeRange, session ,record, this, dataContext, restrictionOptions, valueCollection.Cast<FieldValue>().ToArray());
             // On failure, the modifications already synced stay queued. Only Errors and the
             // returned messages are recorded.
-            if (inspectionResult.Result == CallResult.Failed)
+            if (inspectionResult.Result == ApiCallResult.Error)
                 {
                 Errors = inspectionResult.Errors;
                 if (inspectionResult.Payload != null && inspectionResult.Payload.Messages != null)
@@ -287,7 +287,7 @@ namespace CyroTix.Server.DbLayer.Api.Lib.AppCommunication
                 // its name in the target language is read. If no row matches, the default-language
                 // form of the input is used.
                 int catalogMasterNameFId = field.Catalog.CatalogPkField.GetLangFId(originalLangNo);
-                StateTableObjCatReader record = CallableFactory.Call<IRecordApi>().GetFirstObjCatByFIdValue(field.Catalog.TableNo, catalogMasterNameFId, value, null, session, CallSource.Internal);
+                StateTableObjCatReader record = CallableFactory.Call<IRecordApi>().GetFirstObjCatByFIdValue(field.Catalog.TableNo, catalogMasterNameFId, value, null, session, CallSource.Server);
                 if (record != null)
                     currentLangValue = record.Value<object>(changeRange, field.Catalog.CatalogPkField.GetLangFId(currentLangNo), session);
                 else
@@ -415,7 +415,7 @@ namespace CyroTix.Server.DbLayer.Api.Lib.AppCommunication
                         record = ((StateTableUTransReader)record).GetParent(changeRange, session);
                         fId = (FKenns)utransField.OriginField.FId;
                         break;
-                    case UTransFieldOrigin.Backward:
+                    case UTransFieldOrigin.Child:
                         record = ((StateTableUTransReader)record).AsTrans(changeRange, session, null);
                         fId = (FKenns)utransField.OriginField.FId;
                         break;
@@ -467,7 +467,7 @@ namespace CyroTix.Server.DbLayer.Api.Lib.AppCommunication
                         record = utransRecord.GetParent(changeRange, session);
                         field = field.OriginField;
                         break;
-                    case UTransFieldOrigin.Backward:
+                    case UTransFieldOrigin.Child:
                         record = utransRecord.AsTrans(null, null, null);
                         field = field.OriginField;
                         break;
