@@ -54,7 +54,7 @@ namespace CyroTix.Mobile.Helper.Managers {
 		/// </summary>
 		public static StateTableTransReader AttachExistedDocument(StateTableKey key, StateTableKey documentKey) {
 			try {
-				return CallableFactory.Call<IDmsVersionControlApi>().CreateLink(key, documentKey);
+				return CallableFactory.Call<IDmsVersionControlApi>().CreateLink(key, documentKey, null, null, null);
 			} catch(Exception ex) {
 				LogWrapper.LogException(ex, "unable to attach existing document, Method: AttachExistedDocument");
 				throw;
@@ -68,7 +68,7 @@ namespace CyroTix.Mobile.Helper.Managers {
 		/// </summary>
 		public static System.Collections.Generic.IList<CyroTix.Toolkit.Exceptions.SysError> DeAttachDocument(StateTableKey documentKey, StateTableKey key) {
 			try {
-				return CallableFactory.Call<IDmsVersionControlApi>().DeleteLink(documentKey, key);
+				return CallableFactory.Call<IDmsVersionControlApi>().DeleteLink(documentKey, key, null, null, null);
 			} catch(Exception ex) {
 				LogWrapper.LogException(ex, "unable to deattach document, Method: DeAttachDocument");
 				throw;
@@ -105,7 +105,7 @@ namespace CyroTix.Mobile.Helper.Managers {
 				// lets the upload go on to the next chunk.
 				DocumentHelper.UploadDocumentChunks(data, (chunkUploadInfo, chunk) => {
 					
-					CallableFactory.Call<IDmsVersionControlApi>().Commit(documentGuid, filePath, chunkUploadInfo, chunk, comment);
+					CallableFactory.Call<IDmsVersionControlApi>().Commit(documentGuid, filePath, chunkUploadInfo, chunk, comment, null, null);
 					return true;
 				});
 			} catch(Exception ex) {
@@ -125,7 +125,7 @@ namespace CyroTix.Mobile.Helper.Managers {
 
 		public static StateTableReader GetDocument(Guid guid) {
 			try {
-				return CallableFactory.Call<IDmsVersionControlApi>().GetDocument(guid);
+				return CallableFactory.Call<IDmsVersionControlApi>().GetDocument(guid, null);
 			} catch(Exception ex) {
 				LogWrapper.LogException(ex, $"Method: {nameof(GetDocument)}(guid:{guid})");
 				throw;
@@ -134,7 +134,7 @@ namespace CyroTix.Mobile.Helper.Managers {
 
 		public static VersionControlState GetLastVersionControlState(StateTableKey documentKey) {
 			try {
-				return CallableFactory.Call<IDmsVersionControlApi>().GetLastVersionControlState(documentKey);
+				return CallableFactory.Call<IDmsVersionControlApi>().GetLastVersionControlState(documentKey, null, null);
 			} catch(Exception ex) {
 				LogWrapper.LogException(ex, $"Method: {nameof(GetLastVersionControlState)}(documentKey.UniqueId:{documentKey?.UniqueId})");
 				throw;
@@ -143,7 +143,7 @@ namespace CyroTix.Mobile.Helper.Managers {
 
 		public static CyroTix.Dms.Lib.Api.DmsFileRequestResponse DocumentCheckout(Guid guid, string comment, string checkoutPath) {
 			try {
-				return CallableFactory.Call<IDmsVersionControlApi>().Checkout(guid, comment, checkoutPath);
+				return CallableFactory.Call<IDmsVersionControlApi>().Checkout(guid, comment, checkoutPath, null, null);
 			} catch(Exception ex) {
 				LogWrapper.LogException(ex, $"Method: {nameof(DocumentCheckout)}(guid:{guid})");
 				throw;
@@ -155,7 +155,7 @@ namespace CyroTix.Mobile.Helper.Managers {
 		/// </summary>
 		public static System.Collections.Generic.IList<CyroTix.Server.DbLayer.Api.Lib.AppCommunication.Serializables.FromServerOnly.StateTableReader> DocumentCheckin(Guid guid, string comment, string checkoutPath) {
 			try {
-				return CyroTix.Server.Network.Lib.Callable.CallableFactory.Call<CyroTix.Dms.Lib.Api.IDmsVersionControlApi>().Revert(guid);
+				return CyroTix.Server.Network.Lib.Callable.CallableFactory.Call<CyroTix.Dms.Lib.Api.IDmsVersionControlApi>().Revert(guid, null);
 			} catch(Exception ex) {
 				LogWrapper.LogException(ex, $"Method: {nameof(DocumentCheckin)}(guid:{guid})");
 				throw;
@@ -168,7 +168,7 @@ namespace CyroTix.Mobile.Helper.Managers {
 		/// </summary>
 		public static IList<StateTableReader> RevertDocument(Guid guid) {
 			try {
-				return CyroTix.Server.Network.Lib.Callable.CallableFactory.Call<CyroTix.Dms.Lib.Api.IDmsVersionControlApi>().Revert(guid);
+				return CyroTix.Server.Network.Lib.Callable.CallableFactory.Call<CyroTix.Dms.Lib.Api.IDmsVersionControlApi>().Revert(guid, null);
 			} catch(Exception ex) {
 				LogWrapper.LogException(ex, $"Method: {nameof(RevertDocument)}(guid:{guid})");
 				throw;
@@ -177,7 +177,7 @@ namespace CyroTix.Mobile.Helper.Managers {
 
 		public static bool RevertDocumentToRevision(Guid guid, string revision) {
 			try {
-				return CyroTix.Server.Network.Lib.Callable.CallableFactory.Call<CyroTix.Dms.Lib.Api.IDmsVersionControlApi>().RevertToRevision(guid, revision);
+				return CyroTix.Server.Network.Lib.Callable.CallableFactory.Call<CyroTix.Dms.Lib.Api.IDmsVersionControlApi>().RevertToRevision(guid, revision, null);
 			} catch(Exception ex) {
 				LogWrapper.LogException(ex, $"Method: {nameof(RevertDocumentToRevision)}(guid:{guid})");
 				throw;
@@ -187,7 +187,7 @@ namespace CyroTix.Mobile.Helper.Managers {
 		public static CyroTix.Dms.Lib.Api.DmsFileRequestResponse PublishDocument(Guid guid, string comment, string actionPath)
 		{
 			try {
-				return CyroTix.Server.Network.Lib.Callable.CallableFactory.Call<CyroTix.Dms.Lib.Api.IDmsVersionControlApi>().Publish(guid, comment, actionPath);
+				return CyroTix.Server.Network.Lib.Callable.CallableFactory.Call<CyroTix.Dms.Lib.Api.IDmsVersionControlApi>().Publish(guid, comment, actionPath, null);
 			} catch(Exception ex) {
 				LogWrapper.LogException(ex, $"Method: {nameof(PublishDocument)}(guid:{guid})");
 				throw;
@@ -196,7 +196,7 @@ namespace CyroTix.Mobile.Helper.Managers {
 
 		public static IList<StateTableReader> ChangeDocumentVersion(Guid guid, string version, string comment) {
 			try {
-				return CallableFactory.Call<IDmsVersionControlApi>().ChangeVersionNumber(guid, version, comment);
+				return CallableFactory.Call<IDmsVersionControlApi>().ChangeVersionNumber(guid, version, comment, null, null);
 			} catch(Exception ex) {
 				LogWrapper.LogException(ex, $"Method: {nameof(ChangeDocumentVersion)}(guid:{guid})");
 				throw;
@@ -205,7 +205,7 @@ namespace CyroTix.Mobile.Helper.Managers {
 
 		public static IRecord GetLastRevision(StateTableKey documentKey) {
 			try {
-				return CyroTix.Server.Network.Lib.Callable.CallableFactory.Call<CyroTix.Dms.Lib.Api.IDmsVersionControlApi>().GetLastRevision(documentKey);
+				return CyroTix.Server.Network.Lib.Callable.CallableFactory.Call<CyroTix.Dms.Lib.Api.IDmsVersionControlApi>().GetLastRevision(documentKey, null, null, null);
 			} catch(Exception ex) {
 				LogWrapper.LogException(ex, $"Method: {nameof(GetLastRevision)}(documentKey.UniqueId:{documentKey?.UniqueId})");
 				throw;
@@ -236,7 +236,7 @@ namespace CyroTix.Mobile.Helper.Managers {
 				Field field = DefUtils.DefDb(86).FieldsFId(9006);
 				if(field.Catalog != null) {
 					result = CallableFactory.Call<IRecordApi>().GetAllObjCat(field.Catalog.TableNo).Select(item =>
-							item.Value<string>(null, 12)
+							item.Value<string>(null, 12, null)
 						).ToList();
 				} else if(field.DefCat != null) {
 					result = field.DefCat.DefCatMembers.Select(item =>

@@ -12,6 +12,8 @@ namespace CyroTix.Server.DbLayer.Api.Lib.AppCommunication.Enum
 		UTrans = 3,
 		Link = 4,
 		Catalog = 5,
-		Generic = 6
+		Generic = 6,
+		History = 7,
+		DeleteState = 8
 	}
 }

@@ -225,7 +225,7 @@ namespace CyroTix.Mobile.UI.Pages.Card
                 StateTableReader reader = m.ModelRecord.Key.Retrieve();
                 foreach(int fid in _headerFids)
                 {
-                    var val = reader.Value<object>(null, fid);
+                    var val = reader.Value<object>(null, fid, null);
                     if(val != null && val.ToString() != string.Empty)
                     {
                         if(title == string.Empty)

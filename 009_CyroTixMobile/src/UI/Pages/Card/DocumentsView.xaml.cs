@@ -135,7 +135,7 @@ namespace CyroTix.Mobile.UI.Pages.Card
                             fileExt.EndsWith(".png") ||
                             fileExt.EndsWith(".bmp"))
                         {
-                            var downloadDocument = CallableFactory.Call<IDmsVersionControlApi>().View(null, _changeRangeGuid, document.DocumentGuid);
+                            var downloadDocument = CallableFactory.Call<IDmsVersionControlApi>().View(null, _changeRangeGuid, document.DocumentGuid, null);
 
                             if (downloadDocument != null)
                             {

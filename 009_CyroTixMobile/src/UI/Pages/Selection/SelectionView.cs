@@ -124,7 +124,7 @@ namespace CyroTix.Mobile.UI.Pages.Selection
                     () =>
                     {
                         ViewModel.Result.FindUniqueOfRecord(
-                            FindUniqueOfRecordDefTypes.Highest, rowIndex,
+                            FindUniqueOfRecordDefTypes.Lowest, rowIndex,
                             out string _,
                             out int tblNoTrans, out int _,false);
 

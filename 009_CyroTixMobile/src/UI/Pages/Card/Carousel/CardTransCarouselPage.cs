@@ -55,7 +55,7 @@ namespace CyroTix.Mobile.UI.Pages.Card.Carousel
             var customReader = (StateTableTransReader)reader;
             // The server position is 0-based here, so 1 is added. For example, server 0 becomes
             // position 1, matching GetFirstModel.
-            var position = CallableFactory.Call<IRecordApi>().GetTransChildPosition(reader.Key, ((StateTableReader)customReader.Parent()).Key);
+            var position = CallableFactory.Call<IRecordApi>().GetTransChildPosition(reader.Key, ((StateTableReader)customReader.Parent(null, null)).Key);
             return new TransModel(reader, position + 1);
         }
 

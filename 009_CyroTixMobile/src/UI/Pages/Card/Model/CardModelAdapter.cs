@@ -256,7 +256,7 @@ namespace CyroTix.Mobile.UI.Pages.Card.Model
                 {
                     return false;
                 }
-                var result = ChangeRange.Save();
+                var result = ChangeRange.Save()?.Result == ApiCallResult.Success;
                 if (result)
                 {
                     // After a successful save the change range is released, so the next edit

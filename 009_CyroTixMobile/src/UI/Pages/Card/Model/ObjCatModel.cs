@@ -89,7 +89,7 @@ namespace CyroTix.Mobile.UI.Pages.Card.Model
       // The change range must exist before the record is created inside it, and the model then
       // keeps the same range.
       var changeRange = new MobileClientChangeRange();
-      var rec         = StateTableAccess.CreateObjCat(changeRange, objCatTableNo: objCatTableNo);
+      var rec         = StateTableAccess.CreateObjCat(changeRange, null, null, objCatTableNo);
       return new ObjCatModel(changeRange, rec);
     }
 

@@ -51,7 +51,7 @@ namespace CyroTix.Mobile.UI.Pages.Card.Model
 			: base(null, rec, position)
 		{ }
 
-		public TransModel(ChangeRangeAdapter changeRange, StateTableReader record, int position)
+		public TransModel(ChangeRangeAdapter changeRange, StateTableReader record, int position = 0)
 			: base(changeRange, record, position)
 		{ }
 
@@ -60,7 +60,7 @@ namespace CyroTix.Mobile.UI.Pages.Card.Model
 
 		public StateTableTransReader Record => (StateTableTransReader)this._record;
 
-		public StateTableObjCatReader ParentRecord => this.Record.Parent(_changeRange);
+		public StateTableObjCatReader ParentRecord => this.Record.Parent(_changeRange, null);
 
 		public override string CardName => CardNameFormatter.GetFormattedCardName(Key.DefDb().Singular, IsNew ? $"384#Neu".T() : this.Value<string>(FKenns.TransId));
 
@@ -74,7 +74,7 @@ namespace CyroTix.Mobile.UI.Pages.Card.Model
 		/// The count is read from the parent under field 100000 plus this table number; a missing
 		/// value counts as 0, and the result is never below Position.
 		/// </summary>
-		public int TotalCount => Math.Max(this.ParentRecord.ValueType<int>(_changeRange, (FKenns)(100000 + TableNo)) ?? 0, Position);
+		public int TotalCount => Math.Max(this.ParentRecord.ValueType<int>(_changeRange, (FKenns)(100000 + TableNo), null) ?? 0, Position);
 
 
 		public override int ObjCatTableNo => this.ParentRecord.Key.DefDbTableNo;
@@ -140,7 +140,7 @@ namespace CyroTix.Mobile.UI.Pages.Card.Model
 		/// <summary>
 		/// Each new entry gets its own change range, so unsaved edits stay apart from other cards.
 		/// </summary>
-		internal static TransModel CreateNewTrans(int transTblNo, StateTableObjCatReader record, int position)
+		internal static TransModel CreateNewTrans(int transTblNo, StateTableObjCatReader record, int position = 0)
 		{
 			var changeRange = new MobileClientChangeRange();
 			var newTrans = StateTableAccess.CreateTransRecord(changeRange, null, null, transTblNo, record);
@@ -162,7 +162,7 @@ namespace CyroTix.Mobile.UI.Pages.Card.Model
 
 			var changeRange = new MobileClientChangeRange();
 			// Resolves the parent within the new change range before the template is built on it.
-			transRec.Parent(changeRange);
+			transRec.Parent(changeRange, null);
 
 			return new UTransModel(
 				new StateTableUTransTemplate(DefUtils.DefDb(utransTblNo.Value), null, transRec, null),

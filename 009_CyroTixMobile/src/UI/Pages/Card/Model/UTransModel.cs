@@ -9,6 +9,7 @@ using CyroTix.Framework.Logging;
 using CyroTix.MultiLang;
 using CyroTix.Server.DbLayer.Api.Lib.AppCommunication;
 using CyroTix.Server.DbLayer.Api.Lib.AppCommunication.Api;
+using CyroTix.Server.DbLayer.Api.Lib.AppCommunication.Serializables;
 using CyroTix.Server.DbLayer.Api.Lib.AppCommunication.Serializables.FromServerOnly;
 using CyroTix.Server.DbLayer.Api.Lib.Util;
 using CyroTix.Server.Network.Lib.Callable;
@@ -133,7 +134,7 @@ namespace CyroTix.Mobile.UI.Pages.Card.Model
                 switch (_record as StateTableUTransReader)
                 {
                     case var reader when reader != null:
-                        return reader.GetOTrans(_changeRange);
+                        return reader.GetOTrans(_changeRange, null);
                 }
 
                 return null;
@@ -156,7 +157,7 @@ namespace CyroTix.Mobile.UI.Pages.Card.Model
                 switch (_record as StateTableUTransReader)
                 {
                     case var reader when reader != null:
-                        return reader.GetParent(_changeRange);
+                        return reader.GetParent(_changeRange, null);
                 }
 
                 return null;
@@ -178,7 +179,7 @@ namespace CyroTix.Mobile.UI.Pages.Card.Model
                         switch (template.OTransRecord as StateTableTransReader)
                         {
                             case var oTransRec when oTransRec != null:
-                                return oTransRec.Parent(_changeRange);
+                                return oTransRec.Parent(_changeRange, null);
                             default:
                                 return null;
                         }
@@ -187,10 +188,10 @@ namespace CyroTix.Mobile.UI.Pages.Card.Model
                 switch (_record as StateTableUTransReader)
                 {
                     case var reader when reader != null:
-                        switch (reader.GetOTrans(_changeRange))
+                        switch (reader.GetOTrans(_changeRange, null))
                         {
                             case var transReader when transReader != null:
-                                return transReader.Parent(_changeRange);
+                                return transReader.Parent(_changeRange, null);
                             default:
                                 return null;
                         }
@@ -250,7 +251,7 @@ namespace CyroTix.Mobile.UI.Pages.Card.Model
                 // The count is kept on the OTrans record in field 100000 + TableNo; for table 42
                 // that is field 100042. It is clamped to at least Position so a stale count never
                 // shows something like 5/3.
-                return Math.Max(OTransRecord.ValueType<int>(_changeRange, OTransRecord.Key.DefDbTableNo.Field(100000 + TableNo)) ?? 0, Position);
+                return Math.Max(OTransRecord.ValueType<int>(_changeRange, OTransRecord.Key.DefDbTableNo.Field(100000 + TableNo), null) ?? 0, Position);
             }
         }
 

@@ -47,7 +47,7 @@ namespace CyroTix.Mobile.UI.Pages.Card.Carousel.SelectionBasedCarousel
             if (rowIndex < 0)
                 return null;
 
-            _selectionViewModel.Result.FindUniqueOfRecord(FindUniqueOfRecordDefTypes.Highest, rowIndex,
+            _selectionViewModel.Result.FindUniqueOfRecord(FindUniqueOfRecordDefTypes.Lowest, rowIndex,
                 out string _, out var tableNo, out var _, false);
             object uniqueIdObj = _selectionViewModel.UniqueIdColumn[rowIndex];
             Guid uniqueId;
