@@ -2,6 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using CyroTix.Mobile.Model;
+using CyroTix.Mobile.Model.ViewModel;
 using CyroTix.Mobile.Scripting;
 using CyroTix.Process.UI.API;
 using CyroTix.Toolkit.Consts;
@@ -54,6 +55,23 @@ namespace CyroTix.Tests.Part009
         public void TranslatePackageString_OutsideAPackageRuleFails()
         {
             Assert.Throws<NullReferenceException>(() => UiApi.Instance.TranslatePackageString(new DictionaryAppContext(), "Text"));
+        }
+
+        [Fact]
+        public void OverviewRule_AddsItsGroupButNoIconToAGroupNotAdded()
+        {
+            TestPlatform.Ensure();
+            var tabs = new List<TabViewModel>();
+            var env = new DictionaryAppContext();
+            env.Add(tabs, RuleArgNames.MobileOverviewPageGroups);
+
+            Assert.True(OverviewPageApi.Instance.AddGroup(env, "verkauf", "Verkauf", "Aufträge", "verkauf.png"));
+            Assert.False(OverviewPageApi.Instance.AddIcon(env, "einkauf", "bestellung", "Bestellungen", "7.Rule.Buy"));
+
+            var tab = Assert.Single(tabs);
+            Assert.Equal(("verkauf", "Verkauf", "Aufträge", false), (tab.Name, tab.Label, tab.Description, tab.IsCustomTab));
+            Assert.Empty(tab.Groups);
+            Assert.False(OverviewPageApi.Instance.AddGroup(new DictionaryAppContext(), "x", "X", null, null));
         }
     }
 }
