@@ -65,8 +65,8 @@ namespace CyroTix.Restricts.Restriction
             foreach (INode sqlStmt in structure[0].GetChilds(NodeIdent.SQLStmt))
             {
                 // Statements with UNION, GROUP BY, ORDER BY, LIMIT or MINUS are passed over
-                // unrestricted.
-                if (!CheckConstraints(sqlStmt))
+                // unrestricted. The grammar puts these clauses into the statement itself.
+                if (!CheckConstraints(sqlStmt[0]))
                 {
                     continue;
                 }

@@ -66,8 +66,11 @@ namespace CyroTix.DbLayer.Lib.Transformer.MetaInformationTransformer
                 foreach (var assignment in toRemove)
                 {
                     // The first assignment drops the comma after it, any other the comma before it.
+                    // A blank stands in for them, as the text after the last one may have carried
+                    // the only blank before the next keyword.
                     var pos = updateStmt.ChildNodes.IndexOf(assignment);
                     var sep = updateStmt.ChildNodes[pos - 1].Ident == NodeIdent.CommaToken ? updateStmt[pos - 1] : updateStmt[pos + 1];
+                    updateStmt.ChildNodes.Insert(pos, new Node(NodeIdent.IdentToken, " "));
                     updateStmt.RemoveChild(sep);
                     updateStmt.RemoveChild(assignment);
                 }
