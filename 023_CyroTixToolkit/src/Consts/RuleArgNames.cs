@@ -528,7 +528,11 @@ namespace CyroTix.Toolkit.Consts {
 
         FormNavigationCurrentJumpMark,
 
-        AgentMessage
+        AgentMessage,
+
+        DelayStateTableCommit,
+
+        FormName
 
         #endregion Standard arguments.
     }
