@@ -125,10 +125,10 @@ namespace CyroTix.Db.Connectionlib.Connection
 
             var statements = restrictionFactory
                 .GetNodeStructure(sql.Sql, sql.RestrictionOptions)[0]
-                .GetChilds(NodeIdent.Statement);
+                .GetChilds(NodeIdent.SQLStmt);
             foreach (var statement in statements)
             {
-                var tablename = statement.GetDescendant(NodeIdent.Tablename).GenerateValue().ToUpper().Trim();
+                var tablename = statement.GetDescendant(NodeIdent.TableName).GenerateValue().ToUpper().Trim();
 
                 var restrictionclause = restrictionFactory.GetRestrictionClause(tablename,
                     sql.RestrictionOptions);
@@ -139,8 +139,8 @@ namespace CyroTix.Db.Connectionlib.Connection
                 var restrictionclauseVerbose =
                     restrictionFactory.GetRestrictionClauseVerbose(tablename, sql.RestrictionOptions);
 
-                var updateStmt = statement.GetChild(NodeIdent.UpdateStatement);
-                var insertStmt = statement.GetChild(NodeIdent.InsertStatement);
+                var updateStmt = statement.GetChild(NodeIdent.UpdateStmt);
+                var insertStmt = statement.GetChild(NodeIdent.InsertStmt);
                 if (updateStmt == null && insertStmt == null)
                     // no need for value checking on this query
                     continue;
@@ -173,11 +173,11 @@ namespace CyroTix.Db.Connectionlib.Connection
             // The UPDATE's WHERE clause is reused to load the current rows. The SET values are
             // then applied to them in memory, which gives the state after the update.
             var sqlStmtNewVal = $"SELECT * FROM {tablename}";
-            var whereClause = sqlStmt.GetDescendant(NodeIdent.WhereClause);
+            var whereClause = sqlStmt.GetDescendant(NodeIdent.WhereExpr);
             if (whereClause != null)
                 sqlStmtNewVal = $"{sqlStmtNewVal} WHERE {whereClause.GenerateValue()}";
 
-            var valsToSet = GetValsToSet(sql, sqlStmt, NodeIdent.ColumnValues);
+            var valsToSet = GetValsToSet(sql, sqlStmt, NodeIdent.FieldExprValue);
             // Column i pairs with value i. If the values are [5, 'x'], columns A and B produce
             // row[A]=5 and row[B]='x'.
             var cols = GetCols(tablename, sqlStmt, valsToSet.Count());
@@ -212,7 +212,7 @@ namespace CyroTix.Db.Connectionlib.Connection
         private void InsertValueCheck(string tablename, Statement sql, INode sqlStmt,
             string restrictionclause, string restrictionclauseVerbose)
         {
-            var valsToSet = GetValsToSet(sql, sqlStmt, NodeIdent.ValNodes);
+            var valsToSet = GetValsToSet(sql, sqlStmt, NodeIdent.ValueList);
             var cols = GetCols(tablename, sqlStmt, valsToSet.Count());
 
             // we only want to create an emtpy table
@@ -232,7 +232,7 @@ namespace CyroTix.Db.Connectionlib.Connection
 
         private static List<string> GetCols(string tablename, INode sqlStmt, int count)
         {
-            var cols = sqlStmt.GetNodes(NodeIdent.Column)
+            var cols = sqlStmt.GetNodes(NodeIdent.ColumnName)
                 .Select(c => c.GenerateValue().ToUpper().Replace($"{tablename}.", "").Trim())
                 .ToList()
                 .GetRange(0, count);
@@ -241,7 +241,11 @@ namespace CyroTix.Db.Connectionlib.Connection
 
         private static object[] GetValsToSet(Statement sql, INode sqlStmt, NodeIdent ident)
         {
-            var vals = sqlStmt.GetNodes(ident).Select(v => v.GenerateValue().Trim()).ToList();
+            // UPDATE: the value after "=" of each SET item; INSERT: the items of the VALUES list.
+            var valNodes = ident == NodeIdent.FieldExprValue
+                ? sqlStmt.GetChilds(ident).Select(n => n.ChildNodes.Last())
+                : sqlStmt.GetChild(ident)?.ChildNodes.Where(n => n.Ident != NodeIdent.CommaToken) ?? Enumerable.Empty<INode>();
+            var vals = valNodes.Select(v => v.GenerateValue().Trim()).ToList();
 
             var valsArray = new object[vals.Count];
             for (var i = 0; i < vals.Count; i++)

@@ -59,7 +59,7 @@ namespace CyroTix.Db.Connectionlib.Transaction
             {
                 // If Commit throws, the connection is neither freed nor cleared, so a later
                 // Dispose still rolls it back and returns it to the pool.
-                LogWrapper.LogException(e, "error executing transaction commit", LogCategories.DbConnection);
+                LogWrapper.LogException(e, "error executing transaction commit", LogCategories.Sql);
                 throw;
             }
         }

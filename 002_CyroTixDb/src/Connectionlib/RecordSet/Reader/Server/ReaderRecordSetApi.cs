@@ -55,9 +55,7 @@ namespace CyroTix.Db.Connectionlib.RecordSet.Reader.Server
                 readerRecordSet = DbConnectionPool.Pool(installId).ExecuteQuery<ReaderRecordSet>
                     (
                         statement,
-                        transform,
-                        createNewConnection: false,
-                        fetchSize: 0
+                        transform
                     );
             }
 
