@@ -2,7 +2,10 @@ using System;
 using System.Linq;
 using System.Reflection;
 using System.Threading;
+using CyroTix.DbLayer.Lib.Layer;
 using CyroTix.Framework.Unity;
+using CyroTix.Restricts.Restriction;
+using CyroTix.Server.Configuration.Util;
 using CyroTix.Server.CoreApi.Lib.Network;
 using CyroTix.Server.Network.Lib.Callable;
 using CyroTix.Server.Network.Lib.Dispatcher;
@@ -59,6 +62,10 @@ namespace CyroTix.Server.Host
             container.RegisterType<IServerRemoteCallTable, ServerRemoteCallTable>(new ContainerControlledLifetimeManager());
             container.RegisterType<ICallDispatcher, ClientCallDispatcher>(new ContainerControlledLifetimeManager());
             container.RegisterType<IProxyFactory, ServerProxyFactory>(new ContainerControlledLifetimeManager());
+            // The SQL layer and the restrictions it applies to the users' queries.
+            container.RegisterType<IDbLayerFactory, MsSqlDbLayerFactory>(new ContainerControlledLifetimeManager());
+            container.RegisterType<IRestrictsDbLayerFactory, RestrictsDbLayerFactory>(new ContainerControlledLifetimeManager());
+            container.RegisterType<IRestrictsConfiguration, RestrictsConfiguration>(new ContainerControlledLifetimeManager());
             container.RegisterInstance<ISecurityTokenAuthenticatorFactory>(
                 new SecurityTokenAuthenticatorFactory(ClientSecurityAuthenticator.Instance));
 
