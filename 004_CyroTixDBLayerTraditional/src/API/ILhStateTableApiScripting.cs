@@ -20,9 +20,7 @@ namespace CyroTix.DBLayer.Traditional.API
     /// Scripting interface of <see cref="LhStateTableApi"/>: the bricks "LhStateTableApi_&lt;Method&gt;" that the brick
     /// table resolves on this interface by method name. Lambda parameters name the placeholder bricks that stand for
     /// their arguments; the placeholders themselves are evaluated by <see cref="FunctionLambdaPlaceHolder"/>.
-    /// Bricks the table names but no piece of the class implements, and the three of LHStateTableApi.17.cs
-    /// (CheckSeriesDefinitionString, CalculateDuration, InvoiceLineItem; that piece needs DateSeriesDefinition),
-    /// are not members.
+    /// Bricks the table names but no piece of the class implements are not members.
     /// </summary>
     [ZalroNor.Attr.APIModule("LhStateTableApi", "LhStateTable API")]
     public interface ILhStateTableApiScripting
@@ -236,6 +234,15 @@ namespace CyroTix.DBLayer.Traditional.API
 
         /// <summary>See <see cref="LhStateTableApi.IsRecordInRecordSet"/>.</summary>
         bool IsRecordInRecordSet(IAppContext env, IList<IRecord> recordSet, IRecord record);
+
+        /// <summary>See <see cref="LhStateTableApi.CheckSeriesDefinitionString"/>.</summary>
+        bool CheckSeriesDefinitionString(IAppContext env, IRecord record);
+
+        /// <summary>See <see cref="LhStateTableApi.CalculateDuration"/>.</summary>
+        Intervall CalculateDuration(IAppContext env, DateTime? startDate, DateTime? endDate, Intervall? startTime, Intervall? endTime);
+
+        /// <summary>See <see cref="LhStateTableApi.InvoiceLineItem"/>.</summary>
+        InvoiceLineItem InvoiceLineItem(IAppContext env, int fIdAmount, int fIdDiscount, int fIdTradeDiscount, int fIdNet, int fIdVat, int fIdGross, IRecord record);
 
         /// <summary>See <see cref="LhStateTableApi.InvoiceLineItemSummary"/>.</summary>
         bool InvoiceLineItemSummary(IAppContext env, int fIdSumAmount, int fIdSumDiscount, int fIdSumTradeDiscount, int fIdSumNet, int fIdSumVat, int fIdSumGross, IRecord record, params InvoiceLineItem[] invoiceLineItems);
