@@ -280,13 +280,13 @@ namespace CyroTix.DBLayer.Traditional.API
 
                 if (record is StateTableReader reader)
                 {
-                    // For Trans the number comes from the PrKenn field, for UTrans
-                    // from ObjCategory, read through the current change range and session.
+                    // For Trans the number comes from its parent table field, for UTrans
+                    // from its OTrans's parent table field, read through the current change range and session.
                     if (record.Type == StateTableType.Trans)
-                        return reader.ValueType<int>(range, record.Key.DefDb().FieldsFId(FKenns.PrKenn), env.Find<IApiSession>(RuleArgNames.Session)) ?? -1;
+                        return reader.ValueType<int>(range, record.Key.DefDb().FieldsFId(FKenns.ParentTableNo), env.Find<IApiSession>(RuleArgNames.Session)) ?? -1;
 
                     if (record.Type == StateTableType.UTrans)
-                        return reader.ValueType<int>(range, record.Key.DefDb().FieldsFId(FKenns.ObjCategory), env.Find<IApiSession>(RuleArgNames.Session)) ?? -1;
+                        return reader.ValueType<int>(range, record.Key.DefDb().FieldsFId(FKenns.OtransParentTableNo), env.Find<IApiSession>(RuleArgNames.Session)) ?? -1;
                 }
 
                 if (record is StateTableUTransTemplate template)

@@ -108,12 +108,12 @@ namespace CyroTix.DBLayer.Traditional.API
                         }
                         Field fieldExtEind = defDbUtrans.FieldsFId(148);
                         DateTime? sollAnfang = StateTableAccess.GetFieldValueType<DateTime>(env, 138, oTransRecord);
-                        DateTime? sollAnfangAlt = fIdChanged == 138 ? StateTableAccess.GetFieldOldValueType<DateTime>(env, 138, (StateTableReader)oTransRecord) : sollAnfang;
+                        DateTime? sollAnfangAlt = fIdChanged == 138 ? (DateTime?)StateTableAccess.GetFieldOldValue<object>(env, 138, (StateTableReader)oTransRecord) : sollAnfang;
                         // Without both an old and a new start date no shift can be computed, so
                         // nothing is transferred and the call counts as success.
                         if (!sollAnfang.HasValue || !sollAnfangAlt.HasValue) { return true; }
                         Intervall? vorgabeIstEind = fieldExtEind != null ? StateTableAccess.GetFieldValueType<Intervall>(env, 148, oTransRecord) : null;
-                        Intervall? vorgabeIstEindAlt = fieldExtEind != null ? StateTableAccess.GetFieldOldValueType<Intervall>(env, 148, (StateTableReader)oTransRecord) : null;
+                        Intervall? vorgabeIstEindAlt = fieldExtEind != null ? (Intervall?)StateTableAccess.GetFieldOldValue<object>(env, 148, (StateTableReader)oTransRecord) : null;
                         // For a revision the shift is derived from the old and new start date and
                         // start time of the order; every sub-order is moved by this same amount
                         // below. When the start date changed, its old value is taken; otherwise

@@ -300,7 +300,7 @@ namespace CyroTix.DBLayer.Traditional.API
 				return false;
 			}
 			foreach (var fieldValuePair in
-				Util.StateTableAccess.ModifiedValues(env.Find<ReversibleChange>(RuleArgNames.ReversibleChange), record as StateTableReader))
+				Util.StateTableAccess.ModifiedValues(env.Find<ReversibleChange>(RuleArgNames.Change), record as StateTableReader))
 			{
 				var field = Util.DefUtils.Field(fieldValuePair.DefDbTableNo, fieldValuePair.FId);
 				// Only string fields are checked against catalogs; every other type is skipped.
@@ -413,7 +413,7 @@ namespace CyroTix.DBLayer.Traditional.API
 			}
 
 			var apiSession = env.Find<IApiSession>(RuleArgNames.Session);
-			var rc = env.Find<ReversibleChange>(RuleArgNames.ReversibleChange);
+			var rc = env.Find<ReversibleChange>(RuleArgNames.Change);
 			var changeRng = env.Find<IChangeRange>(RuleArgNames.ChangeRange) as ChangeRangeAdapter;
 		    return Util.StateTableAccess.IsChanged(env, fId, (StateTableReader) (record), changeRng, apiSession, rc);
 		}

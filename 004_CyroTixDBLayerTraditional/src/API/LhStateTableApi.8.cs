@@ -88,8 +88,8 @@ namespace CyroTix.DBLayer.Traditional.API
             // This copies the predecessor's computed transfer field into the successor, which is
             // what links the two. The predecessor must have this field loaded, or the copied value
             // will not be the real one.
-            changeRange.SetValueImplicit(record, apiSession, new FieldValue(record.Key.DefDb().FieldsFId(FKenns.VonUnterbewegungId), predecessor.Value<object>(changeRange,
-                    predecessor.Key.DefDb().FieldsFId(FKenns.VonUnterbewegungId), apiSession)));
+            changeRange.SetValueImplicit(record, apiSession, new FieldValue(record.Key.DefDb().FieldsFId(FKenns.UtransSortOrder), predecessor.Value<object>(changeRange,
+                    predecessor.Key.DefDb().FieldsFId(FKenns.UtransSortOrder), apiSession)));
 
             return record;
         }
@@ -230,7 +230,7 @@ namespace CyroTix.DBLayer.Traditional.API
             var utransArray = stateTransParent.UTrans(changeRange, defDbTableNo, session, restrictionOptions).ToArray();
             var utransCount = utransArray.Length;
             var isLinkBefore = DefUtils.DefDb(defDbTableNo)
-                .FieldsFId(FKenns.VonUnterbewegungId);
+                .FieldsFId(FKenns.UtransSortOrder);
 
             // A missing, non-positive or too large position means "append". For example, with 3
             // children any of null, 0 or 7 gives position 4.
@@ -240,7 +240,7 @@ namespace CyroTix.DBLayer.Traditional.API
             }
             else
             {
-                var propertyDb = utransDefDb.UTrans.FieldsFId(FKenns.VonUnterbewegungId);
+                var propertyDb = utransDefDb.UTrans.FieldsFId(FKenns.UtransSortOrder);
 
                 // shift clip one card further back at a 
                 for (var i = 0; i < utransCount; i++)
@@ -351,7 +351,7 @@ namespace CyroTix.DBLayer.Traditional.API
             var utransCount = utransArray.Length;
 
             var lngIdIndex = DefUtils.DefDb(defDbTableNo)
-                .FieldsFId(FKenns.VonUnterbewegungId);
+                .FieldsFId(FKenns.UtransSortOrder);
 
             // Out-of-range or missing positions fall back to the child count as read after
             // creation. In that case no existing child is shifted.
@@ -361,7 +361,7 @@ namespace CyroTix.DBLayer.Traditional.API
             }
             else
             {
-                var propertyDb = utransDefDb.UTrans.FieldsFId(FKenns.VonUnterbewegungId);
+                var propertyDb = utransDefDb.UTrans.FieldsFId(FKenns.UtransSortOrder);
 
                 // shift clip one card further back at a 
                 for (var i = 0; i < utransCount; i++)

@@ -83,12 +83,12 @@ namespace CyroTix.DBLayer.Traditional.API
         }
 
         /// <summary>
-        /// True only while the extended context is a ParameterContext that carries a "sourceparent"
+        /// True only while the rule parameters are a ParameterContext that carries a "sourceparent"
         /// entry.
         /// </summary>
         public bool IsMoving(IAppContext env)
         {
-            return env.Find(RuleArgNames.ExtendedContext) is ParameterContext p &&
+            return env.Find(RuleArgNames.RuleParameters) is ParameterContext p &&
                    p.Find("sourceparent") != null;
         }
 
@@ -146,7 +146,7 @@ namespace CyroTix.DBLayer.Traditional.API
             // The "as" cast leaves changeRange null when the context holds another IChangeRange
             // implementation.
             var changeRange = env.Find<IChangeRange>(RuleArgNames.ChangeRange) as ChangeRangeAdapter;
-            var reversibleChange = env.Find<ReversibleChange>(RuleArgNames.ReversibleChange);
+            var reversibleChange = env.Find<ReversibleChange>(RuleArgNames.Change);
 
             var value = StateTableAccess.GetFieldValue<object>(env.Find<IApiSession>(RuleArgNames.Session), changeRange, reversibleChange, fId, record);
 
