@@ -532,7 +532,13 @@ namespace CyroTix.Toolkit.Consts {
 
         DelayStateTableCommit,
 
-        FormName
+        FormName,
+
+        CommandScriptLine,
+
+        CreatedRecordInCurrentCommit,
+
+        ImportHandling
 
         #endregion Standard arguments.
     }
