@@ -24,8 +24,6 @@ using CyroTix.Toolkit.Exceptions;
 using CyroTix.Toolkit.Session;
 using NodaTime;
 using DataSet = System.Data.DataSet;
-using DecodedFieldIdList = System.Collections.Generic.List<CyroTix.Server.DbLayer.Api.Lib.Util.DbSchema.FieldIdIndexPair<int>>;
-using Currency = CyroTix.Server.DbLayer.Api.Lib.Util.DbSchema.FieldTypes.Currency;
 using DefFieldInfo = CyroTix.DefLib.Access.Db.IField;
 using DefDbTable = CyroTix.DefLib.Access.Db.DefDb;
 using DefDbInfo = CyroTix.DefLib.Access.Db.DefDb;

@@ -295,7 +295,7 @@ namespace CyroTix.DBLayer.Traditional.API
 
     #endregion
 
-    private SaveContextBeginData SaveContextBegin(IAppContext env, LockPriority lockPriority = LockPriority.DefaultLvl_100)
+    private SaveContextBeginData SaveContextBegin(IAppContext env, LockPriority lockPriority = LockPriority.Normal)
     {
       try
       {

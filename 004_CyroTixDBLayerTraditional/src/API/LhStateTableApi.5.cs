@@ -30,7 +30,6 @@ using CyroTix.Toolkit.Session;
 using NodaTime;
 using NodaTime.TimeZones;
 
-using RecordInfo = CyroTix.Server.DbLayer.Api.Lib.AppCommunication.RecordInfo;
 
 #endregion
 
