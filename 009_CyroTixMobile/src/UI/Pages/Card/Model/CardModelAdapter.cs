@@ -160,13 +160,13 @@ namespace CyroTix.Mobile.UI.Pages.Card.Model
         public virtual T? ValueType<T>(Field field, IRecord record = null) where T : struct
         {
             record = record ?? InnerRecord;
-            return record.ValueType<T>(_changeRange, field);
+            return record.ValueType<T>(_changeRange, field, null);
         }
 
         public virtual T? ValueType<T>(int field, IRecord record = null) where T : struct
         {
             record = record ?? InnerRecord;
-            return record.ValueType<T>(_changeRange, DefUtils.Field(record.Key.DefDbTableNo, field));
+            return record.ValueType<T>(_changeRange, DefUtils.Field(record.Key.DefDbTableNo, field), null);
         }
 
         public T Value<T>(FKenns fId) where T : class
