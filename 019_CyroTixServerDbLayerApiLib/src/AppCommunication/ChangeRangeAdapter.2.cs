@@ -389,7 +389,7 @@ public abstract partial class ChangeRangeAdapter : IDisposable, ISerializable, I
             {
                 SaveErrors = new List<SysError>
                     {
-                        new SysError(null, (int)ErrorEnum.CannotAddToDeletedParent, LangHelper.T("5202#Übergeordneter Datensatz wurde bereits gelöscht."), "")
+                        new SysError(null, 9010, LangHelper.T("5202#Übergeordneter Datensatz wurde bereits gelöscht."), "")
                     };
 
                 return null;

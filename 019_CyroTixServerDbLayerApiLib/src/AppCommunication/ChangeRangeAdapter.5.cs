@@ -8,6 +8,7 @@ using CyroTix.DefLib.Access.Db;
 using CyroTix.DefLib.Access.Db.Impl;
 using CyroTix.DefLib.Access.Extensions;
 using CyroTix.DefLib.Common.Enum;
+using CyroTix.DefLib.Core.Enum;
 using CyroTix.DefLib.Core.Internal;
 using CyroTix.Framework.Session;
 using CyroTix.Restricts.Option.Impl;
@@ -120,9 +121,6 @@ namespace CyroTix.Server.DbLayer.Api.Lib.AppCommunication {
             // the set, so it is never validated twice.
             if (currentRecord != null && records.FirstOrDefault(mRec => mRec.Key == currentRecord.Key) == null)
                 records = records.Concat(new[] { currentRecord as StateTableReader });
-            // Drops the record of table 2 whose UniqueId equals NoteCoins.NoMandantId, so that
-            // record is never checked here.
-            records = records.Where(mRec => mRec.Key.DefDbTableNo != 2 || (uint)mRec.Key.UniqueId != NoteCoins.NoMandantId);
             foreach (StateTableReader checkRecord in records) {
                 DefDb defDb = checkRecord.Key.DefDb();
                 Dictionary<int, FieldValueWithBeforeValue> mods;
@@ -148,10 +146,10 @@ namespace CyroTix.Server.DbLayer.Api.Lib.AppCommunication {
                     AddMessage(checkRecord, field.FId,
                         new FieldCheckMessage(true, 10003, field, "1818#UniqueId darf nicht verändert werden"));
                 }
-                // The primary-key message is raised only for Adr records that already existed
-                // before this change range. New records may set ChrNo freely.
-                if (mods != null && !IsRecordCreated(checkRecord) && defDb.TableNo == (int)DdKeys.Adr &&
-                    mods.ContainsKey((int)FKenns.ChrNo)) {
+                // The primary-key message is raised only for address records that already existed
+                // before this change range. New records may set their key freely.
+                if (mods != null && !IsRecordCreated(checkRecord) && defDb.TableNo == (int)NewTables.CatAddress &&
+                    mods.ContainsKey(defDb.PkField.FId)) {
                     AddMessage(checkRecord, defDb.PkField.FId,
                         new FieldCheckMessage(true, 10002, defDb.PkField, "1819#Der Primarschlüssel darf nicht verändert werden"));
                 }
@@ -283,7 +281,7 @@ namespace CyroTix.Server.DbLayer.Api.Lib.AppCommunication {
                         }
                     }
                 }
-                if (checkRecord.Key.DefDbTableNo == (int)DdKeys.AccessForme && mods.ContainsKey((int)FKenns.UserName)) {
+                if (checkRecord.Key.DefDbTableNo == NamedTables.TransPersaccess && mods.ContainsKey((int)FKenns.UserName)) {
                     Field field = checkRecord.Key.DefDb().FieldsFId(FKenns.UserName);
                     // The value is taken from the modifications when present, where null becomes
                     // the empty string. Otherwise it is read from the record, so the regex below
@@ -295,10 +293,10 @@ namespace CyroTix.Server.DbLayer.Api.Lib.AppCommunication {
                         AddMessage(checkRecord, (int)FKenns.UserName,
                             new FieldCheckMessage(true, 10004, field, $"{LangHelper.T("4004#Der Benutzername enthält ungültige Zeichen")}{field.Name} ({defDb.Name})"));
                 }
-                if (checkRecord.Key.DefDbTableNo == (int)DdKeys.Ziel && mods.ContainsKey((int)FKenns.DateiName)) //Kann für andere Zieltypen erweitert werden
+                if (checkRecord.Key.DefDbTableNo == NamedTables.ObjDms && mods.ContainsKey((int)FKenns.DmsDokumentDateiname)) //Kann für andere Zieltypen erweitert werden
                 {
-                    Field field = checkRecord.Key.DefDb().FieldsFId(FKenns.DateiName);
-                    string value = TryGetValue(checkRecord, FKenns.DateiName, out FieldValueWithBeforeValue fieldValue)
+                    Field field = checkRecord.Key.DefDb().FieldsFId(FKenns.DmsDokumentDateiname);
+                    string value = TryGetValue(checkRecord, FKenns.DmsDokumentDateiname, out FieldValueWithBeforeValue fieldValue)
                         ? (fieldValue.Value == null ? string.Empty : fieldValue.Value.ToString())
                         : checkRecord.Value<string>(this, field, session);
                     // The characters accepted are tested against Path.GetInvalidPathChars. This
@@ -306,7 +304,7 @@ namespace CyroTix.Server.DbLayer.Api.Lib.AppCommunication {
                     // invalid in a file name.
                     Regex regexForInvalidFileChars = new Regex("[" + Regex.Escape(new string(System.IO.Path.GetInvalidPathChars())) + "]");
                     if (regexForInvalidFileChars.IsMatch(value))
-                        AddMessage(checkRecord, (int)FKenns.DateiName, new FieldCheckMessage(true, 10011, field, $"{LangHelper.T("7574#Der Dateiname enthält ungültige Zeichen.")}"));
+                        AddMessage(checkRecord, (int)FKenns.DmsDokumentDateiname, new FieldCheckMessage(true, 10011, field, $"{LangHelper.T("7574#Der Dateiname enthält ungültige Zeichen.")}"));
                 }
             }
         }

@@ -88,7 +88,7 @@ namespace CyroTix.Server.DbLayer.Api.Lib.AppCommunication.Serializables {
       if (orderList.All(fv => fv.Value.FId != (int)FKenns.UniqueId)) {
         orderList.Add(new KeyValuePair<DbOrder, Field>(DbOrder.Asc, DefUtils.Field(defDbTableNo, (int)FKenns.UniqueId)));
       }
-      OrderBy = orderList.Where(kv => kv.Value.FId != (int)FKenns.Index)
+      OrderBy = orderList
         .Select(kv => new KeyValuePair<DbOrder, int>(kv.Key, kv.Value.FId))
         .ToArray();
     }
@@ -186,7 +186,7 @@ namespace CyroTix.Server.DbLayer.Api.Lib.AppCommunication.Serializables {
       var orderBy = 
         OrderBy == null ?
           new List<KeyValuePair<DbOrder, int>>() :
-          OrderBy.Where(o => o.Value != (int)FKenns.Index).ToList();
+          OrderBy.ToList();
       if (orderBy.Count > 0) {
         if (orderBy.All(oo => oo.Value != (int)FKenns.UniqueId)) {
           orderBy.Add(new KeyValuePair<DbOrder, int>(DbOrder.Asc, (int)FKenns.UniqueId));
