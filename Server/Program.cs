@@ -2,7 +2,9 @@ using System;
 using System.Linq;
 using System.Reflection;
 using System.Threading;
+using CyroTix.Db.Connection.License;
 using CyroTix.DbLayer.Lib.Layer;
+using CyroTix.Framework.Session;
 using CyroTix.Framework.Unity;
 using CyroTix.Restricts.Restriction;
 using CyroTix.Server.Configuration.Util;
@@ -62,6 +64,8 @@ namespace CyroTix.Server.Host
             container.RegisterType<IServerRemoteCallTable, ServerRemoteCallTable>(new ContainerControlledLifetimeManager());
             container.RegisterType<ICallDispatcher, ClientCallDispatcher>(new ContainerControlledLifetimeManager());
             container.RegisterType<IProxyFactory, ServerProxyFactory>(new ContainerControlledLifetimeManager());
+            // The installs' licences (LicenseGuard resolves the factory; without a licence it gives the minimal guard).
+            container.RegisterType<ILicenseGuardFactory, LicenseGuardFactory>(new ContainerControlledLifetimeManager());
             // The SQL layer and the restrictions it applies to the users' queries.
             container.RegisterType<IDbLayerFactory, MsSqlDbLayerFactory>(new ContainerControlledLifetimeManager());
             container.RegisterType<IRestrictsDbLayerFactory, RestrictsDbLayerFactory>(new ContainerControlledLifetimeManager());
