@@ -21,7 +21,7 @@ using CyroTix.Server.Network.Lib.Callable;
 using CyroTix.Vfm.Common.Types;
 using CyroTix.Vfm.Common.StateTables;
 using FIdOrder = CyroTix.Server.DbLayer.Api.Lib.AppCommunication.Api.FIdOrder;
-using FIdOrderSet = CyroTix.Server.DbLayer.Api.Lib.AppCommunication.Api.FIdOrderSet;
+using FIdOrderSet = CyroTix.Server.DbLayer.Api.Lib.AppCommunication.FIdOrderSet;
 using Enum = System.Enum;
 using CyroTix.Db.Connectionlib;
 
