@@ -7,11 +7,9 @@ using System.Linq;
 using System.Security.Cryptography;
 using System.Text;
 using ZalroNor.Context;
-using CyroTix.Db.Connectionlib.Parameters.Command;
 using CyroTix.Db.Connectionlib.Pool;
 using CyroTix.Db.Connectionlib.RecordSet.DataSet;
 using CyroTix.Db.Connectionlib.SQL;
-using CyroTix.Deflib.Core.Lib.Collections;
 using CyroTix.Framework.Collection;
 using CyroTix.Framework.Currency;
 using CyroTix.Framework.Logging;
@@ -22,7 +20,6 @@ using CyroTix.Restricts.Restriction.Impl;
 using CyroTix.Restricts.Target.Impl;
 using CyroTix.Server.Configuration.Lib.Util;
 using CyroTix.Server.CoreApi.Lib;
-using CyroTix.Server.DbLayer.Api.Lib.Lists;
 using CyroTix.Server.DbLayer.Api.Lib.Util;
 using CyroTix.Server.Network.Lib;
 using CyroTix.Server.Network.Lib.Callable;
@@ -31,7 +28,7 @@ using CyroTix.Server.VfmApi.Lib.Client;
 using ZalneVio.Common.Formula;
 using ZalneVio.Common.RightContext;
 using ZalneVio.Common.Security;
-using CyroTix.Server.VfmApi.Lib.Rights;
+using ZalneVio.Common.Util;
 using CyroTix.Toolkit;
 using CyroTix.Toolkit.Consts;
 using CyroTix.Toolkit.PersonnelFunction;
@@ -77,7 +74,7 @@ namespace ZalneVio.Common.Factory
 
             using (var set = apiSession?.SqlExecutionHandle == null ?
                 _context.ExecuteQuery<DataSetRecordSet>(new Statement("SELECT * FROM T_Role WHERE [NAME] = @role AND [NAME] = ROLETREE", dict), false, false) :
-                apiSession.SqlExecutionHandle.ExecuteQuery(new Statement("SELECT * FROM T_Role WHERE [NAME] = @role AND [NAME] = ROLETREE", dict)))
+                apiSession.SqlExecutionHandle.ExecuteQuery(new Statement("SELECT * FROM T_Role WHERE [NAME] = @role AND [NAME] = ROLETREE", dict), 0, 0))
             {
                 using (var reader = set.CreateDataReader())
                 {
@@ -145,10 +142,10 @@ namespace ZalneVio.Common.Factory
 			lock (TempSaltList)
 			{
 				if (string.IsNullOrEmpty(dbPwHash))
-					dbPwHash = Util.ComputeHash("");
+					dbPwHash = CyroTix.Toolkit.Util.Util.ComputeHash("");
 
 				for (var i = 0; i < TempSaltList.Count; i++)
-					if (Util.ComputeHash(dbPwHash + TempSaltList[i].Item2.ToString(CultureInfo.InvariantCulture)) == clientPwHash)
+					if (CyroTix.Toolkit.Util.Util.ComputeHash(dbPwHash + TempSaltList[i].Item2.ToString(CultureInfo.InvariantCulture)) == clientPwHash)
 					{ // found it
 						TempSaltList.RemoveAt(i);
 						return true;
@@ -161,7 +158,7 @@ namespace ZalneVio.Common.Factory
         public Tuple<AuthenticationResult, SecurityToken> AuthenticateScheduleUser(string username, int mandantId, string[] personalTerms, string[] pfgTerms, IAppContext env)
         {
             var result = InnerAuthenticate(username, null, mandantId, personalTerms, pfgTerms, null, env, false, false, TokenSource.System);
-            if (result == null || result.Item1 != AuthenticationResult.AuthOk)
+            if (result == null || result.Item1 != AuthenticationResult.Succeeded)
                 LogWrapper.Write("unable to authenticate scheduler " + username + " - " + mandantId + ": " + (result?.Item1.ToString() ?? "result is empty"));
             return result;
         }
@@ -170,6 +167,52 @@ namespace ZalneVio.Common.Factory
 		public Tuple<AuthenticationResult, SecurityToken> Authenticate(string username, string password, int mandantId, string[] personalTerms, string[] pfgTerms, string[] interfaceTerms, IAppContext env, bool useSalt, TokenSource source, bool useUserId = false, bool ignorePassword = false, bool pwChanging = false)
 		{
 			return InnerAuthenticate(username, password, mandantId, personalTerms, pfgTerms, interfaceTerms, env, useSalt, !ignorePassword, source, useUserId, pwChanging);
+		}
+
+		/// <summary>
+		/// Looks the user up (password, state, roles, def world, password age), then checks the requested mandator
+		/// (it must exist, be active and be mapped to one of the user's roles) and creates the session token.
+		/// </summary>
+		/// <param name="env">used for mocking; its mapped api session runs the queries inside that transaction</param>
+		private Tuple<AuthenticationResult, SecurityToken> InnerAuthenticate(string username, string password, int mandantId, string[] personalTerms, string[] pfgTerms,
+			string[] interfaceTerms, IAppContext env, bool useSalt, bool useAuthentication, TokenSource source, bool useUserId = false, bool pwChanging = false)
+		{
+			var apiSession = env?.Find<IApiSession>(RuleArgNames.Session);
+			var transactionHandle = apiSession?.SqlExecutionHandle != null;
+			var roles = new Dictionary<string, bool>();
+			string userDefWorld = null, userLocale = null;
+
+			var failed = UserTableLookUp(ref username, mandantId, personalTerms, pfgTerms, interfaceTerms, pwChanging, password, useUserId, ref roles, ref userDefWorld,
+				ref userLocale, useAuthentication, useSalt, transactionHandle, env, source);
+			if (failed != null)
+				return failed;
+
+			if (roles.Count == 0)
+			{
+				LogWrapper.Write($"[INVALID LOGIN]: InstallId={_context.InstallId}, Username={username}, MandantId={mandantId}, Reason=NoRole", LogCategories.Security);
+				return new Tuple<AuthenticationResult, SecurityToken>(AuthenticationResult.NoRole, null);
+			}
+
+			RalvaRel? currency = null;
+			if (mandantId > 0)
+			{
+				if (!GetAllMandators(env).TryGetValue(mandantId, out var mandator))
+				{
+					LogWrapper.Write($"[INVALID LOGIN]: InstallId={_context.InstallId}, Username={username}, MandantId={mandantId}, Reason=MandatorDoesNotExist", LogCategories.Security);
+					return new Tuple<AuthenticationResult, SecurityToken>(AuthenticationResult.MandatorDoesNotExist, null);
+				}
+				if (!GetUserClients(username, apiSession).Contains(mandantId))
+				{
+					LogWrapper.Write($"[INVALID LOGIN]: InstallId={_context.InstallId}, Username={username}, MandantId={mandantId}, Reason=NoMandatorRight", LogCategories.Security);
+					return new Tuple<AuthenticationResult, SecurityToken>(AuthenticationResult.NoMandatorRight, null);
+				}
+				if (Enum.TryParse(mandator.Item2, true, out RalvaRel mandatorCurrency))
+					currency = mandatorCurrency;
+			}
+
+			var token = SecurityTokenAuthenticator.CreateToken(_context.InstallId, mandantId, username, userLocale, string.IsNullOrEmpty(userDefWorld) ? "DEF" : userDefWorld, currency, source);
+			LogWrapper.Write($"[LOGIN]: InstallId={_context.InstallId}, Username={username}, MandantId={mandantId}, Source={source}", LogCategories.Security);
+			return new Tuple<AuthenticationResult, SecurityToken>(AuthenticationResult.Succeeded, token);
 		}
 
 		/// <param name="env">used for mocking</param>
@@ -206,12 +249,12 @@ namespace ZalneVio.Common.Factory
 			var sqlUser = new Statement($"SELECT PASSWD, ACCDOM, ACCTYPE, DEFWORLD, USERACC, ISNULL(USERLOCALE, @deflocale) USERLOCALE, USERID, PWCHANGEDATE FROM T_OBJ26 WHERE {(useUserId ? "USERID" : "LOGIN")} = @userid {sb}", dict);
 
 			using (var set = !transactionHandle ? _context.ExecuteQuery<DataSetRecordSet>(sqlUser, false, false) :
-				env.Find<IApiSession>(RuleArgNames.MappedApiSession).SqlExecutionHandle.ExecuteQuery(sqlUser))
+				env.Find<IApiSession>(RuleArgNames.Session).SqlExecutionHandle.ExecuteQuery(sqlUser, 0, 0))
 			{
 				if (set.Count == 0)
 				{
 					LogWrapper.Write($"[INVALID LOGIN]: InstallId={_context.InstallId}, Username={username}, MandantId={mandantId}, Reason=UserDoesNotExist", LogCategories.Security);
-					return new Tuple<AuthenticationResult, SecurityToken>(AuthenticationResult.AuthNoUser, null);
+					return new Tuple<AuthenticationResult, SecurityToken>(AuthenticationResult.UserDoesNotExist, null);
 				}
 
 				using (var reader = set.CreateDataReader())
@@ -226,14 +269,14 @@ namespace ZalneVio.Common.Factory
 						if (useracc != null && useracc.ToString() == LangHelper.T(LangHelper.FromString(sprache.Substring(0, 2).ToLower()), "6740#Inaktiv")) // Inaktiv
 						{
 							LogWrapper.Write($"[INVALID LOGIN]: InstallId={_context.InstallId}, Username={username}, MandantId={mandantId}, Reason=UserInactive", LogCategories.Security);
-							return new Tuple<AuthenticationResult, SecurityToken>(AuthenticationResult.AuthInactive, null);
+							return new Tuple<AuthenticationResult, SecurityToken>(AuthenticationResult.UserInactive, null);
 						}
 
 						var acctype = reader["ACCTYPE"]?.ToString() ?? string.Empty;
 						if (interfaceTerms != null && interfaceTerms.Contains(acctype) && source != TokenSource.Webservice)
 						{
 							LogWrapper.Write($"[INVALID LOGIN]: InstallId={_context.InstallId}, Username={username}, MandantId={mandantId}, AccountType={acctype}, Source={source}, Reason=OnlyWebServiceLoginAllowed", LogCategories.Security);
-							return new Tuple<AuthenticationResult, SecurityToken>(AuthenticationResult.AuthWebServiceOnly, null);
+							return new Tuple<AuthenticationResult, SecurityToken>(AuthenticationResult.OnlyWebServiceLoginAllowed, null);
 						}
 
 						var passwordOk = true;
@@ -242,12 +285,12 @@ namespace ZalneVio.Common.Factory
 							var dbpassword = reader["PASSWD"] != null ? reader["PASSWD"].ToString() : "";
 							// first try the different hash with salt and then without salt
 							passwordOk = useSalt && IsValid(dbpassword, password) ||
-										 !useSalt && Util.ComputeHash((string.IsNullOrEmpty(dbpassword) ? Util.ComputeHash("") : dbpassword) + "Simple") == password;
+										 !useSalt && CyroTix.Toolkit.Util.Util.ComputeHash((string.IsNullOrEmpty(dbpassword) ? CyroTix.Toolkit.Util.Util.ComputeHash("") : dbpassword) + "Simple") == password;
 
 							if (!passwordOk)
 							{
 								LogWrapper.Write($"[INVALID LOGIN]: InstallId={_context.InstallId}, Username={username}, MandantId={mandantId}, Reason=InvalidPassword", LogCategories.Security);
-								return new Tuple<AuthenticationResult, SecurityToken>(AuthenticationResult.AuthInvalidPass, null);
+								return new Tuple<AuthenticationResult, SecurityToken>(AuthenticationResult.PasswordInvalid, null);
 							}
 						}
 
@@ -258,7 +301,7 @@ namespace ZalneVio.Common.Factory
 							if (roles.Where(role => role.Value).ToList().Count == 0)
 							{
 								LogWrapper.Write($"[INVALID LOGIN]: InstallId={_context.InstallId}, Username={username}, MandantId={mandantId}, Reason=NoPersonelFunctionGroup", LogCategories.Security);
-								return new Tuple<AuthenticationResult, SecurityToken>(AuthenticationResult.AuthNoPersonnelFunctionGroup, null);
+								return new Tuple<AuthenticationResult, SecurityToken>(AuthenticationResult.NoPersonelFunctionGroup, null);
 							}
 						}
 
@@ -267,7 +310,7 @@ namespace ZalneVio.Common.Factory
 						if (!Directory.Exists(Path.Combine(CallableFactory.Call<IAdminApi>().GetDataPath(_context.InstallId), "DEFX", "VIEW", defwelt)))
 						{
 							LogWrapper.Write($"[INVALID LOGIN]: InstallId={_context.InstallId}, Username={username}, MandantId={mandantId}, Reason=NoDefWorld", LogCategories.Security);
-							return new Tuple<AuthenticationResult, SecurityToken>(AuthenticationResult.AuthNoDefWorld, null);
+							return new Tuple<AuthenticationResult, SecurityToken>(AuthenticationResult.NoDefWorld, null);
 						}
 
 						if (useAuthentication && !pwChanging)
@@ -284,8 +327,8 @@ namespace ZalneVio.Common.Factory
 									foreach (var role in roles)
 									{
 										using (var set2 = !transactionHandle ? _context.ExecuteQuery<DataSetRecordSet>(new Statement("SELECT PWPOLICY FROM T_ROLE where Name = @role AND roletree = @role", new Dictionary<string, object> { { "role", role.Key } }), false, false) :
-											env.Find<IApiSession>(RuleArgNames.MappedApiSession).SqlExecutionHandle.ExecuteQuery(
-										new Statement("SELECT PWPOLICY FROM T_ROLE where Name = @role AND roletree = @role", new Dictionary<string, object> { { "role", role.Key } })))
+											env.Find<IApiSession>(RuleArgNames.Session).SqlExecutionHandle.ExecuteQuery(
+										new Statement("SELECT PWPOLICY FROM T_ROLE where Name = @role AND roletree = @role", new Dictionary<string, object> { { "role", role.Key } }), 0, 0))
 										{
 											using (var reader2 = set2.CreateDataReader())
 											{
@@ -303,7 +346,7 @@ namespace ZalneVio.Common.Factory
 									{
 										var pwDate = Convert.ToDateTime(dbPwChangeDate);
 										if (pwDate.AddDays(pwMaxTime).Date < DateTime.UtcNow.Date)
-											return new Tuple<AuthenticationResult, SecurityToken>(AuthenticationResult.AuthInvalidPwTimeout, null);
+											return new Tuple<AuthenticationResult, SecurityToken>(AuthenticationResult.PwExpired, null);
 									}
 								}
 							}
@@ -326,7 +369,7 @@ namespace ZalneVio.Common.Factory
 		/// <returns></returns>
 		public Tuple<AuthenticationResult, SecurityToken> AuthenticateDmSession(string username, string installId, int mandantId, string locale)
 		{
-			return new Tuple<AuthenticationResult, SecurityToken>(AuthenticationResult.AuthOk,
+			return new Tuple<AuthenticationResult, SecurityToken>(AuthenticationResult.Succeeded,
 				SecurityTokenAuthenticator.CreateToken(installId, mandantId, username, string.IsNullOrEmpty(locale) ? "de-DE" : locale, "def", default(RalvaRel?), TokenSource.System, true));
 		}
 
@@ -340,8 +383,8 @@ namespace ZalneVio.Common.Factory
         {
             var roles = new Dictionary<string, bool>();
             var sql = new Statement(@"SELECT role1.name, role1.pers_functionalgroup, COUNT(role2.Name) AS lvl, role1.G, role1.lft, role1.rgt, role1.ICON FROM T_Role role1 INNER JOIN T_Role role2 ON (role1.roletree = role2.roletree AND  role1.lft BETWEEN role2.lft AND role2.rgt) INNER JOIN T_USERROLE ON T_USERROLE.ROLEID = role2.G INNER JOIN T_OBJ26 ON T_OBJ26.G = T_USERROLE.USERID WHERE T_OBJ26.USERID = @username GROUP BY role1.Name, role1.G, role1.lft, role1.rgt, role1.ICON, role1.pers_functionalgroup order by role1.lft, COUNT(role2.Name)", new Dictionary<string, object> { { "username", username } });
-            using (var set = env != null && env.Find<IApiSession>(RuleArgNames.MappedApiSession) != null && env.Find<IApiSession>(RuleArgNames.MappedApiSession).SqlExecutionHandle != null
-                ? env.Find<IApiSession>(RuleArgNames.MappedApiSession).SqlExecutionHandle.ExecuteQuery(sql)
+            using (var set = env != null && env.Find<IApiSession>(RuleArgNames.Session) != null && env.Find<IApiSession>(RuleArgNames.Session).SqlExecutionHandle != null
+                ? env.Find<IApiSession>(RuleArgNames.Session).SqlExecutionHandle.ExecuteQuery(sql, 0, 0)
                 : _context.ExecuteQuery<DataSetRecordSet>(sql, false, false))
             {
                 using (var reader = set.CreateDataReader())
@@ -355,12 +398,12 @@ namespace ZalneVio.Common.Factory
         private Dictionary<int, Tuple<string, string>> GetAllMandators(IAppContext env)
         {
             var mandators = new Dictionary<int, Tuple<string, string>>();
-            var useTransactionHandle = env != null && env.Find<IApiSession>(RuleArgNames.MappedApiSession) != null && env.Find<IApiSession>(RuleArgNames.MappedApiSession).SqlExecutionHandle != null;
+            var useTransactionHandle = env != null && env.Find<IApiSession>(RuleArgNames.Session) != null && env.Find<IApiSession>(RuleArgNames.Session).SqlExecutionHandle != null;
 
             var sql = new Statement("SELECT T_MANDANT.CLIENTNAME, T_MANDANT.CLIENTID, T_MANDANT.CURRENCY FROM T_MANDANT WHERE (T_MANDANT.NONACTIVE = 0 OR T_MANDANT.NONACTIVE IS NULL)");
             using (var set = !useTransactionHandle ?
                 _context.ExecuteQuery<DataSetRecordSet>(sql, false, false) :
-                env.Find<IApiSession>(RuleArgNames.MappedApiSession).SqlExecutionHandle.ExecuteQuery(sql))
+                env.Find<IApiSession>(RuleArgNames.Session).SqlExecutionHandle.ExecuteQuery(sql, 0, 0))
             {
                 using (var reader = set.CreateDataReader())
                 {
@@ -388,7 +431,7 @@ namespace ZalneVio.Common.Factory
             var sql = new Statement(@"SELECT G, PASSWD, ACCDOM, ACCTYPE, DEFWORLD, USERACC, USERLOCALE, LOGIN FROM T_OBJ26 WHERE USERID = @userid", new Dictionary<string, object> { { "userid", username } });
             using (var set = apiSession?.SqlExecutionHandle == null ?
                 _context.ExecuteQuery<DataSetRecordSet>(sql, false, false) :
-                apiSession.SqlExecutionHandle.ExecuteQuery(sql))
+                apiSession.SqlExecutionHandle.ExecuteQuery(sql, 0, 0))
             {
                 using (var reader = set.CreateDataReader())
                     while (reader.Read())
@@ -439,7 +482,7 @@ namespace ZalneVio.Common.Factory
         {
             var clientList = new List<int>();
 
-            if (CallableFactory.Call<IRightsApiExtended>().CheckGlobalRights(_context.InstallId, username, GlobalRights.RecalcUserPermission))
+            if (CallableFactory.Call<IRightsApiExtended>().CheckGlobalRights(_context.InstallId, username, GlobalRights.Administrator))
                 return GetAllMandators(null).Keys.ToList();
 
             var sql = new Statement(@"SELECT DISTINCT dbo.T_MANDANT.CLIENTID 
@@ -452,7 +495,7 @@ namespace ZalneVio.Common.Factory
                               WHERE T_OBJ26.USERID = @username and (T_MANDANT.NONACTIVE = 0 OR T_MANDANT.NONACTIVE IS NULL)", new Dictionary<string, object> { { "username", username } });
             using (var set = apiSession?.SqlExecutionHandle == null ?
                 _context.ExecuteQuery<DataSetRecordSet>(sql, false, false) :
-                    apiSession.SqlExecutionHandle.ExecuteQuery(sql))
+                    apiSession.SqlExecutionHandle.ExecuteQuery(sql, 0, 0))
             {
                 using (var reader = set.CreateDataReader())
                     while (reader.Read())
@@ -472,7 +515,7 @@ namespace ZalneVio.Common.Factory
         {
             var clientList = new List<ClientContext>();
 
-            if (CallableFactory.Call<IRightsApiExtended>().CheckGlobalRights(_context.InstallId, username, GlobalRights.RecalcUserPermission))
+            if (CallableFactory.Call<IRightsApiExtended>().CheckGlobalRights(_context.InstallId, username, GlobalRights.Administrator))
             {
                 foreach (var client in GetAllMandators(null))
                 {
@@ -491,7 +534,7 @@ namespace ZalneVio.Common.Factory
                               WHERE T_OBJ26.USERID = @username and (T_MANDANT.NONACTIVE = 0 OR T_MANDANT.NONACTIVE IS NULL)", new Dictionary<string, object> { { "username", username } });
             using (var set = apiSession?.SqlExecutionHandle == null ?
                 _context.ExecuteQuery<DataSetRecordSet>(sql, false, false) :
-                    apiSession.SqlExecutionHandle.ExecuteQuery(sql))
+                    apiSession.SqlExecutionHandle.ExecuteQuery(sql, 0, 0))
             {
                 using (var reader = set.CreateDataReader())
                     while (reader.Read())
@@ -505,7 +548,7 @@ namespace ZalneVio.Common.Factory
         {
             var clientList = new Dictionary<int, Tuple<string, string>>();
 
-            if (CallableFactory.Call<IRightsApiExtended>().CheckGlobalRights(_context.InstallId, username, GlobalRights.RecalcUserPermission))
+            if (CallableFactory.Call<IRightsApiExtended>().CheckGlobalRights(_context.InstallId, username, GlobalRights.Administrator))
                 return GetAllMandators(null);
 
             var sql = new Statement(@"SELECT DISTINCT dbo.T_MANDANT.CLIENTNAME, dbo.T_MANDANT.CLIENTID, dbo.T_MANDANT.CURRENCY
@@ -518,7 +561,7 @@ namespace ZalneVio.Common.Factory
                                 WHERE T_OBJ26.USERID = @username and (T_MANDANT.NONACTIVE = 0 OR T_MANDANT.NONACTIVE IS NULL)", new Dictionary<string, object> { { "username", username } });
             using (var set = apiSession?.SqlExecutionHandle == null ?
                 _context.ExecuteQuery<DataSetRecordSet>(sql, false, false) :
-                    apiSession.SqlExecutionHandle.ExecuteQuery(sql))
+                    apiSession.SqlExecutionHandle.ExecuteQuery(sql, 0, 0))
             {
                 using (var reader = set.CreateDataReader())
                     while (reader.Read())
@@ -540,7 +583,7 @@ namespace ZalneVio.Common.Factory
             var sql = new Statement("SELECT T_Role.* FROM (T_OBJ26 INNER JOIN T_UserRole ON T_OBJ26.G = T_UserRole.UserID) INNER JOIN T_Role ON T_UserRole.RoleID = T_Role.G WHERE T_OBJ26.USERID = @username", new Dictionary<string, object> { { "username", username } });
             using (var set = apiSession?.SqlExecutionHandle == null ?
                 _context.ExecuteQuery<DataSetRecordSet>(sql, false, false) :
-                    apiSession.SqlExecutionHandle.ExecuteQuery(sql))
+                    apiSession.SqlExecutionHandle.ExecuteQuery(sql, 0, 0))
             {
                 using (var reader = set.CreateDataReader())
                 {
@@ -582,7 +625,7 @@ namespace ZalneVio.Common.Factory
                 var sql = new Statement("SELECT F2, F3, G, ISANDRESTRICTION FROM T_RESTRICT WHERE F1 = @rolename", new Dictionary<string, object> { { "rolename", rolename } });
                 using (var set = apiSession?.SqlExecutionHandle == null ?
                     _context.ExecuteQuery<DataSetRecordSet>(sql, true, false) :
-                        apiSession.SqlExecutionHandle.ExecuteQuery(sql))
+                        apiSession.SqlExecutionHandle.ExecuteQuery(sql, 0, 0))
                 {
                     using (var reader = set.CreateDataReader())
                     {
@@ -681,7 +724,7 @@ namespace ZalneVio.Common.Factory
             var sql = new Statement(@"SELECT role1.NAME, role1.G, role1.ROLETREE, role1.LFT, role1.RGT, role1.PERS_FUNCTIONALGROUP, role1.ICON, role1.STARTDATE, role1.ENDDATE, role1.PWPOLICY, COUNT(role2.Name) AS lvl FROM T_Role role1 INNER JOIN T_Role role2 ON (role1.roletree = role2.roletree AND  role1.lft BETWEEN role2.lft AND role2.rgt) WHERE role1.roletree = @roletree GROUP BY role1.name, role1.G, role1.roletree, role1.lft, role1.rgt, role1.pers_functionalgroup, role1.ICON, role1.STARTDATE, role1.ENDDATE, role1.PWPOLICY order by role1.lft, COUNT(role2.Name)", new Dictionary<string, object> { { "roletree", role.RoleTree } });
             using (var set = apiSession?.SqlExecutionHandle == null ?
                 _context.ExecuteQuery<DataSetRecordSet>(sql, false, false) :
-                    apiSession.SqlExecutionHandle.ExecuteQuery(sql))
+                    apiSession.SqlExecutionHandle.ExecuteQuery(sql, 0, 0))
             {
                 using (var reader = set.CreateDataReader())
                 {
@@ -745,7 +788,7 @@ namespace ZalneVio.Common.Factory
 
             if (role.Rights.Find(elem => elem is GlobalRight) is GlobalRight groRight)
             {
-                if (groRight.GblRightList.Contains(Convert.ToInt32(GlobalRights.RecalcUserPermission)))
+                if (groRight.GblRightList.Contains(Convert.ToInt32(GlobalRights.Administrator)))
                     bAddAll = false;
             }
 
@@ -753,7 +796,7 @@ namespace ZalneVio.Common.Factory
             {
                 var sql = new Statement(@"SELECT DISTINCT T_TableRight.TableRight, T_TableRight.TableNo, T_TableRight.G AS tblRightID FROM T_TableRight INNER JOIN T_TableRightRole ON T_TableRight.G = T_TableRightRole.RightID where T_TableRightRole.Role = @role", new Dictionary<string, object> { { "role", role.Name } });
                 using (var set = apiSession?.SqlExecutionHandle == null ?
-                    _context.ExecuteQuery<DataSetRecordSet>(sql, true, false) : apiSession.SqlExecutionHandle.ExecuteQuery(sql))
+                    _context.ExecuteQuery<DataSetRecordSet>(sql, true, false) : apiSession.SqlExecutionHandle.ExecuteQuery(sql, 0, 0))
                 {
                     using (var reader = set.CreateDataReader())
                         while (reader.Read())
@@ -783,7 +826,7 @@ namespace ZalneVio.Common.Factory
 
             if (role.Rights.Find(elem => elem is GlobalRight) is GlobalRight groRight)
             {
-                if (groRight.GblRightList.Contains(Convert.ToInt32(GlobalRights.RecalcUserPermission)))
+                if (groRight.GblRightList.Contains(Convert.ToInt32(GlobalRights.Administrator)))
                     bAddAll = false;
             }
 
@@ -792,7 +835,7 @@ namespace ZalneVio.Common.Factory
                 var sql = new Statement(@"SELECT DISTINCT T_FieldRight.FieldRight, T_FieldRight.TableNo, T_FieldRight.FIELDID, T_FieldRight.G AS fieldRightID FROM T_FieldRight INNER JOIN T_FieldRightRole ON T_FieldRight.G = T_FieldRightRole.RightID where T_FieldRightRole.Role = @role", new Dictionary<string, object> { { "role", role.Name } });
                 using (var set = apiSession?.SqlExecutionHandle == null ?
                     _context.ExecuteQuery<DataSetRecordSet>(sql, true, false) :
-                        apiSession.SqlExecutionHandle.ExecuteQuery(sql))
+                        apiSession.SqlExecutionHandle.ExecuteQuery(sql, 0, 0))
                 {
                     using (var reader = set.CreateDataReader())
                         while (reader.Read())
@@ -817,14 +860,14 @@ namespace ZalneVio.Common.Factory
             var sql = new Statement("SELECT T_GlobalRight.GlobalRight, T_GlobalRight.G FROM T_GlobalRightRole INNER JOIN T_GlobalRight ON T_GlobalRightRole.RightID = T_GlobalRight.G where T_GlobalRightRole.Role = @role", new Dictionary<string, object> { { "role", role.Name } });
             using (var set = apiSession?.SqlExecutionHandle == null ?
                 _context.ExecuteQuery<DataSetRecordSet>(sql, false, false) :
-                    apiSession.SqlExecutionHandle.ExecuteQuery(sql))
+                    apiSession.SqlExecutionHandle.ExecuteQuery(sql, 0, 0))
             {
                 using (var reader = set.CreateDataReader())
                     while (reader.Read())
                     {
                         var globToRight = BitEncoder.DecodeBits(reader["GlobalRight"].ToString());
 
-                        if (globToRight.Contains(Convert.ToInt32(GlobalRights.RecalcUserPermission)))
+                        if (globToRight.Contains(Convert.ToInt32(GlobalRights.Administrator)))
                             globToRight = Enum.GetValues(typeof(GlobalRights)).Cast<int>().ToList();
 
                         var gblRight = new GlobalRight(globToRight) { RightID = new Guid(reader["G"].ToString()) };

@@ -19,7 +19,6 @@ using CyroTix.Server.Configuration.Lib.Util;
 using CyroTix.Server.CoreApi.Lib;
 using CyroTix.Server.Network.Lib.Callable;
 using CyroTix.Toolkit.Exceptions;
-using CyroTix.Toolkit.Localize;
 using CyroTix.Toolkit.Session;
 using CyroTix.Toolkit.Util;
 using CyroTix.DefLib.Access.Db;
@@ -27,6 +26,7 @@ using CyroTix.DefLib.Common.Enum;
 using textl = CyroTix.MultiLang;
 using System.Globalization;
 using ZalneVio.Common.Factory;
+using ZalneVio.Common.Util;
 
 using CyroTix.Restricts;
 
@@ -2081,7 +2081,7 @@ namespace ZalneVio.Common.Persister
 
         // Sub-roles are loaded by the factory for this install. The role is flagged as multi only
         // when at least one sub-role is found.
-        ft.BuildUpSubRoles(origRole);
+        ft.BuildUpSubRoles(origRole, null);
 
         // role besitzt Subroles ?
         RoleList rl = origRole.SubRoleList as RoleList;

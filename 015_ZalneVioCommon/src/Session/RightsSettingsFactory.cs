@@ -125,7 +125,7 @@ namespace ZalneVio.Common.Session
                 ReadSubRoles(role, tableRights, globalRights, fieldRights);
             }
 
-            foreach (KeyValuePair<int, Tuple<string, string>> usercl in VfmFactoryPool.Instance.Get(securityToken.InstallId).GetUserClientIdList(securityToken.UserId))
+            foreach (KeyValuePair<int, Tuple<string, string>> usercl in VfmFactoryPool.Instance.Get(securityToken.InstallId).GetUserClientIdList(securityToken.UserId, null))
             {
                 userClientGroupsAssignment[usercl.Key] = usercl.Value.Item1;
             }

@@ -112,7 +112,7 @@ namespace ZalneVio.Common.Util
             string additionalFields = " ";
             var defDB = DefUtils.DefDb(126);
             var costCenter = defDB.FieldsFId(FKenns.Costcenter);
-            var department = defDB.FieldsFId(FKenns.Department);
+            var department = defDB.FieldsFId(FKenns.ExamObjDepartment);
 
             // The divider is set only after the cost centre column. The department column then
             // needs a comma only when the cost centre was added.
@@ -194,7 +194,7 @@ namespace ZalneVio.Common.Util
 
                 if (data.Key == T("5601#Personal-ID"))
                 {
-                    columnName = dbFile.FieldsFId(FKenns.PersonalIdentifier).ColumnName;
+                    columnName = dbFile.FieldsFId(FKenns.ObjCatId).ColumnName;
                 }
                 if (data.Key == T("3781#Domänenbenutzer"))
                 {
@@ -202,15 +202,15 @@ namespace ZalneVio.Common.Util
                 }
                 if (data.Key == T("4608#Vorname"))
                 {
-                    columnName = dbFile.FieldsFId(FKenns.Firstname)?.ColumnName;
+                    columnName = dbFile.FieldsFId(FKenns.PersonalVorname)?.ColumnName;
                 }
                 if (data.Key == T("4607#Familienname"))
                 {
-                    columnName = dbFile.FieldsFId(FKenns.Lastname)?.ColumnName;
+                    columnName = dbFile.FieldsFId(FKenns.ObjCatDescr)?.ColumnName;
                 }
                 if (data.Key == T("6144#Abteilung"))
                 {
-                    columnName = dbFile.FieldsFId(FKenns.Department)?.ColumnName;
+                    columnName = dbFile.FieldsFId(FKenns.ExamObjDepartment)?.ColumnName;
                 }
                 if (data.Key == T("6143#Kostenstelle"))
                 {
@@ -497,7 +497,7 @@ namespace ZalneVio.Common.Util
             var selectFields = " ";
             var defDb = DefUtils.DefDb(126);
             var costCenter = defDb.FieldsFId(FKenns.Costcenter);
-            var department = defDb.FieldsFId(FKenns.Department);
+            var department = defDb.FieldsFId(FKenns.ExamObjDepartment);
             var divider = "";
             if (costCenter != null)
             {
@@ -537,7 +537,7 @@ namespace ZalneVio.Common.Util
                 parameters.Add(attribute, stdTerms[i]);
             }
 
-            string sqlString = "SELECT T_OBJ26.G, T_OBJ26.USERID, T_OBJ26." + DefUtils.DefDb(126).FieldsFId(FKenns.Lastname).ColumnName +", ACCDOM, ACCTYPE, DEFWORLD, USERACC, USERLOCALE, F1, F2, LOGIN " + (String.IsNullOrWhiteSpace(selectFields) ? "" : ", " + selectFields) + " ";
+            string sqlString = "SELECT T_OBJ26.G, T_OBJ26.USERID, T_OBJ26." + DefUtils.DefDb(126).FieldsFId(FKenns.ObjCatDescr).ColumnName +", ACCDOM, ACCTYPE, DEFWORLD, USERACC, USERLOCALE, F1, F2, LOGIN " + (String.IsNullOrWhiteSpace(selectFields) ? "" : ", " + selectFields) + " ";
 
             if (implicitMappings)
             {

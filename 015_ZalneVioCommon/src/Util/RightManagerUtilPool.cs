@@ -1,6 +1,5 @@
 using System;
 using ZalneVio.Common.Factory;
-using CyroTix.Db.Connectionlib.Access;
 using CyroTix.Db.Connectionlib.Pool;
 using CyroTix.Toolkit.LifetimeCache;
 

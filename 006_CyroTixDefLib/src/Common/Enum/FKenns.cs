@@ -372,5 +372,9 @@ namespace CyroTix.DefLib.Common.Enum
         /// The trailing comma is allowed, so new members can be appended without editing this line.
         /// </summary>
         Archiving = 966,
+        /// <summary>Cost centre field of the personnel table (126): no field id is known, so FieldsFId finds none and callers leave the column out.</summary>
+        Costcenter = NotApplicable,
+        /// <summary>Profile field of the personnel table (126) for personnel function groups: no field id is known, so FieldsFId finds none and callers leave the column out.</summary>
+        W = NotApplicable,
     }
 }

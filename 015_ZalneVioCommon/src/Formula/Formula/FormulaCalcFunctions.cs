@@ -636,7 +636,7 @@ namespace ZalneVio.Common.Formula.Formula
             var tr =
                 (StateTableReader) CallableFactory.Call<IRecordApi>().GetObjCatByObjCatId(126, name);
 
-            return tr.Value<string>((ChangeRangeAdapter)null, fid);
+            return tr.Value<string>((ChangeRangeAdapter)null, fid, null);
         }
 
         #endregion

@@ -4,6 +4,7 @@ using System.Globalization;
 using System.Linq;
 using ZalneVio.Common.Formula.Formula;
 using CyroTix.DbLayer.Lib;
+using CyroTix.DefLib.Access.Enum;
 using CyroTix.DefLib.Access.FieldIdentifier;
 using CyroTix.DefLib.Common.Enum;
 using CyroTix.Restricts.FilterOperation;
@@ -42,7 +43,7 @@ namespace ZalneVio.Common.Formula.Helpers
 						continue;
 					}
 
-					FormulaValue result = FormulaCalcFunctions.CalcResult(formula, personnelFunction);
+					FormulaCalcResult result = FormulaCalcFunctions.CalcResult(formula, personnelFunction);
 					object value = result.Value4Filter;
 					var valueList = value as IEnumerable<string>;
 					if (valueList != null)
@@ -81,7 +82,7 @@ namespace ZalneVio.Common.Formula.Helpers
 									// Equal comparisons across several values are joined with And,
 									// all other operators with Or; the first item keeps its
 									// original join.
-									newValue.JoinOp = itemValue.CompOp == CompareOperators.Equal ? JoinOperators.And : JoinOperators.Or;
+									newValue.JoinOp = itemValue.CompOp == CompareOperators.Equal ? JoinOperators.AND : JoinOperators.OR;
 								}
 
 								// Later copies need distinct parameter names, e.g. "p" becomes
@@ -128,16 +129,13 @@ namespace ZalneVio.Common.Formula.Helpers
 			{
 				case FieldType.Number:
 				case FieldType.Currency:
-				case FieldType.AutoIDExternal:
-				case FieldType.ParallelRelation:
-				case FieldType.LinearRelation:
 					return true;
 				// Date fields count as numeric only when the formula uses a non-standard format
 				// function.
-				case FieldType.DateTime:
+				case FieldType.Date:
 					Common.Formula.Formula.Formula x = FormulaFactory.Deserialize(itemvalue.Formula);
-					return x.FormatFunction != FormulaFormatFunctions.Standard;
-				case FieldType.AutoID:
+					return x.FormatFunction != FormatFunction.None;
+				case FieldType.AutoIncrement:
 				case FieldType.Decimal:
 					return true;
 			}
