@@ -191,7 +191,7 @@ namespace CyroTix.Dms.Lib.Documents
             {
                 _link = value;
 
-                object linkFileName = _link?.ReaderLink.Value<object>(null, _link.ReaderLink.Key.DefDb().FieldsFId(FKenns.DocLnk_lnkdoc_name), null);
+                object linkFileName = _link?.ReaderLink.Value<object>(null, _link.ReaderLink.Key.DefDb().FieldsFId(FKenns.DmsDokumentDateiname), null);
                 // A null or nameless link keeps the current FileName.
                 if (linkFileName == null || string.IsNullOrEmpty(linkFileName.ToString()))
                 {

@@ -12,13 +12,10 @@ using CyroTix.DefLib.Access.View.Impl;
 using CyroTix.Selection.Common.Components;
 using CyroTix.Selection.Common.Components.Impl.Field;
 using CyroTix.Selection.Common.Server.Data;
-using CyroTix.Server.DbLayer.Api.Lib.AppCommunication.Serializables.FromClientOnly.Field;
 using CyroTix.Server.DbLayer.Api.Lib.AppCommunication.Serializables.FromServerOnly;
 using CyroTix.Server.DbLayer.Api.Lib.Util;
-using CyroTix.Toolkit.Constants;
 using CyroTix.Toolkit.Enums;
 using CyroTix.Toolkit.Exceptions;
-using CyroTix.Toolkit.PersistantMemory;
 using CyroTix.Toolkit.Serialization;
 
 namespace CyroTix.Selection.Common.Output
@@ -196,7 +193,7 @@ namespace CyroTix.Selection.Common.Output
 				// Tables of this kind have no key field definition, so the key lookup is skipped
 				// for them.
 				if (!(colUlfi.DefDbBase() is DefLib.Access.Db.Impl.DefDbOther)) { //non fields dont have an DbDef
-					UniqueLhFieldIdentifier pkUlfi = colUlfi.Clone();
+					UniqueLhFieldIdentifier pkUlfi = (UniqueLhFieldIdentifier) colUlfi.Clone();
 					pkUlfi.Fid = pkUlfi.DefDbBase().PkField.FId;
 					searchvalue = FindValueInColumn(pkUlfi, rowIndex);
 					if (!string.IsNullOrEmpty(searchvalue)) {
@@ -333,7 +330,7 @@ namespace CyroTix.Selection.Common.Output
 			if (apiResult == null)
 				return false;
 
-			searchvalue = apiResult.Value<object>(null, searchfid).ToString();
+			searchvalue = apiResult.Value<object>(null, searchfid, null).ToString();
 
 			return true;
 		}
