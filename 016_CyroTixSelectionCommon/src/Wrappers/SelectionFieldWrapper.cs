@@ -118,9 +118,9 @@ namespace CyroTix.Selection.Common.Wrappers
                     _fields = selectionFieldWr.Select((f) => new SelectionFieldWrapper(f.SelectionField,
                             new UniqueLhFieldIdentifier(FieldIdentifier.MainTableNr, FieldIdentifier.Fid,
                                 FieldIdentifier.TransTableNr, FieldIdentifier.UTransOTransTableNr,
-                                FieldIdentifier.UTransOTransObjectTableNr, f.SelectionField.FId)
+                                FieldIdentifier.UTransOTransObjectTableNr, f.SelectionField.FId))
                             { Parent = parent }
-                        )).ToArray();
+                        ).ToArray();
                     return _fields;
                 }
                 // With no linked table the empty array is cached as well.
@@ -148,7 +148,7 @@ namespace CyroTix.Selection.Common.Wrappers
                     }
                     else
                     {
-                        _childrenFieldsJoinFid = FKenns.FidSystemObjectIdent;
+                        _childrenFieldsJoinFid = FKenns.ObjCatId;
                     }
                 }
                 return _childrenFieldsJoinFid;
@@ -173,7 +173,7 @@ namespace CyroTix.Selection.Common.Wrappers
                         var dbc = SelectionField.DbField.Catalog;
                         if (dbc != (DefDb)null)
                         {
-                            if (RightsSettings.GetRightSettings().CheckTableRight(TableRights.ViewTableData, ((DefDb)dbc).TableNo))
+                            if (RightsSettings.GetRightSettings().CheckTableRight(TableRights.View, ((DefDb)dbc).TableNo))
                             {
                                 _childrenFieldsTableNo = ((DefDb)dbc).TableNo;
                             }
@@ -186,7 +186,7 @@ namespace CyroTix.Selection.Common.Wrappers
                             var trn = SelectionField.DbField.FId - 21000000;
                             if (trn > 0 && Parent.InnerTable.DefView.ViewWorld.Tables((int)trn) is DefViewTrans)
                             {
-                                if (RightsSettings.GetRightSettings().CheckTableRight(TableRights.ViewTableData, (int)trn))
+                                if (RightsSettings.GetRightSettings().CheckTableRight(TableRights.View, (int)trn))
                                 {
                                     _childrenFieldsTableNo = (int)trn;
                                 }

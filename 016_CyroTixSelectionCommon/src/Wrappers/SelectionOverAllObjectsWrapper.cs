@@ -41,7 +41,7 @@ namespace CyroTix.Selection.Common.Wrappers
                             var rrs = RightsSettings.GetRightSettings();
                             // Tables the user may not view, and tables with no selection fields,
                             // are left out.
-                            if (rrs.CheckTableRight(CyroTix.Toolkit.Session.TableRights.ViewTableData, trans.Trans.TableNo) && selView != null && selView.SelectionFields.Any())
+                            if (rrs.CheckTableRight(CyroTix.Toolkit.Session.TableRights.View, trans.Trans.TableNo) && selView != null && selView.SelectionFields.Any())
                             {
                                 list.Add(new SelectionViewWrapper(trans.Trans.TableNo, this, trans.Name.ToString(), 0));
                             }

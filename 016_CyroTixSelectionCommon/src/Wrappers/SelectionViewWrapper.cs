@@ -88,7 +88,7 @@ namespace CyroTix.Selection.Common.Wrappers
                             // Transactions are listed only if readable and with at least one
                             // selectable field, so that building their field list later does not
                             // throw.
-                            if (RightsSettings.GetRightSettings().CheckTableRight(TableRights.Read, trans.Trans.TableNo) && selectionView != null
+                            if (RightsSettings.GetRightSettings().CheckTableRight(TableRights.View, trans.Trans.TableNo) && selectionView != null
                                 && selectionView.SelectionFields.Any())
                             {
                                 tmpList.Add(new SelectionViewWrapper(trans.Trans.TableNo, this, trans.Name.ToString()));
@@ -102,7 +102,7 @@ namespace CyroTix.Selection.Common.Wrappers
                             // reachable from it, limited to readable ones and to the current main
                             // table. TableIdentifier is read here, which also builds
                             // ChildrenFields.
-                            var tblNos = ParentRestriction.GetOverAllObjectsAndCatalogsDefNos(tmpDefView.TableNo, TableRights.Read, TableIdentifier.MainTableNr);
+                            var tblNos = ParentRestriction.GetOverAllObjectsAndCatalogsDefNos(tmpDefView.TableNo, TableRights.View, TableIdentifier.MainTableNr);
                             foreach (var tblNr in tblNos)
                             {
                                 var otrWrapper = new SelectionViewWrapper(tblNr, this);
@@ -115,8 +115,8 @@ namespace CyroTix.Selection.Common.Wrappers
                             {
                                 // A sub-transaction is offered only when both of its linked tables
                                 // are readable, not only the sub-transaction table itself.
-                                if (uTranse?.UTrans != null && RightsSettings.GetRightSettings().CheckTableRight(TableRights.Read, uTranse.UTrans.Child.TableNo)
-                                    && RightsSettings.GetRightSettings().CheckTableRight(TableRights.Read, uTranse.UTrans.Parent.TableNo))
+                                if (uTranse?.UTrans != null && RightsSettings.GetRightSettings().CheckTableRight(TableRights.View, uTranse.UTrans.Child.TableNo)
+                                    && RightsSettings.GetRightSettings().CheckTableRight(TableRights.View, uTranse.UTrans.Parent.TableNo))
                                 {
                                     var uTransWrapper = new SelectionViewWrapper(uTranse.UTrans.TableNo, this);
                                     // Reading ChildrenFields throws InvalidOperationException when
@@ -143,7 +143,7 @@ namespace CyroTix.Selection.Common.Wrappers
                                 foreach (SelectionViewTrans oTranse in tmpDefView.SelectionView
                                     .GetOTranses(world, Parent.InnerTable.DefView.TableNo))
                                 {
-                                    if (RightsSettings.GetRightSettings().CheckTableRight(TableRights.Read, oTranse.DefView.TableNo))
+                                    if (RightsSettings.GetRightSettings().CheckTableRight(TableRights.View, oTranse.DefView.TableNo))
                                     {
                                         var selectionViewWrapper = new SelectionViewWrapper(oTranse.DefView.TableNo, this, isOtr: true);
                                         if (selectionViewWrapper.ChildrenFields.Any())
@@ -188,13 +188,13 @@ namespace CyroTix.Selection.Common.Wrappers
                         "1809#Für Tabelle '{0}' sind keine Felder für die Auswahl freigegeben.", InnerTable.DefView.Name));
                 }
                 var tmpList = new List<SelectionFieldWrapper>();
-                foreach (var field in selectionFields)
+                foreach (var @field in selectionFields)
                 {
-                    var fieldIdentifier = FieldIdentifier4SelectionField(field);
+                    var fieldIdentifier = FieldIdentifier4SelectionField(@field);
                     // Fields whose origin is ignored come back as null and are left out.
                     if (fieldIdentifier != default(UniqueLhFieldIdentifier))
                     {
-                        tmpList.Add(new SelectionFieldWrapper(field, fieldIdentifier)
+                        tmpList.Add(new SelectionFieldWrapper(@field, fieldIdentifier)
                         {
                             Parent = this
                         });
@@ -209,15 +209,15 @@ namespace CyroTix.Selection.Common.Wrappers
         {
             var tblNrUtransOrigin = 0;
             // The origin table only matters for sub-transactions reached without a catalog field;
-            // fields whose origin is neither Child, Grand nor Parent get no identifier and are
+            // fields whose origin is neither Child, Link nor Parent get no identifier and are
             // dropped by ChildrenFields.
             if (IsUtr && FidOfCatalogField == 0)
             {
                 switch (field.DbField.Origin)
                 {
                     case UTransFieldOrigin.Child:
-                    case UTransFieldOrigin.Grand:
-                        // Child and Grand fields are tagged with the sub-transaction's parent
+                    case UTransFieldOrigin.Link:
+                        // Child and Link fields are tagged with the sub-transaction's parent
                         // table, while Parent fields keep 0, so two fields with the same FId from
                         // different origins get different identifiers.
                         tblNrUtransOrigin = ((DefViewUTrans)InnerTable.DefView).Parent.TableNo;
@@ -255,7 +255,7 @@ namespace CyroTix.Selection.Common.Wrappers
                     // The table identifier is the identifier of the primary key field when that
                     // field is selectable, so it carries the same origin as the field. Otherwise
                     // it is built from the base path with the key's FId.
-                    var fkennField = ChildrenFields.FirstOrDefault(field => field.SelectionField.FId == FkennInternalId);
+                    var fkennField = ChildrenFields.FirstOrDefault(@field => @field.SelectionField.FId == FkennInternalId);
                     if (fkennField == null)
                     {
                         _tableIdentifier = new UniqueLhFieldIdentifier(
