@@ -171,7 +171,8 @@ namespace ZalneVio.Common.Factory
 
 		/// <summary>
 		/// Looks the user up (password, state, roles, def world, password age), then checks the requested mandator
-		/// (it must exist, be active and be mapped to one of the user's roles) and creates the session token.
+		/// (it must exist and be active) and creates the session token. A login with credentials also needs a role and
+		/// a role mapped to that mandator; the trusted server paths without credentials (scheduler, ignorePassword) do not.
 		/// </summary>
 		/// <param name="env">used for mocking; its mapped api session runs the queries inside that transaction</param>
 		private Tuple<AuthenticationResult, SecurityToken> InnerAuthenticate(string username, string password, int mandantId, string[] personalTerms, string[] pfgTerms,
@@ -187,7 +188,7 @@ namespace ZalneVio.Common.Factory
 			if (failed != null)
 				return failed;
 
-			if (roles.Count == 0)
+			if (useAuthentication && roles.Count == 0)
 			{
 				LogWrapper.Write($"[INVALID LOGIN]: InstallId={_context.InstallId}, Username={username}, MandantId={mandantId}, Reason=NoRole", LogCategories.Security);
 				return new Tuple<AuthenticationResult, SecurityToken>(AuthenticationResult.NoRole, null);
@@ -201,7 +202,7 @@ namespace ZalneVio.Common.Factory
 					LogWrapper.Write($"[INVALID LOGIN]: InstallId={_context.InstallId}, Username={username}, MandantId={mandantId}, Reason=MandatorDoesNotExist", LogCategories.Security);
 					return new Tuple<AuthenticationResult, SecurityToken>(AuthenticationResult.MandatorDoesNotExist, null);
 				}
-				if (!GetUserClients(username, apiSession).Contains(mandantId))
+				if (useAuthentication && !GetUserClients(username, apiSession).Contains(mandantId))
 				{
 					LogWrapper.Write($"[INVALID LOGIN]: InstallId={_context.InstallId}, Username={username}, MandantId={mandantId}, Reason=NoMandatorRight", LogCategories.Security);
 					return new Tuple<AuthenticationResult, SecurityToken>(AuthenticationResult.NoMandatorRight, null);
