@@ -52,6 +52,10 @@ namespace CyroTix.Selection.Common.Server
     DataTableSurrogate InternalGetFreeSqlResult(SqlString sqlString, int skip, int pagesize, IList<int> sortColumnIndexes, string filterwhereclause);
     int GetFreeSqlResultRecordCount(IAppContext env, string ruleName, IList<string> sqlParameters, string filterWhereClause);
     void CheckFreeSqlRulePaging(IAppContext env, string ruleName, IList<string> sqlParameters, int pagesize);
+    /// <summary>
+    /// One page of the result of the free SQL rule (as GetFreeSqlResultRecordCount counts it).
+    /// </summary>
+    DataTableSurrogate GetDataForFreeSql(IAppContext env, string ruleName, IList<string> sqlParameters, string filterWhereClause, int skip, int pagesize, IList<int> sortColumnIndexes);
     DataSetRecordSet GetColors();
     List<FreeSqlSelectionData> GetFreeSqlSelectionDatas(PersonnelFunction personnelFunction, int? packageIdOnly, bool? standardonly, int? selTypeInfoMainTable, Guid? notthisGuid, List<Guid> theseGuids);
     FreeSqlSelectionData FillFreeSqlSelectionData(PersonnelFunction personnelFunction, FreeSqlSelectionData selectionData);
@@ -103,6 +107,12 @@ namespace CyroTix.Selection.Common.Server
     /// <returns>Dictionary with key: ruleName, value: results of this rule</returns>
     Dictionary<string, IEnumerable<ExportPreRuleResult>> ExecuteExportServerPreRules(IEnumerable<string> rules, IAppContext env, Dictionary<string, IEnumerable<ExportPreRuleResult>> exportPreRulesResults, string rulePickerRuleGlobal, List<object> arguments);
     void ExecuteExportServerPostRules(IEnumerable<string> rules, IAppContext env, Dictionary<string, IEnumerable<ExportPreRuleResult>> exportPreRulesResults, List<string> logmessages);
+    /// <summary>
+    /// Runs the export of the export setting over the selection on the server; the file is then fetched with GetRequestedExportFileChunk.
+    /// </summary>
+    void RunExportDoWorkForUiOnServer(Guid settingsId, SelectionData selectionData, PersonnelFunction personnelFunction);
+    /// <returns>the bytes of the exported file from chunkStart on, at most maxChunkSize; empty at its end</returns>
+    byte[] GetRequestedExportFileChunk(Guid settingsId, long chunkStart, int maxChunkSize);
     void CancelExportDoWorkForUiOnServer(Guid settingsId);
     void CleanUpAfterExportDoWorkForUiOnServer(Guid settingsId);
     #endregion
@@ -143,6 +153,22 @@ namespace CyroTix.Selection.Common.Server
     /// <returns>Combination of Selections, PrivateSelections and SelectionsForSubselectAppSetting sorted by type</returns>
     AllSelectionLists GetAllSelectionLists(PersonnelFunction personnelFunction, int selTypeInfoMainTable);
     List<AvailabilityData> LoadAvailabilitiesForComponent(Guid componentId);
+    /// <summary>
+    /// Saves the user's own favorites: selection id -> position in the list (see TreeviewItemsSource.GetMyFavorites).
+    /// </summary>
+    void SaveServCoordMyFavorites(Dictionary<Guid, int> myFavorites, PersonnelFunction personnelFunction);
+    /// <summary>
+    /// Names of the sub folders of a template folder of the selection resources.
+    /// </summary>
+    List<string> LoadTemplateSubFolders(string folder);
+    /// <summary>
+    /// File names of the template resources in a sub folder.
+    /// </summary>
+    List<string> LoadTemplateResources(string subFolder);
+    /// <summary>
+    /// Content of one template resource.
+    /// </summary>
+    byte[] LoadTemplateResource(string subFolder, string fileName);
     #endregion
     #region fieldset
     /// <summary>

@@ -126,6 +126,10 @@ namespace CyroTix.Selection.Common.Server
       // InvalidCastException. The same holds for every int and bool member.
       return (int)_proxy.FakeInvoke("GetFreeSqlResultRecordCount", env, ruleName, sqlParameters, filterWhereClause);
     }
+    public DataTableSurrogate GetDataForFreeSql(IAppContext env, string ruleName, IList<string> sqlParameters, string filterWhereClause, int skip, int pagesize, IList<int> sortColumnIndexes)
+    {
+      return (DataTableSurrogate)_proxy.FakeInvoke("GetDataForFreeSql", env, ruleName, sqlParameters, filterWhereClause, skip, pagesize, sortColumnIndexes);
+    }
 
     public void CheckFreeSqlRulePaging(IAppContext env, string ruleName, IList<string> sqlParameters, int pagesize)
     {
@@ -335,6 +339,14 @@ namespace CyroTix.Selection.Common.Server
     {
       _proxy.FakeInvoke("CleanUpAfterExportDoWorkForUiOnServer", settingsId);
     }
+    public void RunExportDoWorkForUiOnServer(Guid settingsId, SelectionData selectionData, PersonnelFunction personnelFunction)
+    {
+      _proxy.FakeInvoke("RunExportDoWorkForUiOnServer", settingsId, selectionData, personnelFunction);
+    }
+    public byte[] GetRequestedExportFileChunk(Guid settingsId, long chunkStart, int maxChunkSize)
+    {
+      return (byte[])_proxy.FakeInvoke("GetRequestedExportFileChunk", settingsId, chunkStart, maxChunkSize);
+    }
     #endregion
 
     #region ReaderRecordSetWrapper
@@ -412,6 +424,22 @@ namespace CyroTix.Selection.Common.Server
       // onlyForThisUserOrRole defaults to false at the caller's site. The proxy always receives
       // the concrete value, never a marker for "not given".
       return (List<FavoriteInfo>)_proxy.FakeInvoke("LoadFavorites", personnelFunction, loadFreeSqlSelections, onlyForThisUserOrRole);
+    }
+    public void SaveServCoordMyFavorites(Dictionary<Guid, int> myFavorites, PersonnelFunction personnelFunction)
+    {
+      _proxy.FakeInvoke("SaveServCoordMyFavorites", myFavorites, personnelFunction);
+    }
+    public List<string> LoadTemplateSubFolders(string folder)
+    {
+      return (List<string>)_proxy.FakeInvoke("LoadTemplateSubFolders", folder);
+    }
+    public List<string> LoadTemplateResources(string subFolder)
+    {
+      return (List<string>)_proxy.FakeInvoke("LoadTemplateResources", subFolder);
+    }
+    public byte[] LoadTemplateResource(string subFolder, string fileName)
+    {
+      return (byte[])_proxy.FakeInvoke("LoadTemplateResource", subFolder, fileName);
     }
 
     public List<SelectionData> LoadSelectionsForCombiSelections(PersonnelFunction personnelFunction, Type outputType, Guid filterAvailability)
