@@ -1010,7 +1010,7 @@ namespace CyroTix.DBLayer.Traditional.API
                 // A circular reference exists when the group being saved, identified by its number
                 // field, turns up as its own parent or as any ancestor of its parent.
                 if (RecursiveCheck(stateTable.Parent(changeRangeAdapter, session),
-                    stateTable.Value<string>(changeRangeAdapter, FKenns.ObjCatId, session), changeRangeAdapter, session))
+                    stateTable.Value<string>(changeRangeAdapter, FKenns.TransDescr, session), changeRangeAdapter, session))
                     return true;
 
                 return false;
@@ -1031,7 +1031,7 @@ namespace CyroTix.DBLayer.Traditional.API
             // For each trans record that links the current parent object, the search moves up to
             // that record's parent and continues from there. A cycle that does not pass through
             // groupNameToCheck would keep recursing.
-            foreach (var transRecord in CallableFactory.Call<IRecordApi>().GetTransRecords((int)DefValue.DEF_TBLUSROBJUSR, (int)DefValue.DEF_TBLUSROBJCAT, 11, parentObject.Value<string>(changeRange, FKenns.ObjCatId, session)))
+            foreach (var transRecord in CallableFactory.Call<IRecordApi>().GetTransRecords(NamedTables.ClientGroup, NamedTables.ClientGroupToGroupLink, 11, parentObject.Value<string>(changeRange, FKenns.ObjCatId, session)))
             {
                 var parent = transRecord.Parent(changeRange, session);
                 if (parent.Value<string>(changeRange, FKenns.ObjCatId, session) == groupNameToCheck)
