@@ -460,5 +460,60 @@ namespace CyroTix.DBLayer.Traditional.API
 
             return SetTimeStamp(env, rec);
         }
+
+        /// <summary>
+        /// Berechnet den Intervall zweier gegebener Zeit- und Datumsangaben.
+        /// </summary>
+        /// <param name="env">Die Umgebung eines SAUs.</param>
+        /// <param name="startDate">Startdatum</param>
+        /// <param name="endDate">Endedatum</param>
+        /// <param name="startTime">Startzeit im Format hh:mm</param>
+        /// <param name="endTime">Endzeit im Format hh:mm</param>
+        /// <returns>Ergebnis des Intervalls</returns>
+        public Intervall CalculateDuration(IAppContext env, DateTime? startDate, DateTime? endDate, Intervall? startTime, Intervall? endTime)
+        {
+            // Without a start date there is nothing to measure, so a zero interval is returned
+            // rather than an exception.
+            if (!startDate.HasValue)
+            {
+                return new Intervall(0d);
+            }
+
+            // A missing end date means the span stays within the start day; together with the
+            // defaults below, a start date alone gives 24 hours.
+            if (!endDate.HasValue)
+            {
+                endDate = startDate;
+            }
+
+            if (!startTime.HasValue)
+            {
+                startTime = new Intervall(0, 0);
+            }
+
+            if (!endTime.HasValue)
+            {
+                endTime = new Intervall(24, 0);
+            }
+
+            // An end time of exactly 24:00 cannot be passed to the DateTime constructor (hours
+            // must be 0-23), so it is rewritten as 00:00 on the following day. Example: 2024-03-05
+            // with no end time becomes 2024-03-06 00:00, giving a full day of 1440 minutes from a
+            // 00:00 start.
+            if (endTime.Value.TotalMinutes == 1440) //24h
+            {
+                endTime = new Intervall(0d);
+                endDate = endDate.Value.Date.AddDays(1);
+            }
+
+            // Seconds are dropped and only hours and minutes of the Intervall are used, so a start
+            // time of 08:30:45 counts as 08:30.
+            var fromDateTime = new DateTime(startDate.Value.Year, startDate.Value.Month, startDate.Value.Day, startTime.Value.Hours, startTime.Value.Minutes, 0);
+            var toDateTime = new DateTime(endDate.Value.Year, endDate.Value.Month, endDate.Value.Day, endTime.Value.Hours, endTime.Value.Minutes, 0);
+
+            // The result is always the absolute span, so swapped start and end values yield the
+            // same positive duration instead of a negative one.
+            return new Intervall(fromDateTime < toDateTime ? (toDateTime - fromDateTime) : (fromDateTime - toDateTime));
+        }
     }
 }

@@ -29,6 +29,114 @@ namespace CyroTix.DBLayer.Traditional.API
         #region Invoice
 
         /// <summary>
+        /// Berechnet die abhängigen Positionen einer Rechnung
+        /// and setzt die Werte in die entsprechende table
+        /// </summary>
+        /// <param name="env">Die Umgebung eines SAUs.</param>
+        /// <param name="fIdAmount">Id für Amount</param>
+        /// <param name="fIdDiscount">Id für Discount</param>
+        /// <param name="fIdTradeDiscount">Id für TradeDiscount</param>
+        /// <param name="fIdNet">Id für Net</param>
+        /// <param name="fIdVat">Id für Vat</param>
+        /// <param name="fIdGross">Id für Gross</param>
+        /// <param name="record"> der Record</param>
+        /// <returns>Position der Rechnung</returns>
+        public InvoiceLineItem InvoiceLineItem(IAppContext env, int fIdAmount, int fIdDiscount, int fIdTradeDiscount, 
+                                                        int fIdNet, int fIdVat, int fIdGross, IRecord record)
+        {
+            // A null record is logged and yields null instead of throwing.
+            if (record == null)
+            {
+                DebugLog.Log(env, LogCategories.Error, "InvoiceLineItem", LangHelper.T("3621#Der reingereichte Datensatz ist null"));
+                LogWrapper.Write("InvoiceLineItem: record is null", LogCategories.Debug );
+                return null;
+            }
+
+            try
+            {
+                // all calculated fields must transfer implicitly, non calculated fields must be transfer explicitly  
+                var setTransferringImplicitlyList = new List<FieldValue>();
+
+                var amount = StateTableAccess.GetFieldValueType<decimal>(env, fIdAmount, record);
+                var discount = StateTableAccess.GetFieldValueType<decimal>(env, fIdDiscount, record);
+                var tradeDiscount = StateTableAccess.GetFieldValueType<decimal>(env, fIdTradeDiscount, record);
+                var vat = StateTableAccess.GetFieldValueType<decimal>(env, fIdVat, record);
+
+                // Net and gross are derived inside InvoiceLineItem from amount, discount, trade
+                // discount and VAT; this method only decides how those results are written back.
+                var li = new InvoiceLineItem(amount, discount, tradeDiscount, vat);
+
+                // skip set net or gross if calculate not perform
+                if (!li.IsCalculated)
+                {
+                    return li;
+                }
+
+                var setList = new List<FieldValue>();
+
+                FieldValue fieldValue;
+
+                ChangeRangeAdapter crAdapter = env.Find<IChangeRange>(RuleArgNames.ChangeRange) as ChangeRangeAdapter;
+                
+                // TryGetFieldValue fails when the field id does not exist on the table, in which
+                // case net is neither read nor written.
+                if (FieldValue.TryGetFieldValue(record.Key.DefDbTableNo, fIdNet, li.Net, out fieldValue))
+                {
+                    Field fieldNet = DefUtils.Field(record.Key.DefDbTableNo, fIdNet);
+                    // A field that already holds a value, or a non-zero result, is set explicitly;
+                    // only a still-empty field receiving zero goes through the implicit path.
+                    if (fieldNet.IsFilled(record.Value<object>(crAdapter, fieldNet, env.Find<IApiSession>(RuleArgNames.Session)))
+                        || li.Net != 0)
+                    {
+                        // if net contain already a value we set it explicit
+                        setList.Add(fieldValue);
+                    }
+                    else
+                    {
+                        // calculated fields must transfer implicitly (for calling scripts method) 
+                        setTransferringImplicitlyList.Add(fieldValue);
+                    }
+                }
+
+                if (FieldValue.TryGetFieldValue(record.Key.DefDbTableNo, fIdGross, li.Gross, out fieldValue))
+                {
+                    Field fieldGross = DefUtils.Field(record.Key.DefDbTableNo, fIdGross);
+                    if (fieldGross.IsFilled(record.Value<object>(crAdapter, fieldGross, env.Find<IApiSession>(RuleArgNames.Session)))
+                        || li.Gross != 0)
+                    {
+                        // if gross contain already a value we set it explicit
+                        setList.Add(fieldValue);
+                    }
+                    else
+                    {
+                        // calculated fields must transfer implicitly (for calling scripts method) 
+                        setTransferringImplicitlyList.Add(fieldValue);
+                    }
+                }
+
+                // Explicit values are written before implicit ones; each write runs only when its
+                // list has entries.
+                if (setList.Count > 0)
+                {
+                    StateTableAccess.SetValue(env, record, setList.ToArray());
+                }
+
+                if (setTransferringImplicitlyList.Count > 0)
+                {
+                    StateTableAccess.SetValueImplicit(env, record, setTransferringImplicitlyList.ToArray());
+                }
+
+                return li;
+            }
+            catch (Exception ex)
+            {
+                DebugLog.Log(env, ex, "InvoiceLineItem", LangHelper.T("3584#Beim Ausführen des Bausteins ist ein Fehler aufgetreten"));
+                LogWrapper.LogException(ex, "InvoiceLineItem: error on creating invoiceLineItem", LogCategories.Debug);
+                return null;
+            }
+        }
+
+        /// <summary>
         /// Writes the six invoice sums onto the record. It returns false when the record is null,
         /// when the explicit write fails, or when any exception is thrown, and true when nothing
         /// was calculated.

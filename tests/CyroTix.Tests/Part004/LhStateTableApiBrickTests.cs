@@ -1,8 +1,12 @@
 using System;
+using System.Collections.Generic;
+using System.Linq;
 using System.Reflection;
 using CyroTix.DBLayer.Traditional.API;
 using CyroTix.Mobile.Scripting;
 using CyroTix.Process.Lib.Language.Impl;
+using CyroTix.Toolkit.DB;
+using ZalroNor.Context.Impl;
 using Xunit;
 using ZalroNor.APIDefinition.Impl;
 
@@ -42,6 +46,42 @@ namespace CyroTix.Tests.Part004
             var lambda = Assert.Single(new ApiFunctionDefinition("LhStateTableApi_SaveContext2", method).LambdaParameter);
 
             Assert.False(Assert.Single(lambda.LambdaSignature).HasParameter);
+        }
+
+        [Fact]
+        public void Brick_IsInvokedOnTheApisInstance()
+        {
+            var table = (MobileBrickTable)MobileBrickTable.Instance;
+            var info = table.ResolveFunctionNameToExecutionInfos("LhStateTableApi_ManyRandom");
+
+            Assert.Equal(typeof(LhStateTableApi), info.Item2);
+            var api = table.ResolveApiObject(info.Item2);
+            Assert.Same(LhStateTableApi.Instance, api);
+            var values = (IList<double>)info.Item3.Invoke(api, new object[] { new DictionaryAppContext(), 5, 1.0, 2.0 });
+
+            Assert.Equal(5, values.Count);
+            Assert.All(values, v => Assert.InRange(v, 1.0, 2.0));
+        }
+
+        [Fact]
+        public void CalculateDuration_DefaultsToTheWholeStartDayAndIsNeverNegative()
+        {
+            var api = LhStateTableApi.Instance;
+            var day = new DateTime(2024, 3, 5);
+
+            Assert.Equal(1440, api.CalculateDuration(null, day, null, null, null).TotalMinutes);
+            Assert.Equal(90, api.CalculateDuration(null, day, day, new Intervall(10, 0), new Intervall(8, 30)).TotalMinutes);
+            Assert.Equal(0, api.CalculateDuration(null, null, day, null, null).TotalMinutes);
+        }
+
+        [Fact]
+        public void SaveContextAndFilter_WithoutLambdaOrRecordsGiveNull()
+        {
+            var api = LhStateTableApi.Instance;
+            var env = new DictionaryAppContext();
+
+            Assert.Null(api.SaveContext2(env, "no lambda"));
+            Assert.Null(api.FilterRecordSet(env, null, (Func<object, object>)(r => true)));
         }
     }
 }

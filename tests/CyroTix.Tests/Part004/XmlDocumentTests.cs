@@ -1,6 +1,9 @@
+using System;
 using System.Collections.Generic;
+using CyroTix.DBLayer.Traditional.API;
 using CyroTix.DBLayer.Traditional.API.Xml;
 using Xunit;
+using ZalroNor.Context.Impl;
 
 namespace CyroTix.Tests.Part004
 {
@@ -36,6 +39,19 @@ namespace CyroTix.Tests.Part004
             doc.EnumNodes("//ITEM", n => { seen.Add(n.InnerText); return n.InnerText != "B2"; });
 
             Assert.Equal(new[] { "A1", "B2" }, seen);
+        }
+
+        [Fact]
+        public void XPathForEach_SetsEachNodeThroughItsPlaceholder()
+        {
+            var api = XmlApi.Instance;
+            var env = new DictionaryAppContext();
+            var doc = api.XmlDocument(env, "<a><b>1</b><b>2</b></a>", null);
+
+            api.XPathForEach(env, "//b", (Func<IXmlNode, object>)(n => api.SetNodeText(env, null, api.XPathForEachPlaceHolder(env).Value + "0")), doc);
+
+            Assert.Equal("<a><b>10</b><b>20</b></a>", doc.Xml);
+            Assert.Null(api.XPathForEachPlaceHolder(env));
         }
     }
 }
