@@ -1,4 +1,5 @@
 using System;
+using System.Runtime.Serialization;
 
 namespace CyroTix.Server.CoreApi.Lib.Exceptions
 {
@@ -14,6 +15,14 @@ namespace CyroTix.Server.CoreApi.Lib.Exceptions
         /// </summary>
         public PwExpiredException(string message)
             : base(message)
+        {
+        }
+
+        /// <summary>
+        /// Restores the exception sent from the server to the client.
+        /// </summary>
+        private PwExpiredException(SerializationInfo info, StreamingContext context)
+            : base(info, context)
         {
         }
     }

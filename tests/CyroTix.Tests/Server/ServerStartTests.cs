@@ -91,6 +91,16 @@ namespace CyroTix.Tests.Server
         }
 
         [Fact]
+        public void SaltOfTheRightsApi_ComesFromTheServer()
+        {
+            // The app's login asks the server's IRightsApi for a salt first; each call gives a fresh one.
+            var salt = CallableFactory.Call<IRightsApi>().Salt();
+
+            Assert.InRange(salt, 0, 999999999);
+            Assert.NotEqual(salt, CallableFactory.Call<IRightsApi>().Salt());
+        }
+
+        [Fact]
         public void CallWithASessionTheServerDoesNotKnow_IsTakenAsALostSession()
         {
             SecurityToken.AppendSecurityId(Guid.NewGuid());
