@@ -14,9 +14,12 @@ using CyroTix.Server.Network.Lib.Dispatcher;
 using CyroTix.Server.Network.Lib.RemoteTable.RemoteTable;
 using CyroTix.Server.Network.Lib.Security;
 using CyroTix.Server.Network.Lib.Security.Impl;
+using CyroTix.Toolkit.Session;
 using CyroTix.Vfm.Common.Network;
 using Unity;
 using Unity.Lifetime;
+using ZalneVio.Common.Security;
+using ZalneVio.Common.Session;
 
 namespace CyroTix.Server.Host
 {
@@ -71,7 +74,8 @@ namespace CyroTix.Server.Host
             container.RegisterType<IRestrictsDbLayerFactory, RestrictsDbLayerFactory>(new ContainerControlledLifetimeManager());
             container.RegisterType<IRestrictsConfiguration, RestrictsConfiguration>(new ContainerControlledLifetimeManager());
             container.RegisterInstance<ISecurityTokenAuthenticatorFactory>(
-                new SecurityTokenAuthenticatorFactory(ClientSecurityAuthenticator.Instance));
+                new SecurityTokenAuthenticatorFactory(SecurityTokenAuthenticator.Instance, ClientSecurityAuthenticator.Instance));
+            container.RegisterType<IRightsSettingsFactory, RightsSettingsFactory>(new ContainerControlledLifetimeManager());
 
             var types = assembly.GetTypes();
             foreach (var api in new ServerRemoteCallTable().Apis)
