@@ -370,7 +370,7 @@ namespace CyroTix.DBLayer.Traditional.API
                     ? new Tuple<string, SqlArgSet>(null, new SqlArgSet())
                     : whereClause.GetStatementArgSet();
                 var newArgs = whereClauseImpl.Item2 ?? new SqlArgSet();
-                // With no SQL text, the object table number is passed as an Id argument instead of
+                // With no SQL text, the object table number is passed as a parent-table argument instead of
                 // being appended as a clause.
                 if (ifTransObjCatTableNo != null && string.IsNullOrEmpty(whereClauseImpl.Item1))
                     newArgs.Add(new FIdArg(FKenns.ParentTableNo, ifTransObjCatTableNo.Value));
