@@ -3,6 +3,7 @@ using System.Linq;
 using CyroTix.Mobile.UI.Controls.DataList;
 using CyroTix.Selection.Common.Components.Impl.Field;
 using CyroTix.Toolkit.Serialization;
+using Xamarin.Forms;
 using Xunit;
 
 namespace CyroTix.Tests.Part009
@@ -12,6 +13,9 @@ namespace CyroTix.Tests.Part009
         public DataListTests()
         {
             TestPlatform.Ensure();
+            // The rows' cells size their margins from the app's main page, as on a device.
+            if (Application.Current?.MainPage == null)
+                Application.Current = new Application { MainPage = new ContentPage() };
         }
 
         private static DataTableSurrogate Result(params (string Name, object[] Values)[] columns)
