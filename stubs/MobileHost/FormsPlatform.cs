@@ -95,7 +95,7 @@ namespace CyroTix.MobileHost
 	internal class ConsoleTicker : Ticker
 	{
 		private Timer _timer;
-		protected override void EnableTimer() => _timer = new Timer(_ => MainLoop.Post(SendSignals), null, 16, 16);
+		protected override void EnableTimer() => _timer = new Timer(_ => MainLoop.Post(() => SendSignals()), null, 16, 16);
 		protected override void DisableTimer() => _timer?.Dispose();
 	}
 

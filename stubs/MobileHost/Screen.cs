@@ -91,7 +91,7 @@ namespace CyroTix.MobileHost
 					foreach (var field in type.GetFields(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly))
 						if (typeof(Element).IsAssignableFrom(field.FieldType) && field.GetValue(owner) is Element value
 							&& set.Contains(value) && !names.ContainsKey(value))
-							names[value] = field.Name.TrimStart('_');
+							names[value] = field.Name.Replace(">k__BackingField", "").TrimStart('<', '_');
 			}
 			return names;
 		}
@@ -140,6 +140,8 @@ namespace CyroTix.MobileHost
 			sb.AppendLine("=== " + (page == null ? "(no page)" : page.GetType().Name + (string.IsNullOrEmpty(page.Title) ? "" : " \"" + page.Title + "\"")));
 			if (page != null)
 			{
+				if (page.Parent is TabbedPage tabs)
+					sb.AppendLine("  tabs: " + string.Join(" | ", tabs.Children.Select(t => t == page ? "[" + t.Title + "]" : t.Title)));
 				var lines = Lines(page);
 				for (var i = 0; i < lines.Count; i++)
 					sb.AppendLine("  " + i + " " + lines[i].Text);
@@ -191,11 +193,14 @@ namespace CyroTix.MobileHost
 						Console.WriteLine("! nothing to set: " + line);
 					break;
 				case "tap":
-					if (words.Length < 2 || !Tap(Find(string.Join(" ", words.Skip(1)))))
+					var key = string.Join(" ", words.Skip(1));
+					if (CurrentPage()?.Parent is TabbedPage tabbed && tabbed.Children.FirstOrDefault(t => t.Title == key) is Page tab)
+						tabbed.CurrentPage = tab;
+					else if (words.Length < 2 || !Tap(Find(key)))
 						Console.WriteLine("! nothing to tap: " + line);
 					break;
 				default:
-					Console.WriteLine("commands: print | set <name|#> <text> | tap <name|#|text> | back | answer <button> | quit");
+					Console.WriteLine("commands: print | set <name|#> <text> | tap <name|#|text|tab> | back | answer <button> | quit");
 					break;
 			}
 			return true;
