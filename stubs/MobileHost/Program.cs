@@ -35,6 +35,9 @@ namespace CyroTix.MobileHost
 			var folder = Environment.GetEnvironmentVariable("CYROTIX_MOBILE_HOME")
 				?? Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.Personal), ".cyrotix-mobile");
 			RuntimeEnvironment.Platform = new ConsolePlatform(folder);
+			// The app keeps its files (SQLite database, caches) in the personal folder; where a machine has none,
+			// .NET gives "" and they land in the current directory: the host's folder.
+			Environment.CurrentDirectory = folder;
 			FormsPlatform.Init();
 			DependencyService.Register<IDialogService, ConsoleDialogService>();
 			DependencyService.Register<IPhoneDialer, ConsolePhoneDialer>();
