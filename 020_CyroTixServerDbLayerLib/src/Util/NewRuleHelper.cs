@@ -140,9 +140,9 @@ namespace CyroTix.Server.DbLayer.Lib.Util
                         }
                         else
                         {
-                            if (r.Item1 == "0.Data.Deleting" && r.Item2.Key.DefDbTableNo == (int)DataModelTableEnum.User)
+                            if (r.Item1 == "0.Data.Deleting" && r.Item2.Key.DefDbTableNo == NamedTables.ObjStaff)
                             {
-                                string userName = r.Item2.Value<string>(changeRange, r.Item2.Key.DefDb().FieldsFId(FKenns.Username), session);
+                                string userName = r.Item2.Value<string>(changeRange, r.Item2.Key.DefDb().FieldsFId(FKenns.UserName), session);
                                 // The user record named "supervisor", compared case-insensitively,
                                 // can never be deleted through this path.
                                 if (userName != null && userName.ToLower() == "supervisor")
@@ -165,7 +165,7 @@ namespace CyroTix.Server.DbLayer.Lib.Util
                             // even if the rule itself reported success.
                             foreach (KeyValuePair<StateTableReader, Dictionary<int, FieldCheckMessage>> dataRecordMessages in change.Messages)
                             {
-                                errors.AddRange(dataRecordMessages.Value.Values.Where(error => error.IsError).Select(error => new SysError(null, (int)RuleExceptionMessageCode.FieldCheckedError, error.FieldToolTip)));
+                                errors.AddRange(dataRecordMessages.Value.Values.Where(error => error.IsError).Select(error => new SysError(null, error.MessageId, error.FieldToolTip)));
                             }
                             if (errors.Count > 0)
                             {
@@ -279,12 +279,12 @@ namespace CyroTix.Server.DbLayer.Lib.Util
 
                     // Deleted users and documents get their rights or document folders cleaned up
                     // before the committing rule runs for them.
-                    if (record.Key.DefDbTableNo == (int)DataModelTableEnum.User && changeRange.IsRecordDeleted(record, null))
+                    if (record.Key.DefDbTableNo == NamedTables.ObjStaff && changeRange.IsRecordDeleted(record, null))
                     {
                         CallableFactory.Call<IRightsApiExtended>().RunAfterDeleteUser(recordSession, record.Key.UniqueId);
                     }
 
-                    if (record.Key.DefDbTableNo == (int)DataModelTableEnum.Document && changeRange.IsRecordDeleted(record, null))
+                    if (record.Key.DefDbTableNo == NamedTables.ObjDms && changeRange.IsRecordDeleted(record, null))
                     {
                         CallableFactory.Call<Dms.Lib.Api.IDmsVersionControlApi>().DeleteDocumentFolder(record.Key.UniqueId);
                     }

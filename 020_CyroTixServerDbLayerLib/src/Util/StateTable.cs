@@ -3,6 +3,7 @@ using System.Collections.Generic;
 using CyroTix.DefLib.Access.Context;
 using CyroTix.DefLib.Access.Db;
 using CyroTix.DefLib.Access.Db.Impl;
+using CyroTix.DefLib.Common.Enum;
 using CyroTix.Framework.Logging;
 using CyroTix.Framework.Session;
 using CyroTix.Framework.Util;
@@ -116,34 +117,41 @@ namespace CyroTix.Server.DbLayer.Lib.Util
                 StateTableUTransReader newUtrans = innerConnection == null ?
                         new StateTableUTransReader(
                             defDbUtrans.TableNo
-                        ,   tr
-                        ,   ifUTransObjCatParent
+                        ,   utransUniqueId ?? Guid.NewGuid()
                         ,   innerTransDefDb.TableNo
+                        ,   ifUtransChildTransGuid ?? Guid.NewGuid()
+                        ,   ifUTransObjCatParent.Key.DefDbTableNo
+                        ,   ifUTransObjCatParent.Key.UniqueId
+                        ,   ifUTransObjCatParent.GetMandantId(cr, session)
                         ,   0
-                        ,   DateTime.Now
-                        ,   DateTime.Now
-                        ,   pcName: null
-                        ,   cr: cr
-                        ,   session: session
-                        ,   restrictionSet: restrictionOptions
-                        ,   uniqueId: utransUniqueId
-                        ,   predecessorTrans: null
-                        ,   twoSidedRecordGuid: ifUtransChildTransGuid ?? Guid.NewGuid()
-                        ) :
-                        new StateTableUTransReader(
-                            defDbUtrans.TableNo
-                        ,   tr
-                        ,   ifUTransObjCatParent
-                        ,   innerTransDefDb.TableNo
-                        ,   ifUtransChildTransGuid.Value
-                        ,   0
+                        ,   tr.Key.DefDbTableNo
+                        ,   tr.Key.UniqueId
+                        ,   parenUtrans.ParentObjCatDefDbTableNo
+                        ,   parenUtrans.ParentObjCatUniqueId
+                        ,   parenUtrans.TransMandatorId
                         ,   DateTime.Now
                         ,   DateTime.Now
                         ,   null
-                        ,   cr
-                        ,   session
                         ,   restrictionOptions
-                        ,   utransUniqueId
+                        ) :
+                        new StateTableUTransReader(
+                            defDbUtrans.TableNo
+                        ,   utransUniqueId ?? Guid.NewGuid()
+                        ,   innerTransDefDb.TableNo
+                        ,   ifUtransChildTransGuid.Value
+                        ,   ifUTransObjCatParent.Key.DefDbTableNo
+                        ,   ifUTransObjCatParent.Key.UniqueId
+                        ,   innerConnection.GetMandantId(cr, session)
+                        ,   0
+                        ,   tr.Key.DefDbTableNo
+                        ,   tr.Key.UniqueId
+                        ,   parenUtrans.ParentObjCatDefDbTableNo
+                        ,   parenUtrans.ParentObjCatUniqueId
+                        ,   parenUtrans.TransMandatorId
+                        ,   DateTime.Now
+                        ,   DateTime.Now
+                        ,   null
+                        ,   restrictionOptions
                         );
 
                 // The new UTrans is registered under its parent trans in the change range before
@@ -206,52 +214,50 @@ namespace CyroTix.Server.DbLayer.Lib.Util
                 var args = new Dictionary<int, object>
                 {
                     {
-                        (int) GenericObjectDefinition.DataRecord.Guid
+                        (int) FKenns.UniqueId
                     ,   dataRecordGuid
                     },
                     {
-                        (int) GenericObjectDefinition.TransTableTransObjId
+                        (int) FKenns.ParentId
                     ,   parentTable.ObjCatId
                     },
                     {
-                        (int) GenericObjectDefinition.TransTableTransUniqueId
+                        (int) FKenns.ParentUniqueId
                     ,   parentTable.UniqueId
                     },
                     {
-                        (int) GenericObjectDefinition.TransTableTransSqlDataTableNo
+                        (int) FKenns.ParentTableNo
                     ,   parentTable.DefDbTableNo
                     },
                     
                     {
-                        (int) GenericObjectDefinition.DataRecord.UserName
+                        (int) FKenns.UserName
                     ,   userName
                     },
                     {
-                        (int) GenericObjectDefinition.DataRecord.CreationTime
+                        (int) FKenns.CrTimeStamp
                     ,   DateTime.Now
                     },
                     {
-                        (int) GenericObjectDefinition.DataRecord.UpdateTime
+                        (int) FKenns.TimeStamp
                     ,   DateTime.Now
                     },
                     {
-                        (int) GenericObjectDefinition.TransTableMandatorId
+                        (int) FKenns.MandatorId
                     ,   mandator
-                    },
-                    {
-                        (int) GenericObjectDefinition.TransTableFirstObj
-                    ,   0
                     }
+                    // TransTableFirstObj (set to 0) has no system column among the trans fields
+                    // (M/XM, PARID/XPARID, PARTBL/XPARTBL, PARG/XPARG): left out.
                 };
 
                 // Second-object columns are filled only for two-sided parents. TransTableSecondObj
                 // takes the X tenant id.
                 if (dstParent != null)
                 {
-                    args[(int) GenericObjectDefinition.TransTableSecondObj] = dstParent.XMandantId;
-                    args[(int) GenericObjectDefinition.TransTableSecondObjId] = dstParent.XObjectId;
-                    args[(int) GenericObjectDefinition.TransTableSecondObjTransTable] = dstParent.XDefDbTableNo;
-                    args[(int) GenericObjectDefinition.TransTableSecondObjTransUniqueKey] = dstParent.XUniqueId;
+                    args[(int) FKenns.XmandatorId] = dstParent.XMandantId;
+                    args[(int) FKenns.XparentId] = dstParent.XObjectId;
+                    args[(int) FKenns.XparentTableNo] = dstParent.XDefDbTableNo;
+                    args[(int) FKenns.XparentUniqueId] = dstParent.XUniqueId;
                 }
 
                 StateTableReader exists = null;
@@ -296,23 +302,23 @@ namespace CyroTix.Server.DbLayer.Lib.Util
             var eargs = new Dictionary<int, object>
             {
                 {
-                    (int) GenericObjectDefinition.DataRecord.Guid
+                    (int) FKenns.UniqueId
                     ,   dataRecordGuid
                 },
                 {
-                    (int) GenericObjectDefinition.DataRecord.UserName
+                    (int) FKenns.UserName
                     ,   userName
                 },
                 {
-                    (int) GenericObjectDefinition.DataRecord.CreationTime
+                    (int) FKenns.CrTimeStamp
                     ,   DateTime.Now
                 },
                 {
-                    (int) GenericObjectDefinition.DataRecord.UpdateTime
+                    (int) FKenns.TimeStamp
                     ,   DateTime.Now
                 },
                 {
-                    (int) GenericObjectDefinition.DataRecordMandatorId
+                    (int) FKenns.MandatorId
                     ,   mandantid
                 }
             };

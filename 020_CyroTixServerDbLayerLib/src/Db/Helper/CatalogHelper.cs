@@ -48,7 +48,7 @@ namespace CyroTix.Server.DbLayer.Lib.Db.Helper
             {
                 // Deleted rows and rows saved without a modification in this session are not
                 // renamed.
-                if (saved.Type != StateTableType.DeleteRow && session.Modifications.Contains(saved))
+                if (saved.Type != StateTableType.DeleteState && session.Modifications.Contains(saved))
                 {
                     var defDb = saved.Key.DefDb();
                     if (defDb is CyroTix.DefLib.Access.Db.Impl.DefDbObjCat)
