@@ -7,7 +7,6 @@ using CyroTix.Mobile.Scripting;
 using CyroTix.Tests.Part008;
 using CyroTix.Toolkit.Consts;
 using Unity;
-using Xamarin.Forms;
 using Xunit;
 using ZalroNor;
 using ZalroNor.Context;
