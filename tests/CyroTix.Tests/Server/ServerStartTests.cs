@@ -16,6 +16,7 @@ using CyroTix.Server.Network.Lib.Dispatcher;
 using CyroTix.Server.Network.Lib.RemoteTable.RemoteTable;
 using CyroTix.Server.Network.Lib.Util;
 using CyroTix.Tests.Part008;
+using CyroTix.Toolkit.Util;
 using CyroTix.Vfm.Common.Network;
 using Unity;
 using Unity.Injection;
@@ -87,7 +88,14 @@ namespace CyroTix.Tests.Server
         public void CallToAnInterfaceTheServerHoldsNoImplementationFor_ComesBackAsTheDispatchersError()
         {
             // The dispatcher invokes the method on no object and sends that failure back as the call's result.
-            Assert.Throws<TargetException>(() => CallableFactory.Call<IAdminApi>().GetServerVersion());
+            // IReauthApi: the server holds no implementation, and this member needs no session.
+            Assert.Throws<TargetException>(() => CallableFactory.Call<IReauthApi>().AuthenticateWithReauthenticationTicket("X", "device", TokenSource.Mobile, Guid.Empty, "hash"));
+        }
+
+        [Fact]
+        public void ServerVersionOfTheAdminApi_IsTheProductVersion()
+        {
+            Assert.Equal(Util.GetProductVersion(), CallableFactory.Call<IAdminApi>().GetServerVersion());
         }
 
         [Fact]
