@@ -8,6 +8,8 @@ using Xunit;
 
 namespace CyroTix.Tests.Part009
 {
+    // Application.Current is one static for all tests: these run apart from the others.
+    [Collection(CyroTix.Tests.Part008.UnityCollection.Name)]
     public class DataListTests
     {
         public DataListTests()

@@ -5,6 +5,8 @@ using Xunit;
 
 namespace CyroTix.Tests.Part009
 {
+    // Application.Current is one static for all tests: these run apart from the others.
+    [Collection(CyroTix.Tests.Part008.UnityCollection.Name)]
     public class SearchBarTests
     {
         public SearchBarTests()
