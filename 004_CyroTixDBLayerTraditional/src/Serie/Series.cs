@@ -1712,7 +1712,7 @@ namespace CyroTix.DBLayer.Traditional.Serie {
 				var utRights = CyroTix.Toolkit.Session.RightsSettings.GetRightSettings();
 				foreach(var utj in defDb.UTranses) {
 					DefDbUTrans utd = utj.UTrans;
-					if(CallableFactory.IsClient && !utRights.CheckTableRight(CyroTix.Toolkit.Session.TableRights.Read, utd.TableNo)) {
+					if(CallableFactory.IsClient && !utRights.CheckTableRight(CyroTix.Toolkit.Session.TableRights.View, utd.TableNo)) {
 						continue;
 					}
 					// UTrans tables without a series Guid on either side are skipped.

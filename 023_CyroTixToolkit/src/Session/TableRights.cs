@@ -80,9 +80,5 @@ namespace CyroTix.Toolkit.Session
         /// views of the loaded view world instead of the table world.
         /// </summary>
         RIGHT_EFFVIEWS = 0x00001000,
-        /// <summary>
-        /// Right to read records: the same right as <see cref="View"/>.
-        /// </summary>
-        Read = View,
     }
 }
