@@ -609,16 +609,7 @@ namespace CyroTix.DbLayer.Lib.Parser.MsSql.Generated
 				into.AddChild(TblExpr(false));
 				node.AddChild(into);
 			}
-			if (la.kind == _from)
-			{
-				Add(node, NodeIdent.FromToken);
-				node.AddChild(FromExpr());
-			}
-			if (la.kind == _where)
-			{
-				Add(node, NodeIdent.WhereToken);
-				node.AddChild(WhereExpr(NodeIdent.WhereExpr));
-			}
+			FromAndWhere(node);
 			if (la.kind == _group)
 				node.AddChild(GroupByExpr());
 			if (la.kind == _having)
@@ -832,6 +823,15 @@ namespace CyroTix.DbLayer.Lib.Parser.MsSql.Generated
 				Add(node, NodeIdent.CommaToken);
 				node.AddChild(FieldExprValue());
 			}
+			FromAndWhere(node);
+			return node;
+		}
+
+		/// <summary>
+		/// The optional [FROM from] [WHERE condition] of a SELECT, UPDATE or DELETE.
+		/// </summary>
+		void FromAndWhere(Node node)
+		{
 			if (la.kind == _from)
 			{
 				Add(node, NodeIdent.FromToken);
@@ -842,7 +842,6 @@ namespace CyroTix.DbLayer.Lib.Parser.MsSql.Generated
 				Add(node, NodeIdent.WhereToken);
 				node.AddChild(WhereExpr(NodeIdent.WhereExpr));
 			}
-			return node;
 		}
 
 		/// <summary>
@@ -873,16 +872,7 @@ namespace CyroTix.DbLayer.Lib.Parser.MsSql.Generated
 			if (la.kind == _from)
 				Add(node, NodeIdent.FromToken);
 			node.AddChild(TblExpr(true));
-			if (la.kind == _from)
-			{
-				Add(node, NodeIdent.FromToken);
-				node.AddChild(FromExpr());
-			}
-			if (la.kind == _where)
-			{
-				Add(node, NodeIdent.WhereToken);
-				node.AddChild(WhereExpr(NodeIdent.WhereExpr));
-			}
+			FromAndWhere(node);
 			return node;
 		}
 
