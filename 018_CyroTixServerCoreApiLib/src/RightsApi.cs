@@ -8,7 +8,6 @@ using CyroTix.Db.Connectionlib.SQL;
 using CyroTix.Framework.Currency;
 using CyroTix.Framework.Logging;
 using CyroTix.Framework.Session;
-using CyroTix.Framework.Unity;
 using CyroTix.MultiLang;
 using CyroTix.Server.Configuration.Lib.Util;
 using CyroTix.Server.CoreApi.Lib.Exceptions;
@@ -179,10 +178,7 @@ namespace CyroTix.Server.CoreApi.Lib
             if (secret == Guid.Empty)
                 return;
             var token = SecurityTokenManager.ResolveToken(secret);
-            var container = UnityBase.Container;
-            if (container != null && global::Unity.UnityContainerExtensions.IsRegistered<ISecurityTokenAuthenticatorFactory>(container))
-                foreach (var authenticator in UnityBase.Resolve<ISecurityTokenAuthenticatorFactory>().CreateAuthenticators() ?? new ISecurityTokenAuthenticator[0])
-                    authenticator.RemoveSecurityToken(secret, true);
+            SecurityTokenManager.RemoveSecurityToken(secret, true);
             token?.RemoveToken();
         }
 

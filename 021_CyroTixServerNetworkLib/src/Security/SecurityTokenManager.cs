@@ -68,6 +68,17 @@ namespace CyroTix.Server.Network.Lib.Security
         }
 
         /// <summary>
+        /// Removes the token with the given secret from every authenticator.
+        /// </summary>
+        public static void RemoveSecurityToken(Guid uniqueId, bool forced)
+        {
+            foreach (var authenticator in Authenticators)
+            {
+                authenticator.RemoveSecurityToken(uniqueId, forced);
+            }
+        }
+
+        /// <summary>
         /// The tokens of all authenticators.
         /// </summary>
         public static SecurityToken[] GetAllSessions(bool includeChildTokens)
