@@ -1160,9 +1160,9 @@ namespace CyroTix.DBLayer.Traditional.Serie {
 			var chrWasNull = chr == null;
 			if(chr == null) {
 				if(CallableFactory.IsClient) {
-					chr = new ClientChangeRange(null, session);
+					chr = new ClientChangeRange(null, session, LockPriority.Normal);
 				} else {
-					chr = new ServerChangeRange(null, session);
+					chr = new ServerChangeRange(null, session, LockPriority.Normal);
 				}
 			}
 			var seriesRecords = template.GetSeriesRecords(chr, session, restrictionOptions);

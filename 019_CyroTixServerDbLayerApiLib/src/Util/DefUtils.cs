@@ -171,6 +171,14 @@ namespace CyroTix.Server.DbLayer.Api.Lib.Util
             return null;
         }
 
+        /// <summary>
+        /// The field of the table with the id of <paramref name="fieldId"/>.
+        /// </summary>
+        public static Field Field(this int defDbTableNo, CyroTix.DefLib.Common.Enum.FKenns fieldId)
+        {
+            return Field(defDbTableNo, (int)fieldId);
+        }
+
         public static Field LangField(int defDbTableNo, int fieldId)
         {
             var x = Field(defDbTableNo, fieldId);

@@ -209,6 +209,15 @@ namespace CyroTix.Server.DbLayer.Api.Lib.Util
         /// <summary>
         /// Value-type counterpart of GetFieldValue: the same lookup (record, pending change), unboxed.
         /// </summary>
+        public static T? GetFieldValueType<T>(IAppContext env, FKenns fId, IRecord record = null)
+            where T : struct
+        {
+            return GetFieldValueType<T>(env, (int)fId, record);
+        }
+
+        /// <summary>
+        /// Value-type counterpart of GetFieldValue: the same lookup (record, pending change), unboxed.
+        /// </summary>
         public static T? GetFieldValueType<T>(IAppContext env, int fId, IRecord record = null)
             where T : struct
         {
@@ -282,6 +291,15 @@ namespace CyroTix.Server.DbLayer.Api.Lib.Util
         /// <param name="fId">field id</param>
         /// <param name="record">record to retrieve the values from, only necessary, if the plugin is called outside of the statetable transaction. (Server side or outside of the recorder's scope)</param>
         /// <returns>Value of the desired field</returns>
+        public static T GetFieldValue<T>(IAppContext env, FKenns fId, IRecord record = null)
+            where T : class
+        {
+            return GetFieldValue<T>(env, (int)fId, record);
+        }
+
+        /// <summary>
+        /// The value of the field with the id of <paramref name="fId"/>, see the int form.
+        /// </summary>
         public static T GetFieldValue<T>(IAppContext env, int fId, IRecord record = null)
             where T : class
         {

@@ -538,7 +538,11 @@ namespace CyroTix.Toolkit.Consts {
 
         CreatedRecordInCurrentCommit,
 
-        ImportHandling
+        ImportHandling,
+
+        TransTableNo,
+
+        SeriesTemplate
 
         #endregion Standard arguments.
     }

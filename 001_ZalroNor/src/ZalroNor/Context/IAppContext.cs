@@ -13,6 +13,8 @@ namespace ZalroNor.Context
     { 
         Server,
         ServerAndClient,
+        Client,
+        Both = ServerAndClient,
     }
 
     // IAppContext holds a specific set of data about the appstack's

@@ -376,5 +376,19 @@ namespace CyroTix.DefLib.Common.Enum
         Costcenter = NotApplicable,
         /// <summary>Profile field of the personnel table (126) for personnel function groups: no field id is known, so FieldsFId finds none and callers leave the column out.</summary>
         W = NotApplicable,
+        FieldSeriesPlanDate = TransSeriesCalculationDate,
+        SeriesGuid = TransSeriesGuid,
+        FieldSeriesDefinition = TransSeriesDefString,
+        FieldStartDateDate = TransStartDate,
+        FieldStartDateTime = TransStartTime,
+        FieldEndDateDate = TransEndDate,
+        FieldEndDateTime = TransEndTime,
+        PeriodicUpdateBasisChangeable = TransSeriesCarryForwardBaseModifiable,
+        SubjectText = TransDescr,
+        SubjectNumber = TransId,
+        ObjTableNo = ParentTableNo,
+        ChildTableNo = ChildTransTableNo,
+        FlagDone = NotApplicable,
+        FieldSeriesNumber = NotApplicable,
     }
 }

@@ -7,6 +7,7 @@ namespace CyroTix.Server.DbLayer.Api.Lib.AppCommunication.Enum
 	public enum DbOrder
 	{
 		Asc = 0,
-		Desc = 1
+		Desc = 1,
+		Descending = Desc
 	}
 }

@@ -14,6 +14,10 @@ namespace CyroTix.Server.DbLayer.Api.Lib.AppCommunication.Enum
 		Catalog = 5,
 		Generic = 6,
 		History = 7,
-		DeleteState = 8
+		DeleteState = 8,
+		StateTableIns = Object,
+		StateTableDel = Catalog,
+		StateTableTrans = Trans,
+		StateTableUTrans = UTrans
 	}
 }
