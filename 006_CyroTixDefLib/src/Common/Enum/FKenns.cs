@@ -390,5 +390,7 @@ namespace CyroTix.DefLib.Common.Enum
         ChildTableNo = ChildTransTableNo,
         FlagDone = NotApplicable,
         FieldSeriesNumber = NotApplicable,
+        Xd_Serientermin = TransStartDate,
+        _global_Serie = TransSeriesGuid,
     }
 }

@@ -9,6 +9,7 @@ namespace CyroTix.Server.DbLayer.Api.Lib.AppCommunication.Enum
 		Normal = 0,
 		Print = 1,
 		Import = 2,
-		Best = 3
+		Best = 3,
+		Bestätigung = Best
 	}
 }
