@@ -376,5 +376,13 @@ namespace CyroTix.DefLib.Common.Enum
         Costcenter = NotApplicable,
         /// <summary>Profile field of the personnel table (126) for personnel function groups: no field id is known, so FieldsFId finds none and callers leave the column out.</summary>
         W = NotApplicable,
+        /// <summary>Date of a series appointment (table 3), the same field as TransStartDate (SetSeriesOf960's series date).</summary>
+        Xd_Serientermin = TransStartDate,
+        /// <summary>Guid of the series an appointment belongs to, the same field as TransSeriesGuid.</summary>
+        _global_Serie = TransSeriesGuid,
+        /// <summary>Store field that restricts the storage catalog (table 53) by store, the same field as ArtikelLager.</summary>
+        fid_pr_store = ArtikelLager,
+        /// <summary>Field naming the container a record is mapped to (its "belongs to"), the same field as AllGehoertZu.</summary>
+        mapping_relationship_container = AllGehoertZu,
     }
 }
