@@ -9,6 +9,7 @@ using CyroTix.Framework.Collection;
 using CyroTix.MultiLang;
 using CyroTix.Server.Configuration.Lib.Util;
 using CyroTix.Server.CoreApi.Lib;
+using CyroTix.Server.DbLayer.Api.Lib.AppCommunication;
 using CyroTix.Server.DbLayer.Api.Lib.AppCommunication.Api;
 using CyroTix.Server.DbLayer.Api.Lib.AppCommunication.Enum;
 using CyroTix.Server.DbLayer.Api.Lib.AppCommunication.Serializables.FromServerOnly;
@@ -260,7 +261,7 @@ namespace CyroTix.Server.DbLayer.Lib.ApiAdapter
                 (int)Fields.Table_Holidays_Field_FIdStateBusinessday)?.DefCat?.DefCatMembers?
                 .FirstOrDefault(m => m.Key == 2)?.Value?.ToString(LHLangs.English, false);
 
-            foreach (StateTableReader reader in CallableFactory.Call<IFilterApi>().InternalRetrieveAll((int) DbObjects.Table_CyroTixHb_Calendar))
+            foreach (StateTableReader reader in CallableFactory.Call<IFilterApi>().InternalRetrieveAll((int) DbObjects.Table_CyroTixHb_Calendar, -1, null, null))
             {
                 string calendarName = reader.Value<string>(null, (int)Fields.Table_Calendar_Field_FShkCalendarIntName);
 
@@ -383,10 +384,10 @@ namespace CyroTix.Server.DbLayer.Lib.ApiAdapter
                 (int)Fields.Table_Calendar_Field_FBSaturday)?.DefCat?.DefCatMembers?
                 .FirstOrDefault(m => m.Key == 1)?.Value?.ToString(LHLangs.English, false);
 
-            foreach (StateTableReader reader in CallableFactory.Call<IFilterApi>().InternalRetrieveAll((int)DbObjects.Table_CyroTixHb_Calendar))
+            foreach (StateTableReader reader in CallableFactory.Call<IFilterApi>().InternalRetrieveAll((int)DbObjects.Table_CyroTixHb_Calendar, -1, null, null))
             {
                 string calendarName = reader.Value<string>(null, (int)Fields.Table_Calendar_Field_FShkCalendarIntName);
-                string firstDayOfWeekValue = reader.Value<string>(null, fieldFirstDay, session);
+                string firstDayOfWeekValue = reader.Value<string>(null, fieldFirstDay, null);
                 // The row holds the member's text, so the member key is found by comparing texts.
                 // The key is the position in the week.
                 int? firstDayOfWeekId = fieldFirstDay?.DefCat?.DefCatMembers?

@@ -436,7 +436,7 @@ namespace CyroTix.Server.DbLayer.Api.Lib.AppCommunication.Serializables.FromServ
         /// <summary>
         /// Returns the current value of this object.
         /// </summary>
-        public T Value<T>(ChangeRangeAdapter changeRange, int fId, IApiSession session) where T : class
+        public T Value<T>(ChangeRangeAdapter changeRange, int fId, IApiSession session = null) where T : class
         {
             var f = this.Key.DefDb().FieldsFId(fId);
             // An unknown field id throws, whereas a null IField passed to the other overload
@@ -485,7 +485,7 @@ namespace CyroTix.Server.DbLayer.Api.Lib.AppCommunication.Serializables.FromServ
         /// <summary>
         /// Returns the current value of this object.
         /// </summary>
-        public T? ValueType<T>(ChangeRangeAdapter changeRange, int fId, IApiSession session) where T : struct
+        public T? ValueType<T>(ChangeRangeAdapter changeRange, int fId, IApiSession session = null) where T : struct
         {
             var f = this.Key.DefDb().FieldsFId(fId);
             if (f == null)
