@@ -123,7 +123,7 @@ namespace CyroTix.DBLayer.Traditional.Context
 			// returning its own.
 			lock (GuidLocker)
 			{
-				var path = Path.Combine(CallableFactory.Call<IAdminApi>().GetDataPath(installId!), "DEFX", isDefDb ? "defdb.guid" : "defview.guid");
+				var path = Path.Combine(CallableFactory.Call<IAdminApi>().GetDataPath(installId!), DefFolder, isDefDb ? "defdb.guid" : "defview.guid");
 				if (File.Exists(path))
 				{
 					var fileContent = File.ReadAllText(path);
@@ -150,7 +150,7 @@ namespace CyroTix.DBLayer.Traditional.Context
 
 			try
 			{
-				var path = Path.Combine(CallableFactory.Call<IAdminApi>().GetDataPath(installId!), "DEFX", isDefDb ? "defdb.guid" : "defview.guid");
+				var path = Path.Combine(CallableFactory.Call<IAdminApi>().GetDataPath(installId!), DefFolder, isDefDb ? "defdb.guid" : "defview.guid");
 				if (File.Exists(path))
 				{
 					File.Delete(path);
@@ -177,7 +177,7 @@ namespace CyroTix.DBLayer.Traditional.Context
 		public string? WriteDefGuid(string? installId, Guid guid, bool isDefDb)
 		{
 			installId = installId ?? SecurityToken.FromThread().InstallId;
-			var path = Path.Combine(CallableFactory.Call<IAdminApi>().GetDataPath(installId!), "DEFX", isDefDb ? "defdb.guid" : "defview.guid");
+			var path = Path.Combine(CallableFactory.Call<IAdminApi>().GetDataPath(installId!), DefFolder, isDefDb ? "defdb.guid" : "defview.guid");
 			if(File.Exists(path))
 			{
 				File.Delete(path);

@@ -86,6 +86,9 @@ namespace CyroTix.DefLib.Core.Db
                 case UTransFieldOrigin.Link:
                     ColumnName = string.Concat("L", columnName);
                     break;
+                // Shared by parent and child (the Guid and the X parent fields): the name stays.
+                case UTransFieldOrigin.Global:
+                    break;
                 // None and any other origin are rejected here.
                 default:
                     throw new Exception("Origin of internal field must be Parent, Child or Link");
