@@ -26,6 +26,7 @@ using CyroTix.Toolkit.License;
 using CyroTix.Toolkit.License.Serialization;
 using CyroTix.Toolkit.Logging;
 using CyroTix.Toolkit.Server;
+using Microsoft.Data.SqlClient;
 
 namespace CyroTix.Server.CoreApi.Lib
 {
@@ -118,6 +119,47 @@ namespace CyroTix.Server.CoreApi.Lib
         private InstallationInfo Info(string installId) => Info(GetInstallIdData(installId));
 
         public string GetDataPath(string installId) => GetInstallIdData(installId).DataPath;
+
+        /// <summary>
+        /// All installations of the settings file.
+        /// </summary>
+        public InstallIdConfiguration[] GetInstallIds() => _settings.InstallIds.Select(i => GetInstallIdData(i.InstallId)).ToArray();
+
+        /// <summary>
+        /// The SqlClient connection string of the installation's database (DbServer, DbName, DbAuth, DbUser, DbPassword,
+        /// DbEncryptConnection, DbNotTrustServerCertificate): the master database instead with useMaster, the given
+        /// authentication, user and password instead with useAlternativeSettings. Datamanagement connections are
+        /// named apart, so that they get their own connections.
+        /// </summary>
+        public string InternalConnectionString(string installId, bool fromDataManagement, bool useMaster, bool useAlternativeSettings, string alternativeAuthentication, string alternativeUserName, string alternativePassword)
+        {
+            var install = GetInstallIdData(installId);
+            var auth = install.DbAuth;
+            var user = install.DbUser;
+            var password = install.DbPassword;
+            if (useAlternativeSettings)
+            {
+                auth = (DbAuthentication)Enum.Parse(typeof(DbAuthentication), alternativeAuthentication, true);
+                user = alternativeUserName;
+                password = alternativePassword;
+            }
+            var builder = new SqlConnectionStringBuilder
+            {
+                DataSource = install.DbServer ?? "",
+                InitialCatalog = useMaster ? "master" : install.DbName,
+                ApplicationName = fromDataManagement ? "CyroTix Datamanagement" : "CyroTix",
+                Encrypt = install.DbEncryptConnection,
+                TrustServerCertificate = !install.DbNotTrustServerCertificate
+            };
+            if (auth == DbAuthentication.MsWindows)
+                builder.IntegratedSecurity = true;
+            else
+            {
+                builder.UserID = user ?? "";
+                builder.Password = password ?? "";
+            }
+            return builder.ConnectionString;
+        }
 
         public LHLangs GetMainLanguage(string installId) => LangHelper.FromString(Info(installId).MainLanguage);
 
@@ -305,8 +347,6 @@ namespace CyroTix.Server.CoreApi.Lib
         public void SetAdminLanguage(string adminLanguage) => throw new NotSupportedException();
         public void DeactivateInstallId(string installId) => throw new NotSupportedException();
         public void ActivateInstallId(string installId) => throw new NotSupportedException();
-        public string InternalConnectionString(string installId, bool fromDataManagement, bool useMaster, bool useAlternativeSettings, string alternativeAuthentication, string alternativeUserName, string alternativePassword) => throw new NotSupportedException();
-        public InstallIdConfiguration[] GetInstallIds() => throw new NotSupportedException();
         public void RevertDefXFromCopy(string installId) => throw new NotSupportedException();
         public bool CheckValidDbAuthentication(string installId) => throw new NotSupportedException();
         public bool CheckValidAlternativeDbAuthentication(string installId, DbAuthentication dbAuth, string dbPass, string dbUser) => throw new NotSupportedException();

@@ -308,7 +308,7 @@ namespace ZalneVio.Common.Factory
 
 						var defwelt = reader["DEFWORLD"] != DBNull.Value ? reader["DEFWORLD"].ToString() : "DEF";
 
-						if (!Directory.Exists(Path.Combine(CallableFactory.Call<IAdminApi>().GetDataPath(_context.InstallId), "DEFX", "VIEW", defwelt)))
+						if (!Directory.Exists(Path.Combine(CallableFactory.Call<IAdminApi>().GetDataPath(_context.InstallId), "defx", "view", defwelt)))
 						{
 							LogWrapper.Write($"[INVALID LOGIN]: InstallId={_context.InstallId}, Username={username}, MandantId={mandantId}, Reason=NoDefWorld", LogCategories.Security);
 							return new Tuple<AuthenticationResult, SecurityToken>(AuthenticationResult.NoDefWorld, null);
