@@ -95,7 +95,8 @@ namespace CyroTix.Stubs.SqlServerStandIn
 
 		/// <summary>
 		/// SQL Server's isolation levels are all taken (the adapter begins Snapshot, or Serializable for data
-		/// management); SQLite's transactions are serializable, which is what both give the statements here.
+		/// management). SQLite's transactions are serializable: Serializable takes the write lock at once, the others
+		/// (Snapshot) read from their snapshot and take it at their first write.
 		/// </summary>
 		protected override DbTransaction BeginDbTransaction(IsolationLevel isolationLevel)
 		{
@@ -103,7 +104,7 @@ namespace CyroTix.Stubs.SqlServerStandIn
 				throw new InvalidOperationException("BeginTransaction requires an open and available Connection.");
 			if (CurrentTransaction != null)
 				throw new InvalidOperationException("SqlConnection does not support parallel transactions.");
-			CurrentTransaction = new StandInTransaction(this, Inner.BeginTransaction(IsolationLevel.Serializable), isolationLevel);
+			CurrentTransaction = new StandInTransaction(this, Inner.BeginTransaction(IsolationLevel.Serializable, isolationLevel != IsolationLevel.Serializable), isolationLevel);
 			return CurrentTransaction;
 		}
 

@@ -31,6 +31,7 @@ namespace CyroTix.Stubs.SqlServerStandIn
 			con.CreateFunction("YEAR", (object[] a) => IsNull(a[0]) ? DBNull.Value : (object)(long)SqlValues.ToDateTime(a[0]).Year, true);
 			con.CreateFunction("MONTH", (object[] a) => IsNull(a[0]) ? DBNull.Value : (object)(long)SqlValues.ToDateTime(a[0]).Month, true);
 			con.CreateFunction("DAY", (object[] a) => IsNull(a[0]) ? DBNull.Value : (object)(long)SqlValues.ToDateTime(a[0]).Day, true);
+			con.CreateFunction("ISNUMERIC", (object[] a) => (object)(IsNumeric(a[0]) ? 1L : 0L), true);
 			con.CreateFunction("TSQL_CONVERT", (object[] a) => Convert(Str(a[0]), a[1], a.Length > 2 && !IsNull(a[2]) ? Int(a[2]) : 0), true);
 		}
 
@@ -41,6 +42,16 @@ namespace CyroTix.Stubs.SqlServerStandIn
 		private static int Int(object o) => o is string s ? int.Parse(s.Trim(), CultureInfo.InvariantCulture) : System.Convert.ToInt32(o, CultureInfo.InvariantCulture);
 
 		private static double Dbl(object o) => System.Convert.ToDouble(o, CultureInfo.InvariantCulture);
+
+		private static bool IsNumeric(object o)
+		{
+			if (o is long || o is double)
+				return true;
+			if (!(o is string s) || s.Trim().Length == 0)
+				return false;
+			return decimal.TryParse(s.Trim(), NumberStyles.Number | NumberStyles.AllowCurrencySymbol | NumberStyles.AllowExponent, CultureInfo.InvariantCulture, out _)
+				|| s.Trim() == "." || s.Trim() == "-" || s.Trim() == "+" || s.Trim() == "$";
+		}
 
 		private static string Left(string s, int n) => n >= s.Length ? s : s.Substring(0, Math.Max(0, n));
 

@@ -463,7 +463,8 @@ namespace CyroTix.Stubs.SqlServerStandIn
 		/// <summary>
 		/// Drops what SQLite has no use for: <c>SET NOCOUNT ON</c> and the other session options, <c>USE db</c>,
 		/// <c>PRINT</c>, table hints <c>WITH (NOLOCK)</c> / <c>(NOLOCK)</c>, index and storage options
-		/// (<c>WITH (PAD_INDEX = OFF ...)</c>, <c>CLUSTERED</c>, <c>ON [PRIMARY]</c>, <c>TEXTIMAGE_ON</c>, <c>INCLUDE (...)</c>).
+		/// (<c>WITH (PAD_INDEX = OFF ...)</c>, <c>CLUSTERED</c>, <c>ON [PRIMARY]</c>, <c>TEXTIMAGE_ON</c>, <c>INCLUDE (...)</c>);
+		/// a collation becomes NOCASE, or BINARY where it is case sensitive (<c>_CS</c>) or binary.
 		/// </summary>
 		private static void DropSettingsAndHints(List<Tok> t)
 		{
@@ -510,6 +511,8 @@ namespace CyroTix.Stubs.SqlServerStandIn
 					Blank(t, i, next);
 				else if (tok.Is("TEXTIMAGE_ON") || tok.Is("FILESTREAM_ON"))
 					Blank(t, i, next < 0 ? i : next);
+				else if (tok.Is("COLLATE") && At(t, next, n => n.Kind == TokKind.Ident || n.Kind == TokKind.Quoted))
+					t[next] = new Tok(TokKind.Ident, t[next].Text.IndexOf("_CS", StringComparison.OrdinalIgnoreCase) >= 0 || t[next].Text.IndexOf("BIN", StringComparison.OrdinalIgnoreCase) >= 0 ? "BINARY" : "NOCASE");
 				else if (tok.Is("GO") && Next(t, i) < 0 && Prev(t, i) < 0)
 					Blank(t, i, i);
 			}
