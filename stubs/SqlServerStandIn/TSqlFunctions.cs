@@ -32,6 +32,7 @@ namespace CyroTix.Stubs.SqlServerStandIn
 			con.CreateFunction("MONTH", (object[] a) => IsNull(a[0]) ? DBNull.Value : (object)(long)SqlValues.ToDateTime(a[0]).Month, true);
 			con.CreateFunction("DAY", (object[] a) => IsNull(a[0]) ? DBNull.Value : (object)(long)SqlValues.ToDateTime(a[0]).Day, true);
 			con.CreateFunction("ISNUMERIC", (object[] a) => (object)(IsNumeric(a[0]) ? 1L : 0L), true);
+			con.CreateFunction("TSQL_GLOB_PATTERN", (object[] a) => IsNull(a[0]) ? DBNull.Value : (object)GlobPattern(Str(a[0])), true);
 			con.CreateFunction("TSQL_CONVERT", (object[] a) => Convert(Str(a[0]), a[1], a.Length > 2 && !IsNull(a[2]) ? Int(a[2]) : 0), true);
 		}
 
@@ -51,6 +52,32 @@ namespace CyroTix.Stubs.SqlServerStandIn
 				return false;
 			return decimal.TryParse(s.Trim(), NumberStyles.Number | NumberStyles.AllowCurrencySymbol | NumberStyles.AllowExponent, CultureInfo.InvariantCulture, out _)
 				|| s.Trim() == "." || s.Trim() == "-" || s.Trim() == "+" || s.Trim() == "$";
+		}
+
+		/// <summary>A LIKE pattern as a GLOB pattern: % -> *, _ -> ?, a literal * or ? in brackets; [...] stays.</summary>
+		private static string GlobPattern(string like)
+		{
+			var sb = new System.Text.StringBuilder();
+			var inClass = false;
+			foreach (var c in like)
+			{
+				if (inClass)
+				{
+					sb.Append(c);
+					inClass = c != ']';
+					continue;
+				}
+				switch (c)
+				{
+					case '%': sb.Append('*'); break;
+					case '_': sb.Append('?'); break;
+					case '*': sb.Append("[*]"); break;
+					case '?': sb.Append("[?]"); break;
+					case '[': sb.Append(c); inClass = true; break;
+					default: sb.Append(c); break;
+				}
+			}
+			return sb.ToString();
 		}
 
 		private static string Left(string s, int n) => n >= s.Length ? s : s.Substring(0, Math.Max(0, n));

@@ -377,6 +377,7 @@ namespace CyroTix.Stubs.SqlServerStandIn
 			DropSchemaPrefix(t);
 			DropSettingsAndHints(t);
 			RewriteFunctions(t);
+			RewriteCaseSensitiveLike(t);
 			RewriteTop(t);
 			RewriteConcatenation(t);
 			RewriteCreateTable(t);
@@ -611,6 +612,34 @@ namespace CyroTix.Stubs.SqlServerStandIn
 						break;
 					}
 				}
+			}
+		}
+
+		/// <summary>
+		/// <c>x LIKE p COLLATE &lt;case sensitive&gt;</c> -> <c>x GLOB TSQL_GLOB_PATTERN(p)</c>: SQLite's LIKE ignores case
+		/// whatever the collation, its GLOB doesn't.
+		/// </summary>
+		private static void RewriteCaseSensitiveLike(List<Tok> t)
+		{
+			for (var i = 0; i < t.Count; i++)
+			{
+				if (!t[i].Is("LIKE"))
+					continue;
+				var first = Next(t, i);
+				if (first < 0)
+					return;
+				var last = first;
+				if (t[first].IsPunct("("))
+					last = Match(t, first);
+				else if (t[first].Kind == TokKind.Ident && At(t, Next(t, first), n => n.IsPunct("(")))
+					last = Match(t, Next(t, first));
+				var collate = Next(t, last);
+				if (!At(t, collate, c => c.Is("COLLATE")) || !At(t, Next(t, collate), c => c.Is("BINARY")))
+					continue;
+				Blank(t, collate, Next(t, collate));
+				t.Insert(last + 1, new Tok(TokKind.Punct, ")"));
+				t.Insert(first, new Tok(TokKind.Raw, "TSQL_GLOB_PATTERN("));
+				t[i] = new Tok(TokKind.Ident, "GLOB");
 			}
 		}
 
