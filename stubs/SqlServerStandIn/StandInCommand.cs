@@ -4,6 +4,7 @@ using System.Collections.Generic;
 using System.Data;
 using System.Data.Common;
 using System.Linq;
+using System.Text.RegularExpressions;
 using Microsoft.Data.Sqlite;
 
 namespace CyroTix.Stubs.SqlServerStandIn
@@ -14,6 +15,7 @@ namespace CyroTix.Stubs.SqlServerStandIn
 		private StandInConnection _connection;
 		private readonly StandInParameterCollection _parameters = new StandInParameterCollection();
 		private SqliteCommand _running;
+		private int _affected;
 
 		public override string CommandText { get; set; } = "";
 
@@ -48,14 +50,10 @@ namespace CyroTix.Stubs.SqlServerStandIn
 
 		public override int ExecuteNonQuery()
 		{
-			var affected = 0;
+			_affected = 0;
 			foreach (var sql in Resolve(Translate()))
-				using (var cmd = Inner(sql))
-				{
-					var n = cmd.ExecuteNonQuery();
-					affected += Math.Max(0, n);
-				}
-			return affected;
+				Run(sql);
+			return _affected;
 		}
 
 		public override object ExecuteScalar()
@@ -68,8 +66,7 @@ namespace CyroTix.Stubs.SqlServerStandIn
 		{
 			var sqls = Resolve(Translate());
 			for (var n = 0; n < sqls.Count - 1; n++)
-				using (var before = Inner(sqls[n]))
-					before.ExecuteNonQuery();
+				Run(sqls[n]);
 			var last = sqls.Count == 0 ? "SELECT NULL WHERE 0" : sqls[sqls.Count - 1];
 			var cmd = Inner(last);
 			try
@@ -93,7 +90,7 @@ namespace CyroTix.Stubs.SqlServerStandIn
 			var values = new Dictionary<string, object>(StringComparer.OrdinalIgnoreCase);
 			foreach (StandInParameter p in _parameters)
 				values[p.ParameterName.TrimStart('@')] = p.Value;
-			var translator = new TSqlTranslator(_connection.Factory.TextColumnsOf(_connection.Inner, _connection.Path), values);
+			var translator = new TSqlTranslator(_connection.Factory.TextColumnsOf(_connection.Inner, _connection.Path), values, _connection.CurrentTransaction != null);
 			return translator.TranslateBatch(CommandText ?? "");
 		}
 
@@ -119,14 +116,24 @@ namespace CyroTix.Stubs.SqlServerStandIn
 				}
 				// run what comes before the IF, then decide
 				foreach (var sql in sqls)
-					using (var cmd = Inner(sql))
-						cmd.ExecuteNonQuery();
+					Run(sql);
 				sqls.Clear();
 				using (var cond = Inner("SELECT CASE WHEN " + step.Condition + " THEN 1 ELSE 0 END"))
 				{
 					var yes = Convert.ToInt64(cond.ExecuteScalar()) == 1;
 					Resolve((yes ? step.Then : step.Else) ?? new List<BatchStep>(), sqls);
 				}
+			}
+		}
+
+		/// <summary>Runs a statement, counting the rows it changed; a transaction statement changes none.</summary>
+		private void Run(string sql)
+		{
+			using (var cmd = Inner(sql))
+			{
+				var n = cmd.ExecuteNonQuery();
+				if (!Regex.IsMatch(sql, @"^\s*(BEGIN TRANSACTION|COMMIT|ROLLBACK)\b", RegexOptions.IgnoreCase))
+					_affected += Math.Max(0, n);
 			}
 		}
 

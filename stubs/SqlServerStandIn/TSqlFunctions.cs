@@ -11,11 +11,8 @@ namespace CyroTix.Stubs.SqlServerStandIn
 		internal static void Register(SqliteConnection con)
 		{
 			con.CreateFunction("NEWID", (object[] a) => (object)SqlValues.ToStorage(Guid.NewGuid()), false);
-			con.CreateFunction("NEWSEQUENTIALID", (object[] a) => (object)SqlValues.ToStorage(Guid.NewGuid()), false);
 			con.CreateFunction("GETDATE", (object[] a) => SqlValues.ToStorage(DateTime.Now), false);
-			con.CreateFunction("SYSDATETIME", (object[] a) => SqlValues.ToStorage(DateTime.Now), false);
 			con.CreateFunction("GETUTCDATE", (object[] a) => SqlValues.ToStorage(DateTime.UtcNow), false);
-			con.CreateFunction("SYSUTCDATETIME", (object[] a) => SqlValues.ToStorage(DateTime.UtcNow), false);
 			con.CreateFunction("LEN", (object[] a) => IsNull(a[0]) ? DBNull.Value : (object)(long)Str(a[0]).TrimEnd(' ').Length, true);
 			con.CreateFunction("DATALENGTH", (object[] a) => IsNull(a[0]) ? DBNull.Value : (object)(long)(a[0] is byte[] b ? b.Length : Str(a[0]).Length * 2), true);
 			con.CreateFunction("CHARINDEX", (object[] a) => CharIndex(a), true);

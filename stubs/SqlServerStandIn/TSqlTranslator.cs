@@ -65,7 +65,7 @@ namespace CyroTix.Stubs.SqlServerStandIn
 		private static readonly HashSet<string> TextFunctions = new HashSet<string>(StringComparer.OrdinalIgnoreCase)
 		{
 			"SUBSTRING", "SUBSTR", "TSQL_LEFT", "TSQL_RIGHT", "LTRIM", "RTRIM", "TRIM", "UPPER", "LOWER", "REPLACE", "REPLICATE",
-			"SPACE", "STR", "CHAR", "NCHAR", "CONCAT", "FORMAT", "QUOTENAME", "NEWID", "STUFF"
+			"SPACE", "STR", "CHAR", "NCHAR", "CONCAT", "FORMAT", "QUOTENAME"
 		};
 
 		private static readonly HashSet<string> PassThroughFunctions = new HashSet<string>(StringComparer.OrdinalIgnoreCase)
@@ -87,11 +87,14 @@ namespace CyroTix.Stubs.SqlServerStandIn
 
 		private readonly ISet<string> _textColumns;
 		private readonly IDictionary<string, object> _parameters;
+		private readonly bool _inTransaction;
 
 		/// <param name="textColumns">names of the database's columns of a character type (for <c>+</c> on strings)</param>
 		/// <param name="parameters">the command's parameter values by name without <c>@</c></param>
-		internal TSqlTranslator(ISet<string> textColumns, IDictionary<string, object> parameters)
+		/// <param name="inTransaction">whether the connection has a transaction open (a batch's own BEGIN/COMMIT TRANSACTION then nest in it)</param>
+		internal TSqlTranslator(ISet<string> textColumns, IDictionary<string, object> parameters, bool inTransaction = false)
 		{
+			_inTransaction = inTransaction;
 			_textColumns = textColumns ?? new HashSet<string>(StringComparer.OrdinalIgnoreCase);
 			_parameters = parameters ?? new Dictionary<string, object>(StringComparer.OrdinalIgnoreCase);
 		}
@@ -261,11 +264,20 @@ namespace CyroTix.Stubs.SqlServerStandIn
 			var steps = new List<BatchStep>();
 			var plain = new List<Tok>();
 			var depth = 0;
+			var cases = 0;
 			while (pos < t.Count)
 			{
 				var tok = t[pos];
 				if (tok.IsPunct("(")) depth++;
 				else if (tok.IsPunct(")")) depth--;
+				else if (tok.Is("CASE")) cases++;
+				else if (tok.Is("END") && cases > 0)
+				{
+					cases--;
+					plain.Add(tok);
+					pos++;
+					continue;
+				}
 				if (depth == 0 && tok.Is("IF") && !At(t, Prev(t, pos), p => p.Is("TABLE") || p.Is("INDEX") || p.Is("VIEW") || p.Is("TRIGGER")))
 				{
 					Flush(steps, plain);
@@ -278,7 +290,17 @@ namespace CyroTix.Stubs.SqlServerStandIn
 					pos++;
 					break;
 				}
-				if (depth == 0 && tok.Is("BEGIN") && !At(t, Next(t, pos), n => n.Is("TRAN") || n.Is("TRANSACTION")))
+				if (depth == 0 && (tok.Is("COMMIT") || tok.Is("ROLLBACK") || tok.Is("BEGIN") && At(t, Next(t, pos), n => n.Is("TRAN") || n.Is("TRANSACTION"))))
+				{
+					// a transaction statement is a step of its own (it changes no rows)
+					Flush(steps, plain);
+					plain.Add(tok);
+					for (pos++; pos < t.Count && !t[pos].IsPunct(";") && !(t[pos].Kind == TokKind.Ident && (StatementStarts.Contains(t[pos].Text) || AlwaysStarts.Contains(t[pos].Text) || t[pos].Is("END") || t[pos].Is("ELSE"))); pos++)
+						plain.Add(t[pos]);
+					Flush(steps, plain);
+					continue;
+				}
+				if (depth == 0 && tok.Is("BEGIN"))
 				{
 					Flush(steps, plain);
 					pos++;
@@ -337,13 +359,16 @@ namespace CyroTix.Stubs.SqlServerStandIn
 			}
 			var stmt = new List<Tok>();
 			var depth = 0;
+			var cases = 0;
 			while (pos < t.Count)
 			{
 				var tok = t[pos];
-				if (depth == 0 && (tok.IsPunct(";") || tok.Is("ELSE") || tok.Is("END")))
+				if (depth == 0 && cases == 0 && (tok.IsPunct(";") || tok.Is("ELSE") || tok.Is("END")))
 					break;
 				if (tok.IsPunct("(")) depth++;
 				else if (tok.IsPunct(")")) depth--;
+				else if (tok.Is("CASE")) cases++;
+				else if (tok.Is("END")) cases--;
 				stmt.Add(tok);
 				pos++;
 			}
@@ -374,6 +399,7 @@ namespace CyroTix.Stubs.SqlServerStandIn
 		{
 			var t = Tokenize(tsql);
 			SeparateStatements(t);
+			RewriteTransactionStatements(t);
 			DropSchemaPrefix(t);
 			DropSettingsAndHints(t);
 			RewriteFunctions(t);
@@ -386,7 +412,8 @@ namespace CyroTix.Stubs.SqlServerStandIn
 
 		private static readonly HashSet<string> AlwaysStarts = new HashSet<string>(StringComparer.OrdinalIgnoreCase)
 		{
-			"INSERT", "UPDATE", "DELETE", "CREATE", "DROP", "ALTER", "DECLARE", "MERGE", "TRUNCATE", "EXEC", "EXECUTE", "PRINT", "USE"
+			"INSERT", "UPDATE", "DELETE", "CREATE", "DROP", "ALTER", "DECLARE", "MERGE", "TRUNCATE", "EXEC", "EXECUTE", "PRINT", "USE",
+			"BEGIN", "COMMIT", "ROLLBACK"
 		};
 
 		/// <summary>T-SQL's statements need no ';' between them, SQLite's do: one goes before each statement that follows another.</summary>
@@ -434,7 +461,34 @@ namespace CyroTix.Stubs.SqlServerStandIn
 			}
 		}
 
-		/// <summary><c>dbo.T</c>, <c>[dbo].[T]</c> -> <c>T</c>; <c>INFORMATION_SCHEMA.TABLES/COLUMNS</c> -> the same from SQLite's catalogue.</summary>
+		/// <summary>
+		/// <c>BEGIN TRAN[SACTION] [name]</c>, <c>COMMIT [TRAN[SACTION]] [name]</c> -> SQLite's BEGIN/COMMIT; inside the
+		/// connection's open transaction they nest as in SQL Server and are dropped. <c>INSERT t</c> -> <c>INSERT INTO t</c>.
+		/// </summary>
+		private void RewriteTransactionStatements(List<Tok> t)
+		{
+			for (var i = 0; i < t.Count; i++)
+			{
+				var next = Next(t, i);
+				if (t[i].Is("INSERT") && At(t, next, n => !n.Is("INTO")))
+				{
+					t[i] = new Tok(TokKind.Raw, "INSERT INTO");
+					continue;
+				}
+				var begin = t[i].Is("BEGIN") && At(t, next, n => n.Is("TRAN") || n.Is("TRANSACTION"));
+				if (!begin && !t[i].Is("COMMIT"))
+					continue;
+				var end = At(t, next, n => n.Is("TRAN") || n.Is("TRANSACTION") || n.Is("WORK")) ? next : i;
+				var name = Next(t, end);
+				if (end != i && At(t, name, n => (n.Kind == TokKind.Ident || n.Kind == TokKind.Param) && !StatementStarts.Contains(n.Text) && !AlwaysStarts.Contains(n.Text)))
+					end = name;
+				Blank(t, i, end);
+				if (!_inTransaction)
+					t[i] = new Tok(TokKind.Raw, begin ? "BEGIN TRANSACTION" : "COMMIT");
+			}
+		}
+
+		/// <summary><c>dbo.T</c>, <c>[dbo].[T]</c> -> <c>T</c>; <c>INFORMATION_SCHEMA.TABLES</c> -> the same from SQLite's catalogue.</summary>
 		private static void DropSchemaPrefix(List<Tok> t)
 		{
 			for (var i = 0; i < t.Count; i++)
@@ -451,11 +505,6 @@ namespace CyroTix.Stubs.SqlServerStandIn
 					{
 						Blank(t, i, view);
 						t[i] = new Tok(TokKind.Raw, "(SELECT name COLLATE NOCASE AS TABLE_NAME, 'dbo' AS TABLE_SCHEMA, 'BASE TABLE' AS TABLE_TYPE FROM sqlite_master WHERE type = 'table')");
-					}
-					else if (At(t, view, v => v.IsName("COLUMNS")))
-					{
-						Blank(t, i, view);
-						t[i] = new Tok(TokKind.Raw, "(SELECT m.name COLLATE NOCASE AS TABLE_NAME, p.name COLLATE NOCASE AS COLUMN_NAME, p.type AS DATA_TYPE, 'dbo' AS TABLE_SCHEMA FROM sqlite_master m JOIN pragma_table_info(m.name) p WHERE m.type = 'table')");
 					}
 				}
 			}
@@ -561,7 +610,6 @@ namespace CyroTix.Stubs.SqlServerStandIn
 						t[i] = new Tok(TokKind.Ident, "TSQL_" + name);
 						break;
 					case "SCOPE_IDENTITY":
-					case "IDENT_CURRENT":
 						t[i] = new Tok(TokKind.Raw, "last_insert_rowid()");
 						Blank(t, open, Match(t, open));
 						break;
