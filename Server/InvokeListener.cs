@@ -19,6 +19,7 @@ namespace CyroTix.Server.Host
     public sealed class InvokeListener : IDisposable
     {
         private readonly HttpListener _listener = new HttpListener();
+        private volatile bool _closed;
         private readonly ConcurrentDictionary<Guid, HttpBasedServerCommunicationChannel> _channels = new ConcurrentDictionary<Guid, HttpBasedServerCommunicationChannel>();
 
         /// <summary>
@@ -47,7 +48,7 @@ namespace CyroTix.Server.Host
                 {
                     context = _listener.GetContext();
                 }
-                catch (Exception) when (!_listener.IsListening)
+                catch (Exception) when (_closed || !_listener.IsListening)
                 {
                     return;
                 }
@@ -124,6 +125,8 @@ namespace CyroTix.Server.Host
 
         public void Dispose()
         {
+            // set first: closing fails the pending GetContext before the listener counts as stopped
+            _closed = true;
             _listener.Close();
         }
     }

@@ -1,19 +1,23 @@
 using System;
+using System.IO;
 using System.Linq;
 using System.Reflection;
 using System.Threading;
 using CyroTix.Db.Connection.License;
+using CyroTix.Db.Connectionlib.Connection;
 using CyroTix.DbLayer.Lib.Layer;
 using CyroTix.Framework.Session;
 using CyroTix.Framework.Unity;
 using CyroTix.Restricts.Restriction;
 using CyroTix.Server.Configuration.Util;
+using CyroTix.Server.CoreApi.Lib;
 using CyroTix.Server.CoreApi.Lib.Network;
 using CyroTix.Server.Network.Lib.Callable;
 using CyroTix.Server.Network.Lib.Dispatcher;
 using CyroTix.Server.Network.Lib.RemoteTable.RemoteTable;
 using CyroTix.Server.Network.Lib.Security;
 using CyroTix.Server.Network.Lib.Security.Impl;
+using CyroTix.Stubs.SqlServerStandIn;
 using CyroTix.Toolkit.Session;
 using CyroTix.Vfm.Common.Network;
 using Unity;
@@ -26,14 +30,16 @@ namespace CyroTix.Server.Host
     public static class Program
     {
         /// <summary>
-        /// <c>CyroTix.Server [--host NAME] [--port N]</c>: listens on this machine (localhost, port 10000 unless told).
+        /// <c>CyroTix.Server [--host NAME] [--port N] [--sql-standin FOLDER]</c>: listens on this machine (localhost, port
+        /// 10000 unless told); with --sql-standin the installations' databases are the stand-in's in FOLDER instead of
+        /// their SQL Servers.
         /// </summary>
         public static int Main(string[] args)
         {
             var host = Argument(args, "--host") ?? "localhost";
             var port = int.Parse(Argument(args, "--port") ?? "10000");
 
-            Register(UnityBase.Container);
+            Register(UnityBase.Container, Argument(args, "--sql-standin"));
             using (var listener = new InvokeListener(host, port))
             {
                 listener.Start();
@@ -54,9 +60,11 @@ namespace CyroTix.Server.Host
 
         /// <summary>
         /// What the server side resolves: the call table, the dispatcher, the proxy factory, the session tokens and the
-        /// implementation of each interface of the call table that the parts hold.
+        /// implementation of each interface of the call table that the parts hold. The database connections come from
+        /// SqlClient, or from the SQL Server stand-in in <paramref name="sqlStandIn"/> when that folder is given (a
+        /// database not yet there is made from the schema script database.sql in its installation's data path).
         /// </summary>
-        public static void Register(IUnityContainer container)
+        public static void Register(IUnityContainer container, string sqlStandIn = null)
         {
             // The call table names its interfaces by the assembly names of the original libraries; every part is
             // compiled into the one assembly now.
@@ -73,9 +81,15 @@ namespace CyroTix.Server.Host
             container.RegisterType<IDbLayerFactory, MsSqlDbLayerFactory>(new ContainerControlledLifetimeManager());
             container.RegisterType<IRestrictsDbLayerFactory, RestrictsDbLayerFactory>(new ContainerControlledLifetimeManager());
             container.RegisterType<IRestrictsConfiguration, RestrictsConfiguration>(new ContainerControlledLifetimeManager());
+            container.RegisterInstance<IConnectionFactory>(sqlStandIn == null
+                ? new MsSqlConnectionFactory()
+                : new MsSqlConnectionFactory(new StandInProviderFactory(Directory.CreateDirectory(sqlStandIn).FullName, dbName =>
+                    File.ReadAllText(Path.Combine(CallableFactory.Call<IAdminApi>().GetInstallIds().First(i => string.Equals(i.DbName, dbName, StringComparison.OrdinalIgnoreCase)).DataPath, "database.sql")))));
             container.RegisterInstance<ISecurityTokenAuthenticatorFactory>(
                 new SecurityTokenAuthenticatorFactory(SecurityTokenAuthenticator.Instance, ClientSecurityAuthenticator.Instance));
             container.RegisterType<IRightsSettingsFactory, RightsSettingsFactory>(new ContainerControlledLifetimeManager());
+            // The culture a session binds to its thread (SecurityToken.Bind), as the app's Bootstrapper registers it.
+            container.RegisterType<ICultureSettings, IgnoreCultureSettings>(new ContainerControlledLifetimeManager());
 
             var types = assembly.GetTypes();
             foreach (var api in new ServerRemoteCallTable().Apis)

@@ -98,5 +98,40 @@ namespace CyroTix.Tests.MobileHost
             Assert.Contains(screen, l => l.Contains("entry ServerAddress: \"" + address + "\""));
             Assert.Contains(screen, l => l.Contains("button LoginButton"));
         }
+
+        [Fact]
+        public void LoginOfTheDemoAdminAtTheStartedServer_ShowsTheLicenceRefusal()
+        {
+            var root = AppContext.BaseDirectory;
+            while (!File.Exists(Path.Combine(root, "CyroTix.csproj")))
+                root = Path.GetDirectoryName(root);
+            var probe = new TcpListener(IPAddress.Loopback, 0);
+            probe.Start();
+            var port = ((IPEndPoint)probe.LocalEndpoint).Port;
+            probe.Stop();
+            var databases = Path.Combine(_home, "databases");
+            using (var server = System.Diagnostics.Process.Start(new ProcessStartInfo("dotnet",
+                $"\"{Path.Combine(root, "Server", "bin", "Debug", "net10.0", "CyroTix.Server.dll")}\" --port {port} --sql-standin \"{databases}\"")
+                { RedirectStandardOutput = true, UseShellExecute = false }))
+            {
+                try
+                {
+                    Assert.StartsWith("listening on", server.StandardOutput.ReadLine());
+                    WaitForScreen(l => l.Contains("button LoginButton"), 180);
+                    foreach (var command in new[] { "set UserLogin admin", "set UserPassword secret", "set ServerAddress localhost:" + port,
+                        "set InstallId DEMO", "set ClientNumber 1", "tap LoginButton" })
+                        _host.StandardInput.WriteLine(command);
+
+                    // The demo installation has no licence: the minimal guard refuses the session, in the app's words.
+                    var screen = WaitForScreen(l => l.Contains("label Label:") && l.Contains("Anmeldung"), 60);
+                    Assert.Contains(screen, l => l.Contains("label Label:") && l.Contains("Anmeldung fehlgeschlagen. (UserLimitHit)"));
+                }
+                finally
+                {
+                    server.Kill();
+                    server.WaitForExit();
+                }
+            }
+        }
     }
 }

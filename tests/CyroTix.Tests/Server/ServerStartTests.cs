@@ -4,6 +4,7 @@ using System.IO;
 using System.Net;
 using System.Net.Sockets;
 using System.Reflection;
+using System.Security.Authentication;
 using CyroTix.Framework.Session;
 using CyroTix.Framework.Unity;
 using CyroTix.Mobile.Network;
@@ -16,6 +17,7 @@ using CyroTix.Server.Network.Lib.Dispatcher;
 using CyroTix.Server.Network.Lib.RemoteTable.RemoteTable;
 using CyroTix.Server.Network.Lib.Util;
 using CyroTix.Tests.Part008;
+using CyroTix.Toolkit.Exceptions;
 using CyroTix.Toolkit.Util;
 using CyroTix.Vfm.Common.Network;
 using Unity;
@@ -26,13 +28,15 @@ using Xunit;
 namespace CyroTix.Tests.Server
 {
     /// <summary>
-    /// Starts the server program (Server/, built before the tests) on a free loopback port and calls it with the app's
-    /// own client classes: CallableFactory, the mobile proxy and the HTTP channel, registered as the app's Bootstrapper does.
+    /// Starts the server program (Server/, built before the tests) on a free loopback port, its databases the SQL Server
+    /// stand-in's in a temp folder, and calls it with the app's own client classes: CallableFactory, the mobile proxy and
+    /// the HTTP channel, registered as the app's Bootstrapper does.
     /// </summary>
     [Collection(UnityCollection.Name)]
     public sealed class ServerStartTests : IDisposable
     {
         private readonly System.Diagnostics.Process _server;
+        private readonly string _databases = Path.Combine(Path.GetTempPath(), "cyrotix-server-" + Guid.NewGuid().ToString("N"));
 
         public ServerStartTests()
         {
@@ -45,7 +49,7 @@ namespace CyroTix.Tests.Server
             probe.Stop();
 
             _server = System.Diagnostics.Process.Start(new ProcessStartInfo("dotnet",
-                $"\"{Path.Combine(root, "Server", "bin", "Debug", "net10.0", "CyroTix.Server.dll")}\" --port {port}")
+                $"\"{Path.Combine(root, "Server", "bin", "Debug", "net10.0", "CyroTix.Server.dll")}\" --port {port} --sql-standin \"{_databases}\"")
             {
                 RedirectStandardOutput = true,
                 UseShellExecute = false
@@ -82,6 +86,37 @@ namespace CyroTix.Tests.Server
             AppDomain.CurrentDomain.AssemblyResolve -= ResolveParts;
             _server.Kill();
             _server.WaitForExit();
+            if (Directory.Exists(_databases))
+                Directory.Delete(_databases, true);
+        }
+
+        private static SecurityToken SignIn(string installId, string password) =>
+            CallableFactory.Call<IRightsApi>().Authenticate(installId, Util.GetProductVersion().ToString(), 1, "admin",
+                Util.BuildTransportHash(password, CallableFactory.Call<IRightsApi>().Salt()), false, TokenSource.Mobile);
+
+        [Fact]
+        public void DemoAdminWithTheRightPassword_IsRefusedByTheMinimalLicenceGuard()
+        {
+            // The demo installation has no licence file; its database comes from the schema script.
+            var ex = Assert.Throws<AuthenticationException>(() => SignIn("DEMO", "secret"));
+
+            Assert.Equal("Anmeldung fehlgeschlagen. (UserLimitHit)", ex.Message);
+        }
+
+        [Fact]
+        public void DemoAdminWithAWrongPassword_IsRefusedAsAnInvalidPassword()
+        {
+            var ex = Assert.Throws<AuthenticationException>(() => SignIn("DEMO", "Secret"));
+
+            Assert.Equal("Anmeldung fehlgeschlagen. (PasswordInvalid)", ex.Message);
+        }
+
+        [Fact]
+        public void SignInToAnInstallIdTheServerDoesNotHold_IsRefusedWithTheInstallIdError()
+        {
+            var ex = Assert.Throws<InstallIdException>(() => SignIn("NODEMO", "secret"));
+
+            Assert.Contains("NODEMO", ex.Message);
         }
 
         [Fact]
