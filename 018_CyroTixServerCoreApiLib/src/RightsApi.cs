@@ -63,7 +63,7 @@ namespace CyroTix.Server.CoreApi.Lib
         /// The token of a succeeded sign-in if the installation's licence allows one more session
         /// (without a licence the minimal guard answers); a refused session is removed again.
         /// </summary>
-        private static SecurityToken CheckLicence(Tuple<AuthenticationResult, SecurityToken> result, string installId, int mandantId, TokenSource tokenSource)
+        internal static SecurityToken CheckLicence(Tuple<AuthenticationResult, SecurityToken> result, string installId, int mandantId, TokenSource tokenSource)
         {
             var authResult = result?.Item1 ?? AuthenticationResult.UserDoesNotExist;
             var token = authResult == AuthenticationResult.Succeeded ? result.Item2 : null;
