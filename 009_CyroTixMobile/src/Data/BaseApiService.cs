@@ -165,7 +165,7 @@ namespace CyroTix.Mobile.Data
                 var reauthdata = new Dictionary<string, string>
                 {
                     [SecureStoreSalt] = result.Salt,
-                    [SecureStoreFirstHash] = ReauthToken.ComputeHash(password, result.InitSalt),
+                    [SecureStoreFirstHash] = ReauthToken.ComputeInitialHash(result.InitSalt, password),
                     [SecureStoreTicketId] = result.Id.ToString(),
                     [SecureStoreServer] = CallableFactory.Server,
                     [SecureStoreInstallId] = SecurityToken.FromThread().InstallId,

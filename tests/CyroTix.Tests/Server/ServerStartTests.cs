@@ -85,11 +85,10 @@ namespace CyroTix.Tests.Server
         }
 
         [Fact]
-        public void CallToAnInterfaceTheServerHoldsNoImplementationFor_ComesBackAsTheDispatchersError()
+        public void ReauthenticationWithATicketTheServerNeverIssued_GivesNoSession()
         {
-            // The dispatcher invokes the method on no object and sends that failure back as the call's result.
-            // IReauthApi: the server holds no implementation, and this member needs no session.
-            Assert.Throws<TargetException>(() => CallableFactory.Call<IReauthApi>().AuthenticateWithReauthenticationTicket("X", "device", TokenSource.Mobile, Guid.Empty, "hash"));
+            // IReauthApi's sign-in needs no session; the started server registered its implementation (ReauthApi).
+            Assert.Null(CallableFactory.Call<IReauthApi>().AuthenticateWithReauthenticationTicket("X", "device", TokenSource.Mobile, Guid.NewGuid(), "hash"));
         }
 
         [Fact]
