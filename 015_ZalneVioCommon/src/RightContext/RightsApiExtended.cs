@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
+using System.Security.Authentication;
 using ZalroNor.Context;
 using ZalneVio.Common.ComponentRole;
 using ZalneVio.Common.Factory;
@@ -11,6 +12,7 @@ using ZalneVio.Common.Util;
 using CyroTix.Db.Connectionlib.RecordSet.DataSet;
 using CyroTix.DefLib.Access.Db;
 using CyroTix.Framework.Session;
+using CyroTix.MultiLang;
 using CyroTix.Restricts.Manager;
 using CyroTix.Restricts.Option.Impl;
 using CyroTix.Restricts.Restriction.Impl;
@@ -53,15 +55,20 @@ namespace ZalneVio.Common.RightContext
         }
 
         /// <summary>
-        /// A session for the user (by user id) and client; without a password the user is taken as he is (a script
-        /// running as him). The installation's licence decides as at every sign-in.
+        /// A session for the user (by user id) and client with his password; an administrator may leave the password
+        /// empty (a script running as the user). The installation's licence decides as at every sign-in.
         /// </summary>
         public string CreateSession(string installId, string userId, string password, int mandantId, IAppContext env)
         {
-            var source = SecurityToken.FromThread()?.TokenSource ?? TokenSource.System;
-            var result = VfmFactoryPool.Instance.Get(installId).Authenticate(userId, password, mandantId, null, null, null, env,
-                true, source, true, string.IsNullOrEmpty(password));
-            return RightsApi.CheckLicence(result, installId, mandantId, source).Token;
+            var caller = SecurityToken.FromThread();
+            var withoutPassword = string.IsNullOrEmpty(password);
+            if (withoutPassword && !CheckGlobalRights(caller.InstallId, caller.UserId, GlobalRights.Administrator))
+                throw new AuthenticationException(LangHelper.T("8726#Anmeldung fehlgeschlagen.") + " (" + AuthenticationResult.PasswordInvalid + ")");
+
+            var pwHash = withoutPassword ? null : CyroTix.Toolkit.Util.Util.BuildTransportHash(password, VfmFactory.GetTempSalt());
+            var result = VfmFactoryPool.Instance.Get(installId).Authenticate(userId, pwHash, mandantId, null, null, null, env,
+                true, caller.TokenSource, true, withoutPassword);
+            return RightsApi.CheckLicence(result, installId, mandantId, caller.TokenSource).Token;
         }
 
         /// <summary>
@@ -275,10 +282,18 @@ namespace ZalneVio.Common.RightContext
             throw new NotSupportedException();
         }
 
+        /// <summary>
+        /// Stores the user (login and user id the user name) with the password hash; an existing user of that name gets
+        /// the new password.
+        /// </summary>
         public User AddNewUser(string installId, string username, string password, int mandantId, RestrictionSet restrictionOptions,
             string userId, IApiSession apiSession, CallSource callSource = CallSource.Server)
         {
-            throw new NotSupportedException();
+            installId = Install(installId);
+            var user = new User(username) { LoginName = username };
+            DbPersisterPool.Instance.Get(installId).PersistUser(user, password, installId, mandantId, restrictionOptions, userId, apiSession);
+            UserPool.Instance.Clear();
+            return user;
         }
 
         public bool RoleExist(string installId, string rolename, Guid? apiSessionGuid = null)
@@ -286,9 +301,16 @@ namespace ZalneVio.Common.RightContext
             return RightManagerUtilPool.Instance.Get(Install(installId)).RoleExist(rolename, Session(apiSessionGuid));
         }
 
+        /// <summary>
+        /// Stores the role as the root of its own tree (an existing role of that name is kept).
+        /// </summary>
         public Role AddNewRole(string installId, string roleName, IApiSession apiSession = null, CallSource callSource = CallSource.Server)
         {
-            throw new NotSupportedException();
+            installId = Install(installId);
+            var role = new Role { Name = roleName };
+            DbPersisterPool.Instance.Get(installId).PersistRole(role, apiSession);
+            RolePool.Instance.Clear();
+            return role;
         }
 
         public void PersistMandatorMapping(string roleName, string mandatorName, bool delete, string vfmUser, string installId, CallSource callSource = CallSource.Server)
@@ -324,9 +346,14 @@ namespace ZalneVio.Common.RightContext
             throw new NotSupportedException();
         }
 
+        /// <summary>
+        /// Stores the restriction (a <see cref="UserRestriction"/>) for the role.
+        /// </summary>
         public UserRestriction PersistRoleRestriction(object restriction, string roleName, string vfmUser, string installId, IApiSession apiSession = null, CallSource callSource = CallSource.Server)
         {
-            throw new NotSupportedException();
+            var userRestriction = (UserRestriction)restriction;
+            DbPersisterPool.Instance.Get(Install(installId)).PersistRestriction(userRestriction, roleName, vfmUser, apiSession);
+            return userRestriction;
         }
 
         public void DeleteObsoleteRestrictions(Guid restrictionId, string roleName, List<object> restrictionList, string installId, CallSource callSource = CallSource.Server)
@@ -431,9 +458,15 @@ namespace ZalneVio.Common.RightContext
             throw new NotSupportedException();
         }
 
+        /// <summary>
+        /// Stores the role (<see cref="AddNewRole"/>) and marks it a personnel function group.
+        /// </summary>
         public void AddNewPersonnelFunctionGroup(string roleName, string installId, IApiSession apiSession = null, CallSource callSource = CallSource.Server)
         {
-            throw new NotSupportedException();
+            installId = Install(installId);
+            AddNewRole(installId, roleName, apiSession);
+            DbPersisterPool.Instance.Get(installId).ResetPersonalFunctionGroup(roleName, true);
+            RolePool.Instance.Clear();
         }
 
         public void SaveRoleStartDate(string installId, DateTime startDate, string roleName, CallSource callSource = CallSource.Server)
@@ -456,16 +489,39 @@ namespace ZalneVio.Common.RightContext
             throw new NotSupportedException();
         }
 
+        /// <summary>
+        /// Adds the global rights to those of the role.
+        /// </summary>
         public void AddGlobalRightsToRole(IList<int> rightList, string roleName, IApiSession apiSession = null,
             CallSource callSource = CallSource.Server)
         {
-            throw new NotSupportedException();
+            var installId = Install(null);
+            var role = VfmFactoryPool.Instance.Get(installId).BuildUpRole(roleName, apiSession) ?? throw new ArgumentException("role " + roleName + " not found");
+            var globalRight = role.Rights.OfType<GlobalRight>().FirstOrDefault();
+            if (globalRight == null)
+                role.Rights.Add(new GlobalRight(rightList.Distinct().ToList()));
+            else
+                globalRight.GblRightList.AddRange(rightList.Where(right => !globalRight.GblRightList.Contains(right)).Distinct());
+            DbPersisterPool.Instance.Get(installId).PersistGlobalRight(role, apiSession);
+            RolePool.Instance.Clear();
         }
 
+        /// <summary>
+        /// Adds the table rights (flags of <see cref="TableRights"/>) on the table to those of the role.
+        /// </summary>
         public void AddTableRightsToRole(IList<int> rightList, int tableNo, string roleName, IApiSession apiSession = null,
             CallSource callSource = CallSource.Server)
         {
-            throw new NotSupportedException();
+            var installId = Install(null);
+            var role = VfmFactoryPool.Instance.Get(installId).BuildUpRole(roleName, apiSession) ?? throw new ArgumentException("role " + roleName + " not found");
+            var rights = rightList.Aggregate((TableRights)0, (all, right) => all | (TableRights)right);
+            var tableRight = role.Rights.OfType<TableRight>().FirstOrDefault(right => right.TblNo == tableNo);
+            if (tableRight == null)
+                role.Rights.Add(new TableRight(tableNo, rights));
+            else
+                tableRight.TblRights |= rights;
+            DbPersisterPool.Instance.Get(installId).PersistTableRight(role, apiSession);
+            RolePool.Instance.Clear();
         }
 
         public RestrictionSet GetUserRestrictionOptions(string installId, string userName, bool isAdmin, IApiSession apiSession = null)
@@ -536,10 +592,16 @@ namespace ZalneVio.Common.RightContext
             return RightManagerUtilPool.Instance.Get(Install(null)).GetUsersWithGlobalRight(globalRight);
         }
 
+        /// <summary>
+        /// Deletes the role's restrictions whose filter is the given one.
+        /// </summary>
         public void DeleteRestrictionFromRole(string restrictionXml, string roleName,
             CallSource callSource = CallSource.Server)
         {
-            throw new NotSupportedException();
+            var installId = Install(null);
+            var kept = VfmFactoryPool.Instance.Get(installId).BuildUpRestrictionManager(new[] { roleName }, null, false, null)
+                .OfType<UserRestriction>().Where(restriction => restriction.Filter2Xml != restrictionXml).ToList();
+            DbPersisterPool.Instance.Get(installId).DeleteObsoleteRestrictions(roleName, kept);
         }
     }
 }
