@@ -149,9 +149,12 @@ namespace ZalneVio.Common.RightContext
 
             var roles = GetRoleListOfUser(token.InstallId, token.UserId, apiSession?.Id).GetRolesRecursive()
                 .Where(role => !isPersFunctionalGroup || role.IsPersFunctionalGroup).Select(role => role.Name).Distinct().ToArray();
-            var world = DefDbWorld.CreateDefDbWorld();
-            foreach (var restriction in vfm.BuildUpRestrictionManager(roles, apiSession, true, null).OfType<UserRestriction>())
-                options.Add(new UserRestrictionOption(restriction, world));
+            var restrictions = vfm.BuildUpRestrictionManager(roles, apiSession, true, null).OfType<UserRestriction>().ToList();
+            if (restrictions.Count > 0)
+            {
+                var world = DefDbWorld.CreateDefDbWorld();
+                options.AddRange(restrictions.Select(restriction => new UserRestrictionOption(restriction, world)));
+            }
             return options;
         }
 
