@@ -6,8 +6,11 @@ using System.Threading;
 using CyroTix.Db.Connection.License;
 using CyroTix.Db.Connectionlib.Connection;
 using CyroTix.DbLayer.Lib.Layer;
+using CyroTix.DBLayer.Traditional.Context;
+using CyroTix.DefLib.Access;
 using CyroTix.Framework.Session;
 using CyroTix.Framework.Unity;
+using CyroTix.Mobile.Service;
 using CyroTix.Restricts.Restriction;
 using CyroTix.Server.Configuration.Util;
 using CyroTix.Server.CoreApi.Lib;
@@ -18,6 +21,8 @@ using CyroTix.Server.Network.Lib.RemoteTable.RemoteTable;
 using CyroTix.Server.Network.Lib.Security;
 using CyroTix.Server.Network.Lib.Security.Impl;
 using CyroTix.Stubs.SqlServerStandIn;
+using CyroTix.Toolkit.IO;
+using CyroTix.Toolkit.IO.NonCached;
 using CyroTix.Toolkit.Session;
 using CyroTix.Vfm.Common.Network;
 using Unity;
@@ -90,6 +95,11 @@ namespace CyroTix.Server.Host
             container.RegisterType<IRightsSettingsFactory, RightsSettingsFactory>(new ContainerControlledLifetimeManager());
             // The culture a session binds to its thread (SecurityToken.Bind), as the app's Bootstrapper registers it.
             container.RegisterType<ICultureSettings, IgnoreCultureSettings>(new ContainerControlledLifetimeManager());
+            // The installations' definitions (DefDbWorld, DefViewWorld), read from their data paths through IDefReaderApi,
+            // and their currencies and languages from IAdminApi, as the app registers them.
+            container.RegisterType<IDefManagerFactory, DefManagerFactory>(new ContainerControlledLifetimeManager());
+            container.RegisterType<IDefAccessConfiguration, DefAccessConfiguration>(new ContainerControlledLifetimeManager());
+            container.RegisterType<IFileSystemFactory, NonCachedFileSystemFactory>(new ContainerControlledLifetimeManager());
 
             var types = assembly.GetTypes();
             foreach (var api in new ServerRemoteCallTable().Apis)

@@ -16,7 +16,6 @@ using CyroTix.Server.Network.Lib.Callable;
 using CyroTix.Server.Network.Lib.Channel.Impl;
 using CyroTix.Server.Network.Lib.Dispatcher;
 using CyroTix.Server.Network.Lib.Security;
-using CyroTix.Toolkit.Cache;
 using CyroTix.Toolkit.License;
 using CyroTix.Toolkit.License.Minimal;
 using CyroTix.Toolkit.Util;
@@ -118,7 +117,6 @@ namespace CyroTix.Tests.Server
             VfmFactoryPool.Instance.Clear();
             UserPool.Instance.Clear();
             RolePool.Instance.Clear();
-            CacheAggregator.InvokeAll(null, InstallId);
         }
 
         public void Dispose()
