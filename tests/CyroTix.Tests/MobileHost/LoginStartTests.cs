@@ -122,9 +122,10 @@ namespace CyroTix.Tests.MobileHost
                         "set InstallId DEMO", "set ClientNumber 1", "tap LoginButton" })
                         _host.StandardInput.WriteLine(command);
 
-                    // The demo installation has no licence: the minimal guard refuses the session, in the app's words.
-                    var screen = WaitForScreen(l => l.Contains("label Label:") && l.Contains("Anmeldung"), 60);
-                    Assert.Contains(screen, l => l.Contains("label Label:") && l.Contains("Anmeldung fehlgeschlagen. (UserLimitHit)"));
+                    // The demo installation has no licence: the minimal guard refuses the session (AuthenticationException
+                    // "Anmeldung fehlgeschlagen. (UserLimitHit)"), which ManualEntryView shows as its failed login.
+                    var screen = WaitForScreen(l => l.Contains("label Label:"), 60);
+                    Assert.Contains(screen, l => l.EndsWith("label Label: Anmeldung fehlgeschlagen. Bitte später erneut versuchen."));
                 }
                 finally
                 {
