@@ -1,0 +1,57 @@
+using System.Collections.Generic;
+using CyroTix.Db.Connectionlib.Pool;
+using CyroTix.Db.Connectionlib.RecordSet.DataSet;
+using CyroTix.Db.Connectionlib.RecordSet.Reader.Server;
+using CyroTix.Db.Connectionlib.SQL;
+using CyroTix.Tests.Part008;
+using CyroTix.Tests.Server;
+using Xunit;
+
+namespace CyroTix.Tests.Part002
+{
+    /// <summary>
+    /// The SQL Server adapter and its connection factory in the server (DemoServer) on the demo database of the
+    /// stand-in, with the session of the signed-in demo admin.
+    /// </summary>
+    [Collection(UnityCollection.Name)]
+    public sealed class MsSqlConnectionTests
+    {
+        private static Statement ClientName() =>
+            new Statement("SELECT CLIENTNAME FROM T_MANDANT WHERE CLIENTID = @client", new Dictionary<string, object> { { "client", 1 } });
+
+        [Fact]
+        public void ReaderRecordSet_ReadsThroughTheDbLayer_AndHandsItsConnectionBackWhenDisposed()
+        {
+            using (var server = new DemoServer())
+            using (server.SignIn().Bind())
+            {
+                var api = new ReaderRecordSetApi();
+                var id = api.InternalCreateReaderRecordSet(DemoServer.InstallId, ClientName());
+
+                Assert.Equal(1, DbConnectionPool.Pool(DemoServer.InstallId).UsedConnectionCount);
+                Assert.Equal(new object[] { "Demo" }, api.Read(id));
+                Assert.Null(api.Read(id));
+                api.DisposeReaderRecordSet(id);
+                Assert.Equal(0, DbConnectionPool.Pool(DemoServer.InstallId).UsedConnectionCount);
+            }
+        }
+
+        [Fact]
+        public void ChangeInATransaction_IsSeenInIt_AndGoneAfterTheRollback()
+        {
+            using (var server = new DemoServer())
+            using (server.SignIn().Bind())
+            {
+                var pool = DbConnectionPool.Pool(DemoServer.InstallId);
+                var transaction = pool.CreateTransaction(DemoServer.InstallId);
+                transaction.ExecuteNonQuery(new Statement("UPDATE T_MANDANT SET CLIENTNAME = @name WHERE CLIENTID = 1",
+                    new Dictionary<string, object> { { "name", "Geändert" } }));
+
+                Assert.Equal("Geändert", transaction.ExecuteQuery<DataSetRecordSet>(ClientName()).Val2Str(0, 0));
+                transaction.Rollback();
+                Assert.Equal("Demo", pool.ExecuteQuery<DataSetRecordSet>(ClientName()).Val2Str(0, 0));
+                Assert.Equal(0, pool.UsedConnectionCount);
+            }
+        }
+    }
+}
