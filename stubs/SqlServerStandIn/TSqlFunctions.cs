@@ -1,15 +1,24 @@
 // Stand-in for SQL Server (which can't be had on this machine): T-SQL's built-in functions that SQLite lacks,
 // registered on every connection of the stand-in.
 using System;
+using System.Collections.Concurrent;
 using System.Globalization;
+using System.Text;
+using System.Text.RegularExpressions;
 using Microsoft.Data.Sqlite;
 
 namespace CyroTix.Stubs.SqlServerStandIn
 {
 	internal static class TSqlFunctions
 	{
+		private static readonly ConcurrentDictionary<string, Regex> LikePatterns = new ConcurrentDictionary<string, Regex>();
+
 		internal static void Register(SqliteConnection con)
 		{
+			// SQL Server's default collation: case ignored (beyond ASCII too), trailing spaces ignored
+			con.CreateCollation("NOCASE", (a, b) => string.Compare(a.TrimEnd(' '), b.TrimEnd(' '), CultureInfo.InvariantCulture, CompareOptions.IgnoreCase));
+			// T-SQL's LIKE: %, _, [set], [^set], ESCAPE; ignoring case as the default collation does
+			con.CreateFunction("like", (object[] a) => IsNull(a[0]) || IsNull(a[1]) ? DBNull.Value : (object)(Like(Str(a[0]), a.Length > 2 && !IsNull(a[2]) ? Str(a[2]) : null).IsMatch(Str(a[1])) ? 1L : 0L), true);
 			con.CreateFunction("NEWID", (object[] a) => (object)SqlValues.ToStorage(Guid.NewGuid()), false);
 			con.CreateFunction("GETDATE", (object[] a) => SqlValues.ToStorage(DateTime.Now), false);
 			con.CreateFunction("GETUTCDATE", (object[] a) => SqlValues.ToStorage(DateTime.UtcNow), false);
@@ -49,6 +58,34 @@ namespace CyroTix.Stubs.SqlServerStandIn
 				return false;
 			return decimal.TryParse(s.Trim(), NumberStyles.Number | NumberStyles.AllowCurrencySymbol | NumberStyles.AllowExponent, CultureInfo.InvariantCulture, out _)
 				|| s.Trim() == "." || s.Trim() == "-" || s.Trim() == "+" || s.Trim() == "$";
+		}
+
+		private static Regex Like(string pattern, string escape)
+		{
+			return LikePatterns.GetOrAdd((escape ?? "") + "\u0001" + pattern, key =>
+			{
+				var sb = new StringBuilder("^");
+				for (var i = 0; i < pattern.Length; i++)
+				{
+					var c = pattern[i];
+					if (escape != null && escape.Length > 0 && c == escape[0] && i + 1 < pattern.Length)
+						sb.Append(Regex.Escape(pattern[++i].ToString()));
+					else if (c == '%')
+						sb.Append(".*");
+					else if (c == '_')
+						sb.Append('.');
+					else if (c == '[' && pattern.IndexOf(']', i + 1) > i + 1)
+					{
+						var end = pattern.IndexOf(']', i + 1);
+						var set = pattern.Substring(i + 1, end - i - 1);
+						sb.Append('[').Append(set.StartsWith("^") ? "^" + set.Substring(1).Replace("\\", "\\\\") : set.Replace("\\", "\\\\")).Append(']');
+						i = end;
+					}
+					else
+						sb.Append(Regex.Escape(c.ToString()));
+				}
+				return new Regex(sb.Append('$').ToString(), RegexOptions.IgnoreCase | RegexOptions.CultureInvariant | RegexOptions.Singleline);
+			});
 		}
 
 		/// <summary>A LIKE pattern as a GLOB pattern: % -> *, _ -> ?, a literal * or ? in brackets; [...] stays.</summary>
