@@ -17,6 +17,8 @@ namespace CyroTix.Stubs.SqlServerStandIn
 		{
 			// SQL Server's default collation: case ignored (beyond ASCII too), trailing spaces ignored
 			con.CreateCollation("NOCASE", (a, b) => string.Compare(a.TrimEnd(' '), b.TrimEnd(' '), CultureInfo.InvariantCulture, CompareOptions.IgnoreCase));
+			// datetime columns compare as dates whatever the form of the text compared with them ('2020-01-01', '2020.01.01' ...)
+			con.CreateCollation("TSQL_DATETIME", CompareDates);
 			// T-SQL's LIKE: %, _, [set], [^set], ESCAPE; ignoring case as the default collation does
 			con.CreateFunction("like", (object[] a) => IsNull(a[0]) || IsNull(a[1]) ? DBNull.Value : (object)(Like(Str(a[0]), a.Length > 2 && !IsNull(a[2]) ? Str(a[2]) : null).IsMatch(Str(a[1])) ? 1L : 0L), true);
 			con.CreateFunction("NEWID", (object[] a) => (object)SqlValues.ToStorage(Guid.NewGuid()), false);
@@ -58,6 +60,15 @@ namespace CyroTix.Stubs.SqlServerStandIn
 				return false;
 			return decimal.TryParse(s.Trim(), NumberStyles.Number | NumberStyles.AllowCurrencySymbol | NumberStyles.AllowExponent, CultureInfo.InvariantCulture, out _)
 				|| s.Trim() == "." || s.Trim() == "-" || s.Trim() == "+" || s.Trim() == "$";
+		}
+
+		private static int CompareDates(string a, string b)
+		{
+			if (a.Length == b.Length && a.Length == SqlValues.DateTimeFormat.Length && a[10] == ' ' && b[10] == ' ')
+				return string.CompareOrdinal(a, b);
+			if (SqlValues.TryParseDate(a, out var x) && SqlValues.TryParseDate(b, out var y))
+				return x.CompareTo(y);
+			return string.CompareOrdinal(a, b);
 		}
 
 		private static Regex Like(string pattern, string escape)

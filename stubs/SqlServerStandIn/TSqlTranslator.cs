@@ -847,7 +847,8 @@ namespace CyroTix.Stubs.SqlServerStandIn
 
 		/// <summary>
 		/// CREATE TABLE: SQL Server's column types are kept as declared (the reader gives values by them); character
-		/// columns compare ignoring case (COLLATE NOCASE, as SQL Server's default collation); <c>(max)</c> is dropped;
+		/// columns compare ignoring case (COLLATE NOCASE, as SQL Server's default collation), date columns as dates
+		/// (COLLATE TSQL_DATETIME); <c>(max)</c> is dropped;
 		/// a DEFAULT expression is put in parentheses; an IDENTITY column becomes SQLite's INTEGER PRIMARY KEY
 		/// AUTOINCREMENT, and the table's declared primary key then a UNIQUE constraint.
 		/// </summary>
@@ -1002,6 +1003,8 @@ namespace CyroTix.Stubs.SqlServerStandIn
 			}
 			if (isText && !collated && !isIdentity)
 				sb.Append(" COLLATE NOCASE");
+			else if (SqlValues.TypeOfDeclared(type) == typeof(DateTime))
+				sb.Append(" COLLATE TSQL_DATETIME");
 			return sb.ToString();
 		}
 
