@@ -1,0 +1,41 @@
+using CyroTix.Framework.Session;
+using CyroTix.Server.DbLayer.Api.Lib.AppCommunication.Api;
+using CyroTix.Tests.Part008;
+using CyroTix.Tests.Server;
+using Xunit;
+
+namespace CyroTix.Tests.Part020
+{
+    /// <summary>
+    /// The record and filter API on the demo installation's cards (table 110 Geräte), behind the licence check.
+    /// </summary>
+    [Collection(UnityCollection.Name)]
+    public sealed class RecordApiDemoTests
+    {
+        private const int Devices = 110;
+        private const int FieldId = 5;
+
+        [Fact]
+        public void FirstNextAndSearchedCard_AreTheDemoDevices()
+        {
+            using (var server = new DemoServer())
+            try
+            {
+                // The app keeps the session as its client token after the sign-in (BaseApiService).
+                SecurityToken.ClientToken = server.SignIn();
+                var records = server.Call<IRecordApi>();
+
+                var first = records.GetFirstObjCat(Devices);
+                Assert.Equal("G-001", first.Value<string>(null, FieldId));
+                var next = records.GetNextObjCat(first.Key);
+                Assert.Equal("G-002", next.Value<string>(null, FieldId));
+                var set = records.GetSetByFIdValue(Devices, FieldId, "G-003");
+                Assert.Equal("G-003", set.Current.Value<string>(null, FieldId));
+            }
+            finally
+            {
+                SecurityToken.ClientToken = null;
+            }
+        }
+    }
+}
