@@ -264,7 +264,8 @@ namespace CyroTix.Server.DbLayer.Api.Lib.AppCommunication
         {
             using (new AppWatch(AppCounter.ChangeRangeInsertTime, AppCounter.ChangeRangeInsertCounter))
             {
-                if (this == crSource || crSource == null)
+                // The same object, not the same instance id: a check's copy has this range's id.
+                if (ReferenceEquals(this, crSource) || crSource == null)
                 {
                     return;
                 }
