@@ -37,5 +37,25 @@ namespace CyroTix.Tests.Part020
                 SecurityToken.ClientToken = null;
             }
         }
+
+        [Fact]
+        public void SequenceNumber_FillsTheMasksDigitsAfterTheHighestInUse()
+        {
+            using (var server = new DemoServer())
+            try
+            {
+                SecurityToken.ClientToken = server.SignIn();
+                var records = server.Call<IRecordApi>();
+                var card = records.GetFirstObjCat(Devices);
+
+                Assert.Equal("G-1-001/110", records.GenerateSequenceNo(card, FieldId, "G-{Client}-###/{Table}", null, null, null));
+                Assert.Equal("G-1-002/110", records.GenerateSequenceNo(card, FieldId, "G-{Client}-###/{Table}", null, null, null));
+                Assert.Equal("G-004", records.GenerateSequenceNo(card, FieldId, "G-###", null, null, null));
+            }
+            finally
+            {
+                SecurityToken.ClientToken = null;
+            }
+        }
     }
 }

@@ -479,7 +479,9 @@ namespace CyroTix.Server.DbLayer.Api.Lib.AppCommunication.Serializables.FromServ
         /// </summary>
         public T? ValueType<T>(ChangeRangeAdapter changeRange, IField field, IApiSession session) where T : struct
         {
-            return (T?)this.Value<object>(changeRange, field, session);
+            var value = this.Value<object>(changeRange, field, session);
+            // A SmallNumber column (SMALLINT) comes back as short; it is read as the wanted number type.
+            return value == null || value is T ? (T?)value : (T)Convert.ChangeType(value, typeof(T), System.Globalization.CultureInfo.InvariantCulture);
         }
 
         /// <summary>
