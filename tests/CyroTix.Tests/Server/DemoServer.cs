@@ -104,12 +104,13 @@ namespace CyroTix.Tests.Server
 
         /// <summary>
         /// The static caches that hold what an earlier container or database gave: proxies, dispatcher, call table,
-        /// licence guard factory, the installation's connection pool and what was read through it.
+        /// licence guard factory, the definitions' configuration, the installation's connection pool and what was read through it.
         /// </summary>
         private static void ResetStatics()
         {
             foreach (var (type, field) in new[] { (typeof(CallableFactory), "_proxyFactory"), (typeof(DispatchHelper), "_callDispatcher"), (typeof(MobileProxyFactory), "CallTable"),
-                (typeof(CyroTix.Server.Network.Lib.Message.Impl.TransportCallMessage), "_remoteTable"), (typeof(LicenseGuard), "_licenseGuardFactory") })
+                (typeof(CyroTix.Server.Network.Lib.Message.Impl.TransportCallMessage), "_remoteTable"), (typeof(LicenseGuard), "_licenseGuardFactory"),
+                (typeof(CyroTix.DefLib.Access.DataWorld), "_configuration") })
                 type.GetField(field, BindingFlags.Static | BindingFlags.NonPublic).SetValue(null, null);
             if (DbConnectionPool.PoolExists(InstallId))
                 DbConnectionPool.Pool(InstallId).CloseAll();
