@@ -125,7 +125,7 @@ namespace CyroTix.Tests.Part018
         public RightsApiTests()
         {
             AdminApi.DataPath = Path.Combine(Path.GetTempPath(), "test018rights");
-            Directory.CreateDirectory(Path.Combine(AdminApi.DataPath, "defx", "view", "DEF"));
+            Directory.CreateDirectory(Path.Combine(AdminApi.DataPath, "defx", "view", "def"));
             var container = new UnityContainer();
             container.RegisterInstance<IProxyFactory>(new ProxyFactory());
             container.RegisterInstance<IConnectionFactory>(new ConnectionFactory());
