@@ -55,7 +55,7 @@ namespace CyroTix.Tests.Part004
         private static void Run(Action<string> test)
         {
             var dataPath = Path.Combine(Path.GetTempPath(), "cyrotix004_" + Guid.NewGuid().ToString("N"));
-            Directory.CreateDirectory(Path.Combine(dataPath, "DEFX"));
+            Directory.CreateDirectory(Path.Combine(dataPath, "defx"));
             Directory.CreateDirectory(Path.Combine(dataPath, "defx", "view", "def"));
             AdminApiStub.DataPath = dataPath;
             var container = new UnityContainer();
@@ -92,7 +92,7 @@ namespace CyroTix.Tests.Part004
                 var first = api.ReadDefGuid("test004", true);
 
                 Assert.Equal(2, first.Split('_').Length);
-                Assert.Equal(first, File.ReadAllText(Path.Combine(dataPath, "DEFX", "defdb.guid")));
+                Assert.Equal(first, File.ReadAllText(Path.Combine(dataPath, "defx", "defdb.guid")));
                 Assert.Equal(first, api.ReadDefGuid("test004", true));
                 Assert.NotEqual(first, api.ReadDefGuid("test004", false));
             });
@@ -103,7 +103,7 @@ namespace CyroTix.Tests.Part004
         {
             Run(dataPath =>
             {
-                File.WriteAllText(Path.Combine(dataPath, "DEFX", "defview.guid"), "no-marker");
+                File.WriteAllText(Path.Combine(dataPath, "defx", "defview.guid"), "no-marker");
 
                 var guid = new DefReaderApi().ReadDefGuid("test004", false);
 
