@@ -17,6 +17,7 @@ using CyroTix.Server.CoreApi.Lib;
 using CyroTix.Server.CoreApi.Lib.Network;
 using CyroTix.Server.Network.Lib.Callable;
 using CyroTix.Server.Network.Lib.Dispatcher;
+using CyroTix.Server.Network.Lib.RemoteTable;
 using CyroTix.Server.Network.Lib.RemoteTable.RemoteTable;
 using CyroTix.Server.Network.Lib.Security;
 using CyroTix.Server.Network.Lib.Security.Impl;
@@ -64,8 +65,9 @@ namespace CyroTix.Server.Host
         }
 
         /// <summary>
-        /// What the server side resolves: the call table, the dispatcher, the proxy factory, the session tokens and the
-        /// implementation of each interface of the call table that the parts hold. The database connections come from
+        /// What the server side resolves: the call tables (the app's calls, the server's calls to its clients), the
+        /// dispatcher, the proxy factory, the session tokens and the implementation of each interface of the call table
+        /// that the parts hold. The database connections come from
         /// SqlClient, or from the SQL Server stand-in in <paramref name="sqlStandIn"/> when that folder is given (a
         /// database not yet there is made from the schema script database.sql in its installation's data path).
         /// </summary>
@@ -78,6 +80,7 @@ namespace CyroTix.Server.Host
                 new AssemblyName(e.Name).Name.StartsWith("cyrotix.", StringComparison.OrdinalIgnoreCase) ? assembly : null;
 
             container.RegisterType<IServerRemoteCallTable, ServerRemoteCallTable>(new ContainerControlledLifetimeManager());
+            container.RegisterType<IClientRemoteCallTable, ClientRemoteCallTable>(new ContainerControlledLifetimeManager());
             container.RegisterType<ICallDispatcher, ClientCallDispatcher>(new ContainerControlledLifetimeManager());
             container.RegisterType<IProxyFactory, ServerProxyFactory>(new ContainerControlledLifetimeManager());
             // The installs' licences (LicenseGuard resolves the factory; without a licence it gives the minimal guard).

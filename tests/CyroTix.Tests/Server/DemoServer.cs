@@ -9,6 +9,7 @@ using CyroTix.Framework.Session;
 using CyroTix.Framework.Unity;
 using CyroTix.Mobile.Network;
 using CyroTix.MultiLang;
+using CyroTix.Server.Configuration.Lib.Util;
 using CyroTix.Server.CoreApi.Lib;
 using CyroTix.Server.CoreApi.Lib.Network;
 using CyroTix.Server.Host;
@@ -104,7 +105,7 @@ namespace CyroTix.Tests.Server
 
         /// <summary>
         /// The static caches that hold what an earlier container or database gave: proxies, dispatcher, call table,
-        /// licence guard factory, the installation's connection pool and what was read through it.
+        /// licence guard factory, the installation's connection pool and what was read through it, its settings.
         /// </summary>
         private static void ResetStatics()
         {
@@ -114,6 +115,7 @@ namespace CyroTix.Tests.Server
             if (DbConnectionPool.PoolExists(InstallId))
                 DbConnectionPool.Pool(InstallId).CloseAll();
             ((ThreadSafeDictionary<string, DbConnectionPool>)typeof(DbConnectionPool).GetField("CachedPool", BindingFlags.Static | BindingFlags.NonPublic).GetValue(null)).Remove(InstallId);
+            ((ThreadSafeDictionary<string, SvoAccessManager>)typeof(SvoAccessManager).GetField("SvoAccessManagers", BindingFlags.Static | BindingFlags.NonPublic).GetValue(null)).Remove(InstallId);
             VfmFactoryPool.Instance.Clear();
             UserPool.Instance.Clear();
             RolePool.Instance.Clear();
