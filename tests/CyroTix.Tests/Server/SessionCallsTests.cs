@@ -1,0 +1,128 @@
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using System.Security.Authentication;
+using CyroTix.Db.Connectionlib.Pool;
+using CyroTix.Db.Connectionlib.RecordSet.DataSet;
+using CyroTix.Db.Connectionlib.SQL;
+using CyroTix.Framework.Session;
+using CyroTix.Server.CoreApi.Lib;
+using CyroTix.Server.CoreApi.Lib.Model.Reauthentication;
+using CyroTix.Server.VfmApi.Lib;
+using CyroTix.Shared.Controls.DrawingContext;
+using CyroTix.Tests.Part008;
+using CyroTix.Toolkit.Util;
+using Xunit;
+using ZalneVio.Common.RightContext;
+
+namespace CyroTix.Tests.Server
+{
+    /// <summary>
+    /// The session calls of the app (IRightsApiExtended, IReauthApi, IMandantApi, IImageApi) on the demo installation,
+    /// through the in-process server and the stand-in database.
+    /// </summary>
+    [Collection(UnityCollection.Name)]
+    public sealed class SessionCallsTests
+    {
+        private static string StoredPassword()
+        {
+            var sql = new Statement("SELECT PASSWD FROM T_OBJ26 WHERE USERID = @userid", new Dictionary<string, object> { { "userid", "admin" } });
+            using (var set = DbConnectionPool.Pool(DemoServer.InstallId).ExecuteQuery<DataSetRecordSet>(sql, false, false))
+            using (var reader = set.CreateDataReader())
+            {
+                Assert.True(reader.Read());
+                return reader["PASSWD"].ToString();
+            }
+        }
+
+        [Fact]
+        public void ClientListOfTheDemoUser_IsTheDemoClient()
+        {
+            using (var server = new DemoServer())
+            {
+                server.SignIn();
+
+                var client = Assert.Single(server.Call<IRightsApiExtended>().GetClientContextListOfUser(null));
+                Assert.Equal(1, client.ClientId);
+                Assert.Equal("Demo", client.ClientName);
+            }
+        }
+
+        [Fact]
+        public void PasswordChange_RefusesAWrongOldPassword_AndStoresTheNewOne()
+        {
+            using (var server = new DemoServer())
+            {
+                var rights = server.Call<IRightsApi>();
+                var extended = server.Call<IRightsApiExtended>();
+                var before = StoredPassword();
+                var version = Util.GetProductVersion().ToString();
+
+                var refused = extended.ChangePassword(DemoServer.InstallId, version, 1, "admin",
+                    Util.BuildTransportHash("wrong", rights.Salt()), Util.ComputeHash("Neu!2345"), true);
+                Assert.False(string.IsNullOrEmpty(refused.Message));
+                Assert.Equal(before, StoredPassword());
+
+                var changed = extended.ChangePassword(DemoServer.InstallId, version, 1, "admin",
+                    Util.BuildTransportHash("secret", rights.Salt()), Util.ComputeHash("Neu!2345"), true);
+                Assert.True(string.IsNullOrEmpty(changed.Message));
+                Assert.Equal(Util.ComputeHash("Neu!2345"), StoredPassword());
+
+                Assert.EndsWith("(PasswordInvalid)", Assert.Throws<AuthenticationException>(() => server.SignIn("admin", "secret")).Message);
+                // With a change date the sign-in reads the password's maximum age from the installation's configuration
+                // (SvoAccessManager over IConfigurationApi), which this server doesn't answer yet; without it the new
+                // password passes the user check and reaches the licence guard (which allows here).
+                DbConnectionPool.Pool(DemoServer.InstallId).ExecuteNonQuery(new Statement("UPDATE T_OBJ26 SET PWCHANGEDATE = NULL"), true, false, false, 0, 0);
+                Assert.Equal("admin", server.SignIn("admin", "Neu!2345").UserId);
+            }
+        }
+
+        [Fact]
+        public void ReauthenticationTicket_SignsInAgain_AndEachSaltServesOnce()
+        {
+            using (var server = new DemoServer())
+            {
+                server.SignIn();
+                var ticket = server.Call<IReauthApi>().CreateReauthenticationTicket(TokenSource.Mobile, "device-1");
+                SecurityToken.AppendSecurityId(null);
+                var firstHash = ReauthToken.ComputeInitialHash(ticket.InitSalt, "secret");
+
+                var result = server.Call<IReauthApi>().AuthenticateWithReauthenticationTicket(DemoServer.InstallId, "device-1",
+                    TokenSource.Mobile, ticket.Id, ReauthToken.ComputeHash(firstHash, ticket.Salt));
+
+                Assert.Equal("admin", result.Session.UserId);
+                Assert.Equal(1, result.Session.MandantId);
+                Assert.Null(server.Call<IReauthApi>().AuthenticateWithReauthenticationTicket(DemoServer.InstallId, "device-1",
+                    TokenSource.Mobile, ticket.Id, ReauthToken.ComputeHash(firstHash, ticket.Salt)));
+                Assert.NotNull(server.Call<IReauthApi>().AuthenticateWithReauthenticationTicket(DemoServer.InstallId, "device-1",
+                    TokenSource.Mobile, ticket.Id, ReauthToken.ComputeHash(firstHash, result.Salt)).Session);
+            }
+        }
+
+        [Fact]
+        public void AllMandants_NameTheDemoClient()
+        {
+            using (var server = new DemoServer())
+            {
+                server.SignIn();
+
+                var client = Assert.Single(server.Call<IMandantApi>().GetAllMandants());
+                Assert.Equal("Demo", client.ClientName);
+            }
+        }
+
+        [Fact]
+        public void ImageNamesOfTheSymbolPicker_AreTheDemoImages_AndTheAppsImageKeyReadsOne()
+        {
+            using (var server = new DemoServer())
+            {
+                var token = server.SignIn();
+                var images = server.Call<IImageApi>();
+
+                Assert.Equal(new[] { "blue", "green" }, images.AllImageNames(0, ImageCacheSize.Medium));
+                var png = images.GetInstallIdImage(Toolkit.Enums.ImageCacheSizeUtil.ImageKey(token.InstallId, ImageCacheSize.Medium, "0#Green"));
+                Assert.Equal(new byte[] { 0x89, (byte)'P', (byte)'N', (byte)'G' }, png.Take(4).ToArray());
+            }
+        }
+    }
+}
