@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.IO;
 using System.Linq;
 using System.Security.Authentication;
 using CyroTix.Db.Connectionlib.Pool;
@@ -18,8 +19,8 @@ using ZalneVio.Common.RightContext;
 namespace CyroTix.Tests.Server
 {
     /// <summary>
-    /// The session calls of the app (IRightsApiExtended, IReauthApi, IMandantApi, IImageApi) on the demo installation,
-    /// through the in-process server and the stand-in database.
+    /// The session calls of the app and the parts (IRightsApiExtended, IReauthApi, IMandantApi, IImageApi, ISettingsApi) on
+    /// the demo installation, through the in-process server and the stand-in database.
     /// </summary>
     [Collection(UnityCollection.Name)]
     public sealed class SessionCallsTests
@@ -122,6 +123,30 @@ namespace CyroTix.Tests.Server
                 Assert.Equal(new[] { "blue", "green" }, images.AllImageNames(0, ImageCacheSize.Medium));
                 var png = images.GetInstallIdImage(Toolkit.Enums.ImageCacheSizeUtil.ImageKey(token.InstallId, ImageCacheSize.Medium, "0#Green"));
                 Assert.Equal(new byte[] { 0x89, (byte)'P', (byte)'N', (byte)'G' }, png.Take(4).ToArray());
+            }
+        }
+
+        [Fact]
+        public void SettingsOfAnIniFileInTheDataPath_AreReadBySectionAndKey()
+        {
+            using (var server = new DemoServer())
+            {
+                server.SignIn();
+                var appName = "test" + Guid.NewGuid().ToString("N");
+                var file = Path.Combine(server.DataPath, appName + ".ini");
+                File.WriteAllLines(file, new[] { "; Kalender", "[BusinessDay]", "country = deutschland", "[deutschland]", "2026.12.25=Weihnachten" });
+                try
+                {
+                    var settings = server.Call<ISettingsApi>();
+
+                    Assert.Equal("deutschland", settings.ReadSettingsValue("businessday", "Country", "x", appName));
+                    Assert.Equal("1;0;1", settings.ReadSettingsValue("businessday", "WeekdaysByCalendar", "1;0;1", appName));
+                    Assert.Equal("Weihnachten", Assert.Single(settings.ReadSection("deutschland", appName)).Value);
+                }
+                finally
+                {
+                    File.Delete(file);
+                }
             }
         }
     }
