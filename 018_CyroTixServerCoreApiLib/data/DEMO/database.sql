@@ -332,3 +332,16 @@ INSERT INTO T_TRANS12 (G, M, PARG, PARID, PARTBL, OTRM, F6, F11, F138) VALUES ('
 -- a demo calendar (Monday to Friday business days) with one holiday
 INSERT INTO T_CALENDAR (G, M, SC2075, F5, F12, F19499, F19541, F19542, F19543, F19544, F19545, F19546, F19547) VALUES ('40000000-0000-0000-0000-000000000001', 1, 1, 'DE', 'Deutschland', 'Montag', 'Day off', 'Business day', 'Business day', 'Business day', 'Business day', 'Business day', 'Day off');
 INSERT INTO T_HOLIDAYS (G, M, PARG, PARID, PARTBL, OTRM, F6, F11, F19488, F19487) VALUES ('50000000-0000-0000-0000-000000000001', 1, '40000000-0000-0000-0000-000000000001', 'DE', 2074, 1, 'F-001', 'Tag der Deutschen Einheit', '2026-10-03T00:00:00', 'Holiday');
+-- #34: the remember-me tickets (IReauthApi): user, client, device and source of the session that asked for one, its
+-- initial salt and its current per-use salt
+CREATE TABLE dbo.T_REAUTH (
+    G uniqueidentifier NOT NULL PRIMARY KEY,
+    USERID nvarchar(200) NOT NULL,
+    MANDANTID int NOT NULL,
+    DEVICEID nvarchar(200) NULL,
+    SOURCE int NOT NULL,
+    INITSALT nvarchar(100) NOT NULL,
+    SALT nvarchar(100) NOT NULL,
+    CREATEDUTC datetime NOT NULL,
+    LASTUSEUTC datetime NOT NULL
+);

@@ -123,7 +123,7 @@ namespace CyroTix.Tests.Server
         public void ReauthenticationWithATicketTheServerNeverIssued_GivesNoSession()
         {
             // IReauthApi's sign-in needs no session; the started server registered its implementation (ReauthApi).
-            Assert.Null(CallableFactory.Call<IReauthApi>().AuthenticateWithReauthenticationTicket("X", "device", TokenSource.Mobile, Guid.NewGuid(), "hash"));
+            Assert.Null(CallableFactory.Call<IReauthApi>().AuthenticateWithReauthenticationTicket("DEMO", "device", TokenSource.Mobile, Guid.NewGuid(), "hash"));
         }
 
         [Fact]
