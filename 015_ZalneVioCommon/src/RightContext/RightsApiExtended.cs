@@ -310,7 +310,7 @@ namespace ZalneVio.Common.RightContext
         public Role AddNewRole(string installId, string roleName, IApiSession apiSession = null, CallSource callSource = CallSource.Server)
         {
             installId = Install(installId);
-            var role = new Role { Name = roleName };
+            var role = new Role { Name = roleName, RoleTree = roleName };
             DbPersisterPool.Instance.Get(installId).PersistRole(role, apiSession);
             RolePool.Instance.Clear();
             return role;

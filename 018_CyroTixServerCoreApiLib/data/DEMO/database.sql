@@ -345,3 +345,25 @@ CREATE TABLE dbo.T_REAUTH (
     CREATEDUTC datetime NOT NULL,
     LASTUSEUTC datetime NOT NULL
 );
+
+-- #34: what deleting a role or a user removes besides the rights (DbPersister): the components assigned to a role or
+-- user, the users' settings (columns as UiConfigApi names them) and their service coordinator favourites
+CREATE TABLE dbo.T_COMPONENT_ROLE (
+    G uniqueidentifier NOT NULL PRIMARY KEY,
+    ROLEID uniqueidentifier NOT NULL,
+    COMPONENTID uniqueidentifier NOT NULL
+);
+
+CREATE TABLE dbo.T_USERSETTINGS (
+    Z int NULL,
+    CONFKEY nvarchar(400) NOT NULL,
+    UICONFIG nvarchar(max) NULL,
+    USERNAME nvarchar(200) NULL,
+    PCNAME nvarchar(200) NULL,
+    MANDANTID int NULL
+);
+
+CREATE TABLE dbo.T_SERVCOORD_FAVORITES (
+    G uniqueidentifier NOT NULL PRIMARY KEY,
+    USERID nvarchar(200) NOT NULL
+);
