@@ -50,6 +50,24 @@ namespace CyroTix.Tests.Server
         }
 
         [Fact]
+        public void RoleOfTheScriptsAdministration_IsMadeGivenToTheUserTakenBackAndDeleted()
+        {
+            using (var server = new DemoServer())
+            {
+                server.SignIn();
+                var rights = server.Call<IRightsApiExtended>();
+
+                rights.AddNewRole(null, "Pruefer");
+                rights.AddRoleToUser(null, "admin", "Pruefer");
+                Assert.True(rights.UserHasRole(null, "admin", "Pruefer"));
+                rights.RemoveRoleFromUser(null, "admin", "Pruefer");
+                Assert.False(rights.UserHasRole(null, "admin", "Pruefer"));
+                rights.DeleteRole(null, "Pruefer");
+                Assert.False(rights.RoleExist(null, "Pruefer"));
+            }
+        }
+
+        [Fact]
         public void PasswordChange_RefusesAWrongOldPassword_AndStoresTheNewOne()
         {
             using (var server = new DemoServer())
