@@ -57,6 +57,15 @@ namespace CyroTix.Server.Host
             return 0;
         }
 
+        /// <summary>
+        /// The schema script (database.sql in the data path) of the installation whose database has the given name.
+        /// </summary>
+        private static string SchemaScript(string dbName)
+        {
+            var install = CallableFactory.Call<IAdminApi>().GetInstallIds().First(i => string.Equals(i.DbName, dbName, StringComparison.OrdinalIgnoreCase));
+            return File.ReadAllText(Path.Combine(install.DataPath, "database.sql"));
+        }
+
         private static string Argument(string[] args, string name)
         {
             var index = Array.IndexOf(args, name);
@@ -86,10 +95,10 @@ namespace CyroTix.Server.Host
             container.RegisterType<IDbLayerFactory, MsSqlDbLayerFactory>(new ContainerControlledLifetimeManager());
             container.RegisterType<IRestrictsDbLayerFactory, RestrictsDbLayerFactory>(new ContainerControlledLifetimeManager());
             container.RegisterType<IRestrictsConfiguration, RestrictsConfiguration>(new ContainerControlledLifetimeManager());
+            // The installations' databases: SqlClient, or the stand-in's in the given folder.
             container.RegisterInstance<IConnectionFactory>(sqlStandIn == null
                 ? new MsSqlConnectionFactory()
-                : new MsSqlConnectionFactory(new StandInProviderFactory(Directory.CreateDirectory(sqlStandIn).FullName, dbName =>
-                    File.ReadAllText(Path.Combine(CallableFactory.Call<IAdminApi>().GetInstallIds().First(i => string.Equals(i.DbName, dbName, StringComparison.OrdinalIgnoreCase)).DataPath, "database.sql")))));
+                : new MsSqlConnectionFactory(new StandInProviderFactory(Directory.CreateDirectory(sqlStandIn).FullName, SchemaScript)));
             container.RegisterInstance<ISecurityTokenAuthenticatorFactory>(
                 new SecurityTokenAuthenticatorFactory(SecurityTokenAuthenticator.Instance, ClientSecurityAuthenticator.Instance));
             container.RegisterType<IRightsSettingsFactory, RightsSettingsFactory>(new ContainerControlledLifetimeManager());
