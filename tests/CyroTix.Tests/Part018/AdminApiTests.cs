@@ -13,6 +13,7 @@ using CyroTix.Server.Network.Lib.Channel;
 using CyroTix.Tests.Part008;
 using CyroTix.Toolkit.Exceptions;
 using CyroTix.Toolkit.License.Minimal;
+using Microsoft.Data.SqlClient;
 using Unity;
 using Xunit;
 
@@ -34,7 +35,9 @@ namespace CyroTix.Tests.Part018
             Directory.CreateDirectory(Path.Combine(_folder, "data", "A"));
             File.WriteAllText(Path.Combine(_folder, "installs.xml"),
                 "<CyroTixServer><InstallIds>" +
-                "<InstallIdConfiguration><IsActive>true</IsActive><InstallId>A</InstallId><DataPath>data/A</DataPath><DbType>MsSql</DbType></InstallIdConfiguration>" +
+                "<InstallIdConfiguration><IsActive>true</IsActive><InstallId>A</InstallId><DataPath>data/A</DataPath><DbType>MsSql</DbType>" +
+                "<DbServer>sqlhost</DbServer><DbName>CYRO_A</DbName><DbAuth>MsSql</DbAuth><DbUser>cyro</DbUser><DbPassword>pw</DbPassword>" +
+                "<DbEncryptConnection>true</DbEncryptConnection><DbNotTrustServerCertificate>true</DbNotTrustServerCertificate></InstallIdConfiguration>" +
                 "<InstallIdConfiguration><IsActive>false</IsActive><InstallId>B</InstallId><DataPath>data/B</DataPath><DbType>MsSql</DbType></InstallIdConfiguration>" +
                 "</InstallIds></CyroTixServer>");
             new InstallationInfo
@@ -69,6 +72,17 @@ namespace CyroTix.Tests.Part018
 
             public object CreateProxy(Type interfaceType, ICommunicationChannel channel, bool nonBlocking) =>
                 interfaceType == typeof(IAdminApi) ? _api : throw new InvalidOperationException(interfaceType.Name);
+        }
+
+        [Fact]
+        public void ConnectionString_IsMadeOfTheInstallsDbSettings_OrOfTheMasterAndTheAlternativeAuthentication()
+        {
+            var own = new SqlConnectionStringBuilder(_api.InternalConnectionString("A", false, false, false, null, null, null));
+            var master = new SqlConnectionStringBuilder(_api.InternalConnectionString("A", false, true, true, "MsWindows", "other", "pw2"));
+
+            Assert.Equal(("sqlhost", "CYRO_A", false, "cyro", "pw", false), (own.DataSource, own.InitialCatalog, own.IntegratedSecurity, own.UserID, own.Password, own.TrustServerCertificate));
+            Assert.Equal(SqlConnectionEncryptOption.Mandatory, own.Encrypt);
+            Assert.Equal(("sqlhost", "master", true, ""), (master.DataSource, master.InitialCatalog, master.IntegratedSecurity, master.UserID));
         }
 
         [Fact]
