@@ -27,9 +27,12 @@ namespace CyroTix.Dms.Lib.Documents
         /// </summary>
         public static readonly TimeSpan MaxTmpFileAge = new TimeSpan(4, 0, 0);
 
+        /// <summary>
+        /// Prüfsumme einer Datei, wie <see cref="FileHash(byte[])"/> sie aus ihrem Inhalt berechnet.
+        /// </summary>
         public static String FileHash(String fileName)
         {
-            return null;
+            return FileHash(File.ReadAllBytes(fileName));
         }
 
         /// <summary>
@@ -169,9 +172,17 @@ namespace CyroTix.Dms.Lib.Documents
             }
         }
 
+        /// <summary>
+        /// Writes one chunk of an upload to filePath: the first part (1) starts the file anew, later parts are appended.
+        /// True once the last part (ChunkCount) is written.
+        /// </summary>
         public static bool AppendChunk(DmsFileChunkUploadInfo chunkUploadInfo, String filePath, Byte[] data)
         {
-            return false;
+            using (var file = new FileStream(filePath, chunkUploadInfo.ChunkPart <= 1 ? FileMode.Create : FileMode.Append, FileAccess.Write))
+            {
+                file.Write(data, 0, data.Length);
+            }
+            return chunkUploadInfo.ChunkPart >= chunkUploadInfo.ChunkCount;
         }
 
         public static void DownloadDocumentChunks(DmsFileRequestResponse requestInfo, String filePath, Func<DmsFileChunkDownloadInfo, byte[]> chunkDownloader)
