@@ -75,5 +75,24 @@ namespace CyroTix.Tests.Part007
 			Assert.Equal(DocumentHelper.FileHash(new byte[] { 1, 2, 3 }), DocumentHelper.FileHash(new byte[] { 1, 2, 3 }));
 			Assert.NotEqual(DocumentHelper.FileHash(new byte[] { 1, 2, 3 }), DocumentHelper.FileHash(new byte[] { 1, 2, 4 }));
 		}
+
+		[Fact]
+		public void ChunksOfAnUploadStartTheFileAnewAndAppendUntilTheLastPart()
+		{
+			var file = Path.GetTempFileName();
+			try
+			{
+				File.WriteAllBytes(file, new byte[] { 9, 9, 9, 9 });
+				Assert.False(DocumentHelper.AppendChunk(new DmsFileChunkUploadInfo { ChunkPart = 1, ChunkCount = 2 }, file, new byte[] { 1, 2 }));
+				Assert.True(DocumentHelper.AppendChunk(new DmsFileChunkUploadInfo { ChunkPart = 2, ChunkCount = 2 }, file, new byte[] { 3 }));
+
+				Assert.Equal(new byte[] { 1, 2, 3 }, File.ReadAllBytes(file));
+				Assert.Equal(DocumentHelper.FileHash(new byte[] { 1, 2, 3 }), DocumentHelper.FileHash(file));
+			}
+			finally
+			{
+				File.Delete(file);
+			}
+		}
 	}
 }
