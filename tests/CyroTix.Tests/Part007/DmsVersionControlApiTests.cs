@@ -1,0 +1,109 @@
+using System;
+using System.Collections.Generic;
+using System.IO;
+using System.Linq;
+using System.Reflection;
+using CyroTix.Dms.Lib.Api;
+using CyroTix.Dms.Lib.Documents;
+using CyroTix.Framework.Unity;
+using CyroTix.Mobile.Helper;
+using CyroTix.MultiLang;
+using CyroTix.Server.Configuration.Lib.AppCommunication;
+using CyroTix.Server.Configuration.Lib.SvoTreeComponents.Model;
+using CyroTix.Server.DbLayer.Api.Lib.AppCommunication.Serializables;
+using CyroTix.Server.DbLayer.Api.Lib.AppCommunication.Serializables.FromServerOnly;
+using CyroTix.Tests.Part008;
+using CyroTix.Tests.Server;
+using CyroTix.Toolkit.DB;
+using Unity;
+using Xunit;
+
+namespace CyroTix.Tests.Part007
+{
+	/// <summary>
+	/// The documents of a demo card through the started server (DemoServer, behind the licence check), called as the
+	/// app's DmsManager and DocumentsView call them.
+	/// </summary>
+	[Collection(UnityCollection.Name)]
+	public sealed class DmsVersionControlApiTests
+	{
+		/// <summary>
+		/// The installation's settings: nothing on the server implements IConfigurationApi yet, and the dispatcher (the
+		/// session's rights settings for every call with a RestrictionSet) and Document read them through it. Here the
+		/// installation has no settings, so every setting reads as its caller's default.
+		/// </summary>
+		public class NoSettings : DispatchProxy
+		{
+			protected override object Invoke(MethodInfo targetMethod, object[] args)
+			{
+				switch (targetMethod.Name)
+				{
+					case nameof(IConfigurationApi.LoadConfigurationModels):
+						return new Dictionary<int, DynamicConfigurationModel> { { 0, new DynamicConfigurationModel() } };
+					case nameof(IConfigurationApi.Load):
+						return new Dictionary<LHLangs, IReadOnlyDictionary<string, string>>();
+					default:
+						throw new NotSupportedException(targetMethod.Name);
+				}
+			}
+		}
+
+		/// <summary>The first demo card (Geräte, table 110).</summary>
+		private static readonly StateTableKey Card = new StateTableKey(new Guid("20000000-0000-0000-0000-000000000001"), 110, 0);
+
+		private static byte[] Content(int length, int seed) => Enumerable.Range(0, length).Select(i => (byte)(i * seed)).ToArray();
+
+		private static void Upload(IDmsVersionControlApi dms, Guid document, byte[] data, string comment) =>
+			DocumentHelper.UploadDocumentChunks(data, (info, chunk) => { dms.Commit(document, "/sdcard/Download/pumpe.pdf", info, chunk, comment, null, null); return true; });
+
+		private static byte[] Download(IDmsVersionControlApi dms, DmsFileRequestResponse response) =>
+			DocumentHelper.DownloadDocumentChunks(response, info => dms.GetRequestedFileChunk(info));
+
+		[Fact]
+		public void DocumentOfACard_IsCheckedOutCommittedDownloadedRevertedFoundByHashAndUnlinked()
+		{
+			using (var server = new DemoServer())
+			{
+				UnityBase.Container.RegisterInstance(DispatchProxy.Create<IConfigurationApi, NoSettings>());
+				// the app's client keeps its session (SecurityToken.ClientToken); the readers it receives belong to its installation
+				using var session = server.SignIn().Bind();
+				var dms = server.Call<IDmsVersionControlApi>();
+				var first = Content(4194304 + 1000, 7);
+				var second = Content(5000, 3);
+				var now = DateTime.Now;
+
+				var document = dms.CreateDocument(null, DocumentType.DMS, Path.Combine(server.DataPath, "DMS"), "/sdcard/Download/pumpe.pdf", "pumpe.pdf",
+					null, null, first.Length / 1024, "pdf", "Eingecheckt", now, new Intervall(now.Hour, now.Minute), now, new Intervall(now.Hour, now.Minute));
+				var guid = document.Key.UniqueId;
+				Upload(dms, guid, first, null);
+				dms.CreateLink(Card, document.Key, null, null, null);
+
+				var listed = Assert.Single(dms.BuildDocumentList(null, null, null, Card));
+				Assert.Equal(guid, listed.DocumentGuid);
+				Assert.Equal("pumpe.pdf", listed.FileName);
+
+				var checkout = dms.Checkout(guid, "Prüfung", "/sdcard/Download", null, null);
+				Assert.Equal("1", checkout.Version);
+				Assert.Equal(VersionControlState.CheckedOut, dms.GetLastVersionControlState(document.Key, null, null));
+				Upload(dms, guid, second, "geprüft");
+				Assert.Equal(VersionControlState.Committed, dms.GetLastVersionControlState(document.Key, null, null));
+
+				var current = dms.View(null, null, guid, null);
+				Assert.Equal("2", current.Version);
+				Assert.Equal(second, Download(dms, current));
+				Assert.Equal(first, Download(dms, dms.View(null, null, guid, null, "1")));
+				Assert.Null(dms.View(null, null, guid, null, null, "png"));
+				Assert.Equal(new[] { null, "1", "1", "2" }, dms.BuildRevisions(document.Key, null, null).Select(r => r.Revision));
+
+				Assert.True(dms.RevertToRevision(guid, "1", null));
+				Assert.Equal(first, Download(dms, dms.View(null, null, guid, null)));
+				Assert.Equal(guid, Assert.Single(dms.BuildDocumentListByHash(null, Utils.GetFileHash(first))).DocumentGuid);
+				Assert.Empty(dms.BuildDocumentListByHash(null, Utils.GetFileHash(second)));
+				Assert.True(File.Exists(Path.Combine(server.DataPath, "DMS", guid.ToString(), ((StateTableReader)dms.GetLastRevision(document.Key, null, null, null)).Value<string>(null, 9105, null))));
+
+				Assert.Empty(dms.DeleteLink(document.Key, Card, null, null, null));
+				Assert.Empty(dms.BuildDocumentList(null, null, null, Card));
+			}
+		}
+	}
+}
