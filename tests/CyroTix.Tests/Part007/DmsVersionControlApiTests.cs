@@ -105,5 +105,35 @@ namespace CyroTix.Tests.Part007
 				Assert.Empty(dms.BuildDocumentList(null, null, null, Card));
 			}
 		}
+
+		[Fact]
+		public void RevertKeepsTheVersion_ARenumberedVersionIsCountedOn_AndTheFolderGoesWithTheDocument()
+		{
+			using (var server = new DemoServer())
+			{
+				UnityBase.Container.RegisterInstance(DispatchProxy.Create<IConfigurationApi, NoSettings>());
+				using var session = server.SignIn().Bind();
+				var dms = server.Call<IDmsVersionControlApi>();
+				var document = dms.CreateDocument(null, DocumentType.DMS, "DMS", "/sdcard/a.txt", "a.txt", null, null, 0, "txt", "Eingecheckt", null, null, null, null);
+				var guid = document.Key.UniqueId;
+				Upload(dms, guid, Content(10, 1), null);
+
+				dms.Checkout(guid, null, "/sdcard", null, null);
+				dms.Revert(guid, null);
+				Assert.Equal(VersionControlState.Reverted, dms.GetLastVersionControlState(document.Key, null, null));
+				Assert.Equal("1", dms.View(null, null, guid, null).Version);
+
+				dms.ChangeVersionNumber(guid, "5", "Freigabe", null, null);
+				Assert.Equal("5", dms.Publish(guid, null, "/sdcard/out", null).Version);
+				Assert.Equal(VersionControlState.Published, dms.GetLastVersionControlState(document.Key, null, null));
+				Upload(dms, guid, Content(0, 1), null);
+				var current = dms.View(null, null, guid, null);
+				Assert.Equal("6", current.Version);
+				Assert.Empty(Download(dms, current));
+
+				dms.DeleteDocumentFolder(guid);
+				Assert.False(Directory.Exists(Path.Combine(server.DataPath, "DMS", guid.ToString())));
+			}
+		}
 	}
 }
