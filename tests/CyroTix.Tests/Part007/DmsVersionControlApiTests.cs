@@ -122,6 +122,7 @@ namespace CyroTix.Tests.Part007
 				dms.Revert(guid, null);
 				Assert.Equal(VersionControlState.Reverted, dms.GetLastVersionControlState(document.Key, null, null));
 				Assert.Equal("1", dms.View(null, null, guid, null).Version);
+				Assert.False(dms.RevertToRevision(guid, "9", null));
 
 				dms.ChangeVersionNumber(guid, "5", "Freigabe", null, null);
 				Assert.Equal("5", dms.Publish(guid, null, "/sdcard/out", null).Version);
