@@ -234,6 +234,7 @@ namespace CyroTix.Dms.Lib.Api
                 { (int)FKenns.DmsFileExtension, fileExtension },
                 { (int)FKenns.DmsDokumentKategorie, categorie },
                 { (int)FKenns.DmsDeleteUnlinked, deleteUnlinked },
+                { (int)FKenns.ImportSession, importSessionId },
                 { (int)FKenns.DmsDokumentErfasstVon, SecurityToken.FromThread().UserId },
                 { (int)FKenns.DmsDokumentErfasstAm, now.Date },
                 { (int)FKenns.DmsDokumentZeitErfasst, new Intervall(now.Hour, now.Minute) },
