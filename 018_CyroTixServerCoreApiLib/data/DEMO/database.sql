@@ -333,9 +333,155 @@ INSERT INTO T_TRANS12 (G, M, PARG, PARID, PARTBL, OTRM, F6, F11, F138) VALUES ('
 INSERT INTO T_CALENDAR (G, M, SC2075, F5, F12, F19499, F19541, F19542, F19543, F19544, F19545, F19546, F19547) VALUES ('40000000-0000-0000-0000-000000000001', 1, 1, 'DE', 'Deutschland', 'Montag', 'Day off', 'Business day', 'Business day', 'Business day', 'Business day', 'Business day', 'Day off');
 INSERT INTO T_HOLIDAYS (G, M, PARG, PARID, PARTBL, OTRM, F6, F11, F19488, F19487) VALUES ('50000000-0000-0000-0000-000000000001', 1, '40000000-0000-0000-0000-000000000001', 'DE', 2074, 1, 'F-001', 'Tag der Deutschen Einheit', '2026-10-03T00:00:00', 'Holiday');
 
+-- #34: the remember-me tickets (IReauthApi): user, client, device and source of the session that asked for one, its
+-- initial salt and its current per-use salt
+CREATE TABLE dbo.T_REAUTH (
+    G uniqueidentifier NOT NULL PRIMARY KEY,
+    USERID nvarchar(200) NOT NULL,
+    MANDANTID int NOT NULL,
+    DEVICEID nvarchar(200) NULL,
+    SOURCE int NOT NULL,
+    INITSALT nvarchar(100) NOT NULL,
+    SALT nvarchar(100) NOT NULL,
+    CREATEDUTC datetime NOT NULL,
+    LASTUSEUTC datetime NOT NULL
+);
+
+-- #34: what deleting a role or a user removes besides the rights (DbPersister): the components assigned to a role or
+-- user, the users' settings (columns as UiConfigApi names them) and their service coordinator favourites
+CREATE TABLE dbo.T_COMPONENT_ROLE (
+    G uniqueidentifier NOT NULL PRIMARY KEY,
+    ROLEID uniqueidentifier NOT NULL,
+    COMPONENTID uniqueidentifier NOT NULL
+);
+
+CREATE TABLE dbo.T_USERSETTINGS (
+    Z int NULL,
+    CONFKEY nvarchar(400) NOT NULL,
+    UICONFIG nvarchar(max) NULL,
+    USERNAME nvarchar(200) NULL,
+    PCNAME nvarchar(200) NULL,
+    MANDANTID int NULL
+);
+
+CREATE TABLE dbo.T_SERVCOORD_FAVORITES (
+    G uniqueidentifier NOT NULL PRIMARY KEY,
+    USERID nvarchar(200) NOT NULL
+);
+
+-- #37: the DMS tables (definitions defx/db/86, 349, 358) in the columns of the #32 block: documents (86), their links
+-- to business records (349: LINKM/LINKT/LINKG name the record's client, table and guid), their version control records
+-- (358: state, version number, stored file, hash, running number). A time is kept as its minutes.
+-- 86 Dokumente (object)
+CREATE TABLE T_OBJ86 (
+    Z INT IDENTITY(1,1) NOT NULL,
+    G UNIQUEIDENTIFIER NOT NULL PRIMARY KEY,
+    M SMALLINT NULL,
+    V UNIQUEIDENTIFIER NULL,
+    OUTDOR NVARCHAR(255) NULL,
+    IMPSES NVARCHAR(50) NULL,
+    TEMPLT BIT NULL,
+    HIDDEN BIT NULL,
+    LOCKED BIT NULL,
+    DELETD BIT NULL,
+    FLT INT NULL,
+    USERNAME NVARCHAR(50) NULL,
+    PCNAME NVARCHAR(50) NULL,
+    PCUSERNAME NVARCHAR(50) NULL,
+    TIMESTEMP DATETIME NULL,
+    CRTIMESTAMP DATETIME NULL,
+    A SMALLINT NULL,
+    SC349 BIT NULL,
+    SC358 BIT NULL,
+    F5 NVARCHAR(50) NULL,
+    F9003 NVARCHAR(255) NULL,
+    F9004 NVARCHAR(255) NULL,
+    F9006 NVARCHAR(100) NULL,
+    F9013 NVARCHAR(50) NULL,
+    F9017 DATETIME NULL,
+    F9018 INT NULL,
+    F9019 DATETIME NULL,
+    F9020 INT NULL,
+    F9021 NVARCHAR(20) NULL,
+    F9023 NVARCHAR(255) NULL,
+    F9027 NVARCHAR(10) NULL,
+    F9030 NVARCHAR(255) NULL,
+    F9031 NVARCHAR(20) NULL,
+    F9032 INT NULL,
+    F9035 DATETIME NULL,
+    F9036 INT NULL,
+    F17384 BIT NULL
+);
+-- 349 Dokumentverknüpfungen (trans of 86)
+CREATE TABLE T_TRANS349 (
+    Z INT IDENTITY(1,1) NOT NULL,
+    G UNIQUEIDENTIFIER NOT NULL PRIMARY KEY,
+    M SMALLINT NULL,
+    V UNIQUEIDENTIFIER NULL,
+    OUTDOR NVARCHAR(255) NULL,
+    IMPSES NVARCHAR(50) NULL,
+    TEMPLT BIT NULL,
+    HIDDEN BIT NULL,
+    LOCKED BIT NULL,
+    DELETD BIT NULL,
+    FLT INT NULL,
+    USERNAME NVARCHAR(50) NULL,
+    PCNAME NVARCHAR(50) NULL,
+    PCUSERNAME NVARCHAR(50) NULL,
+    TIMESTEMP DATETIME NULL,
+    CRTIMESTAMP DATETIME NULL,
+    A SMALLINT NULL,
+    PARG UNIQUEIDENTIFIER NOT NULL,
+    PARID NVARCHAR(65) NULL,
+    PARTBL SMALLINT NOT NULL,
+    OTRM SMALLINT NULL,
+    UC SMALLINT NOT NULL DEFAULT 0,
+    LINKM SMALLINT NULL,
+    LINKT SMALLINT NULL,
+    LINKG UNIQUEIDENTIFIER NULL,
+    F9003 NVARCHAR(255) NULL
+);
+-- 358 Dokumentrevisionen (trans of 86)
+CREATE TABLE T_TRANS358 (
+    Z INT IDENTITY(1,1) NOT NULL,
+    G UNIQUEIDENTIFIER NOT NULL PRIMARY KEY,
+    M SMALLINT NULL,
+    V UNIQUEIDENTIFIER NULL,
+    OUTDOR NVARCHAR(255) NULL,
+    IMPSES NVARCHAR(50) NULL,
+    TEMPLT BIT NULL,
+    HIDDEN BIT NULL,
+    LOCKED BIT NULL,
+    DELETD BIT NULL,
+    FLT INT NULL,
+    USERNAME NVARCHAR(50) NULL,
+    PCNAME NVARCHAR(50) NULL,
+    PCUSERNAME NVARCHAR(50) NULL,
+    TIMESTEMP DATETIME NULL,
+    CRTIMESTAMP DATETIME NULL,
+    A SMALLINT NULL,
+    PARG UNIQUEIDENTIFIER NOT NULL,
+    PARID NVARCHAR(65) NULL,
+    PARTBL SMALLINT NOT NULL,
+    OTRM SMALLINT NULL,
+    UC SMALLINT NOT NULL DEFAULT 0,
+    F13 INT NULL,
+    F11 NVARCHAR(255) NULL,
+    F138 DATETIME NULL,
+    F148 INT NULL,
+    F9105 NVARCHAR(255) NULL,
+    F9106 NVARCHAR(255) NULL,
+    F9110 NVARCHAR(255) NULL,
+    F9111 NVARCHAR(50) NULL,
+    F9112 NVARCHAR(20) NULL,
+    F9113 NVARCHAR(50) NULL,
+    F9114 INT NULL,
+    F9115 NVARCHAR(255) NULL
+);
+
 -- #32b: the installation's settings (IConfigurationApi, read through SvoAccessManager): one value per language
--- (LHLangs) and DbTargetString (<package id>/<target>, a table cell <target>#<row>:<column>), as FindChangesAndSave
--- writes them. The demo installation keeps every setting at its default.
+-- (LHLangs) and DbTargetString (<package id>/<target>), as FindChangesAndSave writes them. The demo installation
+-- keeps every setting at its default.
 CREATE TABLE dbo.T_SVO (
     LANGID int NOT NULL,
     TARGET nvarchar(450) NOT NULL,
