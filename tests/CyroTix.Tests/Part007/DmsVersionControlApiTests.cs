@@ -1,21 +1,14 @@
 using System;
-using System.Collections.Generic;
 using System.IO;
 using System.Linq;
-using System.Reflection;
 using CyroTix.Dms.Lib.Api;
 using CyroTix.Dms.Lib.Documents;
-using CyroTix.Framework.Unity;
 using CyroTix.Mobile.Helper;
-using CyroTix.MultiLang;
-using CyroTix.Server.Configuration.Lib.AppCommunication;
-using CyroTix.Server.Configuration.Lib.SvoTreeComponents.Model;
 using CyroTix.Server.DbLayer.Api.Lib.AppCommunication.Serializables;
 using CyroTix.Server.DbLayer.Api.Lib.AppCommunication.Serializables.FromServerOnly;
 using CyroTix.Tests.Part008;
 using CyroTix.Tests.Server;
 using CyroTix.Toolkit.DB;
-using Unity;
 using Xunit;
 
 namespace CyroTix.Tests.Part007
@@ -27,27 +20,6 @@ namespace CyroTix.Tests.Part007
 	[Collection(UnityCollection.Name)]
 	public sealed class DmsVersionControlApiTests
 	{
-		/// <summary>
-		/// The installation's settings: nothing on the server implements IConfigurationApi yet, and the dispatcher (the
-		/// session's rights settings for every call with a RestrictionSet) and Document read them through it. Here the
-		/// installation has no settings, so every setting reads as its caller's default.
-		/// </summary>
-		public class NoSettings : DispatchProxy
-		{
-			protected override object Invoke(MethodInfo targetMethod, object[] args)
-			{
-				switch (targetMethod.Name)
-				{
-					case nameof(IConfigurationApi.LoadConfigurationModels):
-						return new Dictionary<int, DynamicConfigurationModel> { { 0, new DynamicConfigurationModel() } };
-					case nameof(IConfigurationApi.Load):
-						return new Dictionary<LHLangs, IReadOnlyDictionary<string, string>>();
-					default:
-						throw new NotSupportedException(targetMethod.Name);
-				}
-			}
-		}
-
 		/// <summary>The first demo card (Geräte, table 110).</summary>
 		private static readonly StateTableKey Card = new StateTableKey(new Guid("20000000-0000-0000-0000-000000000001"), 110, 0);
 
@@ -64,7 +36,6 @@ namespace CyroTix.Tests.Part007
 		{
 			using (var server = new DemoServer())
 			{
-				UnityBase.Container.RegisterInstance(DispatchProxy.Create<IConfigurationApi, NoSettings>());
 				// the app's client keeps its session (SecurityToken.ClientToken); the readers it receives belong to its installation
 				using var session = server.SignIn().Bind();
 				var dms = server.Call<IDmsVersionControlApi>();
@@ -111,7 +82,6 @@ namespace CyroTix.Tests.Part007
 		{
 			using (var server = new DemoServer())
 			{
-				UnityBase.Container.RegisterInstance(DispatchProxy.Create<IConfigurationApi, NoSettings>());
 				using var session = server.SignIn().Bind();
 				var dms = server.Call<IDmsVersionControlApi>();
 				var document = dms.CreateDocument(null, DocumentType.DMS, "DMS", "/sdcard/a.txt", "a.txt", null, null, 0, "txt", "Eingecheckt", null, null, null, null);
