@@ -159,7 +159,7 @@ namespace CyroTix.Server.VfmApi.Lib
         /// searchable): "(f1 LIKE @s0 OR f2 LIKE @s0) AND (...)". Null when the text has no words; "1 = 0" when no
         /// field can hold them.
         /// </summary>
-        private static string TextCondition(int tblNo, List<Field> fields, string searchText, Dictionary<string, object> args)
+        internal static string TextCondition(int tblNo, List<Field> fields, string searchText, Dictionary<string, object> args)
         {
             var words = Words(searchText);
             if (!words.Any())
@@ -206,7 +206,7 @@ namespace CyroTix.Server.VfmApi.Lib
         /// <summary>
         /// The session's restrictions, with the context's own added.
         /// </summary>
-        private static RestrictionSet Restrictions(RestrictionSet toAdd)
+        internal static RestrictionSet Restrictions(RestrictionSet toAdd)
         {
             var restrictions = RestrictionSet.GetRestrictionOptions(SecurityToken.FromThread());
             if (toAdd == null || !toAdd.Any())
@@ -217,7 +217,7 @@ namespace CyroTix.Server.VfmApi.Lib
         /// <summary>
         /// Runs the query through the installation's SQL layer (meta functions resolved, restrictions applied).
         /// </summary>
-        private static DataTable Query(string sql, RestrictionSet restrictions, Dictionary<string, object> args)
+        internal static DataTable Query(string sql, RestrictionSet restrictions, Dictionary<string, object> args)
         {
             using (var set = DbConnectionPool.Pool().ExecuteQuery<DataSetRecordSet>(new Statement(sql, restrictions, args)))
             {

@@ -28,6 +28,18 @@ namespace CyroTix.Selection.Common.ServiceCoordinator
 		private bool _isStandardComponent;
 		private bool _waitCursorIsVisible;
 		private int _myFavoriteIndex;
+		public FavoriteInfo() { }
+		/// <summary>The node of a stored selection (its id, names, tables, kind and icon).</summary>
+		public FavoriteInfo(Guid selId, string name, string longName, SelectionComponentTypeInfo selectionComponentTypeInfo, bool isFreeSqlSelection, bool isStandardComponent, string iconFilename)
+		{
+			SelId = selId;
+			Name = name;
+			LongName = longName;
+			SelectionComponentTypeInfo = selectionComponentTypeInfo;
+			IsFreeSqlSelection = isFreeSqlSelection;
+			IsStandardComponent = isStandardComponent;
+			IconFilename = iconFilename;
+		}
 		public SelectionComponentTypeInfo SelectionComponentTypeInfo
 		{
 			get { return _selectionComponentTypeInfo; }
