@@ -70,16 +70,10 @@ namespace CyroTix.Server.VfmApi.Lib
                 }
             }
 
-            var order = searchContext.OrderFids != null && searchContext.OrderFids.Any()
-                ? searchContext.OrderFids.Where(f => f.TableNo == tblNo || f.TableNo == 0).Select(f => f.FId).ToList()
-                : fields.Take(1).Select(f => f.FId).ToList();
-            var direction = searchContext.OrderDir == SortOrder.Descending ? " DESC" : "";
-
-            var sql = "SELECT " + Top(numberOfResults)
+            var sql = "SELECT "
                       + string.Join(", ", new[] { (int)FKenns.UniqueId }.Concat(fields.Select(f => f.FId)).Select(fid => ColumnName(tblNo, fid)))
                       + " FROM #Table(" + tblNo.ToString(CultureInfo.InvariantCulture) + ")#"
-                      + (conditions.Any() ? " WHERE " + string.Join(" AND ", conditions) : "")
-                      + (order.Any() ? " ORDER BY " + string.Join(", ", order.Select(fid => ColumnName(tblNo, fid) + direction)) : "");
+                      + (conditions.Any() ? " WHERE " + string.Join(" AND ", conditions) : "");
 
             var restrictions = Restrictions(searchContext.RestrictionOptionsToAdd);
             var table = Query(sql, restrictions, args);
@@ -90,7 +84,14 @@ namespace CyroTix.Server.VfmApi.Lib
                 table.Columns[i + 1].ColumnName = new UniqueLhFieldIdentifier(tblNo, fields[i].FId).ToString();
                 table.Columns[i + 1].Caption = fields[i].Name?.ToString();
             }
-            return new DataTableSurrogate(table, 0, -1);
+
+            // The context's order fields, else the first field; only fields of the result can order it.
+            var order = (searchContext.OrderFids != null && searchContext.OrderFids.Any()
+                    ? searchContext.OrderFids.Where(f => f.TableNo == tblNo || f.TableNo == 0).Select(f => f.FId)
+                    : fields.Take(1).Select(f => f.FId))
+                .Select(fid => new UniqueLhFieldIdentifier(tblNo, fid).ToString()).Where(table.Columns.Contains);
+            table = Sorted(table, order, searchContext.OrderDir == SortOrder.Descending);
+            return new DataTableSurrogate(table, 0, numberOfResults > 0 ? numberOfResults : -1);
         }
 
         /// <summary>
@@ -126,11 +127,13 @@ namespace CyroTix.Server.VfmApi.Lib
                 if (condition == null)
                     continue;
 
-                var sql = "SELECT " + Top(numberOfResults - result.Rows.Count)
+                var sql = "SELECT "
                           + string.Join(", ", new[] { (int)FKenns.UniqueId }.Concat(fields.Select(f => f.FId)).Select(fid => ColumnName(defDb.TableNo, fid)))
                           + " FROM #Table(" + defDb.TableNo.ToString(CultureInfo.InvariantCulture) + ")# WHERE " + condition;
                 var words = Words(searchText);
-                foreach (DataRow row in Query(sql, restrictions, args).Rows)
+                var table = Query(sql, restrictions, args);
+                table = fields.Any() ? Sorted(table, new[] { table.Columns[1].ColumnName }, false) : table;
+                foreach (DataRow row in table.Rows.Cast<DataRow>().Take(numberOfResults - result.Rows.Count))
                 {
                     var values = fields.Select((f, i) => row.IsNull(i + 1) ? null : Convert.ToString(row[i + 1], CultureInfo.InvariantCulture)).ToList();
                     var match = values.FirstOrDefault(v => v != null && words.Any(w => Like(v, w)));
@@ -193,9 +196,17 @@ namespace CyroTix.Server.VfmApi.Lib
             return true;
         }
 
-        private static string Top(int numberOfResults)
+        /// <summary>
+        /// The rows in the order of the columns. The queries carry no ORDER BY (nor TOP): the restricting layer passes
+        /// a statement with ORDER BY over unrestricted, so the rows are ordered and counted here.
+        /// </summary>
+        internal static DataTable Sorted(DataTable table, IEnumerable<string> columns, bool descending)
         {
-            return numberOfResults > 0 ? "TOP " + numberOfResults.ToString(CultureInfo.InvariantCulture) + " " : "";
+            var sort = string.Join(", ", columns.Select(c => "[" + c + "]" + (descending ? " DESC" : " ASC")));
+            if (sort.Length == 0)
+                return table;
+            table.DefaultView.Sort = sort;
+            return table.DefaultView.ToTable();
         }
 
         private static string ColumnName(int tblNo, int fid)

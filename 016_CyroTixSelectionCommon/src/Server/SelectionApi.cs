@@ -83,11 +83,9 @@ namespace CyroTix.Selection.Common.Server
       var args = new Dictionary<string, object>();
       var visibleFields = fieldmap.Where(e => !e.IsUnvisible).Select(e => defDb.FieldsFId(e.FId)).Where(f => f != null).ToList();
       var condition = filters == null ? null : SearchApi.TextCondition(tblNo, visibleFields, string.Join(" ", filters), args);
-      var order = visibleFields.Take(1).Select(f => f.FId).Concat(new[] { (int)FKenns.UniqueId }).Select(fid => ColumnName(tblNo, fid));
       var sql = "SELECT " + string.Join(", ", fieldmap.Select(e => ColumnName(tblNo, e.FId)))
                 + " FROM #Table(" + tblNo.ToString(CultureInfo.InvariantCulture) + ")#"
-                + (condition != null ? " WHERE " + condition : "")
-                + " ORDER BY " + string.Join(", ", order);
+                + (condition != null ? " WHERE " + condition : "");
 
       var table = SearchApi.Query(sql, SearchApi.Restrictions(null), args);
       for (var i = 0; i < fieldmap.Count; i++)
@@ -95,6 +93,9 @@ namespace CyroTix.Selection.Common.Server
         table.Columns[i].ColumnName = fieldmap[i].ColumnNameAlias;
         table.Columns[i].Caption = fieldmap[i].Label;
       }
+      // Ordered here, not by the statement (see SearchApi.Sorted): by the first visible field, then the unique id.
+      var order = fieldmap.Where(e => !e.IsUnvisible).Take(1).Concat(fieldmap.Where(e => e.FId == (int)FKenns.UniqueId)).Select(e => e.ColumnNameAlias);
+      table = SearchApi.Sorted(table, order, false);
       var paging = pagingSettings ?? new PagingSettings();
       return new ExecutionResult
       {
