@@ -332,3 +332,7 @@ INSERT INTO T_TRANS12 (G, M, PARG, PARID, PARTBL, OTRM, F6, F11, F138) VALUES ('
 -- a demo calendar (Monday to Friday business days) with one holiday
 INSERT INTO T_CALENDAR (G, M, SC2075, F5, F12, F19499, F19541, F19542, F19543, F19544, F19545, F19546, F19547) VALUES ('40000000-0000-0000-0000-000000000001', 1, 1, 'DE', 'Deutschland', 'Montag', 'Day off', 'Business day', 'Business day', 'Business day', 'Business day', 'Business day', 'Day off');
 INSERT INTO T_HOLIDAYS (G, M, PARG, PARID, PARTBL, OTRM, F6, F11, F19488, F19487) VALUES ('50000000-0000-0000-0000-000000000001', 1, '40000000-0000-0000-0000-000000000001', 'DE', 2074, 1, 'F-001', 'Tag der Deutschen Einheit', '2026-10-03T00:00:00', 'Holiday');
+
+-- #36: a device of client 2, which the searches and selections of client 1's users never show (the SQL layer's
+-- client restriction)
+INSERT INTO T_OBJ10 (G, M, SC112, F5, F12, F8001, F8002, F8003) VALUES ('20000000-0000-0000-0000-000000000101', 2, 0, 'G-101', 'Kreiselpumpe Werk 2', '2024-05-01T00:00:00', 1, 'PUMPE');
