@@ -1,7 +1,9 @@
 using System;
+using System.Collections.Generic;
 using System.Linq;
 using CyroTix.Db.Connection.SqlWhereContexts;
 using CyroTix.Server.VfmApi.Lib;
+using CyroTix.Server.VfmApi.Lib.Model;
 using CyroTix.Tests.Part008;
 using CyroTix.Tests.Server;
 using CyroTix.Toolkit.Serialization;
@@ -51,6 +53,37 @@ namespace CyroTix.Tests.Part022
                 // "*" (the app's empty search) lists the devices by their first search field
                 Assert.Equal(new object[] { "G-001", "G-002", "G-003" }, Column(api.Search(new SearchContext(110), "*", 100, null, false, ""), 1));
                 Assert.Equal(new object[] { "G-001", "G-002" }, Column(api.Search(new SearchContext(110), "*", 2, null, false, ""), 1));
+            }
+        }
+
+        [Fact(Skip = "The session's restrictions (RightsSettingsFactory) read the installation's options through IConfigurationApi (017), which the server does not implement yet")]
+        public void TransSearch_UnderOneDevice_ListsItsMaintenances()
+        {
+            using (var server = new DemoServer())
+            {
+                server.SignIn();
+
+                // as SearchHelper.CardSearch filters a trans table: the parent's table (field 4) and key (field 1)
+                var filter = new Dictionary<SearchTableAndField, string>
+                {
+                    [new SearchTableAndField(112, 4)] = "110",
+                    [new SearchTableAndField(112, 1)] = "20000000-0000-0000-0000-000000000001"
+                };
+                Assert.Equal(new object[] { "W-001", "W-002" }, Column(server.Call<ISearchApi>().Search(new SearchContext(112), "*", 100, filter, false, ""), 1));
+                filter[new SearchTableAndField(112, 1)] = "20000000-0000-0000-0000-000000000002";
+                Assert.Equal(0, server.Call<ISearchApi>().Search(new SearchContext(112), "*", 100, filter, false, "").RecordCount);
+            }
+        }
+
+        [Fact]
+        public void CatalogSearch_OfAFieldWithoutCatalog_IsRefused()
+        {
+            using (var server = new DemoServer())
+            {
+                server.SignIn();
+
+                // the name field 12 of the devices has no catalog (SearchContext.CatalogFilter)
+                Assert.Throws<ArgumentException>(() => server.Call<ISearchApi>().SearchCatalog(110, 12, "x", 100));
             }
         }
 
