@@ -114,6 +114,7 @@ namespace CyroTix.Server.VfmApi.Lib
                 .Where(t => (objects && t is DefDbObject) || (catalogs && t is DefDbObjCat && !(t is DefDbObject)) || (transes && t is DefDbTrans))
                 .OrderBy(t => t.TableNo);
             var restrictions = Restrictions(null);
+            var words = Words(searchText);
             foreach (var defDb in tables)
             {
                 if (result.Rows.Count >= numberOfResults)
@@ -130,7 +131,6 @@ namespace CyroTix.Server.VfmApi.Lib
                 var sql = "SELECT "
                           + string.Join(", ", new[] { (int)FKenns.UniqueId }.Concat(fields.Select(f => f.FId)).Select(fid => ColumnName(defDb.TableNo, fid)))
                           + " FROM #Table(" + defDb.TableNo.ToString(CultureInfo.InvariantCulture) + ")# WHERE " + condition;
-                var words = Words(searchText);
                 var table = Query(sql, restrictions, args);
                 table = fields.Any() ? Sorted(table, new[] { table.Columns[1].ColumnName }, false) : table;
                 foreach (DataRow row in table.Rows.Cast<DataRow>().Take(numberOfResults - result.Rows.Count))
