@@ -333,6 +333,42 @@ INSERT INTO T_TRANS12 (G, M, PARG, PARID, PARTBL, OTRM, F6, F11, F138) VALUES ('
 INSERT INTO T_CALENDAR (G, M, SC2075, F5, F12, F19499, F19541, F19542, F19543, F19544, F19545, F19546, F19547) VALUES ('40000000-0000-0000-0000-000000000001', 1, 1, 'DE', 'Deutschland', 'Montag', 'Day off', 'Business day', 'Business day', 'Business day', 'Business day', 'Business day', 'Day off');
 INSERT INTO T_HOLIDAYS (G, M, PARG, PARID, PARTBL, OTRM, F6, F11, F19488, F19487) VALUES ('50000000-0000-0000-0000-000000000001', 1, '40000000-0000-0000-0000-000000000001', 'DE', 2074, 1, 'F-001', 'Tag der Deutschen Einheit', '2026-10-03T00:00:00', 'Holiday');
 
+-- #34: the remember-me tickets (IReauthApi): user, client, device and source of the session that asked for one, its
+-- initial salt and its current per-use salt
+CREATE TABLE dbo.T_REAUTH (
+    G uniqueidentifier NOT NULL PRIMARY KEY,
+    USERID nvarchar(200) NOT NULL,
+    MANDANTID int NOT NULL,
+    DEVICEID nvarchar(200) NULL,
+    SOURCE int NOT NULL,
+    INITSALT nvarchar(100) NOT NULL,
+    SALT nvarchar(100) NOT NULL,
+    CREATEDUTC datetime NOT NULL,
+    LASTUSEUTC datetime NOT NULL
+);
+
+-- #34: what deleting a role or a user removes besides the rights (DbPersister): the components assigned to a role or
+-- user, the users' settings (columns as UiConfigApi names them) and their service coordinator favourites
+CREATE TABLE dbo.T_COMPONENT_ROLE (
+    G uniqueidentifier NOT NULL PRIMARY KEY,
+    ROLEID uniqueidentifier NOT NULL,
+    COMPONENTID uniqueidentifier NOT NULL
+);
+
+CREATE TABLE dbo.T_USERSETTINGS (
+    Z int NULL,
+    CONFKEY nvarchar(400) NOT NULL,
+    UICONFIG nvarchar(max) NULL,
+    USERNAME nvarchar(200) NULL,
+    PCNAME nvarchar(200) NULL,
+    MANDANTID int NULL
+);
+
+CREATE TABLE dbo.T_SERVCOORD_FAVORITES (
+    G uniqueidentifier NOT NULL PRIMARY KEY,
+    USERID nvarchar(200) NOT NULL
+);
+
 -- #37: the DMS tables (definitions defx/db/86, 349, 358) in the columns of the #32 block: documents (86), their links
 -- to business records (349: LINKM/LINKT/LINKG name the record's client, table and guid), their version control records
 -- (358: state, version number, stored file, hash, running number). A time is kept as its minutes.
