@@ -488,3 +488,7 @@ CREATE TABLE dbo.T_SVO (
     SVOVALUE nvarchar(max) NULL,
     PRIMARY KEY (LANGID, TARGET)
 );
+
+-- #36: a device of client 2, which the searches and selections of client 1's users never show (the SQL layer's
+-- client restriction)
+INSERT INTO T_OBJ10 (G, M, SC112, F5, F12, F8001, F8002, F8003) VALUES ('20000000-0000-0000-0000-000000000101', 2, 0, 'G-101', 'Kreiselpumpe Werk 2', '2024-05-01T00:00:00', 1, 'PUMPE');
