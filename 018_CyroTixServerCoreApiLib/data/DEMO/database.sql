@@ -255,6 +255,10 @@ CREATE TABLE T_UTRANS_LINK (
     TIMESTEMP DATETIME NULL,
     CRTIMESTAMP DATETIME NULL
 );
+-- 113's view (its DBTable): a link with the step's fields (child 114) and its category's (parent 111); key column CZ as
+-- the SQL layer takes it for V_ views
+CREATE VIEW V_UTRANS13 AS SELECT L.G, L.OUTDOR, L.OTRANSGUID, L.OTRANSTBLNO, L.OTRM, L.UTRSORT, C.Z AS CZ, P.F12, C.F6, C.F11
+    FROM T_UTRANS_LINK L JOIN T_TRANS14 C ON C.G = L.CHILDTRANSGUID JOIN T_OBJ11 P ON P.G = C.PARG;
 -- 2074 Kalender (catalog; DbObjects.Table_CyroTixHb_Calendar)
 CREATE TABLE T_CALENDAR (
     Z INT IDENTITY(1,1) NOT NULL,
