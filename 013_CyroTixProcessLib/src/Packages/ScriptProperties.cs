@@ -336,7 +336,7 @@ namespace CyroTix.Process.Lib.Packages
         /// <summary>
         /// Payload types from another assembly are resolved by assembly-qualified name. This
         /// happens once, when the class is first used, so later deserialization can handle those
-        /// payload types.
+        /// payload types; those that no loaded assembly holds are left out.
         /// </summary>
         private static readonly XmlSerializer XmlSerializer = XmlSerializerCache.GetSerializer(typeof(ScriptProperties), new Type[]
         {
@@ -346,7 +346,7 @@ namespace CyroTix.Process.Lib.Packages
             Type.GetType("CyroTix.Process.UI.Payload.DescriptionFunctionPayload, cyrotix.process.ui"),
             Type.GetType("CyroTix.Process.UI.Payload.LambdaCommentFunctionPayload, cyrotix.process.ui"),
             Type.GetType("CyroTix.Process.UI.Payload.MinimizedFunctionPayload, cyrotix.process.ui")
-        });
+        }.Where(t => t != null).ToArray());
 
         public static ScriptProperties CreateProperties(string content)
         {

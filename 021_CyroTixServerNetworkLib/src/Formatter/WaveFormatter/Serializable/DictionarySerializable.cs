@@ -52,8 +52,11 @@ namespace CyroTix.Server.Network.Lib.Formatter.WaveFormatter.Serializable
 
     public bool IsSerializable(object o, Type targetType)
     {
-      if (targetType.Namespace == "System.Collections.Generic" && targetType.Name == "Dictionary`2")
-        return true;
+      // a subclass (as SerializableDictionary) with a parameterless constructor the same way: the runtime's own
+      // serialization of a dictionary writes its comparer, which this runtime cannot read back
+      for (Type type = targetType; type != null; type = type.BaseType)
+        if (type.Namespace == "System.Collections.Generic" && type.Name == "Dictionary`2" && (type == targetType || targetType.GetConstructor(new Type[0]) != null))
+          return true;
 
       return false;
     }
