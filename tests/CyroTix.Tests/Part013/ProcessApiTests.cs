@@ -3,7 +3,12 @@ using System.IO;
 using System.Linq;
 using System.Reflection;
 using CyroTix.BrickSDK1.Attr;
+using CyroTix.DefLib.Core.View.Ribbon;
+using CyroTix.DefLib.Core.View.Ribbon.Impl;
+using CyroTix.Framework.Currency;
+using CyroTix.Framework.Session;
 using CyroTix.Framework.Unity;
+using CyroTix.MultiLang;
 using CyroTix.Process.Lib.Compiler.SpecialApiDefinitions;
 using CyroTix.Process.Lib.Server;
 using CyroTix.Server.CoreApi.Lib;
@@ -17,7 +22,7 @@ namespace CyroTix.Tests.Part013
 {
     /// <summary>
     /// The server's ProcessApi over the scripts of an installation "T" (Packages/5/Process of its data path), for the
-    /// calls that name the installation themselves.
+    /// calls that name the installation themselves, and the compact overview it builds from the user's ribbon.
     /// </summary>
     [Collection(UnityCollection.Name)]
     public sealed class ProcessApiTests : IDisposable
@@ -30,7 +35,29 @@ namespace CyroTix.Tests.Part013
             private readonly AdminApi _api;
             public ProxyFactory(AdminApi api) => _api = api;
             public object CreateProxy(Type interfaceType, ICommunicationChannel channel, bool nonBlocking) =>
-                interfaceType == typeof(IAdminApi) ? _api : throw new InvalidOperationException(interfaceType.Name);
+                interfaceType == typeof(IAdminApi) ? _api
+                : interfaceType == typeof(IDefReaderApi) ? DispatchProxy.Create<IDefReaderApi, DefReader>()
+                : throw new InvalidOperationException(interfaceType.Name);
+        }
+
+        /// <summary>The ribbons as the user may see them: the world "def" has one, no other world has one.</summary>
+        public class DefReader : DispatchProxy
+        {
+            protected override object Invoke(MethodInfo targetMethod, object[] args)
+            {
+                if (targetMethod.Name != nameof(IDefReaderApi.ReadViewRibbonFiltered))
+                    throw new NotSupportedException(targetMethod.Name);
+                if ((string)args[1] != "def")
+                    return null;
+                var tab = new RibbonTab { Name = new MultiLangString("Stammdaten", true) };
+                tab.RibbonGroups.Add(new RibbonGroupObject { TableNo = 110, Name = new MultiLangString("Geräte", true), Icon = "device" });
+                tab.RibbonGroups.Add(new RibbonGroupObject { TableNo = 111, IsVisible = false });
+                tab.RibbonGroups.Add(new RibbonGroupCustom { Name = new MultiLangString("Eigene", true) });
+                var ribbon = new Ribbon();
+                ribbon.RibbonTabs.Add(tab);
+                ribbon.RibbonTabs.Add(new RibbonTab { Name = new MultiLangString("Extras", true) });
+                return ribbon;
+            }
         }
 
         public ProcessApiTests()
@@ -43,6 +70,7 @@ namespace CyroTix.Tests.Part013
             Script("Lib/Tools/Twice", "// doubles n\r\n[!Script [[@n #\"System.Int32\"]] #\"System.Int32\" [Add @n @n]]");
             Script("LibServer/Sum", "// adds a and b\r\n[!Script [[@a #\"System.Int32\"] [@b #\"System.Int32\"]] #\"System.Int32\" [Add @a @b]]");
             var container = new UnityContainer();
+            container.RegisterType<ICultureSettings, IgnoreCultureSettings>();
             container.RegisterInstance<IProxyFactory>(new ProxyFactory(AdminApi.Load(Path.Combine(_folder, "installs.xml"))));
             UnityBase.Reinit(container);
             ProxyFactoryField.SetValue(null, null);
@@ -88,6 +116,21 @@ namespace CyroTix.Tests.Part013
             var sum = Assert.Single(web, d => d.IsServerSideLib);
             Assert.Equal("5.LibServer.Sum", sum.TargetRuleFullname);
             Assert.Equal(new[] { "a", "b" }, sum.Parameter.Select(p => p.Name));
+        }
+
+        [Fact]
+        public void CompactOverview_HasASectionForEachTabOfTheUsersRibbon_WithItsVisibleObjectGroups()
+        {
+            var token = new SecurityToken("anna", "T", 1, "de-DE", "DEF", TokenSource.Mobile, TokenType.User, "de", "de-DE", RalvaRel.Euro, RalvaRel.Euro, "12");
+            using (token.Bind())
+            {
+                var sections = new ProcessApi().GetCompactOverviewMenu(false).GetMenuSections();
+
+                Assert.Equal(new[] { "Stammdaten", "Extras" }, sections.Select(x => (string)x.Label));
+                var group = Assert.Single(sections[0].GetTableGroups());
+                Assert.Equal((110, "Geräte", "device"), (group.TblNo, (string)group.Label, group.Icon));
+                Assert.Empty(sections[1].GetTableGroups());
+            }
         }
     }
 }

@@ -44,6 +44,7 @@ namespace CyroTix.Tests.Server
                 var api = server.Call<IProcessApi>();
 
                 Assert.True(api.ScriptExists(null, ButtonRule));
+                Assert.Equal(ScriptScope.Mobile, api.GetScriptProperties(new Script(ButtonRule, ScriptType.System)).Scope);
                 var cache = api.LoadScripts(ScriptScope.Mobile);
                 Assert.Contains(ButtonRule.ToLowerInvariant(), cache.ScriptList);
 
