@@ -1,5 +1,4 @@
 using System;
-using System.Collections.Concurrent;
 using System.Collections.Generic;
 using System.IO;
 using System.Linq;
@@ -28,16 +27,13 @@ namespace CyroTix.Process.Lib.Server
     /// (<see cref="ScriptExtension"/>) under Packages/&lt;package id&gt;/Process of its data path; the folders below
     /// Process are the script's namespace, so "0.Mobile.Menu.CustomButtons" is
     /// Packages/0/Process/Mobile/Menu/CustomButtons.script. The folder under Process gives the scope
-    /// (<see cref="ScriptFolderProperties.GenerateScopeFromNamespace"/>); the scripts under Lib and LibServer are the
-    /// libraries (LibServer: run on the server).
+    /// (<see cref="ScriptFolderProperties.GenerateScopeFromNamespace"/>; Always where it names none); the scripts under
+    /// Lib and LibServer are the libraries (LibServer: run on the server).
     /// </summary>
     public sealed class ProcessApi : IProcessApi
     {
         /// <summary>The extension of a script file (the script's source text).</summary>
         public const string ScriptExtension = ".script";
-
-        /// <summary>The web CSRF tokens handed out, with the session they were handed to.</summary>
-        private static readonly ConcurrentDictionary<string, string> CsrfTokens = new ConcurrentDictionary<string, string>();
 
         #region Scripts
 
@@ -185,13 +181,11 @@ namespace CyroTix.Process.Lib.Server
         #region Web and overview
 
         /// <summary>
-        /// A new random token for the calling session's web pages.
+        /// A new random token for the web pages the calling session opens.
         /// </summary>
         public string InitWebCsrfToken()
         {
-            var token = Convert.ToBase64String(RandomNumberGenerator.GetBytes(32));
-            CsrfTokens[token] = SecurityToken.FromThread().Id;
-            return token;
+            return Convert.ToBase64String(RandomNumberGenerator.GetBytes(32));
         }
 
         /// <summary>
