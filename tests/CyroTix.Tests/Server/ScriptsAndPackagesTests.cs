@@ -8,6 +8,7 @@ using CyroTix.Framework.Unity;
 using CyroTix.Mobile.Model;
 using CyroTix.Mobile.Scripting;
 using CyroTix.Package.Server;
+using CyroTix.Process.Lib.Brick;
 using CyroTix.Process.Lib.Compiler.SpecialApiDefinitions;
 using CyroTix.Process.Lib.Packages;
 using CyroTix.Process.Lib.Server;
@@ -22,6 +23,7 @@ using Xunit;
 using ZalroNor;
 using ZalroNor.APIDefinitionFactory;
 using ZalroNor.Configuration;
+using ZalroNor.Factory;
 using ZalroNor.Context.Impl;
 using ZalroNor.Loader;
 
@@ -59,9 +61,18 @@ namespace CyroTix.Tests.Server
                 var env = new DictionaryAppContext();
                 env.Add(buttons, RuleArgNames.MobileCustomButtonList);
 
-                new ScriptInterpreterCompilerService().Compile(cache.Load(ButtonRule)).Run(env, ButtonRule);
+                try
+                {
+                    new ScriptInterpreterCompilerService().Compile(cache.Load(ButtonRule)).Run(env, ButtonRule);
 
-                Assert.Equal("0.Mobile.Card.New", Assert.Single(buttons).ActionRule);
+                    Assert.Equal("0.Mobile.Card.New", Assert.Single(buttons).ActionRule);
+                }
+                finally
+                {
+                    // The brick definitions the run resolved for the installation are cached per installation.
+                    AppStackFactory.ClearFactories();
+                    BrickDefinitionFactory.ClearFactories();
+                }
             }
         }
 
