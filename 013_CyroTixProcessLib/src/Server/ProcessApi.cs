@@ -195,7 +195,7 @@ namespace CyroTix.Process.Lib.Server
         public CompactMainMenu GetCompactOverviewMenu(bool web)
         {
             var token = SecurityToken.FromThread();
-            var reader = CallableFactory.Call<CyroTix.Server.CoreApi.Lib.IDefReaderApi>();
+            var reader = CallableFactory.Call<IDefReaderApi>();
             var ribbon = reader.ReadViewRibbonFiltered(token.InstallId, token.DefWorld) ?? reader.ReadViewRibbonFiltered(token.InstallId, "def");
             var menu = new CompactMainMenu();
             if (ribbon == null)
