@@ -76,7 +76,7 @@ namespace CyroTix.Tests.Server
             }
         }
 
-        [Fact(Skip = "The rights of the session (RightsSettingsFactory) read the installation's options through IConfigurationApi (017), which the server does not implement yet")]
+        [Fact]
         public void CompactOverviewMenu_HasTheDemoRibbonsTab_WithItsObjectGroups()
         {
             using (var server = new DemoServer())
