@@ -17,6 +17,7 @@ using CyroTix.Server.CoreApi.Lib;
 using CyroTix.Server.CoreApi.Lib.Network;
 using CyroTix.Server.Network.Lib.Callable;
 using CyroTix.Server.Network.Lib.Dispatcher;
+using CyroTix.Server.Network.Lib.RemoteTable;
 using CyroTix.Server.Network.Lib.RemoteTable.RemoteTable;
 using CyroTix.Server.Network.Lib.Security;
 using CyroTix.Server.Network.Lib.Security.Impl;
@@ -57,6 +58,15 @@ namespace CyroTix.Server.Host
             return 0;
         }
 
+        /// <summary>
+        /// The schema script (database.sql in the data path) of the installation whose database has the given name.
+        /// </summary>
+        private static string SchemaScript(string dbName)
+        {
+            var install = CallableFactory.Call<IAdminApi>().GetInstallIds().First(i => string.Equals(i.DbName, dbName, StringComparison.OrdinalIgnoreCase));
+            return File.ReadAllText(Path.Combine(install.DataPath, "database.sql"));
+        }
+
         private static string Argument(string[] args, string name)
         {
             var index = Array.IndexOf(args, name);
@@ -64,8 +74,9 @@ namespace CyroTix.Server.Host
         }
 
         /// <summary>
-        /// What the server side resolves: the call table, the dispatcher, the proxy factory, the session tokens and the
-        /// implementation of each interface of the call table that the parts hold. The database connections come from
+        /// What the server side resolves: the call tables (the app's calls, the server's calls to its clients), the
+        /// dispatcher, the proxy factory, the session tokens and the implementation of each interface of the call table
+        /// that the parts hold. The database connections come from
         /// SqlClient, or from the SQL Server stand-in in <paramref name="sqlStandIn"/> when that folder is given (a
         /// database not yet there is made from the schema script database.sql in its installation's data path).
         /// </summary>
@@ -78,6 +89,7 @@ namespace CyroTix.Server.Host
                 new AssemblyName(e.Name).Name.StartsWith("cyrotix.", StringComparison.OrdinalIgnoreCase) ? assembly : null;
 
             container.RegisterType<IServerRemoteCallTable, ServerRemoteCallTable>(new ContainerControlledLifetimeManager());
+            container.RegisterType<IClientRemoteCallTable, ClientRemoteCallTable>(new ContainerControlledLifetimeManager());
             container.RegisterType<ICallDispatcher, ClientCallDispatcher>(new ContainerControlledLifetimeManager());
             container.RegisterType<IProxyFactory, ServerProxyFactory>(new ContainerControlledLifetimeManager());
             // The installs' licences (LicenseGuard resolves the factory; without a licence it gives the minimal guard).
@@ -86,10 +98,10 @@ namespace CyroTix.Server.Host
             container.RegisterType<IDbLayerFactory, MsSqlDbLayerFactory>(new ContainerControlledLifetimeManager());
             container.RegisterType<IRestrictsDbLayerFactory, RestrictsDbLayerFactory>(new ContainerControlledLifetimeManager());
             container.RegisterType<IRestrictsConfiguration, RestrictsConfiguration>(new ContainerControlledLifetimeManager());
+            // The installations' databases: SqlClient, or the stand-in's in the given folder.
             container.RegisterInstance<IConnectionFactory>(sqlStandIn == null
                 ? new MsSqlConnectionFactory()
-                : new MsSqlConnectionFactory(new StandInProviderFactory(Directory.CreateDirectory(sqlStandIn).FullName, dbName =>
-                    File.ReadAllText(Path.Combine(CallableFactory.Call<IAdminApi>().GetInstallIds().First(i => string.Equals(i.DbName, dbName, StringComparison.OrdinalIgnoreCase)).DataPath, "database.sql")))));
+                : new MsSqlConnectionFactory(new StandInProviderFactory(Directory.CreateDirectory(sqlStandIn).FullName, SchemaScript)));
             container.RegisterInstance<ISecurityTokenAuthenticatorFactory>(
                 new SecurityTokenAuthenticatorFactory(SecurityTokenAuthenticator.Instance, ClientSecurityAuthenticator.Instance));
             container.RegisterType<IRightsSettingsFactory, RightsSettingsFactory>(new ContainerControlledLifetimeManager());

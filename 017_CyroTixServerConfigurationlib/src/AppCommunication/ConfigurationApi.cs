@@ -1,117 +1,112 @@
-using CyroTix.MultiLang;
-using CyroTix.Package.Server;
-using CyroTix.Server.Configuration.Lib.SvoTreeComponents.Model;
-using CyroTix.Server.Configuration.Lib.Util;
-using CyroTix.Server.CoreApi.Lib;
-using CyroTix.Server.Network.Lib.Callable;
-using CyroTix.Server.Network.Lib.Dispatcher;
-using Newtonsoft.Json;
 using System;
 using System.Collections.Generic;
-using System.IO;
 using System.Linq;
+using CyroTix.Db.Connectionlib.Pool;
+using CyroTix.Db.Connectionlib.RecordSet.DataSet;
+using CyroTix.Db.Connectionlib.SQL;
+using CyroTix.MultiLang;
+using CyroTix.Server.Configuration.Lib.SvoTreeComponents.Model;
+using CyroTix.Server.Configuration.Lib.Util;
+using CyroTix.Server.Network.Lib.Dispatcher;
 
 namespace CyroTix.Server.Configuration.Lib.AppCommunication
 {
   /// <summary>
-  /// The server side of <see cref="IConfigurationApi"/>: the configuration models are the system options (package 0)
-  /// and the packages' option definitions; the option values of an installation are kept in <c>svo.json</c> in its
-  /// data path (per language, target to value), written and read only here.
+  /// Server side of <see cref="IConfigurationApi"/>: the configuration model of the system settings (package
+  /// <see cref="SvoAccessManager.SystemSvo"/>, <see cref="DynamicConfigurationModel.GetSvoXmlFromPackage"/>) and the
+  /// installation's stored values, one row per language and DbTargetString in the table T_SVO of its database.
   /// </summary>
   public class ConfigurationApi : IConfigurationApi
   {
-    private const string ValuesFile = "svo.json";
-    private static readonly object FileLock = new object();
-
     /// <inheritdoc />
-    public void Save(string installId, Dictionary<LHLangs, Dictionary<string, string>> changes)
+    public IReadOnlyDictionary<int, DynamicConfigurationModel> LoadConfigurationModels(string installId)
     {
-      throw new NotSupportedException();
-    }
-
-    /// <summary>
-    /// Stores the full collection of values, without the targets of <paramref name="deleteList"/>.
-    /// </summary>
-    public void FindChangesAndSave(string installId, Dictionary<LHLangs, Dictionary<string, string>> fullSvoCollection, List<string> deleteList)
-    {
-      var values = fullSvoCollection.ToDictionary(lang => lang.Key,
-        lang => lang.Value.Where(v => deleteList == null || !deleteList.Contains(v.Key)).ToDictionary(v => v.Key, v => v.Value));
-      lock (FileLock)
+      var packageId = SvoAccessManager.SystemSvo;
+      return new Dictionary<int, DynamicConfigurationModel>
       {
-        File.WriteAllText(ValuesPath(installId), JsonConvert.SerializeObject(values, Formatting.Indented));
-      }
+        { packageId, DynamicConfigurationModel.LoadFromXmlString(packageId, DynamicConfigurationModel.GetSvoXmlFromPackage(installId, packageId)) }
+      };
     }
 
     /// <summary>
-    /// The stored values per language; none when nothing was saved yet.
+    /// The stored values by language; a caller other than the server does not get the values of secure editors.
     /// </summary>
     public IReadOnlyDictionary<LHLangs, IReadOnlyDictionary<string, string>> Load(string installId, CallSource callSource = CallSource.Server)
     {
-      Dictionary<LHLangs, Dictionary<string, string>> values = null;
-      lock (FileLock)
+      var models = callSource == CallSource.Server ? null : LoadConfigurationModels(installId);
+      var values = new Dictionary<LHLangs, Dictionary<string, string>>();
+      using (var set = DbConnectionPool.Pool(installId).ExecuteQuery<DataSetRecordSet>(new Statement("SELECT LANGID, TARGET, SVOVALUE FROM T_SVO"), false, false))
+      using (var reader = set.CreateDataReader())
       {
-        var path = ValuesPath(installId);
-        if (File.Exists(path))
-          values = JsonConvert.DeserializeObject<Dictionary<LHLangs, Dictionary<string, string>>>(File.ReadAllText(path));
+        while (reader.Read())
+        {
+          var target = (string)reader["TARGET"];
+          if (models != null && DynamicConfigurationModel.IsSecure(installId, target, models))
+            continue;
+          var lang = (LHLangs)Convert.ToInt32(reader["LANGID"]);
+          if (!values.TryGetValue(lang, out var forLang))
+            values[lang] = forLang = new Dictionary<string, string>();
+          forLang[target] = reader["SVOVALUE"] == DBNull.Value ? null : (string)reader["SVOVALUE"];
+        }
       }
-      return (values ?? new Dictionary<LHLangs, Dictionary<string, string>>())
-        .ToDictionary(lang => lang.Key, lang => (IReadOnlyDictionary<string, string>)lang.Value);
-    }
-
-    /// <inheritdoc />
-    public void RemoveValueFromDb(string target)
-    {
-      throw new NotSupportedException();
-    }
-
-    /// <inheritdoc />
-    public Dictionary<int, string> UpgradeSvoDefinitions(string installId)
-    {
-      throw new NotSupportedException();
-    }
-
-    /// <inheritdoc />
-    public string UpgradeSvoDefinitionForPackage(string installid, int packageId)
-    {
-      throw new NotSupportedException();
-    }
-
-    /// <inheritdoc />
-    public DynamicConfigurationModel LoadConfigurationModel(string installId, int packageId)
-    {
-      throw new NotSupportedException();
+      return values.ToDictionary(x => x.Key, x => (IReadOnlyDictionary<string, string>)x.Value);
     }
 
     /// <summary>
-    /// The system options (package 0) and the option models of the installation's packages.
+    /// Writes the values that differ from the stored ones and removes the targets of <paramref name="deleteList"/> in
+    /// every language, in one transaction.
     /// </summary>
-    public IReadOnlyDictionary<int, DynamicConfigurationModel> LoadConfigurationModels(string installId)
+    public void FindChangesAndSave(string installId, Dictionary<LHLangs, Dictionary<string, string>> fullSvoCollection, List<string> deleteList)
     {
-      var models = new Dictionary<int, DynamicConfigurationModel>
+      var stored = Load(installId);
+      var deleted = new HashSet<string>(deleteList ?? new List<string>());
+      using (var transaction = DbConnectionPool.Pool(installId).CreateTransaction(installId))
       {
-        { 0, DynamicConfigurationModel.LoadFromXmlString(0, DynamicConfigurationModel.GetSvoXmlFromPackage(installId, 0)) }
-      };
-      // Without a package API on this server there are no package options.
-      var packages = CallableFactory.Call<IPackageApi>()?.PackageSvoConfigurationFromAllPackages(installId);
-      if (packages != null)
-      {
-        foreach (var package in packages.Where(p => p.Key != 0))
-          models[package.Key] = DynamicConfigurationModel.LoadFromXmlString(package.Key, package.Value);
+        foreach (var target in deleted)
+        {
+          transaction.ExecuteNonQuery(new Statement("DELETE FROM T_SVO WHERE TARGET = @target",
+            new Dictionary<string, object> { { "target", target } }), false);
+        }
+        foreach (var lang in fullSvoCollection)
+        {
+          stored.TryGetValue(lang.Key, out var storedForLang);
+          foreach (var value in lang.Value)
+          {
+            string old = null;
+            var exists = storedForLang != null && !deleted.Contains(value.Key) && storedForLang.TryGetValue(value.Key, out old);
+            if (exists && old == value.Value)
+              continue;
+            var args = new Dictionary<string, object> { { "lang", (int)lang.Key }, { "target", value.Key }, { "value", (object)value.Value ?? DBNull.Value } };
+            transaction.ExecuteNonQuery(new Statement(exists
+              ? "UPDATE T_SVO SET SVOVALUE = @value WHERE LANGID = @lang AND TARGET = @target"
+              : "INSERT INTO T_SVO (LANGID, TARGET, SVOVALUE) VALUES (@lang, @target, @value)", args), false);
+          }
+        }
+        transaction.Commit();
       }
-      return models;
     }
 
     /// <summary>
-    /// Drops the installation's loaded packages and values, so they are read again.
+    /// Drops the server's settings of the installation; the next read loads models and values afresh.
     /// </summary>
     public void ClearSvoAccessManagerCache(string installId)
     {
       SvoAccessManager.Instance(installId).Clear();
     }
 
-    private static string ValuesPath(string installId)
-    {
-      return Path.Combine(CallableFactory.Call<IAdminApi>().GetDataPath(installId), ValuesFile);
-    }
+    /// <inheritdoc />
+    public void Save(string installId, Dictionary<LHLangs, Dictionary<string, string>> changes) => throw new NotSupportedException();
+
+    /// <inheritdoc />
+    public void RemoveValueFromDb(string target) => throw new NotSupportedException();
+
+    /// <inheritdoc />
+    public Dictionary<int, string> UpgradeSvoDefinitions(string installId) => throw new NotSupportedException();
+
+    /// <inheritdoc />
+    public string UpgradeSvoDefinitionForPackage(string installid, int packageId) => throw new NotSupportedException();
+
+    /// <inheritdoc />
+    public DynamicConfigurationModel LoadConfigurationModel(string installId, int packageId) => throw new NotSupportedException();
   }
 }
