@@ -20,8 +20,7 @@ namespace CyroTix.DBLayer.Traditional.API
     /// Scripting interface of <see cref="LhStateTableApi"/>: the bricks "LhStateTableApi_&lt;Method&gt;" that the brick
     /// table resolves on this interface by method name. Lambda parameters name the placeholder bricks that stand for
     /// their arguments; the placeholders themselves are evaluated by <see cref="FunctionLambdaPlaceHolder"/>.
-    /// Bricks the table names but no piece of the class implements are not members, nor is CheckSeriesDefinitionString
-    /// while its piece (LHStateTableApi.17.cs) waits for DateSeriesDefinition.
+    /// Bricks the table names but no piece of the class implements are not members.
     /// </summary>
     [ZalroNor.Attr.APIModule("LhStateTableApi", "LhStateTable API")]
     public interface ILhStateTableApiScripting
@@ -235,6 +234,9 @@ namespace CyroTix.DBLayer.Traditional.API
 
         /// <summary>See <see cref="LhStateTableApi.IsRecordInRecordSet"/>.</summary>
         bool IsRecordInRecordSet(IAppContext env, IList<IRecord> recordSet, IRecord record);
+
+        /// <summary>See <see cref="LhStateTableApi.CheckSeriesDefinitionString"/>.</summary>
+        bool CheckSeriesDefinitionString(IAppContext env, IRecord record);
 
         /// <summary>See <see cref="LhStateTableApi.CalculateDuration"/>.</summary>
         Intervall CalculateDuration(IAppContext env, DateTime? startDate, DateTime? endDate, Intervall? startTime, Intervall? endTime);
