@@ -405,6 +405,7 @@ namespace CyroTix.Stubs.SqlServerStandIn
 			RewriteFunctions(t);
 			RewriteCaseSensitiveLike(t);
 			RewriteTop(t);
+			RewriteUpdateSet(t);
 			RewriteConcatenation(t);
 			RewriteCreateTable(t);
 			return Render(t);
@@ -735,6 +736,50 @@ namespace CyroTix.Stubs.SqlServerStandIn
 						break;
 				}
 				t.Insert(end, new Tok(TokKind.Raw, " LIMIT " + limit + " "));
+			}
+		}
+
+		/// <summary><c>UPDATE T SET T.A = ...</c> -> <c>SET A = ...</c>: SQLite takes no table before a column that is set.</summary>
+		private static void RewriteUpdateSet(List<Tok> t)
+		{
+			for (var i = 0; i < t.Count; i++)
+			{
+				if (!t[i].Is("UPDATE"))
+					continue;
+				var depth = 0;
+				var inSet = false;
+				var itemStart = true;
+				for (var k = i + 1; k < t.Count; k++)
+				{
+					var tok = t[k];
+					if (tok.IsPunct("(")) depth++;
+					else if (tok.IsPunct(")")) depth--;
+					if (depth > 0 || tok.Kind == TokKind.Space)
+						continue;
+					if (depth < 0 || tok.IsPunct(";") || tok.Is("WHERE") || tok.Is("FROM") || tok.Is("OUTPUT"))
+						break;
+					if (tok.Is("SET"))
+					{
+						inSet = true;
+						itemStart = true;
+						continue;
+					}
+					if (!inSet)
+						continue;
+					if (itemStart && (tok.Kind == TokKind.Ident || tok.Kind == TokKind.Quoted))
+					{
+						// T.A = / dbo.T.A = : keep the column only
+						var last = k;
+						while (At(t, Next(t, last), n => n.IsPunct(".")) && At(t, Next(t, Next(t, last)), n => n.Kind == TokKind.Ident || n.Kind == TokKind.Quoted))
+							last = Next(t, Next(t, last));
+						if (last != k)
+						{
+							Blank(t, k, last - 1);
+							k = last;
+						}
+					}
+					itemStart = tok.IsPunct(",");
+				}
 			}
 		}
 
