@@ -554,7 +554,8 @@ namespace CyroTix.Stubs.SqlServerStandIn
 				else if (tok.Is("INCLUDE") && At(t, next, n => n.IsPunct("(")))
 					Blank(t, i, Match(t, next));
 				else if (tok.IsPunct("(") && At(t, next, n => n.Kind == TokKind.Ident && TableHints.Contains(n.Text))
-					&& At(t, Prev(t, i), p => p.Kind == TokKind.Ident || p.Kind == TokKind.Quoted) && !At(t, Prev(t, i), p => p.Is("INDEX") || p.Is("ON") || p.Is("TABLE")))
+					&& At(t, Prev(t, i), p => p.Kind == TokKind.Ident || p.Kind == TokKind.Quoted) && !At(t, Prev(t, i), p => p.Is("INDEX") || p.Is("ON") || p.Is("TABLE"))
+					&& !At(t, Prev(t, Prev(t, i)), p => p.Is("INTO") || p.Is("INSERT") || p.Is("TABLE") || p.Is("VIEW") || p.Is("INDEX") || p.Is("ON")))
 					Blank(t, i, Match(t, i));
 				else if (tok.Is("CLUSTERED") || tok.Is("NONCLUSTERED") || tok.Is("ROWGUIDCOL") || tok.Is("SPARSE"))
 					Blank(t, i, i);
