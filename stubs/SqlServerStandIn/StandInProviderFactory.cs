@@ -131,7 +131,7 @@ namespace CyroTix.Stubs.SqlServerStandIn
 			}
 		}
 
-		/// <summary>The names of the database's columns of a character type (for <c>+</c> on strings), read once per database.</summary>
+		/// <summary>The database's columns of a character type (for <c>+</c> on strings, see <see cref="TSqlTranslator"/>), read once per database.</summary>
 		internal HashSet<string> TextColumnsOf(SqliteConnection con, string path)
 		{
 			lock (_textColumns)
@@ -139,14 +139,24 @@ namespace CyroTix.Stubs.SqlServerStandIn
 				if (_textColumns.TryGetValue(path, out var known))
 					return known;
 				var names = new HashSet<string>(StringComparer.OrdinalIgnoreCase);
+				var notText = new HashSet<string>(StringComparer.OrdinalIgnoreCase);
 				using (var cmd = con.CreateCommand())
 				{
-					cmd.CommandText = "SELECT p.name, p.type FROM sqlite_master m JOIN pragma_table_info(m.name) p WHERE m.type = 'table'";
+					cmd.CommandText = "SELECT m.name, p.name, p.type FROM sqlite_master m JOIN pragma_table_info(m.name) p WHERE m.type IN ('table', 'view')";
 					using (var r = cmd.ExecuteReader())
 						while (r.Read())
-							if (SqlValues.TypeOfDeclared(r.GetString(1)) == typeof(string))
-								names.Add(r.GetString(0));
+						{
+							names.Add(r.GetString(0) + ".*");
+							if (SqlValues.TypeOfDeclared(r.GetString(2)) == typeof(string))
+							{
+								names.Add(r.GetString(0) + "." + r.GetString(1));
+								names.Add(r.GetString(1));
+							}
+							else
+								notText.Add(r.GetString(1));
+						}
 				}
+				names.ExceptWith(notText);
 				_textColumns[path] = names;
 				return names;
 			}

@@ -89,7 +89,8 @@ namespace CyroTix.Stubs.SqlServerStandIn
 		private readonly IDictionary<string, object> _parameters;
 		private readonly bool _inTransaction;
 
-		/// <param name="textColumns">names of the database's columns of a character type (for <c>+</c> on strings)</param>
+		/// <param name="textColumns">the database's columns of a character type (for <c>+</c> on strings): <c>T.*</c> for each table,
+		/// <c>T.COL</c> for each such column, <c>COL</c> for a name that is one in every table that has it</param>
 		/// <param name="parameters">the command's parameter values by name without <c>@</c></param>
 		/// <param name="inTransaction">whether the connection has a transaction open (a batch's own BEGIN/COMMIT TRANSACTION then nest in it)</param>
 		internal TSqlTranslator(ISet<string> textColumns, IDictionary<string, object> parameters, bool inTransaction = false)
@@ -810,14 +811,24 @@ namespace CyroTix.Stubs.SqlServerStandIn
 			}
 		}
 
-		private bool IsTextToken(Tok tok)
+		/// <summary>
+		/// A string literal, a string parameter, or a column of a character type: of the named table where the column is
+		/// qualified by one, else a name that is a character column in every table that has it.
+		/// </summary>
+		private bool IsTextToken(List<Tok> t, int i)
 		{
+			var tok = t[i];
 			switch (tok.Kind)
 			{
 				case TokKind.String: return true;
 				case TokKind.Param: return _parameters.TryGetValue(tok.Text.TrimStart('@'), out var v) && (v is string || v is char);
 				case TokKind.Ident:
-				case TokKind.Quoted: return _textColumns.Contains(tok.Text);
+				case TokKind.Quoted:
+					var dot = Prev(t, i);
+					var table = At(t, dot, d => d.IsPunct(".")) ? Prev(t, dot) : -1;
+					if (At(t, table, q => (q.Kind == TokKind.Ident || q.Kind == TokKind.Quoted) && _textColumns.Contains(q.Text + ".*")))
+						return _textColumns.Contains(t[table].Text + "." + tok.Text);
+					return _textColumns.Contains(tok.Text);
 				default: return false;
 			}
 		}
@@ -837,7 +848,7 @@ namespace CyroTix.Stubs.SqlServerStandIn
 				}
 				return false;
 			}
-			return IsTextToken(t[i]);
+			return IsTextToken(t, i);
 		}
 
 		private bool IsTextAfter(List<Tok> t, int i)
@@ -853,7 +864,7 @@ namespace CyroTix.Stubs.SqlServerStandIn
 				return IsTextAfter(t, Next(t, next));
 			if (t[i].Is("CASE"))
 				return IsTextRange(t, i, t.Count - 1);
-			return IsTextToken(t[i]);
+			return IsTextToken(t, i);
 		}
 
 		/// <summary>Whether the call (or parenthesised expression) from <paramref name="open"/> to <paramref name="close"/> gives text.</summary>
@@ -885,7 +896,7 @@ namespace CyroTix.Stubs.SqlServerStandIn
 					continue;
 				if (t[k].Kind == TokKind.String && At(t, Prev(t, k), p => p.Is("THEN") || p.Is("ELSE") || p.IsPunct("(") || p.IsPunct(",")))
 					return true;
-				if ((t[k].Kind == TokKind.Ident || t[k].Kind == TokKind.Quoted || t[k].Kind == TokKind.Param) && IsTextToken(t[k]))
+				if ((t[k].Kind == TokKind.Ident || t[k].Kind == TokKind.Quoted || t[k].Kind == TokKind.Param) && IsTextToken(t, k))
 					return true;
 			}
 			return false;
