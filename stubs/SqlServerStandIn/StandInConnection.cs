@@ -70,7 +70,8 @@ namespace CyroTix.Stubs.SqlServerStandIn
 				throw new InvalidOperationException("The connection was not closed. The connection's current state is open.");
 			_factory.EnsureDatabase(_database);
 			Path = _factory.PathOf(_database);
-			var inner = new SqliteConnection(new SqliteConnectionStringBuilder { DataSource = Path, Mode = SqliteOpenMode.ReadWrite, DefaultTimeout = 30 }.ToString());
+			// no pooling underneath: the callers pool their connections, and a closed one lets go of its file
+			var inner = new SqliteConnection(new SqliteConnectionStringBuilder { DataSource = Path, Mode = SqliteOpenMode.ReadWrite, DefaultTimeout = 30, Pooling = false }.ToString());
 			inner.Open();
 			TSqlFunctions.Register(inner);
 			Inner = inner;
