@@ -159,6 +159,7 @@ namespace CyroTix.Stubs.SqlServerStandIn
 				case "dayofyear": case "dy": case "y": return "dayofyear";
 				case "day": case "dd": case "d": return "day";
 				case "week": case "wk": case "ww": return "week";
+				case "iso_week": case "isowk": case "isoww": return "iso_week";
 				case "weekday": case "dw": case "w": return "weekday";
 				case "hour": case "hh": return "hour";
 				case "minute": case "mi": case "n": return "minute";
@@ -221,6 +222,7 @@ namespace CyroTix.Stubs.SqlServerStandIn
 				case "month": return d.Month;
 				case "dayofyear": return d.DayOfYear;
 				case "week": return CultureInfo.InvariantCulture.Calendar.GetWeekOfYear(d, CalendarWeekRule.FirstDay, DayOfWeek.Sunday);
+				case "iso_week": return ISOWeek.GetWeekOfYear(d);
 				case "weekday": return (int)d.DayOfWeek + 1;
 				case "hour": return d.Hour;
 				case "minute": return d.Minute;
