@@ -71,7 +71,7 @@ namespace CyroTix.Stubs.SqlServerStandIn
 			var cmd = Inner(last);
 			try
 			{
-				var reader = cmd.ExecuteReader(behavior & CommandBehavior.CloseConnection);
+				var reader = cmd.ExecuteReader();
 				return new StandInDataReader(reader, cmd, behavior.HasFlag(CommandBehavior.CloseConnection) ? _connection : null);
 			}
 			catch
@@ -156,10 +156,6 @@ namespace CyroTix.Stubs.SqlServerStandIn
 			return cmd;
 		}
 
-		private static bool IsSchemaChange(string sql)
-		{
-			var s = sql.TrimStart();
-			return s.StartsWith("CREATE", StringComparison.OrdinalIgnoreCase) || s.StartsWith("ALTER", StringComparison.OrdinalIgnoreCase) || s.StartsWith("DROP", StringComparison.OrdinalIgnoreCase);
-		}
+		private static bool IsSchemaChange(string sql) => Regex.IsMatch(sql, @"\b(CREATE|ALTER|DROP)\s+(TABLE|VIEW)\b", RegexOptions.IgnoreCase);
 	}
 }
