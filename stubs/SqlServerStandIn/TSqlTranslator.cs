@@ -962,7 +962,7 @@ namespace CyroTix.Stubs.SqlServerStandIn
 				return "";
 			var name = table.Trim('"');
 			var set = string.Join(", ", typed.Select(c => $"{c.Column} = TSQL_CONVERT('{c.Type}', {c.Column})"));
-			var differs = string.Join(" OR ", typed.Select(c => $"{c.Column} IS NOT TSQL_CONVERT('{c.Type}', {c.Column})"));
+			var differs = string.Join(" OR ", typed.Select(c => $"{c.Column} IS NOT TSQL_CONVERT('{c.Type}', {c.Column}) COLLATE BINARY"));
 			var body = $"BEGIN UPDATE {table} SET {set} WHERE rowid = NEW.rowid AND ({differs}); END";
 			return $";\nCREATE TRIGGER \"{name}__standin_ins\" AFTER INSERT ON {table} {body};\n"
 				+ $"CREATE TRIGGER \"{name}__standin_upd\" AFTER UPDATE OF {string.Join(", ", typed.Select(c => c.Column))} ON {table} {body}";
