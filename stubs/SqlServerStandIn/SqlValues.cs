@@ -99,7 +99,7 @@ namespace CyroTix.Stubs.SqlServerStandIn
 				case string s:
 					if (s.Length == 36 && Guid.TryParseExact(s, "D", out _) && s == s.ToUpperInvariant())
 						return typeof(Guid);
-					if (s.Length == DateTimeFormat.Length && TryParseDate(s, out _) && s[4] == '-' && s[10] == ' ')
+					if ((s.Length == DateTimeFormat.Length && s[10] == ' ' || s.Length == 10) && s[4] == '-' && s[7] == '-' && TryParseDate(s, out _))
 						return typeof(DateTime);
 					return typeof(string);
 				default: return typeof(string);

@@ -233,9 +233,8 @@ namespace CyroTix.Stubs.SqlServerStandIn
 		}
 
 		/// <summary>
-		/// CONVERT(type, value [, style]) and CAST(value AS type). A date converted to a character type keeps the stored
-		/// ISO form, so that it still compares with datetime columns as SQL Server's implicit conversion back does; with
-		/// a date-only style (102, 104, 112 ...) only the date part remains.
+		/// CONVERT(type, value [, style]) and CAST(value AS type). A date converted to a character type with a style
+		/// (102, 104, 120 ...) is written in it; datetime columns compare with such text as dates (TSQL_DATETIME).
 		/// </summary>
 		private static object Convert(string type, object value, int style)
 		{
@@ -246,12 +245,12 @@ namespace CyroTix.Stubs.SqlServerStandIn
 			if (target == typeof(DateTime))
 			{
 				var d = value is string s ? ParseStyled(s, style) : SqlValues.ToDateTime(value);
-				return SqlValues.ToStorage(type.Trim().ToLowerInvariant().StartsWith("date") && !type.Trim().ToLowerInvariant().StartsWith("datetime") ? d.Date : d);
+				return type.Trim().ToLowerInvariant().StartsWith("date") && !type.Trim().ToLowerInvariant().StartsWith("datetime") ? d.ToString("yyyy-MM-dd", inv) : SqlValues.ToStorage(d);
 			}
 			if (target == typeof(string))
 			{
-				if (value is string text && style != 0 && SqlValues.TryParseDate(text, out var date) && text.Length >= 10)
-					return SqlValues.ToStorage(IsDateOnlyStyle(style) ? date.Date : date);
+				if (value is string text && StyleFormat(style) != null && text.Length >= 10 && SqlValues.TryParseDate(text, out var date))
+					return date.ToString(StyleFormat(style), inv);
 				return Str(value);
 			}
 			if (target == typeof(Guid))
@@ -270,7 +269,26 @@ namespace CyroTix.Stubs.SqlServerStandIn
 			return value;
 		}
 
-		private static bool IsDateOnlyStyle(int style) => style == 1 || style == 2 || style == 3 || style == 4 || style == 5 || style == 101 || style == 102 || style == 103 || style == 104 || style == 105 || style == 111 || style == 112 || style == 23;
+		/// <summary>The text form of a date in a CONVERT style, as SQL Server writes it.</summary>
+		private static string StyleFormat(int style)
+		{
+			switch (style)
+			{
+				case 101: return "MM/dd/yyyy";
+				case 102: return "yyyy.MM.dd";
+				case 103: return "dd/MM/yyyy";
+				case 104: return "dd.MM.yyyy";
+				case 105: return "dd-MM-yyyy";
+				case 108: return "HH:mm:ss";
+				case 111: return "yyyy/MM/dd";
+				case 112: return "yyyyMMdd";
+				case 20: case 120: return "yyyy-MM-dd HH:mm:ss";
+				case 21: case 121: return "yyyy-MM-dd HH:mm:ss.fff";
+				case 23: return "yyyy-MM-dd";
+				case 126: return "yyyy-MM-ddTHH:mm:ss.fff";
+				default: return null;
+			}
+		}
 
 		private static DateTime ParseStyled(string s, int style)
 		{

@@ -405,6 +405,7 @@ namespace CyroTix.Stubs.SqlServerStandIn
 			DropSettingsAndHints(t);
 			RewriteFunctions(t);
 			RewriteCaseSensitiveLike(t);
+			CollateDates(t);
 			RewriteTop(t);
 			RewriteUpdateSet(t);
 			RewriteConcatenation(t);
@@ -663,6 +664,28 @@ namespace CyroTix.Stubs.SqlServerStandIn
 						break;
 					}
 				}
+			}
+		}
+
+		/// <summary>
+		/// A date that GETDATE, GETUTCDATE, DATEADD or a CONVERT to a date type gives compares as a date with text in any
+		/// date form (<c>(... COLLATE TSQL_DATETIME)</c>), as SQL Server converts the text to the date's type.
+		/// </summary>
+		private static void CollateDates(List<Tok> t)
+		{
+			for (var i = 0; i < t.Count; i++)
+			{
+				var open = Next(t, i);
+				if (t[i].Kind != TokKind.Ident || !At(t, open, o => o.IsPunct("(")))
+					continue;
+				var isDate = t[i].Is("GETDATE") || t[i].Is("GETUTCDATE") || t[i].Is("DATEADD")
+					|| t[i].Is("TSQL_CONVERT") && At(t, Next(t, open), a => a.Kind == TokKind.String && SqlValues.TypeOfDeclared(a.Text.Trim('\'')) == typeof(DateTime));
+				if (!isDate)
+					continue;
+				var close = Match(t, open);
+				t.Insert(close + 1, new Tok(TokKind.Raw, " COLLATE TSQL_DATETIME)"));
+				t.Insert(i, new Tok(TokKind.Raw, "("));
+				i++;
 			}
 		}
 
