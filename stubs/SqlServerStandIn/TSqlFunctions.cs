@@ -24,6 +24,9 @@ namespace CyroTix.Stubs.SqlServerStandIn
 			con.CreateFunction("NEWID", (object[] a) => (object)SqlValues.ToStorage(Guid.NewGuid()), false);
 			con.CreateFunction("GETDATE", (object[] a) => SqlValues.ToStorage(DateTime.Now), false);
 			con.CreateFunction("GETUTCDATE", (object[] a) => SqlValues.ToStorage(DateTime.UtcNow), false);
+			// SQLite's upper and lower change ASCII letters only
+			con.CreateFunction("UPPER", (object[] a) => IsNull(a[0]) ? DBNull.Value : (object)Str(a[0]).ToUpperInvariant(), true);
+			con.CreateFunction("LOWER", (object[] a) => IsNull(a[0]) ? DBNull.Value : (object)Str(a[0]).ToLowerInvariant(), true);
 			con.CreateFunction("LEN", (object[] a) => IsNull(a[0]) ? DBNull.Value : (object)(long)Str(a[0]).TrimEnd(' ').Length, true);
 			con.CreateFunction("DATALENGTH", (object[] a) => IsNull(a[0]) ? DBNull.Value : (object)(long)(a[0] is byte[] b ? b.Length : Str(a[0]).Length * 2), true);
 			con.CreateFunction("CHARINDEX", (object[] a) => CharIndex(a), true);
