@@ -80,7 +80,7 @@ namespace CyroTix.Stubs.SqlServerStandIn
 				case "bigint": return typeof(long);
 				case "decimal": case "numeric": case "money": case "smallmoney": return typeof(decimal);
 				case "float": return typeof(double);
-				case "real": return typeof(float);
+				case "real": case "float4": return typeof(float);
 				case "char": case "nchar": case "varchar": case "nvarchar": case "text": case "ntext": case "xml": case "sysname":
 					return typeof(string);
 				case "binary": case "varbinary": case "image": case "timestamp": case "rowversion": return typeof(byte[]);
