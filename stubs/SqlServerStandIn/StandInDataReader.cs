@@ -52,12 +52,19 @@ namespace CyroTix.Stubs.SqlServerStandIn
 			var n = _inner.FieldCount;
 			var types = new Type[n];
 			var names = new string[n];
+			var storage = new string[n];
 			for (var i = 0; i < n; i++)
 			{
-				// SQLite names the storage class (TEXT, REAL, BLOB) where a column has no declared type
+				// SQLite names the storage class (INTEGER, TEXT, REAL, BLOB) where a column has no declared type; the
+				// stand-in declares no column so but an IDENTITY column (INTEGER, an int)
 				var declared = _inner.GetDataTypeName(i);
-				types[i] = declared == "TEXT" || declared == "REAL" || declared == "BLOB" ? null : SqlValues.TypeOfDeclared(declared);
-				names[i] = types[i] == null ? null : declared.Split('(')[0].Trim().ToLowerInvariant();
+				if (declared == "INTEGER" || declared == "TEXT" || declared == "REAL" || declared == "BLOB")
+					storage[i] = declared;
+				else
+				{
+					types[i] = SqlValues.TypeOfDeclared(declared);
+					names[i] = types[i] == null ? null : declared.Split('(')[0].Trim().ToLowerInvariant();
+				}
 			}
 			for (var i = 0; i < n; i++)
 			{
@@ -68,7 +75,7 @@ namespace CyroTix.Stubs.SqlServerStandIn
 					_peekResult = _inner.Read();
 					_peeked = true;
 				}
-				types[i] = _peekResult ? SqlValues.TypeOfValue(_inner.GetValue(i)) : typeof(string);
+				types[i] = _peekResult && !_inner.IsDBNull(i) ? SqlValues.TypeOfValue(_inner.GetValue(i)) : storage[i] == "INTEGER" ? typeof(int) : typeof(string);
 				names[i] = NameOf(types[i]);
 			}
 			_types = types;

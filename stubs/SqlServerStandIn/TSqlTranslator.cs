@@ -1034,8 +1034,9 @@ namespace CyroTix.Stubs.SqlServerStandIn
 			if (isIdentity)
 				sb.Append("INTEGER PRIMARY KEY AUTOINCREMENT");
 			else
-				// TEXT and REAL are also the names SQLite gives the storage of an expression: declared as VARCHAR and FLOAT4
-				sb.Append(type.Equals("TEXT", StringComparison.OrdinalIgnoreCase) ? "VARCHAR" : type.Equals("REAL", StringComparison.OrdinalIgnoreCase) ? "FLOAT4" : type.ToUpperInvariant()).Append(typeArgs);
+				// INTEGER, TEXT and REAL are also the names SQLite gives the storage of an expression: declared as INT, VARCHAR, FLOAT4
+				sb.Append(type.Equals("INTEGER", StringComparison.OrdinalIgnoreCase) ? "INT" : type.Equals("TEXT", StringComparison.OrdinalIgnoreCase) ? "VARCHAR"
+					: type.Equals("REAL", StringComparison.OrdinalIgnoreCase) ? "FLOAT4" : type.ToUpperInvariant()).Append(typeArgs);
 			var isText = SqlValues.TypeOfDeclared(type) == typeof(string) || SqlValues.TypeOfDeclared(type) == typeof(Guid);
 			var collated = false;
 			for (var k = pos; k < it.Count; k++)
