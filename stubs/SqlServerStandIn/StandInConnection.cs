@@ -96,8 +96,8 @@ namespace CyroTix.Stubs.SqlServerStandIn
 
 		/// <summary>
 		/// SQL Server's isolation levels are all taken (the adapter begins Snapshot, or Serializable for data
-		/// management). SQLite's transactions are serializable: Serializable takes the write lock at once, the others
-		/// (Snapshot) read from their snapshot and take it at their first write.
+		/// management). SQLite's transactions are serializable and take the write lock at once: a transaction that read
+		/// from a snapshot could not write after another connection wrote, where SQL Server's snapshot can.
 		/// </summary>
 		protected override DbTransaction BeginDbTransaction(IsolationLevel isolationLevel)
 		{
@@ -105,7 +105,7 @@ namespace CyroTix.Stubs.SqlServerStandIn
 				throw new InvalidOperationException("BeginTransaction requires an open and available Connection.");
 			if (CurrentTransaction != null)
 				throw new InvalidOperationException("SqlConnection does not support parallel transactions.");
-			CurrentTransaction = new StandInTransaction(this, Inner.BeginTransaction(IsolationLevel.Serializable, isolationLevel != IsolationLevel.Serializable), isolationLevel);
+			CurrentTransaction = new StandInTransaction(this, Inner.BeginTransaction(IsolationLevel.Serializable, false), isolationLevel);
 			return CurrentTransaction;
 		}
 
