@@ -132,7 +132,7 @@ namespace CyroTix.Stubs.SqlServerStandIn
 			using (var cmd = Inner(sql))
 			{
 				var n = cmd.ExecuteNonQuery();
-				if (!Regex.IsMatch(sql, @"^\s*(BEGIN TRANSACTION|COMMIT|ROLLBACK)\b", RegexOptions.IgnoreCase))
+				if (!Regex.IsMatch(sql, @"^\s*(BEGIN|COMMIT|ROLLBACK)\b", RegexOptions.IgnoreCase))
 					_affected += Math.Max(0, n);
 			}
 		}

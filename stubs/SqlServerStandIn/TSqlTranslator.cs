@@ -487,7 +487,7 @@ namespace CyroTix.Stubs.SqlServerStandIn
 					end = name;
 				Blank(t, i, end);
 				if (!_inTransaction)
-					t[i] = new Tok(TokKind.Raw, begin ? "BEGIN TRANSACTION" : "COMMIT");
+					t[i] = new Tok(TokKind.Raw, begin ? "BEGIN IMMEDIATE TRANSACTION" : "COMMIT");
 			}
 		}
 
