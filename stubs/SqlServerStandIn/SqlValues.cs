@@ -80,7 +80,7 @@ namespace CyroTix.Stubs.SqlServerStandIn
 				case "bigint": return typeof(long);
 				case "decimal": case "numeric": case "money": case "smallmoney": return typeof(decimal);
 				case "float": return typeof(double);
-				case "real": return typeof(float);
+				case "real": case "float4": return typeof(float);
 				case "char": case "nchar": case "varchar": case "nvarchar": case "text": case "ntext": case "xml": case "sysname":
 					return typeof(string);
 				case "binary": case "varbinary": case "image": case "timestamp": case "rowversion": return typeof(byte[]);
@@ -99,7 +99,7 @@ namespace CyroTix.Stubs.SqlServerStandIn
 				case string s:
 					if (s.Length == 36 && Guid.TryParseExact(s, "D", out _) && s == s.ToUpperInvariant())
 						return typeof(Guid);
-					if (s.Length == DateTimeFormat.Length && TryParseDate(s, out _) && s[4] == '-' && s[10] == ' ')
+					if ((s.Length == DateTimeFormat.Length && s[10] == ' ' || s.Length == 10) && s[4] == '-' && s[7] == '-' && TryParseDate(s, out _))
 						return typeof(DateTime);
 					return typeof(string);
 				default: return typeof(string);

@@ -89,7 +89,8 @@ namespace CyroTix.Stubs.SqlServerStandIn
 		private readonly IDictionary<string, object> _parameters;
 		private readonly bool _inTransaction;
 
-		/// <param name="textColumns">names of the database's columns of a character type (for <c>+</c> on strings)</param>
+		/// <param name="textColumns">the database's columns of a character type (for <c>+</c> on strings): <c>T.*</c> for each table,
+		/// <c>T.COL</c> for each such column, <c>COL</c> for a name that is one in every table that has it</param>
 		/// <param name="parameters">the command's parameter values by name without <c>@</c></param>
 		/// <param name="inTransaction">whether the connection has a transaction open (a batch's own BEGIN/COMMIT TRANSACTION then nest in it)</param>
 		internal TSqlTranslator(ISet<string> textColumns, IDictionary<string, object> parameters, bool inTransaction = false)
@@ -404,7 +405,9 @@ namespace CyroTix.Stubs.SqlServerStandIn
 			DropSettingsAndHints(t);
 			RewriteFunctions(t);
 			RewriteCaseSensitiveLike(t);
+			CollateDates(t);
 			RewriteTop(t);
+			RewriteUpdateSet(t);
 			RewriteConcatenation(t);
 			RewriteCreateTable(t);
 			return Render(t);
@@ -484,7 +487,7 @@ namespace CyroTix.Stubs.SqlServerStandIn
 					end = name;
 				Blank(t, i, end);
 				if (!_inTransaction)
-					t[i] = new Tok(TokKind.Raw, begin ? "BEGIN TRANSACTION" : "COMMIT");
+					t[i] = new Tok(TokKind.Raw, begin ? "BEGIN IMMEDIATE TRANSACTION" : "COMMIT");
 			}
 		}
 
@@ -553,7 +556,8 @@ namespace CyroTix.Stubs.SqlServerStandIn
 				else if (tok.Is("INCLUDE") && At(t, next, n => n.IsPunct("(")))
 					Blank(t, i, Match(t, next));
 				else if (tok.IsPunct("(") && At(t, next, n => n.Kind == TokKind.Ident && TableHints.Contains(n.Text))
-					&& At(t, Prev(t, i), p => p.Kind == TokKind.Ident || p.Kind == TokKind.Quoted) && !At(t, Prev(t, i), p => p.Is("INDEX") || p.Is("ON") || p.Is("TABLE")))
+					&& At(t, Prev(t, i), p => p.Kind == TokKind.Ident || p.Kind == TokKind.Quoted) && !At(t, Prev(t, i), p => p.Is("INDEX") || p.Is("ON") || p.Is("TABLE"))
+					&& !At(t, Prev(t, Prev(t, i)), p => p.Is("INTO") || p.Is("INSERT") || p.Is("TABLE") || p.Is("VIEW") || p.Is("INDEX") || p.Is("ON")))
 					Blank(t, i, Match(t, i));
 				else if (tok.Is("CLUSTERED") || tok.Is("NONCLUSTERED") || tok.Is("ROWGUIDCOL") || tok.Is("SPARSE"))
 					Blank(t, i, i);
@@ -664,6 +668,28 @@ namespace CyroTix.Stubs.SqlServerStandIn
 		}
 
 		/// <summary>
+		/// A date that GETDATE, GETUTCDATE, DATEADD or a CONVERT to a date type gives compares as a date with text in any
+		/// date form (<c>(... COLLATE TSQL_DATETIME)</c>), as SQL Server converts the text to the date's type.
+		/// </summary>
+		private static void CollateDates(List<Tok> t)
+		{
+			for (var i = 0; i < t.Count; i++)
+			{
+				var open = Next(t, i);
+				if (t[i].Kind != TokKind.Ident || !At(t, open, o => o.IsPunct("(")))
+					continue;
+				var isDate = t[i].Is("GETDATE") || t[i].Is("GETUTCDATE") || t[i].Is("DATEADD")
+					|| t[i].Is("TSQL_CONVERT") && At(t, Next(t, open), a => a.Kind == TokKind.String && SqlValues.TypeOfDeclared(a.Text.Trim('\'')) == typeof(DateTime));
+				if (!isDate)
+					continue;
+				var close = Match(t, open);
+				t.Insert(close + 1, new Tok(TokKind.Raw, " COLLATE TSQL_DATETIME)"));
+				t.Insert(i, new Tok(TokKind.Raw, "("));
+				i++;
+			}
+		}
+
+		/// <summary>
 		/// <c>x LIKE p COLLATE &lt;case sensitive&gt;</c> -> <c>x GLOB TSQL_GLOB_PATTERN(p)</c>: SQLite's LIKE ignores case
 		/// whatever the collation, its GLOB doesn't.
 		/// </summary>
@@ -738,6 +764,50 @@ namespace CyroTix.Stubs.SqlServerStandIn
 			}
 		}
 
+		/// <summary><c>UPDATE T SET T.A = ...</c> -> <c>SET A = ...</c>: SQLite takes no table before a column that is set.</summary>
+		private static void RewriteUpdateSet(List<Tok> t)
+		{
+			for (var i = 0; i < t.Count; i++)
+			{
+				if (!t[i].Is("UPDATE"))
+					continue;
+				var depth = 0;
+				var inSet = false;
+				var itemStart = true;
+				for (var k = i + 1; k < t.Count; k++)
+				{
+					var tok = t[k];
+					if (tok.IsPunct("(")) depth++;
+					else if (tok.IsPunct(")")) depth--;
+					if (depth > 0 || tok.Kind == TokKind.Space)
+						continue;
+					if (depth < 0 || tok.IsPunct(";") || tok.Is("WHERE") || tok.Is("FROM") || tok.Is("OUTPUT"))
+						break;
+					if (tok.Is("SET"))
+					{
+						inSet = true;
+						itemStart = true;
+						continue;
+					}
+					if (!inSet)
+						continue;
+					if (itemStart && (tok.Kind == TokKind.Ident || tok.Kind == TokKind.Quoted))
+					{
+						// T.A = / dbo.T.A = : keep the column only
+						var last = k;
+						while (At(t, Next(t, last), n => n.IsPunct(".")) && At(t, Next(t, Next(t, last)), n => n.Kind == TokKind.Ident || n.Kind == TokKind.Quoted))
+							last = Next(t, Next(t, last));
+						if (last != k)
+						{
+							Blank(t, k, last - 1);
+							k = last;
+						}
+					}
+					itemStart = tok.IsPunct(",");
+				}
+			}
+		}
+
 		/// <summary><c>+</c> between strings -> <c>||</c>: where an operand is a string literal, a string parameter, a column of a character type or a string function's result.</summary>
 		private void RewriteConcatenation(List<Tok> t)
 		{
@@ -764,14 +834,24 @@ namespace CyroTix.Stubs.SqlServerStandIn
 			}
 		}
 
-		private bool IsTextToken(Tok tok)
+		/// <summary>
+		/// A string literal, a string parameter, or a column of a character type: of the named table where the column is
+		/// qualified by one, else a name that is a character column in every table that has it.
+		/// </summary>
+		private bool IsTextToken(List<Tok> t, int i)
 		{
+			var tok = t[i];
 			switch (tok.Kind)
 			{
 				case TokKind.String: return true;
 				case TokKind.Param: return _parameters.TryGetValue(tok.Text.TrimStart('@'), out var v) && (v is string || v is char);
 				case TokKind.Ident:
-				case TokKind.Quoted: return _textColumns.Contains(tok.Text);
+				case TokKind.Quoted:
+					var dot = Prev(t, i);
+					var table = At(t, dot, d => d.IsPunct(".")) ? Prev(t, dot) : -1;
+					if (At(t, table, q => (q.Kind == TokKind.Ident || q.Kind == TokKind.Quoted) && _textColumns.Contains(q.Text + ".*")))
+						return _textColumns.Contains(t[table].Text + "." + tok.Text);
+					return _textColumns.Contains(tok.Text);
 				default: return false;
 			}
 		}
@@ -791,7 +871,7 @@ namespace CyroTix.Stubs.SqlServerStandIn
 				}
 				return false;
 			}
-			return IsTextToken(t[i]);
+			return IsTextToken(t, i);
 		}
 
 		private bool IsTextAfter(List<Tok> t, int i)
@@ -807,7 +887,7 @@ namespace CyroTix.Stubs.SqlServerStandIn
 				return IsTextAfter(t, Next(t, next));
 			if (t[i].Is("CASE"))
 				return IsTextRange(t, i, t.Count - 1);
-			return IsTextToken(t[i]);
+			return IsTextToken(t, i);
 		}
 
 		/// <summary>Whether the call (or parenthesised expression) from <paramref name="open"/> to <paramref name="close"/> gives text.</summary>
@@ -839,7 +919,7 @@ namespace CyroTix.Stubs.SqlServerStandIn
 					continue;
 				if (t[k].Kind == TokKind.String && At(t, Prev(t, k), p => p.Is("THEN") || p.Is("ELSE") || p.IsPunct("(") || p.IsPunct(",")))
 					return true;
-				if ((t[k].Kind == TokKind.Ident || t[k].Kind == TokKind.Quoted || t[k].Kind == TokKind.Param) && IsTextToken(t[k]))
+				if ((t[k].Kind == TokKind.Ident || t[k].Kind == TokKind.Quoted || t[k].Kind == TokKind.Param) && IsTextToken(t, k))
 					return true;
 			}
 			return false;
@@ -905,7 +985,7 @@ namespace CyroTix.Stubs.SqlServerStandIn
 				return "";
 			var name = table.Trim('"');
 			var set = string.Join(", ", typed.Select(c => $"{c.Column} = TSQL_CONVERT('{c.Type}', {c.Column})"));
-			var differs = string.Join(" OR ", typed.Select(c => $"{c.Column} IS NOT TSQL_CONVERT('{c.Type}', {c.Column})"));
+			var differs = string.Join(" OR ", typed.Select(c => $"{c.Column} IS NOT TSQL_CONVERT('{c.Type}', {c.Column}) COLLATE BINARY"));
 			var body = $"BEGIN UPDATE {table} SET {set} WHERE rowid = NEW.rowid AND ({differs}); END";
 			return $";\nCREATE TRIGGER \"{name}__standin_ins\" AFTER INSERT ON {table} {body};\n"
 				+ $"CREATE TRIGGER \"{name}__standin_upd\" AFTER UPDATE OF {string.Join(", ", typed.Select(c => c.Column))} ON {table} {body}";
@@ -954,7 +1034,9 @@ namespace CyroTix.Stubs.SqlServerStandIn
 			if (isIdentity)
 				sb.Append("INTEGER PRIMARY KEY AUTOINCREMENT");
 			else
-				sb.Append(type.ToUpperInvariant()).Append(typeArgs);
+				// INTEGER, TEXT and REAL are also the names SQLite gives the storage of an expression: declared as INT, VARCHAR, FLOAT4
+				sb.Append(type.Equals("INTEGER", StringComparison.OrdinalIgnoreCase) ? "INT" : type.Equals("TEXT", StringComparison.OrdinalIgnoreCase) ? "VARCHAR"
+					: type.Equals("REAL", StringComparison.OrdinalIgnoreCase) ? "FLOAT4" : type.ToUpperInvariant()).Append(typeArgs);
 			var isText = SqlValues.TypeOfDeclared(type) == typeof(string) || SqlValues.TypeOfDeclared(type) == typeof(Guid);
 			var collated = false;
 			for (var k = pos; k < it.Count; k++)
