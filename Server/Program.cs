@@ -3,6 +3,8 @@ using System.IO;
 using System.Linq;
 using System.Reflection;
 using System.Threading;
+using CyroTix.BrickSDK1.Attr;
+using CyroTix.Config.Editors.Api;
 using CyroTix.Db.Connection.License;
 using CyroTix.Db.Connectionlib.Connection;
 using CyroTix.DbLayer.Lib.Layer;
@@ -10,7 +12,10 @@ using CyroTix.DBLayer.Traditional.Context;
 using CyroTix.DefLib.Access;
 using CyroTix.Framework.Session;
 using CyroTix.Framework.Unity;
+using CyroTix.Mobile.Scripting;
 using CyroTix.Mobile.Service;
+using CyroTix.Process.Lib.Compiler.SpecialApiDefinitions;
+using CyroTix.Process.Lib.Server;
 using CyroTix.Restricts.Restriction;
 using CyroTix.Server.Configuration.Util;
 using CyroTix.Server.CoreApi.Lib;
@@ -22,14 +27,21 @@ using CyroTix.Server.Network.Lib.RemoteTable.RemoteTable;
 using CyroTix.Server.Network.Lib.Security;
 using CyroTix.Server.Network.Lib.Security.Impl;
 using CyroTix.Stubs.SqlServerStandIn;
+using CyroTix.Toolkit.Enums;
 using CyroTix.Toolkit.IO;
 using CyroTix.Toolkit.IO.NonCached;
 using CyroTix.Toolkit.Session;
 using CyroTix.Vfm.Common.Network;
 using Unity;
+using Unity.Injection;
 using Unity.Lifetime;
 using ZalneVio.Common.Security;
 using ZalneVio.Common.Session;
+using ZalroNor;
+using ZalroNor.APIDefinitionFactory;
+using ZalroNor.APIDefinitionFactory.Impl;
+using ZalroNor.Configuration;
+using ZalroNor.Loader;
 
 namespace CyroTix.Server.Host
 {
@@ -112,6 +124,17 @@ namespace CyroTix.Server.Host
             container.RegisterType<IDefManagerFactory, DefManagerFactory>(new ContainerControlledLifetimeManager());
             container.RegisterType<IDefAccessConfiguration, DefAccessConfiguration>(new ContainerControlledLifetimeManager());
             container.RegisterType<IFileSystemFactory, NonCachedFileSystemFactory>(new ContainerControlledLifetimeManager());
+            // The rule runtime that saving records runs the data rules through (AppRuntimeFactory), over the installations'
+            // scripts as ProcessApi reads them, with the bricks, compiler and brick factories the app's Bootstrapper registers.
+            container.RegisterType<IAppRuntime, AppRuntime>(new TransientLifetimeManager());
+            container.RegisterType<IScriptLoader, ServerScriptLoader>(new ContainerControlledLifetimeManager());
+            container.RegisterType<IBrickTable>(new ContainerControlledLifetimeManager(), new InjectionFactory(x => MobileBrickTable.Instance));
+            container.RegisterType<IApiResolver, MobileBrickTable>(new ContainerControlledLifetimeManager());
+            container.RegisterType<ICompilerService, ScriptInterpreterCompilerService>(new ContainerControlledLifetimeManager());
+            container.RegisterType<IApiDefinitionFactory, ApiFunctionDefinitionFactory>(BrickFunctionTypes.ApiFunction.ToString(), new ContainerControlledLifetimeManager());
+            container.RegisterType<IApiDefinitionFactory, SvoApiFactory>(BrickFunctionTypes.Svo.ToString(), new ContainerControlledLifetimeManager());
+            container.RegisterType<IApiDefinitionFactory, RulecallApiDefinitionFactory>(BrickFunctionTypes.Rule.ToString(), new ContainerControlledLifetimeManager(),
+                new InjectionProperty(nameof(RulecallApiDefinitionFactory.Scope), BrickScope.BIZ));
 
             var types = assembly.GetTypes();
             foreach (var api in new ServerRemoteCallTable().Apis)

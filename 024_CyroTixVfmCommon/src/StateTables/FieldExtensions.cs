@@ -434,6 +434,11 @@ namespace CyroTix.Vfm.Common.StateTables
 				value = (int)(long)value;
 			}
 
+			if (value is short)
+			{
+				value = (int)(short)value;
+			}
+
 			return value is int;
 		}
 

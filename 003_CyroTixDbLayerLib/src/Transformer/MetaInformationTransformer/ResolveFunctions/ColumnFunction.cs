@@ -38,6 +38,7 @@ namespace CyroTix.DbLayer.Lib.Transformer.MetaInformationTransformer.ResolveFunc
                     castRoot = Structure.Structure.CreateCastFunctionNode(castArgument, new Node(NodeIdent.DateTimeToken, "DATETIME"));
                     break;
                 case FieldType.Number:
+                case FieldType.SmallNumber:
                 case FieldType.AutoIncrement:
                     castRoot = Structure.Structure.CreateCastFunctionNode(castArgument, new Node(NodeIdent.BigIntToken, "BIGINT"));
                     break;
