@@ -1,5 +1,10 @@
+using System;
 using CyroTix.Framework.Session;
+using CyroTix.Server.DbLayer.Api.Lib.AppCommunication;
 using CyroTix.Server.DbLayer.Api.Lib.AppCommunication.Api;
+using CyroTix.Server.DbLayer.Api.Lib.AppCommunication.Serializables;
+using CyroTix.Server.DbLayer.Api.Lib.AppCommunication.Serializables.FromServerOnly;
+using CyroTix.Server.Network.Lib.Dispatcher;
 using CyroTix.Tests.Part008;
 using CyroTix.Tests.Server;
 using Xunit;
@@ -14,6 +19,7 @@ namespace CyroTix.Tests.Part020
     {
         private const int Devices = 110;
         private const int FieldId = 5;
+        private const int NameFieldId = 12;
 
         [Fact]
         public void FirstNextAndSearchedCard_AreTheDemoDevices()
@@ -51,6 +57,35 @@ namespace CyroTix.Tests.Part020
                 Assert.Equal("G-1-001/110", records.GenerateSequenceNo(card, FieldId, "G-{Client}-###/{Table}", null, null, null));
                 Assert.Equal("G-1-002/110", records.GenerateSequenceNo(card, FieldId, "G-{Client}-###/{Table}", null, null, null));
                 Assert.Equal("G-004", records.GenerateSequenceNo(card, FieldId, "G-###", null, null, null));
+            }
+            finally
+            {
+                SecurityToken.ClientToken = null;
+            }
+        }
+
+        [Fact]
+        public void ChangedField_SavedThroughAChangeRange_IsReadBackFromTheDatabase()
+        {
+            using (var server = new DemoServer())
+            try
+            {
+                SecurityToken.ClientToken = server.SignIn();
+                var card = server.Call<IRecordApi>().GetFirstObjCat(Devices);
+
+                // What the app's card save sends (CardModelAdapter.SetValue and Save through its MobileClientChangeRange):
+                // the field checked and set in the change range on the server, then the range saved there.
+                var ranges = server.Call<IChangeRangeApi>();
+                var rangeId = Guid.NewGuid();
+                var cardKey = new KeyTimeStamp(card, new MobileClientChangeRange());
+                ranges.CheckAndSetIsCardChanged(rangeId, cardKey, null, null, true, null, new[] { cardKey }, true, true, true, "",
+                    CallSource.Client, new FieldValue(Devices, NameFieldId, "Kreiselpumpe Halle 2"));
+                var saved = ranges.SaveChangeRange(rangeId, new[] { card.Key }, null, true, null, null, null, true).Status;
+
+                Assert.Equal(ApiCallResult.Success, saved.Payload);
+                // A search by the new name reads the table anew.
+                var found = server.Call<IRecordApi>().GetSetByFIdValue(Devices, NameFieldId, "Kreiselpumpe Halle 2");
+                Assert.Equal("G-001", found.Current.Value<string>(null, FieldId));
             }
             finally
             {
