@@ -1,5 +1,6 @@
 using System;
 using CyroTix.Framework.Session;
+using CyroTix.Server.DbLayer.Api.Lib;
 using CyroTix.Server.DbLayer.Api.Lib.AppCommunication;
 using CyroTix.Server.DbLayer.Api.Lib.AppCommunication.Api;
 using CyroTix.Server.DbLayer.Api.Lib.AppCommunication.Serializables;
@@ -86,6 +87,27 @@ namespace CyroTix.Tests.Part020
                 // A search by the new name reads the table anew.
                 var found = server.Call<IRecordApi>().GetSetByFIdValue(Devices, NameFieldId, "Kreiselpumpe Halle 2");
                 Assert.Equal("G-001", found.Current.Value<string>(null, FieldId));
+            }
+            finally
+            {
+                SecurityToken.ClientToken = null;
+            }
+        }
+        [Fact]
+        public void DeviceNumberInUse_IsFlaggedByTheCardCheck()
+        {
+            using (var server = new DemoServer())
+            try
+            {
+                SecurityToken.ClientToken = server.SignIn();
+                var card = server.Call<IRecordApi>().GetFirstObjCat(Devices);
+
+                // The device number is unique; the app shows the check's message and does not send the save.
+                var cardKey = new KeyTimeStamp(card, new MobileClientChangeRange());
+                var checkedRange = server.Call<IChangeRangeApi>().CheckAndSetIsCardChanged(Guid.NewGuid(), cardKey, null, null, true, null,
+                    new[] { cardKey }, true, true, true, "", CallSource.Client, new FieldValue(Devices, FieldId, "G-002")).ChangeRange;
+
+                Assert.Equal(10010, checkedRange.Messages()[new GlobalKey(card.Key)][FieldId].MessageId);
             }
             finally
             {
