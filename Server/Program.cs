@@ -18,6 +18,7 @@ using CyroTix.Process.Lib.Compiler.SpecialApiDefinitions;
 using CyroTix.Process.Lib.Server;
 using CyroTix.Restricts.Restriction;
 using CyroTix.Server.Configuration.Util;
+using CyroTix.Server.CoreApi.Configuration;
 using CyroTix.Server.CoreApi.Lib;
 using CyroTix.Server.CoreApi.Lib.Network;
 using CyroTix.Server.Network.Lib.Callable;
@@ -106,6 +107,8 @@ namespace CyroTix.Server.Host
             container.RegisterType<IProxyFactory, ServerProxyFactory>(new ContainerControlledLifetimeManager());
             // The installs' licences (LicenseGuard resolves the factory; without a licence it gives the minimal guard).
             container.RegisterType<ILicenseGuardFactory, LicenseGuardFactory>(new ContainerControlledLifetimeManager());
+            // The server's settings over the installations that IAdminApi reads (RecordApi asks whether an install is active).
+            container.RegisterType<IServerSettings, ServerSettings>(new ContainerControlledLifetimeManager());
             // The SQL layer and the restrictions it applies to the users' queries.
             container.RegisterType<IDbLayerFactory, MsSqlDbLayerFactory>(new ContainerControlledLifetimeManager());
             container.RegisterType<IRestrictsDbLayerFactory, RestrictsDbLayerFactory>(new ContainerControlledLifetimeManager());

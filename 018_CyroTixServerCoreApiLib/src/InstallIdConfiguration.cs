@@ -4,6 +4,7 @@ using System.Collections.ObjectModel;
 using CyroTix.Framework;
 using CyroTix.Framework.Currency;
 using CyroTix.MultiLang;
+using CyroTix.Server.CoreApi.Configuration;
 using CyroTix.Toolkit.Enums;
 using CyroTix.Toolkit.Extension;
 
@@ -14,7 +15,7 @@ namespace CyroTix.Server.CoreApi.Lib
     /// the stored database password, is part of the serialized state.
     /// </summary>
     [Serializable]
-    public sealed class InstallIdConfiguration
+    public sealed class InstallIdConfiguration : IInstallationElement
     {
         #region Felder
 
@@ -163,6 +164,43 @@ namespace CyroTix.Server.CoreApi.Lib
         public RalvaRel MainCurrency { get; set; }
 
         public string DefaultLocale { get; set; }
+
+        #endregion
+
+        #region IInstallationElement
+
+        // The installation as the server's settings (IServerSettings) hand it out; members this class holds under
+        // another name map onto it, the others are not kept in the settings file.
+
+        string IInstallationElement.RepositoryPath { get => PackageRepositoryPath; set => PackageRepositoryPath = value; }
+
+        bool IInstallationElement.UseCommonRepository { get => UseCommonPackageRepository; set => UseCommonPackageRepository = value; }
+
+        bool IInstallationElement.IsServiceMode { get => !IsActive; set => IsActive = !value; }
+
+        int IInstallationElement.SystemType { get => throw new NotSupportedException(); set => throw new NotSupportedException(); }
+
+        bool IInstallationElement.IsDevelopment { get => throw new NotSupportedException(); set => throw new NotSupportedException(); }
+
+        bool IInstallationElement.IsTest { get => throw new NotSupportedException(); set => throw new NotSupportedException(); }
+
+        bool IInstallationElement.IsProductive { get => throw new NotSupportedException(); set => throw new NotSupportedException(); }
+
+        bool IInstallationElement.Offline { get => throw new NotSupportedException(); set => throw new NotSupportedException(); }
+
+        ISapElement[] IInstallationElement.SapConfiguration { get => throw new NotSupportedException(); set => throw new NotSupportedException(); }
+
+        bool IInstallationElement.IsUpdateNeeded => throw new NotSupportedException();
+
+        string IInstallationElement.DbPasswordPlain { get => throw new NotSupportedException(); set => throw new NotSupportedException(); }
+
+        string IInstallationElement.DbAuth { get => throw new NotSupportedException(); set => throw new NotSupportedException(); }
+
+        string IInstallationElement.DbLanguage { get => throw new NotSupportedException(); set => throw new NotSupportedException(); }
+
+        string IInstallationElement.DbType { get => throw new NotSupportedException(); set => throw new NotSupportedException(); }
+
+        bool IInstallationElement.DisableTaskProcessing { get => throw new NotSupportedException(); set => throw new NotSupportedException(); }
 
         #endregion
 

@@ -41,8 +41,8 @@ namespace CyroTix.Server.DbLayer.Lib.ApiAdapter
       // With no id given, the install id comes from the security token bound to the current
       // thread.
       installId = installId ?? SecurityToken.FromThread().InstallId;
-      // The server's installation settings are read by its admin API (installs.xml).
-      return !CallableFactory.Call<CyroTix.Server.CoreApi.Lib.IAdminApi>().IsInstallIdInServiceMode(installId);
+      var settings = UnityBase.Resolve<IServerSettings>();
+      return settings.GetInstallId(installId).IsActive;
     }
     #endregion
     /// <summary>
