@@ -83,8 +83,9 @@ namespace CyroTix.Dms.Lib.Api
             var revisionGuid = Guid.NewGuid();
             var hash = DocumentHelper.FileHash(upload);
             File.Move(upload, Path.Combine(folder, revisionGuid.ToString()));
-            var last = Revisions(documentId).LastOrDefault();
-            var version = Revisions(documentId).Select(r => int.TryParse(Text(r, FKenns.DmsVersionNo), out var no) ? no : 0)
+            var revisions = Revisions(documentId);
+            var last = revisions.LastOrDefault();
+            var version = revisions.Select(r => int.TryParse(Text(r, FKenns.DmsVersionNo), out var no) ? no : 0)
                 .DefaultIfEmpty(0).Max() + 1;
             var values = RevisionValues(documentId, last, VersionControlState.Committed, comment);
             values[(int)FKenns.DmsVersionNo] = version.ToString();
