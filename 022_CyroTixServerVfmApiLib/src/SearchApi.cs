@@ -65,15 +65,13 @@ namespace CyroTix.Server.VfmApi.Lib
                 foreach (var filter in likeFilter.Where(f => f.Key.TableNo == tblNo))
                 {
                     var key = "@like" + args.Count.ToString(CultureInfo.InvariantCulture);
-                    conditions.Add(string.Format(CultureInfo.InvariantCulture, "#ColumnName({0}, {1})# LIKE {2}", tblNo, filter.Key.FId, key));
+                    conditions.Add(ColumnName(tblNo, filter.Key.FId) + " LIKE " + key);
                     args[key] = filter.Value;
                 }
             }
 
-            var sql = "SELECT "
-                      + string.Join(", ", new[] { (int)FKenns.UniqueId }.Concat(fields.Select(f => f.FId)).Select(fid => ColumnName(tblNo, fid)))
-                      + " FROM #Table(" + tblNo.ToString(CultureInfo.InvariantCulture) + ")#"
-                      + (conditions.Any() ? " WHERE " + string.Join(" AND ", conditions) : "");
+            var sql = SelectSql(tblNo, new[] { (int)FKenns.UniqueId }.Concat(fields.Select(f => f.FId)),
+                conditions.Any() ? string.Join(" AND ", conditions) : null);
 
             var restrictions = Restrictions(searchContext.RestrictionOptionsToAdd);
             var table = Query(sql, restrictions, args);
@@ -128,9 +126,7 @@ namespace CyroTix.Server.VfmApi.Lib
                 if (condition == null)
                     continue;
 
-                var sql = "SELECT "
-                          + string.Join(", ", new[] { (int)FKenns.UniqueId }.Concat(fields.Select(f => f.FId)).Select(fid => ColumnName(defDb.TableNo, fid)))
-                          + " FROM #Table(" + defDb.TableNo.ToString(CultureInfo.InvariantCulture) + ")# WHERE " + condition;
+                var sql = SelectSql(defDb.TableNo, new[] { (int)FKenns.UniqueId }.Concat(fields.Select(f => f.FId)), condition);
                 var table = Query(sql, restrictions, args);
                 table = fields.Any() ? Sorted(table, new[] { table.Columns[1].ColumnName }, false) : table;
                 foreach (DataRow row in table.Rows.Cast<DataRow>().Take(numberOfResults - result.Rows.Count))
@@ -212,6 +208,16 @@ namespace CyroTix.Server.VfmApi.Lib
         private static string ColumnName(int tblNo, int fid)
         {
             return string.Format(CultureInfo.InvariantCulture, "#ColumnName({0}, {1})#", tblNo, fid);
+        }
+
+        /// <summary>
+        /// "SELECT" of the fields' columns from the table's record table, with the condition (none for null).
+        /// </summary>
+        internal static string SelectSql(int tblNo, IEnumerable<int> fids, string condition)
+        {
+            return "SELECT " + string.Join(", ", fids.Select(fid => ColumnName(tblNo, fid)))
+                   + " FROM #Table(" + tblNo.ToString(CultureInfo.InvariantCulture) + ")#"
+                   + (condition != null ? " WHERE " + condition : "");
         }
 
         /// <summary>

@@ -1,6 +1,5 @@
 using System;
 using System.Collections.Generic;
-using System.Globalization;
 using System.IO;
 using System.Linq;
 using System.Xml.Serialization;
@@ -83,9 +82,7 @@ namespace CyroTix.Selection.Common.Server
       var args = new Dictionary<string, object>();
       var visibleFields = fieldmap.Where(e => !e.IsUnvisible).Select(e => defDb.FieldsFId(e.FId)).Where(f => f != null).ToList();
       var condition = filters == null ? null : SearchApi.TextCondition(tblNo, visibleFields, string.Join(" ", filters), args);
-      var sql = "SELECT " + string.Join(", ", fieldmap.Select(e => ColumnName(tblNo, e.FId)))
-                + " FROM #Table(" + tblNo.ToString(CultureInfo.InvariantCulture) + ")#"
-                + (condition != null ? " WHERE " + condition : "");
+      var sql = SearchApi.SelectSql(tblNo, fieldmap.Select(e => e.FId), condition);
 
       var table = SearchApi.Query(sql, SearchApi.Restrictions(null), args);
       for (var i = 0; i < fieldmap.Count; i++)
@@ -121,11 +118,6 @@ namespace CyroTix.Selection.Common.Server
         .Where(s => s.IsFavorite)
         .Select(s => new FavoriteInfo(s.Id, s.Name.ToString(), s.PreName + " " + s.Name, s.SelectionComponentTypeInfo, false, s.IsStandardComponent, s.FavIcon))
         .ToList();
-    }
-
-    private static string ColumnName(int tblNo, int fid)
-    {
-      return string.Format(CultureInfo.InvariantCulture, "#ColumnName({0}, {1})#", tblNo, fid);
     }
 
     private static string SelectionFolderPath()
