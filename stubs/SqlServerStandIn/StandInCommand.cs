@@ -94,37 +94,12 @@ namespace CyroTix.Stubs.SqlServerStandIn
 			return translator.TranslateBatch(CommandText ?? "");
 		}
 
-		/// <summary>
-		/// The statements to run, in order: an IF's condition is evaluated when it is reached (the statements before it
-		/// have run); for a reader, all but the last run here and the last gives the results.
-		/// </summary>
-		private List<string> Resolve(List<BatchStep> steps)
+		/// <summary>The statements to run (<see cref="BatchStep.Resolve"/>): for a reader, all but the last run here and the last gives the results.</summary>
+		private List<string> Resolve(List<BatchStep> steps) => BatchStep.Resolve(steps, Run, sql =>
 		{
-			var sqls = new List<string>();
-			Resolve(steps, sqls);
-			return sqls;
-		}
-
-		private void Resolve(List<BatchStep> steps, List<string> sqls)
-		{
-			foreach (var step in steps)
-			{
-				if (step.Sql != null)
-				{
-					sqls.Add(step.Sql);
-					continue;
-				}
-				// run what comes before the IF, then decide
-				foreach (var sql in sqls)
-					Run(sql);
-				sqls.Clear();
-				using (var cond = Inner("SELECT CASE WHEN " + step.Condition + " THEN 1 ELSE 0 END"))
-				{
-					var yes = Convert.ToInt64(cond.ExecuteScalar()) == 1;
-					Resolve((yes ? step.Then : step.Else) ?? new List<BatchStep>(), sqls);
-				}
-			}
-		}
+			using (var cond = Inner(sql))
+				return cond.ExecuteScalar();
+		});
 
 		/// <summary>Runs a statement, counting the rows it changed; a transaction statement changes none.</summary>
 		private void Run(string sql)

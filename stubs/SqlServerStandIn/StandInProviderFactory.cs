@@ -86,8 +86,8 @@ namespace CyroTix.Stubs.SqlServerStandIn
 								continue;
 							try
 							{
-								foreach (var step in translator.TranslateBatch(batch))
-									Run(con, step);
+								foreach (var sql in BatchStep.Resolve(translator.TranslateBatch(batch), s => Exec(con, s), s => Scalar(con, s)))
+									Exec(con, sql);
 							}
 							catch (Exception e)
 							{
@@ -106,19 +106,12 @@ namespace CyroTix.Stubs.SqlServerStandIn
 			}
 		}
 
-		private static void Run(SqliteConnection con, BatchStep step)
+		private static object Scalar(SqliteConnection con, string sql)
 		{
-			if (step.Sql != null)
-			{
-				Exec(con, step.Sql);
-				return;
-			}
 			using (var cmd = con.CreateCommand())
 			{
-				cmd.CommandText = "SELECT CASE WHEN " + step.Condition + " THEN 1 ELSE 0 END";
-				var branch = Convert.ToInt64(cmd.ExecuteScalar()) == 1 ? step.Then : step.Else;
-				foreach (var s in branch ?? new List<BatchStep>())
-					Run(con, s);
+				cmd.CommandText = sql;
+				return cmd.ExecuteScalar();
 			}
 		}
 

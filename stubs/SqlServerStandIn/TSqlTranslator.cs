@@ -45,6 +45,35 @@ namespace CyroTix.Stubs.SqlServerStandIn
 		public string Condition;
 		public List<BatchStep> Then;
 		public List<BatchStep> Else;
+
+		/// <summary>
+		/// The statements to run, in order: an IF's condition is evaluated by <paramref name="scalar"/> when it is reached,
+		/// after <paramref name="run"/> has run the statements before it; the statements after the last IF are left to the caller.
+		/// </summary>
+		internal static List<string> Resolve(List<BatchStep> steps, Action<string> run, Func<string, object> scalar)
+		{
+			var sqls = new List<string>();
+			Resolve(steps, sqls, run, scalar);
+			return sqls;
+		}
+
+		private static void Resolve(List<BatchStep> steps, List<string> sqls, Action<string> run, Func<string, object> scalar)
+		{
+			foreach (var step in steps)
+			{
+				if (step.Sql != null)
+				{
+					sqls.Add(step.Sql);
+					continue;
+				}
+				// run what comes before the IF, then decide
+				foreach (var sql in sqls)
+					run(sql);
+				sqls.Clear();
+				var yes = Convert.ToInt64(scalar("SELECT CASE WHEN " + step.Condition + " THEN 1 ELSE 0 END")) == 1;
+				Resolve((yes ? step.Then : step.Else) ?? new List<BatchStep>(), sqls, run, scalar);
+			}
+		}
 	}
 
 	internal sealed class TSqlTranslator
