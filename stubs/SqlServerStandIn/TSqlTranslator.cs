@@ -1079,8 +1079,8 @@ namespace CyroTix.Stubs.SqlServerStandIn
 				}
 				if (x.Is("COLLATE") && k + 1 < it.Count)
 				{
-					var collation = it[++k].Text;
-					sb.Append(" COLLATE ").Append(collation.IndexOf("_CS", StringComparison.OrdinalIgnoreCase) >= 0 || collation.IndexOf("BIN", StringComparison.OrdinalIgnoreCase) >= 0 ? "BINARY" : "NOCASE");
+					// already NOCASE or BINARY (DropSettingsAndHints)
+					sb.Append(" COLLATE ").Append(it[++k].Text);
 					collated = true;
 					continue;
 				}
