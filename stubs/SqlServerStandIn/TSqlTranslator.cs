@@ -1095,15 +1095,7 @@ namespace CyroTix.Stubs.SqlServerStandIn
 				{
 					var start = ++k;
 					if (it[k].IsPunct("(") || (it[k].Kind == TokKind.Ident && k + 1 < it.Count && it[k + 1].IsPunct("(")))
-					{
-						var open = it[k].IsPunct("(") ? k : k + 1;
-						var depth = 0;
-						for (k = open; k < it.Count; k++)
-						{
-							if (it[k].IsPunct("(")) depth++;
-							else if (it[k].IsPunct(")") && --depth == 0) break;
-						}
-					}
+						k = Match(it, it[k].IsPunct("(") ? k : k + 1);
 					else if ((it[k].IsPunct("-") || it[k].IsPunct("+")) && k + 1 < it.Count)
 						k++;
 					var expr = string.Join(" ", it.Skip(start).Take(k - start + 1).Select(y => y.Render()));
