@@ -45,6 +45,35 @@ namespace CyroTix.Stubs.SqlServerStandIn
 		public string Condition;
 		public List<BatchStep> Then;
 		public List<BatchStep> Else;
+
+		/// <summary>
+		/// The statements to run, in order: an IF's condition is evaluated by <paramref name="scalar"/> when it is reached,
+		/// after <paramref name="run"/> has run the statements before it; the statements after the last IF are left to the caller.
+		/// </summary>
+		internal static List<string> Resolve(List<BatchStep> steps, Action<string> run, Func<string, object> scalar)
+		{
+			var sqls = new List<string>();
+			Resolve(steps, sqls, run, scalar);
+			return sqls;
+		}
+
+		private static void Resolve(List<BatchStep> steps, List<string> sqls, Action<string> run, Func<string, object> scalar)
+		{
+			foreach (var step in steps)
+			{
+				if (step.Sql != null)
+				{
+					sqls.Add(step.Sql);
+					continue;
+				}
+				// run what comes before the IF, then decide
+				foreach (var sql in sqls)
+					run(sql);
+				sqls.Clear();
+				var yes = Convert.ToInt64(scalar("SELECT CASE WHEN " + step.Condition + " THEN 1 ELSE 0 END")) == 1;
+				Resolve((yes ? step.Then : step.Else) ?? new List<BatchStep>(), sqls, run, scalar);
+			}
+		}
 	}
 
 	internal sealed class TSqlTranslator
@@ -1050,8 +1079,8 @@ namespace CyroTix.Stubs.SqlServerStandIn
 				}
 				if (x.Is("COLLATE") && k + 1 < it.Count)
 				{
-					var collation = it[++k].Text;
-					sb.Append(" COLLATE ").Append(collation.IndexOf("_CS", StringComparison.OrdinalIgnoreCase) >= 0 || collation.IndexOf("BIN", StringComparison.OrdinalIgnoreCase) >= 0 ? "BINARY" : "NOCASE");
+					// already NOCASE or BINARY (DropSettingsAndHints)
+					sb.Append(" COLLATE ").Append(it[++k].Text);
 					collated = true;
 					continue;
 				}
@@ -1066,15 +1095,7 @@ namespace CyroTix.Stubs.SqlServerStandIn
 				{
 					var start = ++k;
 					if (it[k].IsPunct("(") || (it[k].Kind == TokKind.Ident && k + 1 < it.Count && it[k + 1].IsPunct("(")))
-					{
-						var open = it[k].IsPunct("(") ? k : k + 1;
-						var depth = 0;
-						for (k = open; k < it.Count; k++)
-						{
-							if (it[k].IsPunct("(")) depth++;
-							else if (it[k].IsPunct(")") && --depth == 0) break;
-						}
-					}
+						k = Match(it, it[k].IsPunct("(") ? k : k + 1);
 					else if ((it[k].IsPunct("-") || it[k].IsPunct("+")) && k + 1 < it.Count)
 						k++;
 					var expr = string.Join(" ", it.Skip(start).Take(k - start + 1).Select(y => y.Render()));
