@@ -57,7 +57,7 @@ namespace CyroTix.Server.CoreApi.Lib
             var image = ReadImage(null, size, fileName);
             if (image != null || string.IsNullOrEmpty(defaultFilename))
                 return image;
-            return ReadImage(null, size, defaultFilename.Contains("#") ? defaultFilename : "0#" + defaultFilename);
+            return ReadImage(null, size, defaultFilename);
         }
 
         public void CacheAllImages(string installId)
