@@ -88,10 +88,6 @@ namespace CyroTix.Tests.Server
                 Assert.Equal(Util.ComputeHash("Neu!2345"), StoredPassword());
 
                 Assert.EndsWith("(PasswordInvalid)", Assert.Throws<AuthenticationException>(() => server.SignIn("admin", "secret")).Message);
-                // With a change date the sign-in reads the password's maximum age from the installation's configuration
-                // (SvoAccessManager over IConfigurationApi), which this server doesn't answer yet; without it the new
-                // password passes the user check and reaches the licence guard (which allows here).
-                DbConnectionPool.Pool(DemoServer.InstallId).ExecuteNonQuery(new Statement("UPDATE T_OBJ26 SET PWCHANGEDATE = NULL"), true, false, false, 0, 0);
                 Assert.Equal("admin", server.SignIn("admin", "Neu!2345").UserId);
             }
         }
