@@ -102,17 +102,7 @@ namespace CyroTix.Tests.MobileHost
         [Fact]
         public void LoginOfTheDemoAdminAtTheStartedServer_ShowsTheLicenceRefusal()
         {
-            var root = AppContext.BaseDirectory;
-            while (!File.Exists(Path.Combine(root, "CyroTix.csproj")))
-                root = Path.GetDirectoryName(root);
-            var probe = new TcpListener(IPAddress.Loopback, 0);
-            probe.Start();
-            var port = ((IPEndPoint)probe.LocalEndpoint).Port;
-            probe.Stop();
-            var databases = Path.Combine(_home, "databases");
-            using (var server = System.Diagnostics.Process.Start(new ProcessStartInfo("dotnet",
-                $"\"{Path.Combine(root, "Server", "bin", "Debug", "net10.0", "CyroTix.Server.dll")}\" --port {port} --sql-standin \"{databases}\"")
-                { RedirectStandardOutput = true, UseShellExecute = false }))
+            using (var server = CyroTix.Tests.Server.ServerStartTests.StartServer(Path.Combine(_home, "databases"), out var port))
             {
                 try
                 {

@@ -40,20 +40,7 @@ namespace CyroTix.Tests.Server
 
         public ServerStartTests()
         {
-            var root = AppContext.BaseDirectory;
-            while (!File.Exists(Path.Combine(root, "CyroTix.csproj")))
-                root = Path.GetDirectoryName(root);
-            var probe = new TcpListener(IPAddress.Loopback, 0);
-            probe.Start();
-            var port = ((IPEndPoint)probe.LocalEndpoint).Port;
-            probe.Stop();
-
-            _server = System.Diagnostics.Process.Start(new ProcessStartInfo("dotnet",
-                $"\"{Path.Combine(root, "Server", "bin", "Debug", "net10.0", "CyroTix.Server.dll")}\" --port {port} --sql-standin \"{_databases}\"")
-            {
-                RedirectStandardOutput = true,
-                UseShellExecute = false
-            });
+            _server = StartServer(_databases, out var port);
             Assert.StartsWith("listening on", _server.StandardOutput.ReadLine());
 
             AppDomain.CurrentDomain.AssemblyResolve += ResolveParts;
@@ -66,6 +53,28 @@ namespace CyroTix.Tests.Server
                 new InjectionFactory(x => new HttpBasedCommunicationChannel("http://" + CallableFactory.Server, false)));
             ResetCachedStatics();
             CallableFactory.Server = "localhost:" + port;
+        }
+
+        /// <summary>
+        /// Starts the built server program on a free loopback port (<paramref name="port"/>), its databases the SQL Server
+        /// stand-in's in <paramref name="databases"/>; its first output line tells that it listens.
+        /// </summary>
+        internal static System.Diagnostics.Process StartServer(string databases, out int port)
+        {
+            var root = AppContext.BaseDirectory;
+            while (!File.Exists(Path.Combine(root, "CyroTix.csproj")))
+                root = Path.GetDirectoryName(root);
+            var probe = new TcpListener(IPAddress.Loopback, 0);
+            probe.Start();
+            port = ((IPEndPoint)probe.LocalEndpoint).Port;
+            probe.Stop();
+
+            return System.Diagnostics.Process.Start(new ProcessStartInfo("dotnet",
+                $"\"{Path.Combine(root, "Server", "bin", "Debug", "net10.0", "CyroTix.Server.dll")}\" --port {port} --sql-standin \"{databases}\"")
+            {
+                RedirectStandardOutput = true,
+                UseShellExecute = false
+            });
         }
 
         private static Assembly ResolveParts(object sender, ResolveEventArgs e) =>
