@@ -15,7 +15,6 @@ using CyroTix.Server.CoreApi.Lib.Network;
 using CyroTix.Server.Host;
 using CyroTix.Server.Network.Lib.Callable;
 using CyroTix.Server.Network.Lib.Channel.Impl;
-using CyroTix.Server.Network.Lib.Dispatcher;
 using CyroTix.Server.Network.Lib.Security;
 using CyroTix.Toolkit.License;
 using CyroTix.Toolkit.License.Minimal;
@@ -109,9 +108,8 @@ namespace CyroTix.Tests.Server
         /// </summary>
         private static void ResetStatics()
         {
-            foreach (var (type, field) in new[] { (typeof(CallableFactory), "_proxyFactory"), (typeof(DispatchHelper), "_callDispatcher"), (typeof(MobileProxyFactory), "CallTable"),
-                (typeof(CyroTix.Server.Network.Lib.Message.Impl.TransportCallMessage), "_remoteTable"), (typeof(LicenseGuard), "_licenseGuardFactory"),
-                (typeof(CyroTix.DefLib.Access.DataWorld), "_configuration") })
+            ServerStartTests.ResetCachedStatics();
+            foreach (var (type, field) in new[] { (typeof(LicenseGuard), "_licenseGuardFactory"), (typeof(CyroTix.DefLib.Access.DataWorld), "_configuration") })
                 type.GetField(field, BindingFlags.Static | BindingFlags.NonPublic).SetValue(null, null);
             if (DbConnectionPool.PoolExists(InstallId))
                 DbConnectionPool.Pool(InstallId).CloseAll();

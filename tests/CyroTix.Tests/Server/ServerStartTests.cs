@@ -80,7 +80,7 @@ namespace CyroTix.Tests.Server
         private static Assembly ResolveParts(object sender, ResolveEventArgs e) =>
             new AssemblyName(e.Name).Name.StartsWith("cyrotix.", StringComparison.OrdinalIgnoreCase) ? typeof(ServerRemoteCallTable).Assembly : null;
 
-        private static void ResetCachedStatics()
+        internal static void ResetCachedStatics()
         {
             foreach (var (type, field) in new[] { (typeof(CallableFactory), "_proxyFactory"), (typeof(DispatchHelper), "_callDispatcher"), (typeof(MobileProxyFactory), "CallTable"),
                 (typeof(CyroTix.Server.Network.Lib.Message.Impl.TransportCallMessage), "_remoteTable") })
