@@ -17,6 +17,16 @@ namespace CyroTix.Vfm.Common.Types
     {
         private const string DateFormat = "yyyy-MM-dd";
         private const string WeekDayLetters = "UMTWRFS";
+        /// <summary>The parts of the definition string in their order: the properties of these names, and WeekDays the chosen weekdays' letters.</summary>
+        private static readonly string[] PartNames =
+        {
+            "IntervalType", "Intervall", "SerieStartDate", "SerieEndKindType", "SerieCount", "SerieEndDate", "ValidDayType",
+            "ValidDayCorrType", "ViewInMonths", "Calendar", "PeriodicUpdateBasisPlanned", "PeriodicUpdateBasisChangeable",
+            "DaylyDayType", "WeeklyDayType", "WeekDays", "WeeklyWorkingDay", "WeeklyWorkingOffDayNumber", "MonthlyDayType",
+            "MonthlyFixDay", "MonthlyFixDayNumber", "MonthlyAnyDayNumber", "MonthlyAnyDayType", "MonthlyCalenderWeekNumber",
+            "YearlyDayType", "YearlyAnyDayFixDate", "YearlyAnyDayFixDay", "YearlyAnyDayFixMonth", "YearlySpecialDayFixMonth",
+            "YearlySpecialDayNumber", "YearlySpecialDayType", "YearlyCalendarMonthMonth", "YearlyCalendarWeekNumber"
+        };
         private readonly bool[] _weekDays = new bool[7];
         private readonly bool _readFailed;
 
@@ -199,23 +209,9 @@ namespace CyroTix.Vfm.Common.Types
             {
                 if (_weekDays[i]) days.Append(WeekDayLetters[i]);
             }
-            var pairs = new List<string>
-            {
-                Pair("IntervalType", IntervalType), Pair("Intervall", Intervall), Pair("SerieStartDate", SerieStartDate),
-                Pair("SerieEndKindType", SerieEndKindType), Pair("SerieCount", SerieCount), Pair("SerieEndDate", SerieEndDate),
-                Pair("ValidDayType", ValidDayType), Pair("ValidDayCorrType", ValidDayCorrType), Pair("ViewInMonths", ViewInMonths),
-                Pair("Calendar", Calendar), Pair("PeriodicUpdateBasisPlanned", PeriodicUpdateBasisPlanned),
-                Pair("PeriodicUpdateBasisChangeable", PeriodicUpdateBasisChangeable), Pair("DaylyDayType", DaylyDayType),
-                Pair("WeeklyDayType", WeeklyDayType), Pair("WeekDays", days), Pair("WeeklyWorkingDay", WeeklyWorkingDay),
-                Pair("WeeklyWorkingOffDayNumber", WeeklyWorkingOffDayNumber), Pair("MonthlyDayType", MonthlyDayType),
-                Pair("MonthlyFixDay", MonthlyFixDay), Pair("MonthlyFixDayNumber", MonthlyFixDayNumber),
-                Pair("MonthlyAnyDayNumber", MonthlyAnyDayNumber), Pair("MonthlyAnyDayType", MonthlyAnyDayType),
-                Pair("MonthlyCalenderWeekNumber", MonthlyCalenderWeekNumber), Pair("YearlyDayType", YearlyDayType),
-                Pair("YearlyAnyDayFixDate", YearlyAnyDayFixDate), Pair("YearlyAnyDayFixDay", YearlyAnyDayFixDay),
-                Pair("YearlyAnyDayFixMonth", YearlyAnyDayFixMonth), Pair("YearlySpecialDayFixMonth", YearlySpecialDayFixMonth),
-                Pair("YearlySpecialDayNumber", YearlySpecialDayNumber), Pair("YearlySpecialDayType", YearlySpecialDayType),
-                Pair("YearlyCalendarMonthMonth", YearlyCalendarMonthMonth), Pair("YearlyCalendarWeekNumber", YearlyCalendarWeekNumber)
-            };
+            var pairs = new List<string>();
+            foreach (var name in PartNames)
+                pairs.Add(Pair(name, name == "WeekDays" ? days : typeof(DateSeriesDefinition).GetProperty(name).GetValue(this)));
             return string.Join(";", pairs);
         }
 
@@ -289,44 +285,20 @@ namespace CyroTix.Vfm.Common.Types
 
         private void Read(string name, string value)
         {
-            switch (name)
+            if (Array.IndexOf(PartNames, name) < 0)
+                throw new FormatException("unknown part of a date series definition: " + name);
+            if (name == "WeekDays")
             {
-                case "IntervalType": IntervalType = Enum<IntervalTypes>(value); break;
-                case "Intervall": Intervall = Int(value); break;
-                case "SerieStartDate": SerieStartDate = Date(value); break;
-                case "SerieEndKindType": SerieEndKindType = Enum<SerieEndKindTypes>(value); break;
-                case "SerieCount": SerieCount = Int(value); break;
-                case "SerieEndDate": SerieEndDate = Date(value); break;
-                case "ValidDayType": ValidDayType = Enum<ValidDayTypes>(value); break;
-                case "ValidDayCorrType": ValidDayCorrType = Enum<ValidDayCorrTypes>(value); break;
-                case "ViewInMonths": ViewInMonths = Int(value); break;
-                case "Calendar": Calendar = value.Length == 0 ? null : value; break;
-                case "PeriodicUpdateBasisPlanned": PeriodicUpdateBasisPlanned = value == "1"; break;
-                case "PeriodicUpdateBasisChangeable": PeriodicUpdateBasisChangeable = value == "1"; break;
-                case "DaylyDayType": DaylyDayType = Enum<DaylyDayTypes>(value); break;
-                case "WeeklyDayType": WeeklyDayType = Enum<WeeklyDayTypes>(value); break;
-                case "WeekDays":
-                    for (var i = 0; i < 7; i++) _weekDays[i] = value.IndexOf(WeekDayLetters[i]) >= 0;
-                    break;
-                case "WeeklyWorkingDay": WeeklyWorkingDay = value == "1"; break;
-                case "WeeklyWorkingOffDayNumber": WeeklyWorkingOffDayNumber = Enum<DayNumberTypes>(value); break;
-                case "MonthlyDayType": MonthlyDayType = Enum<MonthlyDayTypes>(value); break;
-                case "MonthlyFixDay": MonthlyFixDay = value == "1"; break;
-                case "MonthlyFixDayNumber": MonthlyFixDayNumber = Int(value); break;
-                case "MonthlyAnyDayNumber": MonthlyAnyDayNumber = Enum<DayNumberTypes>(value); break;
-                case "MonthlyAnyDayType": MonthlyAnyDayType = Enum<AnyDayTypes>(value); break;
-                case "MonthlyCalenderWeekNumber": MonthlyCalenderWeekNumber = Enum<DayNumberTypes>(value); break;
-                case "YearlyDayType": YearlyDayType = Enum<YearlyDayTypes>(value); break;
-                case "YearlyAnyDayFixDate": YearlyAnyDayFixDate = value == "1"; break;
-                case "YearlyAnyDayFixDay": YearlyAnyDayFixDay = Int(value); break;
-                case "YearlyAnyDayFixMonth": YearlyAnyDayFixMonth = Enum<Months>(value); break;
-                case "YearlySpecialDayFixMonth": YearlySpecialDayFixMonth = Enum<Months>(value); break;
-                case "YearlySpecialDayNumber": YearlySpecialDayNumber = Enum<DayNumberTypes>(value); break;
-                case "YearlySpecialDayType": YearlySpecialDayType = Enum<AnyDayTypes>(value); break;
-                case "YearlyCalendarMonthMonth": YearlyCalendarMonthMonth = Enum<Months>(value); break;
-                case "YearlyCalendarWeekNumber": YearlyCalendarWeekNumber = Int(value); break;
-                default: throw new FormatException("unknown part of a date series definition: " + name);
+                for (var i = 0; i < 7; i++) _weekDays[i] = value.IndexOf(WeekDayLetters[i]) >= 0;
+                return;
             }
+            var property = typeof(DateSeriesDefinition).GetProperty(name);
+            var type = property.PropertyType;
+            if (type == typeof(int)) property.SetValue(this, Int(value));
+            else if (type == typeof(DateTime)) property.SetValue(this, Date(value));
+            else if (type == typeof(bool)) property.SetValue(this, value == "1");
+            else if (type.IsEnum) property.SetValue(this, System.Enum.Parse(type, value));
+            else property.SetValue(this, value.Length == 0 ? null : value);
         }
 
         private static int Int(string value)
@@ -337,11 +309,6 @@ namespace CyroTix.Vfm.Common.Types
         private static DateTime Date(string value)
         {
             return DateTime.ParseExact(value, DateFormat, CultureInfo.InvariantCulture);
-        }
-
-        private static T Enum<T>(string value) where T : struct
-        {
-            return (T)System.Enum.Parse(typeof(T), value);
         }
     }
 }
