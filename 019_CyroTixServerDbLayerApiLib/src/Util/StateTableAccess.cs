@@ -284,13 +284,8 @@ namespace CyroTix.Server.DbLayer.Api.Lib.Util
         }
 
         /// <summary>
-        /// Retrieve value from doctor record
+        /// The value of the field with the id of <paramref name="fId"/>, see the int form.
         /// </summary>
-        /// <typeparam name="T">Class of the return type</typeparam>
-        /// <param name="env">Environment of the action</param>
-        /// <param name="fId">field id</param>
-        /// <param name="record">record to retrieve the values from, only necessary, if the plugin is called outside of the statetable transaction. (Server side or outside of the recorder's scope)</param>
-        /// <returns>Value of the desired field</returns>
         public static T GetFieldValue<T>(IAppContext env, FKenns fId, IRecord record = null)
             where T : class
         {
@@ -298,8 +293,13 @@ namespace CyroTix.Server.DbLayer.Api.Lib.Util
         }
 
         /// <summary>
-        /// The value of the field with the id of <paramref name="fId"/>, see the int form.
+        /// Retrieve value from doctor record
         /// </summary>
+        /// <typeparam name="T">Class of the return type</typeparam>
+        /// <param name="env">Environment of the action</param>
+        /// <param name="fId">field id</param>
+        /// <param name="record">record to retrieve the values from, only necessary, if the plugin is called outside of the statetable transaction. (Server side or outside of the recorder's scope)</param>
+        /// <returns>Value of the desired field</returns>
         public static T GetFieldValue<T>(IAppContext env, int fId, IRecord record = null)
             where T : class
         {
