@@ -24,29 +24,8 @@ namespace CyroTix.MobileHost
 	{
 		public static int Main(string[] args)
 		{
-			// The call table names its interfaces by the assembly names of the original libraries;
-			// every part is compiled into the one assembly now.
-			AppDomain.CurrentDomain.AssemblyResolve += (sender, e) =>
-				new AssemblyName(e.Name).Name.StartsWith("cyrotix.", StringComparison.OrdinalIgnoreCase) ? typeof(App).Assembly : null;
-
-			MainLoop.ThreadId = Thread.CurrentThread.ManagedThreadId;
-			SynchronizationContext.SetSynchronizationContext(new MainLoopContext());
-
-			var folder = Environment.GetEnvironmentVariable("CYROTIX_MOBILE_HOME")
-				?? Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.Personal), ".cyrotix-mobile");
-			RuntimeEnvironment.Platform = new ConsolePlatform(folder);
-			// The app keeps its files (SQLite database, caches) in the personal folder; where a machine has none,
-			// .NET gives "" and they land in the current directory: the host's folder.
-			Environment.CurrentDirectory = folder;
-			FormsPlatform.Init();
-			DependencyService.Register<IDialogService, ConsoleDialogService>();
-			DependencyService.Register<IPhoneDialer, ConsolePhoneDialer>();
-			DependencyService.Register<IClipboardService, ConsoleClipboardService>();
-			Screen.Init();
-
-			Bootstrapper.Run(RegisterPlatformTypes);
-			var app = new App();
-			app.SendStart();
+			Start(Environment.GetEnvironmentVariable("CYROTIX_MOBILE_HOME")
+				?? Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.Personal), ".cyrotix-mobile"));
 
 			var running = true;
 			while (running)
@@ -61,6 +40,36 @@ namespace CyroTix.MobileHost
 			}
 			MainLoop.Pump(TimeSpan.FromMilliseconds(300));
 			return 0;
+		}
+
+		/// <summary>
+		/// MainActivity.OnCreate's part: this thread becomes the UI thread, the device keeps its files in
+		/// <paramref name="folder"/>, and the app starts on its login page.
+		/// </summary>
+		internal static App Start(string folder)
+		{
+			// The call table names its interfaces by the assembly names of the original libraries;
+			// every part is compiled into the one assembly now.
+			AppDomain.CurrentDomain.AssemblyResolve += (sender, e) =>
+				new AssemblyName(e.Name).Name.StartsWith("cyrotix.", StringComparison.OrdinalIgnoreCase) ? typeof(App).Assembly : null;
+
+			MainLoop.ThreadId = Thread.CurrentThread.ManagedThreadId;
+			SynchronizationContext.SetSynchronizationContext(new MainLoopContext());
+
+			RuntimeEnvironment.Platform = new ConsolePlatform(folder);
+			// The app keeps its files (SQLite database, caches) in the personal folder; where a machine has none,
+			// .NET gives "" and they land in the current directory: the host's folder.
+			Environment.CurrentDirectory = folder;
+			FormsPlatform.Init();
+			DependencyService.Register<IDialogService, ConsoleDialogService>();
+			DependencyService.Register<IPhoneDialer, ConsolePhoneDialer>();
+			DependencyService.Register<IClipboardService, ConsoleClipboardService>();
+			Screen.Init();
+
+			Bootstrapper.Run(RegisterPlatformTypes);
+			var app = new App();
+			app.SendStart();
+			return app;
 		}
 
 		/// <summary>MainActivity.RegisterPlatformTypes, with 010's own file and database services.</summary>

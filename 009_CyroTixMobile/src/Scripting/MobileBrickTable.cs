@@ -1229,24 +1229,21 @@ namespace CyroTix.Mobile.Scripting
         }
 
         /// <summary>
-        /// Maps a scripting interface to its implementation type by rebuilding the interface's
-        /// table key and comparing strings.
+        /// Maps a scripting interface to its implementation type through the table entry whose
+        /// interface name resolves to it.
         /// </summary>
         public Type ResolveInterfaceToType(Type apiInterface)
         {
-            // This builds the same string form as TypeName. For example, an interface whose
-            // FullName is "CyroTix.Process.UI.API.IUiApiScripting" in an assembly named
-            // "cyrotix.process.pcl.lib" gives "CyroTix.Process.UI.API.IUiApiScripting,
-            // cyrotix.process.pcl.lib, Culture=neutral". That string is equal to one table entry.
-            // The comparison is ordinal and case-sensitive, so the assembly's simple name must
-            // match the table's spelling exactly.
-            string typeName = apiInterface.FullName + ", " + apiInterface.GetTypeInfo().Assembly.GetName().Name.ToString() + ", Culture=neutral";
+            // TypeName names the interface by the assembly of its original library (for example
+            // "CyroTix.Process.UI.API.IUiApiScripting, cyrotix.process.pcl.lib, Culture=neutral");
+            // an entry matches when that name resolves to the interface, which the start's mapping of
+            // the old library names to the one assembly makes it do.
             // This is a linear scan over every entry, and the first match wins.
             foreach (var api in Apis)
             {
                 // An interface that is not in the table never matches, and the method falls
                 // through to return null.
-                if (api.TypeName == typeName)
+                if (ReflectionCache.GetType(api.TypeName) == apiInterface)
                 {
                     // Type.GetType with a string returns null when the type cannot be loaded, so a
                     // matching entry can still produce null. Unlike the other lookup, this path

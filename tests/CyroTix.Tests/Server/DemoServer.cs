@@ -57,7 +57,7 @@ namespace CyroTix.Tests.Server
             public bool LanguageLicensed(LHLangs lang) => true;
         }
 
-        private sealed class AllowingGuardFactory : ILicenseGuardFactory
+        internal sealed class AllowingGuardFactory : ILicenseGuardFactory
         {
             public ILicenseGuard Create(string installId, ILicense license = null) => new AllowingGuard();
         }

@@ -22,18 +22,15 @@ namespace ZalroNor.Configuration.Static
         /// </summary>
         public System.Type ResolveInterfaceToType(System.Type apiInterface)
         {
-            // The key carries only the assembly simple name and a neutral culture, with no Version
-            // or PublicKeyToken. BrickApi.TypeName must be spelled exactly this way, e.g.
-            // "Ns.IFoo, Ns.Lib, Culture=neutral", because the comparison below is an exact ordinal
-            // string match.
-            string typeName = apiInterface.FullName + ", " + apiInterface.Assembly.GetName().Name + ", Culture=neutral";
-
+            // BrickApi.TypeName names the interface by the assembly of its original library, e.g.
+            // "Ns.IFoo, Ns.Lib, Culture=neutral"; the entry matches when that name resolves to the
+            // interface (the start maps the old library names to the assembly that holds the parts).
             // The first matching entry wins, so later duplicates are never reached.
             foreach (BrickApi api in Apis)
             {
                 // Type.GetType returns null rather than throwing when TypeImpl cannot be loaded. A
                 // matched entry can therefore still produce null.
-                if (api.TypeName == typeName) return System.Type.GetType(api.TypeImpl);
+                if (ReflectionCache.GetType(api.TypeName) == apiInterface) return System.Type.GetType(api.TypeImpl);
             }
 
             return null;
