@@ -77,6 +77,31 @@ namespace CyroTix.Tests.Server
         }
 
         [Fact]
+        public void ServerRule_CallsAnInterfaceBrickOfTheServersBrickTable_AndReturnsItsResult()
+        {
+            using (var server = new DemoServer())
+            {
+                var token = server.SignIn();
+                using (token.Bind())
+                {
+                    try
+                    {
+                        // DefLibApi_* is declared on IDefLibApiScripting, whose table entry names its original library.
+                        var script = UnityBase.Resolve<ICompilerService>().Compile(
+                            new CyroTix.Process.Lib.Interpreter.ScriptSource("0.test.objects", "[DefLibApi_AllAvailableObjectDefFileNo2]"));
+
+                        Assert.Contains(110, (IList<int>)script.Run(new DictionaryAppContext(), "0.test.objects"));
+                    }
+                    finally
+                    {
+                        AppStackFactory.ClearFactories();
+                        BrickDefinitionFactory.ClearFactories();
+                    }
+                }
+            }
+        }
+
+        [Fact]
         public void CompactOverviewMenu_HasTheDemoRibbonsTab_WithItsObjectGroups()
         {
             using (var server = new DemoServer())
