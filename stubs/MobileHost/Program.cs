@@ -68,6 +68,7 @@ namespace CyroTix.MobileHost
 
 			Bootstrapper.Run(RegisterPlatformTypes);
 			var app = new App();
+			Screen.Show(app);
 			app.SendStart();
 			return app;
 		}

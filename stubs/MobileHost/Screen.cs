@@ -4,6 +4,7 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using System.Reflection;
+using System.Runtime.CompilerServices;
 using System.Text;
 using Xamarin.Forms;
 using Xamarin.Forms.Internals;
@@ -45,11 +46,55 @@ namespace CyroTix.MobileHost
 				{
 					case NavigationPage nav when nav.CurrentPage != null: page = nav.CurrentPage; continue;
 					case TabbedPage tabs when tabs.CurrentPage != null: page = tabs.CurrentPage; continue;
+					case CarouselPage carousel when carousel.CurrentPage != null: page = carousel.CurrentPage; continue;
 					case FlyoutPage flyout when flyout.Detail != null: page = flyout.IsPresented ? flyout.Flyout : flyout.Detail; continue;
 				}
 				return page;
 			}
 		}
+
+		#region Pages coming and going
+		private static readonly ConditionalWeakTable<Page, object> Hooked = new ConditionalWeakTable<Page, object>();
+
+		/// <summary>
+		/// What the device's platform does as pages come and go: the page that comes on the screen gets Appearing (the
+		/// main page, a modal page pushed, the page under a popped one, a container's new current page), the page that
+		/// leaves it Disappearing.
+		/// </summary>
+		public static void Show(Application app)
+		{
+			app.PropertyChanging += (s, e) => { if (e.PropertyName == nameof(Application.MainPage)) Top(app)?.SendDisappearing(); };
+			app.PropertyChanged += (s, e) => { if (e.PropertyName == nameof(Application.MainPage)) Appear(Top(app)); };
+			app.ModalPushing += (s, e) => Top(app)?.SendDisappearing();
+			app.ModalPushed += (s, e) => Appear(e.Modal);
+			app.ModalPopped += (s, e) => { e.Modal.SendDisappearing(); Appear(Top(app)); };
+			Appear(Top(app));
+		}
+
+		private static Page Top(Application app) => app.MainPage?.Navigation.ModalStack.LastOrDefault() ?? app.MainPage;
+
+		private static void Appear(Page page)
+		{
+			for (var p = page; p != null; p = (p as IPageContainer<Page>)?.CurrentPage)
+				if (p is IPageContainer<Page> container && !Hooked.TryGetValue(p, out _))
+				{
+					// A container on the screen changes its current page: the old one leaves the screen, the new one comes.
+					var shown = p;
+					Hooked.Add(shown, null);
+					shown.PropertyChanging += (s, e) => { if (e.PropertyName == "CurrentPage" && Shown(shown)) container.CurrentPage?.SendDisappearing(); };
+					shown.PropertyChanged += (s, e) => { if (e.PropertyName == "CurrentPage" && Shown(shown)) Appear(container.CurrentPage); };
+				}
+			page?.SendAppearing();
+		}
+
+		private static bool Shown(Page page)
+		{
+			for (var p = Top(Application.Current); p != null; p = (p as IPageContainer<Page>)?.CurrentPage)
+				if (p == page)
+					return true;
+			return false;
+		}
+		#endregion
 
 		#region Reading the page
 		private static IEnumerable<Element> Children(Element element)
@@ -109,11 +154,40 @@ namespace CyroTix.MobileHost
 				case Switch s: return "switch" + n + ": " + (s.IsToggled ? "on" : "off");
 				case CheckBox c: return "checkbox" + n + ": " + (c.IsChecked ? "on" : "off");
 				case Button b: return "button" + n + ": " + b.Text + (b.IsEnabled ? "" : " (disabled)");
-				case ImageButton ib: return "button" + n + ": (image)";
+				case ImageButton ib: return "button" + n + ": " + (Picture(ib) ?? "(image)");
 				case TextCell tc: return "cell" + n + ": " + tc.Text + (string.IsNullOrEmpty(tc.Detail) ? "" : " - " + tc.Detail);
 				case Cell cell: return "cell" + n + ":";
-				case View v when v.GestureRecognizers.OfType<TapGestureRecognizer>().Any(): return "tap" + n;
+				case View v when v.GestureRecognizers.OfType<TapGestureRecognizer>().Any(): return "tap" + n + (Picture(v) is string image ? ": " + image : "");
 			}
+			return null;
+		}
+
+		/// <summary>The name of the first image in <paramref name="view"/>: its file, or the resource it loads (save.png).</summary>
+		private static string Picture(View view)
+		{
+			switch (Walk(view).Select(e => (e as Image)?.Source ?? (e as ImageButton)?.Source).FirstOrDefault(s => s != null))
+			{
+				case FileImageSource file: return file.File;
+				case UriImageSource uri: return System.IO.Path.GetFileName(uri.Uri?.AbsolutePath);
+				case StreamImageSource stream when Captured(stream.Stream, 0) is string name:
+					var dot = name.LastIndexOf('.');
+					return dot > 0 ? name.Substring(name.LastIndexOf('.', dot - 1) + 1) : name;
+			}
+			return null;
+		}
+
+		/// <summary>The first text that a delegate's closures hold: the name of the resource or image a stream loads.</summary>
+		private static string Captured(object target, int depth)
+		{
+			if (target is Delegate d)
+				target = d.Target;
+			if (target == null || depth > 4)
+				return null;
+			foreach (var field in target.GetType().GetFields(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic))
+				if ((field.GetValue(target) is string text ? text
+					: typeof(Delegate).IsAssignableFrom(field.FieldType) || field.FieldType.IsDefined(typeof(CompilerGeneratedAttribute))
+						? Captured(field.GetValue(target), depth + 1) : null) is string found)
+					return found;
 			return null;
 		}
 
@@ -122,10 +196,19 @@ namespace CyroTix.MobileHost
 			var elements = Walk(page).ToList();
 			var names = Names(elements);
 			var lines = new List<(Element, string, string)>();
+			var taps = new HashSet<TapGestureRecognizer>();
 			foreach (var e in elements)
 			{
 				names.TryGetValue(e, out var name);
 				var text = Describe(e, name);
+				if (text != null && text.StartsWith("tap"))
+				{
+					// The nested layouts of one button share its recognizer: one line for the button.
+					var recognizers = ((View)e).GestureRecognizers.OfType<TapGestureRecognizer>().ToList();
+					if (recognizers.All(taps.Contains))
+						continue;
+					taps.UnionWith(recognizers);
+				}
 				if (text != null)
 					lines.Add((e, name, text));
 			}
@@ -199,8 +282,12 @@ namespace CyroTix.MobileHost
 					else if (words.Length < 2 || !Tap(Find(key)))
 						Console.WriteLine("! nothing to tap: " + line);
 					break;
+				case "swipe":
+					if (words.Length < 2 || !Swipe(words[1] == "next" ? 1 : words[1] == "prev" ? -1 : 0))
+						Console.WriteLine("! nothing to swipe: " + line);
+					break;
 				default:
-					Console.WriteLine("commands: print | set <name|#> <text> | tap <name|#|text|tab> | back | answer <button> | quit");
+					Console.WriteLine("commands: print | set <name|#> <text> | tap <name|#|text|image|tab> | swipe <next|prev> | back | answer <button> | quit");
 					break;
 			}
 			return true;
@@ -210,8 +297,8 @@ namespace CyroTix.MobileHost
 		{
 			switch (element)
 			{
-				case Entry entry: entry.Text = value; return true;
-				case Editor editor: editor.Text = value; return true;
+				case Entry entry: Type(entry, () => entry.Text = value); return true;
+				case Editor editor: Type(editor, () => editor.Text = value); return true;
 				case SearchBar search: search.Text = value; return true;
 				case Switch sw: sw.IsToggled = value == "on" || value == "true"; return true;
 				case CheckBox box: box.IsChecked = value == "on" || value == "true"; return true;
@@ -219,6 +306,29 @@ namespace CyroTix.MobileHost
 					picker.SelectedIndex = int.TryParse(value, out var i) ? i : picker.Items.IndexOf(value);
 					return picker.SelectedIndex >= 0;
 			}
+			return false;
+		}
+
+		/// <summary>As a finger does: focuses the field, types, and leaves the field (Focused, the text, Unfocused).</summary>
+		private static void Type(VisualElement field, Action typing)
+		{
+			field.SetValueFromRenderer(VisualElement.IsFocusedPropertyKey, true);
+			typing();
+			field.SetValueFromRenderer(VisualElement.IsFocusedPropertyKey, false);
+		}
+
+		/// <summary>A swipe in the carousel that shows the page: its next (<paramref name="step"/> 1) or previous (-1) card.</summary>
+		private static bool Swipe(int step)
+		{
+			for (Element e = CurrentPage(); e != null; e = e.Parent)
+				if (e is CarouselPage carousel)
+				{
+					var index = carousel.Children.IndexOf(carousel.CurrentPage) + step;
+					if (step == 0 || index < 0 || index >= carousel.Children.Count)
+						return false;
+					carousel.CurrentPage = carousel.Children[index];
+					return true;
+				}
 			return false;
 		}
 
