@@ -2,12 +2,14 @@ using System;
 using System.IO;
 using System.Linq;
 using System.Reflection;
+using System.Runtime.CompilerServices;
 using System.Threading;
 using CyroTix.Framework.Unity;
 using CyroTix.Mobile.Dependency;
 using CyroTix.Mobile.Model.Environment;
 using CyroTix.MobileHost;
 using CyroTix.Tests.Part009;
+using CyroTix.DefLib.Access.Db;
 using CyroTix.Framework.Session;
 using CyroTix.Toolkit.License;
 using Unity;
@@ -36,8 +38,9 @@ namespace CyroTix.Tests.App
             _server = DemoServerProcess.Start(Path.Combine(_folder, "databases"), out var port);
             Port = port;
             // The app's classes resolve from the container its Bootstrapper took at its first use.
-            typeof(UnityBase).GetProperty(nameof(UnityBase.Container)).SetValue(null, Bootstrapper.Container);
+            SetContainer(Bootstrapper.Container);
             Server.ServerStartTests.ResetCachedStatics();
+            DefDbWorld.ClearCache();
             CyroTix.MobileHost.Program.Start(Path.Combine(_folder, "phone"));
             Bootstrapper.Container.RegisterInstance<ILicenseGuardFactory>(new Server.DemoServer.AllowingGuardFactory());
             typeof(LicenseGuard).GetField("_licenseGuardFactory", BindingFlags.Static | BindingFlags.NonPublic).SetValue(null, null);
@@ -84,6 +87,22 @@ namespace CyroTix.Tests.App
             return WaitFor(l => l.StartsWith("=== ") && !l.Contains("\"Manuell\""));
         }
 
+        private static void SetContainer(IUnityContainer container) =>
+            typeof(UnityBase).GetProperty(nameof(UnityBase.Container)).SetValue(null, container);
+
+        /// <summary>
+        /// The Bootstrapper keeps the container it finds at its first use for good; it gets one of its own before any test
+        /// runs, which no test's UnityBase.Reinit disposes.
+        /// </summary>
+        [ModuleInitializer]
+        internal static void GiveTheBootstrapperItsContainer()
+        {
+            var previous = UnityBase.Container;
+            SetContainer(new UnityContainer());
+            RuntimeHelpers.RunClassConstructor(typeof(Bootstrapper).TypeHandle);
+            SetContainer(previous);
+        }
+
         public void Dispose()
         {
             _server.StandardInput.Close();
@@ -91,7 +110,13 @@ namespace CyroTix.Tests.App
                 _server.Kill(true);
             Server.ServerStartTests.ResetCachedStatics();
             typeof(LicenseGuard).GetField("_licenseGuardFactory", BindingFlags.Static | BindingFlags.NonPublic).SetValue(null, null);
-            UnityBase.Reinit();
+            // The Bootstrapper's container stays for the next app, undisposed; the other tests get a fresh one.
+            SetContainer(new UnityContainer());
+            // What the app read for the installation (its definitions) and its session.
+            DefDbWorld.ClearCache();
+            SecurityToken.ClientToken = null;
+            SecurityToken.AppendSecurityId(null);
+            Application.Current = null;
             // Forms' platform and the device as the other view tests have them.
             Device.PlatformServices = new TestPlatform();
             RuntimeEnvironment.Platform = _platform;
