@@ -255,7 +255,7 @@ namespace CyroTix.Mobile.Scripting
                     CallableFactory.Call<IRightsApi>().RemoveSecurityToken(Guid.Empty);
                     Framework.Session.SecurityToken.ClientToken = null;
                     DefViewWorld.ClearCache();
-                });
+                }, false);
 			return true;
 		}
 		#endregion
