@@ -1,6 +1,8 @@
 -- #31: the demo installation's database (install DEMO): users, roles, clients, rights and restrictions, as sign-in
 -- reads and writes them. Demo data: client 1 "Demo", user admin (password "secret"; PASSWD is the password's hash as
--- VfmFactory checks it) in role Administratoren, which has the global right Administrator and client 1.
+-- VfmFactory checks it) in role Administratoren, which has the global right Administrator and client 1; user monteur
+-- (password "geheim", last changed in 2020) in role Monteure, whose password policy is on, with client 1: as the
+-- password's validity is 90 days (#32b), his sign-in asks for a new password.
 
 CREATE TABLE dbo.T_OBJ26 (
     G uniqueidentifier NOT NULL PRIMARY KEY,
@@ -124,6 +126,14 @@ INSERT INTO dbo.T_USERROLE (G, USERID, ROLEID)
 VALUES ('0b5e7c1a-3f0e-4c52-9d51-6a3e2f1c0003', '0b5e7c1a-3f0e-4c52-9d51-6a3e2f1c0001', '0b5e7c1a-3f0e-4c52-9d51-6a3e2f1c0002');
 
 INSERT INTO dbo.T_MANDANT_USER (G, CLIENTID, ROLE) VALUES ('0b5e7c1a-3f0e-4c52-9d51-6a3e2f1c0004', 1, N'Administratoren');
+
+INSERT INTO dbo.T_OBJ26 (G, M, USERID, LOGIN, PASSWD, ACCDOM, ACCTYPE, USERACC, DEFWORLD, USERLOCALE, PWCHANGEDATE)
+VALUES ('0b5e7c1a-3f0e-4c52-9d51-6a3e2f1c0007', 1, N'monteur', N'monteur', N'rdsPXngmyFfXN20b2bwzwMVEeQourJYUSoryKxKYyUA=', NULL, 1, 1, NULL, N'de-DE', '2020-01-01T00:00:00');
+INSERT INTO dbo.T_ROLE (G, NAME, ROLETREE, LFT, RGT, PERS_FUNCTIONALGROUP, ICON, STARTDATE, ENDDATE, PWPOLICY)
+VALUES ('0b5e7c1a-3f0e-4c52-9d51-6a3e2f1c0008', N'Monteure', N'Monteure', 3, 4, 0, NULL, NULL, NULL, 1);
+INSERT INTO dbo.T_USERROLE (G, USERID, ROLEID)
+VALUES ('0b5e7c1a-3f0e-4c52-9d51-6a3e2f1c0009', '0b5e7c1a-3f0e-4c52-9d51-6a3e2f1c0007', '0b5e7c1a-3f0e-4c52-9d51-6a3e2f1c0008');
+INSERT INTO dbo.T_MANDANT_USER (G, CLIENTID, ROLE) VALUES ('0b5e7c1a-3f0e-4c52-9d51-6a3e2f1c000a', 1, N'Monteure');
 
 -- the global right Administrator (1) as BitEncoder stores it
 INSERT INTO dbo.T_GLOBALRIGHT (G, GLOBALRIGHT) VALUES ('0b5e7c1a-3f0e-4c52-9d51-6a3e2f1c0005', N'01');
@@ -488,13 +498,14 @@ CREATE TABLE T_TRANS358 (
 
 -- #32b: the installation's settings (IConfigurationApi, read through SvoAccessManager): one value per language
 -- (LHLangs) and DbTargetString (<package id>/<target>), as FindChangesAndSave writes them. The demo installation
--- keeps every setting at its default.
+-- keeps every setting at its default but the password's validity: 90 days (in its main language, German).
 CREATE TABLE dbo.T_SVO (
     LANGID int NOT NULL,
     TARGET nvarchar(450) NOT NULL,
     SVOVALUE nvarchar(max) NULL,
     PRIMARY KEY (LANGID, TARGET)
 );
+INSERT INTO dbo.T_SVO (LANGID, TARGET, SVOVALUE) VALUES (22, N'0/Security.RightsManagement.PwMaxTime', N'90');
 
 -- #36: a device of client 2, which the searches and selections of client 1's users never show (the SQL layer's
 -- client restriction)
