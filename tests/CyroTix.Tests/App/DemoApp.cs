@@ -90,8 +90,14 @@ namespace CyroTix.Tests.App
             if (!_server.WaitForExit(10000))
                 _server.Kill(true);
             Server.ServerStartTests.ResetCachedStatics();
+            // the app's session goes with it: its client token, and the token its bindings left on its UI thread (this one)
+            SecurityToken.ClientToken = null;
+            typeof(SecurityToken).GetField("_threadToken", BindingFlags.Static | BindingFlags.NonPublic).SetValue(null, null);
+            // and the definitions it read from its server
+            CyroTix.DefLib.Access.Db.DefDbWorld.ClearCache();
             typeof(LicenseGuard).GetField("_licenseGuardFactory", BindingFlags.Static | BindingFlags.NonPublic).SetValue(null, null);
-            UnityBase.Reinit();
+            // a new container for the tests after it; the Bootstrapper's own stays undisposed for the next app's start
+            typeof(UnityBase).GetProperty(nameof(UnityBase.Container)).SetValue(null, new UnityContainer());
             // Forms' platform and the device as the other view tests have them.
             Device.PlatformServices = new TestPlatform();
             RuntimeEnvironment.Platform = _platform;
