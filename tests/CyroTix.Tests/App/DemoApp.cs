@@ -115,6 +115,8 @@ namespace CyroTix.Tests.App
             // What the app read for the installation (its definitions) and its session.
             DefDbWorld.ClearCache();
             SecurityToken.ClientToken = null;
+            // the token the app's bindings left on its UI thread (this one)
+            typeof(SecurityToken).GetField("_threadToken", BindingFlags.Static | BindingFlags.NonPublic).SetValue(null, null);
             SecurityToken.AppendSecurityId(null);
             Application.Current = null;
             // Forms' platform and the device as the other view tests have them.
