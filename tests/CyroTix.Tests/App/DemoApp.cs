@@ -119,6 +119,9 @@ namespace CyroTix.Tests.App
             typeof(SecurityToken).GetField("_threadToken", BindingFlags.Static | BindingFlags.NonPublic).SetValue(null, null);
             SecurityToken.AppendSecurityId(null);
             Application.Current = null;
+            // Its rule runtime and brick tables of the demo installation, which would run a later server's data rules.
+            ZalroNor.AppRuntimeFactory.ClearRuntimes();
+            ZalroNor.Factory.AppStackFactory.ClearFactories();
             // Forms' platform and the device as the other view tests have them.
             Device.PlatformServices = new TestPlatform();
             RuntimeEnvironment.Platform = _platform;
