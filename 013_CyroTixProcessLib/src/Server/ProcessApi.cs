@@ -190,7 +190,8 @@ namespace CyroTix.Process.Lib.Server
 
         /// <summary>
         /// The compact overview: one section for each tab of the ribbon of the session's definition world (else of
-        /// "def") with a table group for each of its object groups, as far as the user may see the tables.
+        /// "def") with a table group for each of its object groups, as far as the user may see the tables; a section's icon
+        /// (an image picker name) is that of its first group.
         /// </summary>
         public CompactMainMenu GetCompactOverviewMenu(bool web)
         {
@@ -206,6 +207,7 @@ namespace CyroTix.Process.Lib.Server
                 var section = new CompactMenuSection { Id = i.ToString(), Label = tab.Name, Index = i, MenuLevel = 1 };
                 menu.AddMenuSection(section);
                 var groups = tab.RibbonGroups.OfType<RibbonGroupObject>().Where(g => g.IsVisible).ToList();
+                section.Icon = groups.FirstOrDefault()?.Icon;
                 for (var j = 0; j < groups.Count; j++)
                 {
                     menu.AddTableToSection(section.Id, new CompactMenuTableGroup
