@@ -90,8 +90,19 @@ namespace CyroTix.Tests.App
             if (!_server.WaitForExit(10000))
                 _server.Kill(true);
             Server.ServerStartTests.ResetCachedStatics();
+            // The app's session, which the sign-in made the client token of every thread.
+            SecurityToken.ClientToken = null;
+            // The app's definitions of the demo installation and their configuration, which a server in this process would take for its own.
+            CyroTix.DefLib.Access.Db.DefDbWorld.ClearCache();
+            typeof(CyroTix.DefLib.Access.DataWorld).GetField("_configuration", BindingFlags.Static | BindingFlags.NonPublic).SetValue(null, null);
+            // Its rule runtime and brick tables of the demo installation, which would run that server's data rules.
+            ZalroNor.AppRuntimeFactory.ClearRuntimes();
+            ZalroNor.Factory.AppStackFactory.ClearFactories();
+            // Its script cache's file store, in this app's folder.
+            typeof(CyroTix.Mobile.Service.ScriptCacheService).GetField("Store", BindingFlags.Static | BindingFlags.NonPublic).SetValue(null, null);
             typeof(LicenseGuard).GetField("_licenseGuardFactory", BindingFlags.Static | BindingFlags.NonPublic).SetValue(null, null);
-            UnityBase.Reinit();
+            // A fresh container for the tests after it, without disposing the Bootstrapper's, which the next DemoApp takes again.
+            typeof(UnityBase).GetProperty(nameof(UnityBase.Container)).SetValue(null, new UnityContainer());
             // Forms' platform and the device as the other view tests have them.
             Device.PlatformServices = new TestPlatform();
             RuntimeEnvironment.Platform = _platform;
