@@ -109,11 +109,14 @@ namespace CyroTix.Tests.App
             if (!_server.WaitForExit(10000))
                 _server.Kill(true);
             Server.ServerStartTests.ResetCachedStatics();
+            // Its script cache's file store, in this app's folder.
+            typeof(CyroTix.Mobile.Service.ScriptCacheService).GetField("Store", BindingFlags.Static | BindingFlags.NonPublic).SetValue(null, null);
             typeof(LicenseGuard).GetField("_licenseGuardFactory", BindingFlags.Static | BindingFlags.NonPublic).SetValue(null, null);
             // The Bootstrapper's container stays for the next app, undisposed; the other tests get a fresh one.
             SetContainer(new UnityContainer());
             // What the app read for the installation (its definitions) and its session.
             DefDbWorld.ClearCache();
+            typeof(CyroTix.DefLib.Access.DataWorld).GetField("_configuration", BindingFlags.Static | BindingFlags.NonPublic).SetValue(null, null);
             SecurityToken.ClientToken = null;
             // the token the app's bindings left on its UI thread (this one)
             typeof(SecurityToken).GetField("_threadToken", BindingFlags.Static | BindingFlags.NonPublic).SetValue(null, null);
