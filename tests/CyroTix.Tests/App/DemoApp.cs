@@ -91,7 +91,16 @@ namespace CyroTix.Tests.App
                 _server.Kill(true);
             Server.ServerStartTests.ResetCachedStatics();
             typeof(LicenseGuard).GetField("_licenseGuardFactory", BindingFlags.Static | BindingFlags.NonPublic).SetValue(null, null);
-            UnityBase.Reinit();
+            // The session the app signed in with, and what it keeps per installation: the definitions it read (its def
+            // manager and configuration) and the brick definitions its rules resolved.
+            SecurityToken.ClientToken = null;
+            CyroTix.DefLib.Access.Db.DefDbWorld.ClearCache();
+            typeof(CyroTix.DefLib.Access.DataWorld).GetField("_configuration", BindingFlags.Static | BindingFlags.NonPublic).SetValue(null, null);
+            ZalroNor.Factory.AppStackFactory.ClearFactories();
+            CyroTix.Process.Lib.Brick.BrickDefinitionFactory.ClearFactories();
+            // A fresh container for what follows; the app's Bootstrapper keeps its own for the process (the next
+            // DemoApp's start registers into it anew), so it is not disposed.
+            typeof(UnityBase).GetProperty(nameof(UnityBase.Container)).SetValue(null, new UnityContainer());
             // Forms' platform and the device as the other view tests have them.
             Device.PlatformServices = new TestPlatform();
             RuntimeEnvironment.Platform = _platform;
