@@ -1,4 +1,9 @@
+using System;
+using System.Linq;
+using CyroTix.Mobile.UI.Pages;
+using CyroTix.Mobile.UI.Pages.Card;
 using CyroTix.Mobile.UI.Pages.Overview;
+using Xamarin.Forms;
 using Xunit;
 
 namespace CyroTix.Tests.App
@@ -20,5 +25,79 @@ namespace CyroTix.Tests.App
                 Assert.IsType<CompactOverviewPage>(app.Page);
             }
         }
+
+        [Fact]
+        public void HomePagesFooter_HasTheDemosButton_WhichOpensANewDeviceCard()
+        {
+            using (var app = new DemoApp())
+            {
+                app.SignIn();
+                var button = Assert.Single(((NavPage)app.Page).FooterView.NavItems);
+
+                foreach (var tap in button.GestureRecognizers.OfType<TapGestureRecognizer>())
+                    tap.SendTapped(button);
+
+                // The demo's "Neu" button: a new device card.
+                Assert.Contains(app.WaitFor(l => l.StartsWith("=== CardObjCatPage")), l => l.EndsWith("label NavTitleLabel: Gerät"));
+            }
+        }
+
+        [Fact]
+        public void SignInNotCompact_EndsOnTheObjectCatalogOverview_WhoseDeviceSearchIconOpensTheSearch()
+        {
+            using (var app = new DemoApp())
+            {
+                var overview = SignInNotCompact(app);
+
+                Assert.IsType<OverviewPage>(app.Page);
+                foreach (var label in new[] { "Demo", "Gerätesuche", "Globale Suche", "Alle Geräte", "Info" })
+                    Assert.Contains(overview, l => l.EndsWith(" label: " + label));
+                TapAbove(app, "Gerätesuche");
+                Assert.Contains(app.WaitFor(l => l.StartsWith("=== CardSearchPage")), l => l.EndsWith(" label: G-001"));
+            }
+        }
+
+        [Fact]
+        public void FieldChange_OnADemoCard_IsAccepted()
+        {
+            using (var app = new DemoApp())
+            {
+                SignInNotCompact(app);
+                TapAbove(app, "Gerätesuche");
+                app.WaitFor(l => l.StartsWith("=== CardSearchPage"));
+                TapAbove(app, "G-001");
+                var card = app.WaitFor(l => l.EndsWith(" entry entry: \"Kreiselpumpe Halle 1\""));
+
+                // The name's entry (Bezeichnung): focused, typed and left, which writes the field.
+                app.Do("set " + Number(card, Array.FindIndex(card, l => l.EndsWith(" entry entry: \"Kreiselpumpe Halle 1\""))) + " Kreiselpumpe Halle 9");
+
+                var page = (CardObjCatPage)app.Page;
+                for (var i = 0; i < 100 && !page.Model.HasChanges; i++)
+                    app.Do("print");
+                Assert.True(page.Model.HasChanges);
+                Assert.Contains(app.Lines(), l => l.EndsWith(" entry entry: \"Kreiselpumpe Halle 9\""));
+            }
+        }
+
+        /// <summary>Signs in as the demo's admin with the login's Compact switch off; returns the screen after it.</summary>
+        private static string[] SignInNotCompact(DemoApp app)
+        {
+            foreach (var command in new[] { "set ServerAddress localhost:" + app.Port, "set InstallId DEMO", "set ClientNumber 1",
+                "set UserLogin admin", "set UserPassword secret", "set SwitchCompact off", "tap LoginButton" })
+                app.Do(command);
+            return app.WaitFor(l => l.StartsWith("=== ") && !l.Contains("\"Manuell\""));
+        }
+
+        /// <summary>Taps what the screen shows just before the label (an overview icon's tile, a search result's row).</summary>
+        private static void TapAbove(DemoApp app, string label)
+        {
+            var lines = app.Lines();
+            var at = Array.FindIndex(lines, l => l.EndsWith(" label: " + label));
+            Assert.True(at > 1, "no label " + label);
+            app.Do("tap " + Number(lines, at - 1));
+        }
+
+        /// <summary>The number the screen gives its line <paramref name="at"/>.</summary>
+        private static string Number(string[] lines, int at) => lines[at].Trim().Split(' ')[0];
     }
 }

@@ -35,7 +35,7 @@ namespace CyroTix.Tests.Server
     [Collection(UnityCollection.Name)]
     public sealed class ScriptsAndPackagesTests
     {
-        private const string ButtonRule = "0.Mobile.Menu.CustomButtons";
+        private const string ButtonRule = "0.Mobile.Custom.Menu.CustomButtons";
 
         [Fact]
         public void DemoButtonScript_IsFoundLoadedAndRunByTheAppsInterpreter()
