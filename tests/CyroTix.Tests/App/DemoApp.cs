@@ -125,6 +125,7 @@ namespace CyroTix.Tests.App
             // Its rule runtime and brick tables of the demo installation, which would run a later server's data rules.
             ZalroNor.AppRuntimeFactory.ClearRuntimes();
             ZalroNor.Factory.AppStackFactory.ClearFactories();
+            CyroTix.Process.Lib.Brick.BrickDefinitionFactory.ClearFactories();
             // Forms' platform and the device as the other view tests have them.
             Device.PlatformServices = new TestPlatform();
             RuntimeEnvironment.Platform = _platform;
