@@ -43,7 +43,7 @@ namespace CyroTix.Tests.App
         }
 
         [Fact]
-        public void SignInNotCompact_EndsOnTheObjectCatalogOverview_WhoseDeviceSearchIconOpensTheSearch()
+        public void SignInNotCompact_EndsOnTheObjectCatalogOverview_WhoseIconsOpenTheirPages()
         {
             using (var app = new DemoApp())
             {
@@ -52,8 +52,17 @@ namespace CyroTix.Tests.App
                 Assert.IsType<OverviewPage>(app.Page);
                 foreach (var label in new[] { "Demo", "Gerätesuche", "Globale Suche", "Alle Geräte", "Info" })
                     Assert.Contains(overview, l => l.EndsWith(" label: " + label));
-                TapAbove(app, "Gerätesuche");
-                Assert.Contains(app.WaitFor(l => l.StartsWith("=== CardSearchPage")), l => l.EndsWith(" label: G-001"));
+                // Each icon's rule opens its page (job 9 of issue #44): the device search with its cards, the global
+                // search, the selection "Alle Geräte" with its rows, the info page with the session's user.
+                foreach (var (icon, page, shows) in new[] { ("Gerätesuche", "CardSearchPage", " label: G-001"),
+                    ("Globale Suche", "GlobalSearchPage", " entry customEntry: \"\" (Suchbegriffe:)"),
+                    ("Alle Geräte", "SelectionPage", " label titleLabel: G-001"), ("Info", "InfoPage", " label: admin") })
+                {
+                    TapAbove(app, icon);
+                    Assert.Contains(app.WaitFor(l => l.StartsWith("=== " + page)), l => l.EndsWith(shows));
+                    app.Do("back");
+                    app.WaitFor(l => l.StartsWith("=== OverviewPage"));
+                }
             }
         }
 
