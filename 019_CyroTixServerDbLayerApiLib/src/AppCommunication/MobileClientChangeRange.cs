@@ -1008,8 +1008,9 @@ namespace CyroTix.Server.DbLayer.Api.Lib.AppCommunication
 		/// <param name="successed"></param>
 		public void Replace(ChangeRangeAdapter crSource, IApiSession session, bool successed = true)
 		{
-			// Replacing with itself or with null leaves the state untouched.
-			if (this == crSource ||
+			// Replacing with itself (the same object, not the same instance id: the server's range has this range's id)
+			// or with null leaves the state untouched.
+			if (ReferenceEquals(this, crSource) ||
 				crSource == null)
 			{ return; }
 
