@@ -130,9 +130,9 @@ namespace CyroTix.Server.DbLayer.Lib.ApiAdapter
 
 
 
-                    // The record is added with an empty before-value map, as it has no earlier
-                    // state.
-                    changeRange.AddModification(session, result, new Dictionary<int, FieldValueWithBeforeValue>());
+                    // The record is added as created, with an empty before-value map, as it has no
+                    // earlier state.
+                    changeRange.AddModification(session, result, new Dictionary<int, FieldValueWithBeforeValue>(), true);
 
                     // Rules run only after the record and link are in the change range, so they
                     // see the whole pending change set; a false result turns the call into an
