@@ -410,7 +410,8 @@ namespace CyroTix.Server.DbLayer.Api.Lib.AppCommunication
 				}
 			}
 			
-			if (field.IsMandatory && field.FId != (int) FKenns.ObjCatId)
+			// The automatic counter (Z) is filled by the database when a new record is inserted.
+			if (field.IsMandatory && field.FId != (int) FKenns.PrimaryKey)
 			{
 				if (!field.IsFilled(value))
 				{
