@@ -437,6 +437,7 @@ namespace CyroTix.Stubs.SqlServerStandIn
 			CollateDates(t);
 			RewriteTop(t);
 			RewriteUpdateSet(t);
+			RewriteInsertColumns(t);
 			RewriteConcatenation(t);
 			RewriteCreateTable(t);
 			return Render(t);
@@ -834,6 +835,25 @@ namespace CyroTix.Stubs.SqlServerStandIn
 					}
 					itemStart = tok.IsPunct(",");
 				}
+			}
+		}
+
+		/// <summary><c>INSERT INTO T (T.A, T.B)</c> -> <c>INSERT INTO T (A, B)</c>: SQLite takes the column list's columns unqualified.</summary>
+		private static void RewriteInsertColumns(List<Tok> t)
+		{
+			for (var i = 0; i < t.Count; i++)
+			{
+				if (!t[i].Is("INTO") || !At(t, Prev(t, i), p => p.Is("INSERT")))
+					continue;
+				var open = Next(t, i);
+				while (At(t, open, n => n.Kind == TokKind.Ident || n.Kind == TokKind.Quoted || n.IsPunct(".")) && !t[open].Is("VALUES") && !t[open].Is("SELECT"))
+					open = Next(t, open);
+				if (!At(t, open, n => n.IsPunct("(")))
+					continue;
+				var close = Match(t, open);
+				for (var k = open + 1; k < close; k++)
+					if ((t[k].Kind == TokKind.Ident || t[k].Kind == TokKind.Quoted) && At(t, Next(t, k), n => n.IsPunct(".")))
+						Blank(t, k, Next(t, k));
 			}
 		}
 
