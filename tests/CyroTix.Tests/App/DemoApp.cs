@@ -6,6 +6,7 @@ using System.Threading;
 using CyroTix.Framework.Unity;
 using CyroTix.Mobile.Dependency;
 using CyroTix.Mobile.Model.Environment;
+using CyroTix.Mobile.Scripting;
 using CyroTix.MobileHost;
 using CyroTix.Tests.Part009;
 using CyroTix.Framework.Session;
@@ -37,6 +38,8 @@ namespace CyroTix.Tests.App
             Port = port;
             // The app's classes resolve from the container its Bootstrapper took at its first use.
             typeof(UnityBase).GetProperty(nameof(UnityBase.Container)).SetValue(null, Bootstrapper.Container);
+            // App() takes this thread as its main thread, once per process.
+            typeof(MainThreadInvoker).GetField("_mainThreadId", BindingFlags.Static | BindingFlags.NonPublic).SetValue(null, int.MinValue);
             Server.ServerStartTests.ResetCachedStatics();
             CyroTix.MobileHost.Program.Start(Path.Combine(_folder, "phone"));
             Bootstrapper.Container.RegisterInstance<ILicenseGuardFactory>(new Server.DemoServer.AllowingGuardFactory());
@@ -89,8 +92,15 @@ namespace CyroTix.Tests.App
             _server.StandardInput.Close();
             if (!_server.WaitForExit(10000))
                 _server.Kill(true);
+            // What the app's sign-in left in the process: its session, its server's channel, the definitions it read.
+            SecurityToken.ClientToken = null;
+            CyroTix.Server.Network.Lib.Callable.CallableFactory.Close();
+            typeof(CyroTix.DefLib.Access.DataWorld).GetField("_configuration", BindingFlags.Static | BindingFlags.NonPublic).SetValue(null, null);
+            CyroTix.DefLib.Access.Db.DefDbWorld.ClearCache("DEMO");
             Server.ServerStartTests.ResetCachedStatics();
             typeof(LicenseGuard).GetField("_licenseGuardFactory", BindingFlags.Static | BindingFlags.NonPublic).SetValue(null, null);
+            // The Bootstrapper's container stays for the next app in this process; the other tests get a fresh one.
+            typeof(UnityBase).GetProperty(nameof(UnityBase.Container)).SetValue(null, null);
             UnityBase.Reinit();
             // Forms' platform and the device as the other view tests have them.
             Device.PlatformServices = new TestPlatform();

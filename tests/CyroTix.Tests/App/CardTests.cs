@@ -1,0 +1,119 @@
+using System.Linq;
+using Xunit;
+
+namespace CyroTix.Tests.App
+{
+    /// <summary>
+    /// The devices' cards (table 110) walked from the app's home page through its own pages against the demo server,
+    /// behind the licence check: the carousel, edit and save, a new card and its deletion, a catalog field.
+    /// </summary>
+    [Collection(CyroTix.Tests.Part008.UnityCollection.Name)]
+    public sealed class CardTests
+    {
+        [Fact]
+        public void SearchHit_OpensTheDeviceCardWithItsFields_AndTheNextCard()
+        {
+            using (var app = new DemoApp())
+            {
+                app.SignIn();
+                var card = OpenCard(app, "G-001");
+
+                foreach (var line in new[] { "label: Geräte-Nr.", "entry entry: \"G-001\"", "label: Bezeichnung", "entry entry: \"Kreiselpumpe Halle 1\"",
+                    "label: Inbetriebnahme", "label: Anzahl", "entry entry: \"2\"", "label: Kategorie", "label entryField: PUMPE" })
+                    Assert.Contains(card, l => l.EndsWith(line));
+                Assert.Contains(card, l => l.Contains("entry entry: \"") && l.Contains("2024"));
+                app.Do("swipe next");
+                app.WaitFor(l => l.EndsWith("entry entry: \"G-002\""));
+            }
+        }
+
+        [Fact]
+        public void CardSave_StoresTheChangedName_SaysWhenNothingChanged_AndShowsTheTypesError()
+        {
+            using (var app = new DemoApp())
+            {
+                app.SignIn();
+                var card = OpenCard(app, "G-001");
+
+                app.Do("tap save.png");
+                app.WaitFor(l => l.EndsWith("label: Es gibt keine Änderung zu speichern"));
+                app.Do("set " + No(card, "label: Bezeichnung", 1) + " Kreiselpumpe Halle 9");
+                app.Do("tap save.png");
+                app.WaitFor(l => l.Contains("sind erfolgreich gespeichert"));
+                app.Do("set " + No(card, "label: Anzahl", 1) + " abc");
+                app.WaitFor(l => l.Contains("label ErrorLabel:") && l.Contains("Number ist nicht kompatibel mit dem Wert: abc"));
+                // The card's search bar searches the devices anew: the name is read back from the database.
+                app.Do("set SearchEntry Halle 9");
+                app.WaitFor(l => l.EndsWith("label: • Kreiselpumpe Halle 9"));
+            }
+        }
+
+        [Fact]
+        public void NewCard_SavedWithNumberAndName_IsFoundBySearch_AndDeleteRemovesIt()
+        {
+            using (var app = new DemoApp())
+            {
+                app.SignIn();
+                app.Do("tap 2");
+                app.Do("set SearchEntry G-");
+                app.WaitFor(l => l.EndsWith("label: G-001"));
+                app.Do("tap new_card.png");
+                var card = app.WaitFor(l => l.EndsWith("save.png"));
+                app.Do("set " + No(card, "label: Geräte-Nr.", 1) + " G-100");
+                app.Do("set " + No(card, "label: Bezeichnung", 1) + " Neues Testgerät");
+                app.Do("tap save.png");
+                app.WaitFor(l => l.Contains("sind erfolgreich gespeichert"));
+
+                app.Do("set SearchEntry Testgerät");
+                var hits = app.WaitFor(l => l.EndsWith("label: G-100"));
+                Assert.Contains(hits, l => l.EndsWith("label: • Neues Testgerät"));
+                app.Do("tap " + No(hits, "label: G-100", -1));
+                app.WaitFor(l => l.EndsWith("entry entry: \"G-100\""));
+                // The screen stand-in does not mark a carousel's card page as shown by the platform, so the page's
+                // alerts would wait for it: the test marks it, as the phone's renderer does.
+                app.Page.IsPlatformEnabled = true;
+                app.Do("tap card_delete.png");
+                app.WaitFor(l => l.EndsWith("dialog: Warnung: Datensatz wirklich löschen? [Ja | Nein]"));
+                app.Do("answer Ja");
+                app.WaitFor(l => l.Contains("entry entry: \"G-0"));
+                app.Do("set SearchEntry G-");
+                Assert.DoesNotContain(app.WaitFor(l => l.EndsWith("label: G-001")), l => l.EndsWith("label: G-100"));
+            }
+        }
+
+        [Fact]
+        public void CategoryCatalog_ListsTheCatalogsValues_AndTheChosenOneSetsTheField()
+        {
+            using (var app = new DemoApp())
+            {
+                app.SignIn();
+                var card = OpenCard(app, "G-001");
+
+                app.Do("tap " + No(card, "label ButtonLabel: …", -1));
+                var catalog = app.WaitFor(l => l.EndsWith("label: VENTIL"));
+                foreach (var value in new[] { "Pumpe", "Motor", "Ventil" })
+                    Assert.Contains(catalog, l => l.EndsWith("label: • " + value));
+                app.Do("tap " + No(catalog, "label: VENTIL", -1));
+                app.WaitFor(l => l.EndsWith("label entryField: VENTIL"));
+            }
+        }
+
+        /// <summary>From the home page: the devices' tile, their search for "G-", the hit <paramref name="number"/>'s card.</summary>
+        private static string[] OpenCard(DemoApp app, string number)
+        {
+            app.Do("tap 2");
+            app.Do("set SearchEntry G-");
+            var hits = app.WaitFor(l => l.EndsWith("label: " + number));
+            app.Do("tap " + No(hits, "label: " + number, -1));
+            app.WaitFor(l => l.EndsWith("entry entry: \"" + number + "\""));
+            return app.WaitFor(l => l.EndsWith("tap: save.png"));
+        }
+
+        /// <summary>The screen's number of the line that ends with <paramref name="text"/>, moved by <paramref name="offset"/> lines.</summary>
+        private static string No(string[] lines, string text, int offset)
+        {
+            var line = lines.First(l => l.EndsWith(text)).Trim();
+            return (int.Parse(line.Substring(0, line.IndexOf(' '))) + offset).ToString();
+        }
+    }
+}
