@@ -7,6 +7,7 @@ using System.Threading;
 using CyroTix.Framework.Unity;
 using CyroTix.Mobile.Dependency;
 using CyroTix.Mobile.Model.Environment;
+using CyroTix.Mobile.Scripting;
 using CyroTix.MobileHost;
 using CyroTix.Tests.Part009;
 using CyroTix.DefLib.Access.Db;
@@ -39,6 +40,8 @@ namespace CyroTix.Tests.App
             Port = port;
             // The app's classes resolve from the container its Bootstrapper took at its first use.
             SetContainer(Bootstrapper.Container);
+            // App() takes this thread as its main thread, once per process.
+            typeof(MainThreadInvoker).GetField("_mainThreadId", BindingFlags.Static | BindingFlags.NonPublic).SetValue(null, int.MinValue);
             Server.ServerStartTests.ResetCachedStatics();
             DefDbWorld.ClearCache();
             CyroTix.MobileHost.Program.Start(Path.Combine(_folder, "phone"));
@@ -108,6 +111,8 @@ namespace CyroTix.Tests.App
             _server.StandardInput.Close();
             if (!_server.WaitForExit(10000))
                 _server.Kill(true);
+            // The app's channel to its server.
+            CyroTix.Server.Network.Lib.Callable.CallableFactory.Close();
             Server.ServerStartTests.ResetCachedStatics();
             // Its script cache's file store, in this app's folder.
             typeof(CyroTix.Mobile.Service.ScriptCacheService).GetField("Store", BindingFlags.Static | BindingFlags.NonPublic).SetValue(null, null);
