@@ -76,6 +76,9 @@ namespace CyroTix.MobileHost
 		private static void Appear(Page page)
 		{
 			for (var p = page; p != null; p = (p as IPageContainer<Page>)?.CurrentPage)
+			{
+				// The page has its renderer on the screen: what it sends to the platform (its alerts) goes out.
+				p.IsPlatformEnabled = true;
 				if (p is IPageContainer<Page> container && !Hooked.TryGetValue(p, out _))
 				{
 					// A container on the screen changes its current page: the old one leaves the screen, the new one comes.
@@ -84,6 +87,7 @@ namespace CyroTix.MobileHost
 					shown.PropertyChanging += (s, e) => { if (e.PropertyName == "CurrentPage" && Shown(shown)) container.CurrentPage?.SendDisappearing(); };
 					shown.PropertyChanged += (s, e) => { if (e.PropertyName == "CurrentPage" && Shown(shown)) Appear(container.CurrentPage); };
 				}
+			}
 			page?.SendAppearing();
 		}
 

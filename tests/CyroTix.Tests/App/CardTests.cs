@@ -69,9 +69,6 @@ namespace CyroTix.Tests.App
                 Assert.Contains(hits, l => l.EndsWith("label: • Neues Testgerät"));
                 app.Do("tap " + No(hits, "label: G-100", -1));
                 app.WaitFor(l => l.EndsWith("entry entry: \"G-100\""));
-                // The screen stand-in does not mark a carousel's card page as shown by the platform, so the page's
-                // alerts would wait for it: the test marks it, as the phone's renderer does.
-                app.Page.IsPlatformEnabled = true;
                 app.Do("tap card_delete.png");
                 app.WaitFor(l => l.EndsWith("dialog: Warnung: Datensatz wirklich löschen? [Ja | Nein]"));
                 app.Do("answer Ja");
