@@ -38,6 +38,8 @@ namespace CyroTix.Tests.App
             // The app's classes resolve from the container its Bootstrapper took at its first use.
             typeof(UnityBase).GetProperty(nameof(UnityBase.Container)).SetValue(null, Bootstrapper.Container);
             Server.ServerStartTests.ResetCachedStatics();
+            // The app's definitions, made with the app's own settings, not with what earlier tests left.
+            ForgetDefinitions();
             CyroTix.MobileHost.Program.Start(Path.Combine(_folder, "phone"));
             Bootstrapper.Container.RegisterInstance<ILicenseGuardFactory>(new Server.DemoServer.AllowingGuardFactory());
             typeof(LicenseGuard).GetField("_licenseGuardFactory", BindingFlags.Static | BindingFlags.NonPublic).SetValue(null, null);
@@ -84,14 +86,27 @@ namespace CyroTix.Tests.App
             return WaitFor(l => l.StartsWith("=== ") && !l.Contains("\"Manuell\""));
         }
 
+        /// <summary>The definitions' settings and the definitions made with them (static caches).</summary>
+        private static void ForgetDefinitions()
+        {
+            typeof(CyroTix.DefLib.Access.DataWorld).GetField("_configuration", BindingFlags.Static | BindingFlags.NonPublic).SetValue(null, null);
+            CyroTix.DefLib.Access.Db.DefDbWorld.ClearCache();
+        }
+
         public void Dispose()
         {
             _server.StandardInput.Close();
             if (!_server.WaitForExit(10000))
                 _server.Kill(true);
             Server.ServerStartTests.ResetCachedStatics();
+            // the app's session goes with it: its client token, and the token its bindings left on its UI thread (this one)
+            SecurityToken.ClientToken = null;
+            typeof(SecurityToken).GetField("_threadToken", BindingFlags.Static | BindingFlags.NonPublic).SetValue(null, null);
+            // and its definitions, which the tests after it would take
+            ForgetDefinitions();
             typeof(LicenseGuard).GetField("_licenseGuardFactory", BindingFlags.Static | BindingFlags.NonPublic).SetValue(null, null);
-            UnityBase.Reinit();
+            // a new container for the tests after it; the Bootstrapper's own stays undisposed for the next app's start
+            typeof(UnityBase).GetProperty(nameof(UnityBase.Container)).SetValue(null, new UnityContainer());
             // Forms' platform and the device as the other view tests have them.
             Device.PlatformServices = new TestPlatform();
             RuntimeEnvironment.Platform = _platform;
