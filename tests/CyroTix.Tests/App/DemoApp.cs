@@ -43,6 +43,8 @@ namespace CyroTix.Tests.App
             // App() takes this thread as its main thread, once per process.
             typeof(MainThreadInvoker).GetField("_mainThreadId", BindingFlags.Static | BindingFlags.NonPublic).SetValue(null, int.MinValue);
             Server.ServerStartTests.ResetCachedStatics();
+            // The app's definitions, made with the app's own settings, not with what earlier tests left.
+            typeof(CyroTix.DefLib.Access.DataWorld).GetField("_configuration", BindingFlags.Static | BindingFlags.NonPublic).SetValue(null, null);
             DefDbWorld.ClearCache();
             CyroTix.MobileHost.Program.Start(Path.Combine(_folder, "phone"));
             Bootstrapper.Container.RegisterInstance<ILicenseGuardFactory>(new Server.DemoServer.AllowingGuardFactory());
