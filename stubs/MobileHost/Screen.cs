@@ -353,7 +353,8 @@ namespace CyroTix.MobileHost
 					return true;
 				case View view:
 					var taps = view.GestureRecognizers.OfType<TapGestureRecognizer>().ToList();
-					taps.ForEach(t => t.SendTapped(view));
+					// The finger lands on the innermost view that carries the recognizer; its renderer sends the tap from it.
+					taps.ForEach(t => t.SendTapped(Walk(view).OfType<View>().Last(v => v.GestureRecognizers.Contains(t))));
 					return taps.Count > 0;
 			}
 			return false;

@@ -69,6 +69,9 @@ namespace CyroTix.Tests.App
                 Assert.Contains(hits, l => l.EndsWith("label: • Neues Testgerät"));
                 app.Do("tap " + No(hits, "label: G-100", -1));
                 app.WaitFor(l => l.EndsWith("entry entry: \"G-100\""));
+                // The footer's delete sits behind its "more" button.
+                app.Do("tap Actionbar-More-Button.png");
+                app.WaitFor(l => l.EndsWith("card_delete.png"));
                 app.Do("tap card_delete.png");
                 app.WaitFor(l => l.EndsWith("dialog: Warnung: Datensatz wirklich löschen? [Ja | Nein]"));
                 app.Do("answer Ja");
