@@ -53,13 +53,19 @@ namespace CyroTix.Tests.App
                 foreach (var label in new[] { "Demo", "Gerätesuche", "Globale Suche", "Alle Geräte", "Info" })
                     Assert.Contains(overview, l => l.EndsWith(" label: " + label));
                 // Each icon's rule opens its page (job 9 of issue #44): the device search with its cards, the global
-                // search, the selection "Alle Geräte" with its rows, the info page with the session's user.
-                foreach (var (icon, page, shows) in new[] { ("Gerätesuche", "CardSearchPage", " label: G-001"),
-                    ("Globale Suche", "GlobalSearchPage", " entry customEntry: \"\" (Suchbegriffe:)"),
-                    ("Alle Geräte", "SelectionPage", " label titleLabel: G-001"), ("Info", "InfoPage", " label: admin") })
+                // search, the selection "Alle Geräte" with the devices' number, name and quantity (job 11), the info page
+                // with the session's user and installation (job 12's info page).
+                foreach (var (icon, page, shows) in new[] { ("Gerätesuche", "CardSearchPage", new[] { " label: G-001" }),
+                    ("Globale Suche", "GlobalSearchPage", new[] { " entry customEntry: \"\" (Suchbegriffe:)" }),
+                    ("Alle Geräte", "SelectionPage", new[] { " label titleLabel: G-001", " label headerTextLabel: Kreiselpumpe Halle 1 • 2",
+                        " label titleLabel: G-002", " label headerTextLabel: Antriebsmotor Band 3 • 1",
+                        " label titleLabel: G-003", " label headerTextLabel: Sicherheitsventil Kessel • 4" }),
+                    ("Info", "InfoPage", new[] { " label: admin", " label: DEMO" }) })
                 {
                     TapAbove(app, icon);
-                    Assert.Contains(app.WaitFor(l => l.StartsWith("=== " + page)), l => l.EndsWith(shows));
+                    var lines = app.WaitFor(l => l.EndsWith(shows.Last()));
+                    Assert.StartsWith("=== " + page, lines[0]);
+                    Assert.All(shows, line => Assert.Contains(lines, l => l.EndsWith(line)));
                     app.Do("back");
                     app.WaitFor(l => l.StartsWith("=== OverviewPage"));
                 }
@@ -89,7 +95,7 @@ namespace CyroTix.Tests.App
         }
 
         /// <summary>Signs in as the demo's admin with the login's Compact switch off; returns the screen after it.</summary>
-        private static string[] SignInNotCompact(DemoApp app)
+        internal static string[] SignInNotCompact(DemoApp app)
         {
             foreach (var command in new[] { "set ServerAddress localhost:" + app.Port, "set InstallId DEMO", "set ClientNumber 1",
                 "set UserLogin admin", "set UserPassword secret", "set SwitchCompact off", "tap LoginButton" })
@@ -98,7 +104,7 @@ namespace CyroTix.Tests.App
         }
 
         /// <summary>Taps what the screen shows just before the label (an overview icon's tile, a search result's row).</summary>
-        private static void TapAbove(DemoApp app, string label)
+        internal static void TapAbove(DemoApp app, string label)
         {
             var lines = app.Lines();
             var at = Array.FindIndex(lines, l => l.EndsWith(" label: " + label));
