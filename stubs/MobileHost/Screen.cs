@@ -63,7 +63,10 @@ namespace CyroTix.MobileHost
 		/// </summary>
 		public static void Show(Application app)
 		{
-			app.PropertyChanging += (s, e) => { if (e.PropertyName == nameof(Application.MainPage)) Top(app)?.SendDisappearing(); };
+			// A new main page: the phone's platform drops the modal pages with the old one (Android's Platform.SetPage takes a new
+			// navigation model); here, with no platform as its inner navigation, the app's navigation proxy holds them.
+			var modals = (Lazy<List<Page>>)typeof(NavigationProxy).GetField("_modalStack", BindingFlags.Instance | BindingFlags.NonPublic).GetValue(app.NavigationProxy);
+			app.PropertyChanging += (s, e) => { if (e.PropertyName == nameof(Application.MainPage)) { Top(app)?.SendDisappearing(); modals.Value.Clear(); } };
 			app.PropertyChanged += (s, e) => { if (e.PropertyName == nameof(Application.MainPage)) Appear(Top(app)); };
 			app.ModalPushing += (s, e) => Top(app)?.SendDisappearing();
 			app.ModalPushed += (s, e) => Appear(e.Modal);

@@ -1,4 +1,5 @@
 using System.Linq;
+using CyroTix.Mobile.UI.Pages.Overview;
 using Xunit;
 
 namespace CyroTix.Tests.App
@@ -95,6 +96,20 @@ namespace CyroTix.Tests.App
                     Assert.Contains(catalog, l => l.EndsWith("label: • " + value));
                 app.Do("tap " + No(catalog, "label: VENTIL", -1));
                 app.WaitFor(l => l.EndsWith("label entryField: VENTIL"));
+            }
+        }
+
+        [Fact]
+        public void HomeIcon_OnACard_ReturnsToTheHomePage()
+        {
+            using (var app = new DemoApp())
+            {
+                app.SignIn();
+                OpenCard(app, "G-001");
+
+                app.Do("tap home.png");
+                app.WaitFor(l => l.EndsWith("label: Stammdaten"));
+                Assert.IsType<CompactOverviewPage>(app.Page);
             }
         }
 
