@@ -216,7 +216,7 @@ namespace CyroTix.Server.DbLayer.Lib.ApiAdapter
 
                     var uniqueIdParameter = string.Format("@uniqueId{0}", uniqueIndex++);
 
-                    sb.AppendFormat("#ColumnName({0}, {1})# = {2}", defTblNo, FKenns.UniqueId, uniqueIdParameter);
+                    sb.AppendFormat("#ColumnName({0}, {1})# = {2}", defTblNo, (int)FKenns.UniqueId, uniqueIdParameter);
                     args.Add(new SqlArg(uniqueIdParameter, key.UniqueId));
                 }
 
