@@ -503,6 +503,12 @@ CREATE TABLE T_TRANS358 (
     F9114 INT NULL,
     F9115 NVARCHAR(255) NULL
 );
+-- a demo document on the second card (G-002): checked in, its file committed as version 1 (DMS/<document guid>/<revision
+-- guid> in the data path)
+INSERT INTO T_OBJ86 (G, M, SC349, SC358, F9003, F9004, F9013, F9017, F9018, F9019, F9020, F9021, F9023, F9031, F9032, F17384) VALUES ('80000000-0000-0000-0000-000000000001', 1, 1, 1, 'datenblatt.txt', 'DMS', 'admin', '2024-03-01T00:00:00', 600, '2024-03-01T00:00:00', 600, 'DMS', 'datenblatt', 'txt', 0, 0);
+INSERT INTO T_TRANS349 (G, M, PARG, PARTBL, LINKT, LINKG, F9201) VALUES ('81000000-0000-0000-0000-000000000001', 1, '80000000-0000-0000-0000-000000000001', 86, 110, '20000000-0000-0000-0000-000000000002', 1);
+INSERT INTO T_TRANS358 (G, M, PARG, PARTBL, F13, F11, F138, F148, F9111, F9114) VALUES ('82000000-0000-0000-0000-000000000001', 1, '80000000-0000-0000-0000-000000000001', 86, 0, 'Eingecheckt', '2024-03-01T00:00:00', 600, 'admin', 1);
+INSERT INTO T_TRANS358 (G, M, PARG, PARTBL, F13, F11, F138, F148, F9105, F9111, F9112, F9113, F9114) VALUES ('82000000-0000-0000-0000-000000000002', 1, '80000000-0000-0000-0000-000000000001', 86, 1, 'Committed', '2024-03-01T00:00:00', 600, '82000000-0000-0000-0000-000000000002', 'admin', '1', 'SfrKEpFp6Y7+xGKvoZl3Iw==', 2);
 
 -- #32b: the installation's settings (IConfigurationApi, read through SvoAccessManager): one value per language
 -- (LHLangs) and DbTargetString (<package id>/<target>), as FindChangesAndSave writes them. The demo installation
