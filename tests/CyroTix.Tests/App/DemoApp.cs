@@ -91,6 +91,8 @@ namespace CyroTix.Tests.App
                 _server.Kill(true);
             Server.ServerStartTests.ResetCachedStatics();
             typeof(LicenseGuard).GetField("_licenseGuardFactory", BindingFlags.Static | BindingFlags.NonPublic).SetValue(null, null);
+            // The app's container (its Bootstrapper's) stays for the next app; the other tests get a fresh one.
+            typeof(UnityBase).GetProperty(nameof(UnityBase.Container)).SetValue(null, null);
             UnityBase.Reinit();
             // Forms' platform and the device as the other view tests have them.
             Device.PlatformServices = new TestPlatform();
