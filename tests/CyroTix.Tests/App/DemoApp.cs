@@ -90,6 +90,14 @@ namespace CyroTix.Tests.App
             if (!_server.WaitForExit(10000))
                 _server.Kill(true);
             Server.ServerStartTests.ResetCachedStatics();
+            // The app's session and what it read of the demo installation (definitions, records), which the in-process
+            // server of a later test would take for its own.
+            SecurityToken.ClientToken = null;
+            CyroTix.DefLib.Access.Db.DefDbWorld.ClearCache();
+            CyroTix.Server.DbLayer.Api.Lib.Util.DefUtils.ClearCache("DEMO");
+            typeof(CyroTix.DefLib.Access.DataWorld).GetField("_configuration", BindingFlags.Static | BindingFlags.NonPublic).SetValue(null, null);
+            ZalroNor.AppRuntimeFactory.ClearRuntimes();
+            ZalroNor.Factory.AppStackFactory.ClearFactories();
             typeof(LicenseGuard).GetField("_licenseGuardFactory", BindingFlags.Static | BindingFlags.NonPublic).SetValue(null, null);
             // The app's container (its Bootstrapper's) stays for the next app; the other tests get a fresh one.
             typeof(UnityBase).GetProperty(nameof(UnityBase.Container)).SetValue(null, null);
