@@ -123,6 +123,7 @@ namespace CyroTix.Tests.App
             SetContainer(new UnityContainer());
             // What the app read for the installation (its definitions) and its session.
             DefDbWorld.ClearCache();
+            CyroTix.Server.DbLayer.Api.Lib.Util.DefUtils.ClearCache("DEMO");
             typeof(CyroTix.DefLib.Access.DataWorld).GetField("_configuration", BindingFlags.Static | BindingFlags.NonPublic).SetValue(null, null);
             SecurityToken.ClientToken = null;
             // the token the app's bindings left on its UI thread (this one)
