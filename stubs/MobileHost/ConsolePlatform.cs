@@ -22,6 +22,9 @@ namespace CyroTix.MobileHost
 			Directory.CreateDirectory(_folder);
 		}
 
+		/// <summary>The device's folder.</summary>
+		public string Folder => _folder;
+
 		public string PlatformName => "Droid";
 
 		public Stream Connect(string server, int port) => new TcpClient(server, port).GetStream();

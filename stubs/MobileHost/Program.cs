@@ -85,6 +85,8 @@ namespace CyroTix.MobileHost
 
 			container.RegisterType<ISQLite, SQLiteService>(new ContainerControlledLifetimeManager());
 			container.RegisterType<ITextMeter, ConsoleTextMeter>(new ContainerControlledLifetimeManager());
+			container.RegisterType<ICameraProvider, ConsoleCameraProvider>(new ContainerControlledLifetimeManager());
+			container.RegisterType<IDocumentViewer, ConsoleDocumentViewer>(new ContainerControlledLifetimeManager());
 			container.RegisterType<IProgress, ConsoleProgress>(new TransientLifetimeManager());
 			container.RegisterType<IMessagingService, ConsoleMessagingService>(new ContainerControlledLifetimeManager());
 			container.RegisterType<IPermissionManager, ConsolePermissionManager>(new ContainerControlledLifetimeManager());
