@@ -46,7 +46,7 @@ namespace CyroTix.Tests.App
             // The app's definitions, made with the app's own settings, not with what earlier tests left.
             typeof(CyroTix.DefLib.Access.DataWorld).GetField("_configuration", BindingFlags.Static | BindingFlags.NonPublic).SetValue(null, null);
             DefDbWorld.ClearCache();
-            CyroTix.MobileHost.Program.Start(Path.Combine(_folder, "phone"));
+            CyroTix.MobileHost.Program.Start(PhoneFolder);
             Bootstrapper.Container.RegisterInstance<ILicenseGuardFactory>(new Server.DemoServer.AllowingGuardFactory());
             typeof(LicenseGuard).GetField("_licenseGuardFactory", BindingFlags.Static | BindingFlags.NonPublic).SetValue(null, null);
             WaitFor(l => l.Contains("button LoginButton"));
@@ -54,6 +54,9 @@ namespace CyroTix.Tests.App
 
         /// <summary>The demo server's port on this machine.</summary>
         public int Port { get; }
+
+        /// <summary>The phone's folder: the device's files (MobileHost's CYROTIX_MOBILE_HOME).</summary>
+        public string PhoneFolder => Path.Combine(_folder, "phone");
 
         /// <summary>The page the screen shows.</summary>
         public Page Page => Screen.CurrentPage();

@@ -1,15 +1,10 @@
 using System;
 using System.Collections.Generic;
+using System.IO;
 using System.Linq;
 using System.Text;
-using System.Threading.Tasks;
-using CyroTix.Mobile.Dependency;
-using CyroTix.Mobile.Interface.Media;
-using CyroTix.Mobile.Model.Media;
 using CyroTix.Mobile.UI.Controls.Document;
-using CyroTix.Mobile.UI.Pages;
 using CyroTix.Mobile.UI.Pages.Card;
-using Unity;
 using Xamarin.Forms;
 using Xunit;
 
@@ -57,23 +52,24 @@ namespace CyroTix.Tests.App
             using (var app = new DemoApp())
             {
                 var content = Encoding.UTF8.GetBytes("Prüfbericht Antriebsmotor Band 3");
-                var phone = new PickedFile { Picked = new FileInformation { FileName = "pruefbericht.txt", FilePath = "/sdcard/Download", FileExtension = "txt", FileSize = content.Length, Content = content } };
-                Bootstrapper.Container.RegisterInstance<IDocumentViewer>(phone);
-                Bootstrapper.Container.RegisterInstance<ICameraProvider>(phone);
+                var picked = Path.Combine(app.PhoneFolder, "pruefbericht.txt");
+                File.WriteAllBytes(picked, content);
                 OpenCard(app, "G-002");
                 app.Do("tap Documents-icon.png");
                 app.WaitFor(l => l.EndsWith("tap DocumentImage"));
                 Assert.Equal(new[] { "datenblatt.txt" }, Documents(app).Select(d => d.DocumentName));
 
                 app.Do("tap add.png");
-                app.WaitFor(l => Documents(app).Count == 2);
-                var added = Documents(app).Single(d => d.DocumentName == "pruefbericht.txt");
-                Touch(added.FindByName<View>("DocumentImage"));
-                for (var i = 0; i < 100 && phone.Viewed == null; i++)
-                    app.Do("print");
-
-                Assert.Equal("pruefbericht.txt", phone.Viewed);
-                Assert.Equal(content, phone.Saved);
+                app.WaitFor(l => l.StartsWith("  dialog: "));
+                app.Do("answer " + picked);
+                var lines = app.WaitFor(l => Documents(app).Count == 2);
+                // The screen shows no document names (DocumentView writes its name on a size change, which no console page
+                // gets): the added one's place is read from the page's document views.
+                var added = Documents(app).FindIndex(d => d.DocumentName == "pruefbericht.txt");
+                app.Do("tap " + lines.Where(l => l.EndsWith(" tap DocumentImage")).ElementAt(added).Trim().Split(' ')[0]);
+                var saved = Path.Combine(app.PhoneFolder, "Download", "pruefbericht.txt");
+                app.WaitFor(l => File.Exists(saved));
+                Assert.Equal(content, File.ReadAllBytes(saved));
             }
         }
 
@@ -92,71 +88,16 @@ namespace CyroTix.Tests.App
             lines[Array.FindLastIndex(lines, Array.FindIndex(lines, l => l.EndsWith("label: " + text)), l => l.EndsWith(" cell:") || l.EndsWith(" tap"))]
                 .Trim().Split(' ')[0];
 
-        /// <summary>
-        /// A footer button of the page's rules, as a finger presses it: the footer's "more" (its last button), then the
-        /// button labelled <paramref name="label"/>. The screen's tap sends a tap from the outermost of a footer button's
-        /// nested layouts, while the footer's "more" needs it from the layout a finger hits.
-        /// </summary>
+        /// <summary>A footer button of the page's rules: the footer's "more", then the button labelled <paramref name="label"/>.</summary>
         private static void PressFooter(DemoApp app, string label)
         {
-            Touch(Descendants(((NavPage)app.Page).FooterView).OfType<Image>().Last());
-            app.Do("print");
-            Touch(Descendants(app.Page).OfType<Label>().Single(l => l.Text == label));
-            app.Do("print");
-        }
-
-        /// <summary>A finger on <paramref name="element"/>: the nearest view with a tap recognizer takes the tap.</summary>
-        private static void Touch(Element element)
-        {
-            for (var e = element; e != null; e = e.Parent)
-                if (e is View view && view.GestureRecognizers.OfType<TapGestureRecognizer>().ToList() is var taps && taps.Count > 0)
-                {
-                    taps.ForEach(t => t.SendTapped(view));
-                    return;
-                }
+            app.Do("tap Actionbar-More-Button.png");
+            app.Do("tap " + Row(app.WaitFor(l => l.EndsWith("label: " + label)), label));
         }
 
         private static List<DocumentView> Documents(DemoApp app) => Descendants(app.Page).OfType<DocumentView>().ToList();
 
         private static IEnumerable<Element> Descendants(Element element) =>
             new[] { element }.Concat(((IElementController)element).LogicalChildren.SelectMany(Descendants));
-
-        /// <summary>
-        /// The phone's file picker, where the user picks <see cref="Picked"/>, and its download folder, which keeps what
-        /// the app saves there and opens; no camera. MobileHost has no stand-ins for these device services.
-        /// </summary>
-        private sealed class PickedFile : IDocumentViewer, ICameraProvider
-        {
-            public FileInformation Picked { get; set; }
-            public byte[] Saved { get; private set; }
-            public string Viewed { get; private set; }
-
-            public Task<FileInformation> TakeFileFromFiles(Action<FileInformation> fileSelectedEventHandeler)
-            {
-                fileSelectedEventHandeler(Picked);
-                return Task.FromResult(Picked);
-            }
-
-            public Task<string> GetDownloadDirectoryPath(bool viaPicker = false) => Task.FromResult("/sdcard/Download");
-
-            public Task<bool> SaveFileAsync(byte[] content, string path, string documentName, bool isLocal = false)
-            {
-                Saved = content;
-                return Task.FromResult(true);
-            }
-
-            public void ViewDocumentFromLocal(string docName) => Viewed = docName;
-
-            public Task<FileInformation> TakePictureAsync() => Task.FromResult<FileInformation>(null);
-            public Task<FileInformation> TakeVideoAsync() => Task.FromResult<FileInformation>(null);
-            public Task<FileInformation> TakeFileFromGallery() => throw new NotSupportedException();
-            public Task<FileInformation> DownloadDocumentFile(byte[] content, string name, bool overwrite = false, bool withoutContent = false, bool viaPicker = false) => throw new NotSupportedException();
-            public void ShowDocumentFile() => throw new NotSupportedException();
-            public Task<byte[]> GetFileContent(string path) => throw new NotSupportedException();
-            public void DeleteFile(string path) => throw new NotSupportedException();
-            public bool IsPathExists(string path) => throw new NotSupportedException();
-            public Task<string> GetPickedFolderPath() => throw new NotSupportedException();
-            public bool IsFileExists(string path, string documentName) => throw new NotSupportedException();
-        }
     }
 }
