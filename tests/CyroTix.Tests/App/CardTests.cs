@@ -114,7 +114,7 @@ namespace CyroTix.Tests.App
         }
 
         /// <summary>From the home page: the devices' tile, their search for "G-", the hit <paramref name="number"/>'s card.</summary>
-        private static string[] OpenCard(DemoApp app, string number)
+        internal static string[] OpenCard(DemoApp app, string number)
         {
             app.Do("tap 2");
             app.Do("set SearchEntry G-");

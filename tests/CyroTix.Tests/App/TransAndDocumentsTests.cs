@@ -23,7 +23,8 @@ namespace CyroTix.Tests.App
         {
             using (var app = new DemoApp())
             {
-                OpenCard(app, "G-001");
+                app.SignIn();
+                CardTests.OpenCard(app, "G-001");
                 PressFooter(app, "Wartungen");
                 app.WaitFor(l => l == "=== CardTransPage");
                 app.Do("set SearchEntry W-");
@@ -54,7 +55,8 @@ namespace CyroTix.Tests.App
                 var content = Encoding.UTF8.GetBytes("Prüfbericht Antriebsmotor Band 3");
                 var picked = Path.Combine(app.PhoneFolder, "pruefbericht.txt");
                 File.WriteAllBytes(picked, content);
-                OpenCard(app, "G-002");
+                app.SignIn();
+                CardTests.OpenCard(app, "G-002");
                 app.Do("tap Documents-icon.png");
                 app.WaitFor(l => l.EndsWith("tap DocumentImage"));
                 Assert.Equal(new[] { "datenblatt.txt" }, Documents(app).Select(d => d.DocumentName));
@@ -71,16 +73,6 @@ namespace CyroTix.Tests.App
                 app.WaitFor(l => File.Exists(saved));
                 Assert.Equal(content, File.ReadAllBytes(saved));
             }
-        }
-
-        /// <summary>Home, the devices' tile, the search for "G-", the row of <paramref name="number"/>: its card.</summary>
-        private static void OpenCard(DemoApp app, string number)
-        {
-            app.SignIn();
-            app.Do("tap 2");
-            app.Do("set SearchEntry G-");
-            app.Do("tap " + Row(app.WaitFor(l => l.EndsWith("label: " + number)), number));
-            app.WaitFor(l => l.EndsWith("entry entry: \"" + number + "\""));
         }
 
         /// <summary>The number of the screen line of the row that shows the label <paramref name="text"/>: its cell or tap.</summary>
