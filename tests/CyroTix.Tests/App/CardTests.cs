@@ -1,4 +1,3 @@
-using System.Linq;
 using CyroTix.Mobile.UI.Pages.Overview;
 using Xunit;
 
@@ -38,10 +37,10 @@ namespace CyroTix.Tests.App
 
                 app.Do("tap save.png");
                 app.WaitFor(l => l.EndsWith("label: Es gibt keine Änderung zu speichern"));
-                app.Do("set " + No(card, "label: Bezeichnung", 1) + " Kreiselpumpe Halle 9");
+                app.Do("set " + DemoApp.No(card, "label: Bezeichnung", 1) + " Kreiselpumpe Halle 9");
                 app.Do("tap save.png");
                 app.WaitFor(l => l.Contains("sind erfolgreich gespeichert"));
-                app.Do("set " + No(card, "label: Anzahl", 1) + " abc");
+                app.Do("set " + DemoApp.No(card, "label: Anzahl", 1) + " abc");
                 app.WaitFor(l => l.Contains("label ErrorLabel:") && l.Contains("Number ist nicht kompatibel mit dem Wert: abc"));
                 // The card's search bar searches the devices anew: the name is read back from the database.
                 app.Do("set SearchEntry Halle 9");
@@ -60,15 +59,15 @@ namespace CyroTix.Tests.App
                 app.WaitFor(l => l.EndsWith("label: G-001"));
                 app.Do("tap new_card.png");
                 var card = app.WaitFor(l => l.EndsWith("save.png"));
-                app.Do("set " + No(card, "label: Geräte-Nr.", 1) + " G-100");
-                app.Do("set " + No(card, "label: Bezeichnung", 1) + " Neues Testgerät");
+                app.Do("set " + DemoApp.No(card, "label: Geräte-Nr.", 1) + " G-100");
+                app.Do("set " + DemoApp.No(card, "label: Bezeichnung", 1) + " Neues Testgerät");
                 app.Do("tap save.png");
                 app.WaitFor(l => l.Contains("sind erfolgreich gespeichert"));
 
                 app.Do("set SearchEntry Testgerät");
                 var hits = app.WaitFor(l => l.EndsWith("label: G-100"));
                 Assert.Contains(hits, l => l.EndsWith("label: • Neues Testgerät"));
-                app.Do("tap " + No(hits, "label: G-100", -1));
+                app.Do("tap " + DemoApp.No(hits, "label: G-100", -1));
                 app.WaitFor(l => l.EndsWith("entry entry: \"G-100\""));
                 // The footer's delete sits behind its "more" button.
                 app.Do("tap Actionbar-More-Button.png");
@@ -90,11 +89,11 @@ namespace CyroTix.Tests.App
                 app.SignIn();
                 var card = OpenCard(app, "G-001");
 
-                app.Do("tap " + No(card, "label ButtonLabel: …", -1));
+                app.Do("tap " + DemoApp.No(card, "label ButtonLabel: …", -1));
                 var catalog = app.WaitFor(l => l.EndsWith("label: VENTIL"));
                 foreach (var value in new[] { "Pumpe", "Motor", "Ventil" })
                     Assert.Contains(catalog, l => l.EndsWith("label: • " + value));
-                app.Do("tap " + No(catalog, "label: VENTIL", -1));
+                app.Do("tap " + DemoApp.No(catalog, "label: VENTIL", -1));
                 app.WaitFor(l => l.EndsWith("label entryField: VENTIL"));
             }
         }
@@ -119,16 +118,10 @@ namespace CyroTix.Tests.App
             app.Do("tap 2");
             app.Do("set SearchEntry G-");
             var hits = app.WaitFor(l => l.EndsWith("label: " + number));
-            app.Do("tap " + No(hits, "label: " + number, -1));
+            app.Do("tap " + DemoApp.No(hits, "label: " + number, -1));
             app.WaitFor(l => l.EndsWith("entry entry: \"" + number + "\""));
             return app.WaitFor(l => l.EndsWith("tap: save.png"));
         }
 
-        /// <summary>The screen's number of the line that ends with <paramref name="text"/>, moved by <paramref name="offset"/> lines.</summary>
-        private static string No(string[] lines, string text, int offset)
-        {
-            var line = lines.First(l => l.EndsWith(text)).Trim();
-            return (int.Parse(line.Substring(0, line.IndexOf(' '))) + offset).ToString();
-        }
     }
 }

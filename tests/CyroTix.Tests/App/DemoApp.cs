@@ -86,13 +86,26 @@ namespace CyroTix.Tests.App
             }
         }
 
-        /// <summary>Signs in on the login page's manual entry as the demo's admin, and waits for the page after it.</summary>
-        public string[] SignIn()
+        /// <summary>
+        /// Signs in on the login page's manual entry (as the demo's admin unless told, the Compact switch as given), and waits
+        /// for the page after it; returns the screen.
+        /// </summary>
+        public string[] SignIn(string user = "admin", string password = "secret", string client = "1", bool compact = true)
         {
-            foreach (var command in new[] { "set ServerAddress localhost:" + Port, "set InstallId DEMO", "set ClientNumber 1",
-                "set UserLogin admin", "set UserPassword secret", "tap LoginButton" })
+            foreach (var command in new[] { "set ServerAddress localhost:" + Port, "set InstallId DEMO", "set ClientNumber " + client,
+                "set UserLogin " + user, "set UserPassword " + password, "set SwitchCompact " + (compact ? "on" : "off"), "tap LoginButton" })
                 Do(command);
             return WaitFor(l => l.StartsWith("=== ") && !l.Contains("\"Manuell\""));
+        }
+
+        /// <summary>Taps what the screen shows just before the label (an overview icon's tile, a search result's row).</summary>
+        public void TapAbove(string label) => Do("tap " + No(Lines(), " label: " + label, -1));
+
+        /// <summary>The screen's number of the line that ends with <paramref name="text"/>, moved by <paramref name="offset"/> lines.</summary>
+        public static string No(string[] lines, string text, int offset)
+        {
+            var line = lines.First(l => l.EndsWith(text)).Trim();
+            return (int.Parse(line.Substring(0, line.IndexOf(' '))) + offset).ToString();
         }
 
         private static void SetContainer(IUnityContainer container) =>

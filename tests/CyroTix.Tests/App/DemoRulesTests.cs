@@ -1,4 +1,3 @@
-using System;
 using System.Linq;
 using CyroTix.Mobile.UI.Pages;
 using CyroTix.Mobile.UI.Pages.Card;
@@ -47,7 +46,7 @@ namespace CyroTix.Tests.App
         {
             using (var app = new DemoApp())
             {
-                var overview = SignInNotCompact(app);
+                var overview = app.SignIn(compact: false);
 
                 Assert.IsType<OverviewPage>(app.Page);
                 foreach (var label in new[] { "Demo", "Gerätesuche", "Globale Suche", "Alle Geräte", "Info" })
@@ -62,7 +61,7 @@ namespace CyroTix.Tests.App
                         " label titleLabel: G-003", " label headerTextLabel: Sicherheitsventil Kessel • 4" }),
                     ("Info", "InfoPage", new[] { " label: admin", " label: DEMO" }) })
                 {
-                    TapAbove(app, icon);
+                    app.TapAbove(icon);
                     var lines = app.WaitFor(l => l.EndsWith(shows.Last()));
                     Assert.StartsWith("=== " + page, lines[0]);
                     Assert.All(shows, line => Assert.Contains(lines, l => l.EndsWith(line)));
@@ -77,14 +76,14 @@ namespace CyroTix.Tests.App
         {
             using (var app = new DemoApp())
             {
-                SignInNotCompact(app);
-                TapAbove(app, "Gerätesuche");
+                app.SignIn(compact: false);
+                app.TapAbove("Gerätesuche");
                 app.WaitFor(l => l.StartsWith("=== CardSearchPage"));
-                TapAbove(app, "G-001");
+                app.TapAbove("G-001");
                 var card = app.WaitFor(l => l.EndsWith(" entry entry: \"Kreiselpumpe Halle 1\""));
 
                 // The name's entry (Bezeichnung): focused, typed and left, which writes the field.
-                app.Do("set " + Number(card, Array.FindIndex(card, l => l.EndsWith(" entry entry: \"Kreiselpumpe Halle 1\""))) + " Kreiselpumpe Halle 9");
+                app.Do("set " + DemoApp.No(card, " entry entry: \"Kreiselpumpe Halle 1\"", 0) + " Kreiselpumpe Halle 9");
 
                 var page = (CardObjCatPage)app.Page;
                 for (var i = 0; i < 100 && !page.Model.HasChanges; i++)
@@ -93,26 +92,5 @@ namespace CyroTix.Tests.App
                 Assert.Contains(app.Lines(), l => l.EndsWith(" entry entry: \"Kreiselpumpe Halle 9\""));
             }
         }
-
-        /// <summary>Signs in as the demo's admin with the login's Compact switch off; returns the screen after it.</summary>
-        internal static string[] SignInNotCompact(DemoApp app)
-        {
-            foreach (var command in new[] { "set ServerAddress localhost:" + app.Port, "set InstallId DEMO", "set ClientNumber 1",
-                "set UserLogin admin", "set UserPassword secret", "set SwitchCompact off", "tap LoginButton" })
-                app.Do(command);
-            return app.WaitFor(l => l.StartsWith("=== ") && !l.Contains("\"Manuell\""));
-        }
-
-        /// <summary>Taps what the screen shows just before the label (an overview icon's tile, a search result's row).</summary>
-        internal static void TapAbove(DemoApp app, string label)
-        {
-            var lines = app.Lines();
-            var at = Array.FindIndex(lines, l => l.EndsWith(" label: " + label));
-            Assert.True(at > 1, "no label " + label);
-            app.Do("tap " + Number(lines, at - 1));
-        }
-
-        /// <summary>The number the screen gives its line <paramref name="at"/>.</summary>
-        private static string Number(string[] lines, int at) => lines[at].Trim().Split(' ')[0];
     }
 }

@@ -18,8 +18,8 @@ namespace CyroTix.Tests.App
         {
             using (var app = new DemoApp())
             {
-                DemoRulesTests.SignInNotCompact(app);
-                DemoRulesTests.TapAbove(app, "Service-Koordinator");
+                app.SignIn(compact: false);
+                app.TapAbove("Service-Koordinator");
                 app.WaitFor(l => l.EndsWith("label: Geräte"));
                 Assert.IsType<ServiceCoordinatorPage>(app.Page);
                 app.Do("tap plus.png"); // the group "Geräte" opens: its favourite

@@ -19,11 +19,7 @@ namespace CyroTix.Tests.App
         {
             using (var app = new DemoApp())
             {
-                foreach (var command in new[] { "set ServerAddress localhost:" + app.Port, "set InstallId DEMO", "set ClientNumber ",
-                    "set UserLogin admin", "set UserPassword secret", "tap LoginButton" })
-                    app.Do(command);
-
-                Assert.Contains(app.WaitFor(Home), l => l.EndsWith("label NavTitleLabel: Demo - DEMO"));
+                Assert.Contains(app.SignIn(client: ""), l => l.EndsWith("label NavTitleLabel: Demo - DEMO"));
             }
         }
 
@@ -48,10 +44,7 @@ namespace CyroTix.Tests.App
         {
             using (var app = new DemoApp())
             {
-                foreach (var command in new[] { "set ServerAddress localhost:" + app.Port, "set InstallId DEMO", "set ClientNumber 1",
-                    "set UserLogin monteur", "set UserPassword geheim", "tap LoginButton" })
-                    app.Do(command);
-                app.WaitFor(l => l == "=== ChangePasswordPage");
+                Assert.Equal("=== ChangePasswordPage", app.SignIn("monteur", "geheim")[0]);
 
                 // old, new and repeated password, the last first: a filled field adds a line after it
                 foreach (var command in new[] { "set 6 Montage1", "set 4 Montage1", "set 2 geheim", "tap LoginButton" })
