@@ -1,8 +1,6 @@
 using System;
 using System.Diagnostics;
 using System.IO;
-using System.Net;
-using System.Net.Sockets;
 using CyroTix.Framework.Unity;
 using CyroTix.Server.Host;
 using CyroTix.Framework.Session;
@@ -37,10 +35,7 @@ namespace CyroTix.Tests.App
         /// <summary>Starts it on a free loopback port, its databases in <paramref name="folder"/>; returns once it listens.</summary>
         public static System.Diagnostics.Process Start(string folder, out int port)
         {
-            var probe = new TcpListener(IPAddress.Loopback, 0);
-            probe.Start();
-            port = ((IPEndPoint)probe.LocalEndpoint).Port;
-            probe.Stop();
+            port = Server.ServerStartTests.FreePort();
             var server = System.Diagnostics.Process.Start(new ProcessStartInfo("dotnet",
                 $"\"{typeof(DemoServerProcess).Assembly.Location}\" demo-server \"{folder}\" {port}")
             {

@@ -2,8 +2,6 @@ using System;
 using System.Diagnostics;
 using System.IO;
 using System.Linq;
-using System.Net;
-using System.Net.Sockets;
 using System.Text;
 using System.Threading;
 using Xunit;
@@ -81,10 +79,7 @@ namespace CyroTix.Tests.MobileHost
                 Assert.Contains(screen, l => l.Contains("entry " + field + ":"));
 
             // A loopback port that nothing listens on.
-            var probe = new TcpListener(IPAddress.Loopback, 0);
-            probe.Start();
-            var address = "localhost:" + ((IPEndPoint)probe.LocalEndpoint).Port;
-            probe.Stop();
+            var address = "localhost:" + CyroTix.Tests.Server.ServerStartTests.FreePort();
 
             foreach (var command in new[] { "set UserLogin admin", "set UserPassword geheim", "set ServerAddress " + address,
                 "set InstallId 1", "set ClientNumber 1", "tap LoginButton" })

@@ -1,7 +1,5 @@
 using System;
 using System.IO;
-using System.Net;
-using System.Net.Sockets;
 using System.Reflection;
 using CyroTix.Db.Connectionlib.Pool;
 using CyroTix.Framework.Collection;
@@ -74,10 +72,7 @@ namespace CyroTix.Tests.Server
             Program.Register(UnityBase.Container, _folder);
             UnityBase.Container.RegisterInstance<ILicenseGuardFactory>(new AllowingGuardFactory());
 
-            var probe = new TcpListener(IPAddress.Loopback, 0);
-            probe.Start();
-            var port = ((IPEndPoint)probe.LocalEndpoint).Port;
-            probe.Stop();
+            var port = ServerStartTests.FreePort();
             _listener = new InvokeListener("localhost", port);
             _listener.Start();
             _channel = new HttpBasedCommunicationChannel("http://localhost:" + port, false);

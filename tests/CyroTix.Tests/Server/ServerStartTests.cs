@@ -64,10 +64,7 @@ namespace CyroTix.Tests.Server
             var root = AppContext.BaseDirectory;
             while (!File.Exists(Path.Combine(root, "CyroTix.csproj")))
                 root = Path.GetDirectoryName(root);
-            var probe = new TcpListener(IPAddress.Loopback, 0);
-            probe.Start();
-            port = ((IPEndPoint)probe.LocalEndpoint).Port;
-            probe.Stop();
+            port = FreePort();
 
             return System.Diagnostics.Process.Start(new ProcessStartInfo("dotnet",
                 $"\"{Path.Combine(root, "Server", "bin", "Debug", "net10.0", "CyroTix.Server.dll")}\" --port {port} --sql-standin \"{databases}\"")
@@ -75,6 +72,16 @@ namespace CyroTix.Tests.Server
                 RedirectStandardOutput = true,
                 UseShellExecute = false
             });
+        }
+
+        /// <summary>A loopback port no one listens on now.</summary>
+        internal static int FreePort()
+        {
+            var probe = new TcpListener(IPAddress.Loopback, 0);
+            probe.Start();
+            var port = ((IPEndPoint)probe.LocalEndpoint).Port;
+            probe.Stop();
+            return port;
         }
 
         private static Assembly ResolveParts(object sender, ResolveEventArgs e) =>
