@@ -50,6 +50,15 @@ namespace CyroTix.Tests.Part022
 		}
 
 		[Fact]
+		public void EachTextTypeGivesItsTemplate_AnImageNone()
+		{
+			Assert.StartsWith("body {", new WebFile(1, AspPath("site.css"), FileExtensions.css).Template);
+			Assert.StartsWith("<!DOCTYPE html>", new WebFile(1, AspPath("index.erb"), FileExtensions.erb).Template);
+			Assert.StartsWith("\"use strict\";", new WebFile(1, AspPath("app.js"), FileExtensions.js).Template);
+			Assert.Equal("", new WebFile(1, AspPath("logo.png"), FileExtensions.Png).Template);
+		}
+
+		[Fact]
 		public void CloneAsUserFileMarksTheCopy()
 		{
 			var system = new WebFile(3, AspPath("site.css"), FileExtensions.css);
