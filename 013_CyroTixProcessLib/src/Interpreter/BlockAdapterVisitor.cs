@@ -482,9 +482,9 @@ namespace CyroTix.Process.Lib.Interpreter
         {
             var unshortenedName = FunctionBlock.UnshortenCall(call.FunctionName);
             var adapter = BrickDefinitionFactory.Instance().ResolveDefinition(unshortenedName);
-            // The parameter is looked up by the block argument index, without the context offset
-            // applied to the evaluated arguments.
-            var paramDefinition = adapter.FunctionDefinition.Parameter[index];
+            // Block argument index maps to parameter index + 1, as for the evaluated arguments:
+            // parameter 0 is the context.
+            var paramDefinition = adapter.FunctionDefinition.Parameter[index + 1];
             var definitions = paramDefinition.LambdaSignature;
 
             bool hasLambdaParameter = definitions.First().HasParameter;

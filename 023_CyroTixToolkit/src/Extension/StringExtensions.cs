@@ -653,7 +653,7 @@ namespace CyroTix.Toolkit.Extension
         {
             if (string.IsNullOrEmpty(str) || start > str.Length || length == 0) return "";
             var tmp = str.Substring(start - 1);
-            if (length >= tmp.Length) return tmp;
+            if (length < 0 || length >= tmp.Length) return tmp;
             return tmp.Left(length);
         }
 
