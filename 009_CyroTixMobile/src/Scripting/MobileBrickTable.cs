@@ -10,6 +10,7 @@ using CyroTix.Toolkit.Cache;
 using CyroTix.Process.Lib.Cache;
 using CyroTix.UI.Process.API;
 using CyroTix.DBLayer.Traditional.API;
+using CyroTix.Process.GUI.Brick;
 using CyroTix.Process.UI.API;
 using CyroTix.Package.Api;
 using CyroTix.Process.Lib.Api;
@@ -62,8 +63,8 @@ namespace CyroTix.Mobile.Scripting
                 new BrickApi()
                 {
                     // Type names use the form "Namespace.Type, assembly, Culture=neutral" with no
-                    // version or key. ResolveInterfaceToType rebuilds exactly this string, so
-                    // spacing and the trailing "Culture=neutral" must stay identical. The
+                    // version or key. ResolveInterfaceToType resolves each TypeName to its type
+                    // and compares that, so the type counts, not the string's spelling. The
                     // interface and the implementation may live in different assemblies.
                     TypeName = "CyroTix.Process.Lib.Api.IBrowserWindowApiScripting, cyrotix.process.pcl.lib, Culture=neutral",
                     TypeImpl = "CyroTix.UI.Process.API.BrowserWindowApi, cyrotix.mobile, Culture=neutral",
