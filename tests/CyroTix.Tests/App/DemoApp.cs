@@ -34,9 +34,10 @@ namespace CyroTix.Tests.App
         private readonly string _directory = Environment.CurrentDirectory;
         private readonly CyroTix.Mobile.Interface.Platform.IPlatform _platform = RuntimeEnvironment.Platform;
 
-        public DemoApp()
+        /// <summary>Starts the app, its server with the installations of <paramref name="installs"/> when given.</summary>
+        public DemoApp(string installs = null)
         {
-            _server = DemoServerProcess.Start(Path.Combine(_folder, "databases"), out var port);
+            _server = DemoServerProcess.Start(Path.Combine(_folder, "databases"), out var port, installs);
             Port = port;
             // The app's classes resolve from the container its Bootstrapper took at its first use.
             SetContainer(Bootstrapper.Container);

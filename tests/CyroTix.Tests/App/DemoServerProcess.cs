@@ -32,17 +32,23 @@ namespace CyroTix.Tests.App
             return 0;
         }
 
-        /// <summary>Starts it on a free loopback port, its databases in <paramref name="folder"/>; returns once it listens.</summary>
-        public static System.Diagnostics.Process Start(string folder, out int port)
+        /// <summary>
+        /// Starts it on a free loopback port, its databases in <paramref name="folder"/>, its installations from
+        /// <paramref name="installs"/> when given (else the demo's beside the tests); returns once it listens.
+        /// </summary>
+        public static System.Diagnostics.Process Start(string folder, out int port, string installs = null)
         {
             port = Server.ServerStartTests.FreePort();
-            var server = System.Diagnostics.Process.Start(new ProcessStartInfo("dotnet",
+            var start = new ProcessStartInfo("dotnet",
                 $"\"{typeof(DemoServerProcess).Assembly.Location}\" demo-server \"{folder}\" {port}")
             {
                 RedirectStandardInput = true,
                 RedirectStandardOutput = true,
                 UseShellExecute = false
-            });
+            };
+            if (installs != null)
+                start.Environment[CyroTix.Server.CoreApi.Lib.AdminApi.SettingsFileVariable] = installs;
+            var server = System.Diagnostics.Process.Start(start);
             if (server.StandardOutput.ReadLine() != "listening")
                 throw new InvalidOperationException("the demo server did not start");
             return server;
