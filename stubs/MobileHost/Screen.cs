@@ -55,6 +55,7 @@ namespace CyroTix.MobileHost
 
 		#region Pages coming and going
 		private static readonly ConditionalWeakTable<Page, object> Hooked = new ConditionalWeakTable<Page, object>();
+		private static readonly ConditionalWeakTable<Page, object> Rendered = new ConditionalWeakTable<Page, object>();
 
 		/// <summary>
 		/// What the device's platform does as pages come and go: the page that comes on the screen gets Appearing (the
@@ -92,6 +93,28 @@ namespace CyroTix.MobileHost
 				}
 			}
 			page?.SendAppearing();
+			if (page != null)
+				LayOut(page);
+		}
+
+		/// <summary>
+		/// What the page's renderers do: each of its views is on the platform (and each added later), and the page is laid
+		/// out at the phone's screen size, so views that fill themselves in on their size do.
+		/// </summary>
+		private static void LayOut(Page page)
+		{
+			if (Rendered.TryAdd(page, null))
+				page.DescendantAdded += (s, e) => OnPlatform(e.Element);
+			OnPlatform(page);
+			page.Layout(new Rectangle(Point.Zero, Device.Info.ScaledScreenSize));
+		}
+
+		private static void OnPlatform(Element element)
+		{
+			if (element is VisualElement view && !(view is Page))
+				view.IsPlatformEnabled = true;
+			foreach (var child in ((IElementController)element).LogicalChildren)
+				OnPlatform(child);
 		}
 
 		private static bool Shown(Page page)
