@@ -231,7 +231,7 @@ namespace CyroTix.Mobile.UI.Controls.Document
         {
             // The version format is checked only for ChangeVersion. On failure the panel stays
             // open and CheckClicked is not raised, so subscribers never see an invalid version.
-            if (Action == DocumentAction.ChangeVersion && !Regex.IsMatch(NewValueEntry.Text, VersionRegex))
+            if (Action == DocumentAction.ChangeVersion && !Regex.IsMatch(NewValueEntry.Text ?? "", VersionRegex))
             {
                 ValidationLabel.IsVisible = true;
                 NewValueEntry.BorderColor = UiConst.InvalidFieldBorderColor;
