@@ -1,11 +1,9 @@
 using System;
-using System.Collections.Generic;
 using System.IO;
 using System.Linq;
 using System.Text;
-using CyroTix.Mobile.UI.Controls.Document;
 using CyroTix.Mobile.UI.Pages.Card;
-using Xamarin.Forms;
+using CyroTix.Mobile.UI.Pages.DMS;
 using Xunit;
 
 namespace CyroTix.Tests.App
@@ -55,24 +53,58 @@ namespace CyroTix.Tests.App
                 var content = Encoding.UTF8.GetBytes("Prüfbericht Antriebsmotor Band 3");
                 var picked = Path.Combine(app.PhoneFolder, "pruefbericht.txt");
                 File.WriteAllBytes(picked, content);
-                app.SignIn();
-                CardTests.OpenCard(app, "G-002");
-                app.Do("tap Documents-icon.png");
-                app.WaitFor(l => l.EndsWith("tap DocumentImage"));
-                Assert.Equal(new[] { "datenblatt.txt" }, Documents(app).Select(d => d.DocumentName));
+                Assert.Single(OpenDocuments(app), l => l.Contains(" label DocName: "));
 
                 app.Do("tap add.png");
                 app.WaitFor(l => l.StartsWith("  dialog: "));
                 app.Do("answer " + picked);
-                var lines = app.WaitFor(l => Documents(app).Count == 2);
-                // The screen shows no document names (DocumentView writes its name on a size change, which no console page
-                // gets): the added one's place is read from the page's document views.
-                var added = Documents(app).FindIndex(d => d.DocumentName == "pruefbericht.txt");
-                app.Do("tap " + lines.Where(l => l.EndsWith(" tap DocumentImage")).ElementAt(added).Trim().Split(' ')[0]);
+                var lines = app.WaitFor(l => l.EndsWith(" label DocName: pruefbericht.txt"));
+                Assert.Contains(lines, l => l.EndsWith(" label DocName: datenblatt.txt"));
+                // The document's image, below its name and history icon.
+                app.Do("tap " + DemoApp.No(lines, " label DocName: pruefbericht.txt", 2));
                 var saved = Path.Combine(app.PhoneFolder, "Download", "pruefbericht.txt");
                 app.WaitFor(l => File.Exists(saved));
                 Assert.Equal(content, File.ReadAllBytes(saved));
             }
+        }
+
+        /// <summary>A document's Open: the document's own card (table 86) with its fields.</summary>
+        [Fact]
+        public void DocumentOpen_ShowsTheDocumentsCardWithItsFields()
+        {
+            using (var app = new DemoApp())
+            {
+                OpenDocuments(app);
+                app.Do("tap OpenDocument");
+                var card = app.WaitFor(l => l.EndsWith("entry entry: \"datenblatt.txt\""));
+                Assert.IsType<CardObjCatPage>(app.Page);
+                foreach (var line in new[] { "label: Name", "entry entry: \"datenblatt\"", "label: Dateiname", "label: Erfasst von", "entry entry: \"admin\"" })
+                    Assert.Contains(card, l => l.EndsWith(line));
+            }
+        }
+
+        /// <summary>A change of version with the new version left empty: the page's check refuses it as an invalid version.</summary>
+        [Fact]
+        public void ChangeVersion_LeftEmpty_IsRefusedByThePagesCheck()
+        {
+            using (var app = new DemoApp())
+            {
+                OpenDocuments(app);
+                app.Do("tap ChangeVersionDocument");
+                app.WaitFor(l => l.EndsWith("entry NewValueEntry: \"\""));
+                app.Do("tap CheckImage");
+                app.WaitFor(l => l.EndsWith("label ValidationLabel: Versionsnummer enthält ungültige Zeichen."));
+                Assert.IsType<DocumentActionsPage>(app.Page);
+            }
+        }
+
+        /// <summary>Signs in and opens the documents page of G-002's card; returns the screen once it lists the demo's document.</summary>
+        private static string[] OpenDocuments(DemoApp app)
+        {
+            app.SignIn();
+            CardTests.OpenCard(app, "G-002");
+            app.Do("tap Documents-icon.png");
+            return app.WaitFor(l => l.EndsWith(" label DocName: datenblatt.txt"));
         }
 
         /// <summary>The number of the screen line of the row that shows the label <paramref name="text"/>: its cell or tap.</summary>
@@ -86,10 +118,5 @@ namespace CyroTix.Tests.App
             app.Do("tap Actionbar-More-Button.png");
             app.Do("tap " + Row(app.WaitFor(l => l.EndsWith("label: " + label)), label));
         }
-
-        private static List<DocumentView> Documents(DemoApp app) => Descendants(app.Page).OfType<DocumentView>().ToList();
-
-        private static IEnumerable<Element> Descendants(Element element) =>
-            new[] { element }.Concat(((IElementController)element).LogicalChildren.SelectMany(Descendants));
     }
 }
