@@ -6,6 +6,8 @@ using System.Linq;
 using System.Reflection;
 using System.Runtime.CompilerServices;
 using System.Text;
+using CyroTix.Framework.Collection;
+using CyroTix.Shared.Controls.DrawingContext;
 using Xamarin.Forms;
 using Xamarin.Forms.Internals;
 
@@ -179,6 +181,21 @@ namespace CyroTix.MobileHost
 				case StreamImageSource stream when Captured(stream.Stream, 0) is string name:
 					var dot = name.LastIndexOf('.');
 					return dot > 0 ? name.Substring(name.LastIndexOf('.', dot - 1) + 1) : name;
+				case StreamImageSource stream when Cached(stream) is string image: return image;
+			}
+			return null;
+		}
+
+		/// <summary>The name of the installation's image that the app's ImageCache holds as <paramref name="source"/> (blue of 0#blue).</summary>
+		private static string Cached(ImageSource source)
+		{
+			var flags = BindingFlags.Static | BindingFlags.Instance | BindingFlags.NonPublic;
+			foreach (var cache in ((ThreadSafeDictionary<string, ImageCache>)typeof(ImageCache).GetField("Instances", flags).GetValue(null)).Values)
+			{
+				var images = typeof(ImageCache).GetField("_bitmapImageCache", flags).GetValue(cache);
+				foreach (var key in (System.Collections.IEnumerable)images.GetType().GetProperty("Keys").GetValue(images))
+					if (images.GetType().GetProperty("Item").GetValue(images, new[] { key }) == source)
+						return ((string)key.GetType().GetField("_name", flags).GetValue(key)).Split('#').Last();
 			}
 			return null;
 		}

@@ -17,17 +17,11 @@ namespace CyroTix.Tests.App
     [Collection(CyroTix.Tests.Part008.UnityCollection.Name)]
     public sealed class HomeAndSearchTests
     {
-        /// <summary>Raises what a touch on the view raises (the screen names no tile or menu row yet).</summary>
+        /// <summary>Raises what a touch on the view raises (the screen names no menu row yet).</summary>
         private static void Touch(View view)
         {
             foreach (var tap in view.GestureRecognizers.OfType<TapGestureRecognizer>().ToList())
                 tap.SendTapped(view);
-        }
-
-        private static void TouchTile(DemoApp app, string name)
-        {
-            Touch(app.Page.Descendants().OfType<TabGroup>().Single(t => t.CompactTabGroupViewModel.Name == name));
-            app.Do("print");
         }
 
         [Fact]
@@ -41,9 +35,11 @@ namespace CyroTix.Tests.App
                 Assert.Equal("Stammdaten", section.GroupTitle);
                 Assert.NotNull(section.GroupIconSource);
                 Assert.Equal(new[] { "Geräte", "Kategorien" }, app.Page.Descendants().OfType<TabGroup>().Select(t => t.CompactTabGroupViewModel.Name));
+                // The tiles show their table groups' icons (the demo's ribbon: Geräte blue, Kategorien green).
+                Assert.Contains(app.WaitFor(l => l.EndsWith(" tap: green")), l => l.EndsWith(" tap: blue"));
 
-                TouchTile(app, "Geräte");
-                Assert.Contains(app.Lines(), l => l.EndsWith("entry SearchEntry: \"\" (\"Geräte\" suchen...)"));
+                Assert.Contains(app.Do("tap green"), l => l.EndsWith("entry SearchEntry: \"\" (\"Kategorien\" suchen...)"));
+                Assert.Contains(app.Do("tap blue"), l => l.EndsWith("entry SearchEntry: \"\" (\"Geräte\" suchen...)"));
 
                 app.Do("tap QrIcon");
                 app.WaitFor(l => l == "=== QrCodeScanPage");
@@ -56,7 +52,7 @@ namespace CyroTix.Tests.App
             using (var app = new DemoApp())
             {
                 app.SignIn();
-                TouchTile(app, "Geräte");
+                app.Do("tap blue"); // the tile Geräte
 
                 app.Do("set SearchEntry pumpe");
 

@@ -75,9 +75,12 @@ namespace CyroTix.Tests.App
             }
         }
 
-        /// <summary>The number of the screen line of the row that shows the label <paramref name="text"/>: its cell or tap.</summary>
+        /// <summary>
+        /// The number of the screen line of the row that shows the label <paramref name="text"/>: its cell or tap (named by
+        /// its image or not at all).
+        /// </summary>
         private static string Row(string[] lines, string text) =>
-            lines[Array.FindLastIndex(lines, Array.FindIndex(lines, l => l.EndsWith("label: " + text)), l => l.EndsWith(" cell:") || l.EndsWith(" tap"))]
+            lines[Array.FindLastIndex(lines, Array.FindIndex(lines, l => l.EndsWith("label: " + text)), l => l.EndsWith(" cell:") || l.Split(':')[0].EndsWith(" tap"))]
                 .Trim().Split(' ')[0];
 
         /// <summary>A footer button of the page's rules: the footer's "more", then the button labelled <paramref name="label"/>.</summary>
