@@ -1,9 +1,12 @@
 // Stand-ins for the Android-only services that MainActivity registers and for those the app takes
-// from DependencyService: they print what a phone would show and take no device action, but for the file picker and
-// the download folder, which read and write files on this machine.
+// from DependencyService: they print what a phone would show and take no device action, but for the file picker, the
+// download folder and the app's log file, which read and write files on this machine.
 using System;
 using System.IO;
+using System.IO.Compression;
+using System.Linq;
 using System.Threading.Tasks;
+using CyroTix.Mobile.Droid.Helper;
 using CyroTix.Mobile.Helper;
 using CyroTix.Mobile.Helper.Permission;
 using CyroTix.Mobile.Interface.Helper;
@@ -13,6 +16,9 @@ using CyroTix.Mobile.Interface.Service;
 using CyroTix.Mobile.Interface.UI;
 using CyroTix.Mobile.Model.Environment;
 using CyroTix.Mobile.Model.Media;
+using log4net;
+using log4net.Appender;
+using log4net.Util;
 using Xamarin.Forms;
 
 namespace CyroTix.MobileHost
@@ -51,12 +57,39 @@ namespace CyroTix.MobileHost
 		public void Hide() => IsShowing = false;
 	}
 
-	/// <summary>No mail client here: nothing is sent.</summary>
+	/// <summary>
+	/// The app's log file (the file of its log4net appender, 009 Log4NetHelper): sent packed by 010's ZipFileHelper into the
+	/// download folder, with no mail client here but the console's '(mail &lt;path&gt;)'; reset emptied.
+	/// </summary>
 	internal class ConsoleMessagingService : IMessagingService
 	{
-		public Task<bool> SendLogArchiveToEmail() => Task.FromResult(false);
-		public Task<bool> ResetLogs() => Task.FromResult(false);
-		public bool CheckLogFileExistence() => false;
+		private static FileAppender Appender => LogManager.GetAllRepositories().SelectMany(r => r.GetAppenders()).OfType<FileAppender>().First();
+
+		/// <summary>A relative file lies in the app's folder, as log4net takes it.</summary>
+		private static string LogFile => SystemInfo.ConvertToFullPath(Appender.File);
+
+		public Task<bool> SendLogArchiveToEmail()
+		{
+			if (!CheckLogFileExistence())
+				return Task.FromResult(false);
+			var archive = Path.Combine(ConsoleDocumentViewer.Download, Path.GetFileNameWithoutExtension(LogFile) + ".zip");
+			using (var zip = new ZipArchive(File.Create(archive), ZipArchiveMode.Create))
+				ZipFileHelper.CreateEntryFromFile(zip, LogFile, Path.GetFileName(LogFile));
+			Console.WriteLine("(mail " + archive + ")");
+			return Task.FromResult(true);
+		}
+
+		/// <summary>The appender lets go of the file, which is emptied, and opens it again to write on.</summary>
+		public Task<bool> ResetLogs()
+		{
+			var appender = Appender;
+			appender.LockingModel.CloseFile();
+			File.WriteAllBytes(LogFile, new byte[0]);
+			appender.ActivateOptions();
+			return Task.FromResult(true);
+		}
+
+		public bool CheckLogFileExistence() => File.Exists(LogFile);
 	}
 
 	/// <summary>A desktop process asks no one for permissions.</summary>
@@ -116,7 +149,7 @@ namespace CyroTix.MobileHost
 	{
 		private string _lastDownloaded;
 
-		private static string Download =>
+		internal static string Download =>
 			Directory.CreateDirectory(Path.Combine(((ConsolePlatform)RuntimeEnvironment.Platform).Folder, "Download")).FullName;
 
 		public Task<FileInformation> TakeFileFromFiles(Action<FileInformation> fileSelectedEventHandeler) => Pick("file to add", fileSelectedEventHandeler);

@@ -1,3 +1,6 @@
+using System;
+using System.IO;
+using System.IO.Compression;
 using System.Linq;
 using CyroTix.Mobile.UI.Pages.ServiceCoordinator;
 using CyroTix.Mobile.UI.Pages.Symbols;
@@ -7,8 +10,8 @@ namespace CyroTix.Tests.App
 {
     /// <summary>
     /// Issue #44's jobs 12 and 13 through the app's pages against the demo server, behind the licence check: the service
-    /// coordinator, the symbol picker. Job 11 (the selection "Alle Geräte") and job 12's info page are asserted where
-    /// job 9 opens them from the object/catalog overview (DemoRulesTests).
+    /// coordinator, the info page's log buttons (issue #49), the symbol picker. Job 11 (the selection "Alle Geräte") and
+    /// job 12's info page are asserted where job 9 opens them from the object/catalog overview (DemoRulesTests).
     /// </summary>
     [Collection(CyroTix.Tests.Part008.UnityCollection.Name)]
     public sealed class SelectionInfoSymbolsTests
@@ -24,6 +27,38 @@ namespace CyroTix.Tests.App
                 Assert.IsType<ServiceCoordinatorPage>(app.Page);
                 app.Do("tap plus.png"); // the group "Geräte" opens: its favourite
                 Assert.Contains(app.Lines(), l => l.EndsWith("label: Alle Geräte"));
+            }
+        }
+
+        [Fact]
+        public void Info_SendLeavesThePackedLogInDownload_AndResetEmptiesTheLog()
+        {
+            var log = Path.Combine(AppContext.BaseDirectory, "mobileLog.txt");
+            using (var app = new DemoApp())
+            {
+                app.SignIn(compact: false);
+                app.TapAbove("Info");
+                app.WaitFor(l => l.EndsWith(" label: admin"));
+
+                app.Do("tap email.png");
+                string packed;
+                using (var zip = ZipFile.OpenRead(Path.Combine(app.PhoneFolder, "Download", "mobileLog.zip")))
+                using (var entry = new StreamReader(zip.GetEntry("mobileLog.txt").Open()))
+                    packed = entry.ReadToEnd();
+                Assert.NotEmpty(packed);
+                Assert.StartsWith(packed, File.ReadAllText(log));
+
+                app.Do("tap reset.png");
+                app.WaitFor(l => l.EndsWith("dialog: Warnung: Sind Sie sicher, dass Sie die Logdateien löschen möchten? [Ja | Nein]"));
+                app.Do("answer Ja");
+                // The app logs on into the emptied file, from its start.
+                app.Do("back");
+                app.TapAbove("Gerätesuche");
+                app.WaitFor(l => l.EndsWith(" label: G-001"));
+                var after = File.ReadAllText(log);
+                Assert.DoesNotContain(packed, after);
+                Assert.DoesNotContain("\0", after, StringComparison.Ordinal);
+                Assert.Contains("Rule: 0.Mobile.Custom.Overview.DeviceSearch", after);
             }
         }
 
