@@ -10,6 +10,7 @@ using CyroTix.Framework.Collection;
 using CyroTix.Shared.Controls.DrawingContext;
 using Xamarin.Forms;
 using Xamarin.Forms.Internals;
+using ZXing.Net.Mobile.Forms;
 
 namespace CyroTix.MobileHost
 {
@@ -310,8 +311,15 @@ namespace CyroTix.MobileHost
 					if (words.Length < 2 || !Swipe(words[1] == "next" ? 1 : words[1] == "prev" ? -1 : 0))
 						Console.WriteLine("! nothing to swipe: " + line);
 					break;
+				case "scan":
+					// The camera's part: the scanner view on the screen reads the code.
+					if (Walk(CurrentPage()).OfType<ZXingScannerView>().FirstOrDefault() is ZXingScannerView scanner)
+						scanner.RaiseScanResult(new ZXing.Result(line.Trim().Substring(command.Length).Trim()));
+					else
+						Console.WriteLine("! nothing to scan: " + line);
+					break;
 				default:
-					Console.WriteLine("commands: print | set <name|#> <text> | tap <name|#|text|image|tab> | swipe <next|prev> | back | answer <button> | quit");
+					Console.WriteLine("commands: print | set <name|#> <text> | tap <name|#|text|image|tab> | swipe <next|prev> | scan <text> | back | answer <button> | quit");
 					break;
 			}
 			return true;

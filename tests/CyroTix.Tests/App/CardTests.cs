@@ -1,3 +1,4 @@
+using CyroTix.Mobile.UI.Pages.Card;
 using CyroTix.Mobile.UI.Pages.Overview;
 using Xunit;
 
@@ -109,6 +110,22 @@ namespace CyroTix.Tests.App
                 app.Do("tap home.png");
                 app.WaitFor(l => l.EndsWith("label: Stammdaten"));
                 Assert.IsType<CompactOverviewPage>(app.Page);
+            }
+        }
+
+        [Fact]
+        public void QrIcon_OnADeviceCard_OpensTheCardOfTheScannedNumber()
+        {
+            using (var app = new DemoApp())
+            {
+                app.SignIn();
+                OpenCard(app, "G-001");
+
+                app.Do("tap QrIcon");
+                app.WaitFor(l => l == "=== QrCodeScanPage");
+                app.Do("scan G-002");
+                app.WaitFor(l => l.EndsWith("entry entry: \"G-002\""));
+                Assert.IsType<CardObjCatPage>(app.Page);
             }
         }
 
