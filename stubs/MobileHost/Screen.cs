@@ -6,8 +6,11 @@ using System.Linq;
 using System.Reflection;
 using System.Runtime.CompilerServices;
 using System.Text;
+using CyroTix.Framework.Collection;
+using CyroTix.Shared.Controls.DrawingContext;
 using Xamarin.Forms;
 using Xamarin.Forms.Internals;
+using ZXing.Net.Mobile.Forms;
 
 namespace CyroTix.MobileHost
 {
@@ -202,6 +205,21 @@ namespace CyroTix.MobileHost
 				case StreamImageSource stream when Captured(stream.Stream, 0) is string name:
 					var dot = name.LastIndexOf('.');
 					return dot > 0 ? name.Substring(name.LastIndexOf('.', dot - 1) + 1) : name;
+				case StreamImageSource stream when Cached(stream) is string image: return image;
+			}
+			return null;
+		}
+
+		/// <summary>The name of the installation's image that the app's ImageCache holds as <paramref name="source"/> (blue of 0#blue).</summary>
+		private static string Cached(ImageSource source)
+		{
+			var flags = BindingFlags.Static | BindingFlags.Instance | BindingFlags.NonPublic;
+			foreach (var cache in ((ThreadSafeDictionary<string, ImageCache>)typeof(ImageCache).GetField("Instances", flags).GetValue(null)).Values)
+			{
+				var images = typeof(ImageCache).GetField("_bitmapImageCache", flags).GetValue(cache);
+				foreach (var key in (System.Collections.IEnumerable)images.GetType().GetProperty("Keys").GetValue(images))
+					if (images.GetType().GetProperty("Item").GetValue(images, new[] { key }) == source)
+						return ((string)key.GetType().GetField("_name", flags).GetValue(key)).Split('#').Last();
 			}
 			return null;
 		}
@@ -316,8 +334,15 @@ namespace CyroTix.MobileHost
 					if (words.Length < 2 || !Swipe(words[1] == "next" ? 1 : words[1] == "prev" ? -1 : 0))
 						Console.WriteLine("! nothing to swipe: " + line);
 					break;
+				case "scan":
+					// The camera's part: the scanner view on the screen reads the code.
+					if (Walk(CurrentPage()).OfType<ZXingScannerView>().FirstOrDefault() is ZXingScannerView scanner)
+						scanner.RaiseScanResult(new ZXing.Result(line.Trim().Substring(command.Length).Trim()));
+					else
+						Console.WriteLine("! nothing to scan: " + line);
+					break;
 				default:
-					Console.WriteLine("commands: print | set <name|#> <text> | tap <name|#|text|image|tab> | swipe <next|prev> | back | answer <button> | quit");
+					Console.WriteLine("commands: print | set <name|#> <text> | tap <name|#|text|image|tab> | swipe <next|prev> | scan <text> | back | answer <button> | quit");
 					break;
 			}
 			return true;
