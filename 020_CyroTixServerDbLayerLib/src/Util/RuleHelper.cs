@@ -207,6 +207,7 @@ namespace CyroTix.Server.DbLayer.Lib.Util
 			switch (record.Type)
 			{
 				case StateTableType.Object:
+				case StateTableType.Catalog:
 				case StateTableType.Generic:
 				{
 					return new[]

@@ -245,6 +245,11 @@ namespace CyroTix.Server.DbLayer.Lib.Util
                     {
                         (int) FKenns.MandatorId
                     ,   mandator
+                    },
+                    {
+                        // a new trans occurs in no utrans yet (its count column UC, not null)
+                        (int) FKenns.AsUTransCount
+                    ,   0
                     }
                     // TransTableFirstObj (set to 0) has no system column among the trans fields
                     // (M/XM, PARID/XPARID, PARTBL/XPARTBL, PARG/XPARG): left out.

@@ -316,14 +316,14 @@ namespace CyroTix.DefLib.Access.Db.Impl
 
             // Each licensed sub-movement gets a virtual table field with id 100000 plus its table
             // number and column "SC" plus that number. For sub-movement 7 that is 100007 and
-            // "SC7".
+            // "SC7"; it counts the record's sub-movements of that table.
             if (UTranses != null)
                 foreach (var uTrans in UTranses.Where(uTrans =>
                                     LicenseGuard.IsTransLicensed(uTrans.UTrans.Parent.TableNo,
                                         uTrans.UTrans.Child.TableNo, World.InstallId)))
                 {
                     Insert(new Field(this, (FKenns)(100000 + uTrans.UTrans.TableNo), uTrans.Name.LangDbEntry,
-                                     "SC" + uTrans.UTrans.TableNo, FieldType.TableSelector, 0, false, true, false, false));
+                                     "SC" + uTrans.UTrans.TableNo, FieldType.SmallNumber, 0, false, true, false, false));
                 }
             // Indexes are rebuilt and caches reset only after the id swap and the inserts above,
             // so lookups see the final ids.

@@ -385,7 +385,9 @@ namespace CyroTix.Server.DbLayer.Api.Lib.AppCommunication.Serializables.FromServ
         /// </summary>
         public T? DbValueType<T>(ChangeRangeAdapter changeRange, IField field, IApiSession session) where T : struct
         {
-            return (T?)this.DbValue<object>(changeRange, field, session);
+            var value = this.DbValue<object>(changeRange, field, session);
+            // As in ValueType: a SmallNumber column (SMALLINT) comes back as short.
+            return value == null || value is T ? (T?)value : (T)Convert.ChangeType(value, typeof(T), System.Globalization.CultureInfo.InvariantCulture);
         }
 
         public bool IsTemplateInDb(ChangeRangeAdapter changeRange, IApiSession session)
