@@ -108,6 +108,38 @@ namespace CyroTix.Tests.App
             return (int.Parse(line.Substring(0, line.IndexOf(' '))) + offset).ToString();
         }
 
+        /// <summary>
+        /// The first row that <paramref name="sql"/> selects (null: none) from the demo server's database, read as the server
+        /// reads it (the SQL Server stand-in's database in this app's folder); <paramref name="values"/> are its @p0, @p1, ...
+        /// </summary>
+        public object[] DbRow(string sql, params object[] values)
+        {
+            using (var connection = new CyroTix.Stubs.SqlServerStandIn.StandInProviderFactory(Path.Combine(_folder, "databases"), _ => null).CreateConnection())
+            {
+                connection.ConnectionString = "Initial Catalog=CYROTIX_DEMO";
+                connection.Open();
+                using (var command = connection.CreateCommand())
+                {
+                    command.CommandText = sql;
+                    for (var i = 0; i < values.Length; i++)
+                    {
+                        var parameter = command.CreateParameter();
+                        parameter.ParameterName = "@p" + i;
+                        parameter.Value = values[i];
+                        command.Parameters.Add(parameter);
+                    }
+                    using (var reader = command.ExecuteReader())
+                    {
+                        if (!reader.Read())
+                            return null;
+                        var row = new object[reader.FieldCount];
+                        reader.GetValues(row);
+                        return row;
+                    }
+                }
+            }
+        }
+
         private static void SetContainer(IUnityContainer container) =>
             typeof(UnityBase).GetProperty(nameof(UnityBase.Container)).SetValue(null, container);
 

@@ -28,7 +28,7 @@ namespace CyroTix.Tests.App
         }
 
         [Fact]
-        public void Symbols_PickerOfTheCategorysSymbolField_ListsTheDemosImages()
+        public void Symbols_PickerOfTheCategorysSymbolField_ListsTheDemosImages_TheCardsSaveStoresTheChosenOne()
         {
             using (var app = new DemoApp())
             {
@@ -45,6 +45,14 @@ namespace CyroTix.Tests.App
                 Assert.IsType<SymbolsPage>(app.Page);
                 Assert.Contains(lines, l => l.EndsWith("label: blue"));
                 Assert.All(((SymbolsPage)app.Page).View.Images, image => Assert.NotNull(image.Source));
+                // the symbol green chosen (its tile, then ✓) and the name changed: the card's save stores both
+                app.Do("tap " + DemoApp.No(lines, "label: green", -1));
+                app.Do("tap ✓");
+                var card = app.WaitFor(l => l.EndsWith("tap: save.png"));
+                app.Do("set " + DemoApp.No(card, "label: Bezeichnung", 1) + " Pumpe X");
+                app.Do("tap save.png");
+                app.WaitFor(l => l.Contains("sind erfolgreich gespeichert"));
+                Assert.Equal(new object[] { "Pumpe X", "green" }, app.DbRow("SELECT F12, F8001 FROM T_OBJ11 WHERE F5 = @p0", "PUMPE"));
             }
         }
     }

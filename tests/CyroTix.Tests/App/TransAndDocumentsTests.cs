@@ -17,9 +17,12 @@ namespace CyroTix.Tests.App
     [Collection(CyroTix.Tests.Part008.UnityCollection.Name)]
     public sealed class TransAndDocumentsTests
     {
-        /// <summary>Job 7: the device's maintenance records, the steps performed in one, and a step's card.</summary>
+        /// <summary>
+        /// Job 7: the device's maintenance records, one changed and one added by their cards' save; the steps performed in
+        /// one, and a step's card with its place among them.
+        /// </summary>
         [Fact]
-        public void DeviceCard_ListsItsMaintenanceRecords_AndTheStepsOfOne_AStepOpens()
+        public void DeviceCard_ItsMaintenanceRecordsAreChangedAndAdded_AndTheStepsOfOneAreListedAndPaged()
         {
             using (var app = new DemoApp())
             {
@@ -31,6 +34,22 @@ namespace CyroTix.Tests.App
                 var records = app.WaitFor(l => l.EndsWith("label: W-001"));
                 Assert.Contains(records, l => l.EndsWith("label: W-002"));
 
+                app.Do("tap " + Row(records, "W-002"));
+                var card = app.WaitFor(l => l.EndsWith("entry entry: \"W-002\""));
+                app.Do("set " + DemoApp.No(card, "label: Beschreibung", 1) + " Dichtung neu");
+                app.Do("tap save.png");
+                app.WaitFor(l => l.EndsWith("Wartung - W-002 sind erfolgreich gespeichert."));
+                Assert.Equal(new object[] { "Dichtung neu" }, app.DbRow("SELECT F11 FROM T_TRANS12 WHERE F6 = @p0", "W-002"));
+                app.Do("tap new_card.png");
+                card = app.WaitFor(l => l.EndsWith("Wartung - Neu"));
+                app.Do("set " + DemoApp.No(card, "label: Wartungs-Nr.", 1) + " W-003");
+                app.Do("set " + DemoApp.No(card, "label: Beschreibung", 1) + " Lager");
+                app.Do("tap save.png");
+                app.WaitFor(l => l.EndsWith("Wartung - W-003 sind erfolgreich gespeichert."));
+                app.Do("set SearchEntry W-");
+                records = app.WaitFor(l => l.EndsWith("label: W-003"));
+                Assert.Contains(records, l => l.EndsWith("label: Lager"));
+
                 app.Do("tap " + Row(records, "W-001"));
                 app.WaitFor(l => l.EndsWith("entry entry: \"W-001\""));
                 PressFooter(app, "Schritte");
@@ -39,10 +58,10 @@ namespace CyroTix.Tests.App
                 var steps = app.WaitFor(l => l.EndsWith("label: S-02"));
                 Assert.Contains(steps, l => l.EndsWith("label: S-01"));
 
-                app.Do("tap " + Row(steps, "S-02"));
-                var step = app.WaitFor(l => l.EndsWith("entry entry: \"S-02\""));
+                app.Do("tap " + Row(steps, "S-01"));
+                var step = app.WaitFor(l => l.EndsWith("entry entry: \"S-01\""));
                 Assert.IsType<CardUTransPage>(app.Page);
-                Assert.Contains(step, l => l.EndsWith("entry entry: \"Dichtung prüfen\""));
+                Assert.Contains(step, l => l.EndsWith("label NavTitleLabel: (1/2) Durchgeführte Schritte - Sichtprüfung"));
             }
         }
 
