@@ -29,6 +29,8 @@ namespace CyroTix.Tests.App
     public sealed class DemoApp : IDisposable
     {
         private readonly string _folder = Path.Combine(Path.GetTempPath(), "cyrotix-demoapp-" + Guid.NewGuid().ToString("N"));
+        /// <summary>The demo server's databases (the SQL Server stand-in's files).</summary>
+        private string Databases => Path.Combine(_folder, "databases");
         private readonly System.Diagnostics.Process _server;
         private readonly SynchronizationContext _context = SynchronizationContext.Current;
         private readonly string _directory = Environment.CurrentDirectory;
@@ -37,7 +39,7 @@ namespace CyroTix.Tests.App
         /// <summary>Starts the app, its server with the installations of <paramref name="installs"/> when given.</summary>
         public DemoApp(string installs = null)
         {
-            _server = DemoServerProcess.Start(Path.Combine(_folder, "databases"), out var port, installs);
+            _server = DemoServerProcess.Start(Databases, out var port, installs);
             Port = port;
             // The app's classes resolve from the container its Bootstrapper took at its first use.
             SetContainer(Bootstrapper.Container);
@@ -115,7 +117,7 @@ namespace CyroTix.Tests.App
         /// </summary>
         public object[] DbRow(string sql, params object[] values)
         {
-            using (var connection = new CyroTix.Stubs.SqlServerStandIn.StandInProviderFactory(Path.Combine(_folder, "databases"), _ => null).CreateConnection())
+            using (var connection = new CyroTix.Stubs.SqlServerStandIn.StandInProviderFactory(Databases, _ => null).CreateConnection())
             {
                 connection.ConnectionString = "Initial Catalog=CYROTIX_DEMO";
                 connection.Open();
