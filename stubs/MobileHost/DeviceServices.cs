@@ -79,13 +79,11 @@ namespace CyroTix.MobileHost
 			return Task.FromResult(true);
 		}
 
-		/// <summary>The appender lets go of the file, which is emptied, and opens it again to write on.</summary>
+		/// <summary>The file is emptied; the appender lets go of it (ActivateOptions closes its writer) and opens it again to write on.</summary>
 		public Task<bool> ResetLogs()
 		{
-			var appender = Appender;
-			appender.LockingModel.CloseFile();
 			File.WriteAllBytes(LogFile, new byte[0]);
-			appender.ActivateOptions();
+			Appender.ActivateOptions();
 			return Task.FromResult(true);
 		}
 

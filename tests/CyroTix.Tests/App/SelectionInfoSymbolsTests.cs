@@ -1,9 +1,11 @@
 using System;
+using System.Collections.Generic;
 using System.IO;
 using System.IO.Compression;
 using System.Linq;
 using CyroTix.Mobile.UI.Pages.ServiceCoordinator;
 using CyroTix.Mobile.UI.Pages.Symbols;
+using log4net.Util;
 using Xunit;
 
 namespace CyroTix.Tests.App
@@ -50,7 +52,10 @@ namespace CyroTix.Tests.App
 
                 app.Do("tap reset.png");
                 app.WaitFor(l => l.EndsWith("dialog: Warnung: Sind Sie sicher, dass Sie die Logdateien löschen möchten? [Ja | Nein]"));
-                app.Do("answer Ja");
+                var internalMessages = new List<LogLog>(); // log4net's own errors, which MobileHost's screen would print
+                using (new LogLog.LogReceivedAdapter(internalMessages))
+                    app.Do("answer Ja");
+                Assert.Empty(internalMessages);
                 // The app logs on into the emptied file, from its start.
                 app.Do("back");
                 app.TapAbove("Gerätesuche");
