@@ -258,10 +258,9 @@ namespace CyroTix.Selection.Common.Output
 			FieldMapEntry entry = Fieldmap.FirstOrDefault(fm => fm.ColumnNameAlias == col.ColumnName);
 			if (entry == null)
 				return false;
-			// With these aggregates, or with none, the column is treated as not unique for a
-			// record; any other aggregate counts as unique.
+			// With these aggregates the column is treated as not unique for a record; with none
+			// or any other aggregate it counts as unique.
 			switch (entry.AggregateFunction) {
-				case AggregateFunction.None:
 				case AggregateFunction.Hide:
 				case AggregateFunction.Min:
 				case AggregateFunction.Stdev:

@@ -27,6 +27,7 @@ using CyroTix.Db.Connectionlib.Transaction;
 using CyroTix.Server.DbLayer.Api.Lib.AppCommunication.Serializables.Export;
 using CyroTix.Server.DbLayer.Api.Lib.AppCommunication.Serializables.FromServerOnly;
 using CyroTix.Server.Network.Lib.Callable;
+using CyroTix.Restricts.Extension;
 
 namespace CyroTix.Selection.Common.Server
 {
@@ -55,7 +56,8 @@ namespace CyroTix.Selection.Common.Server
     /// <summary>
     /// The rows of the selection's page (<see cref="PagingSettings.Skip"/>, <see cref="PagingSettings.PageSize"/>; no page
     /// size gives all rows) in the order of its first field, then of the records' unique ids. Each filter word must be
-    /// part of one of the selection's visible text fields. The result always holds the unique id column.
+    /// part of one of the selection's visible text fields. The result always holds the unique id column; it covers one
+    /// mandator when the session's restrictions hold one (the client finds a row's table by its unique fields then).
     /// </summary>
     public ExecutionResult GetSelectionResult(Guid selectionId, PagingSettings pagingSettings, List<string> filters)
     {
@@ -84,7 +86,8 @@ namespace CyroTix.Selection.Common.Server
       var condition = filters == null ? null : SearchApi.TextCondition(tblNo, visibleFields, string.Join(" ", filters), args);
       var sql = SearchApi.SelectSql(tblNo, fieldmap.Select(e => e.FId), condition);
 
-      var table = SearchApi.Query(sql, SearchApi.Restrictions(null), args);
+      var restrictions = SearchApi.Restrictions(null);
+      var table = SearchApi.Query(sql, restrictions, args);
       for (var i = 0; i < fieldmap.Count; i++)
       {
         table.Columns[i].ColumnName = fieldmap[i].ColumnNameAlias;
@@ -101,6 +104,7 @@ namespace CyroTix.Selection.Common.Server
         QueryName = selection.Name.ToString(),
         Fieldmap = fieldmap,
         TotalRecords = table.Rows.Count,
+        OneMandatorResult = restrictions.GetMandatorIds().Count == 1,
         DataTableSurrogate = new DataTableSurrogate(table, paging.Skip, paging.PageSize > 0 ? paging.PageSize : -1)
       };
     }

@@ -10,8 +10,9 @@ namespace CyroTix.Tests.App
 {
     /// <summary>
     /// Issue #44's jobs 12 and 13 through the app's pages against the demo server, behind the licence check: the service
-    /// coordinator, the info page's log buttons (issue #49), the symbol picker. Job 11 (the selection "Alle Geräte") and
-    /// job 12's info page are asserted where job 9 opens them from the object/catalog overview (DemoRulesTests).
+    /// coordinator, the info page's log buttons (issue #49), the symbol picker, job 11's rows of "Alle Geräte" opening their
+    /// cards (issue #55). The selection's list and job 12's info page are asserted where job 9 opens them from the
+    /// object/catalog overview (DemoRulesTests).
     /// </summary>
     [Collection(CyroTix.Tests.Part008.UnityCollection.Name)]
     public sealed class SelectionInfoSymbolsTests
@@ -27,6 +28,29 @@ namespace CyroTix.Tests.App
                 Assert.IsType<ServiceCoordinatorPage>(app.Page);
                 app.Do("tap plus.png"); // the group "Geräte" opens: its favourite
                 Assert.Contains(app.Lines(), l => l.EndsWith("label: Alle Geräte"));
+            }
+        }
+
+        [Fact]
+        public void Selection_ARowOpensItsDevicesCard_SwipeNextTheNextRows()
+        {
+            using (var app = new DemoApp())
+            {
+                app.SignIn(compact: false);
+                app.TapAbove("Alle Geräte");
+                var lines = app.WaitFor(l => l.EndsWith(" label titleLabel: G-003"));
+                app.Do("tap " + DemoApp.No(lines, " label titleLabel: G-001", -1)); // the row's header
+                app.WaitFor(l => l.EndsWith(" entry entry: \"G-001\""));
+                app.Do("swipe next");
+                app.WaitFor(l => l.EndsWith(" entry entry: \"G-002\""));
+
+                app.Do("back");
+                app.WaitFor(l => l.StartsWith("=== SelectionPage"));
+                app.Do("set SearchEntry ventil");
+                for (var i = 0; i < 100 && app.Lines().Any(l => l.EndsWith(" label titleLabel: G-001")); i++)
+                    app.Do("print");
+                app.Do("tap " + DemoApp.No(app.Lines(), " label titleLabel: G-003", 2)); // the row's openCardTapArea
+                Assert.Contains(app.WaitFor(l => l.StartsWith("=== CardObjCatPage")), l => l.EndsWith(" entry entry: \"G-003\""));
             }
         }
 
