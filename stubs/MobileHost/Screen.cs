@@ -7,6 +7,7 @@ using System.Reflection;
 using System.Runtime.CompilerServices;
 using System.Text;
 using CyroTix.Framework.Collection;
+using CyroTix.Mobile.UI.Controls.Primitive;
 using CyroTix.Shared.Controls.DrawingContext;
 using Xamarin.Forms;
 using Xamarin.Forms.Internals;
@@ -330,6 +331,10 @@ namespace CyroTix.MobileHost
 					else if (words.Length < 2 || !Tap(Find(key)))
 						Console.WriteLine("! nothing to tap: " + line);
 					break;
+				case "hold":
+					if (words.Length < 2 || !Hold(Find(string.Join(" ", words.Skip(1)))))
+						Console.WriteLine("! nothing to hold: " + line);
+					break;
 				case "swipe":
 					if (words.Length < 2 || !Swipe(words[1] == "next" ? 1 : words[1] == "prev" ? -1 : 0))
 						Console.WriteLine("! nothing to swipe: " + line);
@@ -342,7 +347,7 @@ namespace CyroTix.MobileHost
 						Console.WriteLine("! nothing to scan: " + line);
 					break;
 				default:
-					Console.WriteLine("commands: print | set <name|#> <text> | tap <name|#|text|image|tab> | swipe <next|prev> | scan <text> | back | answer <button> | quit");
+					Console.WriteLine("commands: print | set <name|#> <text> | tap <name|#|text|image|tab> | hold <name|#|text> | swipe <next|prev> | scan <text> | back | answer <button> | quit");
 					break;
 			}
 			return true;
@@ -382,6 +387,18 @@ namespace CyroTix.MobileHost
 					if (step == 0 || index < 0 || index >= carousel.Children.Count)
 						return false;
 					carousel.CurrentPage = carousel.Children[index];
+					return true;
+				}
+			return false;
+		}
+
+		/// <summary>A long press on a list's row: as the phone's list renderer does, the row's list raises its long press with the row's item as sender.</summary>
+		private static bool Hold(Element element)
+		{
+			for (var e = element; e != null; e = e.Parent)
+				if (e is Cell cell && cell.Parent is CustomListView list)
+				{
+					list.OnLongPress(cell.BindingContext, new TappedEventArgs(null));
 					return true;
 				}
 			return false;

@@ -10,6 +10,7 @@ using CyroTix.DefLib.Common.Enum;
 using CyroTix.Dms.Lib.Documents;
 using CyroTix.Framework.Session;
 using CyroTix.Server.Configuration.Lib.Editors;
+using CyroTix.Server.Configuration.Lib.Util;
 using CyroTix.Server.CoreApi.Lib;
 using CyroTix.Server.DbLayer.Api.Lib.AppCommunication.Serializables;
 using CyroTix.Server.DbLayer.Api.Lib.AppCommunication.Serializables.FromServerOnly;
@@ -342,12 +343,12 @@ namespace CyroTix.Dms.Lib.Api
         }
 
         /// <summary>
-        /// The document's version control records in the order they were written.
+        /// The document's version control records, the newest (the current revision) first.
         /// </summary>
         public IEnumerable<DocumentRevision> BuildRevisions(StateTableKey documentRecordKey, RestrictionSet restrictionOptions
             , Guid? changeRangeGuid, CallSource callSource = CallSource.Client)
         {
-            return Revisions(documentRecordKey.UniqueId).Select(r => new DocumentRevision(
+            return Revisions(documentRecordKey.UniqueId).AsEnumerable().Reverse().Select(r => new DocumentRevision(
                 Text(r, FKenns.DmsVersionNo),
                 Text(r, FKenns.TransDescr),
                 Text(r, FKenns.DmsAktionAusführender),
@@ -457,7 +458,7 @@ namespace CyroTix.Dms.Lib.Api
                 { (int)FKenns.ParentUniqueId, documentId },
                 { (int)FKenns.DmsGlobalVersionNo, Revisions(documentId).Select(r => r.ValueType<int>(null, FKenns.DmsGlobalVersionNo, null) ?? 0).DefaultIfEmpty(0).Max() + 1 },
                 { (int)FKenns.AllState, (int)state },
-                { (int)FKenns.TransDescr, state.ToString() },
+                { (int)FKenns.TransDescr, Description(state) },
                 { (int)FKenns.DmsAktionAusführender, SecurityToken.FromThread().UserId },
                 { (int)FKenns.TransStartDate, now.Date },
                 { (int)FKenns.TransStartTime, new Intervall(now.Hour, now.Minute) },
@@ -466,6 +467,17 @@ namespace CyroTix.Dms.Lib.Api
                 { (int)FKenns.DmsAktionDateiname, basedOn == null ? null : Text(basedOn, FKenns.DmsAktionDateiname) },
                 { (int)FKenns.DmsHash, basedOn == null ? null : Text(basedOn, FKenns.DmsHash) }
             };
+        }
+
+        /// <summary>
+        /// A record's action: a check-in (commit) and a publication by their terms (TermsDefinitions.Dms.CheckedIn,
+        /// TermsDefinitions.Dms.Published), the other states by their names.
+        /// </summary>
+        private static string Description(VersionControlState state)
+        {
+            return state == VersionControlState.Committed || state == VersionControlState.Published
+                ? SvoAccessManager.Instance()[0].TermEntry("TermsDefinitions.Dms." + (state == VersionControlState.Committed ? "CheckedIn" : "Published")).DefaultValue
+                : state.ToString();
         }
 
         /// <summary>

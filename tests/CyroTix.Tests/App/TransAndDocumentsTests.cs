@@ -117,6 +117,64 @@ namespace CyroTix.Tests.App
             }
         }
 
+        /// <summary>
+        /// Job 8's history, newest first: the change of version shows the current version (1, then the new 2); a long press
+        /// on the newest row publishes into the device's Download folder (the newest row then the publication), on an older
+        /// checked-in row resets the document to that revision, and its Abrufen opens that revision's file.
+        /// </summary>
+        [Fact]
+        public void DocumentHistory_ShowsTheCurrentVersion_ItsRowsPublishResetAndOpen()
+        {
+            using (var app = new DemoApp())
+            {
+                OpenDocuments(app);
+                app.Do("tap HistoryIcon");
+                Assert.EndsWith(" label: 1", CurrentVersion(app));
+                app.Do("set NewValueEntry 2");
+                app.Do("tap CheckImage");
+                Assert.Equal("2 VersionNoChanged", Newest(History(app)));
+                Assert.EndsWith(" label: 2", CurrentVersion(app));
+
+                app.Do("tap CloseImage");
+                app.Do("hold " + DemoApp.No(app.WaitFor(l => l == "=== DocumentPage"), " cell:", 0));
+                app.TapAbove("Veröffentlichen");
+                app.WaitFor(l => l.EndsWith(" tap CheckImage"));
+                app.Do("tap CheckImage");
+                var published = Path.Combine(app.PhoneFolder, "Download", "datenblatt.txt");
+                app.WaitFor(l => File.Exists(published));
+                Assert.Equal("Datenblatt Antriebsmotor Band 3", File.ReadAllText(published).Trim());
+                Assert.Equal("2 Veröffentlicht", Newest(History(app)));
+
+                app.Do("hold Eingecheckt");
+                app.TapAbove("Zurücksetzen");
+                Assert.Equal("1 RevertToRevision", Newest(History(app)));
+                File.Delete(published);
+                app.Do("hold Eingecheckt");
+                app.TapAbove("Abrufen");
+                app.WaitFor(l => File.Exists(published));
+                Assert.Equal("Datenblatt Antriebsmotor Band 3", File.ReadAllText(published).Trim());
+            }
+        }
+
+        /// <summary>The change of version's page for the document; returns its line of the current version.</summary>
+        private static string CurrentVersion(DemoApp app)
+        {
+            app.Do("tap ChangeVersionDocument");
+            var lines = app.WaitFor(l => l.EndsWith("label: Aktuelle Versionsnummer:"));
+            return lines[Array.FindIndex(lines, l => l.EndsWith("label: Aktuelle Versionsnummer:")) + 1];
+        }
+
+        /// <summary>The document's history, shown once the page has listed it anew (after a shown one: its icon untapped again).</summary>
+        private static string[] History(DemoApp app)
+        {
+            app.WaitFor(l => l.EndsWith(" tap HistoryIcon"));
+            return app.Do("tap HistoryIcon");
+        }
+
+        /// <summary>The history's first row: its version and action.</summary>
+        private static string Newest(string[] lines) =>
+            string.Join(" ", lines.SkipWhile(l => !l.EndsWith(" cell:")).Skip(1).Take(2).Select(l => l.Split(": ", 2)[1]));
+
         /// <summary>Signs in and opens the documents page of G-002's card; returns the screen once it lists the demo's document.</summary>
         private static string[] OpenDocuments(DemoApp app)
         {

@@ -64,7 +64,7 @@ namespace CyroTix.Tests.Part007
 				Assert.Equal(second, Download(dms, current));
 				Assert.Equal(first, Download(dms, dms.View(null, null, guid, null, "1")));
 				Assert.Null(dms.View(null, null, guid, null, null, "png"));
-				Assert.Equal(new[] { null, "1", "1", "2" }, dms.BuildRevisions(document.Key, null, null).Select(r => r.Revision));
+				Assert.Equal(new[] { "2 Eingecheckt", "1 CheckedOut", "1 Eingecheckt", " Eingecheckt" }, dms.BuildRevisions(document.Key, null, null).Select(r => r.Revision + " " + r.AllDesc));
 
 				Assert.True(dms.RevertToRevision(guid, "1", null));
 				Assert.Equal(first, Download(dms, dms.View(null, null, guid, null)));

@@ -1232,10 +1232,7 @@ namespace CyroTix.Mobile.UI.Pages.Card
                     case DocumentAction.ChangeVersion:
                     {
                         Action doAction = () => { DmsManager.ChangeDocumentVersion(DocumentActionsPage.View.DocumentGuId, DocumentActionsPage.View.NewValue, DocumentActionsPage.View.Comment); };
-                        ContainerPage.LoadInBackground(doAction, DisplayMessage(document.Action));
-                        // ChangeVersion passes no finish callback, so the refresh is requested
-                        // right after scheduling rather than after the version change.
-                        UpdateDocumentList();
+                        ContainerPage.LoadInBackground(doAction, DisplayMessage(document.Action), () => UpdateDocumentList());
                         break;
                     }
                     case DocumentAction.Category:
