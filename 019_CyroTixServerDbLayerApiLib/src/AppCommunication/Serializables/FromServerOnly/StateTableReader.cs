@@ -385,9 +385,7 @@ namespace CyroTix.Server.DbLayer.Api.Lib.AppCommunication.Serializables.FromServ
         /// </summary>
         public T? DbValueType<T>(ChangeRangeAdapter changeRange, IField field, IApiSession session) where T : struct
         {
-            var value = this.DbValue<object>(changeRange, field, session);
-            // As in ValueType: a SmallNumber column (SMALLINT) comes back as short.
-            return value == null || value is T ? (T?)value : (T)Convert.ChangeType(value, typeof(T), System.Globalization.CultureInfo.InvariantCulture);
+            return AsValueType<T>(this.DbValue<object>(changeRange, field, session));
         }
 
         public bool IsTemplateInDb(ChangeRangeAdapter changeRange, IApiSession session)
@@ -481,8 +479,15 @@ namespace CyroTix.Server.DbLayer.Api.Lib.AppCommunication.Serializables.FromServ
         /// </summary>
         public T? ValueType<T>(ChangeRangeAdapter changeRange, IField field, IApiSession session) where T : struct
         {
-            var value = this.Value<object>(changeRange, field, session);
-            // A SmallNumber column (SMALLINT) comes back as short; it is read as the wanted number type.
+            return AsValueType<T>(this.Value<object>(changeRange, field, session));
+        }
+
+        /// <summary>
+        /// A value read as the wanted value type: a SmallNumber column (SMALLINT) comes back as short and is read as the
+        /// wanted number type.
+        /// </summary>
+        private static T? AsValueType<T>(object value) where T : struct
+        {
             return value == null || value is T ? (T?)value : (T)Convert.ChangeType(value, typeof(T), System.Globalization.CultureInfo.InvariantCulture);
         }
 
