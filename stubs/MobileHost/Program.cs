@@ -27,16 +27,31 @@ namespace CyroTix.MobileHost
 			Start(Environment.GetEnvironmentVariable("CYROTIX_MOBILE_HOME")
 				?? Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.Personal), ".cyrotix-mobile"));
 
+			// The lines are read on another thread, the next one once the screen is printed after the last; this thread
+			// keeps running what the app posts to it, as the phone's UI thread does, and prints the screen when it changes.
 			var running = true;
+			string shown = null;
+			var prompted = new SemaphoreSlim(0);
+			new Thread(() =>
+			{
+				while (prompted.Wait(Timeout.Infinite))
+				{
+					var line = Console.ReadLine();
+					MainLoop.Post(line == null ? (Action)(() => running = false) : () => { running = Screen.Execute(line); shown = null; });
+				}
+			}) { IsBackground = true }.Start();
 			while (running)
 			{
 				MainLoop.Pump(TimeSpan.FromMilliseconds(300));
-				Console.Write(Screen.Render());
+				var screen = Screen.Render();
+				if (!running || screen == shown)
+					continue;
+				var answered = shown == null;
+				shown = screen;
+				Console.Write(screen);
 				Console.Write("> ");
-				var line = Console.ReadLine();
-				if (line == null)
-					break;
-				running = Screen.Execute(line);
+				if (answered)
+					prompted.Release();
 			}
 			MainLoop.Pump(TimeSpan.FromMilliseconds(300));
 			return 0;
