@@ -81,6 +81,14 @@ namespace CyroTix.DefLib.Access.View.Selection
 		}
 
 		/// <summary>
+		/// Takes the field out of the view; SelectionFields only hands out copies.
+		/// </summary>
+		internal void Remove(SelectionField field)
+		{
+			_fields.Remove(field.FId);
+		}
+
+		/// <summary>
 		/// Distinct hierarchy names of fields that have a catalog, in field order.
 		/// </summary>
 		public List<string> GetUsedHirasNames()
