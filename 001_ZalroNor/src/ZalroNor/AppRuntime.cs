@@ -618,7 +618,7 @@ namespace ZalroNor
                                 // When the requested id belongs to the work package (1), a
                                 // progression stop ends the whole search. It returns the same
                                 // tuple shape as a stopping rule.
-                                if (packageId == "1")
+                                if (packageId.Split('.')[0] == "1")
                                 {
                                     _debugger.DebugStackAddStop(id, context);
                                     return new Tuple<object, string>(resultTmp, ruleName);
