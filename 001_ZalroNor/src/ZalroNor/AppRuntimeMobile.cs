@@ -348,7 +348,7 @@ namespace ZalroNor
                     if (ps != null && ps.StopPackageProgression)
                     {
                         // the available packages that will be used are only those that depend on the container, all others are returned
-                        if (splittedId.Item1 == "1")
+                        if (packageId == 1)
                             return new Tuple<object, string>(ruleResult, workingScriptName);
 
                         if (visitedPackageIdList == null)
