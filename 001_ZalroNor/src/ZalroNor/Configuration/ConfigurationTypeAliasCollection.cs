@@ -44,7 +44,7 @@ namespace ZalroNor.Configuration
             new Tuple<String, String>("CyroTix.Process.UI.Mail.Email, cyrotix.process.ui", "CyroTix.Process.Lib.Mail.Email, cyrotix.process.lib"),
             new Tuple<String, String>("CyroTix.Process.UI.Mail.MailAttachment, cyrotix.process.ui", "CyroTix.Process.Lib.Mail.MailAttachment, cyrotix.process.lib"),
             new Tuple<String, String>("CyroTix.Process.UI.Mail.Appointment, cyrotix.process.ui" , "CyroTix.Process.Lib.Mail.Appointment, cyrotix.process.lib"),
-            new Tuple<String, String>("CyroTix.Process.UI.Mail.MailAddress, cyrotix.process.ui", "CyroTix.Process.UI.Mail.MailAddress, cyrotix.process.lib"),
+            new Tuple<String, String>("CyroTix.Process.UI.Mail.MailAddress, cyrotix.process.ui", "CyroTix.Process.Lib.Mail.MailAddress, cyrotix.process.lib"),
             new Tuple<String, String>("CyroTix.Process.UI.Mail.EventParticipant, cyrotix.process.ui", "CyroTix.Process.Lib.Mail.EventParticipant, cyrotix.process.lib"),
             new Tuple<String, String>("CyroTix.Process.UI.Mail.MailContentAttachment, cyrotix.process.ui", "CyroTix.Process.Lib.Mail.MailContentAttachment, cyrotix.process.lib"),
 
