@@ -422,9 +422,9 @@ namespace ZalroNor.Context.Impl
                                     {
                                         charlist.Add(c);
                                     }
-                                    // Sorts without checking comparability, so elements that do
-                                    // not implement IComparable make this throw.
-                                    var sorted = charlist.OrderBy(x => x).ToArray();
+                                    // Sorts only when every element implements IComparable;
+                                    // otherwise the collected order is kept.
+                                    var sorted = charlist.All(x => x is IComparable) ? charlist.OrderBy(x => x).ToArray() : charlist.ToArray();
                                     list.Add(key + ":" + string.Join(",", sorted));
                                 }
                                 else
@@ -472,7 +472,7 @@ namespace ZalroNor.Context.Impl
                                     {
                                         charlist.Add(c);
                                     }
-                                    var sorted = charlist.OrderBy(x => x).ToArray();
+                                    var sorted = charlist.All(x => x is IComparable) ? charlist.OrderBy(x => x).ToArray() : charlist.ToArray();
                                     list.Add(key + ":" + string.Join(",", sorted));
                                 }
                                 else
