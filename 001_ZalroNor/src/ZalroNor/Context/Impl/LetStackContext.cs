@@ -89,7 +89,7 @@ namespace ZalroNor.Context.Impl
                     foreach (var kvp in context)
                     {
                         // The XOR of the hash codes of the key/value pairs across every level.
-                        hashCode ^= kvp.GetHashCode();
+                        hashCode ^= unchecked(kvp.Key.GetHashCode() * 31 + (kvp.Value == null ? 0 : kvp.Value.GetHashCode()));
                     }
                 }
                 return hashCode;
