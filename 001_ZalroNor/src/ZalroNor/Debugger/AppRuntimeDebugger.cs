@@ -221,8 +221,12 @@ namespace ZalroNor.Debugger
 		{
 			if (string.IsNullOrEmpty(ruleId))
 			{
-				// An empty rule id clears the breakpoints of every debugger, not just this one.
-				_breakPointDictionary.Clear();
+				// An empty rule id clears all breakpoints of this debugger.
+				Dictionary<string, List<int>> breakpoints;
+				if (_breakPointDictionary.TryGetValue(debuggerId, out breakpoints) && breakpoints != null)
+				{
+					breakpoints.Clear();
+				}
 				return;
 			}
 			_breakPointDictionary[debuggerId].Remove(ruleId.ToLowerInvariant());
@@ -512,7 +516,7 @@ namespace ZalroNor.Debugger
 			}
 			else
 			{
-				if (givenDebugValueType.GetCustomAttributes(typeof (SerializableAttribute), false).Any())
+				if (debugValue.GetType().GetCustomAttributes(typeof (SerializableAttribute), false).Any())
 				{
 					return debugWrapper;
 				}
@@ -627,9 +631,9 @@ namespace ZalroNor.Debugger
 
 		private string GetThreadDebugger()
 		{
-			// The user of the last checked brick takes precedence over the caller's own token,
-			// because step commands arrive on a different thread than the halted one.
-			var waveUser = _brickExecutionUserName ?? SecurityToken.FromThread().UserId;
+			// The user of the halted thread, else of the last checked brick, takes precedence over
+			// the caller's own token, because step commands arrive on a different thread than the halted one.
+			var waveUser = _reachedBreakPoint?.DebuggedThreadOwnerId ?? _brickExecutionUserName ?? SecurityToken.FromThread().UserId;
 
 			if (!ThreadDebuggerDictionary.ContainsKey(waveUser))
 			{
@@ -777,7 +781,7 @@ namespace ZalroNor.Debugger
 			_ruleStep = null;
 
 			// Halts at the given brick on any thread; it is cleared on the next halt.
-			_singleUseBreakpoint = new Tuple<string, int>(ruleId, brickId);
+			_singleUseBreakpoint = new Tuple<string, int>(ruleId?.ToLowerInvariant(), brickId);
 
 			var tempResetEvent = _reachedBreakPoint.AutoResetEvent;
 			_reachedBreakPoint = null;
@@ -807,7 +811,7 @@ namespace ZalroNor.Debugger
 
 			var lastDebuggedThreadID = Thread.CurrentThread.ManagedThreadId;
 
-			_ruleStep = new Tuple<string, int>(ruleId, lastDebuggedThreadID);
+			_ruleStep = new Tuple<string, int>(ruleId?.ToLowerInvariant(), lastDebuggedThreadID);
 
 			var tempResetEvent = _reachedBreakPoint.AutoResetEvent;
 			_reachedBreakPoint = null;
@@ -966,9 +970,10 @@ namespace ZalroNor.Debugger
 				}
 				var debuggerName = kvp.Value.DebuggerUserName;
 
-				// Keyed by debugger name, so a debugger holding two claims makes Add throw on the
-				// duplicate key.
-				pairs.Add(debuggerName, debugTargetUserName);
+				// Keyed by debugger name, so the targets of a debugger holding several claims are
+				// joined into one entry.
+				string existingTargets;
+				pairs[debuggerName] = pairs.TryGetValue(debuggerName, out existingTargets) ? existingTargets + ", " + debugTargetUserName : debugTargetUserName;
 			}
 
 			return pairs;
