@@ -23,8 +23,16 @@ namespace ZalroNor.Error
         public IErrorLogEntry[] RetrieveErrorList()
         {
 
-            // Reads without taking _errorLogLock, unlike Log.
-            return _errorLog.ToArray();
+            // Reads under _errorLogLock, like Log.
+            _errorLogLock.AcquireReaderLock(1000);
+            try
+            {
+                return _errorLog.ToArray();
+            }
+            finally
+            {
+                _errorLogLock.ReleaseReaderLock();
+            }
         }
 
         #region construction
