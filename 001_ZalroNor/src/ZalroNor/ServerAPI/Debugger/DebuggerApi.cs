@@ -41,9 +41,10 @@ namespace ZalroNor.ServerAPI.Debugger
 		
 		public bool Filter(AppCommunicationCallMessage msg, IAppCommunicationEndPoint endpoint)
 		{
-			// only methods with a parameter named exactly "installId" are checked; other spellings
-			// such as "installid" pass through.
-			var paramIdx = Array.FindIndex(_remoteTable.ResolveMethod(msg.TargetMethod).GetParameters(), n => n.Name == "installId");
+			// methods with a parameter named "installId" in any letter case are checked, except
+			// registering a new debugger, which has no registration to check yet.
+			var method = _remoteTable.ResolveMethod(msg.TargetMethod);
+			var paramIdx = method.Name == nameof(IDebuggerCommunicationApi.RegisterNewDebugger) ? -1 : Array.FindIndex(method.GetParameters(), n => string.Equals(n.Name, "installId", StringComparison.OrdinalIgnoreCase));
 			if (paramIdx != -1)
 			{
 				// the args must be an object array in the same order as the method parameters.
