@@ -16,7 +16,8 @@ namespace ZalroNor.ServerAPI.DynamicResolver
         public DateTime GetLastChange(string dll, int packageId)
         {
             var dataPath = CallableFactory.Call<IAdminApi>().GetDataPath(SecurityToken.InstallIdFromThread());
-            // the dll name is not reduced to a file name here, unlike in LoadDll.
+            // the dll name is reduced to a file name here, as in LoadDll.
+            dll = Path.GetFileName(dll);
             return File.GetLastWriteTimeUtc(Path.Combine(dataPath, GetServerDllPath(dll, packageId)));
         }
 
