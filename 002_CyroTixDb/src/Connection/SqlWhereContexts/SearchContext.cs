@@ -178,11 +178,11 @@ namespace CyroTix.Db.Connection.SqlWhereContexts
                     if (context.Priorities == null)
                         context.Priorities = new Dictionary<SimpleField, int>();
 
-                    // The key is built from the passed field, not from the catalog field, so every
-                    // loop pass writes the same entry and the last positive SearchPriority wins.
-                    // With priorities 3 then 5, the entry ends as 5.
+                    // The key is built from the catalog field, matching the entries in Fields, so
+                    // every catalog field keeps its own SearchPriority.
+                    // With priorities 3 and 5 on two fields, both entries are kept.
                     if (field.Table != null)
-                        context.Priorities[new SimpleField(field.FId, field.Table.TableNo, 0)] = fieldInCatalog.SearchPriority;
+                        context.Priorities[new SimpleField(fieldInCatalog.FId, fieldInCatalog.TableNo, fieldInCatalog.CatalogSourceFId)] = fieldInCatalog.SearchPriority;
                 }
             }
 
