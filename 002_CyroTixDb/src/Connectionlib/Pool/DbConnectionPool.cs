@@ -395,7 +395,13 @@ namespace CyroTix.Db.Connectionlib.Pool
         {
             try
             {
-                return _innerFactory.CreateConnection(installId, null) != null;
+                var con = _innerFactory.CreateConnection(installId, null);
+                if (con == null)
+                {
+                    return false;
+                }
+                con.Dispose();
+                return true;
             }
             catch (Exception)
             {
