@@ -141,7 +141,7 @@ namespace CyroTix.Db.Connectionlib.RecordSet.DataSet
         {
             if (Tables[0].Rows.Count > row && Tables[0].Columns.Contains(col))
             {
-                return Val2Str(row, Tables[0].Columns[col].ToString());
+                return Val2Str(row, Tables[0].Columns[col].Ordinal, defaultVal);
             }
 
             return defaultVal;
@@ -257,7 +257,7 @@ namespace CyroTix.Db.Connectionlib.RecordSet.DataSet
         {
             if (!row.Table.Columns.Contains(colname))
                 return defaultVal;
-            return (int)((row[colname]));
+            return RowValue(row[colname], defaultVal);
         }
         /// <summary>
         /// Return the value of the column named by the given colname in the given data row with the type of the given default value.
