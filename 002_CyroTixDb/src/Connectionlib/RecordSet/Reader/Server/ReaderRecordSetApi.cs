@@ -67,6 +67,11 @@ namespace CyroTix.Db.Connectionlib.RecordSet.Reader.Server
             }
             else
             {
+                ReaderRecordSet previous;
+                if (Recordsets.TryGetValue(recordsetId.Value, out previous) && !ReferenceEquals(previous, readerRecordSet))
+                {
+                    previous.Dispose();
+                }
                 Recordsets[recordsetId.Value] = readerRecordSet;
             }
 
