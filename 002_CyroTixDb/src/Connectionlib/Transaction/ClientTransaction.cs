@@ -77,6 +77,7 @@ namespace CyroTix.Db.Connectionlib.Transaction
             trans.OnFinish += (x, reason) =>
             {
                 channel.OnClose -= removeDelegate;
+                ClientTransactions.Remove(key);
             };
 
             return new ClientTransaction(Framework.Session.SecurityToken.InstallIdFromThread(), trans.Id);
