@@ -43,12 +43,13 @@ namespace CyroTix.Db.Connectionlib.Transaction
         {
             try
             {
-                // A closed connection is not committed but is still freed and reported as a
-                // commit.
-                if (!_connection.IsClosed)
+                // A closed connection cannot be committed, so Commit throws instead of
+                // reporting a commit.
+                if (_connection.IsClosed)
                 {
-                    _connection.Commit();
+                    throw new InvalidOperationException("connection is closed, transaction cannot be committed");
                 }
+                _connection.Commit();
                 // The connection is cleared before OnFinish fires, so listeners already see
                 // IsFinished as true.
                 _pool.FreeConnection(_connection, _fromDatamanagement);
