@@ -24,7 +24,7 @@ namespace CyroTix.DbLayer.Lib.Parser.Structure
 
         [XmlIgnoreAttribute]
         public INode Parent { get { return _parent; } set { _parent = value; } }
-        [XmlElement("Parent")]
+        [XmlIgnoreAttribute]
         public Node ParentXml { get { return (Node)_parent; } set { _parent = value; } }
 
         [XmlIgnoreAttribute] // childnodes gets serialized manually as ChildNodesXml
@@ -53,7 +53,7 @@ namespace CyroTix.DbLayer.Lib.Parser.Structure
         {
             get
             {
-                return ChildNodes.Select(item => (Node)item).ToArray();
+                return ChildNodes?.Select(item => (Node)item).ToArray();
             }
             set
             {
@@ -235,7 +235,7 @@ namespace CyroTix.DbLayer.Lib.Parser.Structure
                 return ancestorId;
             }
 
-            var ancestor = ChildNodes.FirstOrDefault(curNode => curNode.Ident == ident) ?? ancestorId.Parent?.GetAncestor(ident);
+            var ancestor = parent.GetAncestor(ident);
             return ancestor;
         }
 
@@ -282,10 +282,10 @@ namespace CyroTix.DbLayer.Lib.Parser.Structure
             {
                 if (child.Ident.Equals(ident))
                 {
-                    if (!_nodeType.Equals(NodeType.Token))
+                    if (!child.Type.Equals(NodeType.Token))
                     {
                         child.ChildNodes = null;
-                        _nodeType = NodeType.Token;
+                        child.Type = NodeType.Token;
                         child.Value = value;
                     }
                     else
@@ -293,9 +293,9 @@ namespace CyroTix.DbLayer.Lib.Parser.Structure
                         child.Value = value;
                     }
                 }
-                else
+                else if (child.ChildNodes != null)
                 {
-                    child.ReplaceNodeValue(value);
+                    (child as Node)?.ReplaceChildValues(ident, value);
                 }
             }
         }
@@ -348,7 +348,7 @@ namespace CyroTix.DbLayer.Lib.Parser.Structure
 
         public void ResetType()
         {
-            if (ChildNodes != null)
+            if (ChildNodes != null && ChildNodes.Count > 0)
             {
                 foreach (var child in ChildNodes)
                 {
@@ -409,6 +409,11 @@ namespace CyroTix.DbLayer.Lib.Parser.Structure
         public List<INode> GetParents(NodeIdent ident)
         {
             var result = new List<INode>();
+
+            if (_parent == null)
+            {
+                return result;
+            }
 
             if (_parent.Ident.Equals(ident))
             {
