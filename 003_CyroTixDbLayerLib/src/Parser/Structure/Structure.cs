@@ -272,12 +272,12 @@ namespace CyroTix.DbLayer.Lib.Parser.Structure
             var columnNameIdent = new Node(NodeIdent.Ident);
             var columnNameEnclosedIdent = new Node(NodeIdent.EnclosedIdent);
             columnNameEnclosedIdent.AddChild(NodeIdent.OpeningBracketToken, "[");
-            // With a prefix, the prefix and the dot sit inside the same brackets, giving [T.Col].
+            // With a prefix, the prefix and the dot precede the brackets, giving T.[Col].
             if (!string.IsNullOrEmpty(tableNamePrefix))
             {
                 tableNamePrefix = tableNamePrefix.Trim().Replace("[", "").Replace("]", "");
-                columnNameEnclosedIdent.AddChild(CreateTableNamePrefixNode(tableNamePrefix));
-                columnNameEnclosedIdent.AddChild(NodeIdent.DotToken, ".");
+                columnNameNode.AddChild(CreateTableNamePrefixNode(tableNamePrefix));
+                columnNameNode.AddChild(NodeIdent.DotToken, ".");
             }
             columnNameEnclosedIdent.AddChild(NodeIdent.IdentToken, columnName);
             columnNameEnclosedIdent.AddChild(NodeIdent.ClosingBracketToken, "] ");
@@ -333,7 +333,7 @@ namespace CyroTix.DbLayer.Lib.Parser.Structure
             if (!string.IsNullOrEmpty(rowNumberExprAlias))
             {
                 fieldExpressionNode.AddChild(NodeIdent.AsToken, "AS ");
-                fieldExpressionNode.AddChild(CreateColumnAliasNode("rowNumber"));
+                fieldExpressionNode.AddChild(CreateColumnAliasNode(rowNumberExprAlias));
             }
 
             return fieldExpressionNode;
@@ -357,7 +357,7 @@ namespace CyroTix.DbLayer.Lib.Parser.Structure
             if (!string.IsNullOrEmpty(rowNumberExprAlias))
             {
                 fieldExpressionNode.AddChild(NodeIdent.AsToken, "AS ");
-                fieldExpressionNode.AddChild(CreateColumnAliasNode("rowNumber"));
+                fieldExpressionNode.AddChild(CreateColumnAliasNode(rowNumberExprAlias));
             }
 
             return fieldExpressionNode;
