@@ -39,9 +39,9 @@ namespace CyroTix.DbLayer.Lib.Restricts
         private static void AddRestriction(INode table, RestrictInfo restriction)
         {
             table.Type = NodeType.Token;
-            var value = string.Format("(SELECT * FROM {0} {0}_RESTR WHERE {1} {2} {3}{4}) {0}",
+            var value = string.Format("(SELECT * FROM {0} {0}_RESTR WHERE {1} {2} {3}{4})",
                restriction.TableName, restriction.ColumnName, restriction.ResOperator, restriction.Value, restriction.SingleDbRestriction);
-            if (table.GetSibling(NodeIdent.TableAlias) != null)
+            if (table.GetSibling(NodeIdent.TableAlias) == null)
             {
                 value += " ";
                 value += restriction.TableName;
@@ -71,7 +71,7 @@ namespace CyroTix.DbLayer.Lib.Restricts
             {
                 foreach (RestrictInfo ris in restrictInfos)
                 {
-                    if (nodenorm.GetChild(NodeIdent.IdentToken).Value.Trim().Equals(ris.TableName))
+                    if (nodenorm.GetChild(NodeIdent.IdentToken).Value.Trim().Equals(ris.TableName, StringComparison.OrdinalIgnoreCase))
                     {
                         dic.Add(nodenorm, ris);
                     }
