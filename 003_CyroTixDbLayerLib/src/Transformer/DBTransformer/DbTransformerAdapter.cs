@@ -431,7 +431,7 @@ namespace CyroTix.DbLayer.Lib.Transformer.DBTransformer
             {
                 case 120:
                     //inRange('yyyy-mm-dd hh:mi:ss(24h)')
-                    return "'yyyy-mm-dd hh:mm:ss'";
+                    return "'yyyy-mm-dd hh:mi:ss'";
                 case 121:
                     //inRange('yyyy-mm-dd hh:mi:ss.mmm(24h)')
                     return "'yyyy-mm-dd hh:mi:ss.mmm'";
