@@ -91,17 +91,23 @@ namespace CyroTix.DbLayer.Lib.Transformer.MetaInformationTransformer
                 {
                     var pos = fieldExprList.ChildNodes.IndexOf(exprToRemove);
                     // The field and value lists alternate item and separator. The first item drops
-                    // the separator after it, and any other item drops the one before it. Example:
+                    // the separator after it, if any, and any other item drops the one before it. Example:
                     // for "a , b , c", removing b (index 2) also removes the comma at index 1.
-                    var sepToRemove = pos == 0 ? fieldExprList[pos + 1] : fieldExprList[pos - 1];
-                    fieldExprList.RemoveChild(sepToRemove);
+                    var sepToRemove = pos == 0 ? (fieldExprList.ChildNodes.Count > 1 ? fieldExprList[pos + 1] : null) : fieldExprList[pos - 1];
+                    if (sepToRemove != null)
+                    {
+                        fieldExprList.RemoveChild(sepToRemove);
+                    }
                     fieldExprList.RemoveChild(exprToRemove);
                     // The value list is assumed to mirror the field list's layout, so the same
                     // index picks the matching value and separator. The value is fetched before
                     // the separator is removed, so the index is still valid.
-                    sepToRemove = pos == 0 ? valueList[pos + 1] : valueList[pos - 1];
+                    sepToRemove = pos == 0 ? (valueList.ChildNodes.Count > 1 ? valueList[pos + 1] : null) : valueList[pos - 1];
                     var valToRemove = valueList[pos];
-                    valueList.RemoveChild(sepToRemove);
+                    if (sepToRemove != null)
+                    {
+                        valueList.RemoveChild(sepToRemove);
+                    }
                     valueList.RemoveChild(valToRemove);
                 }
             }
