@@ -80,7 +80,7 @@ namespace CyroTix.DbLayer.Lib.Transformer.MetaInformationTransformer.ResolveFunc
 
             // The aliases are inserted into the pattern unescaped, so regex metacharacters in an
             // alias change what matches. The ON text must be enclosed in single quotes.
-            Regex r = new Regex("'(?<LeftTableAlias>" + joinInfo.LeftTableAlias + @")[.](?<LeftTblColumn>.+)(?<compareOp>[IS(IS NOT)(>=)(<=)(!=)(<>)=(==)><])(?<RightTableAlias>" + joinInfo.RightTableAlias + @")[.](?<RightTblColumn>.+)'");
+            Regex r = new Regex("'(?<LeftTableAlias>" + joinInfo.LeftTableAlias + @")[.](?<LeftTblColumn>.+?)(?<compareOp>IS NOT|IS|>=|<=|!=|<>|==|=|>|<)(?<RightTableAlias>" + joinInfo.RightTableAlias + @")[.](?<RightTblColumn>.+)'");
 
             MatchCollection onStmtMatches = r.Matches(joinInfo.OnStmt);
 
