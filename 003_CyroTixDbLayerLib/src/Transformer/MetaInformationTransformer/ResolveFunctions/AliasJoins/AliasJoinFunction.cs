@@ -48,8 +48,7 @@ namespace CyroTix.DbLayer.Lib.Transformer.MetaInformationTransformer.ResolveFunc
         }
 
         /// <summary>
-        /// The parameter i is the argument index of the left pair, not a join index; only the
-        /// transaction-to-transaction branch uses it.
+        /// The parameter i is the argument index of the left pair, not a join index.
         /// </summary>
         protected void GenerateJoinInfo ( int leftDefTblNr , string leftDefTblAlias , 
                                           int rightDefTblNr , string rightDefTblAlias , int i ) {
@@ -123,10 +122,10 @@ namespace CyroTix.DbLayer.Lib.Transformer.MetaInformationTransformer.ResolveFunc
 
             // T_TRANS JOIN T_TRANS
             if ( ( ( this.LeftDefTable is DefDbTrans ) & ( this.RightDefTable is DefDbTrans ) ) ) {
-                // Uses argument index i to address the list, so it depends on how many join infos
-                // earlier pairs produced; with i = 0 the index is -1.
-                this.ListOfJoinInfos[( i - 1 )].LeftTableAlias = leftDefTblAlias;
-                this.ListOfJoinInfos[( i )].RightTableAlias = rightDefTblAlias;
+                // Addresses the last two join infos, which this call produced through the link
+                // table.
+                this.ListOfJoinInfos[( this.ListOfJoinInfos.Count - 2 )].LeftTableAlias = leftDefTblAlias;
+                this.ListOfJoinInfos[( this.ListOfJoinInfos.Count - 1 )].RightTableAlias = rightDefTblAlias;
                 return;
             }
 
