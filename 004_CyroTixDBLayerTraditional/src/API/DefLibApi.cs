@@ -2660,6 +2660,8 @@ namespace CyroTix.DBLayer.Traditional.API
         public string GetTabName(IAppContext env, int objTblNo, int transTblNo)
         {
             DefView defView = DefUtils.DefView(SecurityToken.FromThread().DefWorld, objTblNo);
+            if (defView == null)
+                return null;
             // Trans 0 asks for the object's own view name rather than a tab.
             if (transTblNo == 0)
                 return defView.Name;
@@ -2701,6 +2703,8 @@ namespace CyroTix.DBLayer.Traditional.API
         public IList<int> GetRangeFields(IAppContext env, int defno, string rangeIdentifier)
         {   
             var defView = DefViewWorld.CreateDefViewWorld().Tables(defno);
+            if (defView == null)
+                return null;
             var cardViewNormal = defView.CardView as CardViewNormal;
             CardRange range;
             if (cardViewNormal != null)
@@ -2736,6 +2740,8 @@ namespace CyroTix.DBLayer.Traditional.API
         public IList<string> GetRangesId(IAppContext env, int defno)
         {
             DefView defView = DefViewWorld.CreateDefViewWorld().Tables(defno);
+            if (defView == null)
+                return null;
             var cardViewNormal = defView.CardView as CardViewNormal;
             if (cardViewNormal != null)
             {
@@ -2758,6 +2764,8 @@ namespace CyroTix.DBLayer.Traditional.API
         public string GetRangeName(IAppContext env, int defno, string rangeId)
         {
             DefView defView = DefViewWorld.CreateDefViewWorld().Tables(defno);
+            if (defView == null)
+                return null;
             var cardViewNormal = defView.CardView as CardViewNormal;
             CardRange range;
             if (cardViewNormal != null)
@@ -2783,7 +2791,7 @@ namespace CyroTix.DBLayer.Traditional.API
         public IDictionary<string, int> CardViewUTranses(IAppContext env, int transTblNo)
         {
             var utranses = new Dictionary<string, int>();
-            var cardViewNormal = DefUtils.DefView(SecurityToken.FromThread().DefWorld, transTblNo).CardView as CardViewNormal;
+            var cardViewNormal = DefUtils.DefView(SecurityToken.FromThread().DefWorld, transTblNo)?.CardView as CardViewNormal;
             if (cardViewNormal?.CardRanges == null)
                 return utranses;
             foreach (var cr in cardViewNormal.CardRanges)
