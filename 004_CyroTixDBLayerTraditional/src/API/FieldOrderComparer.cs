@@ -24,10 +24,9 @@ namespace CyroTix.DBLayer.Traditional.API
 
         public int Compare(IRecord x, IRecord y)
         {
-            // A null record or null key sorts first, and x is checked before y, so two such
-            // records give -1 both ways.
+            // A null record or null key sorts first, and two such records compare as 0.
             if (x == null || x.Key == null)
-                return -1;
+                return (y == null || y.Key == null) ? 0 : -1;
 
             DefDb dbX = x.Key.DefDb();
 
