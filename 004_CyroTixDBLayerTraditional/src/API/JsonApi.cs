@@ -1003,8 +1003,24 @@ namespace CyroTix.DBLayer.Traditional.API
             {
                 return new List<Guid>(source.Values<Guid>());
             }
+            if (target == typeof(List<short>))
+            {
+                return new List<short>(source.Values<short>());
+            }
+            if (target == typeof(List<ushort>))
+            {
+                return new List<ushort>(source.Values<ushort>());
+            }
+            if (target == typeof(List<byte>))
+            {
+                return new List<byte>(source.Values<byte>());
+            }
+            if (target.IsArray && target.GetArrayRank() == 1)
+            {
+                return source.ToObject(target);
+            }
 
-            // Types that have no branch above give null, even when SerializeToJson accepted them.
+            // Types that have no branch above give null.
             return null;
         }
 
