@@ -140,7 +140,7 @@ namespace CyroTix.DBLayer.Traditional.API
                                 // Whole start transfer only overwrites sub-orders that still held
                                 // the order's previous value, so sub-orders edited on their own
                                 // keep their value.
-                                if (StateTableAccess.GetFieldValue<object>(env, fIdChanged, utran).Equals(valueOld))
+                                if (object.Equals(StateTableAccess.GetFieldValue<object>(env, fIdChanged, utran), valueOld))
                                 {
                                     cont1 = true;
                                 }
