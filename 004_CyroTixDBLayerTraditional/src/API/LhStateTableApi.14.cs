@@ -47,8 +47,9 @@ namespace CyroTix.DBLayer.Traditional.API
 			if(records.Count == 0)
 			{
 				DebugLog.Log(env, LogCategories.Error, "ChangeRecordSetOrder", LangHelper.T("3631#Die reingereichte Liste ist leer"));
+				return records;
 			}
-			// First() throws on an empty list; the empty case above is only logged, not returned.
+			// First() throws on an empty list, so the empty case above returns early.
 			var record = records.First();
 			var defDb = record.Key.DefDb();
 			var sortField = defDb.FieldsFId(fieldId);
@@ -114,7 +115,7 @@ namespace CyroTix.DBLayer.Traditional.API
 
 		private static IList<IRecord> SetNewRecordPosition(IAppContext env, IList<IRecord> records, int fieldId, IRecord record, int? newPosition)
 		{
-			var refRec = records.First();
+			var refRec = records.FirstOrDefault() ?? record;
 			var defDb = refRec.Key.DefDb();
 			var sortField = defDb.FieldsFId(fieldId);
 			if(sortField == null)
@@ -200,15 +201,15 @@ namespace CyroTix.DBLayer.Traditional.API
 
 					if(tmpRecord.Key.UniqueId == record.Key.UniqueId)
 					{
-						StateTableAccess.SetValue(env, tmpRecord, new FieldValue(sortField, newPosition));
+						StateTableAccess.SetValue(env, tmpRecord, new FieldValue(sortField, lastPos));
 						continue;
 					}
 
 					// A record moving toward the front (curPos > lastPos) shifts every record at
 					// or after the target up by one; moving back shifts those at or after
-					// newPosition except the old slot. Example: curPos 2, newPosition 5 bumps 5→6
+					// the target except the old slot. Example: curPos 2, newPosition 5 bumps 5→6
 					// and 6→7 while 2 becomes 5, leaving 2 unused.
-					if((curPos > lastPos && posVal >= lastPos) || (curPos < lastPos && posVal >= newPosition && posVal != curPos))
+					if((curPos > lastPos && posVal >= lastPos) || (curPos < lastPos && posVal >= lastPos && posVal != curPos))
 					{
 						posVal++;
 						StateTableAccess.SetValue(env, tmpRecord, new FieldValue(sortField, posVal));
