@@ -116,10 +116,9 @@ namespace CyroTix.DBLayer.Traditional.API
 			{
 				var tCurrentChildren = child.Children;
 
-				// The loop condition is never changed by the body (tCurrentChildren is reassigned
-				// to the same child.Children), so once a child has sub-children this loop only
-				// ends through a break out of the inner foreach or an exception.
-				while (tCurrentChildren.Count > 0)
+				// The referencing fields of a child that has sub-children are handled in a single
+				// pass; a break leaves the inner foreach.
+				if (tCurrentChildren.Count > 0)
 				{
 					foreach (var entriesPair in child.ReferencingFIds)
 					{
@@ -301,8 +300,9 @@ namespace CyroTix.DBLayer.Traditional.API
 				Util.StateTableAccess.ModifiedValues(env.Find<ReversibleChange>(RuleArgNames.Change), record as StateTableReader))
 			{
 				var field = Util.DefUtils.Field(fieldValuePair.DefDbTableNo, fieldValuePair.FId);
-				// Only string fields are checked against catalogs; every other type is skipped.
-				if (field.LhFieldType() != typeof(string))
+				// Only string fields are checked against catalogs; every other type and a cleared
+				// value is skipped.
+				if (field.LhFieldType() != typeof(string) || fieldValuePair.Value == null)
 					continue;
 				var csv = fieldValuePair.Value.ToString();
 				if (field.DefCat != null)
