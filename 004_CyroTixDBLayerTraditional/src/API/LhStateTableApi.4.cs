@@ -380,6 +380,11 @@ namespace CyroTix.DBLayer.Traditional.API
             string formatString = formatStatements.Length > 1 ? (string.IsNullOrWhiteSpace(formatStatements[1]) ? "" : @"{0:" + formatStatements[1].Trim() + "}") : "";
             string defaultValue = formatStatements.Length > 2 ? formatStatements[2].Trim() : "";
 
+            if (record is null)
+            {
+                return LhStateTableApi.EvalReturnStatement(ignoreBogus, ref value, defaultValue);
+            }
+
             DefDb? defDb = record.Key.DefDb();
             int fIdForLookup = 5;
             object? fIdValue = null;
@@ -484,11 +489,11 @@ namespace CyroTix.DBLayer.Traditional.API
                         }
                         else
                         {
-                            if (formatString == "fname")
+                            if (formatString == "{0:fname}")
                             {
                                 value = field.Name != null ? field.Name.ToString() : "";
                             }
-                            else if (formatString == "funit")
+                            else if (formatString == "{0:funit}")
                             {
                                 value = field.Unit != null ? field.Unit.ToString() : "";
                             }
