@@ -251,7 +251,7 @@ namespace CyroTix.DBLayer.Traditional.API
                     if (oldPosition != null && oldPosition >= position)
                     {
                         changeRange.SetValueImplicit(utransArray[i], session,
-                            new FieldValue(isLinkBefore, oldPosition.Value));
+                            new FieldValue(isLinkBefore, oldPosition.Value + 1));
                     }
                 }
             }
