@@ -381,11 +381,11 @@ namespace CyroTix.DBLayer.Traditional.API
 
                 if (string.IsNullOrEmpty(whereClauseImpl.Item1))
                 {
-                    // This path passes no restriction set, so restrictions and the client change
-                    // above take effect only when a where clause is given.
+                    // This path passes the restriction set as well, so restrictions and the client
+                    // change above take effect with or without a where clause.
                     statementIncrementalData = CallableFactory
                         .Call<IFilterApi>()
-                        .InternalRetrieveAll(defNo, -1, null, newArgs, null, apiSession, null);
+                        .InternalRetrieveAll(defNo, -1, null, newArgs, null, apiSession, restrictions);
                 }
                 else
                 {
