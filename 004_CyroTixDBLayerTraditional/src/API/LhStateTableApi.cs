@@ -312,9 +312,8 @@ public IList<int> GetMandators(IAppContext env, string userId)
             {
                 var allowedMandators =CallableFactory.Call<ZalneVio.Common.RightContext.IRightsApiExtended>().GetMandatorListOfUser(userId, (Guid?)null);
                 // Tenants are matched to the allowed list by ClientName and sorted by name; the
-                // values returned are the GetHashCode results of the tenant objects, not ClientId
-                // as in GetAllMandators.
-                return MandantHelper.GetAllMandants().OrderBy(m => m.ClientName).Where(m=>allowedMandators.Contains(m.ClientName)).Select(m=>m.GetHashCode()).ToList();
+                // values returned are the ClientId values of the tenants, as in GetAllMandators.
+                return MandantHelper.GetAllMandants().OrderBy(m => m.ClientName).Where(m=>allowedMandators.Contains(m.ClientName)).Select(m=>m.ClientId).ToList();
             }
             catch (Exception ex)
             {
