@@ -23,13 +23,14 @@ namespace CyroTix.DBLayer.Traditional.API
         public int LocalDayToUTC(IAppContext env, int localDay)
         {
             DateTime now = DateTime.Now;
-            // Builds today's local date and time with only the day replaced, so a day that does
-            // not exist in the current month (e.g. 31 in April) throws
-            // ArgumentOutOfRangeException.
-            DateTime localTime = new DateTime(now.Year, now.Month, localDay, now.Hour, now.Minute, now.Second);
+            // Builds today's local date and time with only the day replaced; a day that does
+            // not exist in the current month (e.g. 31 in April) is placed in December and
+            // converted with the current offset.
+            int month = localDay <= DateTime.DaysInMonth(now.Year, now.Month) ? now.Month : 12;
+            DateTime localTime = new DateTime(now.Year, month, localDay, now.Hour, now.Minute, now.Second);
             // The result is the day after conversion to UTC, so it can roll into the previous or
             // next day depending on the current time of day and the server offset.
-            DateTime timeInUtc = TimeZone.CurrentTimeZone.ToUniversalTime(localTime);
+            DateTime timeInUtc = month == now.Month ? TimeZone.CurrentTimeZone.ToUniversalTime(localTime) : localTime - TimeZone.CurrentTimeZone.GetUtcOffset(now);
             return timeInUtc.Day;
         }
 
