@@ -109,13 +109,13 @@ namespace CyroTix.DBLayer.Traditional.Context
         }
 
         /// <summary>
-        /// The data file name includes the locale, but the guid file name does not, so all locales
-        /// of an install share one guid.
+        /// The data file name and the guid file name both include the locale, so each locale
+        /// of an install keeps its own guid.
         /// </summary>
         private IEnumerable<DefDb> GetDefDbs(string installId, string locale)
         {
             var defDbFileName = installId + "_" + locale + "_" + "defdb.file";
-            var defDbGuidFileName = installId + "_" + "defdb.guid";
+            var defDbGuidFileName = installId + "_" + locale + "_" + "defdb.guid";
 
             var fileExists = _fileStore.Exists(defDbFileName);
             var guidFileExists = _fileStore.Exists(defDbGuidFileName);
