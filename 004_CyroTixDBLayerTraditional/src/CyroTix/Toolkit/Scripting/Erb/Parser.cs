@@ -28,8 +28,8 @@ namespace CyroTix.Toolkit.Scripting.Erb
             var inString = false;
             var rubyBlockStart = 0;
 
-            // The loop reads content[i + 1] and content[i + 2] without a bounds check, so a
-            // template ending in "<" or "<%" throws IndexOutOfRangeException.
+            // The loop reads content[i + 1] and content[i + 2] only after checking they lie
+            // within the template, so a template ending in "<" or "<%" is handled normally.
             do
             {
                 var current = content[i];
@@ -37,13 +37,13 @@ namespace CyroTix.Toolkit.Scripting.Erb
                 switch (content[i])
                 {
                     case '<':
-                        if (!inString && !inRubyBlock && content[i + 1] == '%')
+                        if (!inString && !inRubyBlock && i + 1 < content.Length && content[i + 1] == '%')
                         {
                             // Text collected so far is flushed before the code block starts; an
                             // empty literal still produces stream.Write("").
                             AppendHTMLContent(sb, htmlBuilder.ToString());
                             inRubyBlock = true;
-                            if (content[i + 2] == '=')
+                            if (i + 2 < content.Length && content[i + 2] == '=')
                             {
                                 htmlOutput = true;
                                 rubyBlockStart = i + 3;
@@ -63,7 +63,7 @@ namespace CyroTix.Toolkit.Scripting.Erb
 
                         break;
                     case '%':
-                        if (!inString && inRubyBlock && content[i + 1] == '>')
+                        if (!inString && inRubyBlock && i + 1 < content.Length && content[i + 1] == '>')
                         {
                             inRubyBlock = false;
                             
