@@ -58,9 +58,9 @@ namespace CyroTix.DBLayer.Traditional.Serie {
 
 			var defDb = seriesRecord.Key.DefDb();
 			var restrictionOptions = RestrictionSet.GetRestrictionOptions(SecurityToken.FromThread());
-			// The template flag being set at all (any value) marks this record as its own
+			// The template flag set to 1 marks this record as its own
 			// template.
-			var template = seriesRecord.ValueType<byte>(cr, defDb.FieldsFId(FKenns.FlagTemplate), session).HasValue
+			var template = seriesRecord.ValueType<byte>(cr, defDb.FieldsFId(FKenns.FlagTemplate), session) == 1
 				? seriesRecord
 				: seriesRecord.GetSerienTemplate(cr, session, restrictionOptions);
 
@@ -776,14 +776,14 @@ namespace CyroTix.DBLayer.Traditional.Serie {
 					}
 				}
 
-				dsd.SerieStartDate = calcDate;
-
 				if(dsd.SerieEndKindType == SerieEndKindTypes.Count) {
 					// For count-ended series, the remaining count is the total minus the position
 					// of the current plan date, plus one, minus the entries already deleted.
 					// Example: count 10, position 4, 0 deleted gives 7.
 					sizeNewSerie = dsd.SerieCount - GetPositionOfCalcDateInSerie(dsd, calType) + 1 - countDeletedTrans;
 				}
+
+				dsd.SerieStartDate = calcDate;
 				
 				// A zero or negative remainder leaves SerieCount unchanged.
 				if(sizeNewSerie > 0 && dsd.SerieEndKindType == SerieEndKindTypes.Count) {
@@ -1301,12 +1301,12 @@ namespace CyroTix.DBLayer.Traditional.Serie {
 							if(os != null) {
 								var guid = os.ValueType<Guid>(changeRange, seriesGuidField, session);
 								// An old entry is reused only if its plan date matches this
-								// generated date, or if it has no plan date. Otherwise the scan
-								// stops for this date.
+								// generated date, or if it has no plan date. Otherwise the next
+								// old entry is checked.
 								if(seriesGuid == guid) {
 									var os1Dat = os.ValueType<DateTime>(changeRange, calcField, session);
 									if(os1Dat.HasValue && os1Dat.Value != dateItem.Key) {
-										break;
+										continue;
 									}
 									newRecord1 = os;
 									break;
@@ -1725,8 +1725,8 @@ namespace CyroTix.DBLayer.Traditional.Serie {
 							CopyValues(env, utdRecord, utTargetRecord, filter, session);
 							// ohne Guid neue anlegen:
 							Guid newGuid = Guid.NewGuid();
-							changeRange.SetValueImplicit(utdRecord, session, new FieldValue(defDb.FieldsFId(FKenns.SeriesGuid), newGuid));
-							changeRange.SetValueImplicit(utTargetRecord, session, new FieldValue(defDb.FieldsFId(FKenns.SeriesGuid), newGuid));
+							changeRange.SetValueImplicit(utdRecord, session, new FieldValue(utd.FieldsFId(FKenns.SeriesGuid), newGuid));
+							changeRange.SetValueImplicit(utTargetRecord, session, new FieldValue(utd.FieldsFId(FKenns.SeriesGuid), newGuid));
 						}
 					}
 				}
