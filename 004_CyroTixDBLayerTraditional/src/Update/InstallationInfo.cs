@@ -227,11 +227,19 @@ namespace CyroTix.DBLayer.Traditional.Update
         /// <summary>
         /// Throws or returns silently on a higher store version, a lower store version or a hash
         /// mismatch; only when all match is the file rewritten, and only if the release differs. A
-        /// missing info.xml makes info null.
+        /// missing info.xml is treated like a lower store version.
         /// </summary>
         public static void CheckInstall(string dataPath, bool throwException)
         {
             var info = Create(dataPath);
+            if (info == null)
+            {
+                if (throwException)
+                {
+                    throw new InstallIdUpdateException("5856#Ihre Datenwelt hat eine niedrigere Version als ihr lanronoServer bitte führen Sie das Update im DataManagement aus.");
+                }
+                return;
+            }
 
             var version = new LhVersion(Util.GetProductVersion());
 
