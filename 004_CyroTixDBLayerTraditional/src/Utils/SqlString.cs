@@ -62,7 +62,8 @@ namespace CyroTix.DBLayer.Traditional.Utils
         {
             // The appended statement's placeholders are shifted past this statement's arguments:
             // "@0" with two existing arguments becomes "@2".
-            var tmpString = OrgString + ReorderArguments(str.OrgString, _orgArgs.Length);
+            var tmpString = OrgString + WithParamsRegex.Replace(ReorderArguments(str.OrgString, _orgArgs.Length),
+                m => "{" + (int.Parse(m.Groups[1].Value, CultureInfo.InvariantCulture) + _orgArgs.Length) + "}");
 
             var arguments = new List<object>(_orgArgs);
             arguments.AddRange(str._orgArgs);
