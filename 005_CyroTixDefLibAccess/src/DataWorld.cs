@@ -77,20 +77,24 @@ namespace CyroTix.DefLib.Access
 
 			Core.View.DefViewWorld baseViewWorld;
 			DefViewWorld viewWorld;
-			if (!DefViewWorldsBase.TryGetValue(defWorldName, out baseViewWorld))
+			var isNewBase = !DefViewWorldsBase.TryGetValue(defWorldName, out baseViewWorld);
+			if (!_defViewWorlds.TryGetValue(defWorldName, out viewWorld))
 			{
-				// Add the Core defworld
-				baseViewWorld = new Core.View.DefViewWorld(defWorldName, _ribbonRequester);
-				DefViewWorldsBase.Add(defWorldName, baseViewWorld);
+				if (isNewBase)
+				{
+					// Add the Core defworld
+					baseViewWorld = new Core.View.DefViewWorld(defWorldName, _ribbonRequester);
+					DefViewWorldsBase.Add(defWorldName, baseViewWorld);
+				}
 
 				// Add the def world to Access
 				viewWorld = new DefViewWorld(defWorldName, _defDbWorld, baseViewWorld);
 				_defViewWorlds.Add(defWorldName, viewWorld);
 
 				// The view world is registered in both dictionaries before the views are
-				// requested. A request for the same name during loading then takes the else branch
-				// and does not build it twice.
-				var views = _viewsRequester.Invoke(defWorldName).ToList();
+				// requested. A request for the same name during loading then finds it and does not
+				// build it twice; a base world that is already there keeps its views.
+				var views = isNewBase ? _viewsRequester.Invoke(defWorldName).ToList() : baseViewWorld.DefViews.Values.ToList();
 
 				//Add all the views to the Core defworld
 				DefViewWorldsBase[defWorldName].AddRange(views, DefDbWorldBase);
@@ -107,9 +111,6 @@ namespace CyroTix.DefLib.Access
 				//Create all links between the definitions.
 				viewWorld.Rewire(_defDbWorld, baseViewWorld);
 			}
-			else
-				viewWorld = this[defWorldName];
-
 			return viewWorld;
 		}
 
@@ -299,9 +300,8 @@ namespace CyroTix.DefLib.Access
 						.Select(a => a.selectionField).ToList();
 					foreach (var remove in removeSelectionView)
 					{
-						// The removal targets a new list from ToList, so SelectionFields itself is
-						// never changed here. Only the copy loses the entry.
-						defViewObject.SelectionView.SelectionFields.ToList().Remove(remove);
+						// SelectionFields hands out a copy, so the entry is removed from the view itself.
+						defViewObject.SelectionView.Remove(remove);
 					}
 
 					//clear selection view transes, to be in sync with overview
