@@ -725,7 +725,7 @@ namespace CyroTix.DefLib.Access.Db
         {
             get
             {
-                return CoreFId != FId && BaseField.IsMultiLang;
+                return FId != CoreFId && BaseField.IsMultiLang;
             }
         }
 
