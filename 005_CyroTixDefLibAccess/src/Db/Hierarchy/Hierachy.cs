@@ -44,7 +44,7 @@ namespace CyroTix.DefLib.Access.Db.Hierarchy
 			ReferencingFId = hira.ReferencingFId;
 
 			if (hira.Child != null)
-				Child = new Hierachy(hira.Child) {Parent = hira};
+				Child = new Hierachy(hira.Child) {Parent = this};
 		}
 
 		public string ToStringRec(string format)
