@@ -72,9 +72,9 @@ namespace CyroTix.DefLib.Access.Db.Hierarchy
             DefDb				= defDb;
             ReferencingDefDb	= referencingDefDb;
             ReferencingFId		= referencingFId;
-            // Looks the referencing FId up in the referenced table, not in the referencing one;
+            // Looks the referencing FId up in the referencing table;
             // this can be null when that table has no such field.
-            ReferencingField	= DefDb.FieldsFId(ReferencingFId);
+            ReferencingField	= ReferencingDefDb?.FieldsFId(ReferencingFId);
             HiraName			= hiraName;
 		}
 
