@@ -102,6 +102,10 @@ namespace CyroTix.DefLib.Access.Db.Impl
             {
                 // Looked up first among objects, then among catalogs; null when the base is not a
                 // catalog or the table number is in neither.
+                if (!(BaseDefDb is DefDbCatalogBase))
+                {
+                    return null;
+                }
                 if (World.Objects.ContainsKey(BaseDbCatalog.ObjTable))
                 {
                     return !(BaseDefDb is DefDbCatalogBase) ? null : World.Objects[BaseDbCatalog.ObjTable];
