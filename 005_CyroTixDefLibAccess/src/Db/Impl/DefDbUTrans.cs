@@ -207,8 +207,8 @@ namespace CyroTix.DefLib.Access.Db.Impl
         #endregion
 
         /// <summary>
-        /// Only acts when the parent is table 126. Replacements are written to a copy of Fields, so
-        /// Fields itself is left unchanged.
+        /// Only acts when the parent is table 126. Replacements are written to a copy of Fields, which
+        /// then replaces Fields.
         /// </summary>
         internal void FixVirtualFields()
         {
@@ -225,6 +225,7 @@ namespace CyroTix.DefLib.Access.Db.Impl
                         fields[i] = replace;
                     }
                 }
+            Fields = fields;
         }
     }
 }
