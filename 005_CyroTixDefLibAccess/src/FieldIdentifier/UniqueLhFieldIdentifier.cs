@@ -587,7 +587,7 @@ namespace CyroTix.DefLib.Access.FieldIdentifier
 					{
 						tableNoToIdentify = 2;
 					}
-					else if (allDefDb.Tables[UTransOTransObjectTableNr].FieldsFId(_fid) != null)
+					else if (allDefDb.Tables.ContainsKey(UTransOTransObjectTableNr) && allDefDb.Tables[UTransOTransObjectTableNr].FieldsFId(_fid) != null)
 					{
 						tableNoToIdentify = UTransOTransObjectTableNr;
 					}
@@ -622,7 +622,7 @@ namespace CyroTix.DefLib.Access.FieldIdentifier
 			}
 			else if (TransTableNr != 0)
 			{
-				if (allDefDb.Tables[TransTableNr].FieldsFId(_fid) != null)
+				if (allDefDb.Tables.ContainsKey(TransTableNr) && allDefDb.Tables[TransTableNr].FieldsFId(_fid) != null)
 				{
 					tableNoToIdentify = TransTableNr;
 				}
