@@ -142,11 +142,11 @@ namespace CyroTix.DefLib.Access.View
 
                         if(label != null)     
                         {
-                            // Width is taken up to the start of the last spanned cell, not its
-                            // end: column 0 with colspan 2 over widths 50, 30 gives 50 - 0 = 50. A
-                            // span of 1 gives 0.
-                            double w = columnPix[cf.LabelColumn + cf.LabelColspan - 1] - columnPix[cf.LabelColumn];
-                            double h = rowPix[cf.LabelRow + cf.LabelRowspan - 1] - rowPix[cf.LabelRow];
+                            // Width is taken up to the end of the last spanned cell: column 0
+                            // with colspan 2 over widths 50, 30 gives 80 - 0 = 80. A span of 1
+                            // gives the cell width.
+                            double w = columnPix[cf.LabelColumn + cf.LabelColspan] - columnPix[cf.LabelColumn];
+                            double h = rowPix[cf.LabelRow + cf.LabelRowspan] - rowPix[cf.LabelRow];
 
                             CadItems.Add(new CadLabel(columnPix[cf.LabelColumn], rowPix[cf.LabelRow], w, h,
                                                       cf.LabelXoffset, cf.LabelYoffset, CalcFontsize(cf.LabelFontSize, h, cf.LabelYoffset),
@@ -157,8 +157,8 @@ namespace CyroTix.DefLib.Access.View
                     // The value item is added even when field is null.
                     if (cf.ValueColumn > -1 && cf.ValueRow > -1)
                     {
-                        double w = columnPix[cf.ValueColumn + cf.ValueColspan - 1] - columnPix[cf.ValueColumn];
-                        double h = rowPix[cf.ValueRow + cf.ValueRowspan - 1] - rowPix[cf.ValueRow];
+                        double w = columnPix[cf.ValueColumn + cf.ValueColspan] - columnPix[cf.ValueColumn];
+                        double h = rowPix[cf.ValueRow + cf.ValueRowspan] - rowPix[cf.ValueRow];
 
                         CadItem v = new CadValue(columnPix[cf.ValueColumn], rowPix[cf.ValueRow], w, h,
                                                 cf.ValueXoffset, cf.ValueYoffset, CalcFontsize(cf.ValueFontSize, h, cf.ValueYoffset),
@@ -176,8 +176,8 @@ namespace CyroTix.DefLib.Access.View
 
                         if(unit != null)         
                         {
-                            double w = columnPix[cf.UnitColumn + cf.UnitColspan - 1] - columnPix[cf.UnitColumn];
-                            double h = rowPix[cf.UnitRow + cf.UnitRowspan - 1] - rowPix[cf.UnitRow];
+                            double w = columnPix[cf.UnitColumn + cf.UnitColspan] - columnPix[cf.UnitColumn];
+                            double h = rowPix[cf.UnitRow + cf.UnitRowspan] - rowPix[cf.UnitRow];
 
                             CadItems.Add(new CadLabel(columnPix[cf.UnitColumn], rowPix[cf.UnitRow], w, h,
                                                       cf.UnitXoffset, cf.UnitYoffset, CalcFontsize(cf.UnitFontSize, h, cf.UnitYoffset),
@@ -193,8 +193,8 @@ namespace CyroTix.DefLib.Access.View
 
                 foreach (Core.View.CadLine cf in cadViewRangeBase.CadLines)
                 {
-                    double w = columnPix[cf.Column + cf.Colspan - 1] - columnPix[cf.Column];
-                    double h = rowPix[cf.Row + cf.Rowspan - 1] - rowPix[cf.Row];
+                    double w = columnPix[cf.Column + cf.Colspan] - columnPix[cf.Column];
+                    double h = rowPix[cf.Row + cf.Rowspan] - rowPix[cf.Row];
 
                     CadItems.Add(new CadLine(columnPix[cf.Column], rowPix[cf.Row], w, h, Lighter(cf.LightColor),
                                              Darker(cf.DarkColor), this, cf));
@@ -210,8 +210,8 @@ namespace CyroTix.DefLib.Access.View
                     // Drawn fields with a null or empty text are skipped entirely.
                     if(cf.Value != null && !string.IsNullOrEmpty(cf.Value.ToString()))
                     {
-                        double w = columnPix[cf.Column + cf.Colspan - 1] - columnPix[cf.Column];
-                        double h = rowPix[cf.Row + cf.Rowspan - 1]       - rowPix[cf.Row];
+                        double w = columnPix[cf.Column + cf.Colspan] - columnPix[cf.Column];
+                        double h = rowPix[cf.Row + cf.Rowspan]       - rowPix[cf.Row];
 
                         CadItems.Add(new CadLabel(columnPix[cf.Column], rowPix[cf.Row], w, h,
                                                   cf.Xoffset, cf.Yoffset, CalcFontsize(cf.FontSize, h, cf.Yoffset),
