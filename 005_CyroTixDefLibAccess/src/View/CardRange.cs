@@ -284,10 +284,8 @@ namespace CyroTix.DefLib.Access.View
       // CardView is set first because the name, type and catalog lookups below all go through it.
       CardView = cardView;
 
-      if (CardRangeBase.CardFields == null)
-        return;
-
       // Stored fields whose FId is not found in the table are dropped silently.
+      if (CardRangeBase.CardFields != null)
       foreach (var baseCardField in CardRangeBase.CardFields)
       {
         Field field = cardView.DefView.DefDb.FieldsFId(baseCardField.FId);
@@ -301,9 +299,9 @@ namespace CyroTix.DefLib.Access.View
       // 3 rows, the cell at column 0 row 2 gets 2 and column 1 row 0 gets 3. Only the first field
       // found in a cell is numbered.
       int navOrder = 0;
-      for (int col = 0; col < CardRangeBase.ColumnDefinitions.Count; col++)
+      for (int col = 0; col < ColumnDefinitions.Count; col++)
       {
-        for (int row = 0; row < CardRangeBase.RowDefinitions.Count; row++)
+        for (int row = 0; row < RowDefinitions.Count; row++)
         {
           int col1 = col; int row1 = row;
           var cardField = CardFields.Find(f => f.Value.Column == col1 && f.Value.Row == row1);
