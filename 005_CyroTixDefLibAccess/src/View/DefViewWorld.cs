@@ -62,11 +62,15 @@ namespace CyroTix.DefLib.Access.View
         /// This builds the view lazily on first access and caches it per table number. A table
         /// without a base definition, or one missing from DbWorld, caches null.
         /// </summary>
-        public DefView Tables(int tableNo) => _loadedDefViews.GetOrAdd(tableNo, key =>
+        public DefView Tables(int tableNo)
         {
-            var baseDefView = ViewWorld[tableNo];
-            return baseDefView == null ? null : CreateView(baseDefView, tableNo);
-        });
+            lock (_loadedDefViews)
+                return _loadedDefViews.GetOrAdd(tableNo, key =>
+                {
+                    var baseDefView = ViewWorld[tableNo];
+                    return baseDefView == null ? null : CreateView(baseDefView, tableNo);
+                });
+        }
 
         public int[] LoadedViews => _loadedDefViews.Keys.ToArray();
 
@@ -102,7 +106,7 @@ namespace CyroTix.DefLib.Access.View
                     break;
                 case DefTypes.Trans:
                     view = new DefViewTrans(this, baseDefView);
-                    _loadedDefViews[tableNo] = view;
+                    _loadedTranses[tableNo] = (DefViewTrans)view;
                     break;
                 case DefTypes.UTrans:
                     view = new DefViewUTrans(this, baseDefView);
@@ -318,7 +322,7 @@ namespace CyroTix.DefLib.Access.View
                                                   .Where(a => a.f == null)
                                                   .Select(a => a.sf)
                                                   .ToList())
-                defview.SelectionView.SelectionFields.ToList().Remove(selectionField);
+                defview.SelectionView.Remove(selectionField);
 
             defview.SelectionView.Transes.Clear();
 
