@@ -42,14 +42,13 @@ namespace CyroTix.DefLib.Access.View.Impl
         public override bool Equals(object obj)
         {
             if (!(obj is CardItemValue that)) return false;
-            // Equality uses column, row and field id only, while GetHashCode mixes in the unit
-            // instead of the position.
+            // Equality and GetHashCode both use column, row and field id only.
             return that.Column == Column && that.Row == Row && that.FId == FId;
         }
 
         public override int GetHashCode()
         {
-            return FId.GetHashCode() ^ Unit.GetHashCode();
+            return FId.GetHashCode() ^ Column.GetHashCode() ^ Row.GetHashCode();
         }
     }
 }
