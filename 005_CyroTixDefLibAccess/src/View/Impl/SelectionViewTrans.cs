@@ -24,15 +24,21 @@ namespace CyroTix.DefLib.Access.View.Impl
         public List<UTransChild> UTranses { get; internal set; }
 
         /// <summary>
-        /// Cached after the first call, so a later call with a different parent table still returns
-        /// the first result.
+        /// Cached for the most recent parent table; a call with a different parent table
+        /// recomputes the result.
         /// </summary>
         public List<SelectionViewTrans> GetOTranses(DefViewWorld defviewworld, int parenttableNo)
         {
-            return _otranses ?? (_otranses = GetOTranses(defviewworld, DefView.TableNo, parenttableNo));
+            if (_otranses == null || _otransesParentTableNo != parenttableNo)
+            {
+                _otranses = GetOTranses(defviewworld, DefView.TableNo, parenttableNo);
+                _otransesParentTableNo = parenttableNo;
+            }
+            return _otranses;
         }
 
         private List<SelectionViewTrans> _otranses;
+        private int _otransesParentTableNo;
 
         /// <summary>
         /// Finds selection views of other transactions that link this transaction as a
