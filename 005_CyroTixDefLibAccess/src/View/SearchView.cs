@@ -49,7 +49,7 @@ namespace CyroTix.DefLib.Access.View
 
         private SearchView_Base SearchViewBase { get; }
 
-        public MultiLangString Name => SearchViewBase.Name != null ? new MultiLangString(SearchViewBase.Name) : DefView.Name;
+        public MultiLangString Name => SearchViewBase?.Name != null ? new MultiLangString(SearchViewBase.Name) : DefView.Name;
 
         public List<SearchField> SearchFields { get; set; }
     }
