@@ -376,7 +376,8 @@ namespace CyroTix.DefLib.Core.Db
                 Tags = Tags != null ? Tags.Copy() : null,
                 ShowThousandsSeparator = ShowThousandsSeparator,
                 IsMultiLang = IsMultiLang,
-                IsCurrencyReference = IsCurrencyReference
+                IsCurrencyReference = IsCurrencyReference,
+                DisplayType = DisplayType
             };
 
             return returnFeld;
