@@ -1486,7 +1486,7 @@ namespace CyroTix.DefLib.Core
             }
 
             //Die Standard-CadView (TableNo) braucht immer eine Title-Range.
-            if (defView.CadView.Ranges.All(r => r.Name.De.ToLower() != "standard"))
+            if (defView.CadView.Ranges.All(r => r.Name != null && r.Name.De?.ToLower() != "standard"))
             {
                 defView.CadView.Ranges.Add(new CadViewRange {Name = new MultiLangString {De = "Standard"}});
             }
@@ -2544,7 +2544,7 @@ namespace CyroTix.DefLib.Core
             // 5.) CadFields
             CadFieldHelper(viewWorldId, defView, problems, (dv, cvr, idxR, dbF, cF, idxF) =>
             {
-                if (MultiLangString.MlsSame(dbF.Name, cF.Name))
+                if (dbF != null && MultiLangString.MlsSame(dbF.Name, cF.Name))
                 {
                     cF.Name = null;
                 }
