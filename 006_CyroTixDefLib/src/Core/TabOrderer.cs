@@ -40,14 +40,14 @@ namespace CyroTix.DefLib.Core
     {
       Messages.Clear();
       bool cleaned = false;
-      CheckAndCleanup(viewWorldId, view, true, true, ref cleaned);
+      CheckAndCleanup(viewWorldId, view, false, true, ref cleaned);
       Messages.TaskExecuted = cleaned;
       return Messages;
     }
 
     /// <summary>
-    /// check and cleanup are both passed as true by the public methods. Because the check branches
-    /// return first, an out-of-grid item always stops the range before any trimming is reached.
+    /// Check passes only check and Execute passes only cleanup, so in Execute out-of-grid items are
+    /// trimmed before the range is reordered.
     /// </summary>
     private bool CheckAndCleanup(string viewWorldId, DefView defView, bool check, bool cleanup, ref bool cleaned)
     {
@@ -92,6 +92,10 @@ namespace CyroTix.DefLib.Core
                   }
                 }
               }
+              // Fields without a placed value keep their relative order at the end.
+              foreach (var cf in cr.CardFields)
+                if (!fields.Contains(cf))
+                  fields.Add(cf);
               // The list is replaced only when the FId sequence changes, so cleaned reports real
               // reorderings only.
               if (Differing(cr.CardFields, fields))
@@ -125,13 +129,14 @@ namespace CyroTix.DefLib.Core
 
     /// <summary>
     /// Splits a row band at the first column holding a vertical line, at or left of m, and from m+1
-    /// to the right, recursing on each half.
+    /// to the right, recursing on each half. Column m itself is read as its own block between them.
     /// </summary>
     private static IEnumerable<Tuple<int, int, int, int>> FindHorzBlocks(List<TabOrderCell>[,] grid, int cl, int cr, int rt, int rb)
     {
       var m = FindVertLine(grid, cl, cr, rt);
       var result = new List<Tuple<int, int, int, int>>();
       result.AddRange(FindVertBlocks(grid, cl, m, rt, rb));
+      result.Add(new Tuple<int, int, int, int>(m, m + 1, rt, rb));
       result.AddRange(FindVertBlocks(grid, m + 1, cr, rt, rb));
       return result;
     }
