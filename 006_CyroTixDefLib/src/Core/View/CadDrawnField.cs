@@ -105,8 +105,8 @@ namespace CyroTix.DefLib.Core.View
         #region AUXILIARIA
 
         /// <summary>
-        /// CatField, RefField and Display are not carried over, so the copy has 0, 0 and the
-        /// default display element.
+        /// CatField, RefField and Display are carried over, so the copy keeps its field binding
+        /// and display element.
         /// </summary>
         public CadDrawnField Copy()
         {
@@ -116,6 +116,9 @@ namespace CyroTix.DefLib.Core.View
                             Column = Column,
                             DarkColor = DarkColor,
                             FontSize = FontSize,
+                            CatField = CatField,
+                            RefField = RefField,
+                            Display = Display,
                             LightColor = LightColor,
                             PackageId = PackageId,
                             Row = Row,
