@@ -169,7 +169,8 @@ namespace CyroTix.DefLib.Core.View
 				View = this.View == null ? null : this.View.Copy(),
 
 				DbField = DbField,
-				TableNo = TableNo
+				TableNo = TableNo,
+				PackageId = PackageId
 			};
 		}
 
