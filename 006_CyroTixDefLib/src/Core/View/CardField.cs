@@ -29,7 +29,7 @@ namespace CyroTix.DefLib.Core.View
         public CardField(Field field)
             : base(field)
         {
-            Unit = field.Unit;
+            Unit = field == null ? null : field.Unit;
             ValueColspan = 1;
             ValueRowspan = 1;
             LabelColspan = 1;
@@ -37,7 +37,7 @@ namespace CyroTix.DefLib.Core.View
             UnitColspan = 1;
             UnitRowspan = 1;
             // Starts from the database field's own editability.
-            IsEditableSaved = field.IsEditable;
+            IsEditableSaved = field == null || field.IsEditable;
         }
 
         #region ATTRIBUTES
