@@ -37,7 +37,7 @@ namespace CyroTix.DefLib.Core.View
                     field.DbField = defField;
                     // FId 5 marks the key field; if no catalog field links to it, it is inserted
                     // first with width 100.
-                    if (defField.FId == 5)
+                    if (defField.FId == 5 && usedDefDb == defDb)
                     {
                         keyField = defField;
                     }
