@@ -53,10 +53,20 @@ namespace CyroTix.Framework.Collection
 
         public T DequeueOrWait()
         {
-            // Waiting happens outside the lock; two waiters woken by one item can both reach
-            // Dequeue, and the second then meets an empty queue.
-            _waitLock.WaitOne();
-            return Dequeue();
+            // Waiting happens outside the lock; a waiter woken after another took the item finds
+            // the queue empty and waits again.
+            while (true)
+            {
+                _waitLock.WaitOne();
+                lock (_queueLock)
+                {
+                    if (_innerQueue.Count > 0)
+                    {
+                        return Dequeue();
+                    }
+                    _waitLock.Reset();
+                }
+            }
         }
     }
 }
