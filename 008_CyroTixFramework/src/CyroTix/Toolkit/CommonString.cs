@@ -177,8 +177,8 @@ namespace CyroTix.Toolkit
         }
 
         /// <summary>
-        /// Matching is exact and case-sensitive. An existing key keeps its position; only its
-        /// following element is replaced.
+        /// Matching is exact and case-sensitive. An existing key keeps its position; the value
+        /// after it is replaced, or inserted when none follows.
         /// </summary>
         public static string[] AddOrReplaceArgument(string[] args, string key, string value = null)
         {
@@ -190,9 +190,12 @@ namespace CyroTix.Toolkit
                 {
                     if (value != null)
                     {
-                        // Throws when the key is the last element and a value is given, because
-                        // there is no slot after it.
-                        list[i + 1] = value;
+                        // When the key is the last element or is followed by another switch, the
+                        // value is inserted after it instead of replacing an element.
+                        if (i + 1 < list.Count && !list[i + 1].StartsWith("-"))
+                            list[i + 1] = value;
+                        else
+                            list.Insert(i + 1, value);
                     }
                     return list.ToArray();
                 }
