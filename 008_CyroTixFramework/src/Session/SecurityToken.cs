@@ -1143,7 +1143,7 @@ namespace CyroTix.Framework.Session
         {
             // delegate to standard routine
             // ReSharper disable once AssignNullToNotNullAttribute
-            return FromThread() != null ? _threadToken.Token : null;
+            return FromThread()?.Token;
         }
 
         /// <summary>
