@@ -124,8 +124,15 @@ namespace CyroTix.Framework.Util
         public static Guid GuidFromStream(Stream stream)
         {
             var b = new byte[16];
-            // Read may return fewer than 16 bytes; the rest stay zero.
-            stream.Read(b, 0, 16);
+            // Read may return fewer than 16 bytes, so keep reading until 16 arrive or the stream ends.
+            int read = 0;
+            while (read < 16)
+            {
+                int n = stream.Read(b, read, 16 - read);
+                if (n <= 0)
+                    break;
+                read += n;
+            }
             return new Guid(b);
         }
 
