@@ -31,8 +31,11 @@ namespace CyroTix.Framework.Util
                 return task.Result;
             }
             // RunSynchronously throws for a task that was already started, as tasks from Task.Run
-            // or TaskUtil.Run are.
-            task.RunSynchronously();
+            // or TaskUtil.Run are, so those are waited on through Result.
+            if (task.Status == TaskStatus.Created)
+            {
+                task.RunSynchronously();
+            }
             return task.Result;            
         }
 
@@ -42,7 +45,14 @@ namespace CyroTix.Framework.Util
             {
                 return;
             }
-            task.RunSynchronously();
+            if (task.Status == TaskStatus.Created)
+            {
+                task.RunSynchronously();
+            }
+            else
+            {
+                task.Wait();
+            }
         }
     }
 }
