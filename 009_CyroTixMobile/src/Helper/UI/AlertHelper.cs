@@ -51,7 +51,15 @@ namespace CyroTix.Mobile.Helper.UI
         /// <param name="noText">NoText.</param>
         /// <param name="yesAction">YesAction.</param>
         /// <param name="noAction">NoAction.</param>
-        public static async void DisplayAlert(this Page page, string title = null, string message = null, string yesText = null, string noText = null, Action yesAction = null, Action noAction = null)
+        public static void DisplayAlert(this Page page, string title = null, string message = null, string yesText = null, string noText = null, Action yesAction = null, Action noAction = null)
+        {
+            DisplayAlert(page, title, message, yesText, noText, yesAction, noAction, true);
+        }
+
+        /// <summary>
+        /// Shows the alert; when canRetry is set, a failed display is tried once more.
+        /// </summary>
+        private static async void DisplayAlert(Page page, string title, string message, string yesText, string noText, Action yesAction, Action noAction, bool canRetry)
         {
             // A null page silently shows nothing and runs neither action.
             if (page == null)
@@ -62,6 +70,7 @@ namespace CyroTix.Mobile.Helper.UI
             // Hides the loading overlay so the alert is not hidden behind it.
             LoadingView.Instance?.Hide();
 
+            var shown = false;
             try
             {
                 // Without a yes text only a single button shows, and neither action runs.
@@ -74,6 +83,7 @@ namespace CyroTix.Mobile.Helper.UI
                 // Two-button alert: the no text defaults to "No", and the result picks which
                 // action runs.
                 var result = await page.DisplayAlert(title, message, yesText, noText ?? "No");
+                shown = true;
 
                 if (result)
                 {
@@ -84,11 +94,12 @@ namespace CyroTix.Mobile.Helper.UI
                     noAction?.Invoke();
                 }
             }
-            catch (Exception)
+            catch (Exception) when (!shown)
             {
-                // Retries with the same arguments and is not awaited; an exception that repeats
-                // keeps retrying.
-                page.DisplayAlert(title, message, yesText, noText, yesAction, noAction);
+                // Retries the display once with the same arguments and is not awaited; a
+                // repeated failure is dropped, and an action's exception is not caught.
+                if (canRetry)
+                    DisplayAlert(page, title, message, yesText, noText, yesAction, noAction, false);
             }
         }
 
