@@ -32,6 +32,8 @@ namespace CyroTix.Mobile.Helper.UI {
 			// The popped page is disposed inside the unwind step before the modal pop, and the
 			// callback then receives the page that was underneath.
 			UnwindNavigationStack(current, async (newCurrent) => {
+				if(newCurrent == null)
+					return;
 				await newCurrent.Navigation.PopModalAsync(false);
 				afterShow?.Invoke(newCurrent);
 			});
