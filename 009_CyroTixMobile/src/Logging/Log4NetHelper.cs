@@ -38,6 +38,7 @@ namespace CyroTix.Mobile.Logging
                     if (appender is log4net.Appender.FileAppender)
                     {
                         (appender as log4net.Appender.FileAppender).File = System.IO.Path.Combine(documentsPath, "mobileLog.txt");
+                        (appender as log4net.Appender.FileAppender).ActivateOptions();
                     }
                 }
             }
