@@ -22,7 +22,7 @@ namespace CyroTix.Mobile.Scripting {
             // Re-sorting after each add keeps the list ordered by Index whatever order rules add
             // buttons in; List.Sort is not stable, so equal indexes may swap.
             modal.Sort((x, y) => x.Index.CompareTo(y.Index));
-            return false;
+            return true;
         }
     }
 }
