@@ -26,9 +26,8 @@ namespace CyroTix.Mobile.Service
         {
             try
             {
-                // Writes to the plain file name, while Load reads "installId_" plus that name, so
-                // the two paths differ unless the store itself maps them.
-                using (var stream = ScriptStore().LoadFileStreamForWriteAsync(CacheFileName))
+                // Writes to "installId_" plus the file name, the same path that Load reads.
+                using (var stream = ScriptStore().LoadFileStreamForWriteAsync(SecurityToken.FromThread().InstallId + "_" + CacheFileName))
                 {
                     WaveFormatter.Serialize(stream, cache);
                 }
