@@ -260,8 +260,9 @@ namespace CyroTix.Mobile.UI.Controls.Catalog
 
         private void OnSearchClicked(object sender, EventArgs e)
         {
-            // Search opens after 400 ms on a thread-pool timer. Each tap creates a new timer and
-            // overwrites the field.
+            // Search opens after 400 ms on a thread-pool timer. Each tap disposes any pending timer
+            // and stores a new one in the field.
+            _searchActionDelayTimer?.Dispose();
             _searchActionDelayTimer = new System.Threading.Timer(NavigateToSearchAction, null, 400, 500);
         }
 
