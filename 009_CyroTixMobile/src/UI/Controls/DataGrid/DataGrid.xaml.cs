@@ -145,9 +145,9 @@ namespace CyroTix.Mobile.UI.Controls.DataGrid
         public void Refresh(DataTableSurrogate dataTable)
         {
             int childIndex = 0;
-            for (int columnIndex = 0; columnIndex < _columns.ColumnDefinitions.Count; columnIndex++)
+            for (int columnIndex = 0; columnIndex < dataTable.ColumnCount; columnIndex++)
             {
-                for (int rowIndex = 1; rowIndex < dataTable.RecordCount; rowIndex++)
+                for (int rowIndex = -1; rowIndex < dataTable.RecordCount; rowIndex++)
                 {
                     // Children that are not cells, such as column headers, still use up an index
                     // and keep their text.
