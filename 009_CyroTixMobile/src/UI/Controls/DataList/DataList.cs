@@ -227,11 +227,13 @@ namespace CyroTix.Mobile.UI.Controls.DataList
                 Padding =new Thickness(0, 0, 0, UiConst.FieldGroupBottomPadding),
                 BackgroundColor = Color.White,
             };
-            // Columns from MaxCount plus the header-column count onward go in the body; with 4 and
-            // 2 header columns, the body starts at index 6.
-            for (int i = maxCount+(_dataListColumns.Where(c => c.IsHeaderInMobile).Count()); i < _dataListColumns.Count; i++)
+            // Non-header columns after the first MaxCount of them go in the body; header columns
+            // are skipped wherever they are.
+            for (int i = 0, nonHeaderCount = 0; i < _dataListColumns.Count; i++)
             {
                 var column = _dataListColumns[i];
+                if (column.IsHeaderInMobile || nonHeaderCount++ < maxCount)
+                    continue;
                 // A search field is matched by position, so the body uses its name only if the
                 // search view's fields line up with the result columns.
                 var searchField = (searchView != null && (i < searchView.SearchFields.Count)) ? searchView.SearchFields[i] : null;
