@@ -97,6 +97,7 @@ namespace CyroTix.Mobile.UI.Controls.DateTime
 
             _entry.Focused += _entry_Focused;
             _entry.TextChanged += _entry_TextChanged;
+            _timePicker.PropertyChanged += _timePicker_PropertyChanged;
 
             // Editability and the display format are set before SetValueFromModel, because the
             // Time setter reads DisplayFormat and OnCompleted checks IsEditable.
@@ -266,6 +267,12 @@ namespace CyroTix.Mobile.UI.Controls.DateTime
             Active?.Invoke(this, new FocusEventArgs(this, true));
             Time = null;
             UpdateValueInModel(null);
+        }
+
+        private void _timePicker_PropertyChanged(object sender, System.ComponentModel.PropertyChangedEventArgs e)
+        {
+            if (e.PropertyName == TimePicker.TimeProperty.PropertyName && _time != _timePicker.Time)
+                Time = _timePicker.Time;
         }
 
         private void _entry_Focused(object sender, FocusEventArgs e)
