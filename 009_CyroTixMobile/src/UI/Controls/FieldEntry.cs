@@ -182,8 +182,8 @@ namespace CyroTix.Mobile.UI.Controls
                     _entry.TextColor = IsEditable ? UiConst.FieldTextColor : UiConst.FieldReadonlyTextColor;
                 }
 
-                _entry.IsEditable = IsEditable;
-                _deleteButton.IsButtonEnabled = _isEditable;
+                _entry.IsEditable = IsEditable && !_isReadOnlyMode;
+                _deleteButton.IsButtonEnabled = _isEditable && !_isReadOnlyMode;
 
                 EditablityStateChanged?.Invoke(this, _isEditable);
             }
