@@ -169,7 +169,7 @@ namespace CyroTix.Mobile.UI.Controls.Numeric
         {
             // Formatting uses the current culture's group and decimal separators.
             _entry.Text = value.HasValue
-                ? string.Format(StringFormat, value.Value)
+                ? (value.Value == 0m && !Field.FillDecimalDigits ? "0" : string.Format(StringFormat, value.Value))
                 : string.Empty;
         }
 
