@@ -65,9 +65,8 @@ namespace CyroTix.Mobile.UI.Controls.Password
             // The icon starts as "show password" to match the masked state set on the entry above.
             _passwordIcon.Source = UiConst.LoadMobileResourceImage("CyroTix.Mobile.Resources.Password.show_password.png");
             _passwordIcon.GestureRecognizers.Add(_tapGestureRecognizer);
-            // This overrides the read-only-mode visibility set in the initializer, so the toggle
-            // icon is always hidden after construction.
-            _passwordIcon.IsVisible = false;
+            // The toggle icon stays visible except in read-only mode, matching the initializer.
+            _passwordIcon.IsVisible = !_isReadOnlyMode;
 
             _deleteButton = new InputGroupButton("×", DeleteOnTapped, _isReadOnlyMode);
 
