@@ -10,7 +10,8 @@ namespace CyroTix.Mobile.UI.Controls.Primitive
     public class CustomEntry : Entry
     {
         public static readonly BindableProperty IsEditableProperty =
-            BindableProperty.Create(nameof(IsEditable), typeof(bool), typeof(Entry), true, BindingMode.TwoWay);
+            BindableProperty.Create(nameof(IsEditable), typeof(bool), typeof(Entry), true, BindingMode.TwoWay,
+                propertyChanged: (bindable, oldValue, newValue) => ((VisualElement) bindable).InputTransparent = !(bool) newValue);
 
         public static readonly BindableProperty BorderColorProperty =
             BindableProperty.Create(nameof(BorderColor), typeof(Color?), typeof(Entry),
@@ -31,8 +32,8 @@ namespace CyroTix.Mobile.UI.Controls.Primitive
         }
 
         /// <summary>
-        /// The setter toggles InputTransparent only when assigned through this property; a binding
-        /// or SetValue on IsEditableProperty updates the value but leaves touch input unchanged.
+        /// InputTransparent follows the value whether it is assigned through this property, a binding
+        /// or SetValue on IsEditableProperty.
         /// </summary>
         public bool IsEditable
         {
