@@ -263,9 +263,9 @@ namespace CyroTix.Mobile.UI.Controls.Symbol
             // rendered in the first pass.
             if (this.IconsLayout.Children.Count == Images.Count || Device.Idiom == TargetIdiom.Desktop)
                 return;
-            // Distance from the current scroll position to the end of the content. Under 500
+            // Distance from the bottom of the visible area to the end of the content. Under 500
             // units, the next batch of 100 is appended.
-            var pre = ContentScroll.ContentSize.Height - scrolledEventArgs.ScrollY;
+            var pre = ContentScroll.ContentSize.Height - scrolledEventArgs.ScrollY - ContentScroll.Height;
             if (pre < 500)
             {
                 LoadedItems += 100;
