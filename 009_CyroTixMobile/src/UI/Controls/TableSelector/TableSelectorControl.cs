@@ -55,6 +55,9 @@ namespace CyroTix.Mobile.UI.Controls.TableSelector {
 
         private int _selectedTable = _invalidTableId;
 
+        // Set while the picker's selection is changed in code, so that change is not taken as a user choice.
+        private bool _isSettingItemInCode;
+
         private TableSelectorControl(bool isReadOnlyMode)
         {
             _isReadOnlyMode = isReadOnlyMode;
@@ -131,6 +134,10 @@ namespace CyroTix.Mobile.UI.Controls.TableSelector {
         {
             try
             {
+                if (_isSettingItemInCode)
+                {
+                    return;
+                }
                 Active?.Invoke(this, new FocusEventArgs(this, true));
                 OnCompleted();
             }
@@ -217,7 +224,15 @@ namespace CyroTix.Mobile.UI.Controls.TableSelector {
             set
             {
                 BuildTableList(value);
-                _tablePicker.ItemsSource = _itemList;
+                _isSettingItemInCode = true;
+                try
+                {
+                    _tablePicker.ItemsSource = _itemList;
+                }
+                finally
+                {
+                    _isSettingItemInCode = false;
+                }
                 SetItemByTable(_selectedTable);
             }
         }
@@ -279,17 +294,25 @@ namespace CyroTix.Mobile.UI.Controls.TableSelector {
         {
 
             TableItem newTableItem;
-            if (_tblNoItemLookup.TryGetValue(_selectedTable, out newTableItem))
+            _isSettingItemInCode = true;
+            try
             {
-                var currentTableNo = (_tablePicker.SelectedItem as TableItem)?.TableNo ?? _invalidTableId; // Is a deleted table selected?
-                if (currentTableNo != tblNo)
+                if (_tblNoItemLookup.TryGetValue(_selectedTable, out newTableItem))
                 {
-                    _tablePicker.SelectedItem = newTableItem;
+                    var currentTableNo = (_tablePicker.SelectedItem as TableItem)?.TableNo ?? _invalidTableId; // Is a deleted table selected?
+                    if (currentTableNo != tblNo)
+                    {
+                        _tablePicker.SelectedItem = newTableItem;
+                    }
+                }
+                else
+                {
+                    _tablePicker.SelectedItem = null;
                 }
             }
-            else
+            finally
             {
-                _tablePicker.SelectedItem = null;
+                _isSettingItemInCode = false;
             }
         }
 
@@ -319,14 +342,14 @@ namespace CyroTix.Mobile.UI.Controls.TableSelector {
         }
 
         /// <summary>
-        /// Clearing stores -1 through UpdateValueInModel, not null as OnCompleted does. It does not
+        /// Clearing stores null through UpdateValueInModel, as OnCompleted does. It does not
         /// check IsEditable itself; it relies on the delete button being disabled.
         /// </summary>
         private void DeleteOnTapped(object sender, EventArgs eventArgs)
         {
             Active?.Invoke(this, new FocusEventArgs(this, true));
             _selectedTable = _invalidTableId;
-            UpdateValueInModel(_selectedTable);
+            UpdateValueInModel(null);
         }
 
         #region Interface
