@@ -155,7 +155,12 @@ namespace CyroTix.Mobile.UI.Controls.Url
                 navigationUrl += "http://" + EntryField.Text;
             }
 
-            Device.OpenUri(new Uri(navigationUrl));
+            if (!Uri.TryCreate(navigationUrl, UriKind.Absolute, out var navigationUri))
+            {
+                return;
+            }
+
+            Device.OpenUri(navigationUri);
         }
 
         private void OnCompleted()
