@@ -248,8 +248,8 @@ namespace CyroTix.Mobile.UI.Pages.Card
             return completionSource.Task.Wait;
         }
         /// <summary>
-        /// The container is never passed to a card here, so the results reported depend on how the
-        /// container treats the count it was given.
+        /// Each card with validation errors gets a failed result in the container, so the
+        /// affected cards are expanded and marked once all have reported.
         /// </summary>
         private Action ShowSaveErrors()
         {
@@ -261,6 +261,11 @@ namespace CyroTix.Mobile.UI.Pages.Card
                 OnSaveChangeSequencesComplete(saveResultContainer);
                 completionSource.TrySetResult(null);
             });
+
+            foreach (var card in cardsToSave)
+            {
+                container.AddResult(new SaveChangesResult(card.InnerModel.CardName, card.InnerModel.ModelRecord.Key.UniqueId, false));
+            }
             
             return completionSource.Task.Wait;
         }
