@@ -222,19 +222,23 @@ namespace CyroTix.Mobile.UI.Pages.Card
                             try
                             {
                                 _model.Delete();
-                                _model.Save();
+                                if (_model.Save())
+                                    return true;
                             }
                             catch (Exception ex)
                             {
                                 LogWrapper.LogException(ex, "Method: CardDeleteTap");
-                                ContainerPage?.DisplayAlert(UiResource.DisplayMessage.AlertWarningTitle,
-                                    UiResource.DisplayMessage.CardDetailSaveChangesFailed,
-                                    null,
-                                    UiResource.DisplayMessage.AlertCancelText);
                             }
+                            ContainerPage?.DisplayAlert(UiResource.DisplayMessage.AlertWarningTitle,
+                                UiResource.DisplayMessage.CardDetailSaveChangesFailed,
+                                null,
+                                UiResource.DisplayMessage.AlertCancelText);
+                            return false;
                         }, LangHelper.T("9571#\"{0}\" wird gelöscht", _model.CardName),
-                        () =>
+                        (deleted) =>
                         {
+                            if (!deleted)
+                                return;
                             // After deletion the page stays when it is hosted in a carousel or
                             // list of the same table, since that host shows the next record;
                             // otherwise it navigates back.
@@ -383,10 +387,9 @@ namespace CyroTix.Mobile.UI.Pages.Card
                         {
                             Active?.Invoke(this, new FocusEventArgs(this, true));
                         };
-                        // Fields is keyed by CoreFId, while UpdateCard and SetViewContents look
-                        // entries up by Field.FId; a field whose two ids differ is stored but not
-                        // refreshed by UpdateCard.
-                        Fields[fieldElement.Field.CoreFId] = container;
+                        // Fields is keyed by Field.FId, the same id UpdateCard and SetViewContents
+                        // use to look entries up.
+                        Fields[fieldElement.Field.FId] = container;
                         var wrapper = new LabelFieldStack(fieldLabel, view);
                         container.FieldEntry.Card = this;
                         container.FieldEntry.ParentControl = wrapper;
