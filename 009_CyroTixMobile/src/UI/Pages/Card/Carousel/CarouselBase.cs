@@ -44,6 +44,8 @@ namespace CyroTix.Mobile.UI.Pages.Card.Carousel
         /// </summary>
         private List<PrevCurrNextCardModelAdapterSet> _downloadedCards = new List<PrevCurrNextCardModelAdapterSet>();
         private INavigatable _previousPage;
+        private readonly HashSet<int> _pendingIndexes = new HashSet<int>();
+        private int _initGeneration;
 
         protected CarouselBase(NavPage current, CardModelAdapter cardModelAdapter, bool startInReadOnly = false,
             bool showSavedMessage = false)
@@ -121,6 +123,8 @@ namespace CyroTix.Mobile.UI.Pages.Card.Carousel
             // Stops OnPropertyChanging from extending the window while Children is rebuilt and
             // CurrentPage is set.
             _canUpdatePages = false;
+            _initGeneration++;
+            _pendingIndexes.Clear();
             PrevCurrNextCardModelAdapterSet myModel = GetPrevCurrNextCardModelAdapterSet();
 
             List<CardModelAdapter> list = new List<CardModelAdapter>();
@@ -257,7 +261,8 @@ namespace CyroTix.Mobile.UI.Pages.Card.Carousel
             // The Children check stops a second load when swiping back and forth over the same
             // position.
             if (_downloadedCards.Last().Next != null &&
-                !Children.Any(p => ((ICarouselable) p).Index == rightIndex))
+                !Children.Any(p => ((ICarouselable) p).Index == rightIndex) &&
+                !_pendingIndexes.Contains(rightIndex))
             {
                 CardModelAdapter lastNextModel =
                     _downloadedCards.Last().Next;
@@ -278,7 +283,8 @@ namespace CyroTix.Mobile.UI.Pages.Card.Carousel
 
             int leftIndex = currentIndex - 2;
             if (_downloadedCards.First().Prev != null &&
-                !Children.Any(p => ((ICarouselable) p).Index == leftIndex))
+                !Children.Any(p => ((ICarouselable) p).Index == leftIndex) &&
+                !_pendingIndexes.Contains(leftIndex))
             {
                 CardModelAdapter firstPrevModel =
                     _downloadedCards.First().Prev;
@@ -305,10 +311,17 @@ namespace CyroTix.Mobile.UI.Pages.Card.Carousel
             // during the page switch.
             if (Device.RuntimePlatform == "Android")
             {
+                int generation = _initGeneration;
+                _pendingIndexes.Add(index);
                 Task.Run(async () =>
                 {
                     await Task.Delay(1000).ConfigureAwait(false);
-                    Device.BeginInvokeOnMainThread(() => AddPage(stateTableObjReader, index, isRight));
+                    Device.BeginInvokeOnMainThread(() =>
+                    {
+                        if (generation != _initGeneration) return;
+                        _pendingIndexes.Remove(index);
+                        AddPage(stateTableObjReader, index, isRight);
+                    });
                 });
             }
             else
