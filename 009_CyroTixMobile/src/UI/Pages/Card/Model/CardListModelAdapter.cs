@@ -64,9 +64,6 @@ namespace CyroTix.Mobile.UI.Pages.Card.Model
             {
                 model.Dispose();
             }
-            // Disposes the change range of the current model a second time after the loop has
-            // already disposed that model.
-            ChangeRange?.Dispose();
         }
 
         public void SetCardContentChanged()
