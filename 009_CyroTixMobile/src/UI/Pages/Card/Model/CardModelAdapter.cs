@@ -180,7 +180,7 @@ namespace CyroTix.Mobile.UI.Pages.Card.Model
             try
             {
                 //If changed Value is the same, dont start ChangeRecord
-                if (InnerRecord.Value<object>(ChangeRange, field) == value)
+                if (Equals(InnerRecord.Value<object>(ChangeRange, field), value))
                 {
                     return false;
                 }
