@@ -112,7 +112,7 @@ namespace CyroTix.Mobile.UI.Pages.Card.Model
       return rec switch
       {
         StateTableTransReader trans => new TransModel(trans, 0),
-        _                           => new ObjCatModel((StateTableObjCatReader)rec),
+        _                           => new ObjCatModel(cr, (StateTableObjCatReader)rec),
       };
     }
 
