@@ -442,8 +442,17 @@ namespace CyroTix.Mobile.UI.Pages.Login
 			{
 				try
 				{
-					await _apiService.AuthenticateAsync(userName, password, server, installid, clientId,
+					var authResult = await _apiService.AuthenticateAsync(userName, password, server, installid, clientId,
 						SwitchCompact.IsChecked);
+					if (authResult == null && clientId != 0)
+					{
+						Device.BeginInvokeOnMainThread(() =>
+						{
+							LoginInfo.Text = UiResource.DisplayMessage.LoginFailed;
+							SetLoadingView(false);
+						});
+						return;
+					}
 
 					Device.BeginInvokeOnMainThread(async () =>
 					{
