@@ -485,13 +485,19 @@ namespace CyroTix.Mobile.UI.Pages
 
         /// <summary>
         /// Runs the call on the calling thread, so the overlay may not be drawn while the call
-        /// blocks. If call throws, Hide is never reached.
+        /// blocks. Hide is reached even if call throws.
         /// </summary>
         public void LoadInForeground<T>(Func<T> call, string message)
         {
             _loading.Show(message);
-            call();
-            _loading.Hide();
+            try
+            {
+                call();
+            }
+            finally
+            {
+                _loading.Hide();
+            }
         }
 
         //async used by enhancedpage call
