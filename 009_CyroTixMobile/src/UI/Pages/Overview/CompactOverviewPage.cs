@@ -50,7 +50,7 @@ namespace CyroTix.Mobile.UI.Pages.Overview
                 // warning shows only if View and its ContainerPage are both available.
                 LogWrapper.LogException(ex,
                     "unable to get mandant Id, Method: GetCurrentMandant");
-                View.ContainerPage?.DisplayAlert(
+                View?.ContainerPage?.DisplayAlert(
                         DisplayMessage.AlertWarningTitle,
                         DisplayMessage.NavigatingBackFailed,
                         DisplayMessage.AlertCancelText);
