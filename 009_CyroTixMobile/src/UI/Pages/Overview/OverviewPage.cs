@@ -45,10 +45,10 @@ namespace CyroTix.Mobile.UI.Pages.Overview
             }
             catch (Exception ex)
             {
-                // The view is not yet assigned during construction, so this line can itself throw
-                // before the alert is shown.
+                // The view is not yet assigned during construction, in which case no alert is
+                // shown.
                 LogWrapper.LogException(ex, "unable to get mandant Id, Method: GetCurrentMandant");
-                ((Page)View.ContainerPage)?.DisplayAlert(UiResource.DisplayMessage.AlertWarningTitle, UiResource.DisplayMessage.NavigatingBackFailed, UiResource.DisplayMessage.AlertCancelText);
+                ((Page)View?.ContainerPage)?.DisplayAlert(UiResource.DisplayMessage.AlertWarningTitle, UiResource.DisplayMessage.NavigatingBackFailed, UiResource.DisplayMessage.AlertCancelText);
                 return null;
             }
         }
