@@ -140,7 +140,7 @@ namespace CyroTix.Mobile.UI.Pages.Search
                     });
                 }
             }, LangHelper.T("8728#Lade Suchseite..."),
-            () => { SearchBar.Text = searchQuery; });
+            () => { SearchBar.Text = searchQuery; UpdateSearchResult(searchQuery); });
         }
 
         /// <summary>
