@@ -56,9 +56,16 @@ namespace Cyrotix.Mobile.Droid
             }
             catch (Exception ex)
             {
-                // On an unknown tag, "de-xx" falls back to "de-DE"; this can still throw if that
-                // culture does not exist.
-                ci = new System.Globalization.CultureInfo(netLanguage.Left(2) + "-" + netLanguage.Left(2).ToUpper());
+                // On an unknown tag, "de-xx" falls back to "de-DE"; if that culture does not exist
+                // either, a writable copy of the installed UI culture is used.
+                try
+                {
+                    ci = new System.Globalization.CultureInfo(netLanguage.Left(2) + "-" + netLanguage.Left(2).ToUpper());
+                }
+                catch (Exception)
+                {
+                    ci = (System.Globalization.CultureInfo)System.Globalization.CultureInfo.InstalledUICulture.Clone();
+                }
             }
 
             // androidLocale.ToString() gives us the next best match what we want, but still not quite there
