@@ -149,7 +149,7 @@ namespace cyrotix.mobile.Droid
       // Only the first grant result is passed on, so a request for several permissions reports
       // just the first one's outcome.
       if(PermissionRequestResult != null)
-        PermissionRequestResult(permissions, grantResults[0]);
+        PermissionRequestResult(permissions, grantResults.Length > 0 ? grantResults[0] : Android.Content.PM.Permission.Denied);
     }
 
     public event Action<string[], Android.Content.PM.Permission> PermissionRequestResult;
