@@ -131,9 +131,11 @@ namespace CyroTix.Mobile.Droid.Media
 
             var inputStream = file.GetStream();
             var bytes = new byte[inputStream.Length];
-            // BeginRead starts an asynchronous read that is never awaited, so the bytes array may
-            // not be filled by the time it is returned.
-            inputStream.BeginRead(bytes, 0, bytes.Length, null, null);
+            // Reads until the bytes array is filled or the end of the stream is reached.
+            var offset = 0;
+            int read;
+            while (offset < bytes.Length && (read = await inputStream.ReadAsync(bytes, offset, bytes.Length - offset)) > 0)
+                offset += read;
 
             var filename = file.Path.Split('/').LastOrDefault();
 
@@ -153,8 +155,8 @@ namespace CyroTix.Mobile.Droid.Media
         }
 
         /// <summary>
-        /// Starts the document picker on the main thread. The task completes only when
-        /// OpenDocumentResultHandeler runs with an Ok result.
+        /// Starts the document picker on the main thread. The task completes when
+        /// OpenDocumentResultHandeler runs, with null if the picker is cancelled.
         /// </summary>
         public async Task<FileInformation> TakeFileFromFiles(Action<FileInformation> fileSelectedEventHandeler)
         {
@@ -181,10 +183,13 @@ namespace CyroTix.Mobile.Droid.Media
 
         private void OpenDocumentResultHandeler(int requestCode, Result resultCode, Intent data)
         {
-            // On cancel the completion source is left pending, so the awaiting caller never
+            // On cancel the completion source is completed with null so the awaiting caller
             // resumes.
             if (resultCode != Result.Ok)
+            {
+                _tcs.TrySetResult(null);
                 return;
+            }
 
             string displayNameFile = "";
             long size = 0;
