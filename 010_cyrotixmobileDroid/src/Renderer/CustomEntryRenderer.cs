@@ -25,6 +25,8 @@ namespace cyrotix.mobile.Droid.Renderer
 
     private Android.Graphics.Drawables.Drawable _background;
 
+    private Android.Text.InputTypes? _editableInputType;
+
     public CustomEntryRenderer(Context ctx) : base(ctx)
     {
 
@@ -103,9 +105,19 @@ namespace cyrotix.mobile.Droid.Renderer
       {
         Control.Click -= Control_ClearFocus;
         Control.TextChanged -= Control_TextChanged;
+        if (_editableInputType != null)
+        {
+          Control.InputType = _editableInputType.Value;
+          _editableInputType = null;
+          SetNumberDecimalSeparator(el);
+        }
       }
       else
       {
+        if (_editableInputType == null)
+        {
+          _editableInputType = Control.InputType;
+        }
         Control.InputType = Android.Text.InputTypes.TextFlagNoSuggestions;
         Control.Click += Control_ClearFocus;
         Control.TextChanged += Control_TextChanged;
