@@ -53,9 +53,9 @@ namespace cyrotix.mobile.Droid.Service
           return File.Create(pathname);
         }
 
-        // Opening an existing file for write does not truncate it, so writing fewer bytes than
-        // before leaves the old tail in place.
-        return File.Open(pathname, FileMode.Open, FileAccess.Write, FileShare.Read);
+        // An existing file is truncated on open, so writing fewer bytes than before leaves no old
+        // tail in place.
+        return File.Open(pathname, FileMode.Truncate, FileAccess.Write, FileShare.Read);
       }
       catch (Exception ex)
       {
