@@ -59,8 +59,8 @@ namespace cyrotix.mobile.Droid.Service
       while (!string.IsNullOrEmpty(text) && size.Width > controlWidth * coefficient)
       {
         text = text.Remove(text.Length - 1, 1);
-        // Later measurements use the default typeface, not textFont.
-        size = Instance.MeasureTextSize(text, fontSize);
+        // Later measurements use textFont as well.
+        size = Instance.MeasureTextSize(text, fontSize, textFont);
         isAdd = true;
       }
       // The ellipsis is added after the loop, so the final string can be wider than the limit by
