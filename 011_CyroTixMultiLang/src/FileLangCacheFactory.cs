@@ -63,16 +63,18 @@ namespace CyroTix.MultiLang
         {
             int idx = 0;
             int newLine;
+            int next;
 
             var result = new List<string>();
             do
             {
-                // Lines are assumed to end in "\r\n"; skipping two characters after each "\r"
-                // relies on that.
-                newLine = content.IndexOf('\r', idx);
-                if (newLine == -1)
+                // Lines end in "\n" or "\r\n"; a "\r" before the "\n" is not part of the text.
+                int lineEnd = content.IndexOf('\n', idx);
+                newLine = lineEnd == -1 ? content.Length : lineEnd;
+                next = lineEnd == -1 ? content.Length : lineEnd + 1;
+                if (newLine > idx && content[newLine - 1] == '\r')
                 {
-                    newLine = content.Length;
+                    newLine--;
                 }
                 int hashPos = content.IndexOf('#', idx);
                 if (hashPos == -1)
@@ -83,13 +85,13 @@ namespace CyroTix.MultiLang
                 // A line without '#' before its end is skipped.
                 if (newLine <= hashPos)
                 {
-                    idx = newLine + 2;
+                    idx = next;
                     continue;
                 }
 
                 var id = content.Substring(idx, hashPos - idx);
                 var text = content.Substring(hashPos + 1, newLine - hashPos - 1);
-                idx = newLine + 2;
+                idx = next;
 
                 // A non-numeric id throws FormatException, which ReadLangCache does not catch.
                 var i = int.Parse(id);
