@@ -20,9 +20,9 @@ namespace CyroTix.MultiLang
         {
             Lang = lang;
             LogWrapper.Write("LHLang(" + lang + ")", LogCategories.Info);
-			// Every new instance resets the static AppName, so a value set before an instance is
-			// first created is overwritten.
-			AppName = "lanrono";
+			// The static AppName gets its default only while no value has been set.
+			if (string.IsNullOrEmpty(AppName))
+				AppName = "lanrono";
         }
 
         public static string AppName
