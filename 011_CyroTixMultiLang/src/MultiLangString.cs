@@ -115,7 +115,7 @@ namespace CyroTix.MultiLang
         {
             if (!setAll)
             {
-                string currentValue = Get(CultureInfo.CurrentCulture.TwoLetterISOLanguageName.ToLower());
+                string currentValue = CultureInfo.CurrentCulture.TwoLetterISOLanguageName.ToLower();
                 this[currentValue] = unknownLanguageString;
             }
             else
@@ -952,7 +952,7 @@ namespace CyroTix.MultiLang
 
             for (int i = 0; i < LangArraySize; i++)
             {
-                ret[i] = LHLang.Instance((LHLangs) i).T(LangDbEntry + "#??");
+                ret[i] = LHLang.Instance((LHLangs) (i + 1)).T(LangDbEntry + "#??");
             }
 
             return ret;
@@ -1570,12 +1570,19 @@ namespace CyroTix.MultiLang
                    || value == It
                    || value == Pl
                    || value == Pt
-                   || value == Ru
+                   || value == Ja
                    || value == Sk
                    || value == Sl
                    || value == Tr
                    || value == Uk
-                   || value == Zh;
+                   || value == Zh
+                   || value == Nl
+                   || value == Da
+                   || value == Hi
+                   || value == Bs
+                   || value == Sr
+                   || value == Ro
+                   || value == Hy;
         }
 
         /// <summary>
