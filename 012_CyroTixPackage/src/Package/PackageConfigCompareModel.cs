@@ -49,7 +49,7 @@ namespace CyroTix.Package.Package
             {
                 LogWrapper.LogException(ex,
                     "unable to retrieve package config for: " +
-                    repoConfig.Id);
+                    repoConfig?.Id);
             }
             // State is derived after the config lookup so that a config fetched above counts as
             // installed.
