@@ -35,40 +35,49 @@ namespace CyroTix.Package.Server
 
         public void AddLogItem(string installId, ProcessLogItem logItem)
         {
-            // A missing or unreadable file starts a fresh log, so writing here replaces an
-            // unreadable file.
-            var log = ReadLogFile() ?? new ProcessLog.ProcessLog { Log = new List<ProcessLogItem>() };
+            lock (_readWriteLock)
+            {
+                // A missing or unreadable file starts a fresh log, so writing here replaces an
+                // unreadable file.
+                var log = ReadLogFile() ?? new ProcessLog.ProcessLog { Log = new List<ProcessLogItem>() };
 
-            // Duplicates are detected with ProcessLogItem.Equals, which ignores line breaks in
-            // Message, so an item differing only in those is not added.
-            if (log.Log.Any(i => i.Equals(logItem))) return;
+                // Duplicates are detected with ProcessLogItem.Equals, which ignores line breaks in
+                // Message, so an item differing only in those is not added.
+                if (log.Log.Any(i => i.Equals(logItem))) return;
 
-            log.Log.Add(logItem);
-            WriteLogFile(log);
+                log.Log.Add(logItem);
+                WriteLogFile(log);
+            }
         }
 
         public void RemoveLogItem(string installId, ProcessLogItem logItem)
         {
-            var log = ReadLogFile();
-            if (log == null)
-                return;
+            lock (_readWriteLock)
+            {
+                var log = ReadLogFile();
+                if (log == null)
+                    return;
 
-            // Remove matches with ProcessLogItem.Equals; the file is rewritten even when nothing
-            // matched.
-            log.Log.Remove(logItem);
-            WriteLogFile(log);
+                // Remove matches with ProcessLogItem.Equals; the file is rewritten even when nothing
+                // matched.
+                log.Log.Remove(logItem);
+                WriteLogFile(log);
+            }
         }
 
         public void RemoveLogItems(string installId, List<ProcessLogItem> logItems)
         {
-            var log = ReadLogFile();
-            if (log == null)
-                return;
+            lock (_readWriteLock)
+            {
+                var log = ReadLogFile();
+                if (log == null)
+                    return;
 
-            foreach (var item in logItems)
-                log.Log.Remove(item);
+                foreach (var item in logItems)
+                    log.Log.Remove(item);
 
-            WriteLogFile(log);
+                WriteLogFile(log);
+            }
         }
 
         /// <summary>
@@ -78,43 +87,49 @@ namespace CyroTix.Package.Server
         /// </summary>
         public void RemoveLogItemsForPath(string path, bool removeUserItems = false)
         {
-            var log = ReadLogFile();
-            if (log == null)
-                return;
-            int packageId;
-            if (int.TryParse(path, out packageId))
-                if (removeUserItems)
-                    log.Log.RemoveAll(l => l.Path.StartsWith(packageId + ",") || l.PackageLoopItems != null);
+            lock (_readWriteLock)
+            {
+                var log = ReadLogFile();
+                if (log == null)
+                    return;
+                int packageId;
+                if (int.TryParse(path, out packageId))
+                    if (removeUserItems)
+                        log.Log.RemoveAll(l => l.Path.StartsWith(packageId + ",") || l.PackageLoopItems != null);
+                    else
+                        log.Log.RemoveAll(l => (l.Path.StartsWith(packageId + ",") ||
+                                                l.PackageLoopItems != null) && !l.UserItem);
+                else if (removeUserItems)
+                    log.Log.RemoveAll(l => l.Path == path);
                 else
-                    log.Log.RemoveAll(l => (l.Path.StartsWith(packageId + ",") ||
-                                            l.PackageLoopItems != null) && !l.UserItem);
-            else if (removeUserItems)
-                log.Log.RemoveAll(l => l.Path == path);
-            else
-                log.Log.RemoveAll(l => l.Path == path && !l.UserItem);
+                    log.Log.RemoveAll(l => l.Path == path && !l.UserItem);
 
-            WriteLogFile(log);
+                WriteLogFile(log);
+            }
         }
 
         public void ReplaceLogItem(ProcessLogItem oldLogItem, ProcessLogItem newLogItem)
         {
-            var log = ReadLogFile();
-            if (log == null)
-                return;
+            lock (_readWriteLock)
+            {
+                var log = ReadLogFile();
+                if (log == null)
+                    return;
 
-            // The position is taken before removal so the new item takes the old one's place; when
-            // the old item is absent, the new one goes first.
-            int indexOfOldLog = log.Log.IndexOf(oldLogItem);
+                // The position is taken before removal so the new item takes the old one's place; when
+                // the old item is absent, the new one goes first.
+                int indexOfOldLog = log.Log.IndexOf(oldLogItem);
 
-            //try to remove item
-            log.Log.Remove(oldLogItem);
+                //try to remove item
+                log.Log.Remove(oldLogItem);
 
-            //if old item not found then add to first position
-            if (indexOfOldLog == -1) indexOfOldLog = 0;
+                //if old item not found then add to first position
+                if (indexOfOldLog == -1) indexOfOldLog = 0;
 
-            log.Log.Insert(indexOfOldLog, newLogItem);
+                log.Log.Insert(indexOfOldLog, newLogItem);
 
-            WriteLogFile(log);
+                WriteLogFile(log);
+            }
         }
 
         public bool LogItemsExists(string installId)
@@ -140,13 +155,16 @@ namespace CyroTix.Package.Server
         /// </summary>
         public void ResetLogItems(string installId)
         {
-            var log = ReadLogFile();
-            if (log == null)
-                return;
+            lock (_readWriteLock)
+            {
+                var log = ReadLogFile();
+                if (log == null)
+                    return;
 
-            var userItems = log.Log.Where(n => n.UserItem).ToList();
-            log.Log = userItems;
-            WriteLogFile(log);
+                var userItems = log.Log.Where(n => n.UserItem).ToList();
+                log.Log = userItems;
+                WriteLogFile(log);
+            }
         }
 
         #endregion
