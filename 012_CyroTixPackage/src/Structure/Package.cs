@@ -20,12 +20,12 @@ namespace CyroTix.Package.Structure
         }
 
         /// <summary>
-        /// Orders by PackageId. It never returns 0, so equal ids are not reported as equal, and obj
+        /// Orders by PackageId. Equal ids compare as equal (0), and obj
         /// must be a Package or the cast throws.
         /// </summary>
         public int CompareTo(object obj)
         {
-            return ((Package)obj).PackageId < this.PackageId ? 1 : -1;
+            return this.PackageId.CompareTo(((Package)obj).PackageId);
         }
     }
 }
