@@ -327,9 +327,9 @@ namespace CyroTix.Package.Structure
             }
             catch (Exception ex)
             {
-                // Write errors are only logged, so callers are not told that the file was not
-                // written.
+                // The error is logged and then rethrown, so callers still see the failure.
                 LogWrapper.LogException(ex, "unable to write " + fileName);
+                throw;
             }
         }
         #endregion
