@@ -443,12 +443,18 @@ namespace CyroTix.Process.Lib.Interpreter
                 def[tuple.Item1] = VisitAndEvaluate(tuple.Item3, env);
             }
 
-            // This scope is not popped if the body throws, unlike the using block.
+            // This scope is popped even if the body throws, like the using block.
             var scope = new Scope(null, def);
             ScriptInterpreter.ScopeStack.Push(scope);
-            var result = VisitAndEvaluate(let.Body, env);
-            ScriptInterpreter.ScopeStack.Pop();
-            return result;
+            try
+            {
+                var result = VisitAndEvaluate(let.Body, env);
+                return result;
+            }
+            finally
+            {
+                ScriptInterpreter.ScopeStack.Pop();
+            }
         }
         
         private object VisitAndEvaluatePlaceHolderSetter(FunctionBlock setter, IAppContext env)
