@@ -343,7 +343,7 @@ namespace CyroTix.Process.Lib.Interpreter.Blocks
 				if ((c >= 'a' && c <= 'z') || 
 					(c >= 'A' && c <= 'Z') || 
 					(c >= '0' && c <= '9') || 
-					c == '_') 
+					c == '_' || c == '\"') 
 				{
 					if (markerPosition - 1 < 0)
 						return markerPosition;
@@ -538,7 +538,7 @@ namespace CyroTix.Process.Lib.Interpreter.Blocks
 			if (line.StartsWith ("//")) {
 				line = line.Substring (2, line.Length - 2);
 			}
-			line = line.TrimStart ();
+			line = line.TrimStart (' ', '\t');
 			return line;
 		}
         #endregion
