@@ -152,7 +152,7 @@ namespace CyroTix.Process.Lib.Interpreter.Blocks
             {
                 var thisArgument = Arguments[i];
                 var otherArgument = otherFunction.Arguments[i];
-                if (ScriptWriterHelper.EqualValue(thisArgument, otherArgument))
+                if (!ScriptWriterHelper.EqualValue(thisArgument, otherArgument))
                     return false;
             }
 
