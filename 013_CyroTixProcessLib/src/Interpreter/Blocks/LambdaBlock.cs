@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Linq;
 using ZalroNor.Context;
 
 namespace CyroTix.Process.Lib.Interpreter.Blocks
@@ -90,7 +91,8 @@ namespace CyroTix.Process.Lib.Interpreter.Blocks
             if (!(other is LambdaBlock otherLambda))
                 return false;
 
-            return true;
+            return this.Definitions.SequenceEqual(otherLambda.Definitions)
+                && string.Equals(this.Eval?.Source, otherLambda.Eval?.Source);
         }
 
         /// <inheritdoc />
