@@ -113,9 +113,11 @@ namespace CyroTix.Process.Lib.Interpreter.Blocks
                     return false;
                 if (thisValue.Item2?.Equals(otherValue.Item2) == false)
                     return false;
+                if (thisValue.Item3 == null ? otherValue.Item3 != null : !thisValue.Item3.Equals(otherValue.Item3))
+                    return false;
             }
 
-            return this.Body.Equals(otherLet.Body);
+            return this.Body == null ? otherLet.Body == null : this.Body.Equals(otherLet.Body);
         }
 
         /// <inheritdoc />
