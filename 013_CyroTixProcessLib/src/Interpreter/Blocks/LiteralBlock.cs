@@ -63,9 +63,12 @@ namespace CyroTix.Process.Lib.Interpreter.Blocks
             else if (Value is double)
             {
                 double doubleVal = (double)Value;
-                // Doubles are written with at most four decimal places, so 1.23456 becomes
-                // "1.2346d" and does not round-trip exactly.
-                sb.Append(string.Format(System.Globalization.CultureInfo.InvariantCulture, "{0:0.####}", doubleVal) + "d");
+                // Doubles are written in round-trip format, so 1.23456 becomes "1.23456d". The parser
+                // reads no exponent, so a value written with one (1E-05) is written out in full.
+                string doubleText = doubleVal.ToString("R", System.Globalization.CultureInfo.InvariantCulture);
+                if (doubleText.Contains("E"))
+                    doubleText = doubleVal.ToString("0." + new string('#', 340), System.Globalization.CultureInfo.InvariantCulture);
+                sb.Append(doubleText + "d");
             }
             else if (Value is long)
             {
