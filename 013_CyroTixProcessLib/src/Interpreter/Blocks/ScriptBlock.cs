@@ -75,9 +75,9 @@ namespace CyroTix.Process.Lib.Interpreter.Blocks
             foreach (string key in ScriptArguments.Keys)
             {
                 ScriptArgumentBlock lArg = ScriptArguments[key];
-                // Throws KeyNotFoundException if the other script has the same number of arguments
-                // but a different name.
-                ScriptArgumentBlock rArg = rhs.ScriptArguments[key];
+                // Returns false if the other script has the same number of arguments but a
+                // different name.
+                if (!rhs.ScriptArguments.TryGetValue(key, out ScriptArgumentBlock rArg)) return false;
                 if (lArg.CompareTo(rArg) != 0) return false;
             }
             return Root.Equals((object)rhs.Root);
@@ -109,19 +109,19 @@ namespace CyroTix.Process.Lib.Interpreter.Blocks
                 props.MultiSummary = Meta.GetMultiLangStringValue("summary");
                 props.MultiDescription = Meta.GetMultiLangStringValue("desc");
                 props.UniqueScriptId = Meta.GetCommentValue("libid");
-                List<ScriptArgument> arguments = new List<ScriptArgument>();
-                // Returns before ScriptArguments is assigned, so props keeps whatever argument
-                // list it already had.
-                if (ScriptArguments == null) return props;
-                foreach (string key in ScriptArguments.Keys)
-                {
-                    ScriptArgumentBlock arg = ScriptArguments[key];
-                    MultiLangString description = Meta.GetMultiLangStringValue("arg", key);
-                    // The multilingual description is cast to a single string here.
-                    arguments.Add(new ScriptArgument(key, arg.ArgumentType.Value, (string)description, arg.IsOptional));
-                }
-                props.ScriptArguments = arguments;
             }
+            List<ScriptArgument> arguments = new List<ScriptArgument>();
+            // Returns before ScriptArguments is assigned, so props keeps whatever argument
+            // list it already had.
+            if (ScriptArguments == null) return props;
+            foreach (string key in ScriptArguments.Keys)
+            {
+                ScriptArgumentBlock arg = ScriptArguments[key];
+                MultiLangString description = Meta?.GetMultiLangStringValue("arg", key);
+                // The multilingual description is cast to a single string here.
+                arguments.Add(new ScriptArgument(key, arg.ArgumentType.Value, description != null ? (string)description : null, arg.IsOptional));
+            }
+            props.ScriptArguments = arguments;
             return props;
         }
 
