@@ -221,12 +221,12 @@ namespace CyroTix.Process.Lib.Packages
         }
 
         /// <summary>
-        /// Only IsReadOnly is copied; Scope, Type, IsOverride and IsStructuralFolder come back as
-        /// defaults.
+        /// IsReadOnly, IsOverride, Scope and Type are copied; IsStructuralFolder comes back as
+        /// default.
         /// </summary>
         public object Clone()
         {
-            return new ScriptFolderProperties { IsReadOnly = IsReadOnly };
+            return new ScriptFolderProperties { IsReadOnly = IsReadOnly, IsOverride = IsOverride, Scope = Scope, Type = Type };
         }
     }
 }
