@@ -48,6 +48,7 @@ namespace CyroTix.Process.Lib.Packages
         {
             _properties = new SerializableDictionary<string, string>();
             _isVisibleLibBrick = true;
+            HighestBrickVersion = "10.0.0.0";
             ScriptArguments = new List<ScriptArgument>();
         }
 
@@ -303,7 +304,7 @@ namespace CyroTix.Process.Lib.Packages
             set
             {
                 _isVisibleLibBrick = value;
-                OnPropertyChanged("IsInvisibleLibBrick");
+                OnPropertyChanged("IsVisibleLibBrick");
             }
         }
 
@@ -380,7 +381,8 @@ namespace CyroTix.Process.Lib.Packages
             {
                 MultiDescription = MultiDescription,
                 MultiSummary = MultiSummary,
-                ScriptResultType = ScriptResultType,
+                ScriptResultTypeFullname = _scriptResultTypeFullname,
+                _scriptResultType = _scriptResultType,
                 HighestBrickVersion = HighestBrickVersion,
                 Author = Author,
 
