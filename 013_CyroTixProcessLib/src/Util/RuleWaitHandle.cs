@@ -26,6 +26,10 @@ namespace CyroTix.Process.Lib.Util {
             // A negative timeout waits without limit; a timeout that runs out leaves the state
             // unfinished, so a later call can wait again.
             bool retVal = _executionWaitHandle.WaitOne(timeOut);
+            if (retVal) {
+                // Pass the signal on so any other waiter is released as well.
+                _executionWaitHandle.Set();
+            }
             _finished = retVal;
             return retVal;
         }
