@@ -87,7 +87,7 @@ namespace CyroTix.Restricts.Restriction.Impl
             var gzok = new List<DefLib.Access.Db.Impl.DefDbObjCat>();
             // Parent table numbers missing from the table world or not an object or catalog table
             // are dropped.
-            if (gz != null && gz.ParentDefnos.Length > 0)
+            if (gz != null && gz.ParentDefnos != null && gz.ParentDefnos.Length > 0)
                 foreach (var defno in gz.ParentDefnos.Where(parentDefno => defDbWorld.Tables.ContainsKey(parentDefno)))
                 {
                     var oc = defDbWorld.Tables[defno] as DefLib.Access.Db.Impl.DefDbObjCat;
