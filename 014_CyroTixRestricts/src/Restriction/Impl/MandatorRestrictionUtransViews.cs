@@ -69,7 +69,7 @@ namespace CyroTix.Restricts.Restriction.Impl
             // The result holds at most one restriction.
             var lResult = new List<MandatorRestrictionUtransViews>();
             var nonMandatorOptions = new RestrictionSet(options.OfType<MandatorRestrictionOption>().ToList());
-            if (nonMandatorOptions.Any() && tblList.Select(IsRestrictionTarget).Any())
+            if (nonMandatorOptions.Any() && tblList.Any(IsRestrictionTarget))
             {
                 var nonMandatorFilter = CreateFilter(nonMandatorOptions);
                 if (nonMandatorFilter != null)
