@@ -433,8 +433,8 @@ namespace ZalneVio.Common.Formula.Formula
         public static FormulaCalcResult CalcFormulaVariableToday(object value, PersonnelFunction personnelFunction,
             List<FormulaOption> formulaOptions, int personnelFunctionField)
         {
-            // Today also carries the current time of day, the same as Now.
-            return new FormulaCalcResult(DateTime.Now);
+            // Today carries the current date only, with the time of day at midnight.
+            return new FormulaCalcResult(DateTime.Today);
         }
 
         [FormulaVariable(FormulaVariable.Now)]
