@@ -40,7 +40,7 @@ namespace ZalneVio.Common.Formula.Formula
                 // String is not an IEnumerable<object>, so a string value goes to the scalar
                 // branch rather than being split into characters.
                 if (Value is IEnumerable<object> asEnumerable)
-                    return asEnumerable.Select(v => GetValue4Filter(v).ToString()).ToList();
+                    return asEnumerable.Select(v => GetValue4Filter(v)?.ToString()).ToList();
 
                 return GetValue4Filter(Value);
             }
@@ -178,6 +178,8 @@ namespace ZalneVio.Common.Formula.Formula
                             default:
                                 // This path needs a non-null field, because it reads DecimalDigits
                                 // and the display flags.
+                                if (field == null)
+                                    break;
                                 if (asDouble)
                                     return GetValue4UiDouble((double)value, field, aggregateFunction);
                                 return GetValue4UiDecimal((decimal)value, field, aggregateFunction);
