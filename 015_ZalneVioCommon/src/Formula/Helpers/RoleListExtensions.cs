@@ -39,7 +39,7 @@ namespace ZalneVio.Common.Formula.Helpers
 
 		/// <summary>
 		/// Sub-roles are matched by name against all roles of the caller's installation; a name
-		/// with no match adds a null entry.
+		/// with no match is skipped.
 		/// </summary>
 		static IEnumerable<Role> GetSubRoles(Role role)
 		{
@@ -53,7 +53,8 @@ namespace ZalneVio.Common.Formula.Helpers
 			foreach (Role srole in role.SubRoleList)
 			{
 				Role subrole = allRoles.FirstOrDefault(r => r.Name == srole.Name);
-				subRolesList.Add(subrole);
+				if (subrole != null)
+					subRolesList.Add(subrole);
 				subRolesList.AddRange(GetSubRoles(srole));
 			}
 			return subRolesList;
