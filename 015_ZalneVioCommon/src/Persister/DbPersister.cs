@@ -125,7 +125,7 @@ namespace ZalneVio.Common.Persister
       }
 
       // An empty RoleId always goes to the insert path.
-      NewRole(role, null);
+      NewRole(role, apiSession);
     }
 
     /// <summary>
@@ -1578,6 +1578,9 @@ namespace ZalneVio.Common.Persister
         trans.ExecuteNonQuery(new Statement("DELETE FROM T_GlobalRightRole WHERE Role=@role",
           new Dictionary<string, object>() { { "role", role.Name } }), true);
 
+        trans.ExecuteNonQuery(new Statement("DELETE FROM T_FieldRightRole WHERE Role=@role",
+          new Dictionary<string, object>() { { "role", role.Name } }), true);
+
         trans.ExecuteNonQuery(new Statement("DELETE FROM T_Mandant_User WHERE ROLE like @role",
           new Dictionary<string, object>() { { "role", role.Name } }), true);
 
@@ -2141,7 +2144,7 @@ namespace ZalneVio.Common.Persister
           {
             _context.ExecuteNonQuery(new Statement("INSERT INTO T_MasterInit (F1, UserName, PCName, TimeStemp, PCUserName) VALUES (@ischecked, @vfmuser, @machinename, @dtnow, @username)",
               new Dictionary<string, object>() {
-              { "ischecked", isChecked.ToString(CultureInfo.InvariantCulture) },
+              { "ischecked", Convert.ToInt32(isChecked) },
               { "vfmuser", vfmUser },
               { "machinename", System.Environment.MachineName },
               { "dtnow", DateTime.Now.ToString("yyyyMMddHHmmssfff") },
