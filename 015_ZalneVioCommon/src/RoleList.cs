@@ -131,12 +131,12 @@ namespace ZalneVio.Common
                     break;
                 }
 
-                // A sub role result overwrites bResult, so a later sibling can turn an earlier
-                // true back to false.
+                // A sub role with an active password policy ends the search at once.
                 var rl = (RoleList)itmRole.SubRoleList;
                 if (rl != null)
                 {
                     bResult = PasswordPolicyActive(rl._roleLst);
+                    if (bResult) break;
                 }
             }
 
