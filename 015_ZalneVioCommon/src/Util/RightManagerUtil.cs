@@ -621,8 +621,7 @@ namespace ZalneVio.Common.Util
         }
 
         /// <summary>
-        /// Returns false as soon as role.Name is found among roleToCheck's direct sub-roles. The
-        /// recursion then continues with the arguments swapped.
+        /// Returns false if role.Name appears anywhere below roleToCheck, searching depth first.
         /// </summary>
         static bool SearchParentRoles(Role roleToCheck, Role role)
         {
@@ -636,7 +635,7 @@ namespace ZalneVio.Common.Util
                     break;
                 }
 
-                result = SearchParentRoles(role, subrole);
+                result = SearchParentRoles(subrole, role);
 
                 if (!result)
                 {
