@@ -66,8 +66,8 @@ namespace CyroTix.Selection.Common.Server.Data
         {
             this.Id = filterid;
 
-            // A null identifier is stored as null. Equals and GetPackageHashcode call
-            // FieldIdentifier.GetHashCode/Equals without a null check.
+            // A null identifier is stored as null. Equals and GetPackageHashcode treat a
+            // null FieldIdentifier as a valid value.
             this.FieldIdentifier = fieldIdentifier?.ToString();
             this.CompareOperator = compareOperator;
             this.CompareValue = compareValue;
@@ -176,11 +176,11 @@ namespace CyroTix.Selection.Common.Server.Data
             var equals = other != null && this.Id.Equals(other.Id);
             equals = equals && this.JoinOperator.Equals(other.JoinOperator);
             equals = equals && this.CompareOperator.Equals(other.CompareOperator);
-            // CompareValue is compared without a null check, so a filter with a null CompareValue
-            // cannot be used as the left side.
-            equals = equals && this.CompareValue.Equals(other.CompareValue);
+            // CompareValue is compared null-safely, so a filter with a null CompareValue
+            // can be used on either side.
+            equals = equals && Equals(this.CompareValue, other.CompareValue);
             equals = equals && this.FilterPriority.Equals(other.FilterPriority);
-            equals = equals && this.FieldIdentifier.Equals(other.FieldIdentifier);
+            equals = equals && string.Equals(this.FieldIdentifier, other.FieldIdentifier);
             // For brackets and formula, null and empty strings count as equal.
             if (string.IsNullOrEmpty(this.OpenBrackets))
             {
@@ -241,11 +241,11 @@ namespace CyroTix.Selection.Common.Server.Data
                 this.CompareOperator.GetHashCode() ^
                 (this.CompareValue == null ? "".GetHashCode() : this.CompareValue.GetHashCode()) ^
                 this.FilterPriority.GetHashCode() ^
-                this.FieldIdentifier.GetHashCode() ^
+                (this.FieldIdentifier == null ? "".GetHashCode() : this.FieldIdentifier.GetHashCode()) ^
                 (this.OpenBrackets == null ? "".GetHashCode() : this.OpenBrackets.GetHashCode()) ^
                 (this.CloseBrackets == null ? "".GetHashCode() : this.CloseBrackets.GetHashCode()) ^
                 this.IsPlaceholder.GetHashCode() ^
-                (this.Formula == null ? "".GetHashCode() : this.Formula.GetHashCode() ^ this.NoCheckSelectionField.GetHashCode());
+                (this.Formula == null ? "".GetHashCode() : this.Formula.GetHashCode()) ^ this.NoCheckSelectionField.GetHashCode();
         }
     }
 }
