@@ -40,12 +40,12 @@ namespace CyroTix.Server.Configuration.Lib.Converter
             var resDateVal = val;
             if (string.IsNullOrEmpty(val))
                 return default(DateTime);
-            // Short dotted dates are padded, e.g. "1.2.2020" becomes "1.02.2020"; only the second
-            // and third parts are padded, and fewer than three parts throws.
+            // Short dotted dates are padded, e.g. "1.2.2020" becomes "01.02.2020"; single-digit
+            // parts are padded, and fewer than three parts throws.
             if (val.Length < 10 && !string.IsNullOrEmpty(val))
             {
                 var vals = val.Split('.');
-                resDateVal = vals[0] + ".";
+                resDateVal = vals[0].Length < 2 ? "0" + vals[0] + "." : vals[0] + ".";
                 resDateVal += vals[1].Length < 2 ? "0" + vals[1] + "." : vals[1] + ".";
                 resDateVal += vals[2].Length < 2 ? "0" + vals[2] : vals[2];
             }
