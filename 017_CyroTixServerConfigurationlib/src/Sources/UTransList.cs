@@ -29,7 +29,7 @@ namespace CyroTix.Server.Configuration.Lib.Sources
             var transTableNoString = arguments.ContainsKey("TransNo") ? arguments["TransNo"] : string.Empty;
             // Here orderBy can be null, which concatenates as empty, so null and "" share a cache
             // entry.
-            var cacheKey = installId + tableNoString + transTableNoString + orderBy;
+            var cacheKey = installId + "|" + tableNoString + "|" + transTableNoString + "|" + orderBy;
 
             // Constrained lists bypass the cache, since the key holds no constraint values.
             if (constraints != null)
@@ -73,7 +73,7 @@ namespace CyroTix.Server.Configuration.Lib.Sources
                         }
                     }
                 }
-                else
+                else if (availableTables != null)
                 {
                     // With a category but no valid transaction number, sub-transactions of every
                     // transaction in that category are listed, duplicates included.
