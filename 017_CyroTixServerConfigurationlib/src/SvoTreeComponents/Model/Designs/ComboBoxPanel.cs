@@ -163,6 +163,9 @@ namespace CyroTix.Server.Configuration.Lib.SvoTreeComponents.Model.Designs
         MultiToolTip = MultiToolTip.Copy(),
         IsBrickInVisible = IsBrickInVisible,
         PanelText = PanelText.Copy(),
+        DefaultValue = DefaultValue,
+        IsSecure = IsSecure,
+        BrickInternName = BrickInternName,
         ToolTip = ToolTip, 
         GlobalTarget = setTargetStrings ? GlobalTarget : ""
       };
