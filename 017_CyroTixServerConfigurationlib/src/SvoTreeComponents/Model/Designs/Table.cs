@@ -191,7 +191,7 @@ namespace CyroTix.Server.Configuration.Lib.SvoTreeComponents.Model.Designs
                     if (editor != null)
                     {
                         //Ich bilde eine Kopie des Editors mit der target.string auf die passende zeile der Tabelle
-                        editor.DbTargetString = MakeTableTargetString(cell.GlobalTarget, item.TableNo.ToString(), PackageId);
+                        editor.DbTargetString = MakeTableTargetString(cell.GlobalTarget, item.TableNo.ToString(), packageId);
                         // Every editor gets its own clone of the argument definition, so changing
                         // one editor's arguments leaves the others alone.
                         editor.Arguments = [(this.SelectedListItem!.Argument.Clone() as EditorArgumentDefinition)!];
