@@ -55,7 +55,7 @@ namespace CyroTix.Server.Configuration.Lib.Util
     public static Dictionary<int, DefDb> AvailableObjCats(this DefDbWorld defDbWorld, string userid = null)
     {
       var aCat = defDbWorld.AvailableCatalogs(userid);
-      var aObj = defDbWorld.AvailableObjects();
+      var aObj = defDbWorld.AvailableObjects(userid);
 
       // Catalog and object table numbers must be disjoint. Otherwise Add in the loop throws
       // ArgumentException.
@@ -200,7 +200,7 @@ namespace CyroTix.Server.Configuration.Lib.Util
       var sumAvailable = new Dictionary<int, DefDb>();
 
       // Each loop uses Add, so a table number that appears in two groups throws ArgumentException.
-      foreach (var item in defDbWorld.AvailableObjects())
+      foreach (var item in defDbWorld.AvailableObjects(userid))
       {
         sumAvailable.Add(item.Key, item.Value);
       }
@@ -232,7 +232,7 @@ namespace CyroTix.Server.Configuration.Lib.Util
       // if all of its bits are set.
       if ((type & DefTypes.Object) == DefTypes.Object)
       {
-        foreach (var item in defDbWorld.AvailableObjects())
+        foreach (var item in defDbWorld.AvailableObjects(userid))
         {
           sumAvailable.Add(item.Key, item.Value);
         }
