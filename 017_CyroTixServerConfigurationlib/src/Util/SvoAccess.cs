@@ -504,9 +504,8 @@ namespace CyroTix.Server.Configuration.Lib.Util
         }
 
         /// <summary>
-        /// A null stored value means the editor's default value is used. Instance() is called
-        /// without an install id, so the manager comes from the thread's token and not from
-        /// installId.
+        /// A null stored value means the editor's default value is used. The manager is the one
+        /// for installId, or the thread's token install when installId is null.
         /// </summary>
         public static T GetValueForEditor<T>(string installId, Editor editor, LHLangs lang = LHLangs.Default)
         {
@@ -516,7 +515,7 @@ namespace CyroTix.Server.Configuration.Lib.Util
             }
 
             string target = editor.DbTargetString;
-            string value = Instance().GetSvoStringFromCollection(target, lang);
+            string value = Instance(installId).GetSvoStringFromCollection(target, lang);
             if (value == null)
             {
                 return (T) editor.ReadDefaultValue(editor.PackageId, lang, installId);
@@ -560,7 +559,7 @@ namespace CyroTix.Server.Configuration.Lib.Util
             }
 
             string target = editor.DbTargetString;
-            Instance().DeleteSvoStringInCollection(target);
+            Instance(installId).DeleteSvoStringInCollection(target);
 
         }
 
@@ -641,7 +640,10 @@ namespace CyroTix.Server.Configuration.Lib.Util
                     var translated  = editor.TranslateToNewLanguage(installId, newLang);
                     if (!string.IsNullOrEmpty(translated))
                     {
-                        SvoAccessManager.SetValueForEditor(editor, translated, newLang);
+                        if (translated != sam.GetSvoStringFromCollection(editor.DbTargetString, newLang))
+                        {
+                            sam.SetSvoStringInCollection(editor.DbTargetString, translated, newLang);
+                        }
                     }
                 }
             }
