@@ -74,7 +74,7 @@ namespace CyroTix.Server.CoreApi.Lib
           var imageKey = ImageCacheSizeUtil.ImageKey(token.InstallId, size, fileName);
 
 
-          if (_imageCache.TryGetValue(imageKey, out var image))
+          if (_imageCache.TryGetValue(imageKey, out var image) && image != null)
           {
             return image;
           }
@@ -85,13 +85,14 @@ namespace CyroTix.Server.CoreApi.Lib
 
          
           var defKey = ImageCacheSizeUtil.ImageKey(token.InstallId, size, defaultFileName); 
-          if (_imageCache.TryGetValue(defKey, out image)) { return image; }
+          if (_imageCache.TryGetValue(defKey, out image) && image != null) { return image; }
 
 
           if (!string.IsNullOrEmpty(defaultFileName))
           {
             var defPath = $"{ImageCacheSizeUtil.ImageFolder(size)}_{defaultFileName}.png";
-            GetImage(imageKey, size, defPath);
+            ret = GetImage(defKey, size, defPath);
+            if (ret != null) { return ret; }
           }
           
           //try other sizes
@@ -100,7 +101,7 @@ namespace CyroTix.Server.CoreApi.Lib
             if (otherSize != size)
             {
               imageKey = ImageCacheSizeUtil.ImageKey(token.InstallId, otherSize, fileName);
-              if (_imageCache.TryGetValue(imageKey, out image)) { return image; }
+              if (_imageCache.TryGetValue(imageKey, out image) && image != null) { return image; }
               
               var otherPath = $"{ImageCacheSizeUtil.ImageFolder(otherSize)}_{fileName}.png";
               ret = GetImage(imageKey, size, otherPath);
