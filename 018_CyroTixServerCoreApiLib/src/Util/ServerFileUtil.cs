@@ -52,8 +52,8 @@ namespace CyroTix.Server.CoreApi.Lib.Util
                     var cleanedExtension = extension.StartsWith(".lhu_") ? !extension.Equals(".lhu_") ? extension.Replace(".lhu_", ".") : "" : extension;
                     var key = fileName + cleanedExtension;
                     // Once a user file holds a key, later entries for that key are skipped. A base
-                    // entry can still be reached again, and adding it a second time would throw on
-                    // Add.
+                    // entry can still be reached again, and is then stored again under the same
+                    // key.
                     if (!fileSurrogates.ContainsKey(key) || !fileSurrogates[key].IsUserFile) // only override if it's not already a userfile
                     {
                         var isUserFile = false;
@@ -82,7 +82,7 @@ namespace CyroTix.Server.CoreApi.Lib.Util
                             // comes from the chosen file without its extension, plus the cleaned
                             // extension when keepExtension is set, so "eu1_001.lhu_car" is
                             // reported as "eu1_001.car".
-                            fileSurrogates.Add(key, new FileSurrogate(Path.GetFileNameWithoutExtension(fileInfo.Name) + (keepExtension ? (extension.Equals(".lhu_") ? "" : extension.Replace(".lhu_", ".")) : ""), isUserFile, overrides, getEssentialsOnly ? null : File.ReadAllBytes(fileInfo.FullName), fileInfo.LastWriteTime));
+                            fileSurrogates[key] = new FileSurrogate(Path.GetFileNameWithoutExtension(fileInfo.Name) + (keepExtension ? (extension.Equals(".lhu_") ? "" : extension.Replace(".lhu_", ".")) : ""), isUserFile, overrides, getEssentialsOnly ? null : File.ReadAllBytes(fileInfo.FullName), fileInfo.LastWriteTime);
                         }
                     }
                 }
