@@ -139,6 +139,7 @@ namespace CyroTix.Server.DbLayer.Api.Lib.AppCommunication.Api
             }
 
             var dispLock = SvoAccessManager.Instance(null)[0].BoolEntry("General.Data.ShowVerboseLockingMessage");
+            var lockSucceeded = false;
 
             // A sub-movement must lock both its parent movement and its own movement entry, so it
             // goes through InternalLockUTrans instead of the single-record path.
@@ -187,15 +188,16 @@ namespace CyroTix.Server.DbLayer.Api.Lib.AppCommunication.Api
                         }
                         throw new LockingException(errorMessage);
                     }
-                    // LockObtained is set only after a successful lock; the finally block reads it
-                    // to decide whether to mark the container.
+                    // LockObtained is set only after a successful lock; lockSucceeded tells the
+                    // finally block whether this call obtained the lock.
                     cr.LockObtained = true;
+                    lockSucceeded = true;
                 }
                 finally
                 {
-                    // Runs on failure too, but then LockObtained is only true when an earlier call
-                    // on this change range already set it.
-                    if (recordChangeContainer != null && cr.LockObtained)
+                    // Runs on failure too; the container is marked only when this call obtained
+                    // the lock.
+                    if (recordChangeContainer != null && lockSucceeded)
                         recordChangeContainer.Locked = true;
 
                     result = cr;
@@ -223,10 +225,11 @@ namespace CyroTix.Server.DbLayer.Api.Lib.AppCommunication.Api
                     }
 
                     cr.LockObtained = true;
+                    lockSucceeded = true;
                 }
                 finally
                 {
-                    if (recordChangeContainer != null && cr.LockObtained)
+                    if (recordChangeContainer != null && lockSucceeded)
                         recordChangeContainer.Locked = true;
 
                     result = cr;
@@ -851,6 +854,7 @@ namespace CyroTix.Server.DbLayer.Api.Lib.AppCommunication.Api
                 return new Tuple<bool, LockResult>(true, null);
 
             Tuple<bool, LockResult> result = null;
+            var transHeldBefore = transKey != null && LockManager.Instance.AlreadyLocked(crId, transKey);
 
             if (transKey != null)
             {
@@ -867,15 +871,15 @@ namespace CyroTix.Server.DbLayer.Api.Lib.AppCommunication.Api
                 {
                     result = InternalLock(crId, childTransKey, session, lockPriority, source, isCreatedChildTrans, childTransCurrentTimestamp.Value);
 
-                    // A refused child lock releases the parent lock but still returns the child's
-                    // result, so the caller sees the failure and who holds the lock.
-                    if (!result.Item1 && transKey != null)
+                    // A refused child lock releases a parent lock taken by this call but still
+                    // returns the child's result, so the caller sees the failure and who holds the lock.
+                    if (!result.Item1 && transKey != null && !transHeldBefore)
                         ReleaseLock(transKey);
                 }
             }
             catch
             {
-                if (transKey != null)
+                if (transKey != null && !transHeldBefore)
                     ReleaseLock(transKey);
 
                 throw;
@@ -1079,9 +1083,8 @@ namespace CyroTix.Server.DbLayer.Api.Lib.AppCommunication.Api
 
             if (changeRange.IsRecordCreated(record))
             {
-                // A created record whose container is already marked Created still falls into the
-                // else branch and gets a new container.
-                if (rcContainer != null && !rcContainer.Created)
+                // An existing container is reused and marked Created; only a missing one is added.
+                if (rcContainer != null)
                 {
                     rcContainer.Created = true;
                 }
