@@ -237,10 +237,10 @@ namespace CyroTix.Server.DbLayer.Api.Lib.AppCommunication {
                     bool fieldValueContainer = fieldValue != null && fieldValue.ToString() != string.Empty && valueField.DefCat.DefCatMembers.FirstOrDefault(dcm => Equals(dcm.Key, fieldValue)) == null;
                     bool langValueContainer = langValue != null && langValue.ToString() != string.Empty && valueField.DefCat.DefCatMembers.FirstOrDefault(dcm => Equals(dcm.Key, langValue)) == null;
                     // A message is raised when the enum value is null while a language value is
-                    // set. It is also raised when both values are non-empty and neither is a
-                    // member of the Def catalog. A single unknown value alone is not reported.
+                    // set. It is also raised when the enum value is not a member of the Def
+                    // catalog and the language value is either empty or not a member either.
                     if ((fieldValue == null && langValue != null && langValue.ToString() != string.Empty) ||
-                        (fieldValueContainer && langValueContainer)) {
+                        (fieldValueContainer && (langValueContainer || langValue == null || langValue.ToString() == string.Empty))) {
                         AddMessage(checkRecord, valueField.FId,
                             new FieldCheckMessage(true, FieldCheckMessage.DoesNotExistInDefCatalog, valueField, 
                                 LangHelper.T("4994#Wert \"{0}\" nicht in Feldvorgaben (Def-Katalog) von \"{1}.{2}\" vorhanden", langValue ?? fieldValue, valueField.Table.Name, valueField.Name)));
