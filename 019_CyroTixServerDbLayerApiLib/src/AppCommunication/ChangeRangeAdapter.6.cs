@@ -334,6 +334,11 @@ namespace CyroTix.Server.DbLayer.Api.Lib.AppCommunication
 			{
 				record = trans.MainSide;
 				field = ((DefDbTrans) record.Key.DefDb()).MainFieldsFId((FKenns) field.FId);
+				if (field == null)
+				{
+					value = null;
+					return false;
+				}
 			}
 
 			value = null;
@@ -561,7 +566,7 @@ namespace CyroTix.Server.DbLayer.Api.Lib.AppCommunication
 			{
 				// Mirroring reads are turned into their main side, so changes are always stored
 				// and committed against the main record.
-				if (rec is StateTableTransReader trans)
+				if (rec is StateTableTransReader trans && trans.KeyDefDb.IsMirroringTrans)
 					rec = trans.MainSide;
 
 				if (CallableFactory.IsClient)
