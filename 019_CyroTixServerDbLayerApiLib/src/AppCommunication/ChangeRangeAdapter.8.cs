@@ -59,10 +59,9 @@ namespace CyroTix.Server.DbLayer.Api.Lib.AppCommunication
         public virtual void GetObjectData(SerializationInfo info, StreamingContext context)
         {
             // Each flag takes its own bit, for example LockObtained and IsBroken together give
-            // 0b1001 = 9. Bit 1 is set only while committing outside a save context, so a
-            // save-context commit shows as bit 4 alone.
+            // 0b1001 = 9. Bit 1 is set while committing, inside or outside a save context.
             var miscBits = (byte)((LockObtained ? (1 << 3) : 0) |
-                                  ((IsInCommitting && !IsInSaveContext) ? (1 << 1) : 0) |
+                                  (IsInCommitting ? (1 << 1) : 0) |
                                   (IsBroken ? (1 << 0) : 0) |
                                   (IsInSaveContext ? (1 << 4) : 0) |
                                   (IsDead ? (1 << 2) : 0) |
