@@ -499,7 +499,7 @@ namespace CyroTix.Server.DbLayer.Api.Lib.AppCommunication
 			
 			if (chc.Messages != null)
 			{
-				result = chc.Messages;
+				result = new Dictionary<int, FieldCheckMessage>(chc.Messages);
 			}
 			
 			if (chc.Record.Type != StateTableType.UTrans)
