@@ -8,7 +8,15 @@ namespace CyroTix.Server.DbLayer.Api.Lib.AppCommunication
     public sealed class ChangeRangeException : Exception
     {
         public ChangeRangeException(SerializationInfo info, StreamingContext context)
+            : base(info, context)
         {
+            Lang = info.GetString("Lang");
+        }
+
+        public override void GetObjectData(SerializationInfo info, StreamingContext context)
+        {
+            base.GetObjectData(info, context);
+            info.AddValue("Lang", Lang);
         }
 
         public ChangeRangeException(string msg)
