@@ -1095,10 +1095,9 @@ namespace CyroTix.Server.DbLayer.Api.Lib.AppCommunication
 			var blackList = SvoAccessManager.Instance()[0].StringEntry("Security.RightsManagement.PwBlackList");
 			if (!string.IsNullOrEmpty(blackList))
 			{
-				// Terms are separated by ';' and compared case-insensitively as substrings. An
-				// empty term from a trailing ';' matches every password, because Contains("") is
-				// always true.
-				foreach (var term in blackList.Split(';'))
+				// Terms are separated by ';' and compared case-insensitively as substrings. Empty
+				// terms, such as one from a trailing ';', are skipped.
+				foreach (var term in blackList.Split(new[] { ';' }, StringSplitOptions.RemoveEmptyEntries))
 				{
 					if (newPw.ToLower().Contains(term.ToLower()))
 					{
