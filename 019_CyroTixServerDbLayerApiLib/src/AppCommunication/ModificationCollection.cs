@@ -141,6 +141,10 @@ namespace CyroTix.Server.DbLayer.Api.Lib.AppCommunication
         {
             // The list is cleared first so that records are not duplicated when it is rebuilt from
             // the containers.
+            if (this.ModifiedRecords == null)
+            {
+                this.ModifiedRecords = new List<StateTableReader>();
+            }
             this.ModifiedRecords.Clear();
             foreach (var modificationContainer in this.ModificationContainers.Values)
             {
