@@ -41,6 +41,7 @@ namespace CyroTix.Server.DbLayer.Api.Lib.AppCommunication
             private set;
             }
         private static ulong _instanceCounter;
+        private static readonly object _instanceCounterLock = new object();
 
         /**************************/
         /*      Constructors      */
@@ -54,7 +55,8 @@ namespace CyroTix.Server.DbLayer.Api.Lib.AppCommunication
             {
             // Ids come from a static counter that starts at 0 per process. Equality and hashing
             // rely on them.
-            InstanceId = _instanceCounter++;
+            lock (_instanceCounterLock)
+                InstanceId = _instanceCounter++;
             ForceCheckRecord = forceCheckRecord;
             CheckUniqueFields = checkUniqueFields;
             }
