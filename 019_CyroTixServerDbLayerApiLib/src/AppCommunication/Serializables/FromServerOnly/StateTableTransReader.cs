@@ -121,7 +121,7 @@ namespace CyroTix.Server.DbLayer.Api.Lib.AppCommunication.Serializables.FromServ
         public override bool IsGlobal(ChangeRangeAdapter changeRange, IApiSession session)
         {
             var state = Parent(changeRange, session);
-            return ((state.Key.DefDb() as DefDbObjCat)?.IsGlobal ?? false);
+            return ((state?.Key.DefDb() as DefDbObjCat)?.IsGlobal ?? false);
         }
 
         #region Overriden Value Getters
@@ -143,9 +143,9 @@ namespace CyroTix.Server.DbLayer.Api.Lib.AppCommunication.Serializables.FromServ
         {
             if (TransRecordMainSide != null)
             {
-                // The mapped field is resolved against this reader's own definition here, whereas
-                // the other getters resolve it against the main side's definition.
-                return TransRecordMainSide.Value<T>(changeRange, Key.DefDb().IFieldsFId(Utils.MainFieldsFId(field.FId)), session, restrictionOptions);
+                // The mapped field is resolved against the main side's definition, as in the other
+                // getters.
+                return TransRecordMainSide.Value<T>(changeRange, TransRecordMainSide.Key.DefDb().IFieldsFId(Utils.MainFieldsFId(field.FId)), session, restrictionOptions);
             }
             return base.Value<T>(changeRange, field, session, restrictionOptions);
         }
@@ -357,14 +357,6 @@ namespace CyroTix.Server.DbLayer.Api.Lib.AppCommunication.Serializables.FromServ
             {
                 List<StateTableUTransReader> result = new List<StateTableUTransReader>();
                 List<StateTableUTransReader> localCache = new List<StateTableUTransReader>();
-                if (changeRange != null)
-                {
-                    // Pending items go into a separate list first so they can be appended after
-                    // the server rows. Only the filter's argument set is used to test them; the
-                    // SQL text is not.
-                    ApplyChangeRangeAndSessionToCachedUTransList(changeRange, localCache, utransTblNo, session, filter?.Item2);
-                }
-
                 if (result.Count > 0)
                 {
                     count -= result.Count;
@@ -408,6 +400,14 @@ namespace CyroTix.Server.DbLayer.Api.Lib.AppCommunication.Serializables.FromServ
                 foreach (StateTableUTransReader utransReader in readers.Where(utransReader => !result.Any(rec => rec.Equals(utransReader))))
                 {
                     result.Add(utransReader);
+                }
+
+                if (changeRange != null)
+                {
+                    // Pending changes are merged into the server rows, so pending items come after
+                    // them and removed items are dropped. Only the filter's argument set is used to
+                    // test them; the SQL text is not.
+                    ApplyChangeRangeAndSessionToCachedUTransList(changeRange, result, utransTblNo, session, filter?.Item2);
                 }
 
                 result.AddRange(localCache);
@@ -490,14 +490,14 @@ namespace CyroTix.Server.DbLayer.Api.Lib.AppCommunication.Serializables.FromServ
                     }
                     else if (newOTrans == null)
                     {
-                        if (oldOTrans.Key.Equals(Key) && list.All(r => r.Key.UniqueId != uTrans.Key.UniqueId))
+                        if (oldOTrans.Key.Equals(Key) && list.Any(r => r.Key.UniqueId == uTrans.Key.UniqueId))
                         {
                             list.Remove(uTrans);
                         }
                     }
                     else if (oldOTrans.Key != newOTrans.Key)
                     {
-                        if (oldOTrans.Key.Equals(Key) && list.All(r => r.Key.UniqueId != uTrans.Key.UniqueId))
+                        if (oldOTrans.Key.Equals(Key) && list.Any(r => r.Key.UniqueId == uTrans.Key.UniqueId))
                         {
                             list.Remove(uTrans);
                         }
@@ -595,14 +595,14 @@ namespace CyroTix.Server.DbLayer.Api.Lib.AppCommunication.Serializables.FromServ
                 }
                 else if (newOTrans == null)
                 {
-                    if (oldOTrans.Key.Equals(Key) && list.All(r => r.Key.UniqueId != uTrans.Key.UniqueId))
+                    if (oldOTrans.Key.Equals(Key) && list.Any(r => r.Key.UniqueId == uTrans.Key.UniqueId))
                     {
                         list.Remove(uTrans);
                     }
                 }
                 else if (oldOTrans.Key != newOTrans.Key)
                 {
-                    if (oldOTrans.Key.Equals(Key) && list.All(r => r.Key.UniqueId != uTrans.Key.UniqueId))
+                    if (oldOTrans.Key.Equals(Key) && list.Any(r => r.Key.UniqueId == uTrans.Key.UniqueId))
                     {
                         list.Remove(uTrans);
                     }
