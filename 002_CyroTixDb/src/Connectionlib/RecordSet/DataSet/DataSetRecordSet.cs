@@ -270,7 +270,7 @@ namespace CyroTix.Db.Connectionlib.RecordSet.DataSet
         {
             if (!row.Table.Columns.Contains(colname))
                 return defaultVal;
-            return row[colname].ToString();
+            return RowValue(row[colname], defaultVal);
         }
         /// <summary>
         /// Return an array of strigs where each element represents the values of a specified column.
