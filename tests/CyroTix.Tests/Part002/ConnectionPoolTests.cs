@@ -254,15 +254,15 @@ namespace CyroTix.Tests.Part002
         }
 
         [Fact]
-        public void CommitOnClosedConnection_IsSkippedButFinishes()
+        public void CommitOnClosedConnection_Throws()
         {
             var trans = _pool.CreateTransaction("test002");
             _factory.Created[0].Closed = true;
 
-            trans.Commit();
+            Assert.Throws<InvalidOperationException>(() => trans.Commit());
 
             Assert.DoesNotContain("commit", _factory.Created[0].Log);
-            Assert.True(trans.IsFinished);
+            Assert.False(trans.IsFinished);
         }
 
         [Fact]

@@ -99,6 +99,14 @@ namespace CyroTix.Tests.Part003
         }
 
         [Fact]
+        public void AddRestrictions_KeepsTheTablesOwnAlias_AndMatchesTheNameInAnyCase()
+        {
+            var restrict = new RestrictInfo { TableName = "T_A", ColumnName = "M", ResOperator = "=", Value = "5", SingleDbRestriction = "" };
+            var sql = new CyroTix.DbLayer.Lib.Restricts.Restricts().AddRestrictions("SELECT a.x FROM t_a a WHERE a.x = 1", new List<RestrictInfo> { restrict });
+            Assert.Equal("SELECT a.x FROM (SELECT * FROM T_A T_A_RESTR WHERE M = 5) a WHERE a.x = 1", sql);
+        }
+
+        [Fact]
         public void AddRestrictions_PassesSyntaxErrorsOn()
         {
             Assert.Throws<ParserError>(() => new CyroTix.DbLayer.Lib.Restricts.Restricts().AddRestrictions("SELECT * FROM", new List<RestrictInfo>()));
