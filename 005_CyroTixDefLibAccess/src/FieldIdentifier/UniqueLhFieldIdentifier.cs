@@ -607,7 +607,7 @@ namespace CyroTix.DefLib.Access.FieldIdentifier
 				{
 					if (basetable)
 					{
-						var utable = allDefDb.Tables[UTransOTransTableNr] as DefDbUTrans;
+						var utable = allDefDb.Tables.ContainsKey(UTransOTransTableNr) ? allDefDb.Tables[UTransOTransTableNr] as DefDbUTrans : null;
 						if (utable?.FieldsFId(_fid) != null)
 						{
 							// For a utrans field, the base table is the utrans table's child.
