@@ -173,7 +173,7 @@ namespace CyroTix.Tests.Part004
                 Assert.True(manager.DbWorld.Tables.ContainsKey(500));
                 Assert.Equal(1, proxies.Reader.ReadDefDbsCalls);
                 Assert.True(MemoryFileStore.Files.ContainsKey(InstallId + "_de-DE_defdb.file"));
-                Assert.Equal("b_1", System.Text.Encoding.UTF8.GetString(MemoryFileStore.Files[InstallId + "_defdb.guid"]).Trim('\uFEFF'));
+                Assert.Equal("b_1", System.Text.Encoding.UTF8.GetString(MemoryFileStore.Files[InstallId + "_de-DE_defdb.guid"]).Trim('\uFEFF'));
             });
         }
 
