@@ -5,6 +5,7 @@ using System.Reflection;
 using CyroTix.DBLayer.Traditional.API;
 using CyroTix.Mobile.Scripting;
 using CyroTix.Process.Lib.Language.Impl;
+using CyroTix.Server.DbLayer.Api.Lib.AppCommunication.Serializables.FromServerOnly;
 using CyroTix.Toolkit.DB;
 using ZalroNor.Context.Impl;
 using Xunit;
@@ -82,6 +83,20 @@ namespace CyroTix.Tests.Part004
 
             Assert.Null(api.SaveContext2(env, "no lambda"));
             Assert.Null(api.FilterRecordSet(env, null, (Func<object, object>)(r => true)));
+        }
+
+        [Fact]
+        public void FormatRecord_WithoutRecordGivesTheStatementsDefault()
+        {
+            Assert.Equal("Nr: -", LhStateTableApi.Instance.FormatRecord2(new DictionaryAppContext(), null, "Nr: {5;;-}", false));
+        }
+
+        [Fact]
+        public void ChangeRecordSetOrder_WithAnEmptyListGivesItBack()
+        {
+            var records = new List<IRecord>();
+
+            Assert.Same(records, LhStateTableApi.Instance.ChangeRecordSetOrder(new DictionaryAppContext(), records, 1000, 1, 2));
         }
     }
 }

@@ -1,4 +1,5 @@
 using System;
+using System.Collections.Generic;
 using System.Linq;
 using CyroTix.DBLayer.Traditional.API;
 using CyroTix.DBLayer.Traditional.API.Rest;
@@ -42,6 +43,15 @@ namespace CyroTix.Tests.Part004
         public void CreateJsonObjFromString_RejectsAnArray()
         {
             Assert.ThrowsAny<JsonException>(() => JsonApi.Instance.CreateJsonObjFromString(null, "[1,2]"));
+        }
+
+        [Fact]
+        public void SerializedShortListAndIntArray_AreReadBack()
+        {
+            var api = JsonApi.Instance;
+
+            Assert.Equal(new List<short> { 1, 2 }, api.DeserializeFromJson(null, api.SerializeToJson(null, new List<short> { 1, 2 })));
+            Assert.Equal(new[] { 3, 4 }, api.DeserializeFromJson(null, api.SerializeToJson(null, new[] { 3, 4 })));
         }
 
         [Fact]

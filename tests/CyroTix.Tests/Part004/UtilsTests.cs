@@ -63,5 +63,13 @@ namespace CyroTix.Tests.Part004
             Assert.Throws<FormatException>(() => new SqlString("A = @ 1").GetReplacedString());
             Assert.Throws<FormatException>(() => new SqlString("A = @1", 3).GetReplacedString());
         }
+
+        [Fact]
+        public void SqlString_AppendedBraceSlotsKeepTheirOwnArguments()
+        {
+            var where = new SqlString("A = {0}", 5).Add(new SqlString(" AND B = {0}", 7));
+
+            Assert.Equal("A = 5 AND B = 7", where.GetReplacedString());
+        }
     }
 }

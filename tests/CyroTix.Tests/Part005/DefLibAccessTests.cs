@@ -195,6 +195,21 @@ namespace CyroTix.Tests.Part005
         }
 
         [Fact]
+        public void CardRange_WithFieldsButNoColumnDefinitions_IsBuilt()
+        {
+            var other = NewOther(502, NewField(1000, FieldType.Number), NewField(11, FieldType.String, 40));
+            var range = new DefLib.Core.View.CardRange { CardFields = new List<DefLib.Core.View.CardField> { new DefLib.Core.View.CardField { FId = 11 } } };
+            var view = new DefLib.Core.View.DefView(other) { CardView = new DefLib.Core.View.CardView { CardRanges = new List<DefLib.Core.View.CardRange> { range } } };
+            var world = new DataWorld(InstallId, name => new List<DefLib.Core.View.DefView> { view }, name => new DefLib.Core.View.Ribbon.Ribbon());
+            world.Add(other);
+            world.DbDefsLoaded(false);
+
+            var card = (CardViewNormal)world["def"].Tables(502).CardView;
+
+            Assert.Equal(11, card.CardRanges.Single().CardFields.Single().FId);
+        }
+
+        [Fact]
         public void FormatFunction_NamesResultTypeAndFormat()
         {
             var day = FormatFunction.Day.GetFieldTypeAttribute();
