@@ -28,6 +28,9 @@ namespace CyroTix.DefLib.Core.View
         protected FieldAdapter(Field field)
         {
             this.DbField = field;
+            // An unlinked field (null) leaves FId, name and display type at their defaults.
+            if (field == null)
+                return;
             // FId and name are copied once when the adapter is created; later changes to the
             // database field do not reach them.
             this._fId = field.FId;
