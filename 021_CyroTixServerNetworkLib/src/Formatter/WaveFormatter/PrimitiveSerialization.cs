@@ -433,9 +433,7 @@ namespace CyroTix.Server.Network.Lib.Formatter.WaveFormatter
         }
         public static Guid ReadGuid(Stream stream)
         {
-            byte[] b = new byte[16];
-            stream.Read(b, 0, 16);
-            return new Guid(b);
+            return CyroTix.Framework.Util.ByteHelper.GuidFromStream(stream);
         }
     }
 }
