@@ -41,14 +41,14 @@ namespace CyroTix.Tests.Part013
         }
 
         [Fact]
-        public void FolderCloneKeepsOnlyReadOnly()
+        public void FolderCloneKeepsReadOnlyOverrideAndScope()
         {
             var clone = (ScriptFolderProperties)new ScriptFolderProperties
                 { IsReadOnly = true, IsOverride = true, Scope = ScriptFolderScope.Server }.Clone();
 
             Assert.True(clone.IsReadOnly);
-            Assert.False(clone.IsOverride);
-            Assert.Equal(ScriptFolderScope.GUI, clone.Scope);
+            Assert.True(clone.IsOverride);
+            Assert.Equal(ScriptFolderScope.Server, clone.Scope);
         }
 
         [Theory]
