@@ -287,6 +287,35 @@ namespace CyroTix.Tests.Part006
         }
 
         [Fact]
+        public void TabOrderer_KeepsACardFieldWithoutValuePosition()
+        {
+            var range = new CardRange
+            {
+                ColumnDefinitions = new List<ColumnDefinition> { new ColumnDefinition(50), new ColumnDefinition(100) },
+                RowDefinitions = new List<RowDefinition> { new RowDefinition(15), new RowDefinition(15) },
+                CardFields = new List<CardField>
+                {
+                    new CardField { FId = 101, ValueRow = -1 },
+                    new CardField { FId = 12, ValueRow = 1, ValueColumn = 1 },
+                    new CardField { FId = 5, ValueRow = 0, ValueColumn = 1 }
+                }
+            };
+            var view = new DefView(NewObject(10, NewField(101, FieldType.String))) { CardView = new CardView { CardRanges = new List<CardRange> { range } } };
+
+            new TabOrderer().Execute("def", view);
+
+            Assert.Equal(new[] { 5, 12, 101 }, range.CardFields.Select(f => f.FId));
+        }
+
+        [Fact]
+        public void CardRange_CopyKeepsFieldsThatWereNeverLinked()
+        {
+            var range = new CardRange { CardFields = new List<CardField> { new CardField { FId = 101, ValueRow = 2 } } };
+
+            Assert.Equal(2, range.Copy().CardFields.Single().ValueRow);
+        }
+
+        [Fact]
         public void DefView_RejectsUnknownDefDbType()
         {
             Assert.Equal(DefTypes.Object, DefView.GetDefTypeFromDefDb(new DefDbObjectBase()));

@@ -163,6 +163,19 @@ namespace CyroTix.Tests.Part008
         }
 
         [Fact]
+        public void RunSync_WaitsForATaskThatIsAlreadyRunning()
+        {
+            var gate = new System.Threading.ManualResetEventSlim();
+            var task = System.Threading.Tasks.Task.Run(() => { gate.Wait(); return 7; });
+            var plain = System.Threading.Tasks.Task.Run(() => gate.Wait());
+            System.Threading.Tasks.Task.Delay(200).ContinueWith(_ => gate.Set());
+
+            Assert.Equal(7, TaskUtil.RunSync(task));
+            TaskUtil.RunSync(plain);
+            Assert.True(plain.IsCompleted);
+        }
+
+        [Fact]
         public void Sha256_TextHashIsBase64OfTheUtf8Digest()
         {
             Assert.Equal("47DEQpj8HBSa+/TImW+5JCeuQeRkm5NMpJWZG3hSuFU=", Sha256.Hash((string)null));

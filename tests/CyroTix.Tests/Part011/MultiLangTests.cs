@@ -110,6 +110,12 @@ namespace CyroTix.Tests.Part011
             var entries = FileLangCacheFactory.ParseLang("1#a\r\n3#c\r\nohne\r\n2#b");
             Assert.Equal(new[] { "", "a", "b", "c" }, entries);
         }
+
+        [Fact]
+        public void ParseLang_ReadsFilesWithNewlineOnlyLineEndings()
+        {
+            Assert.Equal(new[] { "", "a", "b" }, FileLangCacheFactory.ParseLang("1#a\n2#b\n"));
+        }
     }
 
     public class MultiLangStringTests

@@ -61,6 +61,32 @@ namespace CyroTix.Tests.Part013
             Assert.Equal(source.IndexOf("@count]", StringComparison.Ordinal), start.GetProperty<SourceInformation>().Start);
         }
 
+        [Fact]
+        public void DoublesAreWrittenSoTheyParseBackToTheSameValue()
+        {
+            var written = Write(ScriptParser.ParseScript("(F 1.23456d 0.00001d)", false), false);
+
+            var back = (FunctionBlock)ScriptParser.ParseScript(written, false);
+            Assert.Equal(new object[] { 1.23456d, 0.00001d }, back.Arguments.Cast<LiteralBlock>().Select(l => l.Value).ToArray());
+        }
+
+        [Fact]
+        public void ScriptArgumentsFillThePropertiesWithoutAHeader()
+        {
+            var script = (ScriptBlock)ScriptParser.ParseScript("[!Script [[@count #\"System.Int32\"]] #\"System.Int32\" @count]", false);
+
+            Assert.Equal("count", Assert.Single(script.BuildOrFill(null).ScriptArguments).Name);
+        }
+
+        [Fact]
+        public void CommentValuesKeepTheirBlankLines()
+        {
+            var meta = new CommentBlock("// script\r\n", null);
+            meta.SetCommentValue("desc", "a\r\n\r\nb");
+
+            Assert.Equal("a\r\n\r\nb", meta.GetCommentValue("desc"));
+        }
+
         [Theory]
         [InlineData("[Add 1\n 2")]
         [InlineData("[Add 1] [Add 2]")]
