@@ -66,7 +66,7 @@ namespace CyroTix.Restricts.Restriction.Impl
             var lResult = new List<RestrictionAdapter>();
             // Only tenant options feed the filter; other option kinds in the set are ignored here.
             var nonMandatorOptions = new RestrictionSet(options.OfType<MandatorRestrictionOption>().ToList());
-            if (nonMandatorOptions.Any() && tblList.Select(IsRestrictionTarget).Any())
+            if (nonMandatorOptions.Any() && tblList.Any(IsRestrictionTarget))
             {
                 var nonMandatorFilter = CreateFilter(nonMandatorOptions);
                 if (nonMandatorFilter != null)
