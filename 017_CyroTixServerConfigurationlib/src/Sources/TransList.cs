@@ -58,7 +58,7 @@ namespace CyroTix.Server.Configuration.Lib.Sources
             var returnList = new List<SourceItemAdapter>();
 
             // A TableNo that does not parse falls through to listing all transaction tables.
-            if (int.TryParse(tableNoString, out var tableNo))
+            if (int.TryParse(tableNoString, out var tableNo) && availableTables != null)
             {
                 var objCats =
                     availableTables(DefTypes.Object | DefTypes.Catalog);
