@@ -899,7 +899,7 @@ namespace CyroTix.DBLayer.Traditional.API
                         SvoAccessManager.Instance()[0].StringEntry(
                             "Security.RightsManagement.PwBlackList", LHLangs.Default);
                     if (!string.IsNullOrEmpty(settingValue))
-                        foreach (var forbiddenTerm in settingValue.Split(';'))
+                        foreach (var forbiddenTerm in settingValue.Split(new[] { ';' }, StringSplitOptions.RemoveEmptyEntries))
                             if (newPw.ToLower().Contains(forbiddenTerm.ToLower()))
                             {
                                 message = LangHelper.T("8908#Das Passwort darf nicht den Begriff '{0}' enthalten.", forbiddenTerm);

@@ -816,7 +816,7 @@ namespace CyroTix.Server.DbLayer.Api.Lib.AppCommunication
 			{
 				// Each entry is compared as a substring, ignoring case, and the first match is
 				// reported with its word.
-				string[] list = blackList.Split(new char[] { ';' });
+				string[] list = blackList.Split(new char[] { ';' }, StringSplitOptions.RemoveEmptyEntries);
 				foreach (var item in list)
 				{
 					if (password.ToLower().Contains(item.ToLower()))
