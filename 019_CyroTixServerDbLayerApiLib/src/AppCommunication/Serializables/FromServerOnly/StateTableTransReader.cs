@@ -447,7 +447,7 @@ namespace CyroTix.Server.DbLayer.Api.Lib.AppCommunication.Serializables.FromServ
                     // change range decides whether it belongs here.
                     if (changeRange.IsRecordCreated(uTrans))
                     {
-                        if (uTrans.GetOTrans(changeRange, session).Key == Key)
+                        if (uTrans.GetOTrans(changeRange, session)?.Key == Key)
                         {
                             if (!list.Contains(uTrans))
                             {
@@ -516,7 +516,7 @@ namespace CyroTix.Server.DbLayer.Api.Lib.AppCommunication.Serializables.FromServ
                     if (dContainer.Record.Key.DefDbTableNo == utransTblNo)
                     {
                         StateTableUTransReader uTrans = dContainer.Record as StateTableUTransReader;
-                        if (uTrans != null && uTrans.GetOTrans(changeRange, session).Key == Key && list.Contains(uTrans))
+                        if (uTrans != null && uTrans.GetOTrans(changeRange, session)?.Key == Key && list.Contains(uTrans))
                         {
                             list.Remove(uTrans);
                         }
