@@ -86,5 +86,14 @@ namespace CyroTix.Tests.Part016
 			fav.Recordcount = "12";
 			Assert.False(fav.WaitCursorIsVisible);
 		}
+
+		[Fact]
+		public void FilterData_WithoutFieldOrCompareValue_EqualsItsCopy_WithTheSameHash()
+		{
+			var a = new FilterData { NoCheckSelectionField = true };
+			var b = new FilterData { Formula = "", NoCheckSelectionField = true };
+			Assert.Equal(a, b);
+			Assert.Equal(a.GetHashCode(), b.GetHashCode());
+		}
 	}
 }

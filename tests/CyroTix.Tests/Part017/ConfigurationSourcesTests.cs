@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Globalization;
 using System.Linq;
 using CyroTix.DefLib.Access;
 using CyroTix.DefLib.Access.Db;
@@ -212,6 +213,21 @@ namespace CyroTix.Tests.Part017
             Assert.Equal(true, converter.ValueFromPersistor("TRUE", null, LHLangs.German, null));
             Assert.Equal(false, converter.ValueFromPersistor("1", null, LHLangs.German, null));
             Assert.Equal("False", converter.ValueToPersistor(null));
+        }
+
+        [Fact]
+        public void DateConverter_ReadsAShortDottedDate()
+        {
+            var culture = CultureInfo.CurrentCulture;
+            CultureInfo.CurrentCulture = new CultureInfo("de-DE");
+            try
+            {
+                Assert.Equal(new DateTime(2020, 2, 1), new DateConverter().ValueFromPersistor("1.2.2020", null, LHLangs.German));
+            }
+            finally
+            {
+                CultureInfo.CurrentCulture = culture;
+            }
         }
     }
 }
