@@ -145,7 +145,7 @@ namespace CyroTix.Mobile.UI.Controls.Numeric
         private void SetValueText(decimal? value)
         {
             _entry.Text = value.HasValue
-                ? string.Format(StringFormat, value.Value)
+                ? (value.Value == 0m && !Field.FillDecimalDigits ? "0" : string.Format(StringFormat, value.Value))
                 : string.Empty;
         }
 
