@@ -46,7 +46,7 @@ namespace CyroTix.Mobile.UI.Controls.Duration {
             get { return _isEditable; }
             set {
                 _isEditable = value;
-                _entry.IsEditable = IsEditable;
+                _entry.IsEditable = IsEditable && !_isReadOnlyMode;
 
                 if (_isReadOnlyMode)
                     _entry.TextColor = UiConst.FieldReadOnlyModeTextColor;

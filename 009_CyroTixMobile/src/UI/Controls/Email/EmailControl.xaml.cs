@@ -109,7 +109,7 @@ namespace CyroTix.Mobile.UI.Controls.Email
                         IsEditable ? UiConst.FieldTextColor : UiConst.FieldReadonlyTextColor;
                 }
 
-                EntryField.IsEditable = _isEditable;
+                EntryField.IsEditable = _isEditable && !_isReadOnlyMode;
                 _deleteButton.IsButtonEnabled = _isEditable;
                 // Raised on every assignment, even when the value is unchanged.
                 EditablityStateChanged?.Invoke(this, _isEditable);

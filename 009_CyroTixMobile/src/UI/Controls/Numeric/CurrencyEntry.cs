@@ -143,7 +143,7 @@ namespace CyroTix.Mobile.UI.Controls.Numeric
             set
             {
                 _isEditable = value;
-                _entry.IsEditable = IsEditable;
+                _entry.IsEditable = IsEditable && !_isReadOnlyMode;
                 if (_isReadOnlyMode)
                 {
                     _entry.TextColor = UiConst.FieldReadOnlyModeTextColor;

@@ -100,7 +100,7 @@ namespace CyroTix.Mobile.UI.Controls.Numeric {
             get => _isEditable;
             set {
                 _isEditable = value;
-                _entry.IsEditable = _isEditable;
+                _entry.IsEditable = _isEditable && !_isReadOnlyMode;
 
                 // Read-only mode forces one text colour whatever the editable state. Otherwise the
                 // colour follows editability.

@@ -101,7 +101,7 @@ namespace CyroTix.Mobile.UI.Controls.Numeric {
             get => _isEditable;
             set {
                 _isEditable = value;
-                _entry.IsEditable = _isEditable;
+                _entry.IsEditable = _isEditable && !_isReadOnlyMode;
 
                 // Read-only mode overrides the colour chosen by editability.
                 if (_isReadOnlyMode) {

@@ -187,7 +187,7 @@ namespace CyroTix.Mobile.UI.Controls.Password
                 {
                     _entry.TextColor = _isEditable ? UiConst.FieldTextColor : UiConst.FieldReadonlyTextColor;
                 }
-                _entry.IsEditable = _isEditable;
+                _entry.IsEditable = _isEditable && !_isReadOnlyMode;
                 // The toggle only reacts while the field is editable.
                 UpdateShowPasswordTouchability();
                 _deleteButton.IsButtonEnabled = _isEditable;

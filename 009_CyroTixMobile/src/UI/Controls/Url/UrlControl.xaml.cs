@@ -126,7 +126,7 @@ namespace CyroTix.Mobile.UI.Controls.Url
                     EntryField.TextColor = IsEditable ? UiConst.FieldTextColor : UiConst.FieldReadonlyTextColor;
                 }
 
-                EntryField.IsEditable = _isEditable;
+                EntryField.IsEditable = _isEditable && !_isReadOnlyMode;
                 _deleteButton.IsButtonEnabled = _isEditable;
                 EditablityStateChanged?.Invoke(this, _isEditable);
             }
