@@ -1,6 +1,7 @@
 using System.Collections.ObjectModel;
 using System.Linq;
 using CyroTix.Mobile.UI.Controls.DataList;
+using CyroTix.Mobile.UI.Pages.Card;
 using CyroTix.Selection.Common.Components.Impl.Field;
 using CyroTix.Toolkit.Serialization;
 using Xamarin.Forms;
@@ -47,6 +48,21 @@ namespace CyroTix.Tests.Part009
             Assert.Equal(new[] { "name Titel", "ort Titel" }, last.Select(c => c.Name));
             Assert.Equal(new[] { true, false }, last.Select(c => c.IsHeaderInMobile));
             Assert.Null(items[1].DataListColumns[1].Value);
+        }
+
+        [Fact]
+        public void RowsBody_ShowsTheColumnsPastTheFirstFour_NotTheHeaderColumnThatComesLast()
+        {
+            var list = new DataList();
+            var items = (ObservableCollection<ListDataItem>)list.ItemsSource;
+            list.Refresh(Result(("a", new object[] { "1" }), ("b", new object[] { "2" }), ("c", new object[] { "3" }),
+                ("d", new object[] { "4" }), ("e", new object[] { "5" }), ("name", new object[] { "Müller" })),
+                new FieldMapper { new FieldMapEntry { ColumnName = "name" } });
+
+            // The body names each of its fields above the value.
+            var body = new DataListCell { BindingContext = items[0] }.Descendants().OfType<FieldLabel>().Select(l => l.Text);
+
+            Assert.Equal(new[] { "e Titel" }, body);
         }
 
         [Fact]
