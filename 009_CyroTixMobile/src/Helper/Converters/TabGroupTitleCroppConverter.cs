@@ -22,7 +22,7 @@ namespace CyroTix.Mobile.Helper.Converters
             while (textSize.Width > _itemWidth * 0.9)
             {
                 croppedValue = croppedValue.Remove(croppedValue.Length - 1, 1);
-                textSize = TextMeter.MeasureTextSize(croppedValue, 8);
+                textSize = TextMeter.MeasureTextSize(croppedValue, 8, "Helvetica");
                 isCropped = true;
             }
             if (isCropped)

@@ -414,7 +414,7 @@ namespace CyroTix.Mobile.UI.Controls.Document
                 {
                     croppedFileName = croppedFileName.Remove(croppedFileName.Length - 1, 1);
 
-                    measure = _textMeter.MeasureTextSize(croppedFileName, 10);
+                    measure = _textMeter.MeasureTextSize(croppedFileName, 10, DocName.FontFamily);
 
                     isCropped = true;
                 }

@@ -268,7 +268,7 @@ namespace CyroTix.Mobile.UI.Pages.Overview
                 while (length.Width > ItemWidth* 0.9)
                 {
                     label = label.Remove(label.Length - 1, 1);
-                    length = _textMeter.MeasureTextSize(label, 8, null);
+                    length = _textMeter.MeasureTextSize(label, 8, "Helvetica");
                     overFlow = true;
                 }
 
