@@ -112,9 +112,9 @@ namespace CyroTix.Toolkit.FileStore
         /// <inheritdoc />
         public Stream LoadFileStreamForWriteAsync(string filename)
         {
-            // File.OpenWrite does not truncate, so writing less than the old content leaves the
-            // old tail in the file.
-            return File.OpenWrite(this.GetPath(filename));
+            // An existing file is truncated, so writing less than the old content leaves no old
+            // tail in the file.
+            return File.Open(this.GetPath(filename), FileMode.Create, FileAccess.Write);
         }
 
         private string GetPath(string fileName)
