@@ -107,9 +107,10 @@ namespace CyroTix.Mobile.UI.Pages.Search
                 LangHelper.T("8728#Lade Suchseite..."),
                 () =>
                 {
-                    // Setting the text raises TextChanged, which fills the list from the loaded
-                    // records.
+                    // The list is filled from the loaded records here: setting an unchanged text
+                    // raises no TextChanged.
                     SearchBar.Text = searchQuery;
+                    UpdateSearchResult(searchQuery);
                 });
         }
 
