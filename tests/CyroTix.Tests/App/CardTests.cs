@@ -50,6 +50,20 @@ namespace CyroTix.Tests.App
         }
 
         [Fact]
+        public void CardField_SetToTheNameItHolds_LeavesNothingToSave()
+        {
+            using (var app = new DemoApp())
+            {
+                app.SignIn();
+                var card = OpenCard(app, "G-001");
+
+                app.Do("set " + DemoApp.No(card, "label: Bezeichnung", 1) + " Kreiselpumpe Halle 1");
+                app.Do("tap save.png");
+                app.WaitFor(l => l.EndsWith("label: Es gibt keine Änderung zu speichern"));
+            }
+        }
+
+        [Fact]
         public void NewCard_SavedWithNumberAndName_IsFoundBySearch_AndDeleteRemovesIt()
         {
             using (var app = new DemoApp())
