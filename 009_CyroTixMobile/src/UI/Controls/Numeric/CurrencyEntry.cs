@@ -143,7 +143,7 @@ namespace CyroTix.Mobile.UI.Controls.Numeric
             set
             {
                 _isEditable = value;
-                _entry.IsEditable = IsEditable;
+                _entry.IsEditable = IsEditable && !_isReadOnlyMode;
                 if (_isReadOnlyMode)
                 {
                     _entry.TextColor = UiConst.FieldReadOnlyModeTextColor;
@@ -169,7 +169,7 @@ namespace CyroTix.Mobile.UI.Controls.Numeric
         {
             // Formatting uses the current culture's group and decimal separators.
             _entry.Text = value.HasValue
-                ? string.Format(StringFormat, value.Value)
+                ? (value.Value == 0m && !Field.FillDecimalDigits ? "0" : string.Format(StringFormat, value.Value))
                 : string.Empty;
         }
 

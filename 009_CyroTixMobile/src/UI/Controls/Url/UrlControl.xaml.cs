@@ -126,7 +126,7 @@ namespace CyroTix.Mobile.UI.Controls.Url
                     EntryField.TextColor = IsEditable ? UiConst.FieldTextColor : UiConst.FieldReadonlyTextColor;
                 }
 
-                EntryField.IsEditable = _isEditable;
+                EntryField.IsEditable = _isEditable && !_isReadOnlyMode;
                 _deleteButton.IsButtonEnabled = _isEditable;
                 EditablityStateChanged?.Invoke(this, _isEditable);
             }
@@ -155,7 +155,12 @@ namespace CyroTix.Mobile.UI.Controls.Url
                 navigationUrl += "http://" + EntryField.Text;
             }
 
-            Device.OpenUri(new Uri(navigationUrl));
+            if (!Uri.TryCreate(navigationUrl, UriKind.Absolute, out var navigationUri))
+            {
+                return;
+            }
+
+            Device.OpenUri(navigationUri);
         }
 
         private void OnCompleted()
