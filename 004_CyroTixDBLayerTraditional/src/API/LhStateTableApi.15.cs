@@ -155,7 +155,6 @@ namespace CyroTix.DBLayer.Traditional.API
 						//Und alle Felder die mit dem jetzt angezeigten Wert verkettet sind leeren !!!
 						Util.StateTableAccess.SetValue(env, record, new FieldValue(entryField, null));
 					}
-					tCurrentChildren = child.Children;
 				}
 			}
 

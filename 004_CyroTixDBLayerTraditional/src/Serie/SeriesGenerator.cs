@@ -452,7 +452,7 @@ namespace CyroTix.DBLayer.Traditional.Serie
                                 // the last week of this month starts 7 days earlier. A week that
                                 // only runs into the next month is not full in either month, so
                                 // the last full week starts 7 days before that week.
-                                var firstWeekMonth = firstDayInWeek.Month == nextMonthDate.Month ? firstDayInWeek.AddDays(-7) : firstDayInWeek.AddDays(-7);
+                                var firstWeekMonth = firstDayInWeek.AddDays(-7);
                                 calcDate = dateSeriesDefinition.MonthlyCalenderWeekNumber == DayNumberTypes.Last ? firstWeekMonth : firstWeekMonth.AddDays(-7);
                             }
                             else

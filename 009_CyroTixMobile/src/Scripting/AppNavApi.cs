@@ -346,9 +346,9 @@ namespace CyroTix.Mobile.Scripting
 		{
 			var currentPage = env.Find(RuleArgNames.CurrentMobilePage) as NavPage;
 
-			// The table number is checked with ContainsKey first, so an unknown table reaches the
+			// The table number is looked up with TryGetValue, so an unknown table reaches the
 			// null check below.
-			var def = DefDbWorld.CreateDefDbWorld().Tables.ContainsKey((int)tableNo) ? DefDbWorld.CreateDefDbWorld().Tables[((int)tableNo)] : null;
+			DefDbWorld.CreateDefDbWorld().Tables.TryGetValue((int)tableNo, out var def);
 			if (def == null)
 			{
 				DebugLog.Log(env, default(LogCategories), "ShowNewRecord", "unable to find table: " + tableNo);

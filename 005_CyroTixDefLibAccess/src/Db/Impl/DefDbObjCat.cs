@@ -108,11 +108,11 @@ namespace CyroTix.DefLib.Access.Db.Impl
                 }
                 if (World.Objects.ContainsKey(BaseDbCatalog.ObjTable))
                 {
-                    return !(BaseDefDb is DefDbCatalogBase) ? null : World.Objects[BaseDbCatalog.ObjTable];
+                    return World.Objects[BaseDbCatalog.ObjTable];
                 }
                 if (World.Catalogs.ContainsKey(BaseDbCatalog.ObjTable))
                 {
-                    return !(BaseDefDb is DefDbCatalogBase) ? null : World.Catalogs[BaseDbCatalog.ObjTable];
+                    return World.Catalogs[BaseDbCatalog.ObjTable];
                 }
                 return null;
             }

@@ -356,7 +356,6 @@ namespace CyroTix.Server.DbLayer.Api.Lib.AppCommunication.Serializables.FromServ
             using (new AppWatch(AppCounter.TransUTransTime, AppCounter.TransUTransCounter))
             {
                 List<StateTableUTransReader> result = new List<StateTableUTransReader>();
-                List<StateTableUTransReader> localCache = new List<StateTableUTransReader>();
                 if (result.Count > 0)
                 {
                     count -= result.Count;
@@ -410,7 +409,6 @@ namespace CyroTix.Server.DbLayer.Api.Lib.AppCommunication.Serializables.FromServ
                     ApplyChangeRangeAndSessionToCachedUTransList(changeRange, result, utransTblNo, session, filter?.Item2);
                 }
 
-                result.AddRange(localCache);
                 return result;
             }
         }
