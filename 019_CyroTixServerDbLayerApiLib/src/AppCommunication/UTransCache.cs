@@ -43,6 +43,8 @@ namespace CyroTix.Server.DbLayer.Api.Lib.AppCommunication
 
             StateTableUTransReader uTrans = (StateTableUTransReader) irecord;
             StateTableTransReader oTrans = uTrans.GetOTrans(changeRange, null);
+            if (oTrans == null)
+                return;
             
             AddUTransCacheItem(oTrans, uTrans);
         }
