@@ -65,9 +65,9 @@ namespace CyroTix.Server.DbLayer.Api.Lib.Cache
                 Scaffold();
 
                 var cache = GetSessionCache(session, set, true);
-                // A full session cache silently drops new keys, including overwrites of keys it
-                // already holds, so callers may find a stale value by Get after Replace.
-                if (cache.Count >= _maximumCount)
+                // A full session cache silently drops new keys; overwrites of keys it
+                // already holds are still stored.
+                if (cache.Count >= _maximumCount && !cache.ContainsKey(key))
                 {
                     return; // Cache is fully loaded
                 }
