@@ -75,12 +75,13 @@ namespace CyroTix.Server.DbLayer.Api.Lib.Locking
 
 		/// <summary>
 		/// True only when the existing lock belongs to the given change range; a lock held by
-		/// another change range returns false but is still passed out. Reads _lockList without
-		/// taking _listLock.
+		/// another change range returns false but is still passed out. Reads _lockList under
+		/// _listLock.
 		/// </summary>
 		public bool AlreadyLocked(Guid changeRangeGuid, StateTableKey key, out LockResult existingLock)
         {
-            _lockList.TryGetValue(key, out existingLock);
+            lock (_listLock)
+                _lockList.TryGetValue(key, out existingLock);
             if (existingLock != null && existingLock.ChangeRangeUniqueId == changeRangeGuid)
                 return true;
             return false;
@@ -180,8 +181,8 @@ namespace CyroTix.Server.DbLayer.Api.Lib.Locking
         /// </summary>
         public void ReleaseLockForChangeRange(Guid crId)
 		{
-			// Only the caller's session index is cleaned here. Records held by another session
-			// under this change range stay in that session's set.
+			// Each record is removed from the index of the session that holds it; empty session
+			// sets are removed.
 			var securityToken = SecurityToken.FromThread();
 
 			lock (_listLock)
@@ -193,12 +194,17 @@ namespace CyroTix.Server.DbLayer.Api.Lib.Locking
 
 				foreach (var record in _lockListByChangeRange[crId])
 				{
+					var ownerGuid = _lockList.TryGetValue(record, out var recordLock) ? recordLock.SessionUniqueId : securityTokenGuid;
 					_lockList.Remove(record);
                     // Written once per record, not once per change range.
                     LockLogWrapper.Write($"all locks removed for ChangeRange Id: {crId}");
 
-					if (_lockListBySecurityToken.ContainsKey(securityTokenGuid))
-						_lockListBySecurityToken[securityTokenGuid].Remove(record);
+					if (_lockListBySecurityToken.TryGetValue(ownerGuid, out var ownerSet))
+					{
+						ownerSet.Remove(record);
+						if (ownerSet.Count == 0)
+							_lockListBySecurityToken.Remove(ownerGuid);
+					}
 				}
 
 				if (_lockListBySecurityToken.ContainsKey(securityTokenGuid)
