@@ -104,9 +104,8 @@ namespace CyroTix.Server.DbLayer.Lib.ApiAdapter
                     if (hd.TryGetValue(testDate.Date, out bool isBusinessDay) && isBusinessDay)
                         return true;
 
-                // Monitor locks are reentrant, so the recursive IsHoliday on the linked calendar
-                // can take DaysByCalendar again on the same thread. The chain ends at a calendar
-                // that has no link.
+                // The link chain is followed under this lock. It ends at a calendar that has no
+                // link or at one already visited.
                 if (IsHolidayInLinkedCalendar(testDate, calendar))
                     return true;
 
@@ -132,8 +131,7 @@ namespace CyroTix.Server.DbLayer.Lib.ApiAdapter
                 // Every stored list holds all seven days, so the indexer always finds
                 // testDate.DayOfWeek. A false value means a non-working day.
                 if (WeekdaysByCalendar.TryGetValue(calendar, out SortedList<DayOfWeek, bool> wd))
-                    if (!wd[testDate.DayOfWeek])
-                        return true;
+                    return !wd[testDate.DayOfWeek] || IsIsWeekendInLinkedCalendar(testDate, calendar);
 
                 if (IsIsWeekendInLinkedCalendar(testDate, calendar))
                     return true;
@@ -152,18 +150,30 @@ namespace CyroTix.Server.DbLayer.Lib.ApiAdapter
         /// </summary>
         private bool IsHolidayInLinkedCalendar(DateTime testDate, string calendar)
         {
-            if (!LinkedCalendars.TryGetValue(calendar, out string c))
-                return false;
+            HashSet<string> visited = new HashSet<string> { calendar };
+            while (LinkedCalendars.TryGetValue(calendar, out string c) && visited.Add(c))
+            {
+                if (DaysByCalendar.TryGetValue(c, out SortedList<DateTime, bool> hd) && hd.ContainsKey(testDate.Date))
+                    return true;
+                calendar = c;
+            }
 
-            return IsHoliday(testDate, c);
+            return false;
         }
 
         private bool IsIsWeekendInLinkedCalendar(DateTime testDate, string calendar)
         {
-            if (!LinkedCalendars.TryGetValue(calendar, out string c))
-                return false;
+            HashSet<string> visited = new HashSet<string> { calendar };
+            while (LinkedCalendars.TryGetValue(calendar, out string c) && visited.Add(c))
+            {
+                if (!WeekdaysByCalendar.TryGetValue(c, out SortedList<DayOfWeek, bool> wd))
+                    return false;
+                if (!wd[testDate.DayOfWeek])
+                    return true;
+                calendar = c;
+            }
 
-            return IsWeekend(testDate, c);
+            return false;
         }
 
         public CalendarDayType GetDayType(DateTime testDate, string calendar = null)
