@@ -430,17 +430,21 @@ namespace CyroTix.Server.DbLayer.Lib.ApiAdapter
                 var rows = ExecSqlToRows(session, defTblNo, parentIfTrans, sqlSelect, values, restrictionOptions);
                 // Fallback without LIMIT: all matching rows are loaded and sliced in memory. start
                 // is treated as 1-based here. Example: start=11, count=10 gives first=10 and takes
-                // indices 10..19. If fewer rows exist, it takes what is left. If start is out of
-                // range, the whole unsliced list is kept.
+                // indices 10..19. If fewer rows exist, it takes what is left. A start of 0 counts as
+                // 1, and a start past the last row gives an empty page.
                 if (queryCatVal)
                 {
-                    var first = start - 1;
+                    var first = Math.Max(start - 1, 0);
                     var last = first + count;
                     var allCount = rows.Count;
 
-                    if (first >= 0 && first < allCount)
+                    if (first < allCount)
                     {
                         rows = rows.GetRange(first, last > allCount ? allCount - first : count);
+                    }
+                    else
+                    {
+                        rows = new List<StateTableReader>();
                     }
                 }
 
@@ -812,12 +816,12 @@ namespace CyroTix.Server.DbLayer.Lib.ApiAdapter
 
             var restAnd = string.Empty;
             var equals = new List<string>();
-            // Every query type except Next uses "<". Prev gets "<" because its order was inverted
-            // to Desc before reaching here, so the row directly before the current one comes first
+            // Each column uses ">" when ascending and "<" when descending. Prev gets its order
+            // inverted before reaching here, so the row directly before the current one comes first
             // under TOP 1.
-            var dir = queryType == QueryType.Next ? ">" : "<";
             for (var i = 0; i < orderBySet.Count; i++)
             {
+                var dir = orderBySet[i].Order == DbOrder.Desc ? "<" : ">";
                 if (i > 0)
                 {
                     restAnd += " OR (";
@@ -1250,6 +1254,10 @@ namespace CyroTix.Server.DbLayer.Lib.ApiAdapter
                             // This makes the "<" comparison in BuildWhere pick the nearest
                             // previous row.
                             order = FilterApi.GetOrderSet(defTblNo, queryType == QueryType.Next ? DbOrder.Asc : DbOrder.Desc);
+                        }
+                        else if (queryType == QueryType.Prev)
+                        {
+                            order = new FIdOrderSet(order.Select(x => new FIdOrder(x.Order == DbOrder.Desc ? DbOrder.Asc : DbOrder.Desc, x.FId, x.CorrespondingFId)));
                         }
 
                         // if one record is dependent from others just take the exact value
