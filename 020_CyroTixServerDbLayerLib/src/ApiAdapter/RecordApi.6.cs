@@ -56,11 +56,10 @@ namespace CyroTix.Server.DbLayer.Lib.ApiAdapter
                 throw new InvalidOperationException(
                     LangHelper.T("5810#Ihre InstallId befindet sich zur Zeit im Wartungsmodus."));
             }
-            using (var session = new ApiSession())
+            using (var session = new ApiSession(null))
             {
-                // Any failure, whether in execution or in commit, is only logged and never
-                // rethrown, so callers cannot tell from this method whether the statement took
-                // effect.
+                // Any failure, whether in execution or in commit, is logged and then rethrown to
+                // the caller.
                 try
                 {
                     session.SqlExecutionHandle.ExecuteNonQuery(
@@ -75,6 +74,7 @@ namespace CyroTix.Server.DbLayer.Lib.ApiAdapter
                     // and the raw statement text.
                     Logging.Exception(e, "RecordAPI.ExecuteSql",
                         SecurityToken.FromThread().InstallId, sqlStatement);
+                    throw;
                 }
             }
         }
@@ -125,8 +125,9 @@ namespace CyroTix.Server.DbLayer.Lib.ApiAdapter
         public StateTableObjCatReader GetObjCatByUniqueId(int tableNo, Guid uniqueId,
             RestrictionSet restriction = null, IApiSession session = null, CallSource callSource = CallSource.Server)
         {
-            // The global cache is tried first. This method never checks table rights, even for
-            // remote calls.
+            // Rights are checked only for remote calls. The global cache is tried first.
+            if (callSource == CallSource.Client)
+                CheckTableRights(tableNo);
             var result = StateTableManager
                         .Instance()
                         .GetReader(new GlobalKey(tableNo, uniqueId));
