@@ -146,13 +146,13 @@ namespace CyroTix.Server.DbLayer.Lib.ApiAdapter
 
             if (last)
             {
-                // The sub-entry query passes neither session nor restrictions, so only the
-                // transaction lookup above is restricted.
-                return CallableFactory.Call<IFilterApi>().InternalRetrieveLast(uTransTblNo, -1, parentClause.Item1, parentClause.Item2, null, null);
+                // The sub-entry query passes the same session and restrictions as the
+                // transaction lookup above.
+                return CallableFactory.Call<IFilterApi>().InternalRetrieveLast(uTransTblNo, -1, parentClause.Item1, parentClause.Item2, null, session, restrictions);
             }
             else
             {
-                return CallableFactory.Call<IFilterApi>().InternalRetrieveFirst(uTransTblNo, -1, parentClause.Item1, parentClause.Item2, null, null);
+                return CallableFactory.Call<IFilterApi>().InternalRetrieveFirst(uTransTblNo, -1, parentClause.Item1, parentClause.Item2, null, session, restrictions);
             }
         }
 
