@@ -137,7 +137,9 @@ namespace CyroTix.Server.DbLayer.Lib.ApiAdapter
             // links added earlier in the same change set would not be copied.
             targetLinks.AddRange(changedLinks
                                            .Where(record => record.ValueType<Guid>(changeRange, (FKenns) 9204, session) == (sourceKey.UniqueId))
-                                           .Cast<StateTableTransReader>());
+                                           .Where(record => !targetLinks.Exists(stored => stored.Key.UniqueId == record.Key.UniqueId))
+                                           .Cast<StateTableTransReader>()
+                                           .ToList());
 
             // When the source has no links, either stored or pending, null is returned. Callers
             // therefore get null both for a missing change range and for nothing to copy.
