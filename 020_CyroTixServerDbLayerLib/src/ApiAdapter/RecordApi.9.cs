@@ -134,9 +134,8 @@ namespace CyroTix.Server.DbLayer.Lib.ApiAdapter
             var additionalFields = new List<FieldValue>();
             var calculatedFields = new List<FieldValue>();
             // Only the first value in the batch that maps to a currency reference field starts the
-            // reconversion. The defDb lookup must return a field for every value in vals, because
-            // the lambda reads IsCurrencyReference without a null check.
-            var currencyReferenceField = vals.Select(x => defDb.FieldsFId(x.FId)).FirstOrDefault(x => x.IsCurrencyReference);
+            // reconversion. Values whose FId has no field in the table are skipped.
+            var currencyReferenceField = vals.Select(x => defDb.FieldsFId(x.FId)).FirstOrDefault(x => x != null && x.IsCurrencyReference);
             if (currencyReferenceField != null)
             {
                 var currency = SecurityToken.FromThread().ActiveCurrency;
