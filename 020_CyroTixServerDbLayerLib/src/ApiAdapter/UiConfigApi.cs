@@ -491,7 +491,7 @@ namespace CyroTix.Server.DbLayer.Lib.ApiAdapter
                         // to avoid huge configurations which could block the whole economy
                         // we simply delete a config which is huge cause its definitively wrong.
                         // #50039
-                        ConfigurationDelete(clientName, typeName, confKey, userDependant, mandantid, isMachineDependant);
+                        ConfigurationDelete(clientName, typeName, "", userDependant, mandantid, isMachineDependant);
 
                         return null;
                     }
@@ -721,7 +721,7 @@ namespace CyroTix.Server.DbLayer.Lib.ApiAdapter
 
                 if (xmlConfiguration.Length > 102400)
                 {
-                    return;
+                    continue;
                 } // to avoid huge configurations which could block the whole economy
 
                 Dictionary<string, object> args = new Dictionary<string, object>()
