@@ -146,10 +146,9 @@ namespace CyroTix.Server.DbLayer.Lib.Db
         /// </summary>
         public void AddModification(ChangeRangeAdapter changeRange, StateTableReader record)
         {
-            // The key is compared with the whole record, not with record.Key, so this removal
-            // depends on how Key.Equals treats a reader. A record added twice can therefore appear
-            // twice in Modifications.
-            Modifications.RemoveAll(r => r.Key.Equals(record));
+            // An earlier entry with the same key is removed first, so a record added twice
+            // appears only once in Modifications.
+            Modifications.RemoveAll(r => r.Key.Equals(record.Key));
             Modifications.Add(record);
         }
 
