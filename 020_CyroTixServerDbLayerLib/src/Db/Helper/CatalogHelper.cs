@@ -170,7 +170,7 @@ namespace CyroTix.Server.DbLayer.Lib.Db.Helper
                     // A field with FId 11 in another catalog table means that table is itself a
                     // catalog keyed by this one, so its own referencing tables are updated first
                     // by recursion; any failure there stops the whole update with false.
-                    if (defDb.Value.TableNo != catTableNo && fieldToChangeInDb.FId == CatalogFieldFId && defDbWorld.Catalogs.ContainsKey(catTableNo) &&
+                    if (defDb.Value.TableNo != catTableNo && fieldToChangeInDb.FId == CatalogFieldFId && defDbWorld.Catalogs.ContainsKey(defDb.Value.TableNo) &&
                         //Zwei Pflichtkataloge einer Tabelle dürfen nicht den gleichen Katalog haben;
                         //deshalb muss hier kein isGlobal-Flag für eine zweite Ebene mitgegeben werden
                         !CatalogUpdate(defDbWorld, defDb.Value.TableNo, isGlobal, newValue, oldValue, restrictionOptions, transactionHandle, langNo))
