@@ -73,10 +73,21 @@ namespace CyroTix.Server.DbLayer.Lib.Db.Sequence
 
         /// <summary>
         /// Matches only values as long as the pattern, with the same fixed text and only digits 0-9
-        /// at the digit positions.
+        /// at the digit positions. An empty pattern matches any non-empty run of digits 0-9.
         /// </summary>
         public bool Match(string value)
         {
+            if (Definition.Length == 0)
+            {
+                if (string.IsNullOrEmpty(value))
+                    return false;
+                foreach (char d in value)
+                {
+                    if ('0' > d || d > '9')
+                        return false;
+                }
+                return true;
+            }
             if (Definition.Length != value?.Length)
                 return false;
             if (!value.StartsWith(MaskStart))

@@ -173,11 +173,11 @@ namespace CyroTix.Server.DbLayer.Lib.Db.Sequence
                         foreach (AutoSequenceKey asKey in table[fId])
                         {
                             var ifd = DefUtils.Field(tableNo, fId);
-                            // A null field value reads as "0", which matches only a one-digit
-                            // pattern.
+                            // A null field value reads as "0", which raises no counter. The
+                            // plain numeric mask has no digit run: its whole value is the number.
                             string value = record.Value<object>(cr, ifd, session)?.ToString() ?? "0";
                             if (asKey.Mask.Match(value) &&
-                                long.TryParse(value.Substring(asKey.Mask.Start, asKey.Mask.Len), out long seqNo))
+                                long.TryParse(asKey.Mask.Len == 0 ? value : value.Substring(asKey.Mask.Start, asKey.Mask.Len), out long seqNo))
                             {
                                 long current = SequenceCache[asKey];
                                 if (seqNo > current)
