@@ -131,6 +131,7 @@ namespace CyroTix.Server.DbLayer.Lib.Db
             foreach (var item in items)
             {
                 var id = item.Key.UniqueId;
+                var column = item.IsUc ? 100001 : 100000 + item.ChildTblNo;
                 var tuple =
                     retVal.FirstOrDefault(t => t.Item1.UniqueId == id);
 
@@ -139,16 +140,16 @@ namespace CyroTix.Server.DbLayer.Lib.Db
                     // The first item for a parent supplies the key kept in the tuple; later items
                     // with the same UniqueId only add to its map.
                     tuple = new Tuple<StateTableKey, Dictionary<int, int>>(item.Key,
-                        new Dictionary<int, int> { { 100000 + item.ChildTblNo, item.Delta } });
+                        new Dictionary<int, int> { { column, item.Delta } });
                     retVal.Add(tuple);
                 }
                 else
                 {
                     int currentAmount;
-                    if (tuple.Item2.TryGetValue(100000 + item.ChildTblNo, out currentAmount))
-                        tuple.Item2[100000 + item.ChildTblNo] = currentAmount + item.Delta;
+                    if (tuple.Item2.TryGetValue(column, out currentAmount))
+                        tuple.Item2[column] = currentAmount + item.Delta;
                     else
-                        tuple.Item2[100000 + item.ChildTblNo] = item.Delta;
+                        tuple.Item2[column] = item.Delta;
                 }
             }
             return retVal;
