@@ -235,6 +235,7 @@ namespace CyroTix.Server.DbLayer.Lib.Util
                 throw new InvalidOperationException("Rekursive Committing Regeln gibts nicht");
             }
 
+            bool rulesPassed = false;
             try
             {
                 StateTableReader record;
@@ -296,17 +297,34 @@ namespace CyroTix.Server.DbLayer.Lib.Util
                         return false;
                     }
                 }
+                rulesPassed = true;
 
             }
             finally
             {
                 // Reset even when a rule throws, so later preparation can update series again.
                 changeRange.IsInCommitting = false;
+                if (!rulesPassed)
+                {
+                    session.Mode = SessionMode.Root;
+                }
             }
 
             // The catalog is updated inside the same transaction, after all committing rules have
             // passed and before the commit; a failure aborts without committing.
-            if (!CatalogHelper.CatalogUpdate(changeRange, session, session.SqlExecutionHandle, restrictionOptions))
+            bool catalogUpdated = false;
+            try
+            {
+                catalogUpdated = CatalogHelper.CatalogUpdate(changeRange, session, session.SqlExecutionHandle, restrictionOptions);
+            }
+            finally
+            {
+                if (!catalogUpdated)
+                {
+                    session.Mode = SessionMode.Root;
+                }
+            }
+            if (!catalogUpdated)
             {
                 ruleName = "CatalogUpdate";
                 throw new AbortDataRuleException(ApiCallResult.Success, LangHelper.T("1845#Unerwarteter Fehler im Katalogupdate."), (int)RuleExceptionMessageCode.CatalogUpdate);
