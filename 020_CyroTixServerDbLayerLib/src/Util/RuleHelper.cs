@@ -403,7 +403,7 @@ namespace CyroTix.Server.DbLayer.Lib.Util
 			// Creating runs first and its result goes to Created, so the Created rules always run
 			// and get the success flag even when creation was vetoed. The ReversibleChange is
 			// shared, so Created also sees the errors Creating set.
-			var ret = Created(changeRange, session, Creating(changeRange, session, record, predecessor, change, null), record, predecessor, change, restrictionOptions);
+			var ret = Created(changeRange, session, Creating(changeRange, session, record, predecessor, change, restrictionOptions), record, predecessor, change, restrictionOptions);
 			change.Commit(changeRange, session, restrictionOptions);
 			return ret;
 		}
