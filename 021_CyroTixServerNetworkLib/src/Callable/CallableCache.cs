@@ -147,9 +147,13 @@ namespace CyroTix.Server.Network.Lib.Callable
                 }
             }
             
-            // GetDeclaredMethod throws AmbiguousMatchException when the name is overloaded, and it
-            // does not see inherited methods.
-            var method = target.GetTypeInfo().GetDeclaredMethod(methodName);
+            // Methods declared on the type and on its base interfaces are searched; among overloads,
+            // one carrying the CacheAttribute is preferred.
+            var typeInfo = target.GetTypeInfo();
+            var method = typeInfo.GetDeclaredMethods(methodName)
+                .Concat(typeInfo.ImplementedInterfaces.SelectMany(i => i.GetTypeInfo().GetDeclaredMethods(methodName)))
+                .OrderBy(m => m.GetCustomAttributes(typeof(CacheAttribute)).Any() ? 0 : 1)
+                .FirstOrDefault();
             if (method == null)
             {
                 return null;
