@@ -102,6 +102,7 @@ namespace CyroTix.Server.Network.Lib.Callable
                 if (_server == value) return;
                 if (_clientCommunicationChannel != null)
                 {
+                    _clientCommunicationChannel.OnClosePost -= ClientCommunicationChannelOnClose;
                     _clientCommunicationChannel.Close();
                     _clientCommunicationChannel = null;
                 }
@@ -200,9 +201,12 @@ namespace CyroTix.Server.Network.Lib.Callable
 
             ThreadPool.QueueUserWorkItem(o =>
             {
+                var current = _clientCommunicationChannel;
+                if (current == null)
+                    return;
                 try
                 {
-                    _clientCommunicationChannel.Reconnect(channel =>
+                    current.Reconnect(channel =>
                     {
                         ReconnectSuccessful?.Invoke(channel);
                     });
