@@ -51,7 +51,7 @@ namespace CyroTix.Server.Network.Lib.Callable
 			// the cached instance.
 			if (cacheAttr.Behavior == CacheBehavior.ReturnClonedObject)
 			{
-				return new MethodReturnValue(null, retval);
+				return new MethodReturnValue(null, retval.ReturnValue);
 			}
 			return retval;
 		}
