@@ -1,3 +1,4 @@
+using System.Collections.Concurrent;
 using System.Diagnostics;
 using System.IO;
 using CyroTix.Framework.Collection;
@@ -13,27 +14,40 @@ namespace CyroTix.Server.Network.Lib.Channel.Impl
         {
         }
 
+        private readonly string _host;
+
         public GatewayCommunicationChannel(string host) : base(host)
         {
+            _host = host;
         }
 
         #region static
 
         /// <summary>
-        /// Idle channels returned by FreeChannel. GetChannel reuses any pooled channel regardless
-        /// of the host it was opened to.
+        /// Idle channels returned by FreeChannel that have no known host. GetChannel reuses a pooled
+        /// channel only for the host it was opened to.
         /// </summary>
         private static readonly ThreadSafeQueue<GatewayCommunicationChannel> GatewayCommunicationChannels =
             new ThreadSafeQueue<GatewayCommunicationChannel>();
 
+        private static readonly ConcurrentDictionary<string, ThreadSafeQueue<GatewayCommunicationChannel>> GatewayChannelsByHost =
+            new ConcurrentDictionary<string, ThreadSafeQueue<GatewayCommunicationChannel>>();
+
+        private static ThreadSafeQueue<GatewayCommunicationChannel> QueueFor(string host)
+        {
+            return host == null
+                ? GatewayCommunicationChannels
+                : GatewayChannelsByHost.GetOrAdd(host, _ => new ThreadSafeQueue<GatewayCommunicationChannel>());
+        }
+
         public static void FreeChannel(GatewayCommunicationChannel channel)
         {
-            GatewayCommunicationChannels.Enqueue(channel);
+            QueueFor(channel._host).Enqueue(channel);
         }
 
         public static GatewayCommunicationChannel GetChannel(string host)
         {
-            return GatewayCommunicationChannels.DequeueOrCreate(() =>
+            return QueueFor(host).DequeueOrCreate(() =>
             {
                 // Only newly created channels get the sender identity and are started. Pooled ones
                 // are returned as they are.
