@@ -93,7 +93,8 @@ namespace CyroTix.Server.Network.Lib.Channel.Impl
 
             lock (_sendLock)
             {
-                InnerSend();
+                if (_currentRequest != null)
+                    InnerSend();
             }
         }
 
