@@ -48,7 +48,7 @@ namespace CyroTix.Server.Network.Lib.Channel.Impl
         }
 
         protected StreamBasedCommunicationChannel(string addr, int port, AddressFamily family ) : 
-            base( new NetworkStream(CreateClientSocket(addr, port, family)) )
+            base( new NetworkStream(CreateClientSocket(addr, port, family), true) )
         {
         }
 
