@@ -55,7 +55,7 @@ namespace CyroTix.Server.Network.Lib.Formatter
         {
             uint length = ByteHelper.UIntFromStream(inputStream);
             byte[] data = new byte[length];
-            inputStream.Read(data, 0, (int)length);
+            inputStream.ReadExactly(data, 0, (int)length);
             return Encoding.UTF8.GetString(data, 0, (int)length);
         }
 
