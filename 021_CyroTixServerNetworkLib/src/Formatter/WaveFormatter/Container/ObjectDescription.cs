@@ -8,6 +8,7 @@ namespace CyroTix.Server.Network.Lib.Formatter.WaveFormatter.Container
   {
     private readonly Type _targetType;
     private readonly Dictionary<string, FieldInfo> _fields = new Dictionary<string, FieldInfo>();
+    private Dictionary<string, Type> _unknownFieldTypes;
 
     public ObjectDescription(Type targetType, long referenceId)
     {
@@ -55,6 +56,7 @@ namespace CyroTix.Server.Network.Lib.Formatter.WaveFormatter.Container
 
       FieldInfo[] members = FormatterUtil.GetFieldList(targetType);
       var fields = new Dictionary<string, FieldInfo>();
+      var unknownFieldTypes = new Dictionary<string, Type>();
 
       for (int i = 0; i < count; i++)
       {
@@ -69,10 +71,13 @@ namespace CyroTix.Server.Network.Lib.Formatter.WaveFormatter.Container
           }
         }
         if (fields.ContainsKey(name) == false)
+        {
           fields[name] = null;
+          unknownFieldTypes[name] = type;
+        }
       }
 
-      return new ObjectDescription(targetType, id, fields);
+      return new ObjectDescription(targetType, id, fields) { _unknownFieldTypes = unknownFieldTypes };
     }
 
     public void SerializeObject(FormatterContext context, object graph)
@@ -111,6 +116,16 @@ namespace CyroTix.Server.Network.Lib.Formatter.WaveFormatter.Container
 
       foreach (var field in _fields)
       {
+        if (field.Value == null)
+        {
+          // a field this side doesn't have: the sender wrote its value by the type its description named
+          Type unknownType = _unknownFieldTypes[field.Key];
+          if (context.HandleAsPrimitive(unknownType))
+            context.ReadPrimitive(unknownType);
+          else
+            context.ReadHead();
+          continue;
+        }
         if (context.HandleAsPrimitive(field.Value.FieldType))
         {
           if (field.Value != null)
