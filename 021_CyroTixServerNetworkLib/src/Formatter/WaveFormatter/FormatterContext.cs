@@ -296,7 +296,7 @@ namespace CyroTix.Server.Network.Lib.Formatter.WaveFormatter
                     {
                         long refId = PrimitiveSerialization.ReadReference(Stream);
                         Type sourceType = ReadType();
-                        int count = PrimitiveSerialization.ReadInt(Stream);
+                        int count = (int)PrimitiveSerialization.ReadReference(Stream);
                         return GetOrCreateArrayObject(refId, sourceType, 1, new int[]{count});
                     }
                 case FormatterType.ObjectReference:
@@ -361,7 +361,7 @@ namespace CyroTix.Server.Network.Lib.Formatter.WaveFormatter
             
             ulong length = PrimitiveSerialization.ReadULong(Stream);
             byte[] data = new byte[length];
-            Stream.Read(data, 0, (int) length);
+            Stream.ReadExactly(data, 0, (int) length);
             line = encoding?.GetString(data, 0, data.Length) ?? Encoding.UTF8.GetString(data, 0, data.Length);
             lTable[id] = line;
             return line;
