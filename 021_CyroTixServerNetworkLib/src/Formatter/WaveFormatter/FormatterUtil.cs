@@ -54,7 +54,7 @@ namespace CyroTix.Server.Network.Lib.Formatter.WaveFormatter
         {
             if (t.IsArray)
             {
-                return GetArrayConstructor(t, t.GetArrayRank()).Invoke(new object[] { t.GetArrayRank() });
+                return GetArrayConstructor(t, t.GetArrayRank()).Invoke(Enumerable.Repeat<object>(0, t.GetArrayRank()).ToArray());
             }
             else
             {
