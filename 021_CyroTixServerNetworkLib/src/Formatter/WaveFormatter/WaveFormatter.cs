@@ -94,7 +94,7 @@ namespace CyroTix.Server.Network.Lib.Formatter.WaveFormatter
             Type contentType = ar.GetType().GetElementType();
             if (contentType == typeof(byte) && rank == 1)//single-dimensional byte array
             {
-                context.Stream.Read((byte[])ar, 0, ar.Length);
+                context.Stream.ReadExactly((byte[])ar, 0, ar.Length);
             }
             else if (context.HandleAsPrimitive(contentType))
             {
