@@ -68,7 +68,7 @@ namespace CyroTix.Server.Network.Lib.Message.Impl
         /// <inheritdoc/>
         public override bool IsDecoded
         {
-            get { return (_payload != null); }
+            get { return (_payload == null); }
         }
 
         /// <summary>
