@@ -18,9 +18,9 @@ namespace CyroTix.Server.VfmApi.Lib.Client
             this.ClientName = clientName;
         }
 
-        public int ClientId { get; }
+        public int ClientId { get; set; }
 
-        public string ClientName { get; }
+        public string ClientName { get; set; }
 
         public override bool Equals(object obj)
         {
