@@ -26,6 +26,8 @@ namespace CyroTix.Server.VfmApi.Lib.Web
                 return folderInfos;
             }
 
+            EnsureInPackageWebFolder(packageId, folderPath);
+
             folderInfos.AddRange(Directory.GetDirectories(folderPath, "*", searchOption)
                 .Select(directory => new DirectoryInfo(directory)));
 
@@ -109,6 +111,8 @@ namespace CyroTix.Server.VfmApi.Lib.Web
             {
                 return webFiles;
             }
+
+            EnsureInPackageWebFolder(packageId, folderPath);
                 
             var foundFiles = Directory.GetFiles(folderPath, "*.*", searchOption);
             foreach (var file in foundFiles)
@@ -125,8 +129,12 @@ namespace CyroTix.Server.VfmApi.Lib.Web
 
                     if (webFile.IsUserFile)
                     {
-                        var copiedFile = webFiles.FirstOrDefault(item => item.FilePath == file.Replace(".user_", "."));
+                        var copiedFile = webFiles.FirstOrDefault(item => string.Equals(item.FilePath, file.Replace(".user_", "."), StringComparison.OrdinalIgnoreCase));
                         webFiles.Remove(copiedFile);
+                    }
+                    else if (webFiles.Any(item => item.IsUserFile && string.Equals(item.FilePath.Replace(".user_", "."), file, StringComparison.OrdinalIgnoreCase)))
+                    {
+                        continue;
                     }
 
                     webFiles.Add(webFile);
@@ -144,8 +152,8 @@ namespace CyroTix.Server.VfmApi.Lib.Web
             }
 
             FileExtensions fileType;
-            Enum.TryParse(Path.GetExtension(filePath).Replace(".user_", ".").Replace(".", ""), out fileType);
-            return new WebFile(packageId, filePath, fileType, false);
+            Enum.TryParse(Path.GetExtension(filePath).Replace(".user_", ".").Replace(".", ""), true, out fileType);
+            return new WebFile(packageId, filePath, fileType, filePath.Contains(".user_"));
         }
 
         public string GetWebFileContent(string filePath)
