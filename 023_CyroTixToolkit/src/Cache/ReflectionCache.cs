@@ -187,14 +187,14 @@ namespace CyroTix.Toolkit.Cache
             string tn = TypeUtil.GetReflectedType(info).FullName;
 
             CachedData.CachedDataItem ci;
-            // Only the name is used as the key, so overloads share one entry and the first
-            // overload cached supplies the attributes for all of them.
+            // Only the name is used as the key, so overloads share one entry, which is replaced
+            // when a different overload is asked for.
             string mn = info.Name.ToUpper();
             CachedData.CachedDataItem.MemberInfoData mi;
 
             if (Data.TryGetValue(tn, out ci))
             {
-                if (ci.MemberInfoDataDict.TryGetValue(mn, out mi))
+                if (ci.MemberInfoDataDict.TryGetValue(mn, out mi) && Equals(mi.MemberInfo, info))
                 {
                     string attrName = custAttr.FullName.ToUpper();
 
@@ -301,10 +301,10 @@ namespace CyroTix.Toolkit.Cache
             }
 
             var fields = TypeUtil.GetFields(typeof(TEnum), true, true, false);
-            // ToDictionary throws ArgumentException when two members share a value, for example
-            // enum aliases.
-            var enumFields = fields.ToDictionary((enumEntry) => (int) enumEntry.GetValue(null),
-                (enumEntry) => (object[]) TypeUtil.GetCustomAttributes(enumEntry, false));
+            // Members that share a value, for example enum aliases, use the attributes of the
+            // first one.
+            var enumFields = fields.GroupBy((enumEntry) => (int) enumEntry.GetValue(null)).ToDictionary((group) => group.Key,
+                (group) => (object[]) TypeUtil.GetCustomAttributes(group.First(), false));
 
             var enumCustomAttributes = new ThreadSafeDictionary<int, object[]>(enumFields);
             Data[tn].EnumCustomAttributes = enumCustomAttributes;
