@@ -17,9 +17,10 @@ namespace CyroTix.Toolkit.Collection {
             inputColl.CollectionChanged += delegate(object s, NotifyCollectionChangedEventArgs e) {
                 switch(e.Action) {
                 case NotifyCollectionChangedAction.Add:
-                    // Added items are appended at the end, whatever their index in the source.
+                    // Added items are inserted at their index in the source.
+                    int index = e.NewStartingIndex;
                     foreach(TInput item in e.NewItems) {
-                        outputColl.Add(assignment(item));
+                        outputColl.Insert(index++, assignment(item));
                     }
                     break;
                 case NotifyCollectionChangedAction.Move:
