@@ -140,9 +140,10 @@ namespace CyroTix.Toolkit.DB {
             }
 
             set {
-                // Minutes are always kept non-negative and the sign stays with the hours, e.g. -90
-                // gives hours -1, minutes 30; -30 gives hours 0 and loses the sign.
-                this.Minutes = Math.Abs(value % 60);
+                // Minutes are kept non-negative and the sign stays with the hours, e.g. -90
+                // gives hours -1, minutes 30; below one hour the minutes carry the sign, e.g. -30
+                // gives hours 0, minutes -30.
+                this.Minutes = value / 60 == 0 ? value : Math.Abs(value % 60);
                 this.Hours = value / 60;
             }
         }
@@ -156,7 +157,7 @@ namespace CyroTix.Toolkit.DB {
         /// <summary>
         /// stellt diesen Intervall in einer <see cref="TimeSpan"/>-Instanz dar.
         /// </summary>
-        public TimeSpan AsTimeSpan => new TimeSpan(this.Hours, this.Minutes, 0);
+        public TimeSpan AsTimeSpan => TimeSpan.FromMinutes(this.TotalMinutes);
 
 
         /// <summary>
@@ -349,9 +350,10 @@ namespace CyroTix.Toolkit.DB {
         }
 
         public string ToLangPattern(bool ignoreTimePattern = false) {
-            // Needs a security token on the thread; unlike TimeSeparator there is no fallback to
-            // the current culture.
-            var dtInfo = SecurityToken.FromThread().CultureInfo.DateTimeFormat;
+            // Like TimeSeparator, falls back to the current culture without a security token on
+            // the thread.
+            var token = SecurityToken.FromThread();
+            var dtInfo = token == null ? CultureInfo.CurrentCulture.DateTimeFormat : token.CultureInfo.DateTimeFormat;
             // A 12-hour layout is used only when the culture's short time pattern has a "tt"
             // designator.
             if(!dtInfo.ShortTimePattern.Contains("tt")) return this.ToString();
