@@ -7,7 +7,7 @@ namespace CyroTix.Toolkit.Enums
 {
     public static class ImageCacheSizeUtil
     {
-        public static List<string> ImageFolderList = new List<string>() { "16x16", "24x24", "32x32", "64x64", "96x96", "128x128", "Ssmall", "Medium", "Large", "Print", "Misc" };
+        public static List<string> ImageFolderList = new List<string>() { "16x16", "24x24", "32x32", "64x64", "96x96", "128x128", "Small", "Medium", "Large", "Print", "Misc" };
 
         public static readonly int[] AvailableSizes = new[] { 16, 24, 32, 64, 96 };
 
