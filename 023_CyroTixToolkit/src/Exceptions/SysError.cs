@@ -63,10 +63,9 @@ namespace CyroTix.Toolkit.Exceptions
                 StackTrace = e.StackTrace;
                 var innerException = e.InnerException;
                 var currentSysError = this;
-                while (innerException != null)
+                if (innerException != null)
                 {
                     currentSysError.InnerException = new SysError(innerException, 9002);
-                    innerException = innerException.InnerException;
                 }
             }
         }
