@@ -184,7 +184,7 @@ namespace CyroTix.Toolkit.IO.Cached
             // Paths below the target directory use the tree. Everything else goes to the fallback
             // with the normalized path.
             string compPath = CompatiblePath(path);
-            if(compPath.StartsWith(_targetDirectory))
+            if(compPath.StartsWith(_targetDirectory) && (compPath.Length == _targetDirectory.Length || compPath[_targetDirectory.Length] == Path.DirectorySeparatorChar))
                 return cached(compPath);
             
             return fallback(compPath);
