@@ -70,7 +70,7 @@ namespace CyroTix.Toolkit.IO.Cached
             _fallback.FileMove(sourceFile, targetFile);
             CachedOrFallback(sourceFile, compSource =>
             {
-                if (_fileCache.TryGetValue(compSource, out string cachedContent))
+                if (_fileCache.TryRemove(compSource, out string cachedContent))
                 {
                     string compTarget =
                         CachedFileSystemStructure.CompatiblePath(targetFile);
