@@ -49,8 +49,8 @@ namespace CyroTix.Toolkit.IO.Cached
         public bool IsFile { get; }
 
         /// <summary>
-        /// The path is split on the separator and every segment must match a child, so a leading
-        /// separator (empty first segment) fails unless the root has a child named "".
+        /// The path is split on the separator; empty segments are skipped, as in AddDirectory, and
+        /// every other segment must match a child.
         /// </summary>
         public static bool Exists(PathItem root, bool isFile, string path)
         {
@@ -59,6 +59,11 @@ namespace CyroTix.Toolkit.IO.Cached
             var dirs = path.Split(Path.DirectorySeparatorChar);
             foreach (var dir in dirs)
             {
+                if (string.IsNullOrEmpty(dir))
+                {
+                    continue;
+                }
+
                 // no support for "..", "."
                 if (parent.Children.TryGetValue(dir, out var pathItem) == false)
                 {
@@ -174,14 +179,12 @@ namespace CyroTix.Toolkit.IO.Cached
             // silence static analyzer warning
             if (parent != null)
             {
-                // This removes every ancestor of the found node from its own parent up to the
-                // root, not just the node, so the whole top-level branch holding the path is cut
-                // off.
-                while (parent.Parent != null)
+                // This removes only the found node from its own parent, together with its
+                // subtree.
+                if (parent.Parent != null)
                 {
                     var pathItem = parent.Parent;
                     pathItem._children.Remove(parent.Name);
-                    parent = pathItem;
                 }
             }
         }
