@@ -40,14 +40,12 @@ namespace CyroTix.Toolkit.IO
                         while (pattern.Length > patternPos + 1 && pattern[++patternPos] == '*') ;
                         char nextChar = pattern[patternPos];
                         if (nextChar == '*') return true; // the pattern ends after some stars
-                        // Before '?', the star consumes nothing here, and the loop resumes at '?'
-                        // without moving.
-                        if (nextChar == '?') continue;
-                        while (input.Length > inputPos + 1 && input[inputPos] != nextChar) inputPos++;
-                        // The scan above stops on the first input char equal to the next literal,
-                        // or on the last input char. The default branch then compares that
-                        // literal.
-                        break;
+                        string rest = pattern.Substring(patternPos);
+                        for (; inputPos < input.Length; inputPos++)
+                            if (IsMatch(input.Substring(inputPos), rest, stringComparsion)) return true;
+                        // The loop above tries every remaining input position for the rest of the
+                        // pattern, which starts with the next literal or '?'.
+                        return false;
 
                     default:
                         if (inputPos >= input.Length) return false;
@@ -59,7 +57,7 @@ namespace CyroTix.Toolkit.IO
                         break;
                 }
             }
-            return true;
+            return inputPos == input.Length;
         }
 
         /// <summary>
@@ -97,6 +95,8 @@ namespace CyroTix.Toolkit.IO
                     index++;
                 }
                 
+                if (index >= path.Length)
+                    return false;
                 int next = path.IndexOf(Path.DirectorySeparatorChar, index + 1);
                 // With TopDirectoryOnly, a separator after the first segment rejects the path
                 // unless it is the final char. For entry "C:\d\", "C:\d\f.txt" passes and
