@@ -71,7 +71,7 @@ namespace CyroTix.Toolkit.Logging
 			if (!string.IsNullOrEmpty(logFile))
 			{
 				// When no logFile argument is given, LogFileName keeps its previous value, which
-				// may be null, and the appenders are still reassigned to it.
+				// may be null, and the appenders are reassigned to it only when it is set.
 				LogFileName = logFile;
 				LogFolderName = Path.GetDirectoryName(logFile);
 			}
@@ -84,7 +84,7 @@ namespace CyroTix.Toolkit.Logging
 				// RollingFileAppender derives from FileAppender, so it is tested first.
 				// ActivateOptions is required for the new File path to be opened.
 				var rollingFileAppender = appender as RollingFileAppender;
-				if (rollingFileAppender != null)
+				if (rollingFileAppender != null && !string.IsNullOrEmpty(LogFileName))
 				{
 					rollingFileAppender.File = LogFileName;
 					rollingFileAppender.ActivateOptions();
@@ -92,7 +92,7 @@ namespace CyroTix.Toolkit.Logging
 				else
 				{
 					fileAppender = appender as FileAppender;
-					if (fileAppender != null)
+					if (fileAppender != null && !string.IsNullOrEmpty(LogFileName))
 					{
 						fileAppender.File = LogFileName;
 						fileAppender.ActivateOptions();
