@@ -1,3 +1,4 @@
+using System.IO;
 using System.IO.Pipes;
 using System.Text;
 using CyroTix.Framework.Logging;
@@ -23,11 +24,14 @@ namespace CyroTix.Toolkit.PipeCommunication
                 var request = Encoding.UTF8.GetBytes(message);
                 pipeClient.Write(request, 0, request.Length);
 
-                // Only one read of up to 4096 bytes is done, so a longer reply comes back cut off.
+                // The reply is read in chunks of up to 4096 bytes until the server ends the stream.
                 request = new byte[4096];
-                int read = pipeClient.Read(request, 0, 4096);
+                var reply = new MemoryStream();
+                int read;
+                while ((read = pipeClient.Read(request, 0, 4096)) > 0)
+                    reply.Write(request, 0, read);
 
-                string answer = Encoding.UTF8.GetString(request, 0, read);
+                string answer = Encoding.UTF8.GetString(reply.ToArray());
 
                 pipeClient.Close();
                 pipeClient.Dispose();
