@@ -49,12 +49,14 @@ namespace CyroTix.Toolkit.PipeCommunication
         }
 
         /// <summary>
-        /// Closing the waiting stream ends the pending wait; the callback then hits
-        /// ObjectDisposedException, which is swallowed.
+        /// Closing the waiting stream ends the pending wait; the callback then fails. _waiter is
+        /// cleared first, so that failure does not start listening again.
         /// </summary>
         public void Stop()
         {
-            _waiter?.Close();
+            var waiter = _waiter;
+            _waiter = null;
+            waiter?.Close();
         }
 
         private void WaitForConnectionCallBack(IAsyncResult iar)
@@ -86,8 +88,8 @@ namespace CyroTix.Toolkit.PipeCommunication
                 // returns zero bytes.
                 waiter.Close();
 
-                // A fresh server stream is created for the next client; an exception before this
-                // point stops listening until Start is called again.
+                // A fresh server stream is created for the next client; after an exception before
+                // this point the stream is closed and listening starts again below.
                 _waiter = new NamedPipeServerStream(_pipeName, PipeDirection.InOut, 1, PipeTransmissionMode.Byte,
                     PipeOptions.Asynchronous);
 
@@ -102,6 +104,13 @@ namespace CyroTix.Toolkit.PipeCommunication
             catch (Exception e)
             {
                 LogWrapper.LogException(e, "PipeServer.WaitForConnectionCallBack");
+
+                var failed = (NamedPipeServerStream) iar.AsyncState;
+                failed.Close();
+                if (ReferenceEquals(_waiter, failed))
+                {
+                    Start();
+                }
             }
         }
     }
