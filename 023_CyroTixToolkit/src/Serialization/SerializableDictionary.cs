@@ -209,6 +209,7 @@ namespace CyroTix.Toolkit.Serialization
                 }
                 catch (Exception)
                 {
+                    throw;
                 }
                 writer.WriteEndElement();
                 writer.WriteEndElement();
