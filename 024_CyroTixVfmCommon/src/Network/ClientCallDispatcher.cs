@@ -86,17 +86,10 @@ namespace CyroTix.Vfm.Common.Network
 
         public void UnregisterHook(ICommunicationChannel channel, Guid messageId)
         {
-            if (channel != null)
-            {
-                // This can create an empty list and attach the close handler for a channel that
-                // was never registered.
-                HooksByChannel.GetOrAdd(channel, delegate(ICommunicationChannel key)
-                {
-                    channel.OnClose += OnChannelClosed;
-
-                    return new ThreadSafeList<Guid>();
-                }).Remove(messageId);
-            }
+            // A channel that is not (or no longer) registered gets no list and no close handler.
+            ThreadSafeList<Guid> idList;
+            if (channel != null && HooksByChannel.TryGetValue(channel, out idList))
+                idList.Remove(messageId);
 
             EventMessageHook hook;
             MessageHooks.TryRemove(messageId, out hook);
@@ -112,8 +105,10 @@ namespace CyroTix.Vfm.Common.Network
             if (channel == null)
                 return;
 
+            channel.OnClose -= OnChannelClosed;
+
             ThreadSafeList<Guid> idList;
-            if (!HooksByChannel.TryGetValue(channel, out idList))
+            if (!HooksByChannel.TryRemove(channel, out idList))
                 return;
 
             // Holds the list's lock while iterating so that Add and Remove cannot change indexes
@@ -148,6 +143,8 @@ namespace CyroTix.Vfm.Common.Network
             // Do not leak memory
             EventMessageHook dummy;
             MessageHooks.TryRemove(messageId, out dummy);
+            foreach (var idList in HooksByChannel.Values)
+                idList.Remove(messageId);
             return hook.Msg;
         }
         #endregion
