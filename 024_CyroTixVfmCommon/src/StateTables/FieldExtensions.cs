@@ -675,8 +675,8 @@ namespace CyroTix.Vfm.Common.StateTables
 			{
 				// Both values go through FormatLhToDb, so non-compliant values throw; null becomes
 				// "0".
-				string s = (FormatLhToDb(field, value1) ?? "0").ToString();
-				string d = (FormatLhToDb(field, value2) ?? "0").ToString();
+				string s = Convert.ToString(FormatLhToDb(field, value1) ?? "0", CultureInfo.InvariantCulture);
+				string d = Convert.ToString(FormatLhToDb(field, value2) ?? "0", CultureInfo.InvariantCulture);
 
 				decimal din, ddb;
 
@@ -776,9 +776,8 @@ namespace CyroTix.Vfm.Common.StateTables
 				return false;
 			}
 
-			// The results are compared as object, so this is a reference comparison, not a value
-			// comparison.
-			return FormatLhToDb(field, value1) == FormatLhToDb(field, value2);
+			// The results are compared by value through object.Equals.
+			return object.Equals(FormatLhToDb(field, value1), FormatLhToDb(field, value2));
 		}
 
 		/// <summary>
@@ -1060,9 +1059,9 @@ namespace CyroTix.Vfm.Common.StateTables
 				// gefordert ist
 				case FieldType.Currency:
 					decimal valD;
-					// Only thousands separators are allowed, so a minus sign or a decimal point in
-					// the value's text makes parsing fail and throw.
-					if (!decimal.TryParse(value.ToString(), NumberStyles.AllowThousands, cultureInfo, out valD))
+					// The value's text is written and read with the same culture, allowing a sign,
+					// a decimal point and thousands separators.
+					if (!decimal.TryParse(Convert.ToString(value, cultureInfo), NumberStyles.Number, cultureInfo, out valD))
 					{
 						throw new TypeComplianceException(field, value);
 					}
@@ -1210,7 +1209,7 @@ namespace CyroTix.Vfm.Common.StateTables
 				case FieldType.Bool:
 					long l;
 
-					if (!long.TryParse(value.ToString(), out l))
+					if (!long.TryParse((value is bool ? Convert.ToInt64(value) : value).ToString(), out l))
 					{
 						return string.Empty;
 					}
