@@ -81,6 +81,7 @@ namespace CyroTix.Mobile.Network {
                     // synthetic reply carrying a TimeoutException. Later steps can then treat
                     // every outcome alike.
                     TransportReturnMessage response = _channel.ReadUntil(message.Id) as TransportReturnMessage;
+                    DispatchHelper.UnregisterHook(_channel, message.Id);
                     if (response == null) {
                         response = new TransportReturnMessage(message.Id, message.SecurityUniqueId, new TimeoutException("exceeded timeout waiting for the server"));
                     } else {
