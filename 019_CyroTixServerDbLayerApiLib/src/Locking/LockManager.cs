@@ -302,15 +302,14 @@ namespace CyroTix.Server.DbLayer.Api.Lib.Locking
 		}
 
         /// <summary>
-        /// Returns the live set, not a copy, and null when the calling session holds no locks;
-        /// changes made after the lock is left are seen by the caller.
+        /// Returns a copy taken under _listLock, and null when the calling session holds no locks.
         /// </summary>
         public HashSet<StateTableKey> GetUserLockList()
         {
             lock (_listLock)
             {
                 _lockListBySecurityToken.TryGetValue(SecurityToken.FromThread().Secret, out var result);
-                return result;
+                return result == null ? null : new HashSet<StateTableKey>(result);
             }
         }
 
