@@ -2,15 +2,29 @@ using System;
 using System.Runtime.Serialization;
 using CyroTix.Db.Connectionlib.SQL;
 using CyroTix.DefLib.Common.Enum;
+using CyroTix.Framework.Currency;
+using CyroTix.Framework.Session;
+using CyroTix.Framework.Unity;
 using CyroTix.Server.DbLayer.Api.Lib.AppCommunication.Api;
 using CyroTix.Server.DbLayer.Api.Lib.Cache;
 using CyroTix.Server.DbLayer.Api.Lib.Util;
+using CyroTix.Tests.Part008;
+using Unity;
+using Unity.Lifetime;
 using Xunit;
 
 namespace CyroTix.Tests.Part019
 {
+    [Collection(UnityCollection.Name)]
     public class QueryCacheHelperTests
     {
+        public QueryCacheHelperTests()
+        {
+            // Binding a token needs the culture settings that the start registers.
+            if (!UnityBase.Container.IsRegistered<ICultureSettings>())
+                UnityBase.Container.RegisterType<ICultureSettings, IgnoreCultureSettings>(new ContainerControlledLifetimeManager());
+        }
+
         [Fact]
         public void IsArg_ReturnsTheSingleArgOnAWantedField()
         {
@@ -56,6 +70,20 @@ namespace CyroTix.Tests.Part019
             Assert.False(copy.Deleting);
             Assert.False(copy.Created);
             Assert.Null(copy.Record);
+        }
+
+        [Fact]
+        public void QueryCacheDictionary_FullSessionCacheStillTakesANewValueForAKeyItHolds()
+        {
+            var cache = new QueryCacheDictionary<int, string>("test", 1, 100000L, 5000L);
+            using (new SecurityToken("anna", "inst1", 7, "de-AT", "DEF", TokenSource.Mobile, TokenType.User, "de", "de-AT",
+                       RalvaRel.Euro, RalvaRel.Euro, "12").Bind())
+            {
+                cache.Replace(null, null, 1, "old");
+                cache.Replace(null, null, 1, "new");
+
+                Assert.Equal("new", cache.GetOrNull(null, null, 1));
+            }
         }
     }
 }
