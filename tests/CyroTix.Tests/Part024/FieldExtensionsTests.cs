@@ -117,6 +117,14 @@ namespace CyroTix.Tests.Part024
         }
 
         [Fact]
+        public void ValueComparer_OrdersDecimalsWrittenInTheCurrentCulture()
+        {
+            CultureInfo.CurrentCulture = CultureInfo.GetCultureInfo("de-DE");
+
+            Assert.True(NewField(FieldType.Decimal).ValueComparer(1.5m, 12m) < 0);
+        }
+
+        [Fact]
         public void DefaultValue_IsTheSqlDefaultOfTheType()
         {
             Assert.Equal("'0'", NewField(FieldType.Currency).DefaultValue());
