@@ -125,6 +125,13 @@ namespace CyroTix.Tests.Part024
         }
 
         [Fact]
+        public void FormatLhToUser_ShowsABoolAsOneOrZero()
+        {
+            Assert.Equal("1", NewField(FieldType.Bool).FormatLhToUser(CultureInfo.InvariantCulture, true));
+            Assert.Equal("0", NewField(FieldType.Bool).FormatLhToUser(CultureInfo.InvariantCulture, false));
+        }
+
+        [Fact]
         public void DefaultValue_IsTheSqlDefaultOfTheType()
         {
             Assert.Equal("'0'", NewField(FieldType.Currency).DefaultValue());
