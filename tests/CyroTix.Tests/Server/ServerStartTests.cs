@@ -149,6 +149,17 @@ namespace CyroTix.Tests.Server
         }
 
         [Fact]
+        public void AnsweredCall_LeavesNoHookBehind()
+        {
+            CallableFactory.Call<IRightsApi>().Salt();
+            var hooks = ClientCallDispatcher.HookCount;
+
+            CallableFactory.Call<IRightsApi>().Salt();
+
+            Assert.Equal(hooks, ClientCallDispatcher.HookCount);
+        }
+
+        [Fact]
         public void SaltOfTheRightsApi_ComesFromTheServer()
         {
             // The app's login asks the server's IRightsApi for a salt first; each call gives a fresh one.
