@@ -1,10 +1,13 @@
 using System;
+using CyroTix.Db.Connectionlib.SQL;
 using CyroTix.Framework.Session;
 using CyroTix.Server.DbLayer.Api.Lib;
 using CyroTix.Server.DbLayer.Api.Lib.AppCommunication;
 using CyroTix.Server.DbLayer.Api.Lib.AppCommunication.Api;
+using CyroTix.Server.DbLayer.Api.Lib.AppCommunication.Enum;
 using CyroTix.Server.DbLayer.Api.Lib.AppCommunication.Serializables;
 using CyroTix.Server.DbLayer.Api.Lib.AppCommunication.Serializables.FromServerOnly;
+using CyroTix.Server.DbLayer.Lib.ApiAdapter;
 using CyroTix.Server.Network.Lib.Dispatcher;
 using CyroTix.Tests.Part008;
 using CyroTix.Tests.Server;
@@ -112,6 +115,20 @@ namespace CyroTix.Tests.Part020
             finally
             {
                 SecurityToken.ClientToken = null;
+            }
+        }
+
+        [Fact]
+        public void PrevInAGivenAscendingOrder_IsTheDeviceBefore()
+        {
+            using (var server = new DemoServer())
+            using (server.SignIn().Bind())
+            {
+                var filter = new FilterApi();
+                var third = filter.InternalRetrieveFirst(Devices, -1, null, new SqlArgSet { new FIdArg(FieldId, "G-003") });
+
+                var prev = filter.InternalRetrievePrev(Devices, -1, third.Key, null, null, new FIdOrderSet(new FIdOrder(DbOrder.Asc, FieldId)));
+                Assert.Equal("G-002", prev.Value<string>(null, FieldId));
             }
         }
     }
