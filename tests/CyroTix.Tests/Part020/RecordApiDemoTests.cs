@@ -1,4 +1,5 @@
 using System;
+using System.Linq;
 using CyroTix.Db.Connectionlib.SQL;
 using CyroTix.Framework.Session;
 using CyroTix.Server.DbLayer.Api.Lib;
@@ -129,6 +130,20 @@ namespace CyroTix.Tests.Part020
 
                 var prev = filter.InternalRetrievePrev(Devices, -1, third.Key, null, null, new FIdOrderSet(new FIdOrder(DbOrder.Asc, FieldId)));
                 Assert.Equal("G-002", prev.Value<string>(null, FieldId));
+            }
+        }
+
+        [Fact]
+        public void PageSortedByTheCategorysName_HoldsOnlyTheCountAskedFor()
+        {
+            using (var server = new DemoServer())
+            using (server.SignIn().Bind())
+            {
+                // Sorting by a catalog's value (#CATVAL) makes the page be cut from all rows in memory.
+                var byCategoryName = new FIdOrderSet(new FIdOrder(DbOrder.Asc, NameFieldId, 8003));
+
+                var page = new FilterApi().InternalRetrievePage(Devices, -1, null, null, 1, 0, byCategoryName);
+                Assert.Equal(new[] { "G-002" }, page.Select(r => r.Value<string>(null, FieldId)));
             }
         }
     }
