@@ -35,5 +35,27 @@ namespace CyroTix.Tests.Part020
                 SecurityToken.ClientToken = null;
             }
         }
+
+        [Fact]
+        public void SaveForAllUsers_SkipsAnOversizedConfiguration_AndSavesTheNext()
+        {
+            using (var server = new DemoServer())
+            try
+            {
+                SecurityToken.ClientToken = server.SignIn();
+                var config = server.Call<IUiConfigApi>();
+                string first = Guid.NewGuid().ToString(), second = Guid.NewGuid().ToString();
+                config.ConfigurationSaveForAllUser("PC1", new Dictionary<string, string> { { first, Oversized }, { second, "<grid/>" } },
+                    new Dictionary<string, string> { { first, "Grid" }, { second, "Grid" } }, "Orders", 0, true);
+
+                var saved = config.ConfigurationLoadForAllUsers("PC1", "Grid", "Orders", 0, true);
+                Assert.Equal("<grid/>", saved[second]);
+                Assert.False(saved.ContainsKey(first));
+            }
+            finally
+            {
+                SecurityToken.ClientToken = null;
+            }
+        }
     }
 }
