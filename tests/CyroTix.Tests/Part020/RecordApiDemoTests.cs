@@ -25,6 +25,7 @@ namespace CyroTix.Tests.Part020
         private const int Devices = 110;
         private const int FieldId = 5;
         private const int NameFieldId = 12;
+        private const int QuantityFieldId = 8002;
 
         [Fact]
         public void FirstNextAndSearchedCard_AreTheDemoDevices()
@@ -62,6 +63,32 @@ namespace CyroTix.Tests.Part020
                 Assert.Equal("G-1-001/110", records.GenerateSequenceNo(card, FieldId, "G-{Client}-###/{Table}", null, null, null));
                 Assert.Equal("G-1-002/110", records.GenerateSequenceNo(card, FieldId, "G-{Client}-###/{Table}", null, null, null));
                 Assert.Equal("G-004", records.GenerateSequenceNo(card, FieldId, "G-###", null, null, null));
+            }
+            finally
+            {
+                SecurityToken.ClientToken = null;
+            }
+        }
+
+        [Fact]
+        public void PlainSequenceNumber_CountsOnFromAHigherNumberSavedSince()
+        {
+            using (var server = new DemoServer())
+            try
+            {
+                SecurityToken.ClientToken = server.SignIn();
+                var records = server.Call<IRecordApi>();
+                var card = records.GetFirstObjCat(Devices);
+                Assert.Equal("5", records.GenerateSequenceNoWithoutDefinition(card, QuantityFieldId, null, true, null));
+
+                var ranges = server.Call<IChangeRangeApi>();
+                var rangeId = Guid.NewGuid();
+                var cardKey = new KeyTimeStamp(card, new MobileClientChangeRange());
+                ranges.CheckAndSetIsCardChanged(rangeId, cardKey, null, null, true, null, new[] { cardKey }, true, true, true, "",
+                    CallSource.Client, new FieldValue(Devices, QuantityFieldId, 20));
+                Assert.Equal(ApiCallResult.Success, ranges.SaveChangeRange(rangeId, new[] { card.Key }, null, true, null, null, null, true).Status.Payload);
+
+                Assert.Equal("21", records.GenerateSequenceNoWithoutDefinition(card, QuantityFieldId, null, true, null));
             }
             finally
             {
