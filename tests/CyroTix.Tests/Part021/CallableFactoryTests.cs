@@ -2,6 +2,7 @@ using System;
 using System.Net;
 using System.Net.Sockets;
 using System.Reflection;
+using System.Threading;
 using System.Threading.Tasks;
 using CyroTix.Framework.Session;
 using CyroTix.Framework.Unity;
@@ -113,6 +114,39 @@ namespace CyroTix.Tests.Part021
             }
             Assert.False(CallableFactory.IsClient);
             Assert.False(CallableFactory.Connected);
+        }
+
+        [Fact]
+        public void ChangingTheServerAsksOnceAndDoesNotReconnectEndlessly()
+        {
+            var container = new UnityContainer();
+            container.RegisterInstance<IServerRemoteCallTable>(new OneApiTable());
+            container.RegisterInstance<IProxyFactory>(new SendingProxyFactory());
+            // as the app's Bootstrapper registers it
+            container.RegisterFactory<ICommunicationChannel>(c =>
+            {
+                var channel = new HttpBasedCommunicationChannel(CallableFactory.Server, false);
+                channel.OnClosePost += CallableFactory.ClientCommunicationChannelOnClose;
+                return channel;
+            });
+            UnityBase.Reinit(container);
+            var asked = 0;
+            ConnectionProblemOccuredHandler reconnect = (problem, message) => { Interlocked.Increment(ref asked); return false; };
+            CallableFactory.OnConnectionProblemOccured += reconnect;
+            try
+            {
+                CallableFactory.Server = "localhost:1";
+                CallableFactory.Call<IAppCommunication>();
+                CallableFactory.Server = "localhost:2";
+                Thread.Sleep(500);
+                Assert.Equal(1, Volatile.Read(ref asked));
+            }
+            finally
+            {
+                CallableFactory.OnConnectionProblemOccured -= reconnect;
+                CallableFactory.Close();
+                UnityBase.Reinit();
+            }
         }
 
         [Fact]
