@@ -151,6 +151,15 @@ namespace CyroTix.Tests.Part021
         }
 
         [Fact]
+        public void HttpChannelReconnectsWithNothingToResend()
+        {
+            var channel = new HttpBasedCommunicationChannel("localhost:" + FreePort(), false);
+            channel.Close();
+            channel.Reconnect();
+            Assert.False(channel.IsClosed);
+        }
+
+        [Fact]
         public void HttpChannelForbiddenMeansSessionNotFound()
         {
             var (listener, task, server) = Serve((body, response) => response.StatusCode = 403);
