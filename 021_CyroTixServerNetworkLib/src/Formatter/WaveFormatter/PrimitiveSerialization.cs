@@ -131,7 +131,7 @@ namespace CyroTix.Server.Network.Lib.Formatter.WaveFormatter
         public static float ReadFloat(Stream stream)
         {
             byte[] bytes = new byte[4];
-            stream.Read(bytes, 0, 4);
+            stream.ReadExactly(bytes, 0, 4);
             return BitConverter.ToSingle(bytes, 0);
         }
         public static void WriteDecimal(Stream stream, decimal f)
@@ -159,7 +159,7 @@ namespace CyroTix.Server.Network.Lib.Formatter.WaveFormatter
         public static double ReadDouble(Stream stream)
         {
             byte[] bytes = new byte[8];
-            stream.Read(bytes, 0, 8);
+            stream.ReadExactly(bytes, 0, 8);
             return BitConverter.ToDouble(bytes, 0);
         }
 
