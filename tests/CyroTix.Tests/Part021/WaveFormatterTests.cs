@@ -22,6 +22,13 @@ namespace CyroTix.Tests.Part021
             public object Boxed;
         }
 
+        private class FewBytesPerReadStream : MemoryStream
+        {
+            public FewBytesPerReadStream(byte[] data) : base(data) { }
+            public override int Read(byte[] buffer, int offset, int count) => base.Read(buffer, offset, Math.Min(count, 3));
+            public override int Read(Span<byte> buffer) => base.Read(buffer.Slice(0, Math.Min(buffer.Length, 3)));
+        }
+
         private static object RoundTrip(object o)
         {
             var ms = new MemoryStream();
@@ -57,6 +64,16 @@ namespace CyroTix.Tests.Part021
             Assert.Null(RoundTrip(null));
             Assert.Equal("abc", RoundTrip("abc"));
             Assert.Equal(DayOfWeek.Friday, RoundTrip(DayOfWeek.Friday));
+        }
+
+        [Fact]
+        public void StreamDeliveringFewBytesPerReadGivesSameValues()
+        {
+            var sent = new object[] { "ein längerer Text", new byte[] { 1, 2, 3, 4, 5, 6, 7 }, 1.25d, 2.5f, "Ende" };
+            var ms = new MemoryStream();
+            WF.Serialize(ms, sent);
+
+            Assert.Equal(sent, (object[])WF.Deserialize(new FewBytesPerReadStream(ms.ToArray())));
         }
 
         [Fact]
