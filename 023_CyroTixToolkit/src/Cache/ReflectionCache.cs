@@ -247,7 +247,7 @@ namespace CyroTix.Toolkit.Cache
 
             if (Data.TryGetValue(tn, out ci))
             {
-                if (ci.MemberInfoDataDict.TryGetValue(mn, out mi))
+                if (ci.MemberInfoDataDict.TryGetValue(mn, out mi) && Equals(mi.MemberInfo, memberInfo))
                 {
                     // An empty array is treated as "not loaded yet", so a member with no
                     // attributes is read again on every call.
