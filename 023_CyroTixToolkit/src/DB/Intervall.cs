@@ -262,10 +262,8 @@ namespace CyroTix.Toolkit.DB {
         /// <param name="dt">Datum, auf welches addiert wird.</param>
         /// <returns>neue Instanz des veränderten <see cref="DateTime"/>-Objektes</returns>
         public DateTime Combine(DateTime dt) {
-            // Hours are added before minutes; both come from the stored fields, so a negative
-            // value moves the date backwards.
-            dt = dt.AddHours(this.Hours);
-            dt = dt.AddMinutes(this.Minutes);
+            // The signed total is added, so a negative value moves the date backwards.
+            dt = dt.AddMinutes(this.TotalMinutes);
             return dt;
         }
 
