@@ -129,6 +129,22 @@ namespace CyroTix.Tests.Part023
             }
         }
 
+        [Fact]
+        public void FileStore_RewritesShorterContent_WithoutTheOldTail()
+        {
+            var store = new DesktopFileStore("inst23-" + Guid.NewGuid().ToString("N"), "test");
+            try
+            {
+                FileStoreUtil.WriteFile(store, "g.txt", Encoding.UTF8, "a longer text");
+                FileStoreUtil.WriteFile(store, "g.txt", Encoding.UTF8, "short");
+                Assert.Equal("short", FileStoreUtil.ReadFile(store, "g.txt", Encoding.UTF8));
+            }
+            finally
+            {
+                Directory.Delete(Path.GetDirectoryName(store.StorePath), true);
+            }
+        }
+
         private sealed class RecordingChanges : IFileSystemChanges
         {
             public readonly System.Collections.Generic.List<string> Events = new System.Collections.Generic.List<string>();
