@@ -191,6 +191,15 @@ namespace CyroTix.Tests.Part023
             Assert.Throws<FormatException>(() => converter.ConvertFrom("1:75"));
         }
 
+        [Fact]
+        public void Intervall_NegativeBelowAnHour_KeepsSignAndLength()
+        {
+            var noon = new DateTime(2024, 3, 5, 12, 0, 0);
+            Assert.Equal(-30, new Intervall(-30).TotalMinutes);
+            Assert.Equal(TimeSpan.FromMinutes(-90), new Intervall(-90).AsTimeSpan);
+            Assert.Equal(noon.AddMinutes(-90), new Intervall(-90).Combine(noon));
+        }
+
         public class Holder
         {
             public SerializableSortedList<int, string> Tags { get; set; }
