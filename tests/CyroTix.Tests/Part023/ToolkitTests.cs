@@ -1,8 +1,12 @@
 using System;
+using System.ComponentModel;
 using System.Data;
 using System.IO;
+using System.Linq;
+using System.Reflection;
 using System.Text;
 using System.Threading;
+using CyroTix.Toolkit.Cache;
 using CyroTix.Toolkit.DB;
 using CyroTix.Toolkit.Extension;
 using CyroTix.Toolkit.FileStore;
@@ -198,6 +202,23 @@ namespace CyroTix.Tests.Part023
             Assert.Equal(-30, new Intervall(-30).TotalMinutes);
             Assert.Equal(TimeSpan.FromMinutes(-90), new Intervall(-90).AsTimeSpan);
             Assert.Equal(noon.AddMinutes(-90), new Intervall(-90).Combine(noon));
+        }
+
+        private class Overloads
+        {
+            [Description("number")] public void Run(int value) { }
+            [Description("text")] public void Run(string value) { }
+        }
+
+        [Fact]
+        public void ReflectionCache_GivesEachOverloadItsOwnAttributes()
+        {
+            var number = typeof(Overloads).GetMethod("Run", new[] { typeof(int) });
+            var text = typeof(Overloads).GetMethod("Run", new[] { typeof(string) });
+            Assert.Equal("number", ((DescriptionAttribute)ReflectionCache.ResolveCustomAttributes(number, typeof(DescriptionAttribute)).Single()).Description);
+            Assert.Equal("text", ((DescriptionAttribute)ReflectionCache.ResolveCustomAttributes(text, typeof(DescriptionAttribute)).Single()).Description);
+            Assert.Equal("number", ReflectionCache.ResolveCustomAttributes((MemberInfo)number).OfType<DescriptionAttribute>().Single().Description);
+            Assert.Equal("text", ReflectionCache.ResolveCustomAttributes((MemberInfo)text).OfType<DescriptionAttribute>().Single().Description);
         }
 
         public class Holder
