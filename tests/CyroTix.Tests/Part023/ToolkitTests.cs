@@ -8,6 +8,7 @@ using System.Text;
 using System.Threading;
 using CyroTix.Toolkit.Cache;
 using CyroTix.Toolkit.DB;
+using CyroTix.Toolkit.Exceptions;
 using CyroTix.Toolkit.Extension;
 using CyroTix.Toolkit.FileStore;
 using CyroTix.Toolkit.IO;
@@ -219,6 +220,14 @@ namespace CyroTix.Tests.Part023
             Assert.Equal("text", ((DescriptionAttribute)ReflectionCache.ResolveCustomAttributes(text, typeof(DescriptionAttribute)).Single()).Description);
             Assert.Equal("number", ReflectionCache.ResolveCustomAttributes((MemberInfo)number).OfType<DescriptionAttribute>().Single().Description);
             Assert.Equal("text", ReflectionCache.ResolveCustomAttributes((MemberInfo)text).OfType<DescriptionAttribute>().Single().Description);
+        }
+
+        [Fact]
+        public void SysError_KeepsEveryLevelOfTheInnerChain()
+        {
+            var error = new SysError(new Exception("outer", new Exception("middle", new Exception("inner"))), 1);
+            Assert.Equal("middle", error.InnerException.Message);
+            Assert.Equal("inner", error.InnerException.InnerException.Message);
         }
 
         public class Holder
