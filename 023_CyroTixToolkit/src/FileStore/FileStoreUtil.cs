@@ -69,8 +69,8 @@ namespace CyroTix.Toolkit.FileStore
         }
 
         /// <summary>
-        /// Unlike the read helpers, exceptions are not caught here; with OpenWrite, shorter content
-        /// leaves old trailing bytes.
+        /// Unlike the read helpers, exceptions are not caught here; the store truncates an existing
+        /// file, so shorter content leaves no old trailing bytes.
         /// </summary>
         public static void WriteFile(IFileStore store, string fileName, Encoding encoding, string content)
         {
