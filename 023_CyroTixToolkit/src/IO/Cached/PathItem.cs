@@ -155,8 +155,7 @@ namespace CyroTix.Toolkit.IO.Cached
         }
 
         /// <summary>
-        /// Unlike AddDirectory, empty segments are not skipped here, so a path with a leading or
-        /// doubled separator is not found and nothing is removed.
+        /// Empty segments are skipped, as in AddDirectory; an unknown segment removes nothing.
         /// </summary>
         public static void RemovePath(PathItem root, string path)
         {
@@ -165,6 +164,11 @@ namespace CyroTix.Toolkit.IO.Cached
             var dirs = path.Split(Path.DirectorySeparatorChar);
             foreach (var dir in dirs)
             {
+                if (string.IsNullOrEmpty(dir))
+                {
+                    continue;
+                }
+
                 // no support for "..", "."
                 if (parent.Children.TryGetValue(dir, out var pathItem))
                 {
