@@ -12,6 +12,7 @@ using CyroTix.Toolkit.Exceptions;
 using CyroTix.Toolkit.Extension;
 using CyroTix.Toolkit.FileStore;
 using CyroTix.Toolkit.IO;
+using CyroTix.Toolkit.IO.Cached;
 using CyroTix.Toolkit.IO.NonCached;
 using CyroTix.Toolkit.LifetimeCache;
 using CyroTix.Toolkit.Lists;
@@ -183,6 +184,34 @@ namespace CyroTix.Tests.Part023
             {
                 if (Directory.Exists(dir))
                     Directory.Delete(dir, true);
+            }
+        }
+
+        [Fact]
+        public void CachedFileSystem_AnswersLikeTheDisk_BelowAndBesideItsDirectory()
+        {
+            var root = Path.Combine(Path.GetTempPath(), "cyrotix023-" + Guid.NewGuid().ToString("N"));
+            var dir = Path.Combine(root, "data");
+            var kept = Path.Combine(dir, "a", "kept.txt");
+            var beside = Path.Combine(root, "data2", "b.txt");
+            Directory.CreateDirectory(Path.GetDirectoryName(kept));
+            Directory.CreateDirectory(Path.GetDirectoryName(beside));
+            File.WriteAllText(kept, "1");
+            File.WriteAllText(Path.Combine(dir, "a", "gone.txt"), "2");
+            File.WriteAllText(beside, "3");
+            try
+            {
+                var structure = new CachedFileSystemStructure(new NonCachedFileSystemStructure(), dir);
+                IFileSystem fs = new CombinedFileSystem(structure, new NonCachedFileSystemReadWrite(structure));
+                Assert.True(fs.FileExists(kept));
+                Assert.True(fs.FileExists(beside));
+                fs.FileDelete(Path.Combine(dir, "a", "gone.txt"));
+                Assert.False(fs.FileExists(Path.Combine(dir, "a", "gone.txt")));
+                Assert.True(fs.FileExists(kept));
+            }
+            finally
+            {
+                Directory.Delete(root, true);
             }
         }
 
