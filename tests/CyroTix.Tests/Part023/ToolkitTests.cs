@@ -216,6 +216,25 @@ namespace CyroTix.Tests.Part023
         }
 
         [Fact]
+        public void CachedReadWrite_MovedFileIsNoLongerReadFromItsOldPath()
+        {
+            var dir = Path.Combine(Path.GetTempPath(), "cyrotix023-" + Guid.NewGuid().ToString("N"));
+            Directory.CreateDirectory(dir);
+            File.WriteAllText(Path.Combine(dir, "a.txt"), "text");
+            try
+            {
+                var rw = new CachedReadWrite(new NonCachedFileSystemStructure(), new NonCachedFileSystemReadWrite(), dir);
+                rw.FileMove(Path.Combine(dir, "a.txt"), Path.Combine(dir, "b.txt"));
+                Assert.Equal("text", rw.ReadAllText(Path.Combine(dir, "b.txt")));
+                Assert.Throws<FileNotFoundException>(() => rw.ReadAllText(Path.Combine(dir, "a.txt")));
+            }
+            finally
+            {
+                Directory.Delete(dir, true);
+            }
+        }
+
+        [Fact]
         public void IntervallConverter_ReadsAndWritesText()
         {
             var converter = new IntervallTypeConverter();
