@@ -235,6 +235,16 @@ namespace CyroTix.Tests.Part023
         }
 
         [Fact]
+        public void WildcardMatch_TakesTheWholeName()
+        {
+            Assert.True(FileSystemMatchHelper.IsMatch("a.b.txt", "*.txt"));
+            Assert.True(FileSystemMatchHelper.IsMatch("abc", "*?"));
+            Assert.False(FileSystemMatchHelper.IsMatch("a.txt.bak", "*.txt"));
+            var dir = Path.GetTempPath().TrimEnd(Path.DirectorySeparatorChar) + Path.DirectorySeparatorChar;
+            Assert.False(FileSystemMatchHelper.IsMatch(dir, dir, "*"));
+        }
+
+        [Fact]
         public void IntervallConverter_ReadsAndWritesText()
         {
             var converter = new IntervallTypeConverter();
