@@ -16,6 +16,7 @@ using CyroTix.Toolkit.IO.Cached;
 using CyroTix.Toolkit.IO.NonCached;
 using CyroTix.Toolkit.LifetimeCache;
 using CyroTix.Toolkit.Lists;
+using CyroTix.Toolkit.PipeCommunication;
 using CyroTix.Toolkit.Serialization;
 using CyroTix.Toolkit.Server;
 using CyroTix.Toolkit.Util.Performance;
@@ -242,6 +243,26 @@ namespace CyroTix.Tests.Part023
             Assert.False(FileSystemMatchHelper.IsMatch("a.txt.bak", "*.txt"));
             var dir = Path.GetTempPath().TrimEnd(Path.DirectorySeparatorChar) + Path.DirectorySeparatorChar;
             Assert.False(FileSystemMatchHelper.IsMatch(dir, dir, "*"));
+        }
+
+        [Fact]
+        public void PipeServer_AnswersInFull_ListensOnAfterAFailedRequest_AndStaysStopped()
+        {
+            var name = "cyrotix023-" + Guid.NewGuid().ToString("N").Substring(0, 8);
+            var server = new PipeServer(name);
+            server.PipeMessage += (message, reply) =>
+            {
+                if (message == "fail")
+                    throw new InvalidOperationException(message);
+                reply.HasAnswer = true;
+                reply.Message = new string('ä', 5000);
+            };
+            server.Start();
+            var failed = System.Threading.Tasks.Task.Run(() => new PipeClient().Send(name, "fail"));
+            Assert.True(failed.Wait(TimeSpan.FromSeconds(20)));
+            Assert.Equal(new string('ä', 5000), new PipeClient().Send(name, "long"));
+            server.Stop();
+            Assert.Equal("", new PipeClient().Send(name, "long"));
         }
 
         [Fact]
