@@ -214,6 +214,8 @@ namespace CyroTix.Server.VfmApi.Lib.Web
                 return false;
             }
 
+            EnsureInPackageWebFolder(packageId, folderPath);
+
             var foundFiles = Directory.GetFiles(folderPath, "*.*", searchOption);
             return foundFiles.Any(file => file.Contains(".user_"));
         }
