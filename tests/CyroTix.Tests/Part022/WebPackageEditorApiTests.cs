@@ -7,6 +7,7 @@ using CyroTix.Server.Network.Lib.Callable;
 using CyroTix.Server.Network.Lib.Channel;
 using CyroTix.Server.VfmApi.Lib.Web;
 using CyroTix.Tests.Part008;
+using CyroTix.Toolkit.Enums;
 using Unity;
 using Xunit;
 
@@ -102,6 +103,24 @@ namespace CyroTix.Tests.Part022
 				Assert.Equal("b", api.GetWebFileContent(Path.Combine(asp, "b.js")));
 				Assert.Equal("a", api.GetWebFileContent(Path.Combine(asp, "a.user_js")));
 				Assert.True(api.CheckForSystemFiles(3, asp));
+			});
+		}
+
+		[Fact]
+		public void AUserCopyIsReadAsTheUserCopy()
+		{
+			Run(data =>
+			{
+				var api = new WebPackageEditorApi();
+				var asp = Path.Combine(data, "Packages", "3", "asp");
+				api.SaveWebFile(3, Path.Combine(asp, "a.js"), "a");
+				api.SaveWebFile(3, Path.Combine(asp, "a.user_js"), "b");
+				api.SaveWebFile(3, Path.Combine(asp, "logo.PNG"), "");
+
+				var file = api.GetWebFile(3, Path.Combine(asp, "a.user_js"));
+				Assert.True(file.IsUserFile);
+				Assert.Equal(Path.Combine(asp, "a.user_js"), file.FilePath);
+				Assert.Equal(FileExtensions.Png, api.GetWebFile(3, Path.Combine(asp, "logo.PNG")).FileExtension);
 			});
 		}
 	}
