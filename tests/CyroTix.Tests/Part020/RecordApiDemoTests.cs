@@ -1,10 +1,14 @@
 using System;
+using System.Linq;
+using CyroTix.Db.Connectionlib.SQL;
 using CyroTix.Framework.Session;
 using CyroTix.Server.DbLayer.Api.Lib;
 using CyroTix.Server.DbLayer.Api.Lib.AppCommunication;
 using CyroTix.Server.DbLayer.Api.Lib.AppCommunication.Api;
+using CyroTix.Server.DbLayer.Api.Lib.AppCommunication.Enum;
 using CyroTix.Server.DbLayer.Api.Lib.AppCommunication.Serializables;
 using CyroTix.Server.DbLayer.Api.Lib.AppCommunication.Serializables.FromServerOnly;
+using CyroTix.Server.DbLayer.Lib.ApiAdapter;
 using CyroTix.Server.Network.Lib.Dispatcher;
 using CyroTix.Tests.Part008;
 using CyroTix.Tests.Server;
@@ -21,6 +25,7 @@ namespace CyroTix.Tests.Part020
         private const int Devices = 110;
         private const int FieldId = 5;
         private const int NameFieldId = 12;
+        private const int QuantityFieldId = 8002;
 
         [Fact]
         public void FirstNextAndSearchedCard_AreTheDemoDevices()
@@ -58,6 +63,32 @@ namespace CyroTix.Tests.Part020
                 Assert.Equal("G-1-001/110", records.GenerateSequenceNo(card, FieldId, "G-{Client}-###/{Table}", null, null, null));
                 Assert.Equal("G-1-002/110", records.GenerateSequenceNo(card, FieldId, "G-{Client}-###/{Table}", null, null, null));
                 Assert.Equal("G-004", records.GenerateSequenceNo(card, FieldId, "G-###", null, null, null));
+            }
+            finally
+            {
+                SecurityToken.ClientToken = null;
+            }
+        }
+
+        [Fact]
+        public void PlainSequenceNumber_CountsOnFromAHigherNumberSavedSince()
+        {
+            using (var server = new DemoServer())
+            try
+            {
+                SecurityToken.ClientToken = server.SignIn();
+                var records = server.Call<IRecordApi>();
+                var card = records.GetFirstObjCat(Devices);
+                Assert.Equal("5", records.GenerateSequenceNoWithoutDefinition(card, QuantityFieldId, null, true, null));
+
+                var ranges = server.Call<IChangeRangeApi>();
+                var rangeId = Guid.NewGuid();
+                var cardKey = new KeyTimeStamp(card, new MobileClientChangeRange());
+                ranges.CheckAndSetIsCardChanged(rangeId, cardKey, null, null, true, null, new[] { cardKey }, true, true, true, "",
+                    CallSource.Client, new FieldValue(Devices, QuantityFieldId, 20));
+                Assert.Equal(ApiCallResult.Success, ranges.SaveChangeRange(rangeId, new[] { card.Key }, null, true, null, null, null, true).Status.Payload);
+
+                Assert.Equal("21", records.GenerateSequenceNoWithoutDefinition(card, QuantityFieldId, null, true, null));
             }
             finally
             {
@@ -112,6 +143,34 @@ namespace CyroTix.Tests.Part020
             finally
             {
                 SecurityToken.ClientToken = null;
+            }
+        }
+
+        [Fact]
+        public void PrevInAGivenAscendingOrder_IsTheDeviceBefore()
+        {
+            using (var server = new DemoServer())
+            using (server.SignIn().Bind())
+            {
+                var filter = new FilterApi();
+                var third = filter.InternalRetrieveFirst(Devices, -1, null, new SqlArgSet { new FIdArg(FieldId, "G-003") });
+
+                var prev = filter.InternalRetrievePrev(Devices, -1, third.Key, null, null, new FIdOrderSet(new FIdOrder(DbOrder.Asc, FieldId)));
+                Assert.Equal("G-002", prev.Value<string>(null, FieldId));
+            }
+        }
+
+        [Fact]
+        public void PageSortedByTheCategorysName_HoldsOnlyTheCountAskedFor()
+        {
+            using (var server = new DemoServer())
+            using (server.SignIn().Bind())
+            {
+                // Sorting by a catalog's value (#CATVAL) makes the page be cut from all rows in memory.
+                var byCategoryName = new FIdOrderSet(new FIdOrder(DbOrder.Asc, NameFieldId, 8003));
+
+                var page = new FilterApi().InternalRetrievePage(Devices, -1, null, null, 1, 0, byCategoryName);
+                Assert.Equal(new[] { "G-002" }, page.Select(r => r.Value<string>(null, FieldId)));
             }
         }
     }

@@ -1,15 +1,22 @@
 using System;
+using System.ComponentModel;
 using System.Data;
 using System.IO;
+using System.Linq;
+using System.Reflection;
 using System.Text;
 using System.Threading;
+using CyroTix.Toolkit.Cache;
 using CyroTix.Toolkit.DB;
+using CyroTix.Toolkit.Exceptions;
 using CyroTix.Toolkit.Extension;
 using CyroTix.Toolkit.FileStore;
 using CyroTix.Toolkit.IO;
+using CyroTix.Toolkit.IO.Cached;
 using CyroTix.Toolkit.IO.NonCached;
 using CyroTix.Toolkit.LifetimeCache;
 using CyroTix.Toolkit.Lists;
+using CyroTix.Toolkit.PipeCommunication;
 using CyroTix.Toolkit.Serialization;
 using CyroTix.Toolkit.Server;
 using CyroTix.Toolkit.Util.Performance;
@@ -129,6 +136,22 @@ namespace CyroTix.Tests.Part023
             }
         }
 
+        [Fact]
+        public void FileStore_RewritesShorterContent_WithoutTheOldTail()
+        {
+            var store = new DesktopFileStore("inst23-" + Guid.NewGuid().ToString("N"), "test");
+            try
+            {
+                FileStoreUtil.WriteFile(store, "g.txt", Encoding.UTF8, "a longer text");
+                FileStoreUtil.WriteFile(store, "g.txt", Encoding.UTF8, "short");
+                Assert.Equal("short", FileStoreUtil.ReadFile(store, "g.txt", Encoding.UTF8));
+            }
+            finally
+            {
+                Directory.Delete(Path.GetDirectoryName(store.StorePath), true);
+            }
+        }
+
         private sealed class RecordingChanges : IFileSystemChanges
         {
             public readonly System.Collections.Generic.List<string> Events = new System.Collections.Generic.List<string>();
@@ -166,6 +189,83 @@ namespace CyroTix.Tests.Part023
         }
 
         [Fact]
+        public void CachedFileSystem_AnswersLikeTheDisk_BelowAndBesideItsDirectory()
+        {
+            var root = Path.Combine(Path.GetTempPath(), "cyrotix023-" + Guid.NewGuid().ToString("N"));
+            var dir = Path.Combine(root, "data");
+            var kept = Path.Combine(dir, "a", "kept.txt");
+            var beside = Path.Combine(root, "data2", "b.txt");
+            Directory.CreateDirectory(Path.GetDirectoryName(kept));
+            Directory.CreateDirectory(Path.GetDirectoryName(beside));
+            File.WriteAllText(kept, "1");
+            File.WriteAllText(Path.Combine(dir, "a", "gone.txt"), "2");
+            File.WriteAllText(beside, "3");
+            try
+            {
+                var structure = new CachedFileSystemStructure(new NonCachedFileSystemStructure(), dir);
+                IFileSystem fs = new CombinedFileSystem(structure, new NonCachedFileSystemReadWrite(structure));
+                Assert.True(fs.FileExists(kept));
+                Assert.True(fs.FileExists(beside));
+                fs.FileDelete(Path.Combine(dir, "a", "gone.txt"));
+                Assert.False(fs.FileExists(Path.Combine(dir, "a", "gone.txt")));
+                Assert.True(fs.FileExists(kept));
+            }
+            finally
+            {
+                Directory.Delete(root, true);
+            }
+        }
+
+        [Fact]
+        public void CachedReadWrite_MovedFileIsNoLongerReadFromItsOldPath()
+        {
+            var dir = Path.Combine(Path.GetTempPath(), "cyrotix023-" + Guid.NewGuid().ToString("N"));
+            Directory.CreateDirectory(dir);
+            File.WriteAllText(Path.Combine(dir, "a.txt"), "text");
+            try
+            {
+                var rw = new CachedReadWrite(new NonCachedFileSystemStructure(), new NonCachedFileSystemReadWrite(), dir);
+                rw.FileMove(Path.Combine(dir, "a.txt"), Path.Combine(dir, "b.txt"));
+                Assert.Equal("text", rw.ReadAllText(Path.Combine(dir, "b.txt")));
+                Assert.Throws<FileNotFoundException>(() => rw.ReadAllText(Path.Combine(dir, "a.txt")));
+            }
+            finally
+            {
+                Directory.Delete(dir, true);
+            }
+        }
+
+        [Fact]
+        public void WildcardMatch_TakesTheWholeName()
+        {
+            Assert.True(FileSystemMatchHelper.IsMatch("a.b.txt", "*.txt"));
+            Assert.True(FileSystemMatchHelper.IsMatch("abc", "*?"));
+            Assert.False(FileSystemMatchHelper.IsMatch("a.txt.bak", "*.txt"));
+            var dir = Path.GetTempPath().TrimEnd(Path.DirectorySeparatorChar) + Path.DirectorySeparatorChar;
+            Assert.False(FileSystemMatchHelper.IsMatch(dir, dir, "*"));
+        }
+
+        [Fact]
+        public void PipeServer_AnswersInFull_ListensOnAfterAFailedRequest_AndStaysStopped()
+        {
+            var name = "cyrotix023-" + Guid.NewGuid().ToString("N").Substring(0, 8);
+            var server = new PipeServer(name);
+            server.PipeMessage += (message, reply) =>
+            {
+                if (message == "fail")
+                    throw new InvalidOperationException(message);
+                reply.HasAnswer = true;
+                reply.Message = new string('ä', 5000);
+            };
+            server.Start();
+            var failed = System.Threading.Tasks.Task.Run(() => new PipeClient().Send(name, "fail"));
+            Assert.True(failed.Wait(TimeSpan.FromSeconds(20)));
+            Assert.Equal(new string('ä', 5000), new PipeClient().Send(name, "long"));
+            server.Stop();
+            Assert.Equal("", new PipeClient().Send(name, "long"));
+        }
+
+        [Fact]
         public void IntervallConverter_ReadsAndWritesText()
         {
             var converter = new IntervallTypeConverter();
@@ -173,6 +273,40 @@ namespace CyroTix.Tests.Part023
             Assert.Equal(new Intervall(1, 30), converter.ConvertFrom("90"));
             Assert.Equal("02:05", converter.ConvertTo(new Intervall(2, 5), typeof(string)));
             Assert.Throws<FormatException>(() => converter.ConvertFrom("1:75"));
+        }
+
+        [Fact]
+        public void Intervall_NegativeBelowAnHour_KeepsSignAndLength()
+        {
+            var noon = new DateTime(2024, 3, 5, 12, 0, 0);
+            Assert.Equal(-30, new Intervall(-30).TotalMinutes);
+            Assert.Equal(TimeSpan.FromMinutes(-90), new Intervall(-90).AsTimeSpan);
+            Assert.Equal(noon.AddMinutes(-90), new Intervall(-90).Combine(noon));
+        }
+
+        private class Overloads
+        {
+            [Description("number")] public void Run(int value) { }
+            [Description("text")] public void Run(string value) { }
+        }
+
+        [Fact]
+        public void ReflectionCache_GivesEachOverloadItsOwnAttributes()
+        {
+            var number = typeof(Overloads).GetMethod("Run", new[] { typeof(int) });
+            var text = typeof(Overloads).GetMethod("Run", new[] { typeof(string) });
+            Assert.Equal("number", ((DescriptionAttribute)ReflectionCache.ResolveCustomAttributes(number, typeof(DescriptionAttribute)).Single()).Description);
+            Assert.Equal("text", ((DescriptionAttribute)ReflectionCache.ResolveCustomAttributes(text, typeof(DescriptionAttribute)).Single()).Description);
+            Assert.Equal("number", ReflectionCache.ResolveCustomAttributes((MemberInfo)number).OfType<DescriptionAttribute>().Single().Description);
+            Assert.Equal("text", ReflectionCache.ResolveCustomAttributes((MemberInfo)text).OfType<DescriptionAttribute>().Single().Description);
+        }
+
+        [Fact]
+        public void SysError_KeepsEveryLevelOfTheInnerChain()
+        {
+            var error = new SysError(new Exception("outer", new Exception("middle", new Exception("inner"))), 1);
+            Assert.Equal("middle", error.InnerException.Message);
+            Assert.Equal("inner", error.InnerException.InnerException.Message);
         }
 
         public class Holder
