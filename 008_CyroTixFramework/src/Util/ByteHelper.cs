@@ -125,14 +125,7 @@ namespace CyroTix.Framework.Util
         {
             var b = new byte[16];
             // Read may return fewer than 16 bytes, so keep reading until 16 arrive or the stream ends.
-            int read = 0;
-            while (read < 16)
-            {
-                int n = stream.Read(b, read, 16 - read);
-                if (n <= 0)
-                    break;
-                read += n;
-            }
+            stream.ReadAtLeast(b, 16, false);
             return new Guid(b);
         }
 

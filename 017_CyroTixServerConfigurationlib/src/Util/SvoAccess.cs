@@ -528,9 +528,10 @@ namespace CyroTix.Server.Configuration.Lib.Util
 
         /// <summary>
         /// Returns false and buffers nothing when the value equals the effective current value,
-        /// which may be a main-language fallback. Nothing is persisted until Save.
+        /// which may be a main-language fallback. Nothing is persisted until Save. The manager is the
+        /// one for installId, or the thread's token install when installId is null.
         /// </summary>
-        public static bool SetValueForEditor(Editor editor, string value, LHLangs lang = LHLangs.Default)
+        public static bool SetValueForEditor(Editor editor, string value, LHLangs lang = LHLangs.Default, string installId = null)
         {
             if (editor == null || editor.DbTargetString == null)
             {
@@ -538,14 +539,14 @@ namespace CyroTix.Server.Configuration.Lib.Util
             }
 
             string target = editor.DbTargetString;
-            string oldvalue = Instance().GetSvoStringFromCollection(target, lang);
+            string oldvalue = Instance(installId).GetSvoStringFromCollection(target, lang);
             if (value == oldvalue)
             {
                 return false;
             }
 
 
-            Instance().SetSvoStringInCollection(target, value, lang);
+            Instance(installId).SetSvoStringInCollection(target, value, lang);
             return true;
 
 
@@ -640,10 +641,7 @@ namespace CyroTix.Server.Configuration.Lib.Util
                     var translated  = editor.TranslateToNewLanguage(installId, newLang);
                     if (!string.IsNullOrEmpty(translated))
                     {
-                        if (translated != sam.GetSvoStringFromCollection(editor.DbTargetString, newLang))
-                        {
-                            sam.SetSvoStringInCollection(editor.DbTargetString, translated, newLang);
-                        }
+                        SvoAccessManager.SetValueForEditor(editor, translated, newLang, installId);
                     }
                 }
             }
