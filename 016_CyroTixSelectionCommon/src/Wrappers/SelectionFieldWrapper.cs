@@ -184,11 +184,11 @@ namespace CyroTix.Selection.Common.Wrappers
                             // transaction table whose number is the difference, e.g. 21000042
                             // gives table 42.
                             var trn = SelectionField.DbField.FId - 21000000;
-                            if (trn > 0 && Parent.InnerTable.DefView.ViewWorld.Tables((int)trn) is DefViewTrans)
+                            if (trn > 0 && Parent.InnerTable.DefView.ViewWorld.Tables(trn) is DefViewTrans)
                             {
-                                if (RightsSettings.GetRightSettings().CheckTableRight(TableRights.View, (int)trn))
+                                if (RightsSettings.GetRightSettings().CheckTableRight(TableRights.View, trn))
                                 {
-                                    _childrenFieldsTableNo = (int)trn;
+                                    _childrenFieldsTableNo = trn;
                                 }
                             }
                         }
