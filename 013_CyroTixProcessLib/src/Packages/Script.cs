@@ -119,7 +119,7 @@ namespace CyroTix.Process.Lib.Packages
             {
                 var parsedScript
                     = ScriptParser.ParseScript(ScriptContent, false) as ScriptBlock;
-                _properties = parsedScript.BuildOrFill(null) as ScriptProperties;
+                _properties = parsedScript.BuildOrFill(null);
             }
             else
             {
