@@ -335,8 +335,7 @@ namespace CyroTix.Process.Lib.Interpreter
                 }
                 return exres;
             }
-            var result = methodCallInfo.Invoke(invokeInstance, evaluatedArguments);
-            return result;
+            return methodCallInfo.Invoke(invokeInstance, evaluatedArguments);
         }
 
         private object GetDefaultValue(Type t)
@@ -448,8 +447,7 @@ namespace CyroTix.Process.Lib.Interpreter
             ScriptInterpreter.ScopeStack.Push(scope);
             try
             {
-                var result = VisitAndEvaluate(let.Body, env);
-                return result;
+                return VisitAndEvaluate(let.Body, env);
             }
             finally
             {
@@ -479,8 +477,7 @@ namespace CyroTix.Process.Lib.Interpreter
                     argumentTypes.Add(argument.GetType());
             }
 
-            var info = new FunctionAdapterInfo(argumentTypes, null, null);
-            return info;
+            return new FunctionAdapterInfo(argumentTypes, null, null);
         }
 
         private object VisitAndEvaluateLambdaArgument(FunctionBlock call, LambdaBlock lambdaBlock, int index,
@@ -641,8 +638,7 @@ namespace CyroTix.Process.Lib.Interpreter
             ScriptInterpreter.ScopeStack.Push(f.Scope);
             try
             {
-                var result = VisitAndEvaluate(f.Body, env);
-                return result;
+                return VisitAndEvaluate(f.Body, env);
             }
             catch (System.Exception e)
             {
