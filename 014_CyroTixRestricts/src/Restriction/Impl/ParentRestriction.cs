@@ -56,16 +56,16 @@ namespace CyroTix.Restricts.Restriction.Impl
             {
                 if (parentDefDbObjCat == null)
                     continue;
-                int opera;
+                int parentKeyFid;
                 // 1 is used when the movement belongs directly to the parent, 7008 when only its
                 // mirrored movement does; this column number goes into the subselect.
                 if (parentDefDbObjCat.Transes.Exists(t => t.Trans.TableNo == transDefno))
                 {
-                    opera = 1;
+                    parentKeyFid = 1;
                 }
                 else if (parentDefDbObjCat.Transes.Exists(t => t.Trans.MirroredTrans != null && t.Trans.MirroredTrans.TableNo == transDefno))
                 {
-                    opera = 7008;
+                    parentKeyFid = 7008;
                 }
                 else
                 {
@@ -91,7 +91,7 @@ namespace CyroTix.Restricts.Restriction.Impl
                     // options, so the user restriction on the parent applies; the row passes when
                     // the count is above 0.
                     var select = string.Format("SELECT COUNT(#Column({0},999)#) FROM #Table({0})# WHERE #Column({0},999)# = #Column({1},{2})#",
-                    parentDefDbObjCat.TableNo, currenttransdefno, opera);
+                    parentDefDbObjCat.TableNo, currenttransdefno, parentKeyFid);
                     var res = UnityRestrictsDbLayerFactory.Create(SecurityToken.FromThread().InstallId, true).Transform(select, options);
                     var comp = new FilterCompareOperation(
                         new FilterSubselectOperand(res.ReplaceFirst("SELECT * FROM", "SELECT G FROM")),
