@@ -61,11 +61,11 @@ namespace CyroTix.Restricts.Restriction.Impl
                 // mirrored movement does; this column number goes into the subselect.
                 if (parentDefDbObjCat.Transes.Exists(t => t.Trans.TableNo == transDefno))
                 {
-                    parentKeyFid = 1;
+                    parentKeyFid = (int)FKenns.ParentUniqueId;
                 }
                 else if (parentDefDbObjCat.Transes.Exists(t => t.Trans.MirroredTrans != null && t.Trans.MirroredTrans.TableNo == transDefno))
                 {
-                    parentKeyFid = 7008;
+                    parentKeyFid = (int)FKenns.XparentUniqueId;
                 }
                 else
                 {
