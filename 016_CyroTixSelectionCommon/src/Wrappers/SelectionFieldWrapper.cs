@@ -183,7 +183,7 @@ namespace CyroTix.Selection.Common.Wrappers
                             // In a plain transaction table, an FId above 21000000 refers to the
                             // transaction table whose number is the difference, e.g. 21000042
                             // gives table 42.
-                            var trn = SelectionField.DbField.FId - 21000000;
+                            var trn = SelectionField.DbField.FId - (int)FKenns.TransLinkOffset;
                             if (trn > 0 && Parent.InnerTable.DefView.ViewWorld.Tables(trn) is DefViewTrans)
                             {
                                 if (RightsSettings.GetRightSettings().CheckTableRight(TableRights.View, trn))
