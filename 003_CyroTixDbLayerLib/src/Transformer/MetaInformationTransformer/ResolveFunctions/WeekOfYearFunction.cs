@@ -42,20 +42,20 @@ namespace CyroTix.DbLayer.Lib.Transformer.MetaInformationTransformer.ResolveFunc
             // ISO_WEEK is used as the date part, so week numbers follow the ISO rule rather than a
             // locale week.
             node5.AddChild(NodeIdent.WeekToken, "ISO_WEEK");
-            node4.AddChild((INode)node5);
+            node4.AddChild(node5);
             node4.AddChild(NodeIdent.CommaToken, ",");
             Node node6 = new Node(NodeIdent.Date);
             Node node7 = new Node(NodeIdent.DateColumn);
             Node node8 = new Node(NodeIdent.Ident);
             node8.AddChild(NodeIdent.IdentToken, colName);
-            node7.AddChild((INode)node8);
-            node6.AddChild((INode)node7);
-            node4.AddChild((INode)node6);
+            node7.AddChild(node8);
+            node6.AddChild(node7);
+            node4.AddChild(node6);
             // The closing bracket token carries a trailing space.
             node4.AddChild(NodeIdent.ClosingBracketToken, ") ");
-            node3.AddChild((INode)node4);
-            node2.AddChild((INode)node3);
-            node1.AddChild((INode)node2);
+            node3.AddChild(node4);
+            node2.AddChild(node3);
+            node1.AddChild(node2);
             return node1;
         }
     }
