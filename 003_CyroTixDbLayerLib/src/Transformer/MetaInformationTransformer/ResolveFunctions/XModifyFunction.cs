@@ -23,13 +23,13 @@ namespace CyroTix.DbLayer.Lib.Transformer.MetaInformationTransformer.ResolveFunc
             Node node2 = new Node(NodeIdent.ColumnName);
             Node node3 = new Node(NodeIdent.Ident);
             node3.AddChild(NodeIdent.IdentToken, lhSqlFunction[0].Trim());
-            node2.AddChild((INode)node3);
+            node2.AddChild(node3);
             node2.AddChild(NodeIdent.DotToken, ".");
             // The path and new value are inserted verbatim into the replace statement, e.g. "/a",
             // "1" gives 'replace value of /a with "1"'.
-            Node node4 = Structure.CreateXPathModifyFunctionNode(string.Format("'replace value of {0} with \"{1}\"'", (object)lhSqlFunction[1], (object)lhSqlFunction[2]));
-            node2.AddChild((INode)node4);
-            node1.AddChild((INode)node2);
+            Node node4 = Structure.CreateXPathModifyFunctionNode(string.Format("'replace value of {0} with \"{1}\"'", lhSqlFunction[1], lhSqlFunction[2]));
+            node2.AddChild(node4);
+            node1.AddChild(node2);
             return node1;
         }
     }
