@@ -23,11 +23,11 @@ namespace CyroTix.DbLayer.Lib.Transformer.MetaInformationTransformer.ResolveFunc
             Node node2 = new Node(NodeIdent.ColumnName);
             Node node3 = new Node(NodeIdent.Ident);
             node3.AddChild(NodeIdent.IdentToken, lhSqlFunction[0].Trim());
-            node2.AddChild((INode)node3);
+            node2.AddChild(node3);
             node2.AddChild(NodeIdent.DotToken, ".");
             Node node4 = Structure.CreateXQueryFunctionNode(lhSqlFunction[1]);
-            node2.AddChild((INode)node4);
-            node1.AddChild((INode)node2);
+            node2.AddChild(node4);
+            node1.AddChild(node2);
             return node1;
         }
     }
