@@ -23,12 +23,12 @@ namespace CyroTix.DbLayer.Lib.Transformer.MetaInformationTransformer.ResolveFunc
             Node node2 = new Node(NodeIdent.ColumnName);
             Node node3 = new Node(NodeIdent.Ident);
             node3.AddChild(NodeIdent.IdentToken, lhSqlFunction[0].Trim());
-            node2.AddChild((INode)node3);
+            node2.AddChild(node3);
             node2.AddChild(NodeIdent.DotToken, ".");
             // All single quotes are stripped from the type argument before it is passed on.
             Node node4 = Structure.CreateXPathValueFunctionNode(lhSqlFunction[1], lhSqlFunction[2].Replace("'", ""));
-            node2.AddChild((INode)node4);
-            node1.AddChild((INode)node2);
+            node2.AddChild(node4);
+            node1.AddChild(node2);
             return node1;
         }
     }
