@@ -59,7 +59,7 @@ namespace CyroTix.DbLayer.Lib.Transformer.MetaInformationTransformer.ResolveFunc
         {
             if (defDb.FieldsFId(fk) == null)
                 throw new ColumnNotExistsException(defDb.TableNo, fk);
-            return Structure.CreateFieldExprNode(defDb.FieldsFId(fk).ColumnName, (string)null, (string)null);
+            return Structure.CreateFieldExprNode(defDb.FieldsFId(fk).ColumnName, null, null);
         }
 
         /// <summary>
@@ -69,7 +69,7 @@ namespace CyroTix.DbLayer.Lib.Transformer.MetaInformationTransformer.ResolveFunc
         private static Node CallFunction(DefDb defDb, int fk, string defaultValue)
         {
             if (!defaultValue.Equals("null"))
-                return ColumnNameFunction.AddCastStatement(Structure.CreateIsNullFunctionNode(ColumnNameFunction.CallFunction(defDb, fk), defaultValue), defDb.FieldsFId(fk).FieldType, (string)null);
+                return ColumnNameFunction.AddCastStatement(Structure.CreateIsNullFunctionNode(ColumnNameFunction.CallFunction(defDb, fk), defaultValue), defDb.FieldsFId(fk).FieldType, null);
             else
                 return ColumnNameFunction.CallFunction(defDb, fk);
         }
@@ -103,9 +103,9 @@ namespace CyroTix.DbLayer.Lib.Transformer.MetaInformationTransformer.ResolveFunc
             if (field == null)
                 throw new ColumnNotExistsException(((DefDbUTrans)defDb).Parent.TableNo, fk);
             if (defaultValue.Equals("null"))
-                return Structure.CreateFieldExprNode(str + field.ColumnName, (string)null, (string)null);
+                return Structure.CreateFieldExprNode(str + field.ColumnName, null, null);
             else
-                return ColumnNameFunction.AddCastStatement(Structure.CreateIsNullFunctionNode(Structure.CreateFieldExprNode(str + field.ColumnName, (string)null, (string)null), defaultValue), field.FieldType, (string)null);
+                return ColumnNameFunction.AddCastStatement(Structure.CreateIsNullFunctionNode(Structure.CreateFieldExprNode(str + field.ColumnName, null, null), defaultValue), field.FieldType, null);
         }
     }
 }
