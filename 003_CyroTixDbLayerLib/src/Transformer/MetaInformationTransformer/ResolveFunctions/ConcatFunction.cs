@@ -24,7 +24,7 @@ namespace CyroTix.DbLayer.Lib.Transformer.MetaInformationTransformer.ResolveFunc
                 str += lhSqlFunction[index];
             // A trailing space is appended to the joined text.
             string name = str + " ";
-            return Structure.CreateFieldExprNode(name, (string)null, (string)null);
+            return Structure.CreateFieldExprNode(name, null, null);
         }
     }
 }
