@@ -45,7 +45,7 @@ namespace CyroTix.DbLayer.Lib.Transformer.MetaInformationTransformer.ResolveFunc
             Field field = defDb.FieldsFId(num);
             if (field == null)
                 throw new ColumnNotExistsException(defDb.TableNo, num);
-            return ColumnFunction.AddCastStatement(defaultValue == null ? Structure.CreateValueNode(value) : Structure.CreateIsNullFunctionNode(Structure.CreateValueNode(value), defaultValue), field.FieldType, (string)null);
+            return ColumnFunction.AddCastStatement(defaultValue == null ? Structure.CreateValueNode(value) : Structure.CreateIsNullFunctionNode(Structure.CreateValueNode(value), defaultValue), field.FieldType, null);
         }
     }
 }
