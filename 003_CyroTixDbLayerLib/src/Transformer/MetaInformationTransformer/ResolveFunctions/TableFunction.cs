@@ -30,7 +30,7 @@ namespace CyroTix.DbLayer.Lib.Transformer.MetaInformationTransformer.ResolveFunc
         {
             // The literal text "null" as alias means no alias.
             if (tableAlias == "null")
-                tableAlias = (string)null;
+                tableAlias = null;
             DefDb defDb;
             // The table number must be integer text and exist in the definitions, otherwise
             // DefNotExistsException is thrown.
