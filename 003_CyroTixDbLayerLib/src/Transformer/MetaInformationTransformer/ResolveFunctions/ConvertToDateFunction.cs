@@ -22,7 +22,7 @@ namespace CyroTix.DbLayer.Lib.Transformer.MetaInformationTransformer.ResolveFunc
             if (lhSqlFunction.ArgumentsCount != 1)
                 throw new MetaInformationException("The ConvertToDate-Function requires exactly 1 argument");
             // Parsing uses a db layer for the current thread's install id with no transformers.
-            INode descendant = UnityDbLayerFactory.Create(SecurityToken.FromThread().InstallId, (System.Collections.Generic.IList<ITransformer>)null).GetNodeStructure("SELECT " + lhSqlFunction.Arguments[0], (string)null).GetDescendant(NodeIdent.FieldExpr);
+            INode descendant = UnityDbLayerFactory.Create(SecurityToken.FromThread().InstallId, null).GetNodeStructure("SELECT " + lhSqlFunction.Arguments[0], null).GetDescendant(NodeIdent.FieldExpr);
             if (descendant == null)
                 throw new MetaInformationException("The ConvertToDate-Function requires a fieldexpr as argument");
             return Structure.CreateConvertStmt(Structure.CreateConvertDateStmt(descendant));
