@@ -133,7 +133,7 @@ namespace CyroTix.DbLayer.Lib.Parser.Structure
             {
                 foreach (var cnInternal in ChildNodes)
                 {
-                    cloneNode.AddChild((INode)(cnInternal.Clone() as Node));
+                    cloneNode.AddChild(cnInternal.Clone() as Node);
                 }
             }
             else
