@@ -29,8 +29,7 @@ namespace ZalroNor.ServerAPI
 		{
 			// Casts the proxy result to string. A result of another type throws
 			// InvalidCastException.
-			var result = (string)_proxy.FakeInvoke("ShowInputBoxWait", title, text, defaultReturn);
-			return result;
+			return (string)_proxy.FakeInvoke("ShowInputBoxWait", title, text, defaultReturn);
 		}
 		public void ShowMessageBoxWait(string title, string text, int defaultButton, object[] buttons)
 		{
