@@ -205,8 +205,7 @@ namespace CyroTix.Db.Connectionlib.Connection
         private IEnumerable<string> GetRestrictedCols(string tablename, Statement sql)
         {
             var restrictionFactory = UnityRestrictsDbLayerFactory.Create(SecurityToken.FromThread().InstallId);
-            var filteredCols = restrictionFactory.GetRestrictedCols(tablename, sql.RestrictionOptions);
-            return filteredCols;
+            return restrictionFactory.GetRestrictedCols(tablename, sql.RestrictionOptions);
         }
 
         private void InsertValueCheck(string tablename, Statement sql, INode sqlStmt,
