@@ -169,8 +169,7 @@ namespace CyroTix.Db.Connectionlib.Pool
                 // open connection, for example a reader. The connection then stays in the used
                 // list.
                 res = con.ExecuteQuery<T>(InstallId, this, statement, out freeConnection, transform);
-                var lastCommand = con.LastDbCommand;
-                SetResultProperties(res, lastCommand);
+                SetResultProperties(res, con.LastDbCommand);
 
                 return res;
             }
