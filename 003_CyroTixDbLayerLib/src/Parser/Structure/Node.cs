@@ -235,8 +235,7 @@ namespace CyroTix.DbLayer.Lib.Parser.Structure
                 return ancestorId;
             }
 
-            var ancestor = parent.GetAncestor(ident);
-            return ancestor;
+            return parent.GetAncestor(ident);
         }
 
         public INode GetSibling(NodeIdent ident)
