@@ -22,9 +22,7 @@ namespace CyroTix.DbLayer.Lib.Restricts
 
                 foreach (var ri in restrictions)
                 {
-                    var tblNode = ri.Key;
-                    var res = ri.Value;
-                    AddRestriction(tblNode, res);
+                    AddRestriction(ri.Key, ri.Value);
                 }
 
                 return parser.Structure.GenerateValue();
