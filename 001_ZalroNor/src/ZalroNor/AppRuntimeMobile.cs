@@ -116,7 +116,7 @@ namespace ZalroNor
                 if (int.TryParse(id.Split(new[] { '.' }, StringSplitOptions.RemoveEmptyEntries).FirstOrDefault(), out packageId))
                     retContext.Add(packageId, RuleArgNames.PackageId, Context.Side.Server);
                 else
-                    retContext.Add((int)0, RuleArgNames.PackageId, Context.Side.Server);
+                    retContext.Add(0, RuleArgNames.PackageId, Context.Side.Server);
 
                 var scriptSource = UnityBase.Resolve<IScriptSourceLoader>().Load(id);
                 // A script the loader cannot find yields null instead of an exception.
@@ -373,7 +373,7 @@ namespace ZalroNor
                     }
                 }
 
-                return returnAllResults ? (object)collectedResults : firstResult;
+                return returnAllResults ? collectedResults : firstResult;
             }
         }
 
