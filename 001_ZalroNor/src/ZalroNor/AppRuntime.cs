@@ -654,7 +654,7 @@ namespace ZalroNor
                 _debugger.DebugStackAddStop(id, context);
 
                 // Es hat kein Skript im Package-Verbund einen Stop verursacht
-                return returnAllResults ? ((object)returnList) : result;
+                return returnAllResults ? returnList : result;
             }
         }
 
