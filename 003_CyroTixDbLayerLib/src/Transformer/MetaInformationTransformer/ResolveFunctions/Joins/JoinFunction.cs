@@ -76,7 +76,7 @@ namespace CyroTix.DbLayer.Lib.Transformer.MetaInformationTransformer.ResolveFunc
 
           return true;
         }
-        if (joinInfo.RightTableNr == 349)
+        if (joinInfo.RightTableNr == NamedTables.TransDmsLink)
         {
           joinInfo.RightTableJoinFields[0] = "LINKG";
           joinInfo.LeftTableJoinFields[0] = "G";
@@ -687,9 +687,9 @@ namespace CyroTix.DbLayer.Lib.Transformer.MetaInformationTransformer.ResolveFunc
     {
       // Table 86 is reached through table 349. This entry is rewritten to end at 349, and a second
       // entry from 349 to 86 is appended.
-      if ((LeftDefTable is DefDbObject || LeftDefTable is DefDbObjCat) && RightDefTable.TableNo == 86)
+      if ((LeftDefTable is DefDbObject || LeftDefTable is DefDbObjCat) && RightDefTable.TableNo == NamedTables.ObjDms)
       {
-        var rightDef = (DefDbTrans)DefDbWorld.CreateDefDbWorld().Tables[349];
+        var rightDef = (DefDbTrans)DefDbWorld.CreateDefDbWorld().Tables[NamedTables.TransDmsLink];
 
         joinInfo.RightTableName = rightDef.DbTable;
         joinInfo.RightTableNr = rightDef.TableNo;
@@ -698,7 +698,7 @@ namespace CyroTix.DbLayer.Lib.Transformer.MetaInformationTransformer.ResolveFunc
         joinInfo.RightTableJoinFields[0] = "LINKG";
 
         
-        var dmsObj = (DefDbObject)DefDbWorld.CreateDefDbWorld().Tables[86];
+        var dmsObj = (DefDbObject)DefDbWorld.CreateDefDbWorld().Tables[NamedTables.ObjDms];
 
         var dmsObjInfo = new JoinInfo
         {
@@ -723,9 +723,9 @@ namespace CyroTix.DbLayer.Lib.Transformer.MetaInformationTransformer.ResolveFunc
     {
       // Mirrors ObjCatDms: table 86 joins table 349, and a second entry from 349 to the object is
       // appended.
-      if (LeftDefTable.TableNo == 86 && RightDefTable is DefDbObject)
+      if (LeftDefTable.TableNo == NamedTables.ObjDms && RightDefTable is DefDbObject)
       {
-        var leftDef = (DefDbTrans)DefDbWorld.CreateDefDbWorld().Tables[349];
+        var leftDef = (DefDbTrans)DefDbWorld.CreateDefDbWorld().Tables[NamedTables.TransDmsLink];
 
         joinInfo.RightTableName = leftDef.DbTable;
 
@@ -778,7 +778,7 @@ namespace CyroTix.DbLayer.Lib.Transformer.MetaInformationTransformer.ResolveFunc
 
           return true;
         }
-        if (joinInfo.RightTableNr == 349)
+        if (joinInfo.RightTableNr == NamedTables.TransDmsLink)
         {
           joinInfo.RightTableJoinFields[0] = "LINKG";
           joinInfo.LeftTableJoinFields[0] = "G";
@@ -860,7 +860,7 @@ namespace CyroTix.DbLayer.Lib.Transformer.MetaInformationTransformer.ResolveFunc
 
           return true;
         }
-        if (joinInfo.LeftTableNr == 349)
+        if (joinInfo.LeftTableNr == NamedTables.TransDmsLink)
         {
           joinInfo.LeftTableJoinFields[0] = "LINKG";
           joinInfo.RightTableJoinFields[0] = "G";
@@ -893,7 +893,7 @@ namespace CyroTix.DbLayer.Lib.Transformer.MetaInformationTransformer.ResolveFunc
 
           return true;
         }
-        if (joinInfo.LeftTableNr == 349)
+        if (joinInfo.LeftTableNr == NamedTables.TransDmsLink)
         {
           joinInfo.LeftTableJoinFields[0] = "LINKG";
           joinInfo.RightTableJoinFields[0] = "G";
