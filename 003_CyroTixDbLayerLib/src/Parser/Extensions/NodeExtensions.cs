@@ -23,7 +23,7 @@ namespace CyroTix.DbLayer.Lib.Parser.Extensions
             {
                 // da variantenreich-ignore-start
                 var compOp = (
-                    from CompareOperators current in Enum.GetValues(typeof(CompareOperators)).Cast<CompareOperators>()
+                    from current in Enum.GetValues(typeof(CompareOperators)).Cast<CompareOperators>()
                     select new { enumvalue = current, s = GetNameAttribute(current, (int)current).Trim().ToLower() }
                     into b
                     where b.s == node.Value.Trim().ToLower()
