@@ -231,11 +231,10 @@ namespace CyroTix.Db.Connectionlib.Connection
 
         private static List<string> GetCols(string tablename, INode sqlStmt, int count)
         {
-            var cols = sqlStmt.GetNodes(NodeIdent.ColumnName)
+            return sqlStmt.GetNodes(NodeIdent.ColumnName)
                 .Select(c => c.GenerateValue().ToUpper().Replace($"{tablename}.", "").Trim())
                 .ToList()
                 .GetRange(0, count);
-            return cols;
         }
 
         private static object[] GetValsToSet(Statement sql, INode sqlStmt, NodeIdent ident)
