@@ -412,14 +412,12 @@ namespace CyroTix.DbLayer.Lib.Layer
 
         private static IEnumerable<INode> GetSqlStmtsFromBuffer(string buffer)
         {
-            var result = GenerateTransInfo(buffer, false).GetNodes(NodeIdent.SQLStmt);
-            return result;
+            return GenerateTransInfo(buffer, false).GetNodes(NodeIdent.SQLStmt);
         }
 
         private static IEnumerable<INode> GetSqlStmts(string sql)
         {
-            var result = GenerateTransInfo(sql, true).GetNodes(NodeIdent.SQLStmt);
-            return result;
+            return GenerateTransInfo(sql, true).GetNodes(NodeIdent.SQLStmt);
         }
 
         internal INode Transform(string sqlStmt)
