@@ -29,9 +29,9 @@ namespace ZalroNor.ServerAPI
 			var method = _remoteTable.ResolveMethod(msg.TargetMethod);
 			// This assumes Args is an object array with at least one element. Anything else
 			// throws.
-			if (method.Name == "DeactivateInstallId") return _installId == ((object[]) msg.Args)[0].ToString();
+			if (method.Name == "DeactivateInstallId") return _installId == msg.Args[0].ToString();
 			return method.Name != "AutoLogOff" ||
-				   _securityToken.Token == ((object[]) msg.Args)[0].ToString();
+				   _securityToken.Token == msg.Args[0].ToString();
 		}
 	}
 }
