@@ -48,7 +48,7 @@ namespace ZalroNor.ServerAPI.Debugger
 			if (paramIdx != -1)
 			{
 				// the args must be an object array in the same order as the method parameters.
-				var installId = (string)((object[])msg.Args)[paramIdx];
+				var installId = (string)msg.Args[paramIdx];
 				var tmp = AppRuntimeFactory.Instance().Debugger.GetListOfRegisteredDebuggers();
 				// the call passes only if this user is registered as a debugger for that install
 				// id, keys being users and values install ids.
