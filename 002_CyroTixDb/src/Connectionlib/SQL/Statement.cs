@@ -31,7 +31,7 @@ namespace CyroTix.Db.Connectionlib.SQL
         /// </summary>
         /// <param name="sql">The SQL string with placeholders for parameters.</param>
         public Statement(string sql, Dictionary<string, object> parameter)
-            : this(sql, (RestrictionSet)null, parameter)
+            : this(sql, null, parameter)
         { }
         /// <summary>
         /// Constructor with SQL string, options, and parameter dictionary.
