@@ -64,7 +64,7 @@ namespace CyroTix.DbLayer.Lib.Transformer.MetaInformationTransformer.ResolveFunc
             if ( ( this.LeftDefTable is DefDbObject ) && ( this.RightDefTable is DefDbTrans ) ) {
                 // T_DB_* besitzt eine Verknüpfung mit der Transaktion
                 TransChild transChild = 
-                    ( ( DefDbObjCat ) ( DefDbObject ) this.LeftDefTable )
+                    ( ( DefDbObject ) this.LeftDefTable )
                     .Transes
                     .FirstOrDefault ( tc => tc.Trans.TableNo == this.RightDefTable.TableNo );
 
@@ -79,7 +79,7 @@ namespace CyroTix.DbLayer.Lib.Transformer.MetaInformationTransformer.ResolveFunc
             if ( ( this.RightDefTable is DefDbObject ) && ( this.LeftDefTable is DefDbTrans ) ) {
                 // T_DB_* besitzt eine Verknüpfung mit der Transaktion
                 TransChild transChild = 
-                    ( ( DefDbObjCat ) ( DefDbObject ) this.RightDefTable )
+                    ( ( DefDbObject ) this.RightDefTable )
                     .Transes
                     .FirstOrDefault ( tc => tc.Trans.TableNo == this.LeftDefTable.TableNo );
 
@@ -95,11 +95,11 @@ namespace CyroTix.DbLayer.Lib.Transformer.MetaInformationTransformer.ResolveFunc
                 // In Ref mode two join infos exist and both start from the type catalog of the
                 // object table, aliased "a" plus its table number, e.g. "a12" for table 12.
                 this.ListOfJoinInfos[( 0 )].LeftTableAlias =
-                    "a" + ( ( DefDb ) ( ( DefDbObject ) this.LeftDefTable ).TypeCat ).TableNo;
+                    "a" + ( ( DefDbObject ) this.LeftDefTable ).TypeCat.TableNo;
                 // The first join leads to the left alias and the second to the right alias.
                 this.ListOfJoinInfos[( 0 )].RightTableAlias = leftDefTblAlias;
                 this.ListOfJoinInfos[( 1 )].LeftTableAlias =
-                    "a" + ( ( DefDb ) ( ( DefDbObject ) this.LeftDefTable ).TypeCat ).TableNo;
+                    "a" + ( ( DefDbObject ) this.LeftDefTable ).TypeCat.TableNo;
                 this.ListOfJoinInfos[( 1 )].RightTableAlias = rightDefTblAlias;
                 // Returning here skips the default alias assignment at the end.
                 return;
@@ -112,10 +112,10 @@ namespace CyroTix.DbLayer.Lib.Transformer.MetaInformationTransformer.ResolveFunc
                 // Mirror of the branch above when the object table is on the right; the aliases
                 // keep the left-then-right order of the arguments.
                 this.ListOfJoinInfos[( 0 )].LeftTableAlias =
-                    "a" + ( ( DefDb ) ( ( DefDbObject ) this.RightDefTable ).TypeCat ).TableNo;
+                    "a" + ( ( DefDbObject ) this.RightDefTable ).TypeCat.TableNo;
                 this.ListOfJoinInfos[( 0 )].RightTableAlias = leftDefTblAlias;
                 this.ListOfJoinInfos[( 1 )].LeftTableAlias =
-                    "a" + ( ( DefDb ) ( ( DefDbObject ) this.RightDefTable ).TypeCat ).TableNo;
+                    "a" + ( ( DefDbObject ) this.RightDefTable ).TypeCat.TableNo;
                 this.ListOfJoinInfos[( 1 )].RightTableAlias = rightDefTblAlias;
                 return;
             }
