@@ -38,7 +38,7 @@ namespace CyroTix.DbLayer.Lib.Transformer.MetaInformationTransformer.ResolveFunc
                 throw new DefNotExistsException(result1);
             if (defDb.FieldsFId(result2) == null)
                 throw new ColumnNotExistsException(defDb.TableNo, result2);
-            if (!DefDbWorld.CreateDefDbWorld().Tables.ToList<KeyValuePair<int, DefDb>>().Exists((System.Predicate<KeyValuePair<int, DefDb>>)(item => item.Key == int.Parse(lhSqlFunction[0]))))
+            if (!DefDbWorld.CreateDefDbWorld().Tables.ToList<KeyValuePair<int, DefDb>>().Exists(item => item.Key == int.Parse(lhSqlFunction[0])))
                 throw new DefNotExistsException(int.Parse(lhSqlFunction[0]));
             // Two arguments give the bare column, three add a default via ISNULL plus a cast, four
             // additionally choose the parent or child side.
