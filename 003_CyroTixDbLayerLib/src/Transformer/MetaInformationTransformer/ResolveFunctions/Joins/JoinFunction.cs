@@ -524,7 +524,7 @@ namespace CyroTix.DbLayer.Lib.Transformer.MetaInformationTransformer.ResolveFunc
       {
         // Only the catalog trans list is searched. A trans that is not listed gives false, and the
         // pair falls through to the plain branch.
-        var joinedTrans = ((DefDbObjCat)(DefDbObject)obj).Transes.FirstOrDefault(t => t.Trans.TableNo == trans.TableNo);
+        var joinedTrans = ((DefDbObject)obj).Transes.FirstOrDefault(t => t.Trans.TableNo == trans.TableNo);
         if (joinedTrans != null)
           return joinedTrans.TransFromTypeCatalog == TransFromTypeCatalogMode.TypeCatalog;
       }
