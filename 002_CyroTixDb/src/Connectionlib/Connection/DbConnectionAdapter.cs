@@ -205,8 +205,7 @@ namespace CyroTix.Db.Connectionlib.Connection
         private IEnumerable<string> GetRestrictedCols(string tablename, Statement sql)
         {
             var restrictionFactory = UnityRestrictsDbLayerFactory.Create(SecurityToken.FromThread().InstallId);
-            var filteredCols = restrictionFactory.GetRestrictedCols(tablename, sql.RestrictionOptions);
-            return filteredCols;
+            return restrictionFactory.GetRestrictedCols(tablename, sql.RestrictionOptions);
         }
 
         private void InsertValueCheck(string tablename, Statement sql, INode sqlStmt,
@@ -232,11 +231,10 @@ namespace CyroTix.Db.Connectionlib.Connection
 
         private static List<string> GetCols(string tablename, INode sqlStmt, int count)
         {
-            var cols = sqlStmt.GetNodes(NodeIdent.ColumnName)
+            return sqlStmt.GetNodes(NodeIdent.ColumnName)
                 .Select(c => c.GenerateValue().ToUpper().Replace($"{tablename}.", "").Trim())
                 .ToList()
                 .GetRange(0, count);
-            return cols;
         }
 
         private static object[] GetValsToSet(Statement sql, INode sqlStmt, NodeIdent ident)

@@ -38,7 +38,7 @@ namespace CyroTix.DbLayer.Lib.Transformer.MetaInformationTransformer.ResolveFunc
                 throw new DefNotExistsException(result1);
             if (defDb.FieldsFId(result2) == null)
                 throw new ColumnNotExistsException(defDb.TableNo, result2);
-            if (!DefDbWorld.CreateDefDbWorld().Tables.ToList<KeyValuePair<int, DefDb>>().Exists((System.Predicate<KeyValuePair<int, DefDb>>)(item => item.Key == int.Parse(lhSqlFunction[0]))))
+            if (!DefDbWorld.CreateDefDbWorld().Tables.ToList<KeyValuePair<int, DefDb>>().Exists(item => item.Key == int.Parse(lhSqlFunction[0])))
                 throw new DefNotExistsException(int.Parse(lhSqlFunction[0]));
             // Two arguments give the bare column, three add a default via ISNULL plus a cast, four
             // additionally choose the parent or child side.
@@ -59,7 +59,7 @@ namespace CyroTix.DbLayer.Lib.Transformer.MetaInformationTransformer.ResolveFunc
         {
             if (defDb.FieldsFId(fk) == null)
                 throw new ColumnNotExistsException(defDb.TableNo, fk);
-            return Structure.CreateFieldExprNode(defDb.FieldsFId(fk).ColumnName, (string)null, (string)null);
+            return Structure.CreateFieldExprNode(defDb.FieldsFId(fk).ColumnName, null, null);
         }
 
         /// <summary>
@@ -69,7 +69,7 @@ namespace CyroTix.DbLayer.Lib.Transformer.MetaInformationTransformer.ResolveFunc
         private static Node CallFunction(DefDb defDb, int fk, string defaultValue)
         {
             if (!defaultValue.Equals("null"))
-                return ColumnNameFunction.AddCastStatement(Structure.CreateIsNullFunctionNode(ColumnNameFunction.CallFunction(defDb, fk), defaultValue), defDb.FieldsFId(fk).FieldType, (string)null);
+                return ColumnNameFunction.AddCastStatement(Structure.CreateIsNullFunctionNode(ColumnNameFunction.CallFunction(defDb, fk), defaultValue), defDb.FieldsFId(fk).FieldType, null);
             else
                 return ColumnNameFunction.CallFunction(defDb, fk);
         }
@@ -103,9 +103,9 @@ namespace CyroTix.DbLayer.Lib.Transformer.MetaInformationTransformer.ResolveFunc
             if (field == null)
                 throw new ColumnNotExistsException(((DefDbUTrans)defDb).Parent.TableNo, fk);
             if (defaultValue.Equals("null"))
-                return Structure.CreateFieldExprNode(str + field.ColumnName, (string)null, (string)null);
+                return Structure.CreateFieldExprNode(str + field.ColumnName, null, null);
             else
-                return ColumnNameFunction.AddCastStatement(Structure.CreateIsNullFunctionNode(Structure.CreateFieldExprNode(str + field.ColumnName, (string)null, (string)null), defaultValue), field.FieldType, (string)null);
+                return ColumnNameFunction.AddCastStatement(Structure.CreateIsNullFunctionNode(Structure.CreateFieldExprNode(str + field.ColumnName, null, null), defaultValue), field.FieldType, null);
         }
     }
 }
