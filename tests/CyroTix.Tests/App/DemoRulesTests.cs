@@ -51,9 +51,9 @@ namespace CyroTix.Tests.App
                 Assert.IsType<OverviewPage>(app.Page);
                 foreach (var label in new[] { "Demo", "Gerätesuche", "Globale Suche", "Alle Geräte", "Info" })
                     Assert.Contains(overview, l => l.EndsWith(" label: " + label));
-                // Each icon's rule opens its page (job 9 of issue #44): the device search with its cards, the global
-                // search, the selection "Alle Geräte" with the devices' number, name and quantity (job 11), the info page
-                // with the session's user and installation (job 12's info page).
+                // Each icon's rule opens its page: the device search with its cards, the global
+                // search, the selection "Alle Geräte" with the devices' number, name and quantity, the info page
+                // with the session's user and installation.
                 foreach (var (icon, page, shows) in new[] { ("Gerätesuche", "CardSearchPage", new[] { " label: G-001" }),
                     ("Globale Suche", "GlobalSearchPage", new[] { " entry customEntry: \"\" (Suchbegriffe:)" }),
                     ("Alle Geräte", "SelectionPage", new[] { " label titleLabel: G-001", " label headerTextLabel: Kreiselpumpe Halle 1 • 2",
