@@ -12,7 +12,7 @@ namespace CyroTix.Tests.App
 {
     /// <summary>
     /// The home page (the compact overview), the card search its search bar opens and the global search of the demo's
-    /// menu, through the app's own pages against the demo server, behind the licence check (issue #44, jobs 1, 2, 10).
+    /// menu, through the app's own pages against the demo server, behind the licence check.
     /// </summary>
     [Collection(CyroTix.Tests.Part008.UnityCollection.Name)]
     public sealed class HomeAndSearchTests
