@@ -11,10 +11,9 @@ using Xunit;
 namespace CyroTix.Tests.App
 {
     /// <summary>
-    /// Issue #44's jobs 12 and 13 through the app's pages against the demo server, behind the licence check: the service
-    /// coordinator, the info page's log buttons (issue #49), the symbol picker, job 11's rows of "Alle Geräte" opening their
-    /// cards (issue #55). The selection's list and job 12's info page are asserted where job 9 opens them from the
-    /// object/catalog overview (DemoRulesTests).
+    /// The service coordinator, the info page's log buttons, the symbol picker and the rows of "Alle Geräte" opening their
+    /// cards, through the app's pages against the demo server, behind the licence check. The selection's list and the info
+    /// page are asserted where the overview's icons open them from the object/catalog overview (DemoRulesTests).
     /// </summary>
     [Collection(CyroTix.Tests.Part008.UnityCollection.Name)]
     public sealed class SelectionInfoSymbolsTests
