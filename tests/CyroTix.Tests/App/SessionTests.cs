@@ -6,7 +6,7 @@ using Xunit;
 namespace CyroTix.Tests.App
 {
     /// <summary>
-    /// The session on the app's login page and menu (job 14 of issue #44): the client list, "Angemeldet bleiben", the
+    /// The session on the app's login page and menu: the client list, "Angemeldet bleiben", the
     /// expired password's change and log off, on the demo installation.
     /// </summary>
     [Collection(UnityCollection.Name)]
