@@ -16,7 +16,7 @@ namespace CyroTix.Tests.App
     public sealed class TransAndDocumentsTests
     {
         /// <summary>
-        /// Job 7: the device's maintenance records, one changed and one added by their cards' save; the steps performed in
+        /// The device's maintenance records, one changed and one added by their cards' save; the steps performed in
         /// one, and a step's card with its place among them.
         /// </summary>
         [Fact]
@@ -63,7 +63,7 @@ namespace CyroTix.Tests.App
             }
         }
 
-        /// <summary>Job 8: the card's documents; a file the user picks is added and read back.</summary>
+        /// <summary>The card's documents; a file the user picks is added and read back.</summary>
         [Fact]
         public void CardDocuments_AreListed_APickedFileIsAddedAndReadBack()
         {
@@ -118,7 +118,7 @@ namespace CyroTix.Tests.App
         }
 
         /// <summary>
-        /// Job 8's history, newest first: the change of version shows the current version (1, then the new 2); a long press
+        /// The documents' history, newest first: the change of version shows the current version (1, then the new 2); a long press
         /// on the newest row publishes into the device's Download folder (the newest row then the publication), on an older
         /// checked-in row resets the document to that revision, and its Abrufen opens that revision's file.
         /// </summary>
