@@ -220,7 +220,7 @@ namespace CyroTix.Server.Network.Lib.Channel.Impl
                         var init = TransportInfoMessage.DeserialieInit(stream);
                         // Checks the protocol marker in the response header before the version is
                         // checked.
-                        if (init.Item1 != 16711901u)
+                        if (init.Item1 != TransportInfoMessage.InfoMessageId)
                             throw new IncompatibleVersionException(
                                 "communication protocol version doesn't match due wrong server/client version");
                         if (!VersionUtil.IsCompatible(init.Item2))
