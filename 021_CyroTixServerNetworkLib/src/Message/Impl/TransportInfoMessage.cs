@@ -94,11 +94,11 @@ namespace CyroTix.Server.Network.Lib.Message.Impl
                 return;
             }
 
-            var encoded = (string)Formatter.Deserialize(this._payload);
+            var processName = (string)Formatter.Deserialize(this._payload);
             var processId = (uint)Formatter.Deserialize(this._payload);
             var machineName = (string)Formatter.Deserialize(this._payload);
 
-            this._decodedPayload = new Tuple<string, uint, string>(encoded, processId, machineName);
+            this._decodedPayload = new Tuple<string, uint, string>(processName, processId, machineName);
             this._payload = null;
         }
 
