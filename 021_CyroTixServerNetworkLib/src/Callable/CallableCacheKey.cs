@@ -35,8 +35,7 @@ namespace CyroTix.Server.Network.Lib.Callable
 
         public override string ToString()
         {
-            var s = "CallableCacheKey: " + MethodName;
-            return s;
+            return "CallableCacheKey: " + MethodName;
         }
         public override int GetHashCode()
         {
