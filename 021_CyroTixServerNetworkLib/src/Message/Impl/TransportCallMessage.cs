@@ -280,8 +280,7 @@ namespace CyroTix.Server.Network.Lib.Message.Impl
                 throw new ArgumentException("unable to resolve code for: " + methodName + " on type: " + targetType);
             }
 
-            var tcall = new TransportCallMessage(Guid.NewGuid(), securityToken.Secret, currentRule, code, arguments);
-            return tcall;
+            return new TransportCallMessage(Guid.NewGuid(), securityToken.Secret, currentRule, code, arguments);
         }
 
         #endregion
