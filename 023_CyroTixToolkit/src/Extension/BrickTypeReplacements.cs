@@ -294,8 +294,7 @@ namespace CyroTix.Toolkit.Extension
             var tmp = PurgeVersionFromType.Replace(inputString, "");
             // Takes the text after the last dot; for nested types the "+" stays, so
             // "A.Outer+Inner" becomes "Outer+Inner".
-            var simpleTypeName = tmp.Split('.').Last();
-            return simpleTypeName;
+            return tmp.Split('.').Last();
         }
 
         private static string MakePrettyGenericTypeName(string inputString)
