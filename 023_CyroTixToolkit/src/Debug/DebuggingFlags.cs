@@ -8,7 +8,7 @@ namespace CyroTix.Toolkit.Debug
         /// The constant's value is the command-line switch that is looked for, not the property
         /// name.
         /// </summary>
-        public const string DisableStatistics = "ShowDebugInfo";
+        public const string ShowDebugInfoArg = "ShowDebugInfo";
 
         public const string GenericWebError = "server error occured (enable debugging information for a specific error message)";
 
@@ -21,7 +21,7 @@ namespace CyroTix.Toolkit.Debug
 
         public static void EvalCommandLine(string[] args)
         {
-            ShowDebugInfo = CommonString.ArgExist(args, DisableStatistics);
+            ShowDebugInfo = CommonString.ArgExist(args, ShowDebugInfoArg);
         }
     }
 }
