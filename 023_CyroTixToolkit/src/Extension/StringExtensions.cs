@@ -315,8 +315,8 @@ namespace CyroTix.Toolkit.Extension
 
             // der Anwender sucht also nicht nach * oder ?
             // prozent und unterstrich werden also im string escaped und für die suche wieder erzeugt
-            s = s.Replace(StarPlaceholder, '%');
-            s = s.Replace(QuestionmarkPlaceholder, '_');
+            s = s.Replace(StarPlaceholder, ProcentagePlaceholder);
+            s = s.Replace(QuestionmarkPlaceholder, UnderscorePlaceholder);
             return s;
         }
 
