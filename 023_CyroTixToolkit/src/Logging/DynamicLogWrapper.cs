@@ -38,7 +38,7 @@ namespace CyroTix.Toolkit.Logging
             // Threshold and level are Info, so Info and Error messages are written.
             hierarchy.Threshold = log4net.Core.Level.Info;
             logger.Level = log4net.Core.Level.Info;
-            _log = (ILog)new LogImpl(logger);
+            _log = new LogImpl(logger);
         }
 
         public Encoding Encoding { get; private set; }
