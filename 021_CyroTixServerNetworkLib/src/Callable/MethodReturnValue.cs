@@ -8,9 +8,9 @@ namespace CyroTix.Server.Network.Lib.Callable
 	/// </summary>
 	public class MethodReturnValue
 	{
-		public MethodReturnValue(Exception o, object returnValue)
+		public MethodReturnValue(Exception exception, object returnValue)
 		{
-			Exception = o;
+			Exception = exception;
 			ReturnValue = returnValue;
 		}
 
