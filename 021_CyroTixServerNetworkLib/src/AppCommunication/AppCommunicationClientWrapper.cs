@@ -34,7 +34,7 @@ namespace CyroTix.Server.Network.Lib.AppCommunication
             {
                 var implType = registration.Item2;
                 var apiType = registration.Item1;
-                var api = registration.Item3;
+                var filter = registration.Item3;
                 if (implType == null)
                     throw new ArgumentException("implType may not be null");
                 // apiType is checked after implType, so a null apiType throws
@@ -59,7 +59,7 @@ namespace CyroTix.Server.Network.Lib.AppCommunication
                     }
                 }
 
-                registrationTypes.Add(new AppCommunicationTypeFilter {TargetType = apiType, Filter = api});
+                registrationTypes.Add(new AppCommunicationTypeFilter {TargetType = apiType, Filter = filter});
             }
 
             var gate = CallableFactory.Call<IAppCommunication>();
@@ -81,7 +81,7 @@ namespace CyroTix.Server.Network.Lib.AppCommunication
             }
         }
 
-        public static IAppCommunicationEndPoint Register(SecurityToken securityToken, Type apiType, Type implType, IAppCommunicationFilter api = null, string installId = null, string userId = null)
+        public static IAppCommunicationEndPoint Register(SecurityToken securityToken, Type apiType, Type implType, IAppCommunicationFilter filter = null, string installId = null, string userId = null)
         {
             try
             {
@@ -113,7 +113,7 @@ namespace CyroTix.Server.Network.Lib.AppCommunication
 
                 var gate = CallableFactory.Call<IAppCommunication>();
 
-                var endpoint = gate.RegisterInternal(implProcessName, apiType, api, installId, userId);
+                var endpoint = gate.RegisterInternal(implProcessName, apiType, filter, installId, userId);
                 endpoint.SecurityToken = securityToken;
                 endpoint.OnMessage += OnMessageHandler;
 
@@ -127,7 +127,7 @@ namespace CyroTix.Server.Network.Lib.AppCommunication
             {
                 // The failure is logged with the full registration context, then rethrown
                 // unchanged.
-                LogWrapper.LogException(ex, "unable to register: " + apiType + "/" + implType + "/" + api + "/" + installId + "/" + userId);
+                LogWrapper.LogException(ex, "unable to register: " + apiType + "/" + implType + "/" + filter + "/" + installId + "/" + userId);
                 throw;
             }
         }

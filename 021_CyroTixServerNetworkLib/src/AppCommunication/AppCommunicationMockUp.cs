@@ -28,9 +28,9 @@ namespace CyroTix.Server.Network.Lib.AppCommunication
             _proxy.FakeInvoke(nameof(ResetChannel), new object[]{});
         }
 
-        public IAppCommunicationEndPoint RegisterInternal(string sourceProcess, Type apiType, IAppCommunicationFilter api, string installId, string userId)
+        public IAppCommunicationEndPoint RegisterInternal(string sourceProcess, Type apiType, IAppCommunicationFilter filter, string installId, string userId)
         {
-            return (IAppCommunicationEndPoint)_proxy.FakeInvoke(nameof(RegisterInternal), new object[] {sourceProcess, apiType, api, installId, userId});
+            return (IAppCommunicationEndPoint)_proxy.FakeInvoke(nameof(RegisterInternal), new object[] {sourceProcess, apiType, filter, installId, userId});
         }
 
         public IAppCommunicationEndPoint[] RegisterMultipleInternal(string sourceProcess, AppCommunicationTypeFilter[] apiList)

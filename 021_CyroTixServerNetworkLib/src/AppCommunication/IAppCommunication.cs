@@ -15,7 +15,7 @@ namespace CyroTix.Server.Network.Lib.AppCommunication
     {
         void ResetChannel();
 
-        IAppCommunicationEndPoint RegisterInternal(string sourceProcess, Type apiType, IAppCommunicationFilter api, string installId, string userId);
+        IAppCommunicationEndPoint RegisterInternal(string sourceProcess, Type apiType, IAppCommunicationFilter filter, string installId, string userId);
 
         IAppCommunicationEndPoint[] RegisterMultipleInternal(string sourceProcess, AppCommunicationTypeFilter[] apiList);
         
