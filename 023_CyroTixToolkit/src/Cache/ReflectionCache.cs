@@ -304,7 +304,7 @@ namespace CyroTix.Toolkit.Cache
             // Members that share a value, for example enum aliases, use the attributes of the
             // first one.
             var enumFields = fields.GroupBy((enumEntry) => (int) enumEntry.GetValue(null)).ToDictionary((group) => group.Key,
-                (group) => (object[]) TypeUtil.GetCustomAttributes(group.First(), false));
+                (group) => TypeUtil.GetCustomAttributes(group.First(), false));
 
             var enumCustomAttributes = new ThreadSafeDictionary<int, object[]>(enumFields);
             Data[tn].EnumCustomAttributes = enumCustomAttributes;
