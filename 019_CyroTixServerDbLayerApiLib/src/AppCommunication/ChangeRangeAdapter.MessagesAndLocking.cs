@@ -51,25 +51,25 @@ namespace CyroTix.Server.DbLayer.Api.Lib.AppCommunication
 			foreach (StateTableReader record in Records)
 			{
 				GlobalKey key = new GlobalKey(record.Key);
-				ChangeContainer value;
+				ChangeContainer container;
 				// Records without a container or with an empty modification set are never
 				// committed here.
-				if (ModifiedRecordsCollection.ModificationContainers.TryGetValue(key, out value) && value.Modifications.Count != 0)
+				if (ModifiedRecordsCollection.ModificationContainers.TryGetValue(key, out container) && container.Modifications.Count != 0)
 				{
-					bool flag = true;
+					bool onlyInternalFields = true;
 					DefDb defDb = record.Key.DefDb();
-					foreach (int key2 in value.Modifications.Keys)
+					foreach (int fId in container.Modifications.Keys)
 					{
-						Field field = defDb.FieldsFId(key2);
+						Field field = defDb.FieldsFId(fId);
 						// A single qualifying field id is enough to keep the record out of the
 						// list.
-						if (!(field != null && field.IsInternal && !field.IsMultiLang && key2 != 7007 && key2 != 20005))
+						if (!(field != null && field.IsInternal && !field.IsMultiLang && fId != 7007 && fId != 20005))
 						{
-							flag = false;
+							onlyInternalFields = false;
 							break;
 						}
 					}
-					if (flag)
+					if (onlyInternalFields)
 					{
 						list.Add(record);
 					}
@@ -77,7 +77,7 @@ namespace CyroTix.Server.DbLayer.Api.Lib.AppCommunication
 			}
 			foreach (StateTableReader item in list)
 			{
-				StateTableReader item2 = item;
+				StateTableReader commitRecord = item;
 				// A UTrans is committed only when its trans child also has a container and every
 				// change there is internal and not field 7007; otherwise it is skipped.
 				if (item.Type == StateTableType.UTrans)
@@ -87,14 +87,14 @@ namespace CyroTix.Server.DbLayer.Api.Lib.AppCommunication
 					{
 						throw new Exception("5803#Die Child-Bewegung der Unterbewegung darf nicht null sein!".T());
 					}
-					GlobalKey key2 = new GlobalKey(stateTableTransReader.Key);
-					ChangeContainer value;
-					if (!ModifiedRecordsCollection.ModificationContainers.TryGetValue(key2, out value) || value.Modifications.Any((KeyValuePair<int, FieldValueWithBeforeValue> m) => !stateTableTransReader.Key.DefDb().FieldsFId(m.Key).IsInternal || m.Key == 7007))
+					GlobalKey transKey = new GlobalKey(stateTableTransReader.Key);
+					ChangeContainer transContainer;
+					if (!ModifiedRecordsCollection.ModificationContainers.TryGetValue(transKey, out transContainer) || transContainer.Modifications.Any((KeyValuePair<int, FieldValueWithBeforeValue> m) => !stateTableTransReader.Key.DefDb().FieldsFId(m.Key).IsInternal || m.Key == 7007))
 					{
 						continue;
 					}
 				}
-				Commit(ref item2, session, false, restrictionOptions);
+				Commit(ref commitRecord, session, false, restrictionOptions);
 				RemoveModification(item);
 			}
 		}
@@ -133,40 +133,40 @@ namespace CyroTix.Server.DbLayer.Api.Lib.AppCommunication
 		/// </summary>
 		public IDebugViewModel GetDebugViewModel(object env)
 		{
-			List<DebugIRecordViewModel> list = new List<DebugIRecordViewModel>();
+			List<DebugIRecordViewModel> deletedRecords = new List<DebugIRecordViewModel>();
 			foreach (DeletionContainer value in _deletionContainers.Values)
 			{
 				if (value.Record is StateTableReader stateTableReader)
 				{
-					list.Add(stateTableReader.GetSmallDebugViewModel(env));
+					deletedRecords.Add(stateTableReader.GetSmallDebugViewModel(env));
 				}
 			}
-			List<Tuple<DebugIRecordViewModel, DebugIRecordViewModel>> list2 = new List<Tuple<DebugIRecordViewModel, DebugIRecordViewModel>>();
-			Dictionary<DebugIRecordViewModel, Dictionary<int, DebugFieldValueWithBeforeValueViewModel>> dictionary = new Dictionary<DebugIRecordViewModel, Dictionary<int, DebugFieldValueWithBeforeValueViewModel>>();
-			foreach (ChangeContainer value2 in ModifiedRecordsCollection.ModificationContainers.Values)
+			List<Tuple<DebugIRecordViewModel, DebugIRecordViewModel>> links = new List<Tuple<DebugIRecordViewModel, DebugIRecordViewModel>>();
+			Dictionary<DebugIRecordViewModel, Dictionary<int, DebugFieldValueWithBeforeValueViewModel>> modifiedRecords = new Dictionary<DebugIRecordViewModel, Dictionary<int, DebugFieldValueWithBeforeValueViewModel>>();
+			foreach (ChangeContainer container in ModifiedRecordsCollection.ModificationContainers.Values)
 			{
-				if (value2.Record.IsMirrorTrans)
+				if (container.Record.IsMirrorTrans)
 				{
 					continue;
 				}
-				if (value2.Record is StateTableLinkReader stateTableLinkReader)
+				if (container.Record is StateTableLinkReader stateTableLinkReader)
 				{
 					StateTableTransReader predecessor = stateTableLinkReader.GetPredecessor(this, _session);
 					StateTableTransReader successor = stateTableLinkReader.GetSuccessor(this, _session);
-					list2.Add(new Tuple<DebugIRecordViewModel, DebugIRecordViewModel>(predecessor?.GetSmallDebugViewModel(env), successor?.GetSmallDebugViewModel(env)));
+					links.Add(new Tuple<DebugIRecordViewModel, DebugIRecordViewModel>(predecessor?.GetSmallDebugViewModel(env), successor?.GetSmallDebugViewModel(env)));
 					continue;
 				}
-				Dictionary<int, FieldValueWithBeforeValue> modifications = value2.Modifications;
+				Dictionary<int, FieldValueWithBeforeValue> modifications = container.Modifications;
 				Func<KeyValuePair<int, FieldValueWithBeforeValue>, int> keySelector = (KeyValuePair<int, FieldValueWithBeforeValue> keyValuePair) => keyValuePair.Key;
-				Dictionary<int, DebugFieldValueWithBeforeValueViewModel> modifications2 = modifications.ToDictionary(keySelector, (KeyValuePair<int, FieldValueWithBeforeValue> keyValuePair) => keyValuePair.Value.GetDebugViewModel(env) as DebugFieldValueWithBeforeValueViewModel);
-				if (value2.Record is StateTableReader stateTableReader2)
+				Dictionary<int, DebugFieldValueWithBeforeValueViewModel> debugModifications = modifications.ToDictionary(keySelector, (KeyValuePair<int, FieldValueWithBeforeValue> keyValuePair) => keyValuePair.Value.GetDebugViewModel(env) as DebugFieldValueWithBeforeValueViewModel);
+				if (container.Record is StateTableReader modifiedRecord)
 				{
-					dictionary.Add(stateTableReader2.GetSmallDebugViewModel(env), modifications2);
+					modifiedRecords.Add(modifiedRecord.GetSmallDebugViewModel(env), debugModifications);
 				}
 			}
 			List<DebugIRecordViewModel> source = Records.Select((StateTableReader record) => record.GetDebugViewModel(env) as DebugIRecordViewModel).ToList();
 			List<object> saveErrors = SaveErrors.Cast<object>().ToList();
-			return new DebugChangeRangeViewModel(list, HasChanges, GetHasErrorDebug(), GetHasWarningDebug(), list2, dictionary, source, saveErrors);
+			return new DebugChangeRangeViewModel(deletedRecords, HasChanges, GetHasErrorDebug(), GetHasWarningDebug(), links, modifiedRecords, source, saveErrors);
 		}
 
 		protected void CheckAccess()
@@ -281,14 +281,14 @@ namespace CyroTix.Server.DbLayer.Api.Lib.AppCommunication
 		/// </summary>
 		public virtual bool CheckModificationsState(StateTableReader record)
 		{
-			if (_deletionContainers.TryGetValue(new GlobalKey(record.Key), out var value))
+			if (_deletionContainers.TryGetValue(new GlobalKey(record.Key), out var deletionContainer))
 			{
-				if (value.Deleting)
+				if (deletionContainer.Deleting)
 				{
 					LogWrapper.Write("Record scheduled to be deleted " + record.Key.UniqueId);
 					return false;
 				}
-				if (value.Deletion)
+				if (deletionContainer.Deletion)
 				{
 					LogWrapper.Write("Record already deleted " + record.Key.UniqueId);
 					return false;
@@ -299,20 +299,20 @@ namespace CyroTix.Server.DbLayer.Api.Lib.AppCommunication
 			{
 				return true;
 			}
-			if (value != null && !value.Created)
+			if (deletionContainer != null && !deletionContainer.Created)
 			{
-				value.Created = true;
+				deletionContainer.Created = true;
 			}
 			else
 			{
 				GlobalKey key = new GlobalKey(record.Key);
-				if (!ModifiedRecordsCollection.ModificationContainers.TryGetValue(key, out var value2))
+				if (!ModifiedRecordsCollection.ModificationContainers.TryGetValue(key, out var changeContainer))
 				{
-					value2 = new ChangeContainer(record)
+					changeContainer = new ChangeContainer(record)
 					{
 						Created = true
 					};
-					ModifiedRecordsCollection.Add(key, value2, record);
+					ModifiedRecordsCollection.Add(key, changeContainer, record);
 				}
 				UTransCache.Add(this, record);
 			}
@@ -325,49 +325,49 @@ namespace CyroTix.Server.DbLayer.Api.Lib.AppCommunication
 		/// </summary>
 		internal void MoveToDeletings(IApiSession session, StateTableReader record, RestrictionSet restrictionOptions)
 		{
-			bool flag = false;
+			bool wasDeletion = false;
 			bool deleting = false;
-			bool flag2 = false;
+			bool wasModified = false;
 			GlobalKey key = new GlobalKey(record.Key);
-			DeletionContainer value2;
-			if (ModifiedRecordsCollection.ModificationContainers.TryGetValue(key, out var value))
+			DeletionContainer deletionContainer;
+			if (ModifiedRecordsCollection.ModificationContainers.TryGetValue(key, out var changeContainer))
 			{
-				flag2 = true;
+				wasModified = true;
 				// A modified record already holds its lock, so it is removed without unlocking and
 				// not locked again.
 				ModifiedRecordsCollection.Remove(key);
 				UTransCache.Remove(this, record);
-				value2 = new DeletionContainer(value.Record)
+				deletionContainer = new DeletionContainer(changeContainer.Record)
 				{
-					Created = value.Created,
+					Created = changeContainer.Created,
 					Deleting = false,
 					Deletion = true,
-					Locked = value.Locked
+					Locked = changeContainer.Locked
 				};
-				_deletionContainers.Add(key, value2);
+				_deletionContainers.Add(key, deletionContainer);
 			}
-			else if (_deletionContainers.TryGetValue(key, out value2))
+			else if (_deletionContainers.TryGetValue(key, out deletionContainer))
 			{
-				deleting = value2.Deleting;
-				flag = value2.Deletion;
+				deleting = deletionContainer.Deleting;
+				wasDeletion = deletionContainer.Deletion;
 			}
 			else
 			{
-				value2 = new DeletionContainer(record);
-				_deletionContainers.Add(key, value2);
+				deletionContainer = new DeletionContainer(record);
+				_deletionContainers.Add(key, deletionContainer);
 				UTransCache.Remove(this, record);
 			}
-			if (flag)
+			if (wasDeletion)
 			{
 				return;
 			}
-			if (flag2)
+			if (wasModified)
 			{
 				RemoveWithoutUnlock(record);
 			}
 			// A fresh lock is taken only for records that were neither modified nor already being
 			// deleted.
-			if (!flag2 && !deleting)
+			if (!wasModified && !deleting)
 			{
 				Locking(this, record, session);
 			}
@@ -376,7 +376,7 @@ namespace CyroTix.Server.DbLayer.Api.Lib.AppCommunication
 			if (!deleting)
 			{
 				DeleteDmsLinksOfRecord(session, record, restrictionOptions);
-				value2.Deleting = true;
+				deletionContainer.Deleting = true;
 			}
 		}
 
@@ -386,41 +386,41 @@ namespace CyroTix.Server.DbLayer.Api.Lib.AppCommunication
 		/// </summary>
 		internal void MoveToDeletions(StateTableReader record)
 		{
-			bool flag = false;
+			bool wasDeletion = false;
 			GlobalKey key = new GlobalKey(record.Key);
-			DeletionContainer value2;
-			if (ModifiedRecordsCollection.ModificationContainers.TryGetValue(key, out var value))
+			DeletionContainer deletionContainer;
+			if (ModifiedRecordsCollection.ModificationContainers.TryGetValue(key, out var changeContainer))
 			{
 				ModifiedRecordsCollection.Remove(key);
 				UTransCache.Remove(this, record);
-				value2 = new DeletionContainer(value.Record)
+				deletionContainer = new DeletionContainer(changeContainer.Record)
 				{
-					Created = value.Created,
+					Created = changeContainer.Created,
 					Deleting = false,
 					Deletion = true,
-					Locked = value.Locked
+					Locked = changeContainer.Locked
 				};
-				_deletionContainers.Add(key, value2);
+				_deletionContainers.Add(key, deletionContainer);
 			}
-			else if (_deletionContainers.TryGetValue(key, out value2))
+			else if (_deletionContainers.TryGetValue(key, out deletionContainer))
 			{
-				_ = value2.Deleting;
-				flag = value2.Deletion;
+				_ = deletionContainer.Deleting;
+				wasDeletion = deletionContainer.Deletion;
 			}
 			else
 			{
-				value2 = new DeletionContainer(record)
+				deletionContainer = new DeletionContainer(record)
 				{
 					Deletion = true
 				};
-				_deletionContainers.Add(key, value2);
+				_deletionContainers.Add(key, deletionContainer);
 				UTransCache.Remove(this, record);
 			}
-			if (!flag)
+			if (!wasDeletion)
 			{
-				value2.Deletion = true;
+				deletionContainer.Deletion = true;
 			}
-			value2.Deleting = false;
+			deletionContainer.Deleting = false;
 		}
 
 		/// <summary>
@@ -439,9 +439,9 @@ namespace CyroTix.Server.DbLayer.Api.Lib.AppCommunication
 				return;
 			}
 			StateTableReader[] array2 = array;
-			foreach (StateTableReader record2 in array2)
+			foreach (StateTableReader dmsLink in array2)
 			{
-				Delete(session, restrictionOptions, false, record2);
+				Delete(session, restrictionOptions, false, dmsLink);
 			}
 		}
 
@@ -455,17 +455,17 @@ namespace CyroTix.Server.DbLayer.Api.Lib.AppCommunication
 			{
 				return;
 			}
-			DeletionContainer value = null;
+			DeletionContainer deletionContainer = null;
 			GlobalKey key = new GlobalKey(record.Key);
 			// Because of the short-circuit, the deletion set is only looked up when no
 			// modification container exists.
-			if (changeRange.ModifiedRecordsCollection.ModificationContainers.TryGetValue(key, out var value2) || changeRange._deletionContainers.TryGetValue(key, out value))
+			if (changeRange.ModifiedRecordsCollection.ModificationContainers.TryGetValue(key, out var changeContainer) || changeRange._deletionContainers.TryGetValue(key, out deletionContainer))
 			{
-				if (value2 != null && value2.Locked)
+				if (changeContainer != null && changeContainer.Locked)
 				{
 					return;
 				}
-				if (value != null && value.Locked)
+				if (deletionContainer != null && deletionContainer.Locked)
 				{
 					return;
 				}
@@ -478,8 +478,8 @@ namespace CyroTix.Server.DbLayer.Api.Lib.AppCommunication
 			}
 			try
 			{
-				ChangeRangeAdapter changeRange2 = CallableFactory.Call<IChangeRangeApi>().Locking(changeRange.InstanceId, record.Key, record.GetTimeStamp(changeRange, session), session, rulename);
-				changeRange.Insert(changeRange2, session, null);
+				ChangeRangeAdapter lockedChangeRange = CallableFactory.Call<IChangeRangeApi>().Locking(changeRange.InstanceId, record.Key, record.GetTimeStamp(changeRange, session), session, rulename);
+				changeRange.Insert(lockedChangeRange, session, null);
 			}
 			catch (LockingException)
 			{
