@@ -433,13 +433,12 @@ namespace CyroTix.Server.DbLayer.Api.Lib.AppCommunication
 			{
 				return;
 			}
-			StateTableReader[] array = CallableFactory.Call<IFilterApi>().InternalRetrieveAll(349, 86, null, new SqlArgSet { (SqlArg)new FIdArg(FKenns.ParentTableNo, 86, null, false), (SqlArg)new FIdArg(FKenns.DmsLinkZugeordGuid, record.ValueType<Guid>(this, record.Key.DefDbTableNo.Field(999), null), null, false) }, null, session, restrictionOptions);
+			StateTableReader[] array = CallableFactory.Call<IFilterApi>().InternalRetrieveAll(349, 86, null, new SqlArgSet { new FIdArg(FKenns.ParentTableNo, 86, null, false), new FIdArg(FKenns.DmsLinkZugeordGuid, record.ValueType<Guid>(this, record.Key.DefDbTableNo.Field(999), null), null, false) }, null, session, restrictionOptions);
 			if (array == null)
 			{
 				return;
 			}
-			StateTableReader[] array2 = array;
-			foreach (StateTableReader dmsLink in array2)
+			foreach (StateTableReader dmsLink in array)
 			{
 				Delete(session, restrictionOptions, false, dmsLink);
 			}
