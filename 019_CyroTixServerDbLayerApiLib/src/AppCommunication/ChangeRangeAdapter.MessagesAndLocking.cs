@@ -63,7 +63,7 @@ namespace CyroTix.Server.DbLayer.Api.Lib.AppCommunication
 						Field field = defDb.FieldsFId(fId);
 						// A single qualifying field id is enough to keep the record out of the
 						// list.
-						if (!(field != null && field.IsInternal && !field.IsMultiLang && fId != 7007 && fId != 20005))
+						if (!(field != null && field.IsInternal && !field.IsMultiLang && fId != (int)FKenns.TimeStamp && fId != 20005))
 						{
 							onlyInternalFields = false;
 							break;
@@ -89,7 +89,7 @@ namespace CyroTix.Server.DbLayer.Api.Lib.AppCommunication
 					}
 					GlobalKey transKey = new GlobalKey(stateTableTransReader.Key);
 					ChangeContainer transContainer;
-					if (!ModifiedRecordsCollection.ModificationContainers.TryGetValue(transKey, out transContainer) || transContainer.Modifications.Any((KeyValuePair<int, FieldValueWithBeforeValue> m) => !stateTableTransReader.Key.DefDb().FieldsFId(m.Key).IsInternal || m.Key == 7007))
+					if (!ModifiedRecordsCollection.ModificationContainers.TryGetValue(transKey, out transContainer) || transContainer.Modifications.Any((KeyValuePair<int, FieldValueWithBeforeValue> m) => !stateTableTransReader.Key.DefDb().FieldsFId(m.Key).IsInternal || m.Key == (int)FKenns.TimeStamp))
 					{
 						continue;
 					}
@@ -433,7 +433,7 @@ namespace CyroTix.Server.DbLayer.Api.Lib.AppCommunication
 			{
 				return;
 			}
-			StateTableReader[] array = CallableFactory.Call<IFilterApi>().InternalRetrieveAll(349, 86, null, new SqlArgSet { new FIdArg(FKenns.ParentTableNo, 86, null, false), new FIdArg(FKenns.DmsLinkZugeordGuid, record.ValueType<Guid>(this, record.Key.DefDbTableNo.Field(999), null), null, false) }, null, session, restrictionOptions);
+			StateTableReader[] array = CallableFactory.Call<IFilterApi>().InternalRetrieveAll(NamedTables.TransDmsLink, NamedTables.ObjDms, null, new SqlArgSet { new FIdArg(FKenns.ParentTableNo, NamedTables.ObjDms, null, false), new FIdArg(FKenns.DmsLinkZugeordGuid, record.ValueType<Guid>(this, record.Key.DefDbTableNo.Field(FKenns.UniqueId), null), null, false) }, null, session, restrictionOptions);
 			if (array == null)
 			{
 				return;
