@@ -497,7 +497,7 @@ public abstract partial class ChangeRangeAdapter : IDisposable, ISerializable, I
         //wenn wir eine UTrans hinzugefügt haben muss der parent aktualisiert werden
         if (parent is StateTableTransReader parentReader)
         {
-            Field stdField = parent.Key.DefDb().FieldsFId(7007);
+            Field stdField = parent.Key.DefDb().FieldsFId(FKenns.TimeStamp);
 
             parent.ValueType<DateTime>(this, stdField, session);
 
