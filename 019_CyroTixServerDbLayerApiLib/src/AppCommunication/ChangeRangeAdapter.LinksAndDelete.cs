@@ -38,15 +38,15 @@ namespace CyroTix.Server.DbLayer.Api.Lib.AppCommunication
             // Predecessor reference fields use FId 21000000 plus the predecessor's table number,
             // e.g. table 350 gives field 21000350; a record without that field is skipped
             // silently.
-            var predecessorFid = 21000000 + predecessor.Key.DefDbTableNo;
+            var predecessorFid = (int)FKenns.TransLinkOffset + predecessor.Key.DefDbTableNo;
             var predecessorField = record.Key.DefDb().FieldsFId(predecessorFid);
             if (predecessorField != null)
                 changeRange.SetValueImplicit(record, session, new FieldValue(predecessorField, predecessor.Key.UniqueId));
             // Copies the predecessor's own references to further transactions, skipping the direct
             // one already set above, and only for FIds in the 21000000 range.
-            foreach (var preFidField in predecessor.Key.DefDb().Fields.Where(f=>f.FId > 21000000 && f.FId < 22000000 && f.FId != predecessorFid))
+            foreach (var preFidField in predecessor.Key.DefDb().Fields.Where(f=>f.FId > (int)FKenns.TransLinkOffset && f.FId < 22000000 && f.FId != predecessorFid))
             {
-                var num = preFidField.FId - 21000000;
+                var num = preFidField.FId - (int)FKenns.TransLinkOffset;
                 // The offset must name a known transaction table in the predecessor's world; other
                 // fields in the range are ignored.
                 if (num <= 0 || !predecessor.Key.DefDb().World.Transes.ContainsKey(num))
@@ -147,13 +147,13 @@ namespace CyroTix.Server.DbLayer.Api.Lib.AppCommunication
                 // own predecessors are not followed here.
                 if (predecessor != null)
                 {
-                    var predecessorFid = 21000000 + predecessor.Key.DefDbTableNo;
+                    var predecessorFid = (int)FKenns.TransLinkOffset + predecessor.Key.DefDbTableNo;
                     var predecessorField = record.Key.DefDb().FieldsFId(predecessorFid);
                     if (predecessorField != null)
                         changeRange.SetValueImplicit(record, session, new FieldValue(predecessorField, predecessor.Key.UniqueId));
-                    foreach (var preFidField in predecessor.Key.DefDb().Fields.Where(f => f.FId > 21000000 && f.FId < 22000000 && f.FId != predecessorFid))
+                    foreach (var preFidField in predecessor.Key.DefDb().Fields.Where(f => f.FId > (int)FKenns.TransLinkOffset && f.FId < 22000000 && f.FId != predecessorFid))
                     {
-                        var num = preFidField.FId - 21000000;
+                        var num = preFidField.FId - (int)FKenns.TransLinkOffset;
                         if (num <= 0 || !predecessor.Key.DefDb().World.Transes.ContainsKey(num))
                             continue;
                         var recordField = record.Key.DefDb().FieldsFId(preFidField.FId);
@@ -173,7 +173,7 @@ namespace CyroTix.Server.DbLayer.Api.Lib.AppCommunication
                 // changed, whether or not a record was created.
                 if (parent is StateTableTransReader trans)
                 {
-                    var timeField = parent.Key.DefDb().FieldsFId(7007);
+                    var timeField = parent.Key.DefDb().FieldsFId(FKenns.TimeStamp);
                     var currentDateTimeChange = Callable.CallableFactory.Call<IAdminApi>()
                                             .GetCurrentDateTime();
                     SetValueImplicit(parent, session, new FieldValue(timeField, currentDateTimeChange));
@@ -184,7 +184,7 @@ namespace CyroTix.Server.DbLayer.Api.Lib.AppCommunication
             }
             else if (parent is StateTableTransReader _trans)
             {
-                var timeField = parent.Key.DefDb().FieldsFId(7007);
+                var timeField = parent.Key.DefDb().FieldsFId(FKenns.TimeStamp);
                 var currentDateTimeChange = Callable.CallableFactory.Call<IAdminApi>()
                                         .GetCurrentDateTime();
                 SetValueImplicit(parent, session, new FieldValue(timeField, currentDateTimeChange));
@@ -232,7 +232,7 @@ namespace CyroTix.Server.DbLayer.Api.Lib.AppCommunication
                 return true;
             // Clears the successor's direct reference to the predecessor, using the same 21000000
             // plus table number scheme.
-            var preField = 21000000 + predecessor.Key.DefDbTableNo;
+            var preField = (int)FKenns.TransLinkOffset + predecessor.Key.DefDbTableNo;
             var field = successor.Key.DefDb().FieldsFId(preField);
             if (field != null)
                 SetValueImplicit(successor, session, new FieldValue(field, null));
@@ -252,7 +252,7 @@ namespace CyroTix.Server.DbLayer.Api.Lib.AppCommunication
             {
                 // For table 126, the record whose personal id equals the logged-in user cannot be
                 // deleted.
-                if(record.Key.DefDbTableNo == 126)
+                if(record.Key.DefDbTableNo == NamedTables.ObjStaff)
                 {
                     if (record.Value<string>(this, FKenns.ObjCatId, session) ==
                         SecurityToken.FromThread().UserId)
