@@ -60,14 +60,14 @@ namespace CyroTix.Server.DbLayer.Api.Lib.AppCommunication
         {
             // Each flag takes its own bit, for example LockObtained and IsBroken together give
             // 0b1001 = 9. Bit 1 is set while committing, inside or outside a save context.
-            var miscBits = (byte)((LockObtained ? (1 << 3) : 0) |
-                                  (IsInCommitting ? (1 << 1) : 0) |
-                                  (IsBroken ? (1 << 0) : 0) |
-                                  (IsInSaveContext ? (1 << 4) : 0) |
-                                  (IsDead ? (1 << 2) : 0) |
-                                  (UtransListChanged ? (1 << 5) : 0) |
-                                  (_disposed ? (1 << 6) : 0) |
-                                  (_isClone ? (1 << 7) : 0)
+            var miscBits = (byte)((LockObtained ? LockObtainedBit : 0) |
+                                  (IsInCommitting ? IsInCommittingBit : 0) |
+                                  (IsBroken ? IsBrokenBit : 0) |
+                                  (IsInSaveContext ? IsInSaveContextBit : 0) |
+                                  (IsDead ? IsDeadBit : 0) |
+                                  (UtransListChanged ? UTransListChangedBit : 0) |
+                                  (_disposed ? DisposedBit : 0) |
+                                  (_isClone ? CloneBit : 0)
                             );
 
             info.AddValue("a", miscBits, typeof(byte));
