@@ -135,16 +135,16 @@ namespace CyroTix.Server.DbLayer.Api.Lib.AppCommunication
 
 			//boolean field handling via bitvector
 			var b = info.GetByte("a");
-			LockObtained = (b & (1 << 3)) == (1 << 3);
-			IsInCommitting = (b & (1 << 1)) == (1 << 1);
-			IsInSaveContext = (b & (1 << 4)) == (1 << 4);
-			IsBroken = (b & (1 << 0)) == (1 << 0);
-			IsDead = (b & (1 << 2)) == (1 << 2);
-			UtransListChanged = (b & (1 << 5)) == (1 << 5);
+			LockObtained = (b & LockObtainedBit) == LockObtainedBit;
+			IsInCommitting = (b & IsInCommittingBit) == IsInCommittingBit;
+			IsInSaveContext = (b & IsInSaveContextBit) == IsInSaveContextBit;
+			IsBroken = (b & IsBrokenBit) == IsBrokenBit;
+			IsDead = (b & IsDeadBit) == IsDeadBit;
+			UtransListChanged = (b & UTransListChangedBit) == UTransListChangedBit;
 
 			LockPriority = (LockPriority)info.GetInt32("h");
-			_isClone = (b & (1 << 7)) == (1 << 7);
-			_disposed = (b & (1 << 6)) == (1 << 6);
+			_isClone = (b & CloneBit) == CloneBit;
+			_disposed = (b & DisposedBit) == DisposedBit;
 
 			// Here the affected records are only counted for statistics. They are not assigned to
 			// this instance.
