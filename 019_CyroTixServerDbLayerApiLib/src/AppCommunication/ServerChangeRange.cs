@@ -160,14 +160,14 @@ namespace CyroTix.Server.DbLayer.Api.Lib.AppCommunication
             // save context, 0x20 utrans list changed, 0x40 disposed, 0x80 clone.
             var flags = info.GetByte("a");
 
-            LockObtained = (flags & 0x8) == 0x8;
-            IsInCommitting = (flags & 0x2) == 0x2;
-            IsInSaveContext = (flags & 0x10) == 0x10;
-            IsBroken = (flags & 0x1) == 0x1;
-            IsDead = (flags & 0x4) == 0x4;
-            UtransListChanged = (flags & 0x20) == 0x20;
-            _isClone = (flags & 0x80) == 0x80; 
-            _disposed = (flags & 0x40) == 0x40;
+            LockObtained = (flags & LockObtainedBit) == LockObtainedBit;
+            IsInCommitting = (flags & IsInCommittingBit) == IsInCommittingBit;
+            IsInSaveContext = (flags & IsInSaveContextBit) == IsInSaveContextBit;
+            IsBroken = (flags & IsBrokenBit) == IsBrokenBit;
+            IsDead = (flags & IsDeadBit) == IsDeadBit;
+            UtransListChanged = (flags & UTransListChangedBit) == UTransListChangedBit;
+            _isClone = (flags & CloneBit) == CloneBit; 
+            _disposed = (flags & DisposedBit) == DisposedBit;
 
             LockPriority = (LockPriority)info.GetInt32("h");
 
