@@ -119,11 +119,11 @@ namespace CyroTix.Server.DbLayer.Api.Lib.AppCommunication
 			// Flag byte layout: 1 = broken, 2 = committing, 4 = dead, 8 = lock obtained, 16 = in
 			// save context. For example, 10 means committing with the lock obtained.
 			var tmp = info.GetByte("a");
-			this.LockObtained = (tmp & 8) == 8;
-			this.IsInCommitting = (tmp & 2) == 2;
-			this.IsInSaveContext = (tmp & 16) == 16;
-			this.IsBroken = (tmp & 1) == 1;
-			this.IsDead = (tmp & 4) == 4;
+			this.LockObtained = (tmp & LockObtainedBit) == LockObtainedBit;
+			this.IsInCommitting = (tmp & IsInCommittingBit) == IsInCommittingBit;
+			this.IsInSaveContext = (tmp & IsInSaveContextBit) == IsInSaveContextBit;
+			this.IsBroken = (tmp & IsBrokenBit) == IsBrokenBit;
+			this.IsDead = (tmp & IsDeadBit) == IsDeadBit;
 			this.LockPriority = (LockPriority)info.GetInt32("h");
 
 			// Records are only counted for statistics and are not kept.
