@@ -290,11 +290,11 @@ namespace CyroTix.Server.DbLayer.Api.Lib.AppCommunication.Serializables.Import
                 FileLogging(logMessage);
                 var list1 = new List<ImportLogMessage> { logMessage };
                 ReportLogs(list1);
-                var list = new ImportLogMessage(LogSeverity.Info, summary);
+                var summaryMessage = new ImportLogMessage(LogSeverity.Info, summary);
                 // An empty summary ends here with success, so nothing more is written or reported.
-                if (string.IsNullOrEmpty(list.Message)) return true;
-                FileLogging(list);
-                ReportLogs(new List<ImportLogMessage> { list }, "Courier New");
+                if (string.IsNullOrEmpty(summaryMessage.Message)) return true;
+                FileLogging(summaryMessage);
+                ReportLogs(new List<ImportLogMessage> { summaryMessage }, "Courier New");
                 return true;
             }
             catch (Exception ex)
