@@ -205,8 +205,7 @@ namespace CyroTix.Server.DbLayer.Api.Lib.AppCommunication.Serializables.Import
                 // This append targets the same file and may fail again, which would escape the
                 // catch.
                 FileLogging(logMessage);
-                var list2 = new List<ImportLogMessage> { logMessage };
-                ReportLogs(list2);
+                ReportLogs(new List<ImportLogMessage> { logMessage });
                 return false;
             }
         }
@@ -288,8 +287,7 @@ namespace CyroTix.Server.DbLayer.Api.Lib.AppCommunication.Serializables.Import
                 logtext.AppendLine(LangHelper.T("7890#Import Dauer")+ " " + DurationToString(ImportEndTime - StartDateTime));
                 var logMessage = new ImportLogMessage(LogSeverity.Info, logtext.ToString());
                 FileLogging(logMessage);
-                var list1 = new List<ImportLogMessage> { logMessage };
-                ReportLogs(list1);
+                ReportLogs(new List<ImportLogMessage> { logMessage });
                 var summaryMessage = new ImportLogMessage(LogSeverity.Info, summary);
                 // An empty summary ends here with success, so nothing more is written or reported.
                 if (string.IsNullOrEmpty(summaryMessage.Message)) return true;
@@ -302,8 +300,7 @@ namespace CyroTix.Server.DbLayer.Api.Lib.AppCommunication.Serializables.Import
                 var logMessage = new ImportLogMessage(LogSeverity.Info,
                     LangHelper.T("1823#Import abgebrochen, da beim Erzeugen der Logdatei der folgender Fehler aufgetreten ist: {0}", ex.Message));
                 FileLogging(logMessage);
-                var list1 = new List<ImportLogMessage> { logMessage };
-                ReportLogs(list1);
+                ReportLogs(new List<ImportLogMessage> { logMessage });
                 return false;
             }
         }
@@ -338,8 +335,7 @@ namespace CyroTix.Server.DbLayer.Api.Lib.AppCommunication.Serializables.Import
         {
             var logMessage = CreateFormattedLogMessage(severity, message, importSourceInfo);
 
-            var list = new List<ImportLogMessage> { logMessage };
-            ReportLogs(list);
+            ReportLogs(new List<ImportLogMessage> { logMessage });
         }
 
         public void WriteLogEntryToLogFile(LogSeverity severity, string message, string importSourceInfo)
