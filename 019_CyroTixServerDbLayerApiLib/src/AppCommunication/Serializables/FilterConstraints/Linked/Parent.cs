@@ -93,11 +93,11 @@ namespace CyroTix.Server.DbLayer.Api.Lib.AppCommunication.Serializables.FilterCo
         Field field = DefUtils.Field(tableNo, 1);
         sqlParameterCollection.Add(new FieldValue(field, _parentUniqueId));
         sqlBuilder.AppendFormat("((#ColumnName({0}, {1})# = @field{2} AND ", tableNo, field.FId, sqlParameterCollection.Count - 1);
-        Field field2 = DefUtils.Field(tableNo, 4);
-        sqlParameterCollection.Add(new FieldValue(field2, parentDefDb.TableNo));
-        sqlBuilder.AppendFormat("#ColumnName({0}, {1})# = @field{2} AND ", tableNo, field2.FId, sqlParameterCollection.Count - 1);
-        Field field3 = DefUtils.Field(tableNo, 7901);
-        sqlBuilder.AppendFormat("(#ColumnName({0}, {1})# IS NULL OR #ColumnName({0}, {1})# = 0))", tableNo, field3.FId);
+        Field parentTableField = DefUtils.Field(tableNo, 4);
+        sqlParameterCollection.Add(new FieldValue(parentTableField, parentDefDb.TableNo));
+        sqlBuilder.AppendFormat("#ColumnName({0}, {1})# = @field{2} AND ", tableNo, parentTableField.FId, sqlParameterCollection.Count - 1);
+        Field templateFlagField = DefUtils.Field(tableNo, 7901);
+        sqlBuilder.AppendFormat("(#ColumnName({0}, {1})# IS NULL OR #ColumnName({0}, {1})# = 0))", tableNo, templateFlagField.FId);
 
         sqlBuilder.AppendFormat(")");
       }
