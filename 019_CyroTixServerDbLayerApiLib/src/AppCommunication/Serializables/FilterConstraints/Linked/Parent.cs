@@ -90,13 +90,13 @@ namespace CyroTix.Server.DbLayer.Api.Lib.AppCommunication.Serializables.FilterCo
       {
         // Objects with TypCatalog == guid:
 
-        Field field = DefUtils.Field(tableNo, 1);
+        Field field = DefUtils.Field(tableNo, FKenns.ParentUniqueId);
         sqlParameterCollection.Add(new FieldValue(field, _parentUniqueId));
         sqlBuilder.AppendFormat("((#ColumnName({0}, {1})# = @field{2} AND ", tableNo, field.FId, sqlParameterCollection.Count - 1);
-        Field parentTableField = DefUtils.Field(tableNo, 4);
+        Field parentTableField = DefUtils.Field(tableNo, FKenns.ParentTableNo);
         sqlParameterCollection.Add(new FieldValue(parentTableField, parentDefDb.TableNo));
         sqlBuilder.AppendFormat("#ColumnName({0}, {1})# = @field{2} AND ", tableNo, parentTableField.FId, sqlParameterCollection.Count - 1);
-        Field templateFlagField = DefUtils.Field(tableNo, 7901);
+        Field templateFlagField = DefUtils.Field(tableNo, FKenns.FlagTemplate);
         sqlBuilder.AppendFormat("(#ColumnName({0}, {1})# IS NULL OR #ColumnName({0}, {1})# = 0))", tableNo, templateFlagField.FId);
 
         sqlBuilder.AppendFormat(")");
@@ -104,7 +104,7 @@ namespace CyroTix.Server.DbLayer.Api.Lib.AppCommunication.Serializables.FilterCo
       else if (parentDefDb is DefDbTrans)
       {
         // Objects with parent guid:
-        Field field = DefUtils.Field(tableNo, 1);
+        Field field = DefUtils.Field(tableNo, FKenns.ParentUniqueId);
         sqlParameterCollection.Add(new FieldValue(field, _parentUniqueId));
         // Trans children compare column 20000 with the parent id; field 1 only supplies the
         // parameter type.
