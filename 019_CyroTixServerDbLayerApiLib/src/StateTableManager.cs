@@ -70,8 +70,8 @@ namespace CyroTix.Server.DbLayer.Api.Lib {
             if (data is StateTableTransData stateTableTransData) {
                 return new StateTableTransReader(stateTableTransData);
             }
-            if (data is StateTableUTransData stateTableTransData2) {
-                return new StateTableUTransReader(stateTableTransData2);
+            if (data is StateTableUTransData stateTableUTransData) {
+                return new StateTableUTransReader(stateTableUTransData);
             }
             if (data is StateTableLinkData stateTableLinkData) {
                 return new StateTableLinkReader(stateTableLinkData);
