@@ -1152,9 +1152,9 @@ namespace CyroTix.Server.DbLayer.Api.Lib.AppCommunication.Api
                     }
 
                     StateTableTransReader transRecord = null;
-                    if (wsRecord is StateTableTransReader transRecord2)
+                    if (wsRecord is StateTableTransReader wsTransRecord)
                     {
-                        transRecord = transRecord2;
+                        transRecord = wsTransRecord;
 
                         parentTableNo = transRecord.GetParentTableNo(session);
                         tableNo = db.TableNo;
