@@ -524,10 +524,10 @@ namespace CyroTix.Server.DbLayer.Api.Lib.AppCommunication.Serializables.FromServ
             else
             {
                 GlobalKey key = new GlobalKey(Key);
-                List<UTransCacheItem> list2;
-                if (changeRange.UTransCache.TryGet(key, out list2))
+                List<UTransCacheItem> cacheItems;
+                if (changeRange.UTransCache.TryGet(key, out cacheItems))
                 {
-                    var uTransCacheItem = list2.FirstOrDefault(item => item.TableNo == utransTblNo);
+                    var uTransCacheItem = cacheItems.FirstOrDefault(item => item.TableNo == utransTblNo);
                     if (uTransCacheItem != null)
                     {
                         foreach (var added in uTransCacheItem.Added)
