@@ -246,9 +246,9 @@ namespace CyroTix.Server.DbLayer.Api.Lib.AppCommunication
                 return true;
             }
 
-            var changeRangeErrorRepsolution = changeRange.GetMessagesInternal();
+            var messages = changeRange.GetMessagesInternal();
 
-            if (changeRangeErrorRepsolution != null && changeRangeErrorRepsolution.Count > 0)
+            if (messages != null && messages.Count > 0)
             {
                 return true;
             }
