@@ -75,13 +75,9 @@ namespace CyroTix.Vfm.Common.Network
                     }).Add(messageId);
             }
 
-            var eventOne = new AutoResetEvent(false);
-
-            EventMessageHook hook = new EventMessageHook { Ev = eventOne };
-
             // Registering an id that already exists replaces the older hook, and its waiter is
             // never signalled.
-            MessageHooks[messageId] = hook;
+            MessageHooks[messageId] = new EventMessageHook { Ev = new AutoResetEvent(false) };
         }
 
         public void UnregisterHook(ICommunicationChannel channel, Guid messageId)
