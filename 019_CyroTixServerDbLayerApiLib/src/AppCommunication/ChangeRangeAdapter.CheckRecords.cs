@@ -144,14 +144,14 @@ namespace CyroTix.Server.DbLayer.Api.Lib.AppCommunication {
                 if (mods != null && mods.ContainsKey((int)FKenns.UniqueId)) {
                     Field field = defDb.FieldsFId(FKenns.UniqueId);
                     AddMessage(checkRecord, field.FId,
-                        new FieldCheckMessage(true, 10003, field, "1818#UniqueId darf nicht verändert werden"));
+                        new FieldCheckMessage(true, FieldCheckMessage.UniqueIdMayNeverBeChanged, field, "1818#UniqueId darf nicht verändert werden"));
                 }
                 // The primary-key message is raised only for address records that already existed
                 // before this change range. New records may set their key freely.
                 if (mods != null && !IsRecordCreated(checkRecord) && defDb.TableNo == (int)NewTables.CatAddress &&
                     mods.ContainsKey(defDb.PkField.FId)) {
                     AddMessage(checkRecord, defDb.PkField.FId,
-                        new FieldCheckMessage(true, 10002, defDb.PkField, "1819#Der Primarschlüssel darf nicht verändert werden"));
+                        new FieldCheckMessage(true, FieldCheckMessage.PrimaryKeyMayNeverBeChanged, defDb.PkField, "1819#Der Primarschlüssel darf nicht verändert werden"));
                 }
 
                 foreach (Field field in defDb.Fields) {
@@ -198,7 +198,7 @@ namespace CyroTix.Server.DbLayer.Api.Lib.AppCommunication {
                         object testValueReformat = field.FormatLhToDb(modification.Value);
                         if (testValueReformat.ToString().Length > field.Length.Value)
                             AddMessage(checkRecord, field.FId,
-                                new FieldCheckMessage(true, 10008, field,
+                                new FieldCheckMessage(true, FieldCheckMessage.FieldContentTooLong, field,
                                     LangHelper.T("5056#Feldinhalt \"{0}\" von Feld \"{1}.{2}\" ({3}.{4}) zu lang. Erlaubt sind {5} Zeichen.",
                                         testValueReformat, field.Table.Name, field.Name, field.Table.TableNo, field.FId, field.Length.Value)));
                     }
@@ -291,7 +291,7 @@ namespace CyroTix.Server.DbLayer.Api.Lib.AppCommunication {
                         : checkRecord.Value<string>(this, field, session);
                     if (!LoginRegEx.Match(value).Success)
                         AddMessage(checkRecord, (int)FKenns.UserName,
-                            new FieldCheckMessage(true, 10004, field, $"{LangHelper.T("4004#Der Benutzername enthält ungültige Zeichen")}{field.Name} ({defDb.Name})"));
+                            new FieldCheckMessage(true, FieldCheckMessage.InvalidCharInUserName, field, $"{LangHelper.T("4004#Der Benutzername enthält ungültige Zeichen")}{field.Name} ({defDb.Name})"));
                 }
                 if (checkRecord.Key.DefDbTableNo == NamedTables.ObjDms && mods.ContainsKey((int)FKenns.DmsDokumentDateiname)) //Kann für andere Zieltypen erweitert werden
                 {
