@@ -385,7 +385,7 @@ namespace CyroTix.Server.DbLayer.Api.Lib.AppCommunication
 			{
 				AddMessage(checkRecord, field.FId, new FieldCheckMessage(
 					true,
-					10010,
+					FieldCheckMessage.MustBeUnique,
 					field,
 					LangHelper.T(
 						"7534#Der Wert in diesem Feld wird bereits verwendet, muss aber eindeutig sein. Tabelle: {0} Feld-Id: {1}",
@@ -553,7 +553,7 @@ namespace CyroTix.Server.DbLayer.Api.Lib.AppCommunication
 					value);
 
 				AddMessage(record, field.FId, new FieldCheckMessage(true,
-					10011, field, msg, e.Message));
+					FieldCheckMessage.WrongUserEntry, field, msg, e.Message));
 			}
 		}
 
