@@ -27,7 +27,7 @@ namespace CyroTix.Server.DbLayer.Api.Lib.AppCommunication.Serializables.FilterCo
         throw new ArgumentNullException("parent");
 
       DefDb parentDefDb = parent.Key.DefDb();
-      var idField = DefUtils.Field(parent.Key.DefDbTableNo, 999);
+      var idField = DefUtils.Field(parent.Key.DefDbTableNo, FKenns.UniqueId);
 
       // A missing id becomes Guid.Empty below, which matches no real parent.
       Guid? uid = parent.ValueType<Guid>(changeRange, idField, session);
@@ -49,7 +49,7 @@ namespace CyroTix.Server.DbLayer.Api.Lib.AppCommunication.Serializables.FilterCo
             return;
           }
 
-          idField = DefUtils.Field(typeCatalog.Key.DefDbTableNo, 999);
+          idField = DefUtils.Field(typeCatalog.Key.DefDbTableNo, FKenns.UniqueId);
 
           switch (transChild.TransFromTypeCatalog)
           {
