@@ -151,7 +151,7 @@ namespace CyroTix.Server.DbLayer.Api.Lib.AppCommunication.Serializables.FromServ
         public int GetMandantId(ChangeRangeAdapter changeRange, IApiSession session)
         {
             // If field 550 has no value, the result is 0.
-            return this.ValueType<int>(changeRange, DefUtils.Field(this.Key.DefDbTableNo, 550), session) ?? 0;
+            return this.ValueType<int>(changeRange, DefUtils.Field(this.Key.DefDbTableNo, FKenns.MandatorId), session) ?? 0;
         }
         public IRecord Copy(IApiSession session, LockPriority lockPriority, ChangeRangeAdapter changeRange = null, RestrictionSet restrictionOptions = null)
         {
