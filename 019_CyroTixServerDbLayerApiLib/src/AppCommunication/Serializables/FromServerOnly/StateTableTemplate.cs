@@ -154,7 +154,7 @@ namespace CyroTix.Server.DbLayer.Api.Lib.AppCommunication.Serializables.FromServ
 		/// </summary>
 		public int GetMandantId(ChangeRangeAdapter changeRange, IApiSession session)
 		{
-			return this.ValueType<int>(changeRange, DefUtils.Field(this.Key.DefDbTableNo, 550), session) ?? 0;
+			return this.ValueType<int>(changeRange, DefUtils.Field(this.Key.DefDbTableNo, FKenns.MandatorId), session) ?? 0;
 		}
 
 		public T Value<T>(ChangeRangeAdapter cr, IField field, IApiSession session, RestrictionSet restrictionOptions = null) where T : class
