@@ -121,7 +121,7 @@ namespace CyroTix.Server.DbLayer.Api.Lib.AppCommunication.Serializables.FromServ
                     continue;
                 // Field 1 holds the owning record's unique id; only non-template records owned by
                 // this record are added, and Contains keeps duplicates of database rows out.
-                var transKlassRef = transReader.ValueType<Guid>(cr, 1, session);
+                var transKlassRef = transReader.ValueType<Guid>(cr, FKenns.ParentUniqueId, session);
                 var isTemplate = transReader.IsTemplate(cr, session);
                 if (transKlassRef == Key.UniqueId && !isTemplate && !result.Contains(transReader))
                     result.Add(transReader);
