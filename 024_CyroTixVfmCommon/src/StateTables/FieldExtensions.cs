@@ -975,33 +975,33 @@ namespace CyroTix.Vfm.Common.StateTables
 			}
 
 			// faszination SPALTENNAME bzw FId und Tatsache das FId und SPALTENNAME nicht verglichen werden können
-			if (field.FId == 999 || field.FId == 7002)
+			if (field.FId == (int)FKenns.UniqueId || field.FId == (int)FKenns.VariantId)
 			{
 				return value;
 			}
 
 			// Every field id from 100000 to 200000 inclusive stores 0 instead of null, whatever
 			// its field type.
-			if (field.FId >= 100000 && field.FId <= 200000)
+			if (field.FId >= (int)FKenns.SpeedUpColumnOffset && field.FId <= (int)FKenns.SpeedUpColumnMax)
 			{
 				return value ?? 0;
 			}
 
-			if (field.FId == 550)
+			if (field.FId == (int)FKenns.MandatorId)
 			{
 				// The unboxing cast only works if IsValueCompliant left an int or null here; any
 				// other boxed type throws InvalidCastException.
 				return (int?)value ?? 0;
 			}
 
-			if (field.FId == 7007 || field.FId == 20899)
+			if (field.FId == (int)FKenns.TimeStamp || field.FId == (int)FKenns.CrTimeStamp)
 			{
 				// A null value for these ids is stored as the current local time, so each call can
 				// write a different value.
 				return (DateTime?)value ?? DateTime.Now;
 			}
 
-			if (field.FId == 7902 || field.FId == 7903 || field.FId == 7900)
+			if (field.FId == (int)FKenns.FlagHidden || field.FId == (int)FKenns.FlagLocked || field.FId == (int)FKenns.FlagDeleted)
 			{
 				// Parses the value's text with the thread's current culture; text that is not an
 				// integer throws FormatException.
