@@ -386,7 +386,7 @@ namespace CyroTix.Server.DbLayer.Api.Lib.AppCommunication.Serializables.Import
         public DateTime GetTimeStamp(ChangeRangeAdapter changeRange, IApiSession session)
         {
             object val;
-            if (!Values.TryGetValue(7007, out val))
+            if (!Values.TryGetValue((int)FKenns.TimeStamp, out val))
             {
                 return DateTime.Now;
             }
@@ -467,7 +467,7 @@ namespace CyroTix.Server.DbLayer.Api.Lib.AppCommunication.Serializables.Import
             get
             {
                 object mId;
-                Values.TryGetValue(550, out mId);
+                Values.TryGetValue((int)FKenns.MandatorId, out mId);
                 int val;
                 int.TryParse(mId?.ToString(), out val);
                 return val;
@@ -661,7 +661,7 @@ namespace CyroTix.Server.DbLayer.Api.Lib.AppCommunication.Serializables.Import
         {
             get
             {
-                if (!Values.ContainsKey(7007) || Values[7007] == null)
+                if (!Values.ContainsKey((int)FKenns.TimeStamp) || Values[(int)FKenns.TimeStamp] == null)
                 {
                     return DateTime.Now;
                 }
