@@ -349,7 +349,7 @@ namespace CyroTix.Server.DbLayer.Api.Lib.AppCommunication
 
 			FieldCheckMessage fieldCheckMessage = null;
 			// check for password guidelines
-			if (record.Key.DefDbTableNo == 126 && values != null)
+			if (record.Key.DefDbTableNo == NamedTables.ObjStaff && values != null)
 			{
 				var paswordValueField = values
 					.FirstOrDefault(v => v.FId == (int)FKenns.PersonalPassword);
@@ -410,7 +410,7 @@ namespace CyroTix.Server.DbLayer.Api.Lib.AppCommunication
 			// remove old password guidelines message
 			// this must be done locally to correctly set all messages updated
 
-			if (record.Key.DefDbTableNo == 126)
+			if (record.Key.DefDbTableNo == NamedTables.ObjStaff)
 			{
 				// Any previous guideline message is removed before a new one is added. Without
 				// this, a stale message would remain after the password is fixed.
@@ -425,7 +425,7 @@ namespace CyroTix.Server.DbLayer.Api.Lib.AppCommunication
 
 			// The remaining code runs only when a password was sent on table 126 and passed the
 			// guidelines.
-			if (fieldCheckMessage != null || record.Key.DefDbTableNo != 126 || values == null || values.FirstOrDefault(v => v.FId == (int)FKenns.PersonalPassword) == null)
+			if (fieldCheckMessage != null || record.Key.DefDbTableNo != NamedTables.ObjStaff || values == null || values.FirstOrDefault(v => v.FId == (int)FKenns.PersonalPassword) == null)
 			{
 				return ret.Status;
 			}
@@ -476,7 +476,7 @@ namespace CyroTix.Server.DbLayer.Api.Lib.AppCommunication
 
 			FieldCheckMessage fieldCheckMessage = null;
 			// check for password guidelines
-			if (record.Key.DefDbTableNo == 126 && values != null)
+			if (record.Key.DefDbTableNo == NamedTables.ObjStaff && values != null)
 			{
 				// This block mirrors CheckAndSetIsCardChanged. The two copies must be changed
 				// together.
@@ -522,7 +522,7 @@ namespace CyroTix.Server.DbLayer.Api.Lib.AppCommunication
 
 			// remove old password guidelines message
 			// this must be done locally to correctly set all messages updated
-			if (record.Key.DefDbTableNo == 126)
+			if (record.Key.DefDbTableNo == NamedTables.ObjStaff)
 			{
 				this.RemoveMessage(record, (int)FKenns.PersonalPassword);
 			}
@@ -533,7 +533,7 @@ namespace CyroTix.Server.DbLayer.Api.Lib.AppCommunication
 				this.AddMessage(record, (int)FKenns.PersonalPassword, fieldCheckMessage);
 			}
 
-			if (fieldCheckMessage != null || record.Key.DefDbTableNo != 126 || values == null || values.FirstOrDefault(v => v.FId == (int)FKenns.PersonalPassword) == null)
+			if (fieldCheckMessage != null || record.Key.DefDbTableNo != NamedTables.ObjStaff || values == null || values.FirstOrDefault(v => v.FId == (int)FKenns.PersonalPassword) == null)
 			{
 				return ret.Status;
 			}
