@@ -82,19 +82,19 @@ namespace CyroTix.Server.DbLayer.Api.Lib.AppCommunication.Serializables.FilterCo
       {
         // Field 999 is written without a default value argument in both the name and value
         // placeholders.
-        if (FId == 999)
+        if (FId == (int)FKenns.UniqueId)
           sqlBuilder.AppendFormat("#ColumnName({0}, {1})#", DefDbTableNo, FId);
         else
           sqlBuilder.AppendFormat("#ColumnName({0}, {1}, {2})#", DefDbTableNo, FId, field.DefaultValue());
         sqlBuilder.Append(" = ");
-        if (FId == 999)
+        if (FId == (int)FKenns.UniqueId)
           sqlBuilder.AppendFormat("#ColumnValue({0}, {1}, {2})#", tableNo, field.FId, field.DefaultValue());
         else
           sqlBuilder.AppendFormat("#ColumnValue({0}, {1}, {2}, {3})#", tableNo, field.FId, field.DefaultValue(), field.DefaultValue());
       }
       else
       {
-        if (FId == 999)
+        if (FId == (int)FKenns.UniqueId)
           sqlBuilder.AppendFormat("#ColumnName({0}, {1})#", DefDbTableNo, FId);
         else
           sqlBuilder.AppendFormat("#ColumnName({0}, {1}, {2})#", DefDbTableNo, FId, field.DefaultValue());
@@ -102,7 +102,7 @@ namespace CyroTix.Server.DbLayer.Api.Lib.AppCommunication.Serializables.FilterCo
         // The operator goes between column and value; parameter numbering relies on adding the
         // parameter before taking Count - 1.
         Compare.Evaluate(tableNo, sqlBuilder, sqlParameterCollection);
-        if (FId == 999)
+        if (FId == (int)FKenns.UniqueId)
         {
           sqlParameterCollection.Add(new FieldValue(field, Value));
           sqlBuilder.AppendFormat("#ColumnValue({0}, {1}, @field{2})#", tableNo, field.FId, sqlParameterCollection.Count - 1);
