@@ -125,7 +125,7 @@ namespace CyroTix.Server.DbLayer.Api.Lib.AppCommunication
                 Field field = record.Key.DefDb().FieldsFId(value.FId);
                 // Fields unknown to the main-side definition, and field id 999, are skipped
                 // silently.
-                if (field == null || field.FId == 999) continue;
+                if (field == null || field.FId == (int)FKenns.UniqueId) continue;
 
                 if (isTrans)
                     {
