@@ -59,7 +59,7 @@ namespace CyroTix.Server.DbLayer.Api.Lib.AppCommunication {
         var firstOrReNullRecValue=record.Value<object>(null, field, session);
         // Mandatory check on the record's current values, done before the per-field checks, with
         // field 1000 left out.
-        if (field.IsMandatory&&field.FId!=1000&&!field.IsFilled(firstOrReNullRecValue))
+        if (field.IsMandatory&&field.FId!=(int)FKenns.PrimaryKey&&!field.IsFilled(firstOrReNullRecValue))
           AddMessage(record, field.FId, new FieldCheckMessage(true, FieldCheckMessage.MandatoryFieldNotFilled, field, LangHelper.T("1820#Pflichtfeld nicht gefüllt: ")+field.Name+" ("+record.Key.DefDb().Name+")"));
       }
       var noneExistingCatalogFids=new List<NonExistingCatalogFId>();
