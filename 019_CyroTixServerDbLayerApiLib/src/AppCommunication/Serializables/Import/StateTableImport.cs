@@ -474,7 +474,7 @@ namespace CyroTix.Server.DbLayer.Api.Lib.AppCommunication.Serializables.Import
             }
             set
             {
-                Values[550] = value;
+                Values[(int)FKenns.MandatorId] = value;
             }
         }
 
