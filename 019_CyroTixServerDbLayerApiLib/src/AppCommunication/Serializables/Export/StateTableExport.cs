@@ -129,7 +129,7 @@ namespace CyroTix.Server.DbLayer.Api.Lib.AppCommunication.Serializables.Export
 
 			// A field-550 value that does not parse as an int gives MandantId 0; a missing or null
 			// value also leaves it at 0.
-			object mandantIdVal = Value(550);
+			object mandantIdVal = Value((int)FKenns.MandatorId);
 			if (mandantIdVal != null)
 			{
 				int result;
@@ -137,7 +137,7 @@ namespace CyroTix.Server.DbLayer.Api.Lib.AppCommunication.Serializables.Export
 			}
 
 			// Field 999 must hold a Guid; a missing or null value makes this cast throw.
-			Key = new StateTableKey(DefDb, DefDbObjCat, (Guid)Value(999));
+			Key = new StateTableKey(DefDb, DefDbObjCat, (Guid)Value((int)FKenns.UniqueId));
 		}
 
 		/// <summary>
@@ -159,8 +159,8 @@ namespace CyroTix.Server.DbLayer.Api.Lib.AppCommunication.Serializables.Export
 
 			// SetValue needs ColumDescrs and Values to be filled, so it has to come after the loop
 			// above.
-			SetValue(999, Guid.NewGuid());
-			Key = new StateTableKey(DefDb, DefDbObjCat, (Guid)Value(999));
+			SetValue((int)FKenns.UniqueId, Guid.NewGuid());
+			Key = new StateTableKey(DefDb, DefDbObjCat, (Guid)Value((int)FKenns.UniqueId));
 		}
 
 		/// <summary>
