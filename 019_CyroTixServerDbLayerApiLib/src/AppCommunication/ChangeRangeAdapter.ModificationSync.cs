@@ -2,6 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using CyroTix.DefLib.Access.Db;
+using CyroTix.DefLib.Common.Enum;
 using CyroTix.Server.DbLayer.Api.Lib.Util;
 using CyroTix.Server.Network.Lib.AppCommunication;
 using CyroTix.Server.DbLayer.Api.Lib.AppCommunication.Api;
@@ -181,7 +182,7 @@ namespace CyroTix.Server.DbLayer.Api.Lib.AppCommunication
             {
                 changeContainer.Modifications = recordModifications;
                 changeContainer.Created = isCreated;
-                if (recordModifications.ContainsKey(20000)) UTransCache.Move(this, record);
+                if (recordModifications.ContainsKey((int)FKenns.OtransGuid)) UTransCache.Move(this, record);
             }
             else
             {
@@ -585,7 +586,7 @@ namespace CyroTix.Server.DbLayer.Api.Lib.AppCommunication
                     _dbOldRecValues.Add(fid, val.ValueBefore);
                 }
 
-                if (val.FId == 20000)
+                if (val.FId == (int)FKenns.OtransGuid)
                 {
                     UTransCache.Move(this, lockRecord);
                 }
