@@ -4,6 +4,7 @@ using System.Linq;
 using System.Runtime.Serialization;
 using System.Text.RegularExpressions;
 using CyroTix.DefLib.Access.Db;
+using CyroTix.DefLib.Common.Enum;
 using CyroTix.MultiLang;
 using CyroTix.Server.DbLayer.Api.Lib.AppCommunication.Enum;
 using CyroTix.Server.DbLayer.Api.Lib.AppCommunication.Interfaces;
@@ -131,7 +132,7 @@ namespace CyroTix.Server.DbLayer.Api.Lib.AppCommunication
         /// </summary>
         public List<StateTableReader> GetExcludedRecords()
         {
-            return ModifiedRecordsCollection.ModificationContainers.Where(modification => modification.Value.Modifications.Count == 1 && modification.Value.Modifications.First().Key == 2853 && modification.Value.Record is StateTableReader).Select(modification => (StateTableReader)modification.Value.Record).ToList();
+            return ModifiedRecordsCollection.ModificationContainers.Where(modification => modification.Value.Modifications.Count == 1 && modification.Value.Modifications.First().Key == (int)FKenns.UtransSortOrder && modification.Value.Record is StateTableReader).Select(modification => (StateTableReader)modification.Value.Record).ToList();
         }
 
         /// <summary>
