@@ -26,13 +26,13 @@ namespace CyroTix.Server.DbLayer.Api.Lib.AppCommunication.Serializables.Import
 
         public static ImportHeaderAttributes FromList(ImportSourceHeaderAttributesList list)
         {
-            var list2 = list?.ToList();
+            var attributes = list?.ToList();
             // A null list gives null here, unlike the constructor of ImportDataContext, which
             // substitutes an empty set.
-            if(list2 == null) return null;
+            if(attributes == null) return null;
 
             var hAttrs = new ImportHeaderAttributes();
-            foreach (var keyValue in list2)
+            foreach (var keyValue in attributes)
             {
                 hAttrs.Set(keyValue.Key, keyValue.Value);
             }
