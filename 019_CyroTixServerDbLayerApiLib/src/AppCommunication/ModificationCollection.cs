@@ -111,8 +111,7 @@ namespace CyroTix.Server.DbLayer.Api.Lib.AppCommunication
 
             // This is a hard cast, so a non-mirror record that is not a StateTableReader throws
             // here, after its container has already been stored.
-            var itemRead = (StateTableReader) irecord;
-            this.ModifiedRecords.Add(itemRead);
+            this.ModifiedRecords.Add((StateTableReader) irecord);
         }
 
         public void Remove(GlobalKey key)
@@ -127,8 +126,7 @@ namespace CyroTix.Server.DbLayer.Api.Lib.AppCommunication
 
                 // The as-cast yields null for other types. Removing null from the list then finds
                 // nothing and changes nothing.
-                var itemRead = changeContainer.Record as StateTableReader;
-                this.ModifiedRecords.Remove(itemRead);
+                this.ModifiedRecords.Remove(changeContainer.Record as StateTableReader);
             }
         }
 
