@@ -1037,8 +1037,7 @@ namespace CyroTix.Server.DbLayer.Api.Lib.Util
             DefGuard.IsTrans("transTblNo should be a trans tableNo", transTblNo);
 
             // The second parent travels in the double-sided other-parent slot.
-            var record = Create(cr, session, restrictions, transTblNo, parent, predecessor, null, secondParent, uniqueId);
-            return (StateTableTransReader)record;
+            return (StateTableTransReader)Create(cr, session, restrictions, transTblNo, parent, predecessor, null, secondParent, uniqueId);
         }
 
         /// <summary>
@@ -1057,8 +1056,7 @@ namespace CyroTix.Server.DbLayer.Api.Lib.Util
             Guard.NotNull("cr may never be empty", cr);
             DefGuard.IsObjCat("objTblNo should be an object tableNo", objTblNo);
 
-            var record = Create(cr, session, restrictions, objTblNo, newUniqueId: newUniqueId, clientId: clientId);
-            return (StateTableObjCatReader)record;
+            return (StateTableObjCatReader)Create(cr, session, restrictions, objTblNo, newUniqueId: newUniqueId, clientId: clientId);
         }
 
         /// <summary>
