@@ -330,8 +330,7 @@ namespace CyroTix.Server.DbLayer.Api.Lib.AppCommunication.Serializables.FromServ
 		public StateTableReader GetObject(ChangeRangeAdapter changeRange, IApiSession session)
 		{
 			var oTrans = GetOTrans(changeRange, session);
-			var parent = oTrans?.Parent(changeRange, session);
-			return parent;
+			return oTrans?.Parent(changeRange, session);
 		}
 
 		/// @AppAPI
