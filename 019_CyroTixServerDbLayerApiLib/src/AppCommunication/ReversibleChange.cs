@@ -359,7 +359,7 @@ namespace CyroTix.Server.DbLayer.Api.Lib.AppCommunication
                     // Implicit values map to the unmirrored trans table. Check maps to the main
                     // record's table instead.
                     val.DefDbTableNo = ((DefDbTrans)record.Key.DefDb()).UnmirroredTrans.TableNo;
-                    val.FId = (int)((DefDbTrans)record.Key.DefDb()).MainFieldsFId((FKenns)val.FId).FId;
+                    val.FId = ((DefDbTrans)record.Key.DefDb()).MainFieldsFId((FKenns)val.FId).FId;
                     }
                 record = ((StateTableTransReader)record).MainSide;
                 }
