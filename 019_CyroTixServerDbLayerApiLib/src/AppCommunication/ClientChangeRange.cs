@@ -635,7 +635,7 @@ namespace CyroTix.Server.DbLayer.Api.Lib.AppCommunication
 		}
 		public override void SetIsCardChanged(IEnumerable<IRecord> records, bool flag)
 		{
-			var ch = CallableFactory.Call<IChangeRangeApi>().SetMultipleIsCardChange(InstanceId, records.Select(r => (StateTableKey)r.Key).ToList(), flag);
+			var ch = CallableFactory.Call<IChangeRangeApi>().SetMultipleIsCardChange(InstanceId, records.Select(r => r.Key).ToList(), flag);
 			Replace(ch, null, true);
 		}
 
