@@ -125,7 +125,7 @@ namespace CyroTix.Server.DbLayer.Api.Lib.AppCommunication
                 Field field = record.Key.DefDb().FieldsFId(value.FId);
                 // Fields unknown to the main-side definition, and field id 999, are skipped
                 // silently.
-                if (field == null || field.FId == 999) continue;
+                if (field == null || field.FId == (int)FKenns.UniqueId) continue;
 
                 if (isTrans)
                     {
@@ -359,7 +359,7 @@ namespace CyroTix.Server.DbLayer.Api.Lib.AppCommunication
                     // Implicit values map to the unmirrored trans table. Check maps to the main
                     // record's table instead.
                     val.DefDbTableNo = ((DefDbTrans)record.Key.DefDb()).UnmirroredTrans.TableNo;
-                    val.FId = (int)((DefDbTrans)record.Key.DefDb()).MainFieldsFId((FKenns)val.FId).FId;
+                    val.FId = ((DefDbTrans)record.Key.DefDb()).MainFieldsFId((FKenns)val.FId).FId;
                     }
                 record = ((StateTableTransReader)record).MainSide;
                 }

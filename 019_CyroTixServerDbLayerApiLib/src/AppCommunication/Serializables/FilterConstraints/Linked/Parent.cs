@@ -27,7 +27,7 @@ namespace CyroTix.Server.DbLayer.Api.Lib.AppCommunication.Serializables.FilterCo
         throw new ArgumentNullException("parent");
 
       DefDb parentDefDb = parent.Key.DefDb();
-      var idField = DefUtils.Field(parent.Key.DefDbTableNo, 999);
+      var idField = DefUtils.Field(parent.Key.DefDbTableNo, FKenns.UniqueId);
 
       // A missing id becomes Guid.Empty below, which matches no real parent.
       Guid? uid = parent.ValueType<Guid>(changeRange, idField, session);
@@ -49,7 +49,7 @@ namespace CyroTix.Server.DbLayer.Api.Lib.AppCommunication.Serializables.FilterCo
             return;
           }
 
-          idField = DefUtils.Field(typeCatalog.Key.DefDbTableNo, 999);
+          idField = DefUtils.Field(typeCatalog.Key.DefDbTableNo, FKenns.UniqueId);
 
           switch (transChild.TransFromTypeCatalog)
           {
@@ -90,21 +90,21 @@ namespace CyroTix.Server.DbLayer.Api.Lib.AppCommunication.Serializables.FilterCo
       {
         // Objects with TypCatalog == guid:
 
-        Field field = DefUtils.Field(tableNo, 1);
+        Field field = DefUtils.Field(tableNo, FKenns.ParentUniqueId);
         sqlParameterCollection.Add(new FieldValue(field, _parentUniqueId));
         sqlBuilder.AppendFormat("((#ColumnName({0}, {1})# = @field{2} AND ", tableNo, field.FId, sqlParameterCollection.Count - 1);
-        Field field2 = DefUtils.Field(tableNo, 4);
-        sqlParameterCollection.Add(new FieldValue(field2, parentDefDb.TableNo));
-        sqlBuilder.AppendFormat("#ColumnName({0}, {1})# = @field{2} AND ", tableNo, field2.FId, sqlParameterCollection.Count - 1);
-        Field field3 = DefUtils.Field(tableNo, 7901);
-        sqlBuilder.AppendFormat("(#ColumnName({0}, {1})# IS NULL OR #ColumnName({0}, {1})# = 0))", tableNo, field3.FId);
+        Field parentTableField = DefUtils.Field(tableNo, FKenns.ParentTableNo);
+        sqlParameterCollection.Add(new FieldValue(parentTableField, parentDefDb.TableNo));
+        sqlBuilder.AppendFormat("#ColumnName({0}, {1})# = @field{2} AND ", tableNo, parentTableField.FId, sqlParameterCollection.Count - 1);
+        Field templateFlagField = DefUtils.Field(tableNo, FKenns.FlagTemplate);
+        sqlBuilder.AppendFormat("(#ColumnName({0}, {1})# IS NULL OR #ColumnName({0}, {1})# = 0))", tableNo, templateFlagField.FId);
 
         sqlBuilder.AppendFormat(")");
       }
       else if (parentDefDb is DefDbTrans)
       {
         // Objects with parent guid:
-        Field field = DefUtils.Field(tableNo, 1);
+        Field field = DefUtils.Field(tableNo, FKenns.ParentUniqueId);
         sqlParameterCollection.Add(new FieldValue(field, _parentUniqueId));
         // Trans children compare column 20000 with the parent id; field 1 only supplies the
         // parameter type.
