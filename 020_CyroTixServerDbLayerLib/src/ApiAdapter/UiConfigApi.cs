@@ -490,7 +490,6 @@ namespace CyroTix.Server.DbLayer.Lib.ApiAdapter
                     {
                         // to avoid huge configurations which could block the whole economy
                         // we simply delete a config which is huge cause its definitively wrong.
-                        // #50039
                         ConfigurationDelete(clientName, typeName, "", userDependant, mandantid, isMachineDependant);
 
                         return null;
