@@ -105,9 +105,9 @@ namespace CyroTix.Server.DbLayer.Lib.ApiAdapter
                 StateTableReader record = sourceKey.Retrieve(session, restrictions, changeRange);
                 SqlArgSet args = new SqlArgSet
                 {
-                    new FIdArg((FKenns) 9201, mnd, null, false),
-                    new FIdArg((FKenns) 9202, sourceKey.DefDbTableNo, null, false),
-                    new FIdArg((FKenns) 9204, record.ValueType<Guid>(changeRange, (FKenns) 999, session), null, false),
+                    new FIdArg(FKenns.DmsLinkZugeordneterMandant, mnd, null, false),
+                    new FIdArg(FKenns.DmsLinkZugeordneteTabelle, sourceKey.DefDbTableNo, null, false),
+                    new FIdArg(FKenns.DmsLinkZugeordGuid, record.ValueType<Guid>(changeRange, FKenns.UniqueId, session), null, false),
                     new FIdArg((FKenns) 9021, "V", null, false)
                 };
                 string filter = FilterApiHelper.BuildAnd(349, args.Cast<FIdArg>().ToArray());
@@ -136,7 +136,7 @@ namespace CyroTix.Server.DbLayer.Lib.ApiAdapter
             // they are added here by matching their owner id against the source key. Without this,
             // links added earlier in the same change set would not be copied.
             targetLinks.AddRange(changedLinks
-                                           .Where(record => record.ValueType<Guid>(changeRange, (FKenns) 9204, session) == (sourceKey.UniqueId))
+                                           .Where(record => record.ValueType<Guid>(changeRange, FKenns.DmsLinkZugeordGuid, session) == (sourceKey.UniqueId))
                                            .Where(record => !targetLinks.Exists(stored => stored.Key.UniqueId == record.Key.UniqueId))
                                            .Cast<StateTableTransReader>()
                                            .ToList());
@@ -154,9 +154,9 @@ namespace CyroTix.Server.DbLayer.Lib.ApiAdapter
             {
                 SqlArgSet args = new SqlArgSet
                 {
-                    new FIdArg((FKenns) 9201, mnd, null, false),
-                    new FIdArg((FKenns) 9202, targetKey.DefDbTableNo, null, false),
-                    new FIdArg((FKenns) 9204, targetRecord.ValueType<Guid>(changeRange, (FKenns) 999, session), null, false),
+                    new FIdArg(FKenns.DmsLinkZugeordneterMandant, mnd, null, false),
+                    new FIdArg(FKenns.DmsLinkZugeordneteTabelle, targetKey.DefDbTableNo, null, false),
+                    new FIdArg(FKenns.DmsLinkZugeordGuid, targetRecord.ValueType<Guid>(changeRange, FKenns.UniqueId, session), null, false),
                     new FIdArg((FKenns) 9021, "V", null, false)
                 };
                 string filter = FilterApiHelper.BuildAnd(349, args.Cast<FIdArg>().ToArray());
@@ -176,7 +176,7 @@ namespace CyroTix.Server.DbLayer.Lib.ApiAdapter
             }
 
             sourceLinks.AddRange(changedLinks.Where(record =>
-                    record.ValueType<Guid>(changeRange, (FKenns) 9204, session) == (targetKey.UniqueId))
+                    record.ValueType<Guid>(changeRange, FKenns.DmsLinkZugeordGuid, session) == (targetKey.UniqueId))
                     .Cast<StateTableTransReader>());
 
             DefDb linkDef = DefUtils.DefDb(349);
@@ -260,7 +260,7 @@ namespace CyroTix.Server.DbLayer.Lib.ApiAdapter
             // Only the first matching row is read. If several rows share the search value, which
             // one is used is not fixed, because there is no ordering.
             Statement statement = new Statement(
-            "SELECT TOP 1 " + db.FieldsFId((FKenns) 550).ColumnName + " FROM " + db.DbTable + " WHERE "
+            "SELECT TOP 1 " + db.FieldsFId(FKenns.MandatorId).ColumnName + " FROM " + db.DbTable + " WHERE "
                     + db.FieldsFId(fid).ColumnName + " = " + "@p0",
                 new Dictionary<string, object> { { "@p0", search } });
             using (DataSetRecordSet recordSet = CallableFactory.Call<IRecordApi>().InternalExecuteQuery(statement, null, -1, -1, false))
