@@ -150,7 +150,7 @@ namespace CyroTix.Server.Configuration.Lib.SvoTreeComponents.Model.Designs
       var newItems = new List<Design>();
       foreach (Editor item in Items.OfType<Editor>())
       {
-        var newItem = (Editor) item.CloneEditor();
+        var newItem = item.CloneEditor();
         // Item targets are copied as is, independent of setTargetStrings, which only governs the
         // panel target.
         newItem.TargetString = item.TargetString;
