@@ -197,7 +197,7 @@ namespace CyroTix.Server.DbLayer.Lib.ApiAdapter
                     break;
                 case StateTableType.UTrans:
                 {
-                    StateTableTransReader targetAsTrans = (StateTableTransReader) ((StateTableUTransReader) targetRecord).AsTrans(changeRange, session);
+                    StateTableTransReader targetAsTrans = ((StateTableUTransReader) targetRecord).AsTrans(changeRange, session);
                     // A UTrans record is handled through its Trans form. The key is replaced as
                     // well, so the new links point to the Trans record and not to the UTrans one.
                     targetRecord = targetAsTrans;
