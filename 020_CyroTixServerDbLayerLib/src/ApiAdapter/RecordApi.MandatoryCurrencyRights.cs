@@ -128,7 +128,7 @@ namespace CyroTix.Server.DbLayer.Lib.ApiAdapter
 
         public void ExecuteRuleCurrencyConversion(StateTableKey key, Guid crId, IApiSession session, params FieldValue[] vals)
         {
-            var changeRange = (ServerChangeRange)ChangeRangeManager.GetChangeRange(crId);
+            var changeRange = ChangeRangeManager.GetChangeRange(crId);
             var record = key.Retrieve(session, SecurityToken.FromThread().GetRestrictionOptions(), changeRange);
             var defDb = record.Key.DefDb();
             var additionalFields = new List<FieldValue>();
