@@ -310,7 +310,7 @@ namespace CyroTix.Server.DbLayer.Lib.ApiAdapter
             return FilterStateTableReaders(changeRange, session, followers, sqlArgs);
           }
 
-          var filterType = (int)defno.Value;
+          var filterType = defno.Value;
           var filtered = TraverseFollowers(session, currentRecordUniqueId, currentRecordTblNo, restrictionOptions)
             .Where(follower => (follower != null) && (follower.Key.DefDbTableNo == filterType));
           // Saved matches come first, then pending ones. Distinct removes records reached both
