@@ -47,7 +47,7 @@ namespace CyroTix.Server.DbLayer.Lib.Util {
         /// Returns false as soon as one sub-rule stops; errornousRuleName is never left null on a
         /// normal return, but stays null if an exception escapes.
         /// </summary>
-        internal static bool IngRule(string callerFuncName, string lhRule, IAppContext appContext, object[] ruleParams, out string errornousRuleName, Tuple<int, int?, IAppContext, bool>[] subRules = null, params object[] funcArgs) {
+        internal static bool RuleWithStop(string callerFuncName, string lhRule, IAppContext appContext, object[] ruleParams, out string errornousRuleName, Tuple<int, int?, IAppContext, bool>[] subRules = null, params object[] funcArgs) {
             if (appContext == null)
                 throw new ArgumentNullException("appContext");
 
@@ -103,7 +103,7 @@ namespace CyroTix.Server.DbLayer.Lib.Util {
                 } else {
                     foreach (var rule in subRules) {
                         var nextLhRule = lhRule;
-                        // As in IngRule, a flagged sub-rule gets the unlinked rule in place of the
+                        // As in RuleWithStop, a flagged sub-rule gets the unlinked rule in place of the
                         // deleted rule.
                         if (rule.Item4 && lhRule == "0.Data.Deleted") {
                             nextLhRule = "0.Data.Unlinked";

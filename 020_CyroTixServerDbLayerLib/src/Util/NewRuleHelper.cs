@@ -157,7 +157,7 @@ namespace CyroTix.Server.DbLayer.Lib.Util
 
                             // The rule name reported back is whatever rule the logging call names
                             // as failing, which may differ from the top-level rule.
-                            bool success = Logging.IngRule("Validate", r.Item1, context, null, out errRulename, options2);
+                            bool success = Logging.RuleWithStop("Validate", r.Item1, context, null, out errRulename, options2);
 
                             changeRange.SetOptions(options);
                             List<SysError> errors = new List<SysError>();
@@ -254,7 +254,7 @@ namespace CyroTix.Server.DbLayer.Lib.Util
                     var options = RuleHelper.RuleRedirector(session, changeRange, record, (cr, key, RecordState) => RuleHelper.BuildRecordContext(key, cr, RecordState, session, restrictionOptions), restrictionOptions, false, session.ToCommit.Values.Select(v => v.Item1).ToList(), true);
                     // A failing rule or an abort flagged on the session rolls back the whole SQL
                     // transaction and stops at once.
-                    if (!Logging.IngRule("Commit", "0.Data.Unlinking", context, null, out ruleName, options) || session.IsAborted)
+                    if (!Logging.RuleWithStop("Commit", "0.Data.Unlinking", context, null, out ruleName, options) || session.IsAborted)
                     {
                         session.SqlExecutionHandle.Rollback();
                         return false;
@@ -291,7 +291,7 @@ namespace CyroTix.Server.DbLayer.Lib.Util
                     }
 
                     var options = RuleHelper.RuleRedirector(session, changeRange, record, (cr, key, RecordState) => RuleHelper.BuildRecordContext(key, cr, RecordState, session, restrictionOptions), null, true, session.ToCommit.Values.Select(v => v.Item1).ToList(), true);
-                    if (!Logging.IngRule("Commit", "0.Data.Committing", context, null, out ruleName, options) || session.IsAborted)
+                    if (!Logging.RuleWithStop("Commit", "0.Data.Committing", context, null, out ruleName, options) || session.IsAborted)
                     {
                         session.SqlExecutionHandle.Rollback();
                         return false;

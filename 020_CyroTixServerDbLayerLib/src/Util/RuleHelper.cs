@@ -424,12 +424,12 @@ namespace CyroTix.Server.DbLayer.Lib.Util
 				// with the general Creating rule by &=, so either rule can block creation.
 				if (predecessor != null)
 				{
-					allowed = Logging.IngRule("RuleHelper.Creating", "0.Data.CreatingSuccessor", context, new object[] {"predecessor", predecessor}, out ruleSource, RuleRedirector(session, changeRange, record, (cr, key, r) => BuildCheckContext(key, changeRange, r, change, session, false, restrictionOptions), restrictionOptions, false, null, false), record);
+					allowed = Logging.RuleWithStop("RuleHelper.Creating", "0.Data.CreatingSuccessor", context, new object[] {"predecessor", predecessor}, out ruleSource, RuleRedirector(session, changeRange, record, (cr, key, r) => BuildCheckContext(key, changeRange, r, change, session, false, restrictionOptions), restrictionOptions, false, null, false), record);
 					// Commit after each rule stage so the next stage sees the records that the
 					// earlier rules changed.
 					change.Commit(changeRange, session, restrictionOptions);
 				}
-				allowed &= Logging.IngRule("RuleHelper.Creating", "0.Data.Creating", context, new object[] {"predecessor", predecessor}, out ruleSource, RuleRedirector(session, changeRange, record, (cr, key, r) => BuildCheckContext(key, changeRange, r, change, session, false, restrictionOptions), restrictionOptions, false, null, false), record);
+				allowed &= Logging.RuleWithStop("RuleHelper.Creating", "0.Data.Creating", context, new object[] {"predecessor", predecessor}, out ruleSource, RuleRedirector(session, changeRange, record, (cr, key, r) => BuildCheckContext(key, changeRange, r, change, session, false, restrictionOptions), restrictionOptions, false, null, false), record);
 				change.Commit(changeRange, session, restrictionOptions);
 				// A plain false from a rule produces error 9002 with the rule source. An exception
 				// from a rule replaces change.Errors with the errors it carries.
@@ -522,7 +522,7 @@ namespace CyroTix.Server.DbLayer.Lib.Util
 				var securityToken = SecurityToken.FromThread();
 				string ruleSource;
 				var context = BuildSeriesContext(record.Key, securityToken, changeRange, record, template, change, session, restrictionOptions);
-				result = Logging.IngRule("RuleHelper.UpdateSeriesElement", "0.Data.UpdateSeriesElement", context, new object[] {"seriestemplate", template}, out ruleSource, RuleRedirector(session, changeRange, record, (cr, key, r) => BuildSeriesContext(key, securityToken, cr, r, template, change, session, restrictionOptions), restrictionOptions, true, null, false), record);
+				result = Logging.RuleWithStop("RuleHelper.UpdateSeriesElement", "0.Data.UpdateSeriesElement", context, new object[] {"seriestemplate", template}, out ruleSource, RuleRedirector(session, changeRange, record, (cr, key, r) => BuildSeriesContext(key, securityToken, cr, r, template, change, session, restrictionOptions), restrictionOptions, true, null, false), record);
 				change.Commit(changeRange, session, restrictionOptions);
 			}
 			catch (Exception exce)
@@ -598,7 +598,7 @@ namespace CyroTix.Server.DbLayer.Lib.Util
 			// Moving uses the plain record context, which has no change, so Moving rules can only
 			// veto the move and cannot edit records.
 			var context = BuildRecordContext(record.Key, changeRange, record, session, restrictionOptions);
-			return Logging.IngRule("RuleHelper.Moving", "0.Data.Moving", context, new object[] {"sourceparent", oldParent, "destparent", newParent}, out ruleSource, RuleRedirector(session, changeRange, record, (cr, k, r) => BuildRecordContext(k, cr, r, session, restrictionOptions), restrictionOptions, true, null, false), record);
+			return Logging.RuleWithStop("RuleHelper.Moving", "0.Data.Moving", context, new object[] {"sourceparent", oldParent, "destparent", newParent}, out ruleSource, RuleRedirector(session, changeRange, record, (cr, k, r) => BuildRecordContext(k, cr, r, session, restrictionOptions), restrictionOptions, true, null, false), record);
 		}
 
 		/// <summary>
