@@ -66,7 +66,7 @@ namespace CyroTix.Server.DbLayer.Lib.ApiAdapter
             {
                 NewRuleHelper.Prepare(changeRange, session, restrictionOptions);
 
-                if (!NewRuleHelper.Validate(session, changeRange, out string perscase, options, restrictionOptions))
+                if (!NewRuleHelper.Validate(session, changeRange, out string errRulename, options, restrictionOptions))
 
                 {
                     if (changeRange.GetHasError())
@@ -75,8 +75,8 @@ namespace CyroTix.Server.DbLayer.Lib.ApiAdapter
 
                         throw new CheckErrorException(LangHelper.T("9913#Validierungsfehler"), errors);
                     }
-                    var niceNamespace = RuleNamespaceManager.GetNiceNamespace(perscase);
-                    throw new AbortDataRuleException(ApiCallResult.Error, string.IsNullOrEmpty(niceNamespace) ? perscase : niceNamespace, 0);
+                    var niceNamespace = RuleNamespaceManager.GetNiceNamespace(errRulename);
+                    throw new AbortDataRuleException(ApiCallResult.Error, string.IsNullOrEmpty(niceNamespace) ? errRulename : niceNamespace, 0);
                 }
 
                 //ifTrans Optimization 
