@@ -137,8 +137,7 @@ namespace CyroTix.Server.Configuration.Lib.SvoTreeComponents.Model
                 {
                     return new DynamicConfigurationModel(); //empty model
                 }
-                DynamicConfigurationModel dcm = XmlSerializerCache.Deserialize<DynamicConfigurationModel>(xmlString);
-                return dcm;
+                return XmlSerializerCache.Deserialize<DynamicConfigurationModel>(xmlString);
             }
             catch (Exception exc)
             {
