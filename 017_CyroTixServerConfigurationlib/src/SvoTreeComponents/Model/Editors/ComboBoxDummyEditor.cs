@@ -50,8 +50,7 @@ namespace CyroTix.Server.Configuration.Lib.SvoTreeComponents.Model.Editors
             }
 
             // "a;b;c" gives "a"; Split always yields at least one element.
-            var returnValue = DefaultValue.Split(';').FirstOrDefault();
-            return returnValue;
+            return DefaultValue.Split(';').FirstOrDefault();
         }
 
 
