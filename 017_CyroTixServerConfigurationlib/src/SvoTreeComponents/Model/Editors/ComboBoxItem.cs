@@ -40,8 +40,7 @@ namespace CyroTix.Server.Configuration.Lib.SvoTreeComponents.Model.Editors
                 return string.Empty;
             }
 
-            var returnValue = DefaultValue.Split(';').FirstOrDefault();
-            return returnValue;
+            return DefaultValue.Split(';').FirstOrDefault();
         }
 
         private bool _isSelected;
