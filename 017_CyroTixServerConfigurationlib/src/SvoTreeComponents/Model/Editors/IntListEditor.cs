@@ -47,8 +47,7 @@ namespace CyroTix.Server.Configuration.Lib.SvoTreeComponents.Model.Editors
             try
             {
                 // Bricket hatte nach menschlichen Fehlern unter Umständen "|" statt "," verwendet.
-                var val = DefaultValue.Split(new[] { "|", "," }, StringSplitOptions.RemoveEmptyEntries).Select(Int32.Parse).ToList();
-                return val;
+                return DefaultValue.Split(new[] { "|", "," }, StringSplitOptions.RemoveEmptyEntries).Select(Int32.Parse).ToList();
             }
             catch (Exception)
             {
