@@ -61,7 +61,7 @@ namespace CyroTix.DBLayer.Traditional.API
 
                 ChangeRangeAdapter? cr = env.Find<IChangeRange>(RuleArgNames.ChangeRange) as ChangeRangeAdapter;
 
-                // #21078: Gib Stammsätze zurück, wenn dies aufgrund der Transaktionshierarchie erlaubt ist
+                // Gib Stammsätze zurück, wenn dies aufgrund der Transaktionshierarchie erlaubt ist
                 // Ihr stellt euch jetzt die Frage, ob damit die komplette StateTables-Konzept umgeworfen wird. Nein, tut es nicht.
                 // Wir liefern hier einfach keine Kodaten
                 if (null == rs) rs = new RestrictionSet();
@@ -101,8 +101,6 @@ namespace CyroTix.DBLayer.Traditional.API
                 // see the pending state first.
                 if (cr != null)
                 {
-                    // buf: 0000185465
-                    // #19031:
                     // Wir holen für diese Bedingung zuerst einen Datensatz, bei dem die Suchendbedingung gematched wird.
                     IRecord? found = cr.Records.FirstOrDefault(r => r.Key.DefDbTableNo == defNo && Equals(r.Value<object>(cr, fId, session), search));
 
