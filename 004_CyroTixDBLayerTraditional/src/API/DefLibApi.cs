@@ -480,7 +480,7 @@ namespace CyroTix.DBLayer.Traditional.API
         ///</summary>
         /// <param name="env">Context</param>
         /// <param name="transDbTableNo">UTrans Das die TableNo des Utrans (kann auch direkt als Select gelesen werden)</param>
-        ///<param name="transDbTableChildParentTableNo">Ticket #84840 Articles are in multiple define tables. Its not possible to decide from the given transDbTableNo to which define table the transDbTableNo is assigned. So we have to add the calling define table number.</param>
+        ///<param name="transDbTableChildParentTableNo">Articles are in multiple define tables. Its not possible to decide from the given transDbTableNo to which define table the transDbTableNo is assigned. So we have to add the calling define table number.</param>
         ///<returns></returns>
         public IList<int> GetOTransTableNumbers(IAppContext env, int transDbTableNo, int transDbTableChildParentTableNo)
         {
