@@ -831,7 +831,7 @@ namespace CyroTix.DBLayer.Traditional.Serie
                         case IntervalTypes.Yearly:
                             // Multiplying by add turns the same comparison into "past the last
                             // day" going forward and "before the first day" going backward.
-                            if ((int)planDate.Day * add > (int)endIntervalDate.Day * add)
+                            if (planDate.Day * add > endIntervalDate.Day * add)
                                 nextLoop = true;
                             break;
                     }
