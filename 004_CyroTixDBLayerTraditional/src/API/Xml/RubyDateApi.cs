@@ -13,15 +13,15 @@ namespace CyroTix.DBLayer.Traditional.API.Xml
         {
             var culture = cultureInfo == null ? CultureInfo.InvariantCulture : new CultureInfo(cultureInfo);
             // ParseExact throws when the input does not match the format exactly.
-            var dace = DateTime.ParseExact(dateString, dateInputFormat, culture);
-            return dace.ToString(dateOutputFormat);
+            var date = DateTime.ParseExact(dateString, dateInputFormat, culture);
+            return date.ToString(dateOutputFormat);
         }
 
         public DateTime ParseDate(string dateString, string dateInputFormat, string cultureInfo = null)
         {
             var culture = cultureInfo == null ? CultureInfo.InvariantCulture : new CultureInfo(cultureInfo);
-            var dace = DateTime.ParseExact(dateString, dateInputFormat, culture);
-            return dace;
+            var date = DateTime.ParseExact(dateString, dateInputFormat, culture);
+            return date;
         }
     }
 }
