@@ -20,8 +20,7 @@ namespace CyroTix.DBLayer.Traditional.API.Xml
         public DateTime ParseDate(string dateString, string dateInputFormat, string cultureInfo = null)
         {
             var culture = cultureInfo == null ? CultureInfo.InvariantCulture : new CultureInfo(cultureInfo);
-            var date = DateTime.ParseExact(dateString, dateInputFormat, culture);
-            return date;
+            return DateTime.ParseExact(dateString, dateInputFormat, culture);
         }
     }
 }
