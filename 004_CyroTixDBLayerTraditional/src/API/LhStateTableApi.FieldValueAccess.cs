@@ -164,8 +164,7 @@ namespace CyroTix.DBLayer.Traditional.API
                         {
                             // Int32.Parse uses the current culture, and any failure, including
                             // overflow past int range, falls into the catch.
-                            var intData = Int32.Parse(value.ToString());
-                            return intData;
+                            return Int32.Parse(value.ToString());
                         }
                         catch
                         {
@@ -184,8 +183,7 @@ namespace CyroTix.DBLayer.Traditional.API
                     {
                         try
                         {
-                            var longData = long.Parse(value.ToString());
-                            return longData;
+                            return long.Parse(value.ToString());
                         }
                         catch
                         {
