@@ -243,9 +243,7 @@ namespace CyroTix.DBLayer.Traditional.API
         return false;
 
       // An error number of zero counts as no error, so a list of only such entries gives false.
-      var res = sysErrors.Any(se => se.ErrorNumber != 0);
-
-      return res;
+      return sysErrors.Any(se => se.ErrorNumber != 0);
     }
 
     public string ErrorDescriptionEx(IAppContext env, IList<SysError> errors)
