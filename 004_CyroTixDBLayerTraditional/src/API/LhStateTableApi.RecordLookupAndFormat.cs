@@ -234,8 +234,7 @@ namespace CyroTix.DBLayer.Traditional.API
 
                 // -1 is passed when there is no parent catalog.
                 int transNo = ifTransObjCatDefNo ?? -1;
-                IRecord? ret = CallableFactory.Call<IFilterApi>().InternalRetrieveFirst(defNo, transNo, sqlStmt, qArgs, fids, session, rs, false, false);
-                return ret;
+                return CallableFactory.Call<IFilterApi>().InternalRetrieveFirst(defNo, transNo, sqlStmt, qArgs, fids, session, rs, false, false);
             }
             catch (Exception e)
             {
