@@ -389,8 +389,7 @@ namespace CyroTix.DBLayer.Traditional.API
         var api = CallableFactory.Call<IFilterApi>();
         // Only the time-of-day is removed from date, so any time on a day matches the same
         // records. The transType argument is always passed, even when the clause does not use it.
-        IRecord statetableReader = api.InternalRetrieveFirst(defNoTrans, objCatRecord.Key.DefDbTableNo, where, new SqlArgSet { new SqlArg("parg", parg), new SqlArg("transType", transType), new SqlArg("dt", date.Date) }, null, env.Find<IApiSession>(RuleArgNames.Session), restriction, false, false);
-        return statetableReader;
+        return api.InternalRetrieveFirst(defNoTrans, objCatRecord.Key.DefDbTableNo, where, new SqlArgSet { new SqlArg("parg", parg), new SqlArg("transType", transType), new SqlArg("dt", date.Date) }, null, env.Find<IApiSession>(RuleArgNames.Session), restriction, false, false);
       }
       catch (Exception x)
       {
