@@ -323,9 +323,7 @@ namespace CyroTix.DBLayer.Traditional.API
             }
 
             // The readers are copied into a new list typed as IRecord.
-            var resultRecords = stateTableReaders.Select(r => (IRecord)r).ToList();
-
-            return resultRecords;
+            return stateTableReaders.Select(r => (IRecord)r).ToList();
         }
 
         #endregion
