@@ -170,9 +170,7 @@ namespace CyroTix.DBLayer.Traditional.API
 			if (fieldOfTransDatum == null)
 				return null;
 
-			object obj = StateTableAccess.GetFieldValue<object>(env, fId, transDatum);
-
-			return obj;
+			return StateTableAccess.GetFieldValue<object>(env, fId, transDatum);
 
 		}
 
