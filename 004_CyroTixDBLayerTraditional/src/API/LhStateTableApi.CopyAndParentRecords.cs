@@ -319,8 +319,7 @@ namespace CyroTix.DBLayer.Traditional.API
             try
             {
                 var range = env.Find<IChangeRange>(RuleArgNames.ChangeRange) as ChangeRangeAdapter;
-                var transResult = ((StateTableUTransReader)record).GetParent(range, env.Find<IApiSession>(RuleArgNames.Session));
-                return transResult;
+                return ((StateTableUTransReader)record).GetParent(range, env.Find<IApiSession>(RuleArgNames.Session));
             }
             catch (Exception ex)
             {
