@@ -334,21 +334,21 @@ namespace CyroTix.DBLayer.Traditional.API
                 // These record types receive their values through SetValueImplicit and return true
                 // at once, without the change-range check and without the test for a deleted
                 // record.
-                if (record is StateTableTemplate rAgntItem)
+                if (record is StateTableTemplate templateRecord)
                 {
-                    rAgntItem.SetValueImplicit(null, null, items);
+                    templateRecord.SetValueImplicit(null, null, items);
                     return true;
                 }
 
-                if (record is StateTableImport rAgntItem2)
+                if (record is StateTableImport importRecord)
                 {
-                    rAgntItem2.SetValueImplicit(null, null, items);
+                    importRecord.SetValueImplicit(null, null, items);
                     return true;
                 }
 
-                if (record is StateTableExport rAgntItem4)
+                if (record is StateTableExport exportRecord)
                 {
-                    rAgntItem4.SetValueImplicit(null, null, items);
+                    exportRecord.SetValueImplicit(null, null, items);
                     return true;
                 }
             }
