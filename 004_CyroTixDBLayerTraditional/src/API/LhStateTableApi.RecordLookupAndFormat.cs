@@ -180,7 +180,7 @@ namespace CyroTix.DBLayer.Traditional.API
                     }
 
                     // For field 999 no tenant condition is added.
-                    if (fId != 999)
+                    if (fId != (int)FKenns.UniqueId)
                     {
                         // When no client was given, or global data is enabled, rows of the tenant
                         // and global rows with tenant 0 both match. An explicit client without
@@ -207,7 +207,7 @@ namespace CyroTix.DBLayer.Traditional.API
                     };
 
                     // For field 999 no tenant condition is added here either.
-                    if (fId != 999)
+                    if (fId != (int)FKenns.UniqueId)
                     {
                         // A global catalog only holds tenant 0 rows, so the tenant filter is fixed
                         // to 0.
@@ -296,7 +296,7 @@ namespace CyroTix.DBLayer.Traditional.API
             RestrictionSet? restrictionSet = RestrictionSet.GetRestrictionOptions(SecurityToken.FromThread());
 
             // A Guid search is passed as text and matched against key field 999.
-            return CallableFactory.Call<IRecordApi>().GetObjCatFieldValue(defNo, fId, search.ToString(), 999, instanceId, restrictionSet, session);
+            return CallableFactory.Call<IRecordApi>().GetObjCatFieldValue(defNo, fId, search.ToString(), (int)FKenns.UniqueId, instanceId, restrictionSet, session);
         }
 
         public string FormatRecord(IAppContext env, IRecord? record, string format, bool ignoreBogus)
