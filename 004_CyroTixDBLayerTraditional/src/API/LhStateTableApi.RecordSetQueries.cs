@@ -376,7 +376,7 @@ namespace CyroTix.DBLayer.Traditional.API
       }
       var restriction = RestrictionSet.GetRestrictionOptions(SecurityToken.FromThread());
       // Field 999 of the obj/cat record supplies the Guid compared with the trans parent column.
-      var parg = StateTableAccess.GetFieldValueType<Guid>(env, 999, objCatRecord);
+      var parg = StateTableAccess.GetFieldValueType<Guid>(env, (int)FKenns.UniqueId, objCatRecord);
 
       // A record matches when date lies in its range, both ends inclusive. The ToDate column is
       // compared with <= and the FromDate column with >=, so the stored column contents decide
