@@ -116,7 +116,7 @@ namespace CyroTix.DBLayer.Traditional.API
 
 			// The sheet's Guid is read from field 999 and is matched against the parent Guid
 			// column of the transaction table.
-			Field field = DefUtils.Field(objCatSheet.Key.DefDbTableNo, 999);
+			Field field = DefUtils.Field(objCatSheet.Key.DefDbTableNo, (int)FKenns.UniqueId);
 			Guid? guidOfObjCatSheet = objCatSheet.ValueType<Guid>(changeRangeAdapter, field, env.Find<IApiSession>(RuleArgNames.Session));
 
 			StateTableReader transDatum;
