@@ -120,11 +120,11 @@ namespace CyroTix.DBLayer.Traditional.API
             // Past the checks above, the record must be a StateTableReader. Any other IRecord
             // makes this cast throw outside the try block.
             var str = ((StateTableReader)record);
-            var isk = env.Find<IApiSession>(RuleArgNames.Session);
+            var session = env.Find<IApiSession>(RuleArgNames.Session);
             var changeRange = StateTableAccess.ChangeRangeFromEnv(env);
             try
             {
-                return CallableFactory.Call<IRecordApi>().GenerateSequenceNo(str, fId, seqNoDef, restrictions, changeRange, isk);
+                return CallableFactory.Call<IRecordApi>().GenerateSequenceNo(str, fId, seqNoDef, restrictions, changeRange, session);
             }
             catch (Exception nf)
             {
