@@ -6,6 +6,7 @@ namespace CyroTix.DBLayer.Traditional.API
 
     using CyroTix.DBLayer.Traditional.Invoice;
     using CyroTix.DefLib.Access.Db;
+    using CyroTix.DefLib.Common.Enum;
     using CyroTix.Framework.Session;
     using CyroTix.MultiLang;
     using CyroTix.Process.Lib.Util;
@@ -53,30 +54,30 @@ namespace CyroTix.DBLayer.Traditional.API
             }
 
             // Local-Field für Definitionsstring aus der Tabelle lesen
-            var seriesDefinitionStringField = DefUtils.Field(record.Key.DefDbTableNo, 2347);
+            var seriesDefinitionStringField = DefUtils.Field(record.Key.DefDbTableNo, (int)FKenns.FieldSeriesDefinition);
             if (null == seriesDefinitionStringField)
             {
                 DebugLog.Log(env, LogCategories.Error, "UpdateSerieFieldsWithSeriesDefinitionString", 
                                                     LangHelper.T("3682#Das Feld mit der FId {0} existiert nicht auf der DefDb {1}", 
-                                                                    2347.ToString(CultureInfo.InvariantCulture), 
+                                                                    ((int)FKenns.FieldSeriesDefinition).ToString(CultureInfo.InvariantCulture), 
                                                                     record.Key.DefDbTableNo.ToString(CultureInfo.InvariantCulture)));
                 return false;
             }
 
             var setList = new List<FieldValue>();
-            var definitionString = StateTableAccess.GetFieldValue<string>(env, 2347, record);
+            var definitionString = StateTableAccess.GetFieldValue<string>(env, (int)FKenns.FieldSeriesDefinition, record);
 
-            var intervalField = DefUtils.Field(record.Key.DefDbTableNo, 72); //"Interval"
-            var intervalTypeField = DefUtils.Field(record.Key.DefDbTableNo, 73); //Up to "IntervalType"
-            var validDayTypeField = DefUtils.Field(record.Key.DefDbTableNo, 2259); //Up to "ValidDayType"
-            var validDayCorrTypeField = DefUtils.Field(record.Key.DefDbTableNo, 2263); //Up to "ValidDayCorrType"
-            var periodicUpdateBasisChangeableField = DefUtils.Field(record.Key.DefDbTableNo, 2264); //Up to "PeriodicUpdateBasisChangeable"
-            var serieStartDateField = DefUtils.Field(record.Key.DefDbTableNo, 2261); //Up to "SerieStartDate"
-            var serieEndDateField = DefUtils.Field(record.Key.DefDbTableNo, 2262); //Up to "SerieEndDate"
-            var viewInMonthsField = DefUtils.Field(record.Key.DefDbTableNo, 2346); //Up to "ViewInMonth"
-            var seriesDefinitionGuiStringField = DefUtils.Field(record.Key.DefDbTableNo, 2348); //Up to "GuiString"
+            var intervalField = DefUtils.Field(record.Key.DefDbTableNo, (int)FKenns.TransSeriesIntervall); //"Interval"
+            var intervalTypeField = DefUtils.Field(record.Key.DefDbTableNo, (int)FKenns.TransSeriesIntervallArt); //Up to "IntervalType"
+            var validDayTypeField = DefUtils.Field(record.Key.DefDbTableNo, (int)FKenns.TransSeriesValidDayType); //Up to "ValidDayType"
+            var validDayCorrTypeField = DefUtils.Field(record.Key.DefDbTableNo, (int)FKenns.TransSeriesValidityCorrection); //Up to "ValidDayCorrType"
+            var periodicUpdateBasisChangeableField = DefUtils.Field(record.Key.DefDbTableNo, (int)FKenns.TransSeriesFortschBase); //Up to "PeriodicUpdateBasisChangeable"
+            var serieStartDateField = DefUtils.Field(record.Key.DefDbTableNo, (int)FKenns.TransSeriesStartDate); //Up to "SerieStartDate"
+            var serieEndDateField = DefUtils.Field(record.Key.DefDbTableNo, (int)FKenns.TransSeriesEndDate); //Up to "SerieEndDate"
+            var viewInMonthsField = DefUtils.Field(record.Key.DefDbTableNo, (int)FKenns.TransSeriesViewInMonth); //Up to "ViewInMonth"
+            var seriesDefinitionGuiStringField = DefUtils.Field(record.Key.DefDbTableNo, (int)FKenns.TransSeriesPlaintextString); //Up to "GuiString"
             var periodicUpdateBasisPlannedField = DefUtils.Field(record.Key.DefDbTableNo, 20601); //Up to "PeriodicUpdateBasisPlanned"
-            var periodicUpdateBasisChangeableNewField = DefUtils.Field(record.Key.DefDbTableNo, 20602); //New "PeriodicUpdateBasisChangeable"
+            var periodicUpdateBasisChangeableNewField = DefUtils.Field(record.Key.DefDbTableNo, (int)FKenns.PeriodicUpdateBasisChangeable); //New "PeriodicUpdateBasisChangeable"
 
             // An empty definition clears every sub-field present on the table, so stale series
             // data does not survive after the definition string is removed.
@@ -279,7 +280,7 @@ namespace CyroTix.DBLayer.Traditional.API
                         // a field on this table are silently left out.
                         if (LangHelper.FromString(langString) != mainLanguage)
                         {
-                            int fid = LangHelper.GetFIdFromLang(langString, 2348);
+                            int fid = LangHelper.GetFIdFromLang(langString, (int)FKenns.TransSeriesPlaintextString);
 
                             var field = DefUtils.Field(record.Key.DefDbTableNo, fid);
                             if (field != null)
