@@ -1,4 +1,5 @@
 using ZalroNor.Context;
+using CyroTix.DefLib.Common.Enum;
 using CyroTix.DefLib.Core;
 using CyroTix.MultiLang;
 using CyroTix.Process.Lib.Util;
@@ -53,7 +54,7 @@ namespace CyroTix.DBLayer.Traditional.API
                 // Field 999 of the record's own table is read as the record's Guid. Only when that
                 // value is present and listed in the current commit's created set does this
                 // shortcut return true. Otherwise the change range decides.
-                var uuid = record.ValueType<Guid>(changeRange, DefUtils.Field(record.Key.DefDbTableNo, 999), apiSession);
+                var uuid = record.ValueType<Guid>(changeRange, DefUtils.Field(record.Key.DefDbTableNo, (int)FKenns.UniqueId), apiSession);
                 if (uuid.HasValue && newCreatedRecords.Contains(uuid.Value))
                     return true;
             }
@@ -121,7 +122,7 @@ namespace CyroTix.DBLayer.Traditional.API
             List<Guid> newCreatedRecords = env.Find<List<Guid>>(RuleArgNames.CreatedRecordInCurrentCommit);
             if (null != newCreatedRecords)
             {
-                var uuid = record.ValueType<Guid>(changeRange, DefUtils.Field(record.Key.DefDbTableNo, 999), apiSession);
+                var uuid = record.ValueType<Guid>(changeRange, DefUtils.Field(record.Key.DefDbTableNo, (int)FKenns.UniqueId), apiSession);
                 if (uuid.HasValue && newCreatedRecords.Contains(uuid.Value))
                     return true;
             }
