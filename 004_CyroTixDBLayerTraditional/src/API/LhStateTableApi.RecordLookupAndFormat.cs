@@ -278,13 +278,13 @@ namespace CyroTix.DBLayer.Traditional.API
             {
                 // Without a locale, fId is used unchanged. The search value is matched against key
                 // field 5.
-                return CallableFactory.Call<IRecordApi>().GetObjCatFieldValue(defNo, fId, search, 5, instanceId, rs, session);
+                return CallableFactory.Call<IRecordApi>().GetObjCatFieldValue(defNo, fId, search, (int)FKenns.ObjCatId, instanceId, rs, session);
             }
             else
             {
                 string langNo = LHLang.GetLangNo(locale);
                 fId = fld.GetLangFId(langNo);
-                return CallableFactory.Call<IRecordApi>().GetObjCatFieldValue(defNo, fId, search, 5, instanceId, rs, session);
+                return CallableFactory.Call<IRecordApi>().GetObjCatFieldValue(defNo, fId, search, (int)FKenns.ObjCatId, instanceId, rs, session);
             }
         }
 
