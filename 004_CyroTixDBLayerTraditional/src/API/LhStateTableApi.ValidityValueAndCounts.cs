@@ -160,9 +160,9 @@ namespace CyroTix.DBLayer.Traditional.API
 			// field id is then used for the read.
 			if (!string.IsNullOrEmpty(locale))
 			{
-				string loc1ang = LHLang.GetLangNo(locale);
+				string langNo = LHLang.GetLangNo(locale);
 
-				fId = fieldOfTransDatum.GetLangFId(loc1ang);
+				fId = fieldOfTransDatum.GetLangFId(langNo);
 
 				fieldOfTransDatum = transDefDb.FieldsFId(fId);
 			}
@@ -261,8 +261,8 @@ namespace CyroTix.DBLayer.Traditional.API
 			DefDb defDb = DefUtils.DefDb(defNo);
 			if (!string.IsNullOrEmpty(locale))
 			{
-				string loc1ang = LHLang.GetLangNo(locale);
-				fId = defDb.FieldsFId(fId).GetLangFId(loc1ang);
+				string langNo = LHLang.GetLangNo(locale);
+				fId = defDb.FieldsFId(fId).GetLangFId(langNo);
 			}
 			// A field id the table does not have gives 0, the same as no match, and is logged.
 			IField filterField = DefUtils.IField(defNo, fId);
