@@ -32,7 +32,7 @@ namespace CyroTix.DBLayer.Traditional.Utils
         /// Creates an SqlString from a C# String with parameters like string.Format would do it.
         /// Please note that SqlStrings can contain SQL-expressions with format parameters that collides
         /// with the normal C# Syntax, e.g. when you use LIKE passing 'SQL-like parameters' containing a '%'.
-        /// Please refer to BS7180 for why '%' has to be a format string for DB2
+        /// '%' has to be a format string for DB2
         /// </summary>
         /// <param name="orgString">The SQL-Statement with C# parameters.</param>
         /// <param name="args">Parameters.</param>
