@@ -376,7 +376,7 @@ namespace CyroTix.DBLayer.Traditional.API
       }
       var restriction = RestrictionSet.GetRestrictionOptions(SecurityToken.FromThread());
       // Field 999 of the obj/cat record supplies the Guid compared with the trans parent column.
-      var parg = StateTableAccess.GetFieldValueType<Guid>(env, 999, objCatRecord);
+      var parg = StateTableAccess.GetFieldValueType<Guid>(env, (int)FKenns.UniqueId, objCatRecord);
 
       // A record matches when date lies in its range, both ends inclusive. The ToDate column is
       // compared with <= and the FromDate column with >=, so the stored column contents decide
@@ -389,8 +389,7 @@ namespace CyroTix.DBLayer.Traditional.API
         var api = CallableFactory.Call<IFilterApi>();
         // Only the time-of-day is removed from date, so any time on a day matches the same
         // records. The transType argument is always passed, even when the clause does not use it.
-        IRecord statetableReader = api.InternalRetrieveFirst(defNoTrans, objCatRecord.Key.DefDbTableNo, where, new SqlArgSet { new SqlArg("parg", parg), new SqlArg("transType", transType), new SqlArg("dt", date.Date) }, null, env.Find<IApiSession>(RuleArgNames.Session), restriction, false, false);
-        return statetableReader;
+        return api.InternalRetrieveFirst(defNoTrans, objCatRecord.Key.DefDbTableNo, where, new SqlArgSet { new SqlArg("parg", parg), new SqlArg("transType", transType), new SqlArg("dt", date.Date) }, null, env.Find<IApiSession>(RuleArgNames.Session), restriction, false, false);
       }
       catch (Exception x)
       {

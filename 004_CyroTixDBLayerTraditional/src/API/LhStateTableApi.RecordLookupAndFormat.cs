@@ -61,7 +61,7 @@ namespace CyroTix.DBLayer.Traditional.API
 
                 ChangeRangeAdapter? cr = env.Find<IChangeRange>(RuleArgNames.ChangeRange) as ChangeRangeAdapter;
 
-                // #21078: Gib Stammsätze zurück, wenn dies aufgrund der Transaktionshierarchie erlaubt ist
+                // Gib Stammsätze zurück, wenn dies aufgrund der Transaktionshierarchie erlaubt ist
                 // Ihr stellt euch jetzt die Frage, ob damit die komplette StateTables-Konzept umgeworfen wird. Nein, tut es nicht.
                 // Wir liefern hier einfach keine Kodaten
                 if (null == rs) rs = new RestrictionSet();
@@ -101,8 +101,6 @@ namespace CyroTix.DBLayer.Traditional.API
                 // see the pending state first.
                 if (cr != null)
                 {
-                    // buf: 0000185465
-                    // #19031:
                     // Wir holen für diese Bedingung zuerst einen Datensatz, bei dem die Suchendbedingung gematched wird.
                     IRecord? found = cr.Records.FirstOrDefault(r => r.Key.DefDbTableNo == defNo && Equals(r.Value<object>(cr, fId, session), search));
 
@@ -182,7 +180,7 @@ namespace CyroTix.DBLayer.Traditional.API
                     }
 
                     // For field 999 no tenant condition is added.
-                    if (fId != 999)
+                    if (fId != (int)FKenns.UniqueId)
                     {
                         // When no client was given, or global data is enabled, rows of the tenant
                         // and global rows with tenant 0 both match. An explicit client without
@@ -209,7 +207,7 @@ namespace CyroTix.DBLayer.Traditional.API
                     };
 
                     // For field 999 no tenant condition is added here either.
-                    if (fId != 999)
+                    if (fId != (int)FKenns.UniqueId)
                     {
                         // A global catalog only holds tenant 0 rows, so the tenant filter is fixed
                         // to 0.
@@ -236,8 +234,7 @@ namespace CyroTix.DBLayer.Traditional.API
 
                 // -1 is passed when there is no parent catalog.
                 int transNo = ifTransObjCatDefNo ?? -1;
-                IRecord? ret = CallableFactory.Call<IFilterApi>().InternalRetrieveFirst(defNo, transNo, sqlStmt, qArgs, fids, session, rs, false, false);
-                return ret;
+                return CallableFactory.Call<IFilterApi>().InternalRetrieveFirst(defNo, transNo, sqlStmt, qArgs, fids, session, rs, false, false);
             }
             catch (Exception e)
             {
@@ -281,13 +278,13 @@ namespace CyroTix.DBLayer.Traditional.API
             {
                 // Without a locale, fId is used unchanged. The search value is matched against key
                 // field 5.
-                return CallableFactory.Call<IRecordApi>().GetObjCatFieldValue(defNo, fId, search, 5, instanceId, rs, session);
+                return CallableFactory.Call<IRecordApi>().GetObjCatFieldValue(defNo, fId, search, (int)FKenns.ObjCatId, instanceId, rs, session);
             }
             else
             {
                 string langNo = LHLang.GetLangNo(locale);
                 fId = fld.GetLangFId(langNo);
-                return CallableFactory.Call<IRecordApi>().GetObjCatFieldValue(defNo, fId, search, 5, instanceId, rs, session);
+                return CallableFactory.Call<IRecordApi>().GetObjCatFieldValue(defNo, fId, search, (int)FKenns.ObjCatId, instanceId, rs, session);
             }
         }
 
@@ -299,7 +296,7 @@ namespace CyroTix.DBLayer.Traditional.API
             RestrictionSet? restrictionSet = RestrictionSet.GetRestrictionOptions(SecurityToken.FromThread());
 
             // A Guid search is passed as text and matched against key field 999.
-            return CallableFactory.Call<IRecordApi>().GetObjCatFieldValue(defNo, fId, search.ToString(), 999, instanceId, restrictionSet, session);
+            return CallableFactory.Call<IRecordApi>().GetObjCatFieldValue(defNo, fId, search.ToString(), (int)FKenns.UniqueId, instanceId, restrictionSet, session);
         }
 
         public string FormatRecord(IAppContext env, IRecord? record, string format, bool ignoreBogus)

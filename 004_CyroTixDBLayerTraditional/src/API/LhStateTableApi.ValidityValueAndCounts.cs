@@ -116,7 +116,7 @@ namespace CyroTix.DBLayer.Traditional.API
 
 			// The sheet's Guid is read from field 999 and is matched against the parent Guid
 			// column of the transaction table.
-			Field field = DefUtils.Field(objCatSheet.Key.DefDbTableNo, 999);
+			Field field = DefUtils.Field(objCatSheet.Key.DefDbTableNo, (int)FKenns.UniqueId);
 			Guid? guidOfObjCatSheet = objCatSheet.ValueType<Guid>(changeRangeAdapter, field, env.Find<IApiSession>(RuleArgNames.Session));
 
 			StateTableReader transDatum;
@@ -160,9 +160,9 @@ namespace CyroTix.DBLayer.Traditional.API
 			// field id is then used for the read.
 			if (!string.IsNullOrEmpty(locale))
 			{
-				string loc1ang = LHLang.GetLangNo(locale);
+				string langNo = LHLang.GetLangNo(locale);
 
-				fId = fieldOfTransDatum.GetLangFId(loc1ang);
+				fId = fieldOfTransDatum.GetLangFId(langNo);
 
 				fieldOfTransDatum = transDefDb.FieldsFId(fId);
 			}
@@ -170,9 +170,7 @@ namespace CyroTix.DBLayer.Traditional.API
 			if (fieldOfTransDatum == null)
 				return null;
 
-			object obj = StateTableAccess.GetFieldValue<object>(env, fId, transDatum);
-
-			return obj;
+			return StateTableAccess.GetFieldValue<object>(env, fId, transDatum);
 
 		}
 
@@ -263,8 +261,8 @@ namespace CyroTix.DBLayer.Traditional.API
 			DefDb defDb = DefUtils.DefDb(defNo);
 			if (!string.IsNullOrEmpty(locale))
 			{
-				string loc1ang = LHLang.GetLangNo(locale);
-				fId = defDb.FieldsFId(fId).GetLangFId(loc1ang);
+				string langNo = LHLang.GetLangNo(locale);
+				fId = defDb.FieldsFId(fId).GetLangFId(langNo);
 			}
 			// A field id the table does not have gives 0, the same as no match, and is logged.
 			IField filterField = DefUtils.IField(defNo, fId);
