@@ -203,7 +203,7 @@ namespace CyroTix.MultiLang
                 case LHLangs.Bosnian:
                     return "bs";
                 case LHLangs.Armenian:
-                    return "hy"; //#5632
+                    return "hy";
                 case LHLangs.Hindi:
                     return "hi";
                 default:
@@ -269,7 +269,7 @@ namespace CyroTix.MultiLang
                 case "ja":
                     return LHLangs.Japanese;
                 // "dd" is mapped to German on purpose, matching the "dd" case in DefaultLocale.
-                case "dd": // #5563 unsauber, aber bei division 13 fÃ¤lschlicherweise
+                case "dd": // unsauber, aber bei division 13 fÃ¤lschlicherweise
                     return LHLangs.German;
                 case "da":
                     return LHLangs.Danish;
@@ -282,7 +282,7 @@ namespace CyroTix.MultiLang
                 case "bs":
                     return LHLangs.Bosnian;
                 case "hy":
-                    return LHLangs.Armenian;//#5632
+                    return LHLangs.Armenian;
                 case "hi":
                     return LHLangs.Hindi;
                 default:
@@ -583,7 +583,7 @@ namespace CyroTix.MultiLang
                 case LHLangs.Romanian:
                     return new CultureInfo("ro");
                 case LHLangs.Armenian:
-                    return new CultureInfo("hy");//#5632
+                    return new CultureInfo("hy");
                 case LHLangs.Hindi:
                     return new CultureInfo("hi");
             }
@@ -624,7 +624,7 @@ namespace CyroTix.MultiLang
                 case "sr": return "sr-Cyrl-CS";
                 case "ro": return "ro-RO";
                 case "bs": return "bs-Latn-BA";
-                case "hy": return "hy-AM";//#5632
+                case "hy": return "hy-AM";
                 case "hi": return "hi-IN";
             }
             return CultureInfo.CurrentCulture.Name;
@@ -641,7 +641,7 @@ namespace CyroTix.MultiLang
                 case LHLangs.Arabic:
                     return new System.Globalization.RegionInfo("SA");
                 case LHLangs.Armenian:
-                    return new System.Globalization.RegionInfo("AM");//#5632
+                    return new System.Globalization.RegionInfo("AM");
                 case LHLangs.Bosnian:
                     return new System.Globalization.RegionInfo("BA");
                 case LHLangs.Bulgarian:
