@@ -620,8 +620,7 @@ namespace CyroTix.DefLib.Access.Db {
                 throw new ArgumentException("installid may never be null");
             }
             return DefDbWorlds.TryGetValueOrCreate(installId, () => {
-                var worl = world == null ? DefViewWorld.CreateDefManager(installId).DbWorld : world;
-                return worl;
+                return world == null ? DefViewWorld.CreateDefManager(installId).DbWorld : world;
             });
         }
 
