@@ -684,8 +684,7 @@ namespace CyroTix.DefLib.Core.Db
             sb.AppendLine("</body>");
             sb.AppendLine("</html>");
 
-            string html = sb.ToString();
-            return html;
+            return sb.ToString();
         }
 
         public string GetHtmlFieldDocumentation(GetCatalogNameDelegate getCatalogName,
@@ -992,8 +991,7 @@ namespace CyroTix.DefLib.Core.Db
             sb.AppendLine("}");
             sb.AppendLine();
 
-            string css = sb.ToString();
-            return css;
+            return sb.ToString();
         }
 
         /// <summary>
