@@ -620,11 +620,10 @@ namespace CyroTix.MultiLang
                     r[i] = _langs[i] + mid + right[i];
                 }
             }
-            MultiLangString rr = new MultiLangString(r)
+            return new MultiLangString(r)
             {
                 Default = Default + mid + right.Default
             };
-            return rr;
         }
 
         /// <summary>
@@ -633,8 +632,7 @@ namespace CyroTix.MultiLang
         /// <returns> A value of type MultiLangString</returns>
         public MultiLangString Copy()
         {
-            MultiLangString mls = (MultiLangString)Clone();
-            return mls;
+            return (MultiLangString)Clone();
         }
         
         /// <summary>
@@ -1283,8 +1281,7 @@ namespace CyroTix.MultiLang
             string ci = Get(null, true);
             string cc = mlsString.Get(null, true);
 
-            int ret = String.Compare(ci, cc, StringComparison.Ordinal);
-            return ret;
+            return String.Compare(ci, cc, StringComparison.Ordinal);
         }
 
         #endregion
