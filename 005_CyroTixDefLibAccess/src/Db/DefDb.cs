@@ -255,9 +255,8 @@ namespace CyroTix.DefLib.Access.Db {
 			// Beyond 100 cached hierarchy names, or for a name longer than 2048 characters, the
 			// result is computed fresh and not cached, which bounds the cache's size.
 			if(hirafieldsWithCatalog.Count > 100 || hieraName.Length > 2048) {
-				List<Field> fldsWithCat1 = Fields.Where(f => f.Catalog != null && f.Catalog.TableNo == catalogNo && (hieraName == "" || f.Hira == hieraName))
+				return Fields.Where(f => f.Catalog != null && f.Catalog.TableNo == catalogNo && (hieraName == "" || f.Hira == hieraName))
 					.ToList();
-				return fldsWithCat1;
 			}
 
 			Dictionary<int, List<Field>> fldsByCatKenn = hirafieldsWithCatalog.TryGetValueOrCreate(hieraName, () => new Dictionary<int, List<Field>>());
