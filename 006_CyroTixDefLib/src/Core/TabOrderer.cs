@@ -229,7 +229,7 @@ namespace CyroTix.DefLib.Core
             if (check)
             {
               var msg = $"Linie ist außerhalb des Gitters ({cardRange.ColumnDefinitions.Count}, {cardRange.RowDefinitions.Count})";
-              var p = Teller(DefProblem.DefProblemType.Warning, viewWorldId, defView, rangeIndex, cardRange, null, desc, msg);
+              var p = AddProblem(DefProblem.DefProblemType.Warning, viewWorldId, defView, rangeIndex, cardRange, null, desc, msg);
               p.LineNr = lineNo;
               return false;
             }
@@ -246,13 +246,13 @@ namespace CyroTix.DefLib.Core
               if (cardLine.Colspan > 0 && cardLine.Rowspan > 0)
               {
                 var msg = $"Linie war außerhalb des Gitters ({cardRange.ColumnDefinitions.Count}, {cardRange.RowDefinitions.Count})";
-                var p = Teller(DefProblem.DefProblemType.Info, viewWorldId, defView, rangeIndex, cardRange, null, desc, msg);
+                var p = AddProblem(DefProblem.DefProblemType.Info, viewWorldId, defView, rangeIndex, cardRange, null, desc, msg);
                 p.LineNr = lineNo;
               }
               else
               {
                 var msg = $"Linie ist außerhalb des Gitters ({cardRange.ColumnDefinitions.Count}, {cardRange.RowDefinitions.Count})";
-                var p = Teller(DefProblem.DefProblemType.Error, viewWorldId, defView, rangeIndex, cardRange, null, desc, msg);
+                var p = AddProblem(DefProblem.DefProblemType.Error, viewWorldId, defView, rangeIndex, cardRange, null, desc, msg);
                 p.LineNr = lineNo;
                 // When trimming can't help, the original spans are restored so the definition is
                 // left unchanged, and an error is reported.
@@ -291,7 +291,7 @@ namespace CyroTix.DefLib.Core
             if (check)
             {
               var msg = $"Gez. Feld ist außerhalb des Gitters ({cardRange.ColumnDefinitions.Count}, {cardRange.RowDefinitions.Count})";
-              Teller(DefProblem.DefProblemType.Warning, viewWorldId, defView, rangeIndex, cardRange, drawnField.FId, (string)desc, msg);
+              AddProblem(DefProblem.DefProblemType.Warning, viewWorldId, defView, rangeIndex, cardRange, drawnField.FId, (string)desc, msg);
               return false;
             }
             if (cleanup)
@@ -305,12 +305,12 @@ namespace CyroTix.DefLib.Core
               if (drawnField.Colspan > 0 && drawnField.Rowspan > 0)
               {
                 var msg = $"Gez. Feld war außerhalb des Gitters ({cardRange.ColumnDefinitions.Count}, {cardRange.RowDefinitions.Count})";
-                Teller(DefProblem.DefProblemType.Info, viewWorldId, defView, rangeIndex, cardRange, drawnField.FId, (string)desc, msg);
+                AddProblem(DefProblem.DefProblemType.Info, viewWorldId, defView, rangeIndex, cardRange, drawnField.FId, (string)desc, msg);
               }
               else
               {
                 var msg = $"Gez. Feld ist außerhalb des Gitters: ({cardRange.ColumnDefinitions.Count}, {cardRange.RowDefinitions.Count})";
-                Teller(DefProblem.DefProblemType.Error, viewWorldId, defView, rangeIndex, cardRange, drawnField.FId, (string)desc, msg);
+                AddProblem(DefProblem.DefProblemType.Error, viewWorldId, defView, rangeIndex, cardRange, drawnField.FId, (string)desc, msg);
                 drawnField.Colspan = origColspan;
                 drawnField.Rowspan = origRowspan;
                 return false;
@@ -354,7 +354,7 @@ namespace CyroTix.DefLib.Core
                 if (check)
                 {
                   var msg = $"Feldbezeichner ist außerhalb des Gitters ({cardRange.ColumnDefinitions.Count}, {cardRange.RowDefinitions.Count})";
-                  Teller(DefProblem.DefProblemType.Error, viewWorldId, defView, rangeIndex, cardRange, cardField.FId, (string)desc, msg);
+                  AddProblem(DefProblem.DefProblemType.Error, viewWorldId, defView, rangeIndex, cardRange, cardField.FId, (string)desc, msg);
                   return false;
                 }
               }
@@ -378,7 +378,7 @@ namespace CyroTix.DefLib.Core
             if (check)
             {
               var msg = $"Feldinhalt ist außerhalb des Gitters ({cardRange.ColumnDefinitions.Count}, {cardRange.RowDefinitions.Count})";
-              Teller(DefProblem.DefProblemType.Warning, viewWorldId, defView, rangeIndex, cardRange, cardField.FId, (string)desc, msg);
+              AddProblem(DefProblem.DefProblemType.Warning, viewWorldId, defView, rangeIndex, cardRange, cardField.FId, (string)desc, msg);
               return false;
             }
             if (cleanup)
@@ -392,12 +392,12 @@ namespace CyroTix.DefLib.Core
               if (cardField.ValueColspan > 0 && cardField.ValueRowspan > 0)
               {
                 var msg = $"Feldinhalt war außerhalb des Gitters ({cardRange.ColumnDefinitions.Count}, {cardRange.RowDefinitions.Count})";
-                Teller(DefProblem.DefProblemType.Info, viewWorldId, defView, rangeIndex, cardRange, cardField.FId, (string)desc, msg);
+                AddProblem(DefProblem.DefProblemType.Info, viewWorldId, defView, rangeIndex, cardRange, cardField.FId, (string)desc, msg);
               }
               else
               {
                 var msg = $"Feldinhalt ist außerhalb des Gitters ({cardRange.ColumnDefinitions.Count}, {cardRange.RowDefinitions.Count})";
-                Teller(DefProblem.DefProblemType.Error, viewWorldId, defView, rangeIndex, cardRange, cardField.FId, (string)desc, msg);
+                AddProblem(DefProblem.DefProblemType.Error, viewWorldId, defView, rangeIndex, cardRange, cardField.FId, (string)desc, msg);
                 cardField.ValueColspan = origColspan;
                 cardField.ValueRowspan = origRowspan;
                 return false;
@@ -426,7 +426,7 @@ namespace CyroTix.DefLib.Core
                 if (check)
                 {
                   var msg = $"Feldeinheit ist außerhalb des Gitters ({cardRange.ColumnDefinitions.Count}, {cardRange.RowDefinitions.Count}).";
-                  Teller(DefProblem.DefProblemType.Warning, viewWorldId, defView, rangeIndex, cardRange, cardField.FId, (string)desc, msg);
+                  AddProblem(DefProblem.DefProblemType.Warning, viewWorldId, defView, rangeIndex, cardRange, cardField.FId, (string)desc, msg);
                   return false;
                 }
                 if (cleanup)
@@ -440,12 +440,12 @@ namespace CyroTix.DefLib.Core
                   if (cardField.UnitColspan > 0 && cardField.UnitRowspan > 0)
                   {
                     var msg = $"Feldeinheit war außerhalb des Gitters ({cardRange.ColumnDefinitions.Count}, {cardRange.RowDefinitions.Count})";
-                    Teller(DefProblem.DefProblemType.Info, viewWorldId, defView, rangeIndex, cardRange, cardField.FId, (string)desc, msg);
+                    AddProblem(DefProblem.DefProblemType.Info, viewWorldId, defView, rangeIndex, cardRange, cardField.FId, (string)desc, msg);
                   }
                   else
                   {
                     var msg = $"Feldeinheit ist außerhalb des Gitters ({cardRange.ColumnDefinitions.Count}, {cardRange.RowDefinitions.Count})";
-                    Teller(DefProblem.DefProblemType.Error, viewWorldId, defView, rangeIndex, cardRange, cardField.FId, (string)desc, msg);
+                    AddProblem(DefProblem.DefProblemType.Error, viewWorldId, defView, rangeIndex, cardRange, cardField.FId, (string)desc, msg);
                     cardField.UnitColspan = origColspan;
                     cardField.UnitRowspan = origRowspan;
                     return false;
@@ -502,7 +502,7 @@ namespace CyroTix.DefLib.Core
     /// Builds a problem entry for the card view, adds it to Messages and returns it, so callers can
     /// set extra properties such as LineNr.
     /// </summary>
-    private DefProblem Teller(DefProblem.DefProblemType problemType, string viewWorld, DefView defView, int rangeId, CardRange range, int? fKenn, string objectDesc, string msg)
+    private DefProblem AddProblem(DefProblem.DefProblemType problemType, string viewWorld, DefView defView, int rangeId, CardRange range, int? fKenn, string objectDesc, string msg)
     {
       var p = new DefProblem
               {
