@@ -472,7 +472,7 @@ namespace CyroTix.DefLib.Access.Db {
 
             foreach (var baseDefDefDb in defDbs.Values) {
                 // Table 65 is kept as a catalog whatever its base type is.
-                if (baseDefDefDb.TableNo == 65 && !_checkedCatalogs.ContainsKey(65)) {
+                if (baseDefDefDb.TableNo == NamedTables.CatMandator && !_checkedCatalogs.ContainsKey(NamedTables.CatMandator)) {
                     _checkedCatalogs[baseDefDefDb.TableNo] = baseDefDefDb;
                 }
                 if (baseDefDefDb is DefDbOtherBase && !_checkedOthers.ContainsKey(baseDefDefDb.TableNo)) {
