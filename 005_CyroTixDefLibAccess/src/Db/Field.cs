@@ -4,6 +4,7 @@ using System.Globalization;
 using System.Linq;
 using System.Xml.Serialization;
 using CyroTix.DefLib.Access.Db.Impl;
+using CyroTix.DefLib.Common;
 using CyroTix.DefLib.Common.Enum;
 using CyroTix.DefLib.Core.Enum;
 using CyroTix.Framework;
@@ -296,7 +297,7 @@ namespace CyroTix.DefLib.Access.Db
             // Each language number shifts the core id by whole millions: langNo "2" with CoreFId
             // 345 gives 2000345. A langNo that does not parse as an integer yields 0 here and so
             // returns CoreFId unchanged.
-            return 1000000*no + CoreFId;
+            return LangHelper.LanguageOffset*no + CoreFId;
         }
 
         /// <summary>
@@ -1184,16 +1185,16 @@ namespace CyroTix.DefLib.Access.Db
                 case FieldType.Number:
                 case FieldType.Decimal:
                 case FieldType.Currency:
-                    return 25;
+                    return Constants.NumberColumnLength;
 
                 case FieldType.Date:
-                    return 10;
+                    return Constants.DateColumnLength;
 
                 case FieldType.Time:
-                    return 5;
+                    return Constants.TimeColumnLength;
 
                 case FieldType.Url:
-                    return 255;
+                    return Constants.UrlColumnLength;
 
                 case FieldType.Memo:
                     // For these types a core length of 0 means "no length", so null is returned.
@@ -1212,8 +1213,8 @@ namespace CyroTix.DefLib.Access.Db
                 case FieldType.String:
                     // The length is clamped to 255 at most, and 0 or negative values become 255: 0
                     // gives 255, -5 gives 255, 300 gives 255, 40 gives 40.
-                    int size = Math.Min(255, Math.Max(0, baseField.Length == 0 ? 255 : baseField.Length));
-                    return size == 0 ? 255 : size;
+                    int size = Math.Min(Constants.VarcharColumnLength, Math.Max(0, baseField.Length == 0 ? Constants.VarcharColumnLength : baseField.Length));
+                    return size == 0 ? Constants.VarcharColumnLength : size;
                 default:
                     if (baseField.Length != 0)
                         return baseField.Length;
