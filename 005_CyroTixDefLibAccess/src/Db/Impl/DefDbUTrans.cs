@@ -212,7 +212,7 @@ namespace CyroTix.DefLib.Access.Db.Impl
         /// </summary>
         internal void FixVirtualFields()
         {
-            if (Parent.TableNo != 126)
+            if (Parent.TableNo != NamedTables.ObjStaff)
                 return;
             var fields = Fields.ToList();
             for (int i = 0; i < fields.Count; i++)
