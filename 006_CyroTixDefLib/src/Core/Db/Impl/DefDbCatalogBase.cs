@@ -82,7 +82,7 @@ namespace CyroTix.DefLib.Core.Db.Impl
             {
                 // Only table 65 gets the client fields; every other catalog uses the common
                 // internal fields.
-                if (TableNo == 65)
+                if (TableNo == NamedTables.CatMandator)
                 {
                     if (_internalMandantorFields != null)
                         return _internalMandantorFields;
