@@ -36,9 +36,9 @@ namespace CyroTix.DefLib.Core.Db.Impl
         [XmlAttribute]
         public bool IsGlobal
         {
-            get => (TableNo == 65) || _isGlobal;
+            get => (TableNo == NamedTables.CatMandator) || _isGlobal;
             // Once the table number is 65, setting false has no effect.
-            set => _isGlobal = ((TableNo == 65) | value);
+            set => _isGlobal = ((TableNo == NamedTables.CatMandator) | value);
         }
 
         /// <summary>
