@@ -283,7 +283,7 @@ namespace CyroTix.DefLib.Core.Db.Impl
             get
             {
                 // Tables other than 126 share the common list and never fill the cache field.
-                if (TableNo != 126) return DefDb.CommonInternalFields;
+                if (TableNo != NamedTables.ObjStaff) return DefDb.CommonInternalFields;
                 // Personalstammdaten
                 if (_internalPeronsalFields != null) return _internalPeronsalFields;
                 // Double-checked lock: the cache is checked again inside the lock so two threads
