@@ -113,7 +113,7 @@ namespace CyroTix.DefLib.Core.Db.Impl
 
                     // Table 349 additionally gets three columns that store the mandator, table and
                     // GUID of the record it is assigned to.
-                    if (TableNo == 349)
+                    if (TableNo == NamedTables.TransDmsLink)
                     {
                         internalFields.Add(new Field(FKenns.DmsLinkZugeordneterMandant, new MultiLangStringLangId(3789, "Zugeordneter Mandant"), "LINKM", FieldType.SmallNumber, 0, true, false, false, false, false, true));
                         internalFields.Add(new Field(FKenns.DmsLinkZugeordneteTabelle, new MultiLangStringLangId(3790, "Zugeordnete Tabelle"), "LINKT", FieldType.SmallNumber, 0, true, false, false, false, false, true));
