@@ -13,22 +13,22 @@ namespace CyroTix.DefLib.Access
         /// Gets a list of side currencies (3 slots) from an install id. If null is returned or an array with less elements, the main currency is returned on the missing or null values.
         /// </summary>
         /// <param name="installId">The current install id</param>
-        /// <returns>A promise or a sync method RalvaRel[] result.</returns>
-        RalvaRel[] GetSideCurrencies(string installId);
+        /// <returns>A promise or a sync method LHCurrencies[] result.</returns>
+        LHCurrencies[] GetSideCurrencies(string installId);
 
         /// <summary>
         /// Gets a list of currencies from an install id;
         /// </summary>
         /// <param name="installId">The current install id</param>
-        /// <returns>A promise or a sync method RalvaRel[] result.</returns>
-        RalvaRel[] GetInstallIdCurrencies(string installId);
+        /// <returns>A promise or a sync method LHCurrencies[] result.</returns>
+        LHCurrencies[] GetInstallIdCurrencies(string installId);
 
         /// <summary>
         /// Gets the main currency for the current installation id.
         /// </summary>
         /// <param name="installId">The current install id</param>
-        /// <returns>A promise or a sync method RalvaRel[] result.</returns>
-        RalvaRel GetMainCurrency(string installId);
+        /// <returns>A promise or a sync method LHCurrencies[] result.</returns>
+        LHCurrencies GetMainCurrency(string installId);
 
         /// <summary>
         /// Get a list of language ids for the current installation.

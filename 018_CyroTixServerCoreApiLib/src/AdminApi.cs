@@ -174,14 +174,14 @@ namespace CyroTix.Server.CoreApi.Lib
             return new[] { info.MainLanguage }.Concat(info.Languages).Distinct(StringComparer.OrdinalIgnoreCase).ToArray();
         }
 
-        public RalvaRel GetMainCurrency(string installId) => Info(installId).MainCurrency;
+        public LHCurrencies GetMainCurrency(string installId) => Info(installId).MainCurrency;
 
-        public RalvaRel[] GetSideCurrencies(string installId) => Info(installId).SideCurrencies ?? new RalvaRel[0];
+        public LHCurrencies[] GetSideCurrencies(string installId) => Info(installId).SideCurrencies ?? new LHCurrencies[0];
 
         /// <summary>
         /// The main currency first, then the side currencies.
         /// </summary>
-        public RalvaRel[] GetInstallIdCurrencies(string installId) =>
+        public LHCurrencies[] GetInstallIdCurrencies(string installId) =>
             new[] { GetMainCurrency(installId) }.Concat(GetSideCurrencies(installId)).Distinct().ToArray();
 
         /// <summary>
@@ -445,7 +445,7 @@ namespace CyroTix.Server.CoreApi.Lib
         public string GetServerFlag(string name) => throw new NotSupportedException();
         public string GetMajorSqlServerVersion() => throw new NotSupportedException();
         public string GetSqlServerVersion(string installId) => throw new NotSupportedException();
-        public void AddCurrency(string installId, RalvaRel currency) => throw new NotSupportedException();
+        public void AddCurrency(string installId, LHCurrencies currency) => throw new NotSupportedException();
         public bool DeepScanRulesWhenActivatingInstallId() => throw new NotSupportedException();
         public void SystemUserRightsUpdate(string installId) => throw new NotSupportedException();
         public InstallIdDynamicData GetInstallIdDynamicData(string installId, bool fullCheck) => throw new NotSupportedException();

@@ -153,22 +153,22 @@ namespace CyroTix.Server.CoreApi.Lib
 		/// <summary>
 		/// The array is passed back as the proxy returned it, with no copy.
 		/// </summary>
-		public RalvaRel[] GetInstallIdCurrencies(string installId)
+		public LHCurrencies[] GetInstallIdCurrencies(string installId)
 		{
-			return (RalvaRel[])_proxy.FakeInvoke(nameof(GetInstallIdCurrencies), installId);
+			return (LHCurrencies[])_proxy.FakeInvoke(nameof(GetInstallIdCurrencies), installId);
 		}
 
-		public RalvaRel[] GetSideCurrencies(string installId)
+		public LHCurrencies[] GetSideCurrencies(string installId)
 		{
-			return (RalvaRel[])_proxy.FakeInvoke(nameof(GetSideCurrencies), installId);
+			return (LHCurrencies[])_proxy.FakeInvoke(nameof(GetSideCurrencies), installId);
 		}
 
-		public RalvaRel GetMainCurrency(string installId)
+		public LHCurrencies GetMainCurrency(string installId)
 		{
-			return (RalvaRel)_proxy.FakeInvoke(nameof(GetMainCurrency), installId);
+			return (LHCurrencies)_proxy.FakeInvoke(nameof(GetMainCurrency), installId);
 		}
 
-		public void AddCurrency(string installId, RalvaRel currency)
+		public void AddCurrency(string installId, LHCurrencies currency)
 		{
 			_proxy.FakeInvoke(nameof(AddCurrency), installId, currency);
 		}

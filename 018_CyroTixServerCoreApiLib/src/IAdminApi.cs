@@ -941,30 +941,30 @@ namespace CyroTix.Server.CoreApi.Lib
         /// Get all currencies configured for the specified install id.
         /// </summary>       
         [Cache(CacheSecurityTokenBehavior.Ignore)]
-        RalvaRel[] GetInstallIdCurrencies(string installId);
+        LHCurrencies[] GetInstallIdCurrencies(string installId);
 
         /// <summary>
         /// Get all sidecurrencies configured for the specified <paramref name="installId"/>.
         /// </summary>
         [Cache(CacheSecurityTokenBehavior.Ignore)]
-        RalvaRel[] GetSideCurrencies(string installId);
+        LHCurrencies[] GetSideCurrencies(string installId);
 
         ///<summary>
         /// Get base currency for the specified install id.
         ///</summary>       
         [Cache(CacheSecurityTokenBehavior.Ignore)]
-        RalvaRel GetMainCurrency(string installId);
+        LHCurrencies GetMainCurrency(string installId);
 
         /// <summary>
         /// <para>
-        /// Adds RalvaRel.
+        /// Adds LHCurrencies.
         /// </para>
         /// <para>
         /// Does not create the column for the currency (please use <see cref="MetaDataManipulatorApi.AddCurrency" />)
         /// </para>
         /// </summary>      
         [DataManagamentAdministratorPermission]
-        void AddCurrency(string installId, RalvaRel currency);
+        void AddCurrency(string installId, LHCurrencies currency);
 
         /// <summary>
         /// Returns true if old API should be used, else false.

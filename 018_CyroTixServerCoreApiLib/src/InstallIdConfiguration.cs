@@ -42,7 +42,7 @@ namespace CyroTix.Server.CoreApi.Lib
             DefaultLocale = LangHelper.DefaultLocale(Language);
         }
 
-        public InstallIdConfiguration(string installId, IEnumerable<SapConfiguration> sapIds, string dataPath, string dbName, string dbPassword, string dbServer, DbTypes dbType, string dbUser, DbAuthentication dbAuth, string url, string optionalText, string clickOnceName, string clickOnceArguments, bool disableBeat, string language, string defaultLocale, bool isActive, string packageRepositoryPath, bool useCommonPackageRepository, RalvaRel mainCurrency, string optionalLoginInformation, bool dbEncryptConnection, bool dbNotTrustServerCertificate)
+        public InstallIdConfiguration(string installId, IEnumerable<SapConfiguration> sapIds, string dataPath, string dbName, string dbPassword, string dbServer, DbTypes dbType, string dbUser, DbAuthentication dbAuth, string url, string optionalText, string clickOnceName, string clickOnceArguments, bool disableBeat, string language, string defaultLocale, bool isActive, string packageRepositoryPath, bool useCommonPackageRepository, LHCurrencies mainCurrency, string optionalLoginInformation, bool dbEncryptConnection, bool dbNotTrustServerCertificate)
         {
             InstallId = installId;
             // Copies the sequence into a new collection; a null sapIds throws here rather than
@@ -161,7 +161,7 @@ namespace CyroTix.Server.CoreApi.Lib
 
         public string Language { get; set; }
 
-        public RalvaRel MainCurrency { get; set; }
+        public LHCurrencies MainCurrency { get; set; }
 
         public string DefaultLocale { get; set; }
 

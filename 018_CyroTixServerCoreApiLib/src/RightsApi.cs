@@ -217,9 +217,9 @@ namespace CyroTix.Server.CoreApi.Lib
                 if (!reader.Read())
                     return null;
                 var timeZone = reader["TIMEZONE"] == DBNull.Value ? null : reader["TIMEZONE"].ToString();
-                RalvaRel currency;
+                LHCurrencies currency;
                 return new ClientData(string.IsNullOrEmpty(timeZone) ? null : timeZone,
-                    Enum.TryParse(reader["CURRENCY"].ToString(), true, out currency) ? currency : (RalvaRel?)null);
+                    Enum.TryParse(reader["CURRENCY"].ToString(), true, out currency) ? currency : (LHCurrencies?)null);
             }
         }
 

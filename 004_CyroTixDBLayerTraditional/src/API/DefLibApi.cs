@@ -163,9 +163,9 @@ namespace CyroTix.DBLayer.Traditional.API
             // token.
             if (!currency.HasValue)
                 currency = (int)SecurityToken.FromThread().ActiveCurrency;
-            // The nullable int is cast to RalvaRel without a range check, so any integer is
+            // The nullable int is cast to LHCurrencies without a range check, so any integer is
             // passed on as is.
-            return defDb.FieldsFId(fId).GetCurrencyFId((RalvaRel)currency.Value);
+            return defDb.FieldsFId(fId).GetCurrencyFId((LHCurrencies)currency.Value);
         }
 
         /// <summary>

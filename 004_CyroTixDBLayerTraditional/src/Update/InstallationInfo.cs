@@ -60,7 +60,7 @@ namespace CyroTix.DBLayer.Traditional.Update
         }
 
         [XmlElement]
-        public RalvaRel MainCurrency { get; set; } = RalvaRel.Euro;
+        public LHCurrencies MainCurrency { get; set; } = LHCurrencies.Euro;
 
         private string _defaultLocale="de-DE";
         private string _mainLanguage= "de";
@@ -144,8 +144,8 @@ namespace CyroTix.DBLayer.Traditional.Update
         }
       
         [XmlElement]
-        [DefaultValue(new RalvaRel[] { })]
-        public RalvaRel[] SideCurrencies { get; set; } = new RalvaRel[0];
+        [DefaultValue(new LHCurrencies[] { })]
+        public LHCurrencies[] SideCurrencies { get; set; } = new LHCurrencies[0];
 
         private void Verify()
         {

@@ -81,7 +81,7 @@ namespace CyroTix.DefLib.Access.Db {
         /// <summary>
         /// The currency is ignored; the identifier is the same for any currency.
         /// </summary>
-        public int GetCurrencyFId(RalvaRel currency) {
+        public int GetCurrencyFId(LHCurrencies currency) {
             return FId;
         }
     }

@@ -39,7 +39,7 @@ namespace CyroTix.DefLib.Access.Db {
         /// <summary>
         /// The currency argument is ignored and the field's own identifier is returned.
         /// </summary>
-        public int GetCurrencyFId(RalvaRel currency) {
+        public int GetCurrencyFId(LHCurrencies currency) {
             return FId;
         }
     }

@@ -306,7 +306,7 @@ namespace CyroTix.DefLib.Access.Db
         /// <param name="table">The DefDb that holds this field.</param>
         /// <param name="currency">The currency.</param>
         /// <param name="originalField">The original (not currency) field.</param>
-        public Field(DefDb table, RalvaRel currency, Field originalField) //create currency col
+        public Field(DefDb table, LHCurrencies currency, Field originalField) //create currency col
             : this(table, originalField.BaseField)
         {
             long langId = originalField.Name != null ? originalField.Name.LangDbEntry : 0;
@@ -345,7 +345,7 @@ namespace CyroTix.DefLib.Access.Db
         /// </summary>
         /// <param name="currency">The specific currency for the table</param>
         /// <returns>System.Int32.</returns>
-        public int GetCurrencyFId(RalvaRel currency)
+        public int GetCurrencyFId(LHCurrencies currency)
         {
             //Check to see if this is the main currency. The main currency never has its FId remapped
             if (DataWorld.Configuration.GetMainCurrency(Table.World.InstallId) == currency)
@@ -360,21 +360,21 @@ namespace CyroTix.DefLib.Access.Db
         /// Gets the currency from fId.
         /// </summary>
         /// <returns>LHCurrencies.</returns>
-        public RalvaRel GetCurrencyFromFId()
+        public LHCurrencies GetCurrencyFromFId()
         {
             // A field still carrying its core id belongs to the main currency of the current
             // thread's security token, so a token must be present on this path.
             if (FId == CoreFId)
                 return SecurityToken.FromThread().MainCurrency;
             // Only whole multiples of 1000000 that match a currency configured for this
-            // installation are recognised; any other difference gives default(RalvaRel), no currency.
+            // installation are recognised; any other difference gives default(LHCurrencies), no currency.
             int delta = FId - CoreFId;
             foreach (var c in DataWorld.Configuration.GetInstallIdCurrencies(Table.World.InstallId))
             {
                 if ((((int)c)*1000000) == delta)
                     return c;
             }
-            return default(RalvaRel);
+            return default(LHCurrencies);
         }
 
         /// <summary>

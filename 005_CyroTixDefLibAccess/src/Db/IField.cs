@@ -17,7 +17,7 @@ namespace CyroTix.DefLib.Access.Db
 		/// <summary>
 		/// Returns the field id of the variant for the given currency.
 		/// </summary>
-		int GetCurrencyFId(RalvaRel currency);
+		int GetCurrencyFId(LHCurrencies currency);
 
 		int CoreFId { get; }
 	}

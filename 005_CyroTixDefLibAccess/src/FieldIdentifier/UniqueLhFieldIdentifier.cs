@@ -344,7 +344,7 @@ namespace CyroTix.DefLib.Access.FieldIdentifier
 				return UniqueLhFieldIdentifierLangOrCurr;
 			}
 
-			foreach (RalvaRel tmpCurr in DataWorld.Configuration.GetInstallIdCurrencies(SecurityToken.InstallIdFromThread()))
+			foreach (LHCurrencies tmpCurr in DataWorld.Configuration.GetInstallIdCurrencies(SecurityToken.InstallIdFromThread()))
 			{
 				if ((Int32)tmpCurr == currency)
 				{
@@ -386,7 +386,7 @@ namespace CyroTix.DefLib.Access.FieldIdentifier
 			}
 		}
 
-		private Int32 GetCurrFid(RalvaRel currency)
+		private Int32 GetCurrFid(LHCurrencies currency)
 		{
 			var field = Field();
 			if (field == null)

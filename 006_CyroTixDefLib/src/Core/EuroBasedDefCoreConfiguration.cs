@@ -7,7 +7,7 @@ namespace CyroTix.DefLib.Core
 		/// <summary>
 		/// installId is ignored, and each call returns a fresh one-element array.
 		/// </summary>
-		public RalvaRel[] GetCurrencieses(string installId = null)
-			=> new RalvaRel[] {RalvaRel.Euro};
+		public LHCurrencies[] GetCurrencieses(string installId = null)
+			=> new LHCurrencies[] {LHCurrencies.Euro};
 	}
 }

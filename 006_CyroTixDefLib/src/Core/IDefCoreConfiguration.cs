@@ -8,6 +8,6 @@ namespace CyroTix.DefLib.Core
     /// </summary>
     public interface IDefCoreConfiguration
     {
-        RalvaRel[] GetCurrencieses (string installId);
+        LHCurrencies[] GetCurrencieses (string installId);
     }
 }

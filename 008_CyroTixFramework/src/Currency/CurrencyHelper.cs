@@ -5,35 +5,35 @@ using CyroTix.Framework.Util;
 namespace CyroTix.Framework.Currency
 {
     /// <summary>
-    /// Reads the currency metadata attached to RalvaRel members.
+    /// Reads the currency metadata attached to LHCurrencies members.
     /// </summary>
     public static class CurrencyHelper
     {
         /// <summary>
         /// Caches lookups, because looking up attributes by reflection on every call costs time.
         /// </summary>
-        private static readonly ConcurrentDictionary<RalvaRel, CurrencyInfoAttribute> AttributeCaches =
-                new ConcurrentDictionary<RalvaRel, CurrencyInfoAttribute>();
+        private static readonly ConcurrentDictionary<LHCurrencies, CurrencyInfoAttribute> AttributeCaches =
+                new ConcurrentDictionary<LHCurrencies, CurrencyInfoAttribute>();
 
         public static int OriginalCurrencyIndex = 351;
 
-        public static CurrencyInfoAttribute GetAttribute(RalvaRel curr)
+        public static CurrencyInfoAttribute GetAttribute(LHCurrencies curr)
         {
-            // Every RalvaRel member needs a CurrencyInfoAttribute. The [0] index throws if it is
+            // Every LHCurrencies member needs a CurrencyInfoAttribute. The [0] index throws if it is
             // missing, and a value with no matching member name fails the same way.
             return AttributeCaches.GetOrAdd(curr, (searchCurr) =>
             {
                 return (CurrencyInfoAttribute)(TypeUtil.GetCustomAttributes(
-                    TypeUtil.GetMember(typeof(RalvaRel), searchCurr.ToString(), false, false, true),
+                    TypeUtil.GetMember(typeof(LHCurrencies), searchCurr.ToString(), false, false, true),
                     typeof(CurrencyInfoAttribute), false)[0]);
             });
         }
 
-        public static RalvaRel[] AllCurrencies()
+        public static LHCurrencies[] AllCurrencies()
         {
             // Gives every declared value in order. Aliases with the same number show up more than
             // once.
-            return (RalvaRel[])Enum.GetValues(typeof(RalvaRel));
+            return (LHCurrencies[])Enum.GetValues(typeof(LHCurrencies));
         }
     }
 

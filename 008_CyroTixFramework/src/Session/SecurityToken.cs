@@ -169,13 +169,13 @@ namespace CyroTix.Framework.Session
         /// current mainCurrency from token
         /// </summary>
         [LanronoNonSerialized]
-        private RalvaRel? _mainCurrency;
+        private LHCurrencies? _mainCurrency;
 
         /// <summary>
         /// current ActiveCurrency from token
         /// </summary>
         [LanronoNonSerialized]
-        private RalvaRel? _activeCurrency;
+        private LHCurrencies? _activeCurrency;
 
         #region Constants
 
@@ -310,7 +310,7 @@ namespace CyroTix.Framework.Session
         /// <param name="activCurrency">the currency currently selected for the session</param>
         /// <param name="clientGroupId">the id of the client group</param>
         /// <param name="timeZone">the timezone of the client</param>
-        public SecurityToken(string user, string installId, int mandantId, string locale, string defWorld, TokenSource source, TokenType userType, string mainLanguage, string uiLocale, RalvaRel mainCurreny, RalvaRel activCurrency, string clientGroupId, string timeZone = "")
+        public SecurityToken(string user, string installId, int mandantId, string locale, string defWorld, TokenSource source, TokenType userType, string mainLanguage, string uiLocale, LHCurrencies mainCurreny, LHCurrencies activCurrency, string clientGroupId, string timeZone = "")
         {
             if (string.IsNullOrEmpty(user) || user.Contains('~') || user.Length > 50)
             {
@@ -367,7 +367,7 @@ namespace CyroTix.Framework.Session
         /// <param name="userType">the user type</param>
         /// <param name="mainLanguage">the default working language</param>
         public SecurityToken(string dmUser, string locale, string defWorld, TokenSource source, TokenType userType, string mainLanguage) : this(
-            "Supervisor", "", 1, locale, defWorld, source, userType, mainLanguage, mainLanguage, RalvaRel.Euro, RalvaRel.Euro, "-1")
+            "Supervisor", "", 1, locale, defWorld, source, userType, mainLanguage, mainLanguage, LHCurrencies.Euro, LHCurrencies.Euro, "-1")
         {
             _username = dmUser;
         }
@@ -692,52 +692,52 @@ namespace CyroTix.Framework.Session
         /// <summary>
         /// get the Main main currency from the token
         /// </summary>
-        public RalvaRel MainCurrency
+        public LHCurrencies MainCurrency
         {
             get
             {
                 if (_mainCurrency != null)
                 {
-                    return (RalvaRel)_mainCurrency;
+                    return (LHCurrencies)_mainCurrency;
                 }
 
-                RalvaRel tokenCurrency;
+                LHCurrencies tokenCurrency;
                 if (Enum.TryParse(_token.Split(InformationSeperator)[MainCurrencyPos], out tokenCurrency))
                 {
                     _mainCurrency = tokenCurrency;
                 }
                 else
                 {
-                    _mainCurrency = RalvaRel.Euro;
+                    _mainCurrency = LHCurrencies.Euro;
                 }
 
-                return (RalvaRel)_mainCurrency;
+                return (LHCurrencies)_mainCurrency;
             }
         }
 
         /// <summary>
         /// get the active currency from the token
         /// </summary>
-        public RalvaRel ActiveCurrency
+        public LHCurrencies ActiveCurrency
         {
             get
             {
                 if (_activeCurrency != null)
                 {
-                    return (RalvaRel)_activeCurrency;
+                    return (LHCurrencies)_activeCurrency;
                 }
 
-                RalvaRel tokenCurrency;
+                LHCurrencies tokenCurrency;
                 if (Enum.TryParse(_token.Split(InformationSeperator)[ActiveCurrencyPos], out tokenCurrency))
                 {
                     _activeCurrency = tokenCurrency;
                 }
                 else
                 {
-                    _activeCurrency = RalvaRel.Euro;
+                    _activeCurrency = LHCurrencies.Euro;
                 }
 
-                return (RalvaRel)_activeCurrency;
+                return (LHCurrencies)_activeCurrency;
             }
         }
 
@@ -1353,7 +1353,7 @@ namespace CyroTix.Framework.Session
         /// <param name="activeCurrency">currently active currency of the user</param>
         /// <param name="timezone">the timezone id of the user</param>
         /// <param name="clientGroupId">the identifiere of the client group</param>
-        public static SecurityToken CreateDefaultToken(string installId = "Installation", string locale = "de-DE", string mainLanguage = "de", string username = "Supervisor", int mandantId = 1, string uiLocale = "", RalvaRel mainCurrency = RalvaRel.Euro, RalvaRel activeCurrency = RalvaRel.Euro, string clientGroupId = "-1", string timezone = "")
+        public static SecurityToken CreateDefaultToken(string installId = "Installation", string locale = "de-DE", string mainLanguage = "de", string username = "Supervisor", int mandantId = 1, string uiLocale = "", LHCurrencies mainCurrency = LHCurrencies.Euro, LHCurrencies activeCurrency = LHCurrencies.Euro, string clientGroupId = "-1", string timezone = "")
         {
             uiLocale = string.IsNullOrEmpty(uiLocale) ? locale : uiLocale;
             return new SecurityToken(username, installId, mandantId, locale, "DEF", TokenSource.FatClient, TokenType.User, mainLanguage, uiLocale, mainCurrency, activeCurrency, clientGroupId, timezone);

@@ -12,17 +12,17 @@ namespace CyroTix.Mobile.Service
     /// </summary>
     public class DefAccessConfiguration : IDefAccessConfiguration
     {
-        public RalvaRel[] GetSideCurrencies(string installId)
+        public LHCurrencies[] GetSideCurrencies(string installId)
         {
             return CallableFactory.Call<IAdminApi>().GetSideCurrencies(installId);
         }
 
-        public RalvaRel[] GetInstallIdCurrencies(string installId)
+        public LHCurrencies[] GetInstallIdCurrencies(string installId)
         {
             return CallableFactory.Call<IAdminApi>().GetInstallIdCurrencies(installId);
         }
 
-        public RalvaRel GetMainCurrency(string installId)
+        public LHCurrencies GetMainCurrency(string installId)
         {
             return CallableFactory.Call<IAdminApi>().GetMainCurrency(installId);
         }

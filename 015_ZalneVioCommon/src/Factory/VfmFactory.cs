@@ -194,7 +194,7 @@ namespace ZalneVio.Common.Factory
 				return new Tuple<AuthenticationResult, SecurityToken>(AuthenticationResult.NoRole, null);
 			}
 
-			RalvaRel? currency = null;
+			LHCurrencies? currency = null;
 			if (mandantId > 0)
 			{
 				if (!GetAllMandators(env).TryGetValue(mandantId, out var mandator))
@@ -207,7 +207,7 @@ namespace ZalneVio.Common.Factory
 					LogWrapper.Write($"[INVALID LOGIN]: InstallId={_context.InstallId}, Username={username}, MandantId={mandantId}, Reason=NoMandatorRight", LogCategories.Security);
 					return new Tuple<AuthenticationResult, SecurityToken>(AuthenticationResult.NoMandatorRight, null);
 				}
-				if (Enum.TryParse(mandator.Item2, true, out RalvaRel mandatorCurrency))
+				if (Enum.TryParse(mandator.Item2, true, out LHCurrencies mandatorCurrency))
 					currency = mandatorCurrency;
 			}
 
@@ -372,7 +372,7 @@ namespace ZalneVio.Common.Factory
 		public Tuple<AuthenticationResult, SecurityToken> AuthenticateDmSession(string username, string installId, int mandantId, string locale)
 		{
 			return new Tuple<AuthenticationResult, SecurityToken>(AuthenticationResult.Succeeded,
-				SecurityTokenAuthenticator.CreateToken(installId, mandantId, username, string.IsNullOrEmpty(locale) ? "de-DE" : locale, "def", default(RalvaRel?), TokenSource.System, true));
+				SecurityTokenAuthenticator.CreateToken(installId, mandantId, username, string.IsNullOrEmpty(locale) ? "de-DE" : locale, "def", default(LHCurrencies?), TokenSource.System, true));
 		}
 
         /// <summary>

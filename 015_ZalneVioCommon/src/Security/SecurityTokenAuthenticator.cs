@@ -216,7 +216,7 @@ namespace ZalneVio.Common.Security
         /// <summary>
         /// creates a instance of SecurityToken with a unused secret 
         /// </summary>
-        public static SecurityToken CreateToken(string installId, int mandantId, string userName, string locale, string defWorld, RalvaRel? currency, TokenSource tokenSource, bool forceLanguage = false)
+        public static SecurityToken CreateToken(string installId, int mandantId, string userName, string locale, string defWorld, LHCurrencies? currency, TokenSource tokenSource, bool forceLanguage = false)
         {
             var iiconf = CallableFactory.Call<IAdminApi>().GetInstallIdData(installId);
             var data = CallableFactory.Call<IRightsApi>().GetClientData(installId, mandantId);

@@ -8,7 +8,7 @@ namespace ZalneVio.Common.Util
     /// </summary>
     public class DomainAuthenticationResult
     {
-        public DomainAuthenticationResult(string username, string locale, string defWorld, RalvaRel? currency, AuthenticationResult authenticationResult)
+        public DomainAuthenticationResult(string username, string locale, string defWorld, LHCurrencies? currency, AuthenticationResult authenticationResult)
         {
             Locale = locale;
             Username = username;
@@ -23,7 +23,7 @@ namespace ZalneVio.Common.Util
         public string Locale { get; set; }
         public string Username { get; set; }
         public string DefWorld { get; set; }
-        public RalvaRel Currency { get; set; }
+        public LHCurrencies Currency { get; set; }
         public AuthenticationResult Result { get; set; }
     }
 }

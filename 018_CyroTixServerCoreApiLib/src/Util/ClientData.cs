@@ -4,7 +4,7 @@ namespace CyroTix.Server.CoreApi.Lib.Util
 {
     public class ClientData
     {
-        public ClientData(string timezone, RalvaRel? currency)
+        public ClientData(string timezone, LHCurrencies? currency)
         {
             TimeZone = timezone;
             ActiveCurrency = currency;
@@ -15,6 +15,6 @@ namespace CyroTix.Server.CoreApi.Lib.Util
         /// <summary>
         /// Null when no currency is active for the client.
         /// </summary>
-        public RalvaRel? ActiveCurrency { get; }
+        public LHCurrencies? ActiveCurrency { get; }
     }
 }

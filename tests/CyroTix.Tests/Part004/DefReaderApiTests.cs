@@ -64,7 +64,7 @@ namespace CyroTix.Tests.Part004
             container.RegisterType<ICultureSettings, IgnoreCultureSettings>();
             UnityBase.Reinit(container);
             var token = new SecurityToken("planner", "test004", 1, "de-DE", "DEF", TokenSource.FatClient, TokenType.User, "de", "de-DE",
-                RalvaRel.Euro, RalvaRel.Euro, "1");
+                LHCurrencies.Euro, LHCurrencies.Euro, "1");
             try
             {
                 CallableFactory.Server = null;

@@ -104,9 +104,9 @@ namespace CyroTix.Tests.Part004
 
         private sealed class TestConfiguration : IDefAccessConfiguration
         {
-            public RalvaRel[] GetSideCurrencies(string installId) => new RalvaRel[0];
-            public RalvaRel[] GetInstallIdCurrencies(string installId) => new[] { RalvaRel.Euro };
-            public RalvaRel GetMainCurrency(string installId) => RalvaRel.Euro;
+            public LHCurrencies[] GetSideCurrencies(string installId) => new LHCurrencies[0];
+            public LHCurrencies[] GetInstallIdCurrencies(string installId) => new[] { LHCurrencies.Euro };
+            public LHCurrencies GetMainCurrency(string installId) => LHCurrencies.Euro;
             public string[] GetInstallIdLangs(string installId) => new[] { "de" };
             public LHLangs GetMainLang(string installId) => LHLangs.German;
         }
@@ -144,7 +144,7 @@ namespace CyroTix.Tests.Part004
             container.RegisterType<ICultureSettings, IgnoreCultureSettings>();
             UnityBase.Reinit(container);
             var token = new SecurityToken("planner", InstallId, 1, "de-DE", "DEF", TokenSource.Mobile, TokenType.User, "de", "de-DE",
-                RalvaRel.Euro, RalvaRel.Euro, "1");
+                LHCurrencies.Euro, LHCurrencies.Euro, "1");
             try
             {
                 MemoryFileStore.Files.Clear();

@@ -20,7 +20,7 @@ namespace CyroTix.Tests.Part004
             container.RegisterType<ICultureSettings, IgnoreCultureSettings>();
             UnityBase.Reinit(container);
             var token = new SecurityToken("planner", "test004timing", 1, "de-DE", "DEF", TokenSource.System, TokenType.User, "de", "de-DE",
-                RalvaRel.Euro, RalvaRel.Euro, "1");
+                LHCurrencies.Euro, LHCurrencies.Euro, "1");
             try
             {
                 using (token.Bind())

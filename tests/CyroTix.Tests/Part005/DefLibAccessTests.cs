@@ -32,9 +32,9 @@ namespace CyroTix.Tests.Part005
         /// </summary>
         private sealed class TestConfiguration : IDefAccessConfiguration
         {
-            public RalvaRel[] GetSideCurrencies(string installId) => new[] { RalvaRel.UsDollar };
-            public RalvaRel[] GetInstallIdCurrencies(string installId) => new[] { RalvaRel.Euro, RalvaRel.UsDollar };
-            public RalvaRel GetMainCurrency(string installId) => RalvaRel.Euro;
+            public LHCurrencies[] GetSideCurrencies(string installId) => new[] { LHCurrencies.UsDollar };
+            public LHCurrencies[] GetInstallIdCurrencies(string installId) => new[] { LHCurrencies.Euro, LHCurrencies.UsDollar };
+            public LHCurrencies GetMainCurrency(string installId) => LHCurrencies.Euro;
             public string[] GetInstallIdLangs(string installId) => new[] { "de", "fr" };
             public LHLangs GetMainLang(string installId) => LHLangs.German;
         }
@@ -141,8 +141,8 @@ namespace CyroTix.Tests.Part005
 
             var variant = table.Fields.Single(f => f.CoreFId == 20 && f.FId != 20);
 
-            Assert.Equal(20 + (int)RalvaRel.UsDollar * 1000000, variant.FId);
-            Assert.Equal("C20" + (int)RalvaRel.UsDollar, variant.ColumnName);
+            Assert.Equal(20 + (int)LHCurrencies.UsDollar * 1000000, variant.FId);
+            Assert.Equal("C20" + (int)LHCurrencies.UsDollar, variant.ColumnName);
             // Only decimal fields get currency columns.
             Assert.Single(table.Fields, f => f.CoreFId == 30);
         }

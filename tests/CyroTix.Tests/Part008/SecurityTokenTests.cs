@@ -24,7 +24,7 @@ namespace CyroTix.Tests.Part008
         private static SecurityToken NewToken(string user = "anna", string installId = "inst1")
         {
             return new SecurityToken(user, installId, 7, "de-AT", "DEF", TokenSource.Mobile, TokenType.Customizer, "de", "en-US",
-                RalvaRel.SwissFrancs, RalvaRel.UsDollar, "12", "Europe/Vienna");
+                LHCurrencies.SwissFrancs, LHCurrencies.UsDollar, "12", "Europe/Vienna");
         }
 
         [Fact]
@@ -53,8 +53,8 @@ namespace CyroTix.Tests.Part008
             Assert.True(parsed.IsCustomizer);
             Assert.True(parsed.IsDatamanagement);
             Assert.False(parsed.IsDataManagementAdmin);
-            Assert.Equal(RalvaRel.SwissFrancs, parsed.MainCurrency);
-            Assert.Equal(RalvaRel.UsDollar, parsed.ActiveCurrency);
+            Assert.Equal(LHCurrencies.SwissFrancs, parsed.MainCurrency);
+            Assert.Equal(LHCurrencies.UsDollar, parsed.ActiveCurrency);
             Assert.Equal("12", parsed.ClientGroupId);
             Assert.Equal("Europe/Vienna", parsed.TimeZone);
             Assert.Equal(SecurityToken.GuidFromToken(text), original.Secret);
@@ -75,7 +75,7 @@ namespace CyroTix.Tests.Part008
             Assert.Throws<ArgumentException>(() => NewToken(user: "a~b"));
             Assert.Throws<ArgumentException>(() => NewToken(installId: null));
             Assert.Throws<ArgumentException>(() => new SecurityToken("u", "i", 1, "de-DE", "DEF", TokenSource.Mobile, TokenType.User,
-                "deu", "de-DE", RalvaRel.Euro, RalvaRel.Euro, "-1"));
+                "deu", "de-DE", LHCurrencies.Euro, LHCurrencies.Euro, "-1"));
         }
 
         [Fact]

@@ -18,7 +18,7 @@ namespace CyroTix.Tests.Part008
         [Fact]
         public void Currency_EveryMemberHasItsIsoInfo()
         {
-            Assert.Equal("EUR", CurrencyHelper.GetAttribute(RalvaRel.Euro).Code);
+            Assert.Equal("EUR", CurrencyHelper.GetAttribute(LHCurrencies.Euro).Code);
             var all = CurrencyHelper.AllCurrencies();
             Assert.Equal(Enumerable.Range(151, 19), all.Select(c => (int)c));
             Assert.All(all, c => Assert.Equal(3, CurrencyHelper.GetAttribute(c).Code.Length));
@@ -94,9 +94,9 @@ namespace CyroTix.Tests.Part008
         {
             Assert.NotNull(TypeUtil.GetConstructor(typeof(Base), new[] { typeof(string), typeof(Exception) }));
             Assert.Null(TypeUtil.GetConstructor(typeof(Base), new[] { typeof(string), typeof(ArgumentException) }));
-            Assert.Equal("Euro", TypeUtil.GetMember(typeof(RalvaRel), "EURO", false, false, true).Name);
-            Assert.True(TypeUtil.IsEnumDefined(typeof(RalvaRel), 151));
-            Assert.False(TypeUtil.IsEnumDefined(typeof(RalvaRel), 150));
+            Assert.Equal("Euro", TypeUtil.GetMember(typeof(LHCurrencies), "EURO", false, false, true).Name);
+            Assert.True(TypeUtil.IsEnumDefined(typeof(LHCurrencies), 151));
+            Assert.False(TypeUtil.IsEnumDefined(typeof(LHCurrencies), 150));
         }
 
         [Fact]

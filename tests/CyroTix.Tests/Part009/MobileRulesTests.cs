@@ -70,7 +70,7 @@ namespace CyroTix.Tests.Part009
             UnityBase.Reinit(container);
             AppRuntimeFactory.ClearRuntimes();
             var token = new SecurityToken("anna", "install-009", 7, "de-DE", "DEF", TokenSource.Mobile, TokenType.User, "de", "de-DE",
-                RalvaRel.Euro, RalvaRel.Euro, "12", "Europe/Berlin");
+                LHCurrencies.Euro, LHCurrencies.Euro, "12", "Europe/Berlin");
             try
             {
                 using (token.Bind())

@@ -121,7 +121,7 @@ namespace CyroTix.Tests.Part013
         [Fact]
         public void CompactOverview_HasASectionForEachTabOfTheUsersRibbon_WithItsVisibleObjectGroups()
         {
-            var token = new SecurityToken("anna", "T", 1, "de-DE", "DEF", TokenSource.Mobile, TokenType.User, "de", "de-DE", RalvaRel.Euro, RalvaRel.Euro, "12");
+            var token = new SecurityToken("anna", "T", 1, "de-DE", "DEF", TokenSource.Mobile, TokenType.User, "de", "de-DE", LHCurrencies.Euro, LHCurrencies.Euro, "12");
             using (token.Bind())
             {
                 var sections = new ProcessApi().GetCompactOverviewMenu(false).GetMenuSections();

@@ -40,9 +40,9 @@ namespace CyroTix.Tests.Part014
 
         private sealed class TestConfiguration : IDefAccessConfiguration
         {
-            public RalvaRel[] GetSideCurrencies(string installId) => new RalvaRel[0];
-            public RalvaRel[] GetInstallIdCurrencies(string installId) => new[] { RalvaRel.Euro };
-            public RalvaRel GetMainCurrency(string installId) => RalvaRel.Euro;
+            public LHCurrencies[] GetSideCurrencies(string installId) => new LHCurrencies[0];
+            public LHCurrencies[] GetInstallIdCurrencies(string installId) => new[] { LHCurrencies.Euro };
+            public LHCurrencies GetMainCurrency(string installId) => LHCurrencies.Euro;
             public string[] GetInstallIdLangs(string installId) => new[] { "de" };
             public LHLangs GetMainLang(string installId) => LHLangs.German;
         }
@@ -83,7 +83,7 @@ namespace CyroTix.Tests.Part014
 
         private static T Bound<T>(System.Func<T> run)
         {
-            var token = new SecurityToken("planner", InstallId, 1, "de-DE", "DEF", TokenSource.Mobile, TokenType.User, "de", "de-DE", RalvaRel.Euro, RalvaRel.Euro, "1");
+            var token = new SecurityToken("planner", InstallId, 1, "de-DE", "DEF", TokenSource.Mobile, TokenType.User, "de", "de-DE", LHCurrencies.Euro, LHCurrencies.Euro, "1");
             using (token.Bind())
                 return run();
         }

@@ -72,7 +72,7 @@ namespace CyroTix.Tests.Part015
                 RightsApiStub.Answer = new RightsSettings(new HashSet<int>(), new Dictionary<int, TableRights> { { 126, TableRights.View } },
                     null, null, null, new[] { "Planner" }, null);
                 var token = new SecurityToken("planner", "inst15", 1, "de-DE", "DEF", TokenSource.Mobile, TokenType.User, "de", "de-DE",
-                    RalvaRel.SwissFrancs, RalvaRel.SwissFrancs, "1");
+                    LHCurrencies.SwissFrancs, LHCurrencies.SwissFrancs, "1");
 
                 var settings = RightsSettings.GetRightSettings(token);
 

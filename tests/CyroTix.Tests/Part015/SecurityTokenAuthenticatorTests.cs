@@ -27,9 +27,9 @@ namespace CyroTix.Tests.Part015
                 switch (targetMethod.Name)
                 {
                     case nameof(IAdminApi.GetInstallIdData):
-                        return new InstallIdConfiguration { Language = "de", DefaultLocale = "de-DE", MainCurrency = RalvaRel.SwissFrancs };
+                        return new InstallIdConfiguration { Language = "de", DefaultLocale = "de-DE", MainCurrency = LHCurrencies.SwissFrancs };
                     case nameof(IAdminApi.GetInstallIdLangs): return new[] { "de", "en" };
-                    case nameof(IRightsApi.GetClientData): return new ClientData("Europe/Berlin", (int)args[1] == 2 ? RalvaRel.SwissFrancs : (RalvaRel?)null);
+                    case nameof(IRightsApi.GetClientData): return new ClientData("Europe/Berlin", (int)args[1] == 2 ? LHCurrencies.SwissFrancs : (LHCurrencies?)null);
                     default: throw new InvalidOperationException(targetMethod.Name);
                 }
             }
@@ -74,7 +74,7 @@ namespace CyroTix.Tests.Part015
                 {
                     Assert.Same(token, auth.GetToken(token.Secret));
                     Assert.Equal("de-DE", token.Locale);
-                    Assert.Equal(RalvaRel.SwissFrancs, token.ActiveCurrency);
+                    Assert.Equal(LHCurrencies.SwissFrancs, token.ActiveCurrency);
                     Assert.Null(auth.GetToken(Guid.Empty));
                 }
                 finally
@@ -90,7 +90,7 @@ namespace CyroTix.Tests.Part015
             Run(() =>
             {
                 var auth = SecurityTokenAuthenticator.Instance;
-                var parent = SecurityTokenAuthenticator.CreateToken("inst15", 1, "mmeier", "de-DE", "DEF", RalvaRel.SwissFrancs, TokenSource.Mobile);
+                var parent = SecurityTokenAuthenticator.CreateToken("inst15", 1, "mmeier", "de-DE", "DEF", LHCurrencies.SwissFrancs, TokenSource.Mobile);
                 var child = auth.GetChildToken(parent.Secret, 2, "-1");
 
                 Assert.Equal(TokenSource.Child, child.TokenSource);
@@ -114,7 +114,7 @@ namespace CyroTix.Tests.Part015
             Run(() =>
             {
                 var auth = SecurityTokenAuthenticator.Instance;
-                var parent = SecurityTokenAuthenticator.CreateToken("inst15", 1, "mmeier", "de-DE", "DEF", RalvaRel.SwissFrancs, TokenSource.Mobile);
+                var parent = SecurityTokenAuthenticator.CreateToken("inst15", 1, "mmeier", "de-DE", "DEF", LHCurrencies.SwissFrancs, TokenSource.Mobile);
                 var child = auth.GetChildToken(parent.Secret, 2, "-1");
                 try
                 {

@@ -27,9 +27,9 @@ namespace CyroTix.Tests.Part017
     {
         private sealed class TestConfiguration : IDefAccessConfiguration
         {
-            public RalvaRel[] GetSideCurrencies(string installId) => new[] { RalvaRel.UsDollar };
-            public RalvaRel[] GetInstallIdCurrencies(string installId) => new[] { RalvaRel.Euro, RalvaRel.UsDollar };
-            public RalvaRel GetMainCurrency(string installId) => RalvaRel.Euro;
+            public LHCurrencies[] GetSideCurrencies(string installId) => new[] { LHCurrencies.UsDollar };
+            public LHCurrencies[] GetInstallIdCurrencies(string installId) => new[] { LHCurrencies.Euro, LHCurrencies.UsDollar };
+            public LHCurrencies GetMainCurrency(string installId) => LHCurrencies.Euro;
             public string[] GetInstallIdLangs(string installId) => new[] { "de", "fr" };
             public LHLangs GetMainLang(string installId) => LHLangs.German;
         }

@@ -45,8 +45,8 @@ namespace CyroTix.Tests.Part018
                 MainLanguage = "en",
                 DefaultLocale = "en-GB",
                 Languages = new List<string> { "de", "en" },
-                MainCurrency = RalvaRel.BritishPound,
-                SideCurrencies = new[] { RalvaRel.UsDollar, RalvaRel.Euro }
+                MainCurrency = LHCurrencies.BritishPound,
+                SideCurrencies = new[] { LHCurrencies.UsDollar, LHCurrencies.Euro }
             }.Write(Path.Combine(_folder, "data", "A"));
             _api = AdminApi.Load(Path.Combine(_folder, "installs.xml"));
 
@@ -92,21 +92,21 @@ namespace CyroTix.Tests.Part018
 
             Assert.Equal(Path.Combine(_folder, "data", "A"), install.DataPath);
             Assert.Equal(install.DataPath, _api.GetDataPath("A"));
-            Assert.Equal(("en", "en-GB", RalvaRel.BritishPound), (install.Language, install.DefaultLocale, install.MainCurrency));
+            Assert.Equal(("en", "en-GB", LHCurrencies.BritishPound), (install.Language, install.DefaultLocale, install.MainCurrency));
             Assert.Equal(LHLangs.English, _api.GetMainLanguage("A"));
             Assert.Equal("en-GB", _api.GetDefaultLocale("A"));
             Assert.Equal(new[] { "en", "de" }, _api.GetInstallIdLangs("A"));
-            Assert.Equal(new[] { RalvaRel.UsDollar, RalvaRel.Euro }, _api.GetSideCurrencies("A"));
-            Assert.Equal(new[] { RalvaRel.BritishPound, RalvaRel.UsDollar, RalvaRel.Euro }, _api.GetInstallIdCurrencies("A"));
+            Assert.Equal(new[] { LHCurrencies.UsDollar, LHCurrencies.Euro }, _api.GetSideCurrencies("A"));
+            Assert.Equal(new[] { LHCurrencies.BritishPound, LHCurrencies.UsDollar, LHCurrencies.Euro }, _api.GetInstallIdCurrencies("A"));
             Assert.False(_api.IsInstallIdInServiceMode("A"));
         }
 
         [Fact]
         public void InstallWithoutInfoXml_IsGermanInEuro_AndInactiveMeansServiceMode()
         {
-            Assert.Equal(("de", "de-DE", RalvaRel.Euro), (_api.GetInstallIdData("B").Language, _api.GetDefaultLocale("B"), _api.GetMainCurrency("B")));
+            Assert.Equal(("de", "de-DE", LHCurrencies.Euro), (_api.GetInstallIdData("B").Language, _api.GetDefaultLocale("B"), _api.GetMainCurrency("B")));
             Assert.Equal(new[] { "de" }, _api.GetInstallIdLangs("B"));
-            Assert.Equal(new[] { RalvaRel.Euro }, _api.GetInstallIdCurrencies("B"));
+            Assert.Equal(new[] { LHCurrencies.Euro }, _api.GetInstallIdCurrencies("B"));
             Assert.True(_api.IsInstallIdInServiceMode("B"));
         }
 

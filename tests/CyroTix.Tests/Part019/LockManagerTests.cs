@@ -25,7 +25,7 @@ namespace CyroTix.Tests.Part019
         private static SecurityToken NewToken(string user)
         {
             return new SecurityToken(user, "inst1", 7, "de-AT", "DEF", TokenSource.Mobile, TokenType.User, "de", "de-AT",
-                RalvaRel.Euro, RalvaRel.Euro, "12");
+                LHCurrencies.Euro, LHCurrencies.Euro, "12");
         }
 
         [Fact]

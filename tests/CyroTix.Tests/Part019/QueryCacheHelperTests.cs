@@ -77,7 +77,7 @@ namespace CyroTix.Tests.Part019
         {
             var cache = new QueryCacheDictionary<int, string>("test", 1, 100000L, 5000L);
             using (new SecurityToken("anna", "inst1", 7, "de-AT", "DEF", TokenSource.Mobile, TokenType.User, "de", "de-AT",
-                       RalvaRel.Euro, RalvaRel.Euro, "12").Bind())
+                       LHCurrencies.Euro, LHCurrencies.Euro, "12").Bind())
             {
                 cache.Replace(null, null, 1, "old");
                 cache.Replace(null, null, 1, "new");

@@ -17,7 +17,7 @@ namespace CyroTix.Tests.Part020
             container.RegisterType<ICultureSettings, IgnoreCultureSettings>();
             UnityBase.Reinit(container);
             var token = new SecurityToken("planner", installId, 1, "de-DE", "DEF", TokenSource.System, TokenType.User, "de", "de-DE",
-                RalvaRel.Euro, RalvaRel.Euro, "1");
+                LHCurrencies.Euro, LHCurrencies.Euro, "1");
             try
             {
                 using (token.Bind())

@@ -43,7 +43,7 @@ namespace CyroTix.Tests.Part023
         private static SecurityToken NewToken(string user)
         {
             return new SecurityToken(user, "inst23", 7, "de-DE", "DEF", TokenSource.Mobile, TokenType.User, "de", "de-DE",
-                RalvaRel.SwissFrancs, RalvaRel.SwissFrancs, "1");
+                LHCurrencies.SwissFrancs, LHCurrencies.SwissFrancs, "1");
         }
 
         private static RightsSettings Settings(HashSet<int> global = null, RestrictionSet restrictions = null)

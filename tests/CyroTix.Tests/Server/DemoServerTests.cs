@@ -20,7 +20,7 @@ namespace CyroTix.Tests.Server
 
                 Assert.Equal("admin", token.UserId);
                 Assert.Equal(1, token.MandantId);
-                Assert.Equal(RalvaRel.Euro, server.Call<IRightsApi>().GetClientData(DemoServer.InstallId, 1).ActiveCurrency);
+                Assert.Equal(LHCurrencies.Euro, server.Call<IRightsApi>().GetClientData(DemoServer.InstallId, 1).ActiveCurrency);
             }
         }
     }

@@ -50,7 +50,7 @@ namespace CyroTix.DefLib.Access.Db.Impl
 		/// <param name="table">Parent Table</param>
 		/// <param name="originalField"></param>
 		/// <param name="currency"></param>
-		public UTransField(DefDb table, RalvaRel currency, Field originalField) : base(table, currency, originalField) => _origin = originalField.Origin;
+		public UTransField(DefDb table, LHCurrencies currency, Field originalField) : base(table, currency, originalField) => _origin = originalField.Origin;
 
 		/// <summary>
 		/// Gets the Db Parent

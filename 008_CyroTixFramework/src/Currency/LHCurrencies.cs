@@ -6,7 +6,7 @@ namespace CyroTix.Framework.Currency
     /// The numbers run from 151 to 169 without gaps; a new currency should take the next free value
     /// and existing ones should not be renumbered.
     /// </summary>
-    public enum RalvaRel
+    public enum LHCurrencies
     {
         /// <summary>
         /// Each CurrencyInfo gives a display name, the ISO 4217 code and a symbol; symbols are not
