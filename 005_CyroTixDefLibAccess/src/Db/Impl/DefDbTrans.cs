@@ -296,22 +296,22 @@ namespace CyroTix.DefLib.Access.Db.Impl
             //fixup mirrored side
             if (IsMirroringTrans && Fields != null)
             {
-                var Oprice = Fields.First(f => f.FId == (int)FKenns.MandatorId);
-                var MOprice = Fields.First(f => f.FId == (int)FKenns.XmandatorId);
-                var Oname = Fields.First(f => f.FId == (int)FKenns.ParentId);
-                var MOname = Fields.First(f => f.FId == (int)FKenns.XparentId);
-                var Ouom = Fields.First(f => f.FId == (int)FKenns.ParentTableNo);
-                var MOuom = Fields.First(f => f.FId == (int)FKenns.XparentTableNo);
-                var Ono = Fields.First(f => f.FId == (int)FKenns.ParentUniqueId);
-                var MOno = Fields.First(f => f.FId == (int)FKenns.XparentUniqueId);
-                Oprice.FId = (int)FKenns.XmandatorId;
-                MOprice.FId = (int)FKenns.MandatorId;
-                Oname.FId = (int)FKenns.XparentId;
-                MOname.FId = (int)FKenns.ParentId;
-                Ouom.FId = (int)FKenns.XparentTableNo;
-                MOuom.FId = (int)FKenns.ParentTableNo;
-                Ono.FId = (int)FKenns.XparentUniqueId;
-                MOno.FId = (int)FKenns.ParentUniqueId;
+                var mandatorIdField = Fields.First(f => f.FId == (int)FKenns.MandatorId);
+                var xmandatorIdField = Fields.First(f => f.FId == (int)FKenns.XmandatorId);
+                var parentIdField = Fields.First(f => f.FId == (int)FKenns.ParentId);
+                var xparentIdField = Fields.First(f => f.FId == (int)FKenns.XparentId);
+                var parentTableNoField = Fields.First(f => f.FId == (int)FKenns.ParentTableNo);
+                var xparentTableNoField = Fields.First(f => f.FId == (int)FKenns.XparentTableNo);
+                var parentUniqueIdField = Fields.First(f => f.FId == (int)FKenns.ParentUniqueId);
+                var xparentUniqueIdField = Fields.First(f => f.FId == (int)FKenns.XparentUniqueId);
+                mandatorIdField.FId = (int)FKenns.XmandatorId;
+                xmandatorIdField.FId = (int)FKenns.MandatorId;
+                parentIdField.FId = (int)FKenns.XparentId;
+                xparentIdField.FId = (int)FKenns.ParentId;
+                parentTableNoField.FId = (int)FKenns.XparentTableNo;
+                xparentTableNoField.FId = (int)FKenns.ParentTableNo;
+                parentUniqueIdField.FId = (int)FKenns.XparentUniqueId;
+                xparentUniqueIdField.FId = (int)FKenns.ParentUniqueId;
             }
 
             // Each licensed sub-movement gets a virtual table field with id 100000 plus its table
