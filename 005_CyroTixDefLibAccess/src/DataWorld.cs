@@ -382,8 +382,7 @@ namespace CyroTix.DefLib.Access
 			// Loop thru all views to Remove all unsupported tables from the def ui view 
 			foreach (var kvp in defviewworld.DbWorld.Tables)
 			{
-				var tabId = kvp.Key;
-				var defTable = defviewworld.Tables(tabId);
+				var defTable = defviewworld.Tables(kvp.Key);
 				if (null == defTable)
 					continue;
 				if (defTable is DefViewObjCat defViewObjCat)
