@@ -425,8 +425,7 @@ namespace CyroTix.DefLib.Access.Db {
                     new Core.Db.Field { ColumnName = "CRTIMESTAMP", FId = 20899, FieldType = FieldType.Date, Name = MultiLangString.Empty, IsNullable = true },
                 }
             };
-            var defT = baseDefT;
-            Add(defT);
+            Add(baseDefT);
             var baseDefUT = new DefDbOtherBase {
                 DBTable = "T_UTRANS_LINK",
                 Name = new MultiLangString("T_UTRANS_LINK", setAll: true),
@@ -450,8 +449,7 @@ namespace CyroTix.DefLib.Access.Db {
 
                 }
             };
-            var defUt = baseDefUT;
-            Add(defUt);
+            Add(baseDefUT);
         }
 
         /// <summary>
@@ -693,8 +691,7 @@ namespace CyroTix.DefLib.Access.Db {
                 var tuple = new Tuple<int, string>(defno, tagname);
                 if (TaggedFieldIds.TryGetValue(tuple, out var ids)) return ids ?? new List<int>();
                 if (Tables.TryGetValue(defno, out var table)) {
-                    var intList = AllTaggedDefFields(defno, tagname).Where(f => f.Tag(tagname) != null).Select(f => f.FId).ToList();
-                    ids = intList;
+                    ids = AllTaggedDefFields(defno, tagname).Where(f => f.Tag(tagname) != null).Select(f => f.FId).ToList();
                 }
                 TaggedFieldIds.Add(tuple, ids);
                 return ids ?? new List<int>();
