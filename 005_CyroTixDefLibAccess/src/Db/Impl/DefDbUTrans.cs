@@ -221,8 +221,7 @@ namespace CyroTix.DefLib.Access.Db.Impl
                     var baseField = BaseDefDb.Fields.FirstOrDefault(f => f.FId == fields[i].FId);
                     if (baseField != null)
                     {
-                        var replace = new UTransField(this, baseField);
-                        fields[i] = replace;
+                        fields[i] = new UTransField(this, baseField);
                     }
                 }
             Fields = fields;
