@@ -35,8 +35,7 @@ namespace CyroTix.DefLib.Access.View
 
             // With both arguments null this range gets the placeholder name and no items, sizes or
             // colours.
-            var newRange = new CadViewRange(maxRange?.CadView, maxRange?.CadViewRangeBase);
-                Ranges.Add(newRange);
+            Ranges.Add(new CadViewRange(maxRange?.CadView, maxRange?.CadViewRangeBase));
         }
 
         public Core.View.CadView CadViewBase { get; }
