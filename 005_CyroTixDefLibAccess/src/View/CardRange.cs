@@ -330,8 +330,7 @@ namespace CyroTix.DefLib.Access.View
             Field cField = this.CardView.DefView.ViewWorld.DbWorld.Tables[catField.Catalog.TableNo].Fields.FirstOrDefault((cf) => cf.FId == baseDrawnField.CatField);
             if (cField == null) continue;
             var caption = baseDrawnField.Display == DisplayElement.Label ? cField.Name : cField.Unit;
-            var CardDF = new CardDrawnField(baseDrawnField, null, caption);
-            CardDrawnFields.Add(CardDF);
+            CardDrawnFields.Add(new CardDrawnField(baseDrawnField, null, caption));
             continue;
           }
 
