@@ -54,8 +54,7 @@ namespace CyroTix.DefLib.Access.View.Mobile
 				IEnumerable<Core.Db.Field> fields = DefView.DefDb.BaseDefDb.Fields.Where(x => !x.IsInternal);
 				foreach (Core.Db.Field field in fields)
 				{
-					var accessField = new MobileField(this, new Core.View.Mobile.MobileField(field));
-					drawnFields.Add(accessField);
+					drawnFields.Add(new MobileField(this, new Core.View.Mobile.MobileField(field)));
 				}
 				Fields = drawnFields.ToArray();
 			}
