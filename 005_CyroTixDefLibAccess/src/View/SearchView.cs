@@ -28,8 +28,7 @@ namespace CyroTix.DefLib.Access.View
                 var dbField = defView.DefDb.FieldsFId(5);
                 if (dbField != null)
                 {
-                    var iView = new SearchField(new SearchField_Base(defView.DefViewBase.DefDb.FieldsFId(5)), dbField);
-                    SearchFields.Add(iView);
+                    SearchFields.Add(new SearchField(new SearchField_Base(defView.DefViewBase.DefDb.FieldsFId(5)), dbField));
                 }
             }
 
