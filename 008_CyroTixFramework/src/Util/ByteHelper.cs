@@ -110,8 +110,7 @@ namespace CyroTix.Framework.Util
 
         public static void GuidToByteArray(Guid g, byte[] targetArray, int offset)
         {
-            byte[] res = g.ToByteArray();
-            Buffer.BlockCopy(res, 0, targetArray, offset, 16);
+            Buffer.BlockCopy(g.ToByteArray(), 0, targetArray, offset, 16);
         }
 
         public static Guid GuidFromByteArray(byte[] sourceArray, int offset)
