@@ -46,8 +46,7 @@ namespace CyroTix.Framework.Util
                 // The version is parsed from the assembly-qualified name. With no match the group
                 // is empty and new Version throws.
                 var match = VersionRegex.Match(typeName);
-                var str = match.Groups[1].Value;
-                _productVersion = new Version(str);
+                _productVersion = new Version(match.Groups[1].Value);
             }
             return _productVersion;
         }
