@@ -115,8 +115,7 @@ namespace CyroTix.MultiLang
         {
             if (!setAll)
             {
-                string currentValue = CultureInfo.CurrentCulture.TwoLetterISOLanguageName.ToLower();
-                this[currentValue] = unknownLanguageString;
+                this[CultureInfo.CurrentCulture.TwoLetterISOLanguageName.ToLower()] = unknownLanguageString;
             }
             else
             {
@@ -741,8 +740,7 @@ namespace CyroTix.MultiLang
             }
             else
             {
-                string currentLanguageId = CultureInfo.CurrentCulture.TwoLetterISOLanguageName;
-                Set(currentLanguageId, text);
+                Set(CultureInfo.CurrentCulture.TwoLetterISOLanguageName, text);
             }
         }
 
