@@ -674,8 +674,7 @@ namespace CyroTix.DefLib.Access.Db {
                 var tuple = new Tuple<int, string, string>(defno, tagname, tagvalue);
                 if (TaggedDefFieldsWithValue.TryGetValue(tuple, out var fields)) return fields;
                 if (Tables.TryGetValue(defno, out var table)) {
-                    var defFields = table.Fields.Where(f => f.Tag(tagname) != null && f.FId == f.CoreFId && string.Compare(f.Tag(tagname), tagvalue, StringComparison.OrdinalIgnoreCase) == 0).Select(f => new DefField(f)).ToList();
-                    fields = defFields;
+                    fields = table.Fields.Where(f => f.Tag(tagname) != null && f.FId == f.CoreFId && string.Compare(f.Tag(tagname), tagvalue, StringComparison.OrdinalIgnoreCase) == 0).Select(f => new DefField(f)).ToList();
                 }
                 TaggedDefFieldsWithValue.Add(tuple, fields);
                 return fields;
