@@ -24,8 +24,7 @@ namespace CyroTix.DefLib.Access.View
                 var dbDb = overviewField.TableNo != defView.TableNo && defView.ViewWorld.DbWorld.Tables.ContainsKey(overviewField.TableNo) ? defView.ViewWorld.DbWorld.Tables[overviewField.TableNo] : defView.DefDb;
                 var dbField = dbDb.FieldsFId(overviewField.FId);
                 if (null == dbField) continue;
-                var view = new OverviewField(overviewField, dbField);
-                OverviewFields.Add(view);
+                OverviewFields.Add(new OverviewField(overviewField, dbField));
             }
         }
 
