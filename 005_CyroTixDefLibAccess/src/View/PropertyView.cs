@@ -21,8 +21,7 @@ namespace CyroTix.DefLib.Access.View
             {
                 var dbField = defView.DefDb.FieldsFId(propertyField.FId);
                 if (null == dbField) continue;
-                var view = new PropertyField(propertyField, dbField);
-                PropertyFields.Add(view);
+                PropertyFields.Add(new PropertyField(propertyField, dbField));
             }
         }
 
