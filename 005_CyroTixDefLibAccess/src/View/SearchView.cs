@@ -39,8 +39,7 @@ namespace CyroTix.DefLib.Access.View
                 var dbDb = searchField.TableNo != defView.TableNo && defView.ViewWorld.DbWorld.Tables.ContainsKey(searchField.TableNo) ? defView.ViewWorld.DbWorld.Tables[searchField.TableNo] : defView.DefDb;
                 var dbField = dbDb.FieldsFId(searchField.FId);
                 if (null == dbField) continue;
-                var view = new SearchField(searchField, dbField);
-                SearchFields.Add(view);
+                SearchFields.Add(new SearchField(searchField, dbField));
             }
         }
 
