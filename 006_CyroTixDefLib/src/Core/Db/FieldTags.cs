@@ -151,8 +151,7 @@ namespace CyroTix.DefLib.Core.Db
                 return "";
 
             // An empty but non-null value still gives "Id=", which differs from EnabledTags.
-            var tagStrings = Tags.Where(x => x.IsEnabled).Select(y => y.Value != null ? $"{y.Id}={y.Value}" : y.Id).ToList();
-            return string.Join("\n", tagStrings);
+            return string.Join("\n", Tags.Where(x => x.IsEnabled).Select(y => y.Value != null ? $"{y.Id}={y.Value}" : y.Id).ToList());
         }
 
         /// <summary>
