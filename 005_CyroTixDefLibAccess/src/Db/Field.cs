@@ -484,7 +484,7 @@ namespace CyroTix.DefLib.Access.Db
                 // Besides the explicit flag, every FId strictly between 100000 and 200000 counts
                 // as internal. Language and currency ids, which start at one million, fall outside
                 // that range and rely on the flag instead.
-                return _isInternal || (FId > 100000 && FId < 200000);
+                return _isInternal || (FId > (int)FKenns.SpeedUpColumnOffset && FId < (int)FKenns.SpeedUpColumnMax);
             }
             internal set
             {
