@@ -178,7 +178,7 @@ namespace CyroTix.DefLib.Access.Db.Impl
                 {
                     // The field id is 100000 plus the child table number, so table 42 gives id
                     // 100042 with column "SC42"; it counts the record's transactions of that table.
-                    Insert(new Field(this, (FKenns)(100000 + baseTrans.Trans.TableNo), baseTrans.Name.LangDbEntry,
+                    Insert(new Field(this, (FKenns)((int)FKenns.SpeedUpColumnOffset + baseTrans.Trans.TableNo), baseTrans.Name.LangDbEntry,
                         "SC" + baseTrans.Trans.TableNo, FieldType.SmallNumber, 0, false, true, false, false));
                 }
             }
