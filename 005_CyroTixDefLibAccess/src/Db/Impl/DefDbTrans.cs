@@ -322,7 +322,7 @@ namespace CyroTix.DefLib.Access.Db.Impl
                                     LicenseGuard.IsTransLicensed(uTrans.UTrans.Parent.TableNo,
                                         uTrans.UTrans.Child.TableNo, World.InstallId)))
                 {
-                    Insert(new Field(this, (FKenns)(100000 + uTrans.UTrans.TableNo), uTrans.Name.LangDbEntry,
+                    Insert(new Field(this, (FKenns)((int)FKenns.SpeedUpColumnOffset + uTrans.UTrans.TableNo), uTrans.Name.LangDbEntry,
                                      "SC" + uTrans.UTrans.TableNo, FieldType.SmallNumber, 0, false, true, false, false));
                 }
             // Indexes are rebuilt and caches reset only after the id swap and the inserts above,
