@@ -2630,7 +2630,7 @@ namespace CyroTix.DefLib.Core
 
                 // Ids 100000 to 199999 are kept for the SpeedUp columns. A field there is an
                 // error, but it is not removed.
-                if (field.FId >= 100000 && field.FId < 200000)
+                if (field.FId >= (int)FKenns.SpeedUpColumnOffset && field.FId < (int)FKenns.SpeedUpColumnMax)
                 {
                     var errorMessage = "Feld FId im Nummernbereich der SpeedUpColumns";
                     if (problems == null)
