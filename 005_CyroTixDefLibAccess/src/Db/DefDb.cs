@@ -368,14 +368,14 @@ namespace CyroTix.DefLib.Access.Db {
 				// unique index. Every other indexed or unique field gets a two-column index with
 				// 550 appended, so an indexed field 12 yields Index(12, 550), unique only if the
 				// field is.
-				if (field.FId == 550) {
+				if (field.FId == (int)FKenns.MandatorId) {
 					continue;
 				}
 
-				if (field.FId == 1000 || field.FId == 999) {
+				if (field.FId == (int)FKenns.PrimaryKey || field.FId == (int)FKenns.UniqueId) {
 					this.CompoundIndexes.Add(new Index(this, true, false, field.FId));
 				} else {
-					this.CompoundIndexes.Add(new Index(this, field.IsUnique, false, field.FId, 550));
+					this.CompoundIndexes.Add(new Index(this, field.IsUnique, false, field.FId, (int)FKenns.MandatorId));
 				}
 			}
 
