@@ -650,9 +650,9 @@ namespace CyroTix.DefLib.Access.Db
                     // On transaction tables, FIds 7 and 7009 take their catalog from the base
                     // table's internal fields. When the transaction is mirroring, the two ids are
                     // swapped, so 7009 reads field 7 and 7 reads field 7009.
-                    if (FId == 7009)
+                    if (FId == (int)FKenns.XparentId)
                     {
-                        var f = trans.BaseDefDb.InternalFields.FirstOrDefault(f1 => f1.FId == (trans.IsMirroringTrans ? 7 : 7009));
+                        var f = trans.BaseDefDb.InternalFields.FirstOrDefault(f1 => f1.FId == (trans.IsMirroringTrans ? (int)FKenns.ParentId : (int)FKenns.XparentId));
                         if (f != null)
                         {
                             if (f.Catalog != 0)
@@ -662,9 +662,9 @@ namespace CyroTix.DefLib.Access.Db
                             }
                         }
                     }
-                    else if (FId == 7)
+                    else if (FId == (int)FKenns.ParentId)
                     {
-                        var f = trans.BaseDefDb.InternalFields.FirstOrDefault(f1 => f1.FId == (trans.IsMirroringTrans ? 7009 : 7));
+                        var f = trans.BaseDefDb.InternalFields.FirstOrDefault(f1 => f1.FId == (trans.IsMirroringTrans ? (int)FKenns.XparentId : (int)FKenns.ParentId));
                         if (f != null)
                         {
                             if (f.Catalog != 0)
@@ -712,7 +712,7 @@ namespace CyroTix.DefLib.Access.Db
                     return _isNullable && !_isPrimary && !_isUnique;
                 // FIds 5 and 6 are always non-nullable and, in IsUnique, always unique, whatever
                 // the core field says.
-                if (FId == 5 || FId == 6)
+                if (FId == (int)FKenns.ObjCatId || FId == (int)FKenns.TransId)
                     return false;
                 return BaseField.IsNullable;
             }
@@ -741,7 +741,7 @@ namespace CyroTix.DefLib.Access.Db
                 // Without a core field, a primary field counts as unique.
                 if (BaseField == null)
                     return _isUnique || _isPrimary;
-                if (FId == 5 || FId == 6)
+                if (FId == (int)FKenns.ObjCatId || FId == (int)FKenns.TransId)
                     return true;
                 return BaseField.IsUnique;
             }
