@@ -264,7 +264,7 @@ namespace CyroTix.DefLib.Access.Db.Impl
                 {
                     // With a catalog present, core field 5 always counts as mandatory catalog,
                     // whatever the base says.
-                    if (this.CoreFId == 5)
+                    if (this.CoreFId == (int)FKenns.ObjCatId)
                         return true;
                 }
                 return base.IsMandatoryCatalog;
