@@ -86,7 +86,7 @@ namespace CyroTix.DefLib.Access.Db.Impl
 
         public bool IsGlobal => BaseDb.IsGlobal;
 
-        public override Field PkField => FieldsFId(5);
+        public override Field PkField => FieldsFId(FKenns.ObjCatId);
 
         public override string TableType => LangHelper.T("1879#Katalog");
 
@@ -118,11 +118,11 @@ namespace CyroTix.DefLib.Access.Db.Impl
             }
         }
 
-        public override Field CatalogPkField => FieldsFId(5);
+        public override Field CatalogPkField => FieldsFId(FKenns.ObjCatId);
 
         public override bool HasPhysicalTable => true;
 
-        public override List<Field> SortFields => new List<Field> {FieldsFId(5)};
+        public override List<Field> SortFields => new List<Field> {FieldsFId(FKenns.ObjCatId)};
 
         /// <summary>
         /// Tag caches hold results computed from Transes, so they must be cleared along with it or
