@@ -143,12 +143,12 @@ namespace CyroTix.DefLib.Access.Db.Impl
 
         public override Field CatalogPkField
         {
-            get { return FieldsFId(6); }
+            get { return FieldsFId(FKenns.TransId); }
         }
 
         public override Field PkField
         {
-            get { return FieldsFId(6); }
+            get { return FieldsFId(FKenns.TransId); }
         }
 
         /// <summary>
@@ -178,7 +178,7 @@ namespace CyroTix.DefLib.Access.Db.Impl
                         _sortFields.Add(@field);
                 }
                 if (_sortFields.Count == 0)
-                    _sortFields.Add(FieldsFId(1000));
+                    _sortFields.Add(FieldsFId(FKenns.PrimaryKey));
                 return _sortFields;
             }
         }
