@@ -90,10 +90,10 @@ namespace CyroTix.DefLib.Access.View.Impl
             if (defView.SearchView == null)
                 return;
             // Stops when field id 5 is already searchable, so it is never added twice.
-            if (!defView.SearchView.SearchFields.All(s => s.FId != 5))
+            if (!defView.SearchView.SearchFields.All(s => s.FId != (int)FKenns.ObjCatId))
                 return;
-            var fidBase = defView.DefViewBase.DefDb.FieldsFId(5);
-            var fid = defView.DefDb.FieldsFId(5);
+            var fidBase = defView.DefViewBase.DefDb.FieldsFId((int)FKenns.ObjCatId);
+            var fid = defView.DefDb.FieldsFId((int)FKenns.ObjCatId);
             // Both the core and access field for id 5 must exist, otherwise nothing is added.
             if (fidBase == null || fid == null)
                 return;
