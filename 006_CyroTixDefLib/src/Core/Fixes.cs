@@ -1227,7 +1227,7 @@ namespace CyroTix.DefLib.Core
                 var defDbTrans = defDb as DefDbTransBase;
                 // Special case: field 7009 on a view of a mirror movement points at the movement's
                 // parent object, not at the field's own catalog.
-                if (defDbTrans != null && defDbTrans.IsMirrorTrans && defDbTrans.MirrorTrans == defView.TableNo && referenceField.FId == 7009)
+                if (defDbTrans != null && defDbTrans.IsMirrorTrans && defDbTrans.MirrorTrans == defView.TableNo && referenceField.FId == (int)FKenns.XparentId)
                 {
                     refDb = allDefDbs.FirstOrDefault(d => d.Key == defDbTrans.ParentObject).Value;
                 }
@@ -1521,8 +1521,8 @@ namespace CyroTix.DefLib.Core
                     // that class.
                     cadRange.CadFields = new List<CadField>
                     {
-                        new CadField(defView.DefDb.FieldsFId(5)){LabelColumn = 0, LabelRow = 0, ValueColumn = 1, ValueRow = 0 },
-                        new CadField(defView.DefDb.FieldsFId(12)){LabelColumn = 0, LabelRow = 1, ValueColumn = 1, ValueRow = 1 }
+                        new CadField(defView.DefDb.FieldsFId((int)FKenns.ObjCatId)){LabelColumn = 0, LabelRow = 0, ValueColumn = 1, ValueRow = 0 },
+                        new CadField(defView.DefDb.FieldsFId((int)FKenns.ObjCatDescr)){LabelColumn = 0, LabelRow = 1, ValueColumn = 1, ValueRow = 1 }
                     };
                 }
 
@@ -1787,25 +1787,25 @@ namespace CyroTix.DefLib.Core
 
                     if (erbRange.Fields.Count == 0)
                     {
-                        var erbField = defView.DefDb.FieldsFId(5);
+                        var erbField = defView.DefDb.FieldsFId((int)FKenns.ObjCatId);
                         if (erbField != null)
                         {
                             erbRange.Fields.Add(new ErbField(erbField));
                         }
 
-                        erbField = defView.DefDb.FieldsFId(12);
+                        erbField = defView.DefDb.FieldsFId((int)FKenns.ObjCatDescr);
                         if (erbField != null)
                         {
                             erbRange.Fields.Add(new ErbField(erbField));
                         }
 
-                        erbField = defView.DefDb.FieldsFId(6);
+                        erbField = defView.DefDb.FieldsFId((int)FKenns.TransId);
                         if (erbField != null)
                         {
                             erbRange.Fields.Add(new ErbField(erbField));
                         }
 
-                        erbField = defView.DefDb.FieldsFId(11);
+                        erbField = defView.DefDb.FieldsFId((int)FKenns.TransDescr);
                         if (erbField != null)
                         {
                             erbRange.Fields.Add(new ErbField(erbField));
