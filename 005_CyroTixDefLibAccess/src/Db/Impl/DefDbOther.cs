@@ -1,4 +1,5 @@
 using System.Collections.Generic;
+using CyroTix.DefLib.Common.Enum;
 using CyroTix.DefLib.Core.Db.Impl;
 using CyroTix.MultiLang;
 
@@ -30,7 +31,7 @@ namespace CyroTix.DefLib.Access.Db.Impl
         /// <summary>
         /// Sorting uses field id 1000, which must exist once the fields have been built.
         /// </summary>
-        public override List<Field> SortFields => new List<Field> {FieldsFId(1000)};
+        public override List<Field> SortFields => new List<Field> {FieldsFId(FKenns.PrimaryKey)};
 
         public override void BuildInternalFields()
         {
