@@ -1,4 +1,5 @@
 using System.Collections.Generic;
+using CyroTix.DefLib.Common.Enum;
 
 namespace CyroTix.DefLib.Access.View
 {
@@ -25,16 +26,16 @@ namespace CyroTix.DefLib.Access.View
             if (null == erbRangeBase)
             {
                 erbRangeBase = new Core.View.Erb.ErbRange() { Fields = new List<ErbField_Base>() };
-                var f = erbView.DefView.DefDb.FieldsFId(5);
+                var f = erbView.DefView.DefDb.FieldsFId(FKenns.ObjCatId);
                 if (null != f)
                     erbRangeBase.Fields.Add(new ErbField_Base(f.BaseField));
-                f = erbView.DefView.DefDb.FieldsFId(12);
+                f = erbView.DefView.DefDb.FieldsFId(FKenns.ObjCatDescr);
                 if (null != f)
                     erbRangeBase.Fields.Add(new ErbField_Base(f.BaseField));
-                f = erbView.DefView.DefDb.FieldsFId(6);
+                f = erbView.DefView.DefDb.FieldsFId(FKenns.TransId);
                 if (null != f)
                     erbRangeBase.Fields.Add(new ErbField_Base(f.BaseField));
-                f = erbView.DefView.DefDb.FieldsFId(11);
+                f = erbView.DefView.DefDb.FieldsFId(FKenns.TransDescr);
                 if (null != f)
                     erbRangeBase.Fields.Add(new ErbField_Base(f.BaseField));
             }
