@@ -1,5 +1,6 @@
 using System.Collections.Generic;
 using System.Linq;
+using CyroTix.DefLib.Common.Enum;
 using CyroTix.MultiLang;
 
 namespace CyroTix.DefLib.Access.View
@@ -23,12 +24,12 @@ namespace CyroTix.DefLib.Access.View
 
             // Object-catalog views always get field 5 at the front when the stored form omits it
             // and the database has it.
-            if (SearchViewBase.SearchFields.All(f => f.FId != 5) && defView is Impl.DefViewObjCat)
+            if (SearchViewBase.SearchFields.All(f => f.FId != (int)FKenns.ObjCatId) && defView is Impl.DefViewObjCat)
             {
-                var dbField = defView.DefDb.FieldsFId(5);
+                var dbField = defView.DefDb.FieldsFId((int)FKenns.ObjCatId);
                 if (dbField != null)
                 {
-                    SearchFields.Add(new SearchField(new SearchField_Base(defView.DefViewBase.DefDb.FieldsFId(5)), dbField));
+                    SearchFields.Add(new SearchField(new SearchField_Base(defView.DefViewBase.DefDb.FieldsFId((int)FKenns.ObjCatId)), dbField));
                 }
             }
 
