@@ -1,5 +1,6 @@
 using CyroTix.DefLib.Core.Db;
 using CyroTix.DefLib.Common;
+using CyroTix.DefLib.Common.Enum;
 using CyroTix.Framework.Serialization;
 using CyroTix.MultiLang;
 using System.Collections.Generic;
@@ -37,7 +38,7 @@ namespace CyroTix.DefLib.Core.View
                     field.DbField = defField;
                     // FId 5 marks the key field; if no catalog field links to it, it is inserted
                     // first with width 100.
-                    if (defField.FId == 5 && usedDefDb == defDb)
+                    if (defField.FId == (int)FKenns.ObjCatId && usedDefDb == defDb)
                     {
                         keyField = defField;
                     }
@@ -47,7 +48,7 @@ namespace CyroTix.DefLib.Core.View
             }
             if (keyField == null)
             {
-                var keyDbField = defDb.FieldsFId(5);
+                var keyDbField = defDb.FieldsFId((int)FKenns.ObjCatId);
                 if (keyDbField != null)
                 {
                     CatalogFields.Insert(0, new CatalogField(keyDbField) { Width = 100 });
