@@ -115,8 +115,7 @@ namespace CyroTix.MultiLang
         {
             if (!setAll)
             {
-                string currentValue = CultureInfo.CurrentCulture.TwoLetterISOLanguageName.ToLower();
-                this[currentValue] = unknownLanguageString;
+                this[CultureInfo.CurrentCulture.TwoLetterISOLanguageName.ToLower()] = unknownLanguageString;
             }
             else
             {
@@ -620,11 +619,10 @@ namespace CyroTix.MultiLang
                     r[i] = _langs[i] + mid + right[i];
                 }
             }
-            MultiLangString rr = new MultiLangString(r)
+            return new MultiLangString(r)
             {
                 Default = Default + mid + right.Default
             };
-            return rr;
         }
 
         /// <summary>
@@ -633,8 +631,7 @@ namespace CyroTix.MultiLang
         /// <returns> A value of type MultiLangString</returns>
         public MultiLangString Copy()
         {
-            MultiLangString mls = (MultiLangString)Clone();
-            return mls;
+            return (MultiLangString)Clone();
         }
         
         /// <summary>
@@ -743,8 +740,7 @@ namespace CyroTix.MultiLang
             }
             else
             {
-                string currentLanguageId = CultureInfo.CurrentCulture.TwoLetterISOLanguageName;
-                Set(currentLanguageId, text);
+                Set(CultureInfo.CurrentCulture.TwoLetterISOLanguageName, text);
             }
         }
 
@@ -1283,8 +1279,7 @@ namespace CyroTix.MultiLang
             string ci = Get(null, true);
             string cc = mlsString.Get(null, true);
 
-            int ret = String.Compare(ci, cc, StringComparison.Ordinal);
-            return ret;
+            return String.Compare(ci, cc, StringComparison.Ordinal);
         }
 
         #endregion

@@ -255,9 +255,8 @@ namespace CyroTix.DefLib.Access.Db {
 			// Beyond 100 cached hierarchy names, or for a name longer than 2048 characters, the
 			// result is computed fresh and not cached, which bounds the cache's size.
 			if(hirafieldsWithCatalog.Count > 100 || hieraName.Length > 2048) {
-				List<Field> fldsWithCat1 = Fields.Where(f => f.Catalog != null && f.Catalog.TableNo == catalogNo && (hieraName == "" || f.Hira == hieraName))
+				return Fields.Where(f => f.Catalog != null && f.Catalog.TableNo == catalogNo && (hieraName == "" || f.Hira == hieraName))
 					.ToList();
-				return fldsWithCat1;
 			}
 
 			Dictionary<int, List<Field>> fldsByCatKenn = hirafieldsWithCatalog.TryGetValueOrCreate(hieraName, () => new Dictionary<int, List<Field>>());
@@ -369,14 +368,14 @@ namespace CyroTix.DefLib.Access.Db {
 				// unique index. Every other indexed or unique field gets a two-column index with
 				// 550 appended, so an indexed field 12 yields Index(12, 550), unique only if the
 				// field is.
-				if (field.FId == 550) {
+				if (field.FId == (int)FKenns.MandatorId) {
 					continue;
 				}
 
-				if (field.FId == 1000 || field.FId == 999) {
+				if (field.FId == (int)FKenns.PrimaryKey || field.FId == (int)FKenns.UniqueId) {
 					this.CompoundIndexes.Add(new Index(this, true, false, field.FId));
 				} else {
-					this.CompoundIndexes.Add(new Index(this, field.IsUnique, false, field.FId, 550));
+					this.CompoundIndexes.Add(new Index(this, field.IsUnique, false, field.FId, (int)FKenns.MandatorId));
 				}
 			}
 

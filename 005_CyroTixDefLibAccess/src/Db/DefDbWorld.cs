@@ -407,51 +407,49 @@ namespace CyroTix.DefLib.Access.Db {
             var baseDefT = new DefDbOtherBase {
                 DBTable = "T_TRANS_LINK",
                 Name = new MultiLangString("T_TRANS_LINK", setAll: true),
-                TableNo = 1,
+                TableNo = NamedTables.TransLink,
                 Fields = new Core.Db.Field[] {
-                    new Core.Db.Field { ColumnName = "OUTDOR", FId = 2, FieldType = FieldType.Memo, Length = 255, Name = MultiLangString.Empty },
-                    new Core.Db.Field { ColumnName = "G", FId = 999, FieldType = FieldType.String, IsIndexed = true, IsNullable = false, IsPrimary = true, Name = MultiLangString.Empty },
-                    new Core.Db.Field { ColumnName = "LTRG", FId = 20000, FieldType = FieldType.String, IsIndexed = true, IsNullable = false, Name = MultiLangString.Empty },
-                    new Core.Db.Field { ColumnName = "LTRTBL", FId = 20001, FieldType = FieldType.Number, IsNullable = false, Name = MultiLangString.Empty },
-                    new Core.Db.Field { ColumnName = "LTRPARG", FId = 2156, FieldType = FieldType.String, IsIndexed = true, IsNullable = false, Name = MultiLangString.Empty },
-                    new Core.Db.Field { ColumnName = "LTRPARTBL", FId = 2155, FieldType = FieldType.Number, IsNullable = false, Name = MultiLangString.Empty },
-                    new Core.Db.Field { ColumnName = "LTRM", FId = 5502, FieldType = FieldType.Number, IsIndexed = true, IsNullable = false, Name = MultiLangString.Empty },
-                    new Core.Db.Field { ColumnName = "RTRG", FId = 20003, FieldType = FieldType.String, IsIndexed = true, IsNullable = false, Name = MultiLangString.Empty },
-                    new Core.Db.Field { ColumnName = "RTRTBL", FId = 20004, FieldType = FieldType.Number, IsNullable = false, Name = MultiLangString.Empty },
-                    new Core.Db.Field { ColumnName = "RTRPARG", FId = 20005, FieldType = FieldType.String, IsIndexed = true, IsNullable = false, Name = MultiLangString.Empty },
-                    new Core.Db.Field { ColumnName = "RTRPARTBL", FId = 20006, FieldType = FieldType.Number, IsNullable = false, Name = MultiLangString.Empty },
-                    new Core.Db.Field { ColumnName = "RTRM", FId = 20007, FieldType = FieldType.Number, IsIndexed = true, IsNullable = false, Name = MultiLangString.Empty },
-                    new Core.Db.Field { ColumnName = "TIMESTEMP", FId = 7007, FieldType = FieldType.Date, Name = MultiLangString.Empty, IsNullable = true },
-                    new Core.Db.Field { ColumnName = "CRTIMESTAMP", FId = 20899, FieldType = FieldType.Date, Name = MultiLangString.Empty, IsNullable = true },
+                    new Core.Db.Field { ColumnName = "OUTDOR", FId = (int)FKenns.OutdoorSign, FieldType = FieldType.Memo, Length = 255, Name = MultiLangString.Empty },
+                    new Core.Db.Field { ColumnName = "G", FId = (int)FKenns.UniqueId, FieldType = FieldType.String, IsIndexed = true, IsNullable = false, IsPrimary = true, Name = MultiLangString.Empty },
+                    new Core.Db.Field { ColumnName = "LTRG", FId = (int)FKenns.LtransGuid, FieldType = FieldType.String, IsIndexed = true, IsNullable = false, Name = MultiLangString.Empty },
+                    new Core.Db.Field { ColumnName = "LTRTBL", FId = (int)FKenns.LtransTableNo, FieldType = FieldType.Number, IsNullable = false, Name = MultiLangString.Empty },
+                    new Core.Db.Field { ColumnName = "LTRPARG", FId = (int)FKenns.LtransParentGuid, FieldType = FieldType.String, IsIndexed = true, IsNullable = false, Name = MultiLangString.Empty },
+                    new Core.Db.Field { ColumnName = "LTRPARTBL", FId = (int)FKenns.LtransParentTableNo, FieldType = FieldType.Number, IsNullable = false, Name = MultiLangString.Empty },
+                    new Core.Db.Field { ColumnName = "LTRM", FId = (int)FKenns.LtransMandatorId, FieldType = FieldType.Number, IsIndexed = true, IsNullable = false, Name = MultiLangString.Empty },
+                    new Core.Db.Field { ColumnName = "RTRG", FId = (int)FKenns.RtransGuid, FieldType = FieldType.String, IsIndexed = true, IsNullable = false, Name = MultiLangString.Empty },
+                    new Core.Db.Field { ColumnName = "RTRTBL", FId = (int)FKenns.RtransTableNo, FieldType = FieldType.Number, IsNullable = false, Name = MultiLangString.Empty },
+                    new Core.Db.Field { ColumnName = "RTRPARG", FId = (int)FKenns.RtransParentGuid, FieldType = FieldType.String, IsIndexed = true, IsNullable = false, Name = MultiLangString.Empty },
+                    new Core.Db.Field { ColumnName = "RTRPARTBL", FId = (int)FKenns.RtransParentTableNo, FieldType = FieldType.Number, IsNullable = false, Name = MultiLangString.Empty },
+                    new Core.Db.Field { ColumnName = "RTRM", FId = (int)FKenns.RtransMandatorId, FieldType = FieldType.Number, IsIndexed = true, IsNullable = false, Name = MultiLangString.Empty },
+                    new Core.Db.Field { ColumnName = "TIMESTEMP", FId = (int)FKenns.TimeStamp, FieldType = FieldType.Date, Name = MultiLangString.Empty, IsNullable = true },
+                    new Core.Db.Field { ColumnName = "CRTIMESTAMP", FId = (int)FKenns.CrTimeStamp, FieldType = FieldType.Date, Name = MultiLangString.Empty, IsNullable = true },
                 }
             };
-            var defT = baseDefT;
-            Add(defT);
+            Add(baseDefT);
             var baseDefUT = new DefDbOtherBase {
                 DBTable = "T_UTRANS_LINK",
                 Name = new MultiLangString("T_UTRANS_LINK", setAll: true),
-                TableNo = 2,
+                TableNo = NamedTables.UTransLink,
                 Fields = new Core.Db.Field[] {
-                    new Core.Db.Field { ColumnName = "OUTDOR", FId = 2, FieldType = FieldType.Memo, Length = 255, Name = MultiLangString.Empty },
-                    new Core.Db.Field { ColumnName = "G", FId = 999, FieldType = FieldType.String, IsIndexed = true, IsNullable = false, IsPrimary = true, Name = MultiLangString.Empty },
-                    new Core.Db.Field { ColumnName = "OTRANSGUID", FId = 20000, FieldType = FieldType.String, IsIndexed = true, IsNullable = false, Name = MultiLangString.Empty },
-                    new Core.Db.Field { ColumnName = "OTRANSTBLNO", FId = 20001, FieldType = FieldType.Number, IsNullable = false, Name = MultiLangString.Empty },
-                    new Core.Db.Field { ColumnName = "OTRANSPARENTGUID", FId = 2156, FieldType = FieldType.String, IsIndexed = true, IsNullable = false, Name = MultiLangString.Empty },
-                    new Core.Db.Field { ColumnName = "OTRANSPARENTTBLNO", FId = 2155, FieldType = FieldType.Number, IsNullable = false, Name = MultiLangString.Empty },
-                    new Core.Db.Field { ColumnName = "OTRM", FId = 5502, FieldType = FieldType.Number, IsIndexed = true, IsNullable = false, Name = MultiLangString.Empty },
-                    new Core.Db.Field { ColumnName = "CHILDTRANSGUID", FId = 20003, FieldType = FieldType.String, IsIndexed = true, IsNullable = false, Name = MultiLangString.Empty },
-                    new Core.Db.Field { ColumnName = "CHILDTRANSTBLNO", FId = 20004, FieldType = FieldType.Number, IsNullable = false, Name = MultiLangString.Empty },
-                    new Core.Db.Field { ColumnName = "CHILDTRANSPARENTGUID", FId = 20005, FieldType = FieldType.String, IsIndexed = true, IsNullable = false, Name = MultiLangString.Empty },
-                    new Core.Db.Field { ColumnName = "CHILDTRANSPARENTTBLNO", FId = 20006, FieldType = FieldType.Number, IsNullable = false, Name = MultiLangString.Empty },
-                    new Core.Db.Field { ColumnName = "CHILDTRANSM", FId = 20007, FieldType = FieldType.Number, IsIndexed = true, IsNullable = false, Name = MultiLangString.Empty },
-                    new Core.Db.Field { ColumnName = "UTRSORT", FId = 2853, FieldType = FieldType.Number, IsIndexed = true, IsNullable = false, Name = MultiLangString.Empty },
-                    new Core.Db.Field { ColumnName = "TIMESTEMP", FId = 7007, FieldType = FieldType.Date, Name = MultiLangString.Empty, IsNullable = true },
-                    new Core.Db.Field { ColumnName = "CRTIMESTAMP", FId = 20899, FieldType = FieldType.Date, Name = MultiLangString.Empty, IsNullable = true },
+                    new Core.Db.Field { ColumnName = "OUTDOR", FId = (int)FKenns.OutdoorSign, FieldType = FieldType.Memo, Length = 255, Name = MultiLangString.Empty },
+                    new Core.Db.Field { ColumnName = "G", FId = (int)FKenns.UniqueId, FieldType = FieldType.String, IsIndexed = true, IsNullable = false, IsPrimary = true, Name = MultiLangString.Empty },
+                    new Core.Db.Field { ColumnName = "OTRANSGUID", FId = (int)FKenns.OtransGuid, FieldType = FieldType.String, IsIndexed = true, IsNullable = false, Name = MultiLangString.Empty },
+                    new Core.Db.Field { ColumnName = "OTRANSTBLNO", FId = (int)FKenns.OtransTableNo, FieldType = FieldType.Number, IsNullable = false, Name = MultiLangString.Empty },
+                    new Core.Db.Field { ColumnName = "OTRANSPARENTGUID", FId = (int)FKenns.OtransParentGuid, FieldType = FieldType.String, IsIndexed = true, IsNullable = false, Name = MultiLangString.Empty },
+                    new Core.Db.Field { ColumnName = "OTRANSPARENTTBLNO", FId = (int)FKenns.OtransParentTableNo, FieldType = FieldType.Number, IsNullable = false, Name = MultiLangString.Empty },
+                    new Core.Db.Field { ColumnName = "OTRM", FId = (int)FKenns.OtransMandatorId, FieldType = FieldType.Number, IsIndexed = true, IsNullable = false, Name = MultiLangString.Empty },
+                    new Core.Db.Field { ColumnName = "CHILDTRANSGUID", FId = (int)FKenns.ChildTransGuid, FieldType = FieldType.String, IsIndexed = true, IsNullable = false, Name = MultiLangString.Empty },
+                    new Core.Db.Field { ColumnName = "CHILDTRANSTBLNO", FId = (int)FKenns.ChildTransTableNo, FieldType = FieldType.Number, IsNullable = false, Name = MultiLangString.Empty },
+                    new Core.Db.Field { ColumnName = "CHILDTRANSPARENTGUID", FId = (int)FKenns.ChildTransParentGuid, FieldType = FieldType.String, IsIndexed = true, IsNullable = false, Name = MultiLangString.Empty },
+                    new Core.Db.Field { ColumnName = "CHILDTRANSPARENTTBLNO", FId = (int)FKenns.ChildTransParentTableNo, FieldType = FieldType.Number, IsNullable = false, Name = MultiLangString.Empty },
+                    new Core.Db.Field { ColumnName = "CHILDTRANSM", FId = (int)FKenns.ChildTransMandatorId, FieldType = FieldType.Number, IsIndexed = true, IsNullable = false, Name = MultiLangString.Empty },
+                    new Core.Db.Field { ColumnName = "UTRSORT", FId = (int)FKenns.UtransSortOrder, FieldType = FieldType.Number, IsIndexed = true, IsNullable = false, Name = MultiLangString.Empty },
+                    new Core.Db.Field { ColumnName = "TIMESTEMP", FId = (int)FKenns.TimeStamp, FieldType = FieldType.Date, Name = MultiLangString.Empty, IsNullable = true },
+                    new Core.Db.Field { ColumnName = "CRTIMESTAMP", FId = (int)FKenns.CrTimeStamp, FieldType = FieldType.Date, Name = MultiLangString.Empty, IsNullable = true },
 
                 }
             };
-            var defUt = baseDefUT;
-            Add(defUt);
+            Add(baseDefUT);
         }
 
         /// <summary>
@@ -472,7 +470,7 @@ namespace CyroTix.DefLib.Access.Db {
 
             foreach (var baseDefDefDb in defDbs.Values) {
                 // Table 65 is kept as a catalog whatever its base type is.
-                if (baseDefDefDb.TableNo == 65 && !_checkedCatalogs.ContainsKey(65)) {
+                if (baseDefDefDb.TableNo == NamedTables.CatMandator && !_checkedCatalogs.ContainsKey(NamedTables.CatMandator)) {
                     _checkedCatalogs[baseDefDefDb.TableNo] = baseDefDefDb;
                 }
                 if (baseDefDefDb is DefDbOtherBase && !_checkedOthers.ContainsKey(baseDefDefDb.TableNo)) {
@@ -620,8 +618,7 @@ namespace CyroTix.DefLib.Access.Db {
                 throw new ArgumentException("installid may never be null");
             }
             return DefDbWorlds.TryGetValueOrCreate(installId, () => {
-                var worl = world == null ? DefViewWorld.CreateDefManager(installId).DbWorld : world;
-                return worl;
+                return world == null ? DefViewWorld.CreateDefManager(installId).DbWorld : world;
             });
         }
 
@@ -677,8 +674,7 @@ namespace CyroTix.DefLib.Access.Db {
                 var tuple = new Tuple<int, string, string>(defno, tagname, tagvalue);
                 if (TaggedDefFieldsWithValue.TryGetValue(tuple, out var fields)) return fields;
                 if (Tables.TryGetValue(defno, out var table)) {
-                    var defFields = table.Fields.Where(f => f.Tag(tagname) != null && f.FId == f.CoreFId && string.Compare(f.Tag(tagname), tagvalue, StringComparison.OrdinalIgnoreCase) == 0).Select(f => new DefField(f)).ToList();
-                    fields = defFields;
+                    fields = table.Fields.Where(f => f.Tag(tagname) != null && f.FId == f.CoreFId && string.Compare(f.Tag(tagname), tagvalue, StringComparison.OrdinalIgnoreCase) == 0).Select(f => new DefField(f)).ToList();
                 }
                 TaggedDefFieldsWithValue.Add(tuple, fields);
                 return fields;
@@ -694,8 +690,7 @@ namespace CyroTix.DefLib.Access.Db {
                 var tuple = new Tuple<int, string>(defno, tagname);
                 if (TaggedFieldIds.TryGetValue(tuple, out var ids)) return ids ?? new List<int>();
                 if (Tables.TryGetValue(defno, out var table)) {
-                    var intList = AllTaggedDefFields(defno, tagname).Where(f => f.Tag(tagname) != null).Select(f => f.FId).ToList();
-                    ids = intList;
+                    ids = AllTaggedDefFields(defno, tagname).Where(f => f.Tag(tagname) != null).Select(f => f.FId).ToList();
                 }
                 TaggedFieldIds.Add(tuple, ids);
                 return ids ?? new List<int>();

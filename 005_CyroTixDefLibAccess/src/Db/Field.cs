@@ -4,6 +4,7 @@ using System.Globalization;
 using System.Linq;
 using System.Xml.Serialization;
 using CyroTix.DefLib.Access.Db.Impl;
+using CyroTix.DefLib.Common;
 using CyroTix.DefLib.Common.Enum;
 using CyroTix.DefLib.Core.Enum;
 using CyroTix.Framework;
@@ -296,7 +297,7 @@ namespace CyroTix.DefLib.Access.Db
             // Each language number shifts the core id by whole millions: langNo "2" with CoreFId
             // 345 gives 2000345. A langNo that does not parse as an integer yields 0 here and so
             // returns CoreFId unchanged.
-            return 1000000*no + CoreFId;
+            return LangHelper.LanguageOffset*no + CoreFId;
         }
 
         /// <summary>
@@ -305,7 +306,7 @@ namespace CyroTix.DefLib.Access.Db
         /// <param name="table">The DefDb that holds this field.</param>
         /// <param name="currency">The currency.</param>
         /// <param name="originalField">The original (not currency) field.</param>
-        public Field(DefDb table, RalvaRel currency, Field originalField) //create currency col
+        public Field(DefDb table, LHCurrencies currency, Field originalField) //create currency col
             : this(table, originalField.BaseField)
         {
             long langId = originalField.Name != null ? originalField.Name.LangDbEntry : 0;
@@ -344,7 +345,7 @@ namespace CyroTix.DefLib.Access.Db
         /// </summary>
         /// <param name="currency">The specific currency for the table</param>
         /// <returns>System.Int32.</returns>
-        public int GetCurrencyFId(RalvaRel currency)
+        public int GetCurrencyFId(LHCurrencies currency)
         {
             //Check to see if this is the main currency. The main currency never has its FId remapped
             if (DataWorld.Configuration.GetMainCurrency(Table.World.InstallId) == currency)
@@ -359,21 +360,21 @@ namespace CyroTix.DefLib.Access.Db
         /// Gets the currency from fId.
         /// </summary>
         /// <returns>LHCurrencies.</returns>
-        public RalvaRel GetCurrencyFromFId()
+        public LHCurrencies GetCurrencyFromFId()
         {
             // A field still carrying its core id belongs to the main currency of the current
             // thread's security token, so a token must be present on this path.
             if (FId == CoreFId)
                 return SecurityToken.FromThread().MainCurrency;
             // Only whole multiples of 1000000 that match a currency configured for this
-            // installation are recognised; any other difference gives default(RalvaRel), no currency.
+            // installation are recognised; any other difference gives default(LHCurrencies), no currency.
             int delta = FId - CoreFId;
             foreach (var c in DataWorld.Configuration.GetInstallIdCurrencies(Table.World.InstallId))
             {
                 if ((((int)c)*1000000) == delta)
                     return c;
             }
-            return default(RalvaRel);
+            return default(LHCurrencies);
         }
 
         /// <summary>
@@ -483,7 +484,7 @@ namespace CyroTix.DefLib.Access.Db
                 // Besides the explicit flag, every FId strictly between 100000 and 200000 counts
                 // as internal. Language and currency ids, which start at one million, fall outside
                 // that range and rely on the flag instead.
-                return _isInternal || (FId > 100000 && FId < 200000);
+                return _isInternal || (FId > (int)FKenns.SpeedUpColumnOffset && FId < (int)FKenns.SpeedUpColumnMax);
             }
             internal set
             {
@@ -649,9 +650,9 @@ namespace CyroTix.DefLib.Access.Db
                     // On transaction tables, FIds 7 and 7009 take their catalog from the base
                     // table's internal fields. When the transaction is mirroring, the two ids are
                     // swapped, so 7009 reads field 7 and 7 reads field 7009.
-                    if (FId == 7009)
+                    if (FId == (int)FKenns.XparentId)
                     {
-                        var f = trans.BaseDefDb.InternalFields.FirstOrDefault(f1 => f1.FId == (trans.IsMirroringTrans ? 7 : 7009));
+                        var f = trans.BaseDefDb.InternalFields.FirstOrDefault(f1 => f1.FId == (trans.IsMirroringTrans ? (int)FKenns.ParentId : (int)FKenns.XparentId));
                         if (f != null)
                         {
                             if (f.Catalog != 0)
@@ -661,9 +662,9 @@ namespace CyroTix.DefLib.Access.Db
                             }
                         }
                     }
-                    else if (FId == 7)
+                    else if (FId == (int)FKenns.ParentId)
                     {
-                        var f = trans.BaseDefDb.InternalFields.FirstOrDefault(f1 => f1.FId == (trans.IsMirroringTrans ? 7009 : 7));
+                        var f = trans.BaseDefDb.InternalFields.FirstOrDefault(f1 => f1.FId == (trans.IsMirroringTrans ? (int)FKenns.XparentId : (int)FKenns.ParentId));
                         if (f != null)
                         {
                             if (f.Catalog != 0)
@@ -711,7 +712,7 @@ namespace CyroTix.DefLib.Access.Db
                     return _isNullable && !_isPrimary && !_isUnique;
                 // FIds 5 and 6 are always non-nullable and, in IsUnique, always unique, whatever
                 // the core field says.
-                if (FId == 5 || FId == 6)
+                if (FId == (int)FKenns.ObjCatId || FId == (int)FKenns.TransId)
                     return false;
                 return BaseField.IsNullable;
             }
@@ -740,7 +741,7 @@ namespace CyroTix.DefLib.Access.Db
                 // Without a core field, a primary field counts as unique.
                 if (BaseField == null)
                     return _isUnique || _isPrimary;
-                if (FId == 5 || FId == 6)
+                if (FId == (int)FKenns.ObjCatId || FId == (int)FKenns.TransId)
                     return true;
                 return BaseField.IsUnique;
             }
@@ -1184,16 +1185,16 @@ namespace CyroTix.DefLib.Access.Db
                 case FieldType.Number:
                 case FieldType.Decimal:
                 case FieldType.Currency:
-                    return 25;
+                    return Constants.NumberColumnLength;
 
                 case FieldType.Date:
-                    return 10;
+                    return Constants.DateColumnLength;
 
                 case FieldType.Time:
-                    return 5;
+                    return Constants.TimeColumnLength;
 
                 case FieldType.Url:
-                    return 255;
+                    return Constants.UrlColumnLength;
 
                 case FieldType.Memo:
                     // For these types a core length of 0 means "no length", so null is returned.
@@ -1212,8 +1213,8 @@ namespace CyroTix.DefLib.Access.Db
                 case FieldType.String:
                     // The length is clamped to 255 at most, and 0 or negative values become 255: 0
                     // gives 255, -5 gives 255, 300 gives 255, 40 gives 40.
-                    int size = Math.Min(255, Math.Max(0, baseField.Length == 0 ? 255 : baseField.Length));
-                    return size == 0 ? 255 : size;
+                    int size = Math.Min(Constants.VarcharColumnLength, Math.Max(0, baseField.Length == 0 ? Constants.VarcharColumnLength : baseField.Length));
+                    return size == 0 ? Constants.VarcharColumnLength : size;
                 default:
                     if (baseField.Length != 0)
                         return baseField.Length;

@@ -86,7 +86,7 @@ namespace CyroTix.DefLib.Access.Db.Impl
 
         public bool IsGlobal => BaseDb.IsGlobal;
 
-        public override Field PkField => FieldsFId(5);
+        public override Field PkField => FieldsFId(FKenns.ObjCatId);
 
         public override string TableType => LangHelper.T("1879#Katalog");
 
@@ -118,11 +118,11 @@ namespace CyroTix.DefLib.Access.Db.Impl
             }
         }
 
-        public override Field CatalogPkField => FieldsFId(5);
+        public override Field CatalogPkField => FieldsFId(FKenns.ObjCatId);
 
         public override bool HasPhysicalTable => true;
 
-        public override List<Field> SortFields => new List<Field> {FieldsFId(5)};
+        public override List<Field> SortFields => new List<Field> {FieldsFId(FKenns.ObjCatId)};
 
         /// <summary>
         /// Tag caches hold results computed from Transes, so they must be cleared along with it or
@@ -178,7 +178,7 @@ namespace CyroTix.DefLib.Access.Db.Impl
                 {
                     // The field id is 100000 plus the child table number, so table 42 gives id
                     // 100042 with column "SC42"; it counts the record's transactions of that table.
-                    Insert(new Field(this, (FKenns)(100000 + baseTrans.Trans.TableNo), baseTrans.Name.LangDbEntry,
+                    Insert(new Field(this, (FKenns)((int)FKenns.SpeedUpColumnOffset + baseTrans.Trans.TableNo), baseTrans.Name.LangDbEntry,
                         "SC" + baseTrans.Trans.TableNo, FieldType.SmallNumber, 0, false, true, false, false));
                 }
             }

@@ -143,12 +143,12 @@ namespace CyroTix.DefLib.Access.Db.Impl
 
         public override Field CatalogPkField
         {
-            get { return FieldsFId(6); }
+            get { return FieldsFId(FKenns.TransId); }
         }
 
         public override Field PkField
         {
-            get { return FieldsFId(6); }
+            get { return FieldsFId(FKenns.TransId); }
         }
 
         /// <summary>
@@ -178,7 +178,7 @@ namespace CyroTix.DefLib.Access.Db.Impl
                         _sortFields.Add(@field);
                 }
                 if (_sortFields.Count == 0)
-                    _sortFields.Add(FieldsFId(1000));
+                    _sortFields.Add(FieldsFId(FKenns.PrimaryKey));
                 return _sortFields;
             }
         }
@@ -296,22 +296,22 @@ namespace CyroTix.DefLib.Access.Db.Impl
             //fixup mirrored side
             if (IsMirroringTrans && Fields != null)
             {
-                var Oprice = Fields.First(f => f.FId == (int)FKenns.MandatorId);
-                var MOprice = Fields.First(f => f.FId == (int)FKenns.XmandatorId);
-                var Oname = Fields.First(f => f.FId == (int)FKenns.ParentId);
-                var MOname = Fields.First(f => f.FId == (int)FKenns.XparentId);
-                var Ouom = Fields.First(f => f.FId == (int)FKenns.ParentTableNo);
-                var MOuom = Fields.First(f => f.FId == (int)FKenns.XparentTableNo);
-                var Ono = Fields.First(f => f.FId == (int)FKenns.ParentUniqueId);
-                var MOno = Fields.First(f => f.FId == (int)FKenns.XparentUniqueId);
-                Oprice.FId = (int)FKenns.XmandatorId;
-                MOprice.FId = (int)FKenns.MandatorId;
-                Oname.FId = (int)FKenns.XparentId;
-                MOname.FId = (int)FKenns.ParentId;
-                Ouom.FId = (int)FKenns.XparentTableNo;
-                MOuom.FId = (int)FKenns.ParentTableNo;
-                Ono.FId = (int)FKenns.XparentUniqueId;
-                MOno.FId = (int)FKenns.ParentUniqueId;
+                var mandatorIdField = Fields.First(f => f.FId == (int)FKenns.MandatorId);
+                var xmandatorIdField = Fields.First(f => f.FId == (int)FKenns.XmandatorId);
+                var parentIdField = Fields.First(f => f.FId == (int)FKenns.ParentId);
+                var xparentIdField = Fields.First(f => f.FId == (int)FKenns.XparentId);
+                var parentTableNoField = Fields.First(f => f.FId == (int)FKenns.ParentTableNo);
+                var xparentTableNoField = Fields.First(f => f.FId == (int)FKenns.XparentTableNo);
+                var parentUniqueIdField = Fields.First(f => f.FId == (int)FKenns.ParentUniqueId);
+                var xparentUniqueIdField = Fields.First(f => f.FId == (int)FKenns.XparentUniqueId);
+                mandatorIdField.FId = (int)FKenns.XmandatorId;
+                xmandatorIdField.FId = (int)FKenns.MandatorId;
+                parentIdField.FId = (int)FKenns.XparentId;
+                xparentIdField.FId = (int)FKenns.ParentId;
+                parentTableNoField.FId = (int)FKenns.XparentTableNo;
+                xparentTableNoField.FId = (int)FKenns.ParentTableNo;
+                parentUniqueIdField.FId = (int)FKenns.XparentUniqueId;
+                xparentUniqueIdField.FId = (int)FKenns.ParentUniqueId;
             }
 
             // Each licensed sub-movement gets a virtual table field with id 100000 plus its table
@@ -322,7 +322,7 @@ namespace CyroTix.DefLib.Access.Db.Impl
                                     LicenseGuard.IsTransLicensed(uTrans.UTrans.Parent.TableNo,
                                         uTrans.UTrans.Child.TableNo, World.InstallId)))
                 {
-                    Insert(new Field(this, (FKenns)(100000 + uTrans.UTrans.TableNo), uTrans.Name.LangDbEntry,
+                    Insert(new Field(this, (FKenns)((int)FKenns.SpeedUpColumnOffset + uTrans.UTrans.TableNo), uTrans.Name.LangDbEntry,
                                      "SC" + uTrans.UTrans.TableNo, FieldType.SmallNumber, 0, false, true, false, false));
                 }
             // Indexes are rebuilt and caches reset only after the id swap and the inserts above,

@@ -212,7 +212,7 @@ namespace CyroTix.DefLib.Access.Db.Impl
         /// </summary>
         internal void FixVirtualFields()
         {
-            if (Parent.TableNo != 126)
+            if (Parent.TableNo != NamedTables.ObjStaff)
                 return;
             var fields = Fields.ToList();
             for (int i = 0; i < fields.Count; i++)
@@ -221,8 +221,7 @@ namespace CyroTix.DefLib.Access.Db.Impl
                     var baseField = BaseDefDb.Fields.FirstOrDefault(f => f.FId == fields[i].FId);
                     if (baseField != null)
                     {
-                        var replace = new UTransField(this, baseField);
-                        fields[i] = replace;
+                        fields[i] = new UTransField(this, baseField);
                     }
                 }
             Fields = fields;
