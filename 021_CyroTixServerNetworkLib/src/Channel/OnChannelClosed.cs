@@ -1,0 +1,7 @@
+namespace CyroTix.Server.Network.Lib.Channel
+{
+    /// <summary>
+    /// Raised with the channel that closed.
+    /// </summary>
+    public delegate void OnChannelClosed(ICommunicationChannel source);
+}
