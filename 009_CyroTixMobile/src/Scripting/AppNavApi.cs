@@ -58,13 +58,13 @@ namespace CyroTix.Mobile.Scripting
 					// Falls back to the table number as text when the definitions hold no table
 					// with that number, so an unknown table still opens a search titled with its
 					// number.
-					var tabelName = ((int)tableNo).ToString();
-					if (DefDbWorld.CreateDefDbWorld().Tables.ContainsKey((int)tableNo))
+					var tabelName = tableNo.ToString();
+					if (DefDbWorld.CreateDefDbWorld().Tables.ContainsKey(tableNo))
 					{
-						tabelName = DefDbWorld.CreateDefDbWorld().Tables[(int)tableNo].Name;
+						tabelName = DefDbWorld.CreateDefDbWorld().Tables[tableNo].Name;
 					}
 
-					return new CardSearchPage(currentPage, tabelName, (int)tableNo, initSearchValue, parentTableNo, parentKey);
+					return new CardSearchPage(currentPage, tabelName, tableNo, initSearchValue, parentTableNo, parentKey);
 				});
 
 			return true;
@@ -81,7 +81,7 @@ namespace CyroTix.Mobile.Scripting
 			     {
 				     // This runs inside the page factory, so a record that cannot be loaded throws
 				     // there rather than making this method return false; it still returns true.
-				     var carDModel = ObjCatModel.LoadWithFIdAndSearchValue((int)tableNo, (int)fId, search) as ObjCatModel;
+				     var carDModel = ObjCatModel.LoadWithFIdAndSearchValue(tableNo, fId, search) as ObjCatModel;
 				     if (carDModel != null)
 				     {
 					     return new CardObjCatPage(currentPage, carDModel);
@@ -188,14 +188,14 @@ namespace CyroTix.Mobile.Scripting
 			if (showAsRoot)
 			{
 				// A root selection page gets no parent page, unlike the pushed variant below.
-				NavigationHelper.ShowRootPage(currentPage, new SelectionPage(null, (System.Guid)selectionId));
+				NavigationHelper.ShowRootPage(currentPage, new SelectionPage(null, selectionId));
 			}
 			else
 			{
 				NavigationHelper.ShowPage(currentPage,
 				     () =>
 				     {
-					     return new SelectionPage(currentPage, (System.Guid)selectionId);
+					     return new SelectionPage(currentPage, selectionId);
 				     });
 			}
 
@@ -233,7 +233,7 @@ namespace CyroTix.Mobile.Scripting
 			var page = env.Find(RuleArgNames.CurrentMobilePage) as BrowserPage;
 			if (page != null)
 			{
-				page.View.Browser.Source = (string)url;
+				page.View.Browser.Source = url;
 				return true;
 			}
 			else
@@ -348,7 +348,7 @@ namespace CyroTix.Mobile.Scripting
 
 			// The table number is looked up with TryGetValue, so an unknown table reaches the
 			// null check below.
-			DefDbWorld.CreateDefDbWorld().Tables.TryGetValue((int)tableNo, out var def);
+			DefDbWorld.CreateDefDbWorld().Tables.TryGetValue(tableNo, out var def);
 			if (def == null)
 			{
 				DebugLog.Log(env, default(LogCategories), "ShowNewRecord", "unable to find table: " + tableNo);
@@ -357,7 +357,7 @@ namespace CyroTix.Mobile.Scripting
 
 			if (def is CyroTix.DefLib.Access.Db.Impl.DefDbObjCat)
 			{
-				var objCatModel = ObjCatModel.CreateWithNewRecord((int)tableNo);
+				var objCatModel = ObjCatModel.CreateWithNewRecord(tableNo);
                 var nav = new CardObjCatPage(currentPage, objCatModel);
 				NavigationHelper.ShowPage(currentPage, nav);
 				return true;
@@ -372,7 +372,7 @@ namespace CyroTix.Mobile.Scripting
 					DebugLog.Log(env, default(LogCategories), "ShowNewRecord", "a trans record for table: " + tableNo + " cannot be created with a obj/cat parent");
 					return false;
 				}
-				var tModel = TransModel.CreateNewTrans((int)tableNo, parentAsStateTableRecord);
+				var tModel = TransModel.CreateNewTrans(tableNo, parentAsStateTableRecord);
                 var nav = new CardTransPage(currentPage, tModel);
 				NavigationHelper.ShowPage(currentPage, nav);
 				return true;
