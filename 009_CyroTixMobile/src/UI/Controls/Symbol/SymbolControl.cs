@@ -56,19 +56,17 @@ namespace CyroTix.Mobile.UI.Controls.Symbol
         /// </summary>
         public SymbolControl(CardModelAdapter model, MobileField mobileField, bool isReadOnlyMode)
         {
-            var isReadOnlyMode1 = isReadOnlyMode;
-
             _model = model;
             Field = mobileField.Field;
             InitializeComponent();
 
             IsRequired = mobileField.IsMandatory;
 
-            SearchValue.IsVisible = !isReadOnlyMode1;
+            SearchValue.IsVisible = !isReadOnlyMode;
 
             SearchValue.GestureRecognizers.Add(_browseTapGestureRecognizer);
 
-            _deleteButton = new InputGroupButton("×", DeleteOnTapped, isReadOnlyMode1);
+            _deleteButton = new InputGroupButton("×", DeleteOnTapped, isReadOnlyMode);
             Grid.SetColumn(_deleteButton, 2);
             Grid.SetRow(_deleteButton, 0);
             ControlGrid.Children.Add(_deleteButton);
