@@ -182,8 +182,7 @@ namespace CyroTix.Mobile.Helper.UI {
 			}, LangHelper.T("1791#Lade Daten..."), (model) => {
 				if(model.IsNew)
 					ShowPage(current, () => {
-						var ccl = new CardObjCatPage(current, model, isReadOnlyMode);
-						return ccl;
+						return new CardObjCatPage(current, model, isReadOnlyMode);
 					}
 					);
 				else
