@@ -2202,8 +2202,7 @@ namespace CyroTix.Process.UI.API
         [BaseApiDefinitionMember(BaseApiDefinitionCategories.FunctionsRuleApi)]
         public Boolean RuleExists(IAppContext env, String id)
         {
-            var retVal = CallableFactory.Call<IProcessApi>().ScriptExists(null, id);
-            return retVal;
+            return CallableFactory.Call<IProcessApi>().ScriptExists(null, id);
         }
 
         #endregion
