@@ -75,8 +75,7 @@ namespace CyroTix.UI.Process.API {
 				if(!baseUrl2.EndsWith("/")) {
 					baseUrl2 += "/";
 				}
-				String url = baseUrl2 + "CustomPages/UrlForward?redirect=" + HttpUtility.UrlEncode(rest) + "&securityToken=" + HttpUtility.UrlEncode(SecurityToken.FromThread().Secret.ToString());
-				return url;
+				return baseUrl2 + "CustomPages/UrlForward?redirect=" + HttpUtility.UrlEncode(rest) + "&securityToken=" + HttpUtility.UrlEncode(SecurityToken.FromThread().Secret.ToString());
 			}
 			return defaultUrl;
 		}
