@@ -76,8 +76,7 @@ namespace CyroTix.Mobile.UI.Pages.Card
         public List<CustomButtonModel> StaticButtons {
             get
             {
-                var buttons = new List<CustomButtonModel>();
-                return buttons;
+                return new List<CustomButtonModel>();
             }
         }
 
