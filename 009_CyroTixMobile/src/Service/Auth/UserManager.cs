@@ -43,8 +43,7 @@ namespace CyroTix.Mobile.Service.Auth
             {
                 // Only the first row is returned if several are flagged; null when none is.
                 var statement = "Select * From UserLogin Where IsLatestUsed=1";
-                var user = connection.Query<UserLogin>(statement).FirstOrDefault();
-                return user;
+                return connection.Query<UserLogin>(statement).FirstOrDefault();
             }
         }
        
@@ -55,8 +54,7 @@ namespace CyroTix.Mobile.Service.Auth
                 // Only Address is selected, so the other fields of the returned object keep their
                 // defaults.
                 var statement = "Select Address From ServerAddress Where IsLatestUsed=1";
-                var server = connection.Query<ServerAddress>(statement).FirstOrDefault();
-                return server;
+                return connection.Query<ServerAddress>(statement).FirstOrDefault();
             }
         }
         public InstallId GetLatestUsedInstallId()
@@ -64,8 +62,7 @@ namespace CyroTix.Mobile.Service.Auth
             using (var connection = SqLite.GetConnection())
             {
                 var statement = "Select Id From InstallId Where IsLatestUsed=1";
-                var installId = connection.Query<InstallId>(statement).FirstOrDefault();
-                return installId;
+                return connection.Query<InstallId>(statement).FirstOrDefault();
             }
         }
         public ClientNumber GetLatestUsedClientNumber()
@@ -73,8 +70,7 @@ namespace CyroTix.Mobile.Service.Auth
             using (var connection = SqLite.GetConnection())
             {
                 var statement = "Select Number From ClientNumber Where IsLatestUsed=1";
-                var clientNumber = connection.Query<ClientNumber>(statement).FirstOrDefault();
-                return clientNumber;
+                return connection.Query<ClientNumber>(statement).FirstOrDefault();
             }
         }
 
@@ -290,8 +286,7 @@ namespace CyroTix.Mobile.Service.Auth
                 // The extra argument is passed even without a Where clause; the "%" suffix turns
                 // the value into a prefix match, and LIKE treats "%" or "_" typed by the user as
                 // wildcards.
-                var logins = connection.Query<UserLogin>(sb.ToString(), startsWith + "%").Select(x => x.Login).ToList();
-                return logins;
+                return connection.Query<UserLogin>(sb.ToString(), startsWith + "%").Select(x => x.Login).ToList();
             }
         }
         public IEnumerable<string> GetServerAddressStartsWith(string startsWith)
@@ -304,8 +299,7 @@ namespace CyroTix.Mobile.Service.Auth
                 {
                     sb.Append(" Where [Address] Like @startsWith");
                 }
-                var serverAddressList = connection.Query<ServerAddress>(sb.ToString(), startsWith + "%").Select(x => x.Address).ToList();
-                return serverAddressList;
+                return connection.Query<ServerAddress>(sb.ToString(), startsWith + "%").Select(x => x.Address).ToList();
             }
         }
         public IEnumerable<string> GetInstallIdStartsWith(string startsWith)
@@ -317,8 +311,7 @@ namespace CyroTix.Mobile.Service.Auth
                 {
                     sb.Append(" Where [Id] Like @startsWith");
                 }
-                var installIds = connection.Query<InstallId>(sb.ToString(), startsWith + "%").Select(x => x.Id).ToList();
-                return installIds;
+                return connection.Query<InstallId>(sb.ToString(), startsWith + "%").Select(x => x.Id).ToList();
             }
         }
         public IEnumerable<string> GetClientNumberStartsWith(string startsWith)
@@ -330,8 +323,7 @@ namespace CyroTix.Mobile.Service.Auth
                 {
                     sb.Append(" Where [Number] Like @startsWith");
                 }
-                var clientNumbers = connection.Query<ClientNumber>(sb.ToString(), startsWith + "%").Select(x => x.Number).ToList();
-                return clientNumbers;
+                return connection.Query<ClientNumber>(sb.ToString(), startsWith + "%").Select(x => x.Number).ToList();
             }
         }
     }
