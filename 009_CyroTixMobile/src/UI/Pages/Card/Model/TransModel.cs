@@ -74,7 +74,7 @@ namespace CyroTix.Mobile.UI.Pages.Card.Model
 		/// The count is read from the parent under field 100000 plus this table number; a missing
 		/// value counts as 0, and the result is never below Position.
 		/// </summary>
-		public int TotalCount => Math.Max(this.ParentRecord.ValueType<int>(_changeRange, (FKenns)(100000 + TableNo), null) ?? 0, Position);
+		public int TotalCount => Math.Max(this.ParentRecord.ValueType<int>(_changeRange, FKenns.SpeedUpColumnOffset + TableNo, null) ?? 0, Position);
 
 
 		public override int ObjCatTableNo => this.ParentRecord.Key.DefDbTableNo;

@@ -251,7 +251,7 @@ namespace CyroTix.Mobile.UI.Pages.Card.Model
                 // The count is kept on the OTrans record in field 100000 + TableNo; for table 42
                 // that is field 100042. It is clamped to at least Position so a stale count never
                 // shows something like 5/3.
-                return Math.Max(OTransRecord.ValueType<int>(_changeRange, OTransRecord.Key.DefDbTableNo.Field(100000 + TableNo), null) ?? 0, Position);
+                return Math.Max(OTransRecord.ValueType<int>(_changeRange, OTransRecord.Key.DefDbTableNo.Field(FKenns.SpeedUpColumnOffset + TableNo), null) ?? 0, Position);
             }
         }
 
