@@ -181,7 +181,7 @@ namespace CyroTix.Mobile.UI.Pages
                 if (((StackLayout)alert).Children[0] is Label label) label.Text = alertMessage;
                 alert.IsVisible = true;
                 await alert.FadeTo(0.9, 250);
-                await Task.Delay(3000);
+                await Task.Delay(UiConst.MessageDelay);
                 await alert.FadeTo(0, 250);
                 alert.IsVisible = false;
             }

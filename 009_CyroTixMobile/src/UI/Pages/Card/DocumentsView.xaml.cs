@@ -1010,7 +1010,7 @@ namespace CyroTix.Mobile.UI.Pages.Card
             // Rises above the footer over 500 ms, stays for 3 s, then sinks below the footer over
             // 4 s before it is hidden.
             await alert.TranslateTo(x, -ContainerPage.FooterView.Height - alert.Height, 500, Easing.Linear);
-            await Task.Delay(3000);
+            await Task.Delay(UiConst.MessageDelay);
             await alert.TranslateTo(x, ContainerPage.FooterView.Y + alert.Height, 4000, Easing.Linear);
             alert.IsVisible = false;
         }
