@@ -131,13 +131,13 @@ namespace CyroTix.Mobile.UI.Pages.Selection
                         // The unique id may arrive as a Guid or as text. If text can't be parsed,
                         // it becomes Guid.Empty.
                         var uniqueIdValue = ViewModel.UniqueIdColumn[rowIndex];
-                        if (!(uniqueIdValue is Guid fieldUNgetValue))
+                        if (!(uniqueIdValue is Guid uniqueId))
                         {
-                            Guid.TryParse(uniqueIdValue?.ToString(), out fieldUNgetValue);
+                            Guid.TryParse(uniqueIdValue?.ToString(), out uniqueId);
                         }
 
                         string idValue = ViewModel.IdColumn[rowIndex].ToString();
-                        var cell = new CardSearchResultCell(fieldUNgetValue, idValue, tblNoTrans);
+                        var cell = new CardSearchResultCell(uniqueId, idValue, tblNoTrans);
 
                         cardStack = ObjCatModel.LoadWithUniqueIdAndCreateStack(cell.TblNo, cell.UniqueId, null);
                     },
