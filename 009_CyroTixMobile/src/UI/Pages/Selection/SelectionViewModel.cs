@@ -62,9 +62,9 @@ namespace CyroTix.Mobile.UI.Pages.Selection
                 else if (item.FId == 5 && item.ColumnName.Contains($"{mainTable}_0_{transTable}_0_0_{5}") ||
                     item.FId == 6 && item.ColumnName.Contains($"{mainTable}_0_{transTable}_0_0_{6}"))
                 {
-                    DataColumnSurrogate dataColumnSurrogateSel6 = Result.DataTableSurrogate.GetColumnByName(item.ColumnName);
-                    if(dataColumnSurrogateSel6 != null)
-                        IdColumn = dataColumnSurrogateSel6;
+                    DataColumnSurrogate idColumn = Result.DataTableSurrogate.GetColumnByName(item.ColumnName);
+                    if(idColumn != null)
+                        IdColumn = idColumn;
                 }
             }
 
