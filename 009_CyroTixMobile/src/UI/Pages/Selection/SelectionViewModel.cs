@@ -55,8 +55,7 @@ namespace CyroTix.Mobile.UI.Pages.Selection
                 // "<main>_0_<trans>_0_0_999" for the result's main and translation tables.
                 if (item.FId == 999 && item.ColumnName.Contains($"{mainTable}_0_{transTable}_0_0_{999}"))
                 {
-                    DataColumnSurrogate UniqueId = Result.DataTableSurrogate.GetColumnByName(item.ColumnName);
-                    UniqueIdColumn = UniqueId;
+                    UniqueIdColumn = Result.DataTableSurrogate.GetColumnByName(item.ColumnName);
                 }
 
                 else if (item.FId == 5 && item.ColumnName.Contains($"{mainTable}_0_{transTable}_0_0_{5}") ||
