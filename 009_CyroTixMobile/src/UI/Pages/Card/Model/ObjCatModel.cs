@@ -106,7 +106,7 @@ namespace CyroTix.Mobile.UI.Pages.Card.Model
                                                                   ChangeRangeAdapter cr = null)
     {
       var rec = CallableFactory.Call<IRecordApi>()
-                               .GetRecordByFIdValue(objCatTblNo, 999, recordId);
+                               .GetRecordByFIdValue(objCatTblNo, (int)FKenns.UniqueId, recordId);
       // The lookup may return a transaction record, which gets its own card model; any other
       // result is cast to a master record.
       return rec switch
