@@ -81,10 +81,10 @@ namespace CyroTix.Mobile.Scripting
 			     {
 				     // This runs inside the page factory, so a record that cannot be loaded throws
 				     // there rather than making this method return false; it still returns true.
-				     var carDModel = ObjCatModel.LoadWithFIdAndSearchValue(tableNo, fId, search) as ObjCatModel;
-				     if (carDModel != null)
+				     var cardModel = ObjCatModel.LoadWithFIdAndSearchValue(tableNo, fId, search) as ObjCatModel;
+				     if (cardModel != null)
 				     {
-					     return new CardObjCatPage(currentPage, carDModel);
+					     return new CardObjCatPage(currentPage, cardModel);
 				     }
 				     throw new NotImplementedException("NIN");
 			     });
