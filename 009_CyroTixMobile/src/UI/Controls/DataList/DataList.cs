@@ -97,7 +97,7 @@ namespace CyroTix.Mobile.UI.Controls.DataList
         /// Appends only rows at or above the current item count, so passing the same growing table
         /// again adds just the new rows; a table with fewer records adds nothing.
         /// </summary>
-        public void AddItems(DataTableSurrogate dataTable, FieldMapper headerFieldMapperfieldMapper, int? imageNameColumnIndex = null, int? tableNameColumnIndex = null)
+        public void AddItems(DataTableSurrogate dataTable, FieldMapper headerFieldMapper, int? imageNameColumnIndex = null, int? tableNameColumnIndex = null)
         {
             if (dataTable == null || dataTable.DataColumnSurrogates == null || dataTable.DataColumnSurrogates.Length == 0)
             {
@@ -127,7 +127,7 @@ namespace CyroTix.Mobile.UI.Controls.DataList
 
                     // A column counts as a header when its name matches an alias in the mapper;
                     // with no mapper no column is a header.
-                    bool isHeader = headerFieldMapperfieldMapper != null && headerFieldMapperfieldMapper.Any(f => f.ColumnNameAlias.Equals(column.ColumnName));
+                    bool isHeader = headerFieldMapper != null && headerFieldMapper.Any(f => f.ColumnNameAlias.Equals(column.ColumnName));
                     var headerColumnName = column.Caption;
                     var dataListColumn = new DataListColumn(headerColumnName, valueStr, rowIndex, columnIndex) { IsHeaderInMobile = isHeader };
                     columns.Add(dataListColumn);
