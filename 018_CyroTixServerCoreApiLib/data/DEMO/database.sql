@@ -1,8 +1,8 @@
--- #31: the demo installation's database (install DEMO): users, roles, clients, rights and restrictions, as sign-in
+-- The demo installation's database (install DEMO): users, roles, clients, rights and restrictions, as sign-in
 -- reads and writes them. Demo data: client 1 "Demo", user admin (password "secret"; PASSWD is the password's hash as
 -- VfmFactory checks it) in role Administratoren, which has the global right Administrator and client 1; user monteur
 -- (password "geheim", last changed in 2020) in role Monteure, whose password policy is on, with client 1: as the
--- password's validity is 90 days (#32b), his sign-in asks for a new password.
+-- password's validity is 90 days (see the settings below), his sign-in asks for a new password.
 
 CREATE TABLE dbo.T_OBJ26 (
     G uniqueidentifier NOT NULL PRIMARY KEY,
@@ -139,7 +139,7 @@ INSERT INTO dbo.T_MANDANT_USER (G, CLIENTID, ROLE) VALUES ('0b5e7c1a-3f0e-4c52-9
 INSERT INTO dbo.T_GLOBALRIGHT (G, GLOBALRIGHT) VALUES ('0b5e7c1a-3f0e-4c52-9d51-6a3e2f1c0005', N'01');
 INSERT INTO dbo.T_GLOBALRIGHTROLE (G, RIGHTID, ROLE) VALUES ('0b5e7c1a-3f0e-4c52-9d51-6a3e2f1c0006', '0b5e7c1a-3f0e-4c52-9d51-6a3e2f1c0005', N'Administratoren');
 
--- #32: the demo installation's definitions (data/DEMO/defx): one table per definition, named as its DBTable,
+-- The demo installation's definitions (data/DEMO/defx): one table per definition, named as its DBTable,
 -- one column per field (ColumnName) beside the system columns every record table has (Z, G, M, V, ... A); trans
 -- tables also hold their parent (PARG, PARID, PARTBL, OTRM, UC); SC<trans> marks a record that has trans rows.
 -- 110 Geräte (object)
@@ -366,7 +366,7 @@ INSERT INTO T_UTRANS_LINK (G, OTRANSGUID, OTRANSTBLNO, OTRANSPARENTGUID, OTRANSP
 INSERT INTO T_CALENDAR (G, M, SC2075, F5, F12, F19499, F19541, F19542, F19543, F19544, F19545, F19546, F19547) VALUES ('40000000-0000-0000-0000-000000000001', 1, 1, 'DE', 'Deutschland', 'Montag', 'Day off', 'Business day', 'Business day', 'Business day', 'Business day', 'Business day', 'Day off');
 INSERT INTO T_HOLIDAYS (G, M, PARG, PARID, PARTBL, OTRM, F6, F11, F19488, F19487) VALUES ('50000000-0000-0000-0000-000000000001', 1, '40000000-0000-0000-0000-000000000001', 'DE', 2074, 1, 'F-001', 'Tag der Deutschen Einheit', '2026-10-03T00:00:00', 'Holiday');
 
--- #34: the remember-me tickets (IReauthApi): user, client, device and source of the session that asked for one, its
+-- The remember-me tickets (IReauthApi): user, client, device and source of the session that asked for one, its
 -- initial salt and its current per-use salt
 CREATE TABLE dbo.T_REAUTH (
     G uniqueidentifier NOT NULL PRIMARY KEY,
@@ -380,7 +380,7 @@ CREATE TABLE dbo.T_REAUTH (
     LASTUSEUTC datetime NOT NULL
 );
 
--- #34: what deleting a role or a user removes besides the rights (DbPersister): the components assigned to a role or
+-- What deleting a role or a user removes besides the rights (DbPersister): the components assigned to a role or
 -- user, the users' settings (columns as UiConfigApi names them) and their service coordinator favourites
 CREATE TABLE dbo.T_COMPONENT_ROLE (
     G uniqueidentifier NOT NULL PRIMARY KEY,
@@ -402,7 +402,7 @@ CREATE TABLE dbo.T_SERVCOORD_FAVORITES (
     USERID nvarchar(200) NOT NULL
 );
 
--- #37: the DMS tables (definitions defx/db/86, 349, 358) in the columns of the #32 block: documents (86), their links
+-- The DMS tables (definitions defx/db/86, 349, 358) in the columns of the definitions' tables above: documents (86), their links
 -- to business records (349: LINKM/LINKT/LINKG name the record's client, table and guid), their version control records
 -- (358: state, version number, stored file, hash, running number). A time is kept as its minutes.
 -- 86 Dokumente (object)
@@ -521,7 +521,7 @@ INSERT INTO T_TRANS349 (G, M, PARG, PARTBL, LINKT, LINKG, F9201) VALUES ('810000
 INSERT INTO T_TRANS358 (G, M, PARG, PARTBL, F13, F11, F138, F148, F9111, F9114) VALUES ('82000000-0000-0000-0000-000000000001', 1, '80000000-0000-0000-0000-000000000001', 86, 0, 'Eingecheckt', '2024-03-01T00:00:00', 600, 'admin', 1);
 INSERT INTO T_TRANS358 (G, M, PARG, PARTBL, F13, F11, F138, F148, F9105, F9111, F9112, F9113, F9114) VALUES ('82000000-0000-0000-0000-000000000002', 1, '80000000-0000-0000-0000-000000000001', 86, 1, 'Eingecheckt', '2024-03-01T00:00:00', 600, '82000000-0000-0000-0000-000000000002', 'admin', '1', 'SfrKEpFp6Y7+xGKvoZl3Iw==', 2);
 
--- #32b: the installation's settings (IConfigurationApi, read through SvoAccessManager): one value per language
+-- The installation's settings (IConfigurationApi, read through SvoAccessManager): one value per language
 -- (LHLangs) and DbTargetString (<package id>/<target>), as FindChangesAndSave writes them. The demo installation
 -- keeps every setting at its default but the password's validity: 90 days (in its main language, German).
 CREATE TABLE dbo.T_SVO (
@@ -532,6 +532,6 @@ CREATE TABLE dbo.T_SVO (
 );
 INSERT INTO dbo.T_SVO (LANGID, TARGET, SVOVALUE) VALUES (22, N'0/Security.RightsManagement.PwMaxTime', N'90');
 
--- #36: a device of client 2, which the searches and selections of client 1's users never show (the SQL layer's
+-- A device of client 2, which the searches and selections of client 1's users never show (the SQL layer's
 -- client restriction)
 INSERT INTO T_OBJ10 (G, M, SC112, F5, F12, F8001, F8002, F8003) VALUES ('20000000-0000-0000-0000-000000000101', 2, 0, 'G-101', 'Kreiselpumpe Werk 2', '2024-05-01T00:00:00', 1, 'PUMPE');
