@@ -378,11 +378,11 @@ namespace CyroTix.DBLayer.Traditional.API
       // Field 999 of the obj/cat record supplies the Guid compared with the trans parent column.
       var parg = StateTableAccess.GetFieldValueType<Guid>(env, (int)FKenns.UniqueId, objCatRecord);
 
-      // A record matches when date lies in its range, both ends inclusive. The ToDate column is
-      // compared with <= and the FromDate column with >=, so the stored column contents decide
-      // which end is which. The trans type condition is added only when transType is non-empty.
+      // A record matches when date lies in its range, both ends inclusive: the ToDate column is
+      // compared with >= and the FromDate column with <=. The trans type condition is added only
+      // when transType is non-empty.
       var where = string.Format(
-            "#ColumnName({0}, {1})# = @parg" + (!string.IsNullOrEmpty(transType) ? " AND #ColumnName({0}, {2})# = @transType " : "") + " AND #ColumnName({0}, {3})# <= @dt AND #ColumnName({0}, {4})# >= @dt", defNoTrans, (int)FKenns.ParentUniqueId, (int)FKenns.TransDescr, (int)FKenns.TransEndDate, (int)FKenns.TransStartDate);
+            "#ColumnName({0}, {1})# = @parg" + (!string.IsNullOrEmpty(transType) ? " AND #ColumnName({0}, {2})# = @transType " : "") + " AND #ColumnName({0}, {3})# >= @dt AND #ColumnName({0}, {4})# <= @dt", defNoTrans, (int)FKenns.ParentUniqueId, (int)FKenns.TransDescr, (int)FKenns.TransEndDate, (int)FKenns.TransStartDate);
 
       try
       {
