@@ -69,7 +69,7 @@ namespace CyroTix.DBLayer.Traditional.API
 			if (validFrom == null)
 			{
 				DebugLog.Log(env, LogCategories.Info, "GetValidityTransFieldValue",
-					LangHelper.T("3682#Das Feld mit der FId {0} existiert nicht auf der DefDb {1}", ((int) FKenns.TransStartDate).ToString(CultureInfo.InvariantCulture)));
+					LangHelper.T("3682#Das Feld mit der FId {0} existiert nicht auf der DefDb {1}", ((int) FKenns.TransStartDate).ToString(CultureInfo.InvariantCulture), transDefNo.ToString(CultureInfo.InvariantCulture)));
 				return null;
 			}
 
@@ -77,7 +77,7 @@ namespace CyroTix.DBLayer.Traditional.API
 			if (validTo == null)
 			{
 				DebugLog.Log(env, LogCategories.Info, "GetValidityTransFieldValue",
-					LangHelper.T("3682#Das Feld mit der FId {0} existiert nicht auf der DefDb {1}", ((int) FKenns.TransEndDate).ToString(CultureInfo.InvariantCulture)));
+					LangHelper.T("3682#Das Feld mit der FId {0} existiert nicht auf der DefDb {1}", ((int) FKenns.TransEndDate).ToString(CultureInfo.InvariantCulture), transDefNo.ToString(CultureInfo.InvariantCulture)));
 				return null;
 			}
 
@@ -85,7 +85,7 @@ namespace CyroTix.DBLayer.Traditional.API
 			if (!string.IsNullOrEmpty(transType) && transTypeField == null)
 			{
 				DebugLog.Log(env, LogCategories.Info, "GetValidityTransFieldValue",
-					LangHelper.T("3682#Das Feld mit der FId {0} existiert nicht auf der DefDb {1}", ((int)FKenns.TransDescr).ToString(CultureInfo.InvariantCulture)));
+					LangHelper.T("3682#Das Feld mit der FId {0} existiert nicht auf der DefDb {1}", ((int)FKenns.TransDescr).ToString(CultureInfo.InvariantCulture), transDefNo.ToString(CultureInfo.InvariantCulture)));
 				return null;
 			}
 

@@ -3,10 +3,14 @@ using System.Collections.Generic;
 using System.Linq;
 using System.Reflection;
 using CyroTix.DBLayer.Traditional.API;
+using CyroTix.Framework.Logging;
+using CyroTix.Framework.Unity;
 using CyroTix.Mobile.Scripting;
 using CyroTix.Process.Lib.Language.Impl;
 using CyroTix.Server.DbLayer.Api.Lib.AppCommunication.Serializables.FromServerOnly;
+using CyroTix.Tests.Server;
 using CyroTix.Toolkit.DB;
+using Unity;
 using ZalroNor.Context.Impl;
 using Xunit;
 using ZalroNor.APIDefinition.Impl;
@@ -17,8 +21,18 @@ namespace CyroTix.Tests.Part004
     /// The brick table reaches LhStateTableApi's bricks through ILhStateTableApiScripting; lambda bricks name their
     /// placeholders, which the interpreter evaluates itself.
     /// </summary>
+    [Collection(CyroTix.Tests.Part008.UnityCollection.Name)]
     public class LhStateTableApiBrickTests
     {
+        private sealed class ListLogger : ILanronoLogger
+        {
+            public readonly List<string> Lines = new List<string>();
+            public void CommandLineInit(string[] args) { }
+            public void LogException(Exception e, string message, LogCategories logCategory) => Lines.Add(message);
+            public void LogException(Exception e, string message, LogCategories error, bool recursiveExceptionLoggin) => Lines.Add(message);
+            public void Write(string message, LogCategories category, string installId = "") => Lines.Add(message);
+        }
+
         static LhStateTableApiBrickTests()
         {
             AppDomain.CurrentDomain.AssemblyResolve += (s, e) =>
@@ -89,6 +103,21 @@ namespace CyroTix.Tests.Part004
         public void FormatRecord_WithoutRecordGivesTheStatementsDefault()
         {
             Assert.Equal("Nr: -", LhStateTableApi.Instance.FormatRecord2(new DictionaryAppContext(), null, "Nr: {5;;-}", false));
+        }
+
+        [Fact]
+        public void ValidityFieldValue_OnATransWithoutValidTo_LogsTheFieldAndTheTable()
+        {
+            using (var server = new DemoServer())
+            {
+                var log = new ListLogger();
+                UnityBase.Container.RegisterInstance<ILanronoLogger>(log);
+                using (server.SignIn().Bind())
+                    // The demo's maintenance records (112) have a date (138) but no valid-to field (139).
+                    Assert.Null(LhStateTableApi.Instance.GetValidityTransFieldValue2(new DictionaryAppContext(), 110, "G-001", 112, null, new DateTime(2024, 4, 1), 11, null, null));
+
+                Assert.Contains("GetValidityTransFieldValue: Das Feld mit der FId 139 existiert nicht auf der DefDb 112", log.Lines);
+            }
         }
 
         [Fact]
