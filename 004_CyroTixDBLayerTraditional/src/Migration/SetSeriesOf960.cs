@@ -116,7 +116,7 @@ namespace CyroTix.DBLayer.Traditional.Migration {
                 }
 
 				//SerieChanges -> copy last template data
-				ChangeRangeAdapter cre = null;
+				ChangeRangeAdapter cre = new ServerChangeRange(null, session, LockPriority.Bestätigung);
 				// The revision row is a copy of the last appointment, marked fixed, dated today
 				// and carrying the new definition string; the added appointments below are copied
 				// from it.
