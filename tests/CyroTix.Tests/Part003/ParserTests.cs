@@ -153,6 +153,14 @@ namespace CyroTix.Tests.Part003
         }
 
         [Fact]
+        public void Transform_Oracle_TurnsDateAddIntoDateArithmetic()
+        {
+            var oracle = new DbLayer.Lib.Layer.DbLayer("part003-tests", DbTypes.Oracle, "db");
+            Assert.Equal("SELECT TO_CHAR(TO_DATE(F1,'yyyy.MM.dd')+(5))FROM T", oracle.Transform("SELECT DATEADD(day, 5, F1) FROM T"));
+            Assert.Equal("SELECT TO_CHAR(ADD_MONTHS(TO_DATE(F1,'yyyy.MM.dd'),3*12),'yyyy.MM.dd')FROM T", oracle.Transform("SELECT DATEADD(year, 3, F1) FROM T"));
+        }
+
+        [Fact]
         public void InsertStmtTransformer_DropsColumnsWithoutDefinition_AndTheirValues()
         {
             var tree = DbTransformChain.GenerateTransInfo("INSERT INTO T (a, #Column(999999, 1)#, b) VALUES (1, 2, 3)", true);

@@ -329,8 +329,7 @@ namespace CyroTix.DbLayer.Lib.Transformer.DBTransformer.Oracle
         {
             foreach (INode dateAddFunc in transInfo.GetNodes(NodeIdent.DateAddFunction))
             {
-                // The TO_CHAR node built here is never copied onto dateAddFunc. The source DATEADD
-                // subtree is left unchanged by this method.
+                // The TO_CHAR node built here replaces the DATEADD subtree in place.
                 var node = new Node(NodeIdent.ToCharFunction);
                 node.AddChild(NodeIdent.ToCharToken, "TO_CHAR");
                 node.AddChild(NodeIdent.OpeningBracketToken, "(");
@@ -346,13 +345,8 @@ namespace CyroTix.DbLayer.Lib.Transformer.DBTransformer.Oracle
                     var node2 = new Node(NodeIdent.ArithOps);
                     node2.AddChild(NodeIdent.PlusToken, "+");
                     var node21 = new Node(NodeIdent.MathExpr);
-                    var node211 = new Node(NodeIdent.FieldExpr);
-                    var node2111 = new Node(NodeIdent.Value);
-                    // For a day unit the operand is the literal 2, not the DATEADD amount. Only
-                    // the hour and minute branch replaces it with the real amount.
-                    node2111.AddChild(NodeIdent.NumberToken, "2");
-                    node211.AddChild(node2111);
-                    node21.AddChild(node211);
+                    node21.AddChild(NodeIdent.OpeningBracketToken, "(");
+                    node21.AddChild(dateAddFunc[4].Clone() as Node);
 
                     if (CheckHour(dateAddFunc[2][0].Value) || CheckMinute(dateAddFunc[2][0].Value))
                     {
@@ -364,8 +358,8 @@ namespace CyroTix.DbLayer.Lib.Transformer.DBTransformer.Oracle
                         node212.AddChild(NodeIdent.DivideToken, "/");
                         node21.AddChild(node212);
 
-                        node211 = new Node(NodeIdent.FieldExpr);
-                        node2111 = new Node(NodeIdent.Value);
+                        var node211 = new Node(NodeIdent.FieldExpr);
+                        var node2111 = new Node(NodeIdent.Value);
                         // Hours and minutes are turned into fractions of a day. For example, 6
                         // hours gives 6/24 = 0.25 and 30 minutes gives 30/1440 ≈ 0.0208.
                         node2111.AddChild(NodeIdent.NumberToken, CheckHour(dateAddFunc[2][0].Value) ? "24" : "1440");
@@ -377,6 +371,7 @@ namespace CyroTix.DbLayer.Lib.Transformer.DBTransformer.Oracle
 
                     node2.AddChild(node21);
                     node1.AddChild(node2);
+                    node.AddChild(node1);
                 }
                 else
                 {
@@ -390,7 +385,7 @@ namespace CyroTix.DbLayer.Lib.Transformer.DBTransformer.Oracle
 
                     // Years are expressed as months, amount * 12. For example, 3 years becomes
                     // ADD_MONTHS(d, 3*12) = 36 months.
-                    if (CheckYear(dateAddFunc[4][0].Value))
+                    if (CheckYear(dateAddFunc[2][0].Value))
                     {
                         num = new Node(NodeIdent.FieldExpr);
 
@@ -412,6 +407,7 @@ namespace CyroTix.DbLayer.Lib.Transformer.DBTransformer.Oracle
 
                     monthsBetween.AddChild(num);
                     monthsBetween.AddChild(NodeIdent.ClosingBracketToken, ")");
+                    node.AddChild(monthsBetween);
                     node.AddChild(NodeIdent.CommaToken, ",");
                     var node1 = new Node(NodeIdent.FieldExpr);
                     var node3 = new Node(NodeIdent.Value);
@@ -421,6 +417,10 @@ namespace CyroTix.DbLayer.Lib.Transformer.DBTransformer.Oracle
                 }
 
                 node.AddChild(NodeIdent.ClosingBracketToken, ")");
+
+                dateAddFunc.Ident = node.Ident;
+                dateAddFunc.Type = node.Type;
+                dateAddFunc.ChildNodes = node.ChildNodes;
             }
         }
 
