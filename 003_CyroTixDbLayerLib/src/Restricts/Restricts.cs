@@ -71,7 +71,14 @@ namespace CyroTix.DbLayer.Lib.Restricts
                 {
                     if (nodenorm.GetChild(NodeIdent.IdentToken).Value.Trim().Equals(ris.TableName, StringComparison.OrdinalIgnoreCase))
                     {
-                        dic.Add(nodenorm, ris);
+                        // A further restriction on the same table is AND-ed to the ones before it,
+                        // all in the table's one subselect.
+                        RestrictInfo before;
+                        dic[nodenorm] = !dic.TryGetValue(nodenorm, out before) ? ris : new RestrictInfo
+                        {
+                            TableName = before.TableName, ColumnName = "(" + before.ColumnName, ResOperator = before.ResOperator, Value = before.Value,
+                            SingleDbRestriction = before.SingleDbRestriction + ") AND (" + ris.ColumnName + " " + ris.ResOperator + " " + ris.Value + ris.SingleDbRestriction + ")"
+                        };
                     }
                 }
             }

@@ -107,6 +107,15 @@ namespace CyroTix.Tests.Part003
         }
 
         [Fact]
+        public void AddRestrictions_AndsTwoRestrictionsOfOneTable()
+        {
+            var onM = new RestrictInfo { TableName = "T_A", ColumnName = "M", ResOperator = "=", Value = "5", SingleDbRestriction = "" };
+            var onN = new RestrictInfo { TableName = "T_A", ColumnName = "N", ResOperator = "<", Value = "6", SingleDbRestriction = "" };
+            var sql = new CyroTix.DbLayer.Lib.Restricts.Restricts().AddRestrictions("SELECT * FROM T_A", new List<RestrictInfo> { onM, onN });
+            Assert.Equal("SELECT * FROM (SELECT * FROM T_A T_A_RESTR WHERE (M = 5) AND (N < 6)) T_A", sql);
+        }
+
+        [Fact]
         public void AddRestrictions_PassesSyntaxErrorsOn()
         {
             Assert.Throws<ParserError>(() => new CyroTix.DbLayer.Lib.Restricts.Restricts().AddRestrictions("SELECT * FROM", new List<RestrictInfo>()));
