@@ -170,6 +170,13 @@ namespace CyroTix.Tests.Part003
         }
 
         [Fact]
+        public void Transform_Oracle_TurnsDateNameOfTheDayIntoExtract()
+        {
+            var oracle = new DbLayer.Lib.Layer.DbLayer("part003-tests", DbTypes.Oracle, "db");
+            Assert.Equal("SELECT EXTRACT(DAY FROM TO_DATE(F1,'yyyy.MM.dd'))FROM T", oracle.Transform("SELECT DATENAME(day, F1) FROM T"));
+        }
+
+        [Fact]
         public void InsertStmtTransformer_DropsColumnsWithoutDefinition_AndTheirValues()
         {
             var tree = DbTransformChain.GenerateTransInfo("INSERT INTO T (a, #Column(999999, 1)#, b) VALUES (1, 2, 3)", true);

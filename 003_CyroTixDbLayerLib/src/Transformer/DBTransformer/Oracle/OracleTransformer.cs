@@ -519,17 +519,20 @@ namespace CyroTix.DbLayer.Lib.Transformer.DBTransformer.Oracle
         {
             foreach (INode dateNameFunc in transInfo.GetNodes(NodeIdent.DateNameFunction))
             {
-                // For the day unit the EXTRACT node is built but never assigned back, so DATENAME
-                // with a day unit stays unchanged.
+                // The day unit becomes EXTRACT(DAY FROM d).
                 if (CheckDay(dateNameFunc[2][0].Value))
                 {
                     Node node01 = new Node(NodeIdent.ExtractFunction);
                     node01.AddChild(NodeIdent.ExtractToken, "EXTRACT");
                     node01.AddChild(NodeIdent.OpeningBracketToken, "(");
-                    node01.AddChild(NodeIdent.YearToken, "YEAR");
+                    node01.AddChild(NodeIdent.DayToken, "DAY");
                     node01.AddChild(NodeIdent.FromToken, " FROM ");
                     node01.AddChild(dateNameFunc[4].Clone() as Node);
                     node01.AddChild(NodeIdent.ClosingBracketToken, ")");
+
+                    dateNameFunc.Ident = node01.Ident;
+                    dateNameFunc.Type = node01.Type;
+                    dateNameFunc.ChildNodes = node01.ChildNodes;
                 }
                 else
                 {
