@@ -107,6 +107,15 @@ namespace CyroTix.Tests.Part003
         }
 
         [Fact]
+        public void AddRestrictions_AndsTwoRestrictionsOfOneTable()
+        {
+            var onM = new RestrictInfo { TableName = "T_A", ColumnName = "M", ResOperator = "=", Value = "5", SingleDbRestriction = "" };
+            var onN = new RestrictInfo { TableName = "T_A", ColumnName = "N", ResOperator = "<", Value = "6", SingleDbRestriction = "" };
+            var sql = new CyroTix.DbLayer.Lib.Restricts.Restricts().AddRestrictions("SELECT * FROM T_A", new List<RestrictInfo> { onM, onN });
+            Assert.Equal("SELECT * FROM (SELECT * FROM T_A T_A_RESTR WHERE (M = 5) AND (N < 6)) T_A", sql);
+        }
+
+        [Fact]
         public void AddRestrictions_PassesSyntaxErrorsOn()
         {
             Assert.Throws<ParserError>(() => new CyroTix.DbLayer.Lib.Restricts.Restricts().AddRestrictions("SELECT * FROM", new List<RestrictInfo>()));
@@ -150,6 +159,21 @@ namespace CyroTix.Tests.Part003
         public void UnknownMetaFunction_Throws()
         {
             Assert.Throws<MetaInformationException>(() => Layer.Transform("SELECT #Nope(1)# FROM T"));
+        }
+
+        [Fact]
+        public void Transform_Oracle_TurnsDateAddIntoDateArithmetic()
+        {
+            var oracle = new DbLayer.Lib.Layer.DbLayer("part003-tests", DbTypes.Oracle, "db");
+            Assert.Equal("SELECT TO_CHAR(TO_DATE(F1,'yyyy.MM.dd')+(5))FROM T", oracle.Transform("SELECT DATEADD(day, 5, F1) FROM T"));
+            Assert.Equal("SELECT TO_CHAR(ADD_MONTHS(TO_DATE(F1,'yyyy.MM.dd'),3*12),'yyyy.MM.dd')FROM T", oracle.Transform("SELECT DATEADD(year, 3, F1) FROM T"));
+        }
+
+        [Fact]
+        public void Transform_Oracle_TurnsDateNameOfTheDayIntoExtract()
+        {
+            var oracle = new DbLayer.Lib.Layer.DbLayer("part003-tests", DbTypes.Oracle, "db");
+            Assert.Equal("SELECT EXTRACT(DAY FROM TO_DATE(F1,'yyyy.MM.dd'))FROM T", oracle.Transform("SELECT DATENAME(day, F1) FROM T"));
         }
 
         [Fact]
