@@ -93,5 +93,41 @@ namespace CyroTix.Tests.Part009
                 UnityBase.Reinit();
             }
         }
+
+        [Fact]
+        public void SubRule_OfARuleWithoutADot_RunsAndGivesTheCallersParametersBack()
+        {
+            var compiler = new Compiler();
+            var container = new UnityContainer();
+            container.RegisterType<IAppRuntime, AppRuntimeMobile>();
+            container.RegisterInstance<IScriptSourceLoader>(new Sources());
+            container.RegisterInstance<ICompilerService>(compiler);
+            container.RegisterType<ICultureSettings, IgnoreCultureSettings>();
+            UnityBase.Reinit(container);
+            AppRuntimeFactory.ClearRuntimes();
+            var token = new SecurityToken("anna", "install-009", 7, "de-DE", "DEF", TokenSource.Mobile, TokenType.User, "de", "de-DE",
+                LHCurrencies.Euro, LHCurrencies.Euro, "12", "Europe/Berlin");
+            try
+            {
+                using (token.Bind())
+                {
+                    var env = new DictionaryAppContext();
+                    env.Add("Main", RuleArgNames.ComplexReferenceLibrary);
+                    var parameters = new ParameterContext();
+                    parameters.Add(1, "id");
+                    env.Add(parameters, RuleArgNames.RuleParameters);
+
+                    CyroTix.Process.UI.API.BaseApiDefinition.Instance.ExecuteSubRule(env, "Helper", new KeyValuePair<string, object>("id", 42));
+
+                    Assert.Equal("Helper", compiler.Last.Id);
+                    Assert.Equal(1, parameters.Find("id"));
+                }
+            }
+            finally
+            {
+                AppRuntimeFactory.ClearRuntimes();
+                UnityBase.Reinit();
+            }
+        }
     }
 }

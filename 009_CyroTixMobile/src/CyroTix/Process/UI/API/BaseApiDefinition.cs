@@ -2133,8 +2133,8 @@ namespace CyroTix.Process.UI.API
             var preexistedArgs = ScriptHelper.PushArgs(env, arguments);
             // The rule is resolved relative to the calling rule: everything up to the last '.' of
             // the current name is kept and ruleName is appended. Example: current "pkg.lib.main"
-            // and ruleName "helper" give "pkg.lib.helper".
-            var currentRelativeScript = currentRuleName.Substring(0, currentRuleName.LastIndexOf('.')) + "." + ruleName;            
+            // and ruleName "helper" give "pkg.lib.helper"; a current name without a '.' gives "helper".
+            var currentRelativeScript = currentRuleName.Substring(0, currentRuleName.LastIndexOf('.') + 1) + ruleName;            
 
             try
             {
