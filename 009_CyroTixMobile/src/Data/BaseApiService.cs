@@ -136,7 +136,7 @@ namespace CyroTix.Mobile.Data
 
             CallableFactory.Server = server;
             var result = CallableFactory.Call<IReauthApi>().AuthenticateWithReauthenticationTicket(installId,
-                RuntimeEnvironment.Platform.DeviceId, TokenSource.Mobile, ticketId, secondHash);
+                RuntimeEnvironment.Platform.DeviceId, tokenSource, ticketId, secondHash);
             if (result != null && result.Session != null)
             {
                 // store the salt as secure store

@@ -40,6 +40,23 @@ namespace CyroTix.Tests.App
         }
 
         [Fact]
+        public void RememberMe_TheStoredTicketSignsInAgainWithTheTokenSourceGiven()
+        {
+            using (var app = new DemoApp())
+            {
+                app.Do("set RememberMeCheckbox on");
+                app.SignIn();
+
+                // the compact sign-in's ticket is kept for its own source
+                var stored = Mobile.Model.Environment.RuntimeEnvironment.Platform.RetrieveSecureInformation("reauth");
+                var token = new Mobile.Data.BaseApiService().ReauthAsync(System.Guid.Parse(stored["ticketId"]), TokenSource.MobileCompact,
+                    stored["server"], stored["installid"], stored["firstHash"], stored["salt"]);
+
+                Assert.Equal(TokenSource.MobileCompact, token?.TokenSource);
+            }
+        }
+
+        [Fact]
         public void ExpiredPassword_IsChangedOnItsPage_AndTheNewOneSignsIn()
         {
             using (var app = new DemoApp())
