@@ -313,6 +313,15 @@ namespace ZalroNor.Debugger
 				return;
 			}
 
+			// One thread halts at a time: a continue wakes only the thread in the breakpoint slot, so while
+			// it holds one, another thread runs past instead of taking the slot over.
+			_reachedBreakpointLock.AcquireWriterLock(10000);
+			if (_reachedBreakPoint != null)
+			{
+				_reachedBreakpointLock.ReleaseLock();
+				return;
+			}
+
 			// Every step mode is single-shot: any halt consumes them all, so the next halt is
 			// decided only by the next step command.
 			_singleUseBreakpoint = null;
@@ -330,6 +339,7 @@ namespace ZalroNor.Debugger
 				AutoResetEvent = autoResetEvent,
 				DebuggedThreadOwnerId = securityToken.UserId
 			};
+			_reachedBreakpointLock.ReleaseLock();
 
 			IsNullable(debugValue);
 
