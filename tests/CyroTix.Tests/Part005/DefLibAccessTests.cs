@@ -3,6 +3,7 @@ using System.Collections.Generic;
 using System.Linq;
 using CyroTix.DefLib.Access;
 using CyroTix.DefLib.Access.Db;
+using CyroTix.DefLib.Access.Db.Hierarchy;
 using CyroTix.DefLib.Access.Db.Impl;
 using CyroTix.DefLib.Access.Enum;
 using CyroTix.DefLib.Access.Extensions;
@@ -207,6 +208,21 @@ namespace CyroTix.Tests.Part005
             var card = (CardViewNormal)world["def"].Tables(502).CardView;
 
             Assert.Equal(11, card.CardRanges.Single().CardFields.Single().FId);
+        }
+
+        [Fact]
+        public void HierarchyOfOneTreeView_FollowsTheTableAndOrderAskedFor()
+        {
+            var top = NewOther(510, NewField(1000, FieldType.Number));
+            var child = NewOther(511, NewField(1000, FieldType.Number), NewField(12, FieldType.String));
+            top.Tags = new DefLib.Core.Db.FieldTags { Tags = new[] { new DefLib.Core.Db.FieldTag("treeviews", "Org", 0) } };
+            child.Tags = new DefLib.Core.Db.FieldTags { Tags = new[] { new DefLib.Core.Db.FieldTag("treeviews", "Org", 0) } };
+            child.Fields[1].Tags = new DefLib.Core.Db.FieldTags { Tags = new[] { new DefLib.Core.Db.FieldTag("OrgTree", "510-Org", 0) } };
+            var hira = new HiraStructure(Load(top, child).DefDbWorld);
+
+            Assert.Equal(new[] { 510, 511 }, hira.GetHierarchyOfOneTreeView(511, "Org", false, true));
+            Assert.Equal(new[] { 510 }, hira.GetHierarchyOfOneTreeView(510, "Org", false, true));
+            Assert.Equal(new[] { 511, 510 }, hira.GetHierarchyOfOneTreeView(511, "Org", false, false));
         }
 
         [Fact]

@@ -141,12 +141,12 @@ namespace CyroTix.DefLib.Access.Db.Hierarchy
         {
             string fm = hiera + Tree;
 
-            // Cache keys hold only the tree name and not defno, so the first table asked about
-            // fixes the result for every later defno.
-            if (getFids && _hierachieFIds.ContainsKey(fm))
-                return _hierachieFIds[fm];
-            if (!getFids && _hierachieDefNos.ContainsKey(fm))
-                return _hierachieDefNos[fm];
+            // Cache keys hold the tree name, the table and the sort order, e.g. "OrgTree|7|True".
+            string key = fm + "|" + defno + "|" + sortparentstochildren;
+            if (getFids && _hierachieFIds.ContainsKey(key))
+                return _hierachieFIds[key];
+            if (!getFids && _hierachieDefNos.ContainsKey(key))
+                return _hierachieDefNos[key];
 
             var ret = new List<int>();
             HierarchyTree hira = GetHierarchyTree(defno);
@@ -164,8 +164,8 @@ namespace CyroTix.DefLib.Access.Db.Hierarchy
                     if (field.Tag(hiera) != null)
                         tables.Add(field.FId);
                 }
-                // The list is cached in this reversed order, and the same list object is reversed
-                // again below when sortparentstochildren is false, which changes the cached copy.
+                // The fields are taken in reverse order; the cached list is reversed again below
+                // when sortparentstochildren is false, so each key caches the order it returns.
                 tables.Reverse();
             }
             else
@@ -182,9 +182,9 @@ namespace CyroTix.DefLib.Access.Db.Hierarchy
             }
 
             if (getFids)
-                _hierachieFIds[fm] = tables;
+                _hierachieFIds[key] = tables;
             else
-                _hierachieDefNos[fm] = tables;
+                _hierachieDefNos[key] = tables;
 
             if (!sortparentstochildren)
                 tables.Reverse();
