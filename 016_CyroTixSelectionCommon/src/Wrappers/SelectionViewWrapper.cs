@@ -113,10 +113,11 @@ namespace CyroTix.Selection.Common.Wrappers
                         {
                             foreach (var uTranse in tmpDefView.SelectionView.UTranses)
                             {
-                                // A sub-transaction is offered only when both of its linked tables
-                                // are readable, not only the sub-transaction table itself.
+                                // A sub-transaction is offered only when its own table and both of
+                                // its linked tables are readable.
                                 if (uTranse?.UTrans != null && RightsSettings.GetRightSettings().CheckTableRight(TableRights.View, uTranse.UTrans.Child.TableNo)
-                                    && RightsSettings.GetRightSettings().CheckTableRight(TableRights.View, uTranse.UTrans.Parent.TableNo))
+                                    && RightsSettings.GetRightSettings().CheckTableRight(TableRights.View, uTranse.UTrans.Parent.TableNo)
+                                    && RightsSettings.GetRightSettings().CheckTableRight(TableRights.View, uTranse.UTrans.TableNo))
                                 {
                                     var uTransWrapper = new SelectionViewWrapper(uTranse.UTrans.TableNo, this);
                                     // Reading ChildrenFields throws InvalidOperationException when

@@ -1,11 +1,16 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
+using CyroTix.Framework.Session;
+using CyroTix.Framework.Unity;
 using CyroTix.Selection.Common.Components;
 using CyroTix.Selection.Common.Data;
 using CyroTix.Selection.Common.Server;
+using CyroTix.Selection.Common.Wrappers;
 using CyroTix.Tests.Part008;
 using CyroTix.Tests.Server;
+using CyroTix.Toolkit.Session;
+using Unity;
 using Xunit;
 
 namespace CyroTix.Tests.Part016
@@ -18,6 +23,37 @@ namespace CyroTix.Tests.Part016
     public sealed class SelectionApiTests
     {
         private static readonly Guid DemoSelection = new Guid("bfc2e3b4-c243-45aa-bd36-cbcf7dd84a45");
+
+        /// <summary>Views the demo's tables except its sub-transaction table 113 (parent 111, child 114).</summary>
+        private sealed class RightsWithout113 : IRightsSettingsFactory
+        {
+            public RightsSettings CreateRightsSettings(SecurityToken securityToken) => new RightsSettings(null,
+                new[] { 110, 111, 112, 114 }.ToDictionary(t => t, t => TableRights.View), null, null, null, null, null);
+        }
+
+        [Fact]
+        public void Transaction_OffersNoSubTransactionWhoseOwnTableIsNotReadable()
+        {
+            using (var server = new DemoServer())
+            {
+                var token = server.SignIn();
+                UnityBase.Container.RegisterInstance<IRightsSettingsFactory>(new RightsWithout113());
+                RightsSettings.ClearCache();
+                try
+                {
+                    using (token.Bind())
+                    {
+                        var trans = new SelectionViewWrapper(112, new SelectionViewWrapper(110));
+
+                        Assert.DoesNotContain(trans.JoinTables, t => t.TblNr == 113);
+                    }
+                }
+                finally
+                {
+                    RightsSettings.ClearCache();
+                }
+            }
+        }
 
         [Fact]
         public void DemoSelection_NameInfoAndFavourite()
