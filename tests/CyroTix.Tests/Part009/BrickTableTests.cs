@@ -42,6 +42,14 @@ namespace CyroTix.Tests.Part009
         }
 
         [Fact]
+        public void LongLiteralBrick_YieldsALong()
+        {
+            var info = MobileBrickTable.Instance.ResolveFunctionNameToExecutionInfos("BaseApiDefinition_LiteralLong");
+
+            Assert.Equal(typeof(long), info.Item3.ReturnType);
+        }
+
+        [Fact]
         public void UnknownBrickName_ResolvesToNothing()
         {
             Assert.Null(MobileBrickTable.Instance.ResolveFunctionNameToExecutionInfos("MobilePageApi_NoSuchBrick"));

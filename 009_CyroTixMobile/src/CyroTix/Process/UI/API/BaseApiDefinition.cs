@@ -110,7 +110,7 @@ namespace CyroTix.Process.UI.API
         }
 
         [BaseApiDefinitionMember(BaseApiDefinitionCategories.Literals)]
-        public decimal LiteralLong(IAppContext env)
+        public long LiteralLong(IAppContext env)
         {
             throw new NotImplementedException("may never be called");
         }

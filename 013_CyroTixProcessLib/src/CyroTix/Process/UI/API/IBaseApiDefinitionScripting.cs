@@ -100,7 +100,7 @@ namespace CyroTix.Process.UI.API
             ReturnDescription = "Value entered in input box as long",
             IsMetaFunction = true,
             InitFunction = typeof(FunctionLongLiteral))]
-        decimal LiteralLong(IAppContext env);
+        long LiteralLong(IAppContext env);
 
         #endregion
 
