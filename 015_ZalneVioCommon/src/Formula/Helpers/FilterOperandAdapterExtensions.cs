@@ -79,10 +79,10 @@ namespace ZalneVio.Common.Formula.Helpers
 
 								if (i > 0)
 								{
-									// Equal comparisons across several values are joined with And,
-									// all other operators with Or; the first item keeps its
+									// Equal comparisons across several values are joined with Or,
+									// all other operators with And; the first item keeps its
 									// original join.
-									newValue.JoinOp = itemValue.CompOp == CompareOperators.Equal ? JoinOperators.AND : JoinOperators.OR;
+									newValue.JoinOp = itemValue.CompOp == CompareOperators.Equal ? JoinOperators.OR : JoinOperators.AND;
 								}
 
 								// Later copies need distinct parameter names, e.g. "p" becomes
