@@ -35,9 +35,9 @@ namespace CyroTix.Server.Configuration.Lib.Sources
 
         private List<SourceItemAdapter> BuildList(string installId, string orderBy, Dictionary<string, string> arguments, object[] indexer, AvailableTables availableTables, Dictionary<string, string> constraints = null)
         {
-            // The inner lists come from their own caches; AddRange on the first list changes that
-            // cached list too, appending sub-transactions again on each uncached build.
-            var returnList = new TransList().Items(installId, orderBy, arguments, indexer, availableTables, constraints);
+            // The inner lists come from their own caches, so the transaction entries are copied into
+            // a new list before the sub-transactions are appended.
+            var returnList = new List<SourceItemAdapter>(new TransList().Items(installId, orderBy, arguments, indexer, availableTables, constraints));
             returnList.AddRange(new UTransList().Items(installId, orderBy, arguments, indexer, availableTables, constraints));
             return returnList;
         }

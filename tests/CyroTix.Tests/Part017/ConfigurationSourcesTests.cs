@@ -14,6 +14,7 @@ using CyroTix.MultiLang;
 using CyroTix.Server.Configuration.Lib.Converter;
 using CyroTix.Server.Configuration.Lib.Sources;
 using CyroTix.Server.Configuration.Lib.SvoTreeComponents.Model.Editors;
+using CyroTix.Tests.Server;
 using CyroTix.Toolkit.License;
 using CyroTix.Toolkit.License.Minimal;
 using Unity;
@@ -23,6 +24,7 @@ using CoreField = CyroTix.DefLib.Core.Db.Field;
 
 namespace CyroTix.Tests.Part017
 {
+    [Collection(CyroTix.Tests.Part008.UnityCollection.Name)]
     public class ConfigurationSourcesTests
     {
         private sealed class TestConfiguration : IDefAccessConfiguration
@@ -168,6 +170,24 @@ namespace CyroTix.Tests.Part017
             var tables = LoadTables(install);
 
             Assert.Empty(new FidList().Items(install, "Name", new Dictionary<string, string> { { "TableNo", "abc" } }, null, type => tables));
+        }
+
+        [Fact]
+        public void TransUTransList_LeavesTheCachedTransactionListAsItIs()
+        {
+            using (var server = new DemoServer())
+            using (server.SignIn().Bind())
+            {
+                var world = DefLib.Access.Db.DefDbWorld.CreateDefDbWorld();
+                AvailableTables tables = type => type == DefTypes.Trans ? world.Transes.Values : Enumerable.Empty<AccessDefDb>();
+                var install = UniqueInstall();
+                var count = new TransList().Items(install, "", new Dictionary<string, string>(), null, tables).Count;
+
+                var combined = new TransUTransList().Items(install, "", new Dictionary<string, string>(), null, tables);
+
+                Assert.True(combined.Count > count);
+                Assert.Equal(count, new TransList().Items(install, "", new Dictionary<string, string>(), null, tables).Count);
+            }
         }
 
         [Fact]

@@ -54,7 +54,9 @@ namespace CyroTix.Server.Configuration.Sources
             object[] indexer,
             AvailableTables availableTables, Dictionary<string, string> constraints = null)
         {
-            var res = new ObjectList().Items(installId, orderBy, arguments, indexer, availableTables, constraints);
+            // The object list comes from its own cache, so it is copied before the catalogs are
+            // appended.
+            var res = new List<SourceItemAdapter>(new ObjectList().Items(installId, orderBy, arguments, indexer, availableTables, constraints));
 
             var catalogList =
                 new CatalogList().Items(installId, orderBy, arguments, indexer, availableTables, constraints);
