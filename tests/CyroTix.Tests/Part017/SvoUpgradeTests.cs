@@ -1,3 +1,4 @@
+using System.Globalization;
 using System.Linq;
 using CyroTix.Framework.Serialization;
 using CyroTix.MultiLang;
@@ -49,6 +50,24 @@ namespace CyroTix.Tests.Part017
 
             Assert.False(upgrade.Changed);
             Assert.Same(xml, upgrade.XmlContent);
+        }
+
+        [Fact]
+        public void DateCellShowsItsStoredInvariantDefaultInADayFirstCulture()
+        {
+            var culture = CultureInfo.CurrentCulture;
+            CultureInfo.CurrentCulture = new CultureInfo("en-GB");
+            try
+            {
+                // set before the editor, as the XML reader does: 2 January 2024 in invariant form
+                var cell = new Cell { GlobalDefaultValue = "01/02/2024", SubEditor = new DateEditor() };
+
+                Assert.Equal("02/01/2024", cell.UiGlobalDefaultValue);
+            }
+            finally
+            {
+                CultureInfo.CurrentCulture = culture;
+            }
         }
     }
 }

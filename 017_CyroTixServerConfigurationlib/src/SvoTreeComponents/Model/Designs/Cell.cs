@@ -100,13 +100,13 @@ namespace CyroTix.Server.Configuration.Lib.SvoTreeComponents.Model.Designs
         if (SubEditor is DateEditor)
         {
           DateTime d;
-          // Stored values are expected in invariant form, but the current culture is tried first,
-          // and where both cultures read the same string the current-culture reading wins.
-          if (DateTime.TryParseExact(GlobalDefaultValue, "d", CultureInfo.CurrentCulture, DateTimeStyles.None, out d))
+          // Stored values are expected in invariant form, so the invariant culture is tried first;
+          // a value the invariant form cannot read is tried in the current culture.
+          if (DateTime.TryParseExact(GlobalDefaultValue, "d", CultureInfo.InvariantCulture, DateTimeStyles.None, out d))
           {
             return d.ToString("d", CultureInfo.CurrentCulture); //aktuelle Kultur!
           }
-          if (DateTime.TryParseExact(GlobalDefaultValue, "d", CultureInfo.InvariantCulture, DateTimeStyles.None, out d))
+          if (DateTime.TryParseExact(GlobalDefaultValue, "d", CultureInfo.CurrentCulture, DateTimeStyles.None, out d))
           {
             return d.ToString("d", CultureInfo.CurrentCulture); //aktuelle Kultur!
           }
