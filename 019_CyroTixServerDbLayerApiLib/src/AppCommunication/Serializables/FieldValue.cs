@@ -106,9 +106,9 @@ namespace CyroTix.Server.DbLayer.Api.Lib.AppCommunication.Serializables
 
         public int CompareTo(object obj, DbOrder order)
         {
-            // Ascending multiplies each raw comparison by -1, so comparing 5 with 3 gives -1 for
-            // Asc and 1 for Desc.
-            Int32 iFactor = order == DbOrder.Asc ? -1 : 1;
+            // Descending multiplies each raw comparison by -1, so comparing 5 with 3 gives 1 for
+            // Asc and -1 for Desc.
+            Int32 iFactor = order == DbOrder.Asc ? 1 : -1;
             FieldValue fv = obj as FieldValue;
             if (fv == null)
                 return iFactor;
