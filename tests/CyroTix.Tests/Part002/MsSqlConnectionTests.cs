@@ -1,10 +1,14 @@
+using System;
 using System.Collections.Generic;
+using System.Data;
+using CyroTix.Db.Connectionlib.Connection;
 using CyroTix.Db.Connectionlib.Pool;
 using CyroTix.Db.Connectionlib.RecordSet.DataSet;
 using CyroTix.Db.Connectionlib.RecordSet.Reader.Server;
 using CyroTix.Db.Connectionlib.SQL;
 using CyroTix.Tests.Part008;
 using CyroTix.Tests.Server;
+using Microsoft.Data.SqlClient;
 using Xunit;
 
 namespace CyroTix.Tests.Part002
@@ -52,6 +56,19 @@ namespace CyroTix.Tests.Part002
                 Assert.Equal("Demo", pool.ExecuteQuery<DataSetRecordSet>(ClientName()).Val2Str(0, 0));
                 Assert.Equal(0, pool.UsedConnectionCount);
             }
+        }
+
+        [Fact]
+        public void ParameterTypeOfTheStatement_IsGivenToSqlClient_AlsoForAClearedValue()
+        {
+            // A cleared binary field as the record update sends it: null, typed VarBinary.
+            var statement = new Statement("UPDATE T_OBJ10 SET F9 = @field0 WHERE G = @g", null, new SqlArg("@field0", null), new SqlArg("g", Guid.NewGuid()));
+            statement.ParameterTyps["@field0"] = (int)SqlDbType.VarBinary;
+            var adapter = new MsSqlConnectionAdapter(new SqlConnection());
+
+            // Not opened: the command is built, then refused.
+            Assert.Throws<InvalidOperationException>(() => adapter.ExecuteNonQuery("DEMO", null, statement, false));
+            Assert.Equal(SqlDbType.VarBinary, ((SqlParameter)adapter.LastDbCommand.Parameters["@field0"]).SqlDbType);
         }
     }
 }

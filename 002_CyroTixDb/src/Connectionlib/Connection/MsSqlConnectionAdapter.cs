@@ -7,6 +7,7 @@ using CyroTix.Db.Connectionlib.RecordSet.Reader;
 using CyroTix.Db.Connectionlib.SQL;
 using CyroTix.Restricts.Restriction;
 using CyroTix.Server.VfmApi.Lib.DbConnection;
+using Microsoft.Data.SqlClient;
 
 namespace CyroTix.Db.Connectionlib.Connection
 {
@@ -79,6 +80,9 @@ namespace CyroTix.Db.Connectionlib.Connection
                 // The parts name their parameters with or without the "@" that the statement text uses.
                 dbParameter.ParameterName = parameter.Key.StartsWith("@", StringComparison.Ordinal) ? parameter.Key : "@" + parameter.Key;
                 dbParameter.Value = parameter.Value ?? DBNull.Value;
+                // A type the statement names (a SqlDbType) is given to SqlClient's parameters; else the provider infers it.
+                if (statement.ParameterTyps.TryGetValue(parameter.Key, out var type) && dbParameter is SqlParameter sqlParameter)
+                    sqlParameter.SqlDbType = (SqlDbType)type;
                 command.Parameters.Add(dbParameter);
             }
             return command;

@@ -509,6 +509,10 @@ namespace CyroTix.Server.DbLayer.Lib.Db.Helper
 			if (someChanged)
 			{
 				Statement st2 = new Statement(mainSql, restrictionOptions, args.ToArray());
+				foreach (KeyValuePair<string, SqlDbType> parameterType in explicitParameterTypes)
+				{
+					st2.ParameterTyps[parameterType.Key] = (int)parameterType.Value;
+				}
 				result.Add(st2);
 			}
 
