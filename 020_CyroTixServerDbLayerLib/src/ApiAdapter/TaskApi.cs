@@ -2,6 +2,9 @@ using System;
 using System.Collections.Generic;
 using System.Threading;
 using ZalroNor.Context;
+using CyroTix.Db.Connectionlib.Pool;
+using CyroTix.Db.Connectionlib.RecordSet.DataSet;
+using CyroTix.Db.Connectionlib.SQL;
 using CyroTix.Framework.Session;
 using CyroTix.Server.Network.Lib.Dispatcher;
 using CyroTix.Server.Configuration.Lib;
@@ -54,10 +57,16 @@ namespace CyroTix.Server.DbLayer.Lib.ApiAdapter
 					rset.Set();
 				}
 			};
-			// The handler is attached only when waiting starts. If the task completes before this
-			// point, its event is missed and the call waits until the timeout, then returns false.
+			// The handler is attached only when waiting starts. A task's T_TASK row is deleted only
+			// after its completion was signalled: with no row left it has finished before this point
+			// (or was never queued), and no event will come.
 			TaskQueue.Instance().OnTaskComplete += taskCompleted;
-			// Returns true only if completion of this task id was signalled within the timeout.
+			var stored = DbConnectionPool.Pool().ExecuteQuery<DataSetRecordSet>(new Statement("SELECT id FROM T_TASK WHERE id = @id", new Dictionary<string, object> { { "id", taskId } }));
+			if (stored.Tables[0].Rows.Count == 0)
+			{
+				rset.Set();
+			}
+			// Returns true if completion of this task id was signalled within the timeout, or had come already.
 			Boolean ret = rset.WaitOne(timeout);
 			TaskQueue.Instance().OnTaskComplete -= taskCompleted;
 			return ret;

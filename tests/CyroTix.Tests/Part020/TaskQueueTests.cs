@@ -1,11 +1,17 @@
 using System;
 using System.Collections.Generic;
+using CyroTix.Db.Connectionlib.Pool;
+using CyroTix.Db.Connectionlib.SQL;
+using CyroTix.Server.DbLayer.Lib.ApiAdapter;
 using CyroTix.Server.DbLayer.Lib.Task;
+using CyroTix.Tests.Part008;
+using CyroTix.Tests.Server;
 using Xunit;
 using Task = CyroTix.Server.DbLayer.Lib.Task.Task;
 
 namespace CyroTix.Tests.Part020
 {
+    [Collection(UnityCollection.Name)]
     public class TaskQueueTests
     {
         [Fact]
@@ -26,6 +32,32 @@ namespace CyroTix.Tests.Part020
             Assert.Same(urgent, queue.First());
             Assert.Same(last, queue.Last());
             Assert.Equal(new[] { last }, queue.FindTasks("b"));
+        }
+
+        [Fact]
+        public void WaitForATaskThatHasRunAlready_IsTrueAtOnce()
+        {
+            using (var server = new DemoServer())
+            {
+                var token = server.SignIn();
+                using (token.Bind())
+                {
+                    // The demo database has no table for the queue's tasks.
+                    DbConnectionPool.Pool().ExecuteNonQuery(new Statement("CREATE TABLE T_TASK (ID UNIQUEIDENTIFIER, IDENT NVARCHAR(100), RULEID NVARCHAR(100), " +
+                        "ERRORRULEID NVARCHAR(100), DESCRIPTION NVARCHAR(100), ARG NVARCHAR(MAX), CLIENT INT, PRIORITY INT, RETRYCOUNT INT)"), false);
+                    var id = TaskApi.Instance.QueueTask(null, "1.LibServer.Run", "mail", 1, "", 0, null);
+                    // What the queue does once the task has run and its completion was signalled.
+                    TaskQueue.Instance().RemoveTask(id);
+
+                    var wait = System.Threading.Tasks.Task.Run(() =>
+                    {
+                        using (token.Bind())
+                            return TaskApi.Instance.WaitForTask(null, id, 1000);
+                    });
+                    Assert.True(wait.Wait(TimeSpan.FromSeconds(30)));
+                    Assert.True(wait.Result);
+                }
+            }
         }
     }
 }
