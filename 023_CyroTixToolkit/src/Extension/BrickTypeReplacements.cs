@@ -202,16 +202,16 @@ namespace CyroTix.Toolkit.Extension
             = new Regex("`[0-9]+", RegexOptions.Compiled);
 
         /// <summary>
-        /// The string overload returns the text unchanged and only caches it, so a later Type
-        /// lookup with the same ToString text gets this cached value.
+        /// The string overload returns the text's label from the replacement table, else the text
+        /// unchanged, and caches it, so a later Type lookup with the same ToString text gets this
+        /// cached value.
         /// </summary>
         public static string PrettyPrint(this string text)
         {
             if (string.IsNullOrEmpty(text)) return string.Empty;
 
-            // The Replacements table is not consulted here; only cached values change the output.
             if (TypeCache.TryGetValue(text, out var result)) return result;
-            result = text;
+            result = Replacements.TryGetValue(text, out var replacement) ? replacement : text;
             TypeCache.Add(text, result);
             return result;
         }
@@ -245,13 +245,16 @@ namespace CyroTix.Toolkit.Extension
 
         private static string DevelopPrettyTypeName(Type currentType)
         {
+            // A type of the replacement table, also as a generic argument or element type, gets its label.
+            if (Replacements.TryGetValue(currentType.ToString(), out var replacement)) return replacement;
+
             if (currentType.IsGenericType)
             {
                 var genType = currentType.GetGenericTypeDefinition();
                 var genArguments = currentType.GetGenericArguments();
 
-                // Nullable is shown as the inner label plus "?", for example Nullable<int> becomes
-                // "Int32?".
+                // Nullable is shown as the inner label plus "?", for example Nullable<TimeSpan>
+                // becomes "TimeSpan?".
                 if (genType == typeof(Nullable<>))
                 {
 
@@ -267,7 +270,7 @@ namespace CyroTix.Toolkit.Extension
                     var subTypes = $"{genericBaseTypeName}(";
 
                     // Each argument is resolved recursively, so Dictionary<string,List<int>>
-                    // becomes "Dictionary(String,List(Int32))".
+                    // becomes "Dictionary(String,List(Int))".
                     foreach (var genArgType in genArguments)
                     {
                         subTypes += $"{DevelopPrettyTypeName(genArgType)},";
@@ -282,7 +285,7 @@ namespace CyroTix.Toolkit.Extension
             else if (currentType.IsArray) // after Generic resolving!
             {
                 // Arrays are checked after generics so the element type goes through the same
-                // recursive naming, for example int[] becomes "Int32[]".
+                // recursive naming, for example long[] becomes "Long[]".
                 return $"{DevelopPrettyTypeName(currentType.GetElementType())}[]";
             }
 

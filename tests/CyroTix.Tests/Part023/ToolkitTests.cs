@@ -59,6 +59,15 @@ namespace CyroTix.Tests.Part023
         }
 
         [Fact]
+        public void PrettyPrint_GivesTheLabelsOfTheReplacementTable()
+        {
+            Assert.Equal("Int", typeof(int).PrettyPrint());
+            Assert.Equal("Bool", typeof(bool?).PrettyPrint());
+            Assert.Equal("List(Long)", typeof(System.Collections.Generic.List<long>).PrettyPrint());
+            Assert.Equal("Int", "System.Int32".PrettyPrint());
+        }
+
+        [Fact]
         public void CommonBaseClass_IsTheMostSpecificShared()
         {
             Assert.Equal(typeof(Stream), ToolkitUtil.GetCommonBaseClass(new[] { typeof(MemoryStream), typeof(FileStream), null }));
