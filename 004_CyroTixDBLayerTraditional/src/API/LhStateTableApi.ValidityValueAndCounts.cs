@@ -300,10 +300,9 @@ namespace CyroTix.DBLayer.Traditional.API
 			StateTableReader[] followers = CallableFactory.Call<IRecordApi>().GetFollowers(record.Key.UniqueId, record.Key.DefDbTableNo
 				, StateTableAccess.ChangeRangeFromEnv(env), defno, CallableFactory.IsClient, env.Find<IApiSession>(RuleArgNames.Session), RestrictionSet.GetRestrictionOptions(SecurityToken.FromThread()));
 
-			List<IRecord> datasets = new List<IRecord>();
+			List<IRecord> datasets = new List<IRecord>(followers);
 
-			// Without a filter delegate the result is always false, since datasets is never
-			// filled.
+			// Without a filter delegate any follower counts.
 			if (filterTree is Func<IRecord, object> filter)
 			{
 				foreach (StateTableReader stateTableReader in followers)

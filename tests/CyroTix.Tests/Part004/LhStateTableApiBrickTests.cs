@@ -3,11 +3,15 @@ using System.Collections.Generic;
 using System.Linq;
 using System.Reflection;
 using CyroTix.DBLayer.Traditional.API;
+using CyroTix.Db.Connectionlib.Pool;
+using CyroTix.Db.Connectionlib.SQL;
 using CyroTix.Framework.Logging;
 using CyroTix.Framework.Unity;
 using CyroTix.Mobile.Scripting;
 using CyroTix.Process.Lib.Language.Impl;
+using CyroTix.Server.DbLayer.Api.Lib.AppCommunication.Api;
 using CyroTix.Server.DbLayer.Api.Lib.AppCommunication.Serializables.FromServerOnly;
+using CyroTix.Server.Network.Lib.Callable;
 using CyroTix.Tests.Server;
 using CyroTix.Toolkit.DB;
 using Unity;
@@ -117,6 +121,21 @@ namespace CyroTix.Tests.Part004
                     Assert.Null(LhStateTableApi.Instance.GetValidityTransFieldValue2(new DictionaryAppContext(), 110, "G-001", 112, null, new DateTime(2024, 4, 1), 11, null, null));
 
                 Assert.Contains("GetValidityTransFieldValue: Das Feld mit der FId 139 existiert nicht auf der DefDb 112", log.Lines);
+            }
+        }
+
+        [Fact]
+        public void TransRecordSuccessors_WithoutFilter_CountASavedFollower()
+        {
+            using (var server = new DemoServer())
+            using (server.SignIn().Bind())
+            {
+                // The demo database has no table for the links between transaction records: W-001 is followed by W-002.
+                DbConnectionPool.Pool().ExecuteNonQuery(new Statement("CREATE TABLE T_TRANS_LINK (LTRG UNIQUEIDENTIFIER, LTRTBL INT, RTRG UNIQUEIDENTIFIER, RTRTBL INT)"), false);
+                DbConnectionPool.Pool().ExecuteNonQuery(new Statement("INSERT INTO T_TRANS_LINK VALUES ('30000000-0000-0000-0000-000000000001', 112, '30000000-0000-0000-0000-000000000002', 112)"), false);
+                var record = CallableFactory.Call<IRecordApi>().GetRecordByUniqueId(112, new Guid("30000000-0000-0000-0000-000000000001"));
+
+                Assert.True(LhStateTableApi.Instance.HasTransRecordSuccessors(new DictionaryAppContext(), record, null, null));
             }
         }
 
