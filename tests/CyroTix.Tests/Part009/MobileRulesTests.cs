@@ -54,13 +54,12 @@ namespace CyroTix.Tests.Part009
             public override string PageName => "Card";
         }
 
-        [Fact]
-        public void ButtonRule_RunsWithThePageAndTheButtonsArguments()
+        /// <summary>
+        /// The mobile runtime as the app's Bootstrapper registers it, over this class's sources and the given compiler;
+        /// gives the user's token to run the rules under.
+        /// </summary>
+        private static SecurityToken StartRuntime(Compiler compiler)
         {
-            TestPlatform.Ensure();
-            // The app's start names its main thread once; rules from other threads go through the (inline) main loop.
-            try { MainThreadInvoker.Init(); } catch (NotSupportedException) { }
-            var compiler = new Compiler();
             var container = new UnityContainer();
             container.RegisterType<IAppRuntime, AppRuntimeMobile>();
             container.RegisterInstance<IScriptSourceLoader>(new Sources());
@@ -69,8 +68,18 @@ namespace CyroTix.Tests.Part009
             container.RegisterType<ICultureSettings, IgnoreCultureSettings>();
             UnityBase.Reinit(container);
             AppRuntimeFactory.ClearRuntimes();
-            var token = new SecurityToken("anna", "install-009", 7, "de-DE", "DEF", TokenSource.Mobile, TokenType.User, "de", "de-DE",
+            return new SecurityToken("anna", "install-009", 7, "de-DE", "DEF", TokenSource.Mobile, TokenType.User, "de", "de-DE",
                 LHCurrencies.Euro, LHCurrencies.Euro, "12", "Europe/Berlin");
+        }
+
+        [Fact]
+        public void ButtonRule_RunsWithThePageAndTheButtonsArguments()
+        {
+            TestPlatform.Ensure();
+            // The app's start names its main thread once; rules from other threads go through the (inline) main loop.
+            try { MainThreadInvoker.Init(); } catch (NotSupportedException) { }
+            var compiler = new Compiler();
+            var token = StartRuntime(compiler);
             try
             {
                 using (token.Bind())
@@ -98,15 +107,7 @@ namespace CyroTix.Tests.Part009
         public void SubRule_OfARuleWithoutADot_RunsAndGivesTheCallersParametersBack()
         {
             var compiler = new Compiler();
-            var container = new UnityContainer();
-            container.RegisterType<IAppRuntime, AppRuntimeMobile>();
-            container.RegisterInstance<IScriptSourceLoader>(new Sources());
-            container.RegisterInstance<ICompilerService>(compiler);
-            container.RegisterType<ICultureSettings, IgnoreCultureSettings>();
-            UnityBase.Reinit(container);
-            AppRuntimeFactory.ClearRuntimes();
-            var token = new SecurityToken("anna", "install-009", 7, "de-DE", "DEF", TokenSource.Mobile, TokenType.User, "de", "de-DE",
-                LHCurrencies.Euro, LHCurrencies.Euro, "12", "Europe/Berlin");
+            var token = StartRuntime(compiler);
             try
             {
                 using (token.Bind())
