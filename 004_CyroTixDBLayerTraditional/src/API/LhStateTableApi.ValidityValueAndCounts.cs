@@ -156,9 +156,9 @@ namespace CyroTix.DBLayer.Traditional.API
 			Field fieldOfTransDatum = transDefDb.FieldsFId(fId);
 
 
-			// With a locale the field id is switched to the language-specific field, and that
-			// field id is then used for the read.
-			if (!string.IsNullOrEmpty(locale))
+			// With a locale the field id of a field the table has is switched to the
+			// language-specific field, and that field id is then used for the read.
+			if (!string.IsNullOrEmpty(locale) && fieldOfTransDatum != null)
 			{
 				string langNo = LHLang.GetLangNo(locale);
 

@@ -3,14 +3,17 @@ using System.Collections.Generic;
 using System.Linq;
 using System.Reflection;
 using CyroTix.DBLayer.Traditional.API;
+using CyroTix.DBLayer.Traditional.Context;
 using CyroTix.Db.Connectionlib.Pool;
 using CyroTix.Db.Connectionlib.SQL;
+using CyroTix.DefLib.Access.Db;
 using CyroTix.Framework.Logging;
 using CyroTix.Framework.Unity;
 using CyroTix.Mobile.Scripting;
 using CyroTix.Process.Lib.Language.Impl;
 using CyroTix.Server.DbLayer.Api.Lib.AppCommunication.Api;
 using CyroTix.Server.DbLayer.Api.Lib.AppCommunication.Serializables.FromServerOnly;
+using CyroTix.Server.DbLayer.Api.Lib.Util;
 using CyroTix.Server.Network.Lib.Callable;
 using CyroTix.Tests.Server;
 using CyroTix.Toolkit.DB;
@@ -121,6 +124,34 @@ namespace CyroTix.Tests.Part004
                     Assert.Null(LhStateTableApi.Instance.GetValidityTransFieldValue2(new DictionaryAppContext(), 110, "G-001", 112, null, new DateTime(2024, 4, 1), 11, null, null));
 
                 Assert.Contains("GetValidityTransFieldValue: Das Feld mit der FId 139 existiert nicht auf der DefDb 112", log.Lines);
+            }
+        }
+
+        [Fact]
+        public void ValidityFieldValue_WithALocaleAndAFieldTheTransLacks_GivesNull()
+        {
+            using (var server = new DemoServer())
+            using (server.SignIn().Bind())
+            {
+                // The maintenance records (112) get a valid-to field (139), so the record valid on the day is found.
+                var maintenance = new DefReaderApi().ReadDefDbs(DemoServer.InstallId).Single(d => d.TableNo == 112);
+                var fields = maintenance.Fields;
+                maintenance.Fields = fields.Append(new CyroTix.DefLib.Core.Db.Field { FId = 139, ColumnName = "F139", FieldTypeFileRepresentation = "Date" }).ToArray();
+                DbConnectionPool.Pool().ExecuteNonQuery(new Statement("ALTER TABLE T_TRANS12 ADD F139 DATETIME NULL"), false);
+                DbConnectionPool.Pool().ExecuteNonQuery(new Statement("UPDATE T_TRANS12 SET F139 = '2024-12-31T00:00:00'"), false);
+                try
+                {
+                    DefDbWorld.ClearCache(DemoServer.InstallId);
+                    DefUtils.ClearCache(DemoServer.InstallId);
+
+                    Assert.Null(LhStateTableApi.Instance.GetValidityTransFieldValue2(new DictionaryAppContext(), 110, "G-001", 112, null, new DateTime(2024, 4, 1), 9999, "de", null));
+                }
+                finally
+                {
+                    maintenance.Fields = fields;
+                    DefDbWorld.ClearCache(DemoServer.InstallId);
+                    DefUtils.ClearCache(DemoServer.InstallId);
+                }
             }
         }
 
