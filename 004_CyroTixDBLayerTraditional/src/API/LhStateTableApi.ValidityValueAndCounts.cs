@@ -262,9 +262,10 @@ namespace CyroTix.DBLayer.Traditional.API
 			if (!string.IsNullOrEmpty(locale))
 			{
 				string langNo = LHLang.GetLangNo(locale);
-				fId = defDb.FieldsFId(fId).GetLangFId(langNo);
+				fId = defDb?.FieldsFId(fId)?.GetLangFId(langNo) ?? fId;
 			}
-			// A field id the table does not have gives 0, the same as no match, and is logged.
+			// A field id the table does not have gives 0, the same as no match, and is logged,
+			// with a locale as without one.
 			IField filterField = DefUtils.IField(defNo, fId);
 			if (filterField != null)
 				return CallableFactory.Call<IRecordApi>().CountObjCatRecords(defNo, fId, search, rset, env.Find<IApiSession>(RuleArgNames.Session));

@@ -156,6 +156,18 @@ namespace CyroTix.Tests.Part004
         }
 
         [Fact]
+        public void RecordCount_WithALocaleAndAFieldTheTableLacks_GivesZero()
+        {
+            using (var server = new DemoServer())
+            using (server.SignIn().Bind())
+            {
+                Assert.Equal(0, LhStateTableApi.Instance.GetRecordCount3(new DictionaryAppContext(), 110, 9999, "x", null, "de"));
+                // a table the installation lacks
+                Assert.Equal(0, LhStateTableApi.Instance.GetRecordCount3(new DictionaryAppContext(), 9999, 5, "x", null, "de"));
+            }
+        }
+
+        [Fact]
         public void TransRecordSuccessors_WithoutFilter_CountASavedFollower()
         {
             using (var server = new DemoServer())
