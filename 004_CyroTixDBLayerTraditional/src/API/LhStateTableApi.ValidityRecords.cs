@@ -38,10 +38,10 @@ namespace CyroTix.DBLayer.Traditional.API
         /// <returns>ein StateTableReader</returns>
         public IRecord GetFirstValidityRecord(IAppContext env, IRecord objCatRecord, int defNoTrans, string transName)
         {
-            // && binds tighter than ||, so this rejects a record whose type is neither Database
-            // nor Catalogue, and also any record that is not a StateTableReader whatever its type.
-            // The cast in the call below relies on this check.
-            if ((objCatRecord.Type != StateTableType.Object) && (objCatRecord.Type != StateTableType.Catalog) || !(objCatRecord is StateTableReader))
+            // && binds tighter than ||, so this rejects a null record, a record whose type is
+            // neither Database nor Catalogue, and also any record that is not a StateTableReader
+            // whatever its type. The cast in the call below relies on this check.
+            if (null == objCatRecord || (objCatRecord.Type != StateTableType.Object) && (objCatRecord.Type != StateTableType.Catalog) || !(objCatRecord is StateTableReader))
             {
                 DebugLog.Log(env, LogCategories.Error, "GetFirstValidityTransRecord", LangHelper.T("3622#Der reingereichte Datensatz ist null oder der Typ ist nicht korrekt"));
                 return null;
@@ -89,7 +89,7 @@ namespace CyroTix.DBLayer.Traditional.API
         /// <returns>ein StateTableReader</returns>
         public IRecord GetActiveValidityTransRecord(IAppContext env, IRecord objCatRecord, int defNoTrans, string transName)
         {
-            if ((objCatRecord.Type != StateTableType.Object) && (objCatRecord.Type != StateTableType.Catalog) || !(objCatRecord is StateTableReader))
+            if (null == objCatRecord || (objCatRecord.Type != StateTableType.Object) && (objCatRecord.Type != StateTableType.Catalog) || !(objCatRecord is StateTableReader))
             {
                 DebugLog.Log(env, LogCategories.Error, "GetActiveValidityTransRecord", LangHelper.T("3622#Der reingereichte Datensatz ist null oder der Typ ist nicht korrekt"));
                 return null;
@@ -147,7 +147,7 @@ namespace CyroTix.DBLayer.Traditional.API
         /// <returns>ein StateTableReader</returns>
         public IRecord GetNextValidityTransRecordEx(IAppContext env, IRecord objCatRecord, int defNoTrans, DateTime startDate, string transName, Guid? ignoreGuid)
         {
-            if ((objCatRecord.Type != StateTableType.Object) && (objCatRecord.Type != StateTableType.Catalog) || !(objCatRecord is StateTableReader))
+            if (null == objCatRecord || (objCatRecord.Type != StateTableType.Object) && (objCatRecord.Type != StateTableType.Catalog) || !(objCatRecord is StateTableReader))
             {
                 DebugLog.Log(env, LogCategories.Error, "GetPreviousValidityRecord", LangHelper.T("3622#Der reingereichte Datensatz ist null oder der Typ ist nicht korrekt"));
                 return null;
@@ -199,7 +199,7 @@ namespace CyroTix.DBLayer.Traditional.API
         /// </summary>
         public IRecord GetPreviousValidityRecordEx(IAppContext env, IRecord objCatRecord, int defNoTrans, DateTime startDate, string transName, Guid? ignoreGuid)
         {
-            if ((objCatRecord.Type != StateTableType.Object) && (objCatRecord.Type != StateTableType.Catalog) || !(objCatRecord is StateTableReader))
+            if (null == objCatRecord || (objCatRecord.Type != StateTableType.Object) && (objCatRecord.Type != StateTableType.Catalog) || !(objCatRecord is StateTableReader))
             {
                 DebugLog.Log(env, LogCategories.Error, "GetPreviousValidityRecord", LangHelper.T("3622#Der reingereichte Datensatz ist null oder der Typ ist nicht korrekt"));
                 return null;

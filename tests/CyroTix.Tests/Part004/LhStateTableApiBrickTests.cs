@@ -168,6 +168,18 @@ namespace CyroTix.Tests.Part004
         }
 
         [Fact]
+        public void ValidityRecords_WithoutARecord_GiveNull()
+        {
+            var api = LhStateTableApi.Instance;
+            var env = new DictionaryAppContext();
+
+            Assert.Null(api.GetFirstValidityRecord(env, null, 112, null));
+            Assert.Null(api.GetActiveValidityTransRecord(env, null, 112, null));
+            Assert.Null(api.GetNextValidityTransRecord(env, null, 112, DateTime.Today, null));
+            Assert.Null(api.GetPreviousValidityRecord(env, null, 112, DateTime.Today, null));
+        }
+
+        [Fact]
         public void TransRecordSuccessors_WithoutFilter_CountASavedFollower()
         {
             using (var server = new DemoServer())
