@@ -299,16 +299,16 @@ namespace CyroTix.DBLayer.Traditional.API
 
             var firstname = pfList[0].Name;
             // The first entry's name is always the leading condition. Every further condition is
-            // appended to it with AND.
+            // appended to it with OR, so an entry with any of the names is found.
             string filterExpressions = string.Format("#ColumnName({0}, {1})# = #ColumnValue({0}, {1}, '{2}')#", 126, 5, firstname);
             if (pfList.Count > 1)
             {
                 // Entries with an empty name, or with the same name as the first entry, are
                 // skipped so the first condition is not repeated. For names A, B, A the filter has
-                // two conditions, one for A and one for B, joined by AND.
+                // two conditions, one for A and one for B, joined by OR.
                 foreach (var pf in pfList.Where(p => (!string.IsNullOrEmpty(p.Name) && firstname != p.Name)))
                 {
-                    filterExpressions += " AND ";
+                    filterExpressions += " OR ";
                     filterExpressions += string.Format("#ColumnName({0}, {1})# = #ColumnValue({0}, {1}, '{2}')#", 126, 5, pf.Name);
                 }
             }
