@@ -38,10 +38,10 @@ namespace CyroTix.DBLayer.Traditional.API
         /// <returns>ein StateTableReader</returns>
         public IRecord GetFirstValidityRecord(IAppContext env, IRecord objCatRecord, int defNoTrans, string transName)
         {
-            // && binds tighter than ||, so this rejects a record whose type is neither Database
-            // nor Catalogue, and also any record that is not a StateTableReader whatever its type.
-            // The cast in the call below relies on this check.
-            if ((objCatRecord.Type != StateTableType.Object) && (objCatRecord.Type != StateTableType.Catalog) || !(objCatRecord is StateTableReader))
+            // && binds tighter than ||, so this rejects a null record, a record whose type is
+            // neither Database nor Catalogue, and also any record that is not a StateTableReader
+            // whatever its type. The cast in the call below relies on this check.
+            if (null == objCatRecord || (objCatRecord.Type != StateTableType.Object) && (objCatRecord.Type != StateTableType.Catalog) || !(objCatRecord is StateTableReader))
             {
                 DebugLog.Log(env, LogCategories.Error, "GetFirstValidityTransRecord", LangHelper.T("3622#Der reingereichte Datensatz ist null oder der Typ ist nicht korrekt"));
                 return null;
@@ -89,7 +89,7 @@ namespace CyroTix.DBLayer.Traditional.API
         /// <returns>ein StateTableReader</returns>
         public IRecord GetActiveValidityTransRecord(IAppContext env, IRecord objCatRecord, int defNoTrans, string transName)
         {
-            if ((objCatRecord.Type != StateTableType.Object) && (objCatRecord.Type != StateTableType.Catalog) || !(objCatRecord is StateTableReader))
+            if (null == objCatRecord || (objCatRecord.Type != StateTableType.Object) && (objCatRecord.Type != StateTableType.Catalog) || !(objCatRecord is StateTableReader))
             {
                 DebugLog.Log(env, LogCategories.Error, "GetActiveValidityTransRecord", LangHelper.T("3622#Der reingereichte Datensatz ist null oder der Typ ist nicht korrekt"));
                 return null;
@@ -147,7 +147,7 @@ namespace CyroTix.DBLayer.Traditional.API
         /// <returns>ein StateTableReader</returns>
         public IRecord GetNextValidityTransRecordEx(IAppContext env, IRecord objCatRecord, int defNoTrans, DateTime startDate, string transName, Guid? ignoreGuid)
         {
-            if ((objCatRecord.Type != StateTableType.Object) && (objCatRecord.Type != StateTableType.Catalog) || !(objCatRecord is StateTableReader))
+            if (null == objCatRecord || (objCatRecord.Type != StateTableType.Object) && (objCatRecord.Type != StateTableType.Catalog) || !(objCatRecord is StateTableReader))
             {
                 DebugLog.Log(env, LogCategories.Error, "GetPreviousValidityRecord", LangHelper.T("3622#Der reingereichte Datensatz ist null oder der Typ ist nicht korrekt"));
                 return null;
@@ -199,7 +199,7 @@ namespace CyroTix.DBLayer.Traditional.API
         /// </summary>
         public IRecord GetPreviousValidityRecordEx(IAppContext env, IRecord objCatRecord, int defNoTrans, DateTime startDate, string transName, Guid? ignoreGuid)
         {
-            if ((objCatRecord.Type != StateTableType.Object) && (objCatRecord.Type != StateTableType.Catalog) || !(objCatRecord is StateTableReader))
+            if (null == objCatRecord || (objCatRecord.Type != StateTableType.Object) && (objCatRecord.Type != StateTableType.Catalog) || !(objCatRecord is StateTableReader))
             {
                 DebugLog.Log(env, LogCategories.Error, "GetPreviousValidityRecord", LangHelper.T("3622#Der reingereichte Datensatz ist null oder der Typ ist nicht korrekt"));
                 return null;
@@ -299,16 +299,16 @@ namespace CyroTix.DBLayer.Traditional.API
 
             var firstname = pfList[0].Name;
             // The first entry's name is always the leading condition. Every further condition is
-            // appended to it with AND.
+            // appended to it with OR, so an entry with any of the names is found.
             string filterExpressions = string.Format("#ColumnName({0}, {1})# = #ColumnValue({0}, {1}, '{2}')#", 126, 5, firstname);
             if (pfList.Count > 1)
             {
                 // Entries with an empty name, or with the same name as the first entry, are
                 // skipped so the first condition is not repeated. For names A, B, A the filter has
-                // two conditions, one for A and one for B, joined by AND.
+                // two conditions, one for A and one for B, joined by OR.
                 foreach (var pf in pfList.Where(p => (!string.IsNullOrEmpty(p.Name) && firstname != p.Name)))
                 {
-                    filterExpressions += " AND ";
+                    filterExpressions += " OR ";
                     filterExpressions += string.Format("#ColumnName({0}, {1})# = #ColumnValue({0}, {1}, '{2}')#", 126, 5, pf.Name);
                 }
             }

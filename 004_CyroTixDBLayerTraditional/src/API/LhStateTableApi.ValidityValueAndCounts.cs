@@ -156,9 +156,9 @@ namespace CyroTix.DBLayer.Traditional.API
 			Field fieldOfTransDatum = transDefDb.FieldsFId(fId);
 
 
-			// With a locale the field id is switched to the language-specific field, and that
-			// field id is then used for the read.
-			if (!string.IsNullOrEmpty(locale))
+			// With a locale the field id of a field the table has is switched to the
+			// language-specific field, and that field id is then used for the read.
+			if (!string.IsNullOrEmpty(locale) && fieldOfTransDatum != null)
 			{
 				string langNo = LHLang.GetLangNo(locale);
 
@@ -262,9 +262,10 @@ namespace CyroTix.DBLayer.Traditional.API
 			if (!string.IsNullOrEmpty(locale))
 			{
 				string langNo = LHLang.GetLangNo(locale);
-				fId = defDb.FieldsFId(fId).GetLangFId(langNo);
+				fId = defDb?.FieldsFId(fId)?.GetLangFId(langNo) ?? fId;
 			}
-			// A field id the table does not have gives 0, the same as no match, and is logged.
+			// A field id the table does not have gives 0, the same as no match, and is logged,
+			// with a locale as without one.
 			IField filterField = DefUtils.IField(defNo, fId);
 			if (filterField != null)
 				return CallableFactory.Call<IRecordApi>().CountObjCatRecords(defNo, fId, search, rset, env.Find<IApiSession>(RuleArgNames.Session));
