@@ -80,5 +80,17 @@ namespace CyroTix.Tests.Part004
             Assert.Equal("null", api.RestToJson(null, null));
             Assert.Null(api.RestArrayAdd(null, null, 1));
         }
+
+        [Fact]
+        public void RestToXml_WritesAnArrayAsXml()
+        {
+            var api = new WaveRestCallApi();
+            var arr = api.RestArray(null, 1, "x");
+
+            var root = System.Xml.Linq.XElement.Parse(api.RestToXml(null, arr));
+
+            Assert.Equal("RObj", root.Name.LocalName);
+            Assert.Equal(new[] { "1", "x" }, root.Elements().Select(e => e.Value));
+        }
     }
 }

@@ -55,11 +55,11 @@ namespace CyroTix.DBLayer.Traditional.API.Rest
         }
 
         /// <summary>
-        /// Returns the same indented JSON text as ToJson, not XML.
+        /// The RObj element that ToXmlNode builds, as text without an XML declaration.
         /// </summary>
         public string ToXml()
         {
-            return ToJArray().ToString(Newtonsoft.Json.Formatting.Indented);
+            return ToXmlNode(new XmlDocument()).OuterXml;
         }
 
         public string ToJson()
