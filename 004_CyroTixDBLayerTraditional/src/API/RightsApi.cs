@@ -753,6 +753,7 @@ namespace CyroTix.DBLayer.Traditional.API
             }
 
             SecurityToken.FromThread();
+            SecurityToken guestToken = null;
             try
             {
                 if (string.IsNullOrEmpty(token))
@@ -761,7 +762,7 @@ namespace CyroTix.DBLayer.Traditional.API
                     return null;
                 }
 
-                var guestToken = SecurityToken.FromString(token);
+                guestToken = SecurityToken.FromString(token);
 
                 // The guest token is registered on the authenticator unconditionally, not only on
                 // the client as in RunAsUser and RunAsClient.
@@ -786,7 +787,9 @@ namespace CyroTix.DBLayer.Traditional.API
             }
             finally
             {
-                ClientSecurityAuthenticator.Instance.RemoveSecurityToken(SecurityToken.FromThread().Secret, true);
+                // The guest token registered above is removed again; the caller's own token stays.
+                if (guestToken != null)
+                    ClientSecurityAuthenticator.Instance.RemoveSecurityToken(guestToken.Secret, true);
                 env.Add(
                     PersonnelFunctionFactory.GetOrCreatePersonnelFunction(null),
                     RuleArgNames.PersonnelFunction,
