@@ -1130,10 +1130,10 @@ string filtervalue, string filterOperator)
                 if (clientId != -1 && clientId != session.MandantId)
                     continue;
 
-                if (excludeChildSessions && tokenSource == TokenSource.FatClient)
+                if (excludeChildSessions && session.TokenSource == TokenSource.Child)
                     continue;
 
-                if (excludeSystemSessions && tokenSource == TokenSource.System)
+                if (excludeSystemSessions && session.TokenSource == TokenSource.System)
                     continue;
 
                 if (excludeDatamanagementSessions && (session.IsCustomizer || session.IsDatamanagement))

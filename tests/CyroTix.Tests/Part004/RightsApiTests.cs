@@ -85,5 +85,19 @@ namespace CyroTix.Tests.Part004
                 Assert.Null(ClientSecurityAuthenticator.Instance.GetToken(guest.Secret));
             }, caller);
         }
+
+        [Fact]
+        public void GetSessionCount_LeavesOutChildAndSystemSessionsByTheirOwnSource()
+        {
+            const int mandantId = 7045;
+
+            WithTokens(() =>
+            {
+                Assert.Equal(1, RightsApi.Instance.GetSessionCount(null, TokenSource.Unknown, mandantId, true, true, false));
+                Assert.Equal(1, RightsApi.Instance.GetSessionCount(null, TokenSource.FatClient, mandantId, true, true, false));
+                Assert.Equal(3, RightsApi.Instance.GetSessionCount(null, TokenSource.Unknown, mandantId, false, false, false));
+            }, NewToken("planner", mandantId, TokenSource.FatClient), NewToken("planner", mandantId, TokenSource.Child),
+                NewToken("system", mandantId, TokenSource.System));
+        }
     }
 }
