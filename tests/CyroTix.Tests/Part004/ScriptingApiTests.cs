@@ -92,5 +92,22 @@ namespace CyroTix.Tests.Part004
             Assert.Equal("RObj", root.Name.LocalName);
             Assert.Equal(new[] { "1", "x" }, root.Elements().Select(e => e.Value));
         }
+
+        [Fact]
+        public void RestToXml_WritesArrayNumbersInvariantAsObjectsDo()
+        {
+            var culture = System.Globalization.CultureInfo.CurrentCulture;
+            System.Globalization.CultureInfo.CurrentCulture = new System.Globalization.CultureInfo("de-DE");
+            try
+            {
+                var root = System.Xml.Linq.XElement.Parse(new WaveRestCallApi().RestToXml(null, new RestArray { Values = { 1.5 } }));
+
+                Assert.Equal("1.5", root.Elements().Single().Value);
+            }
+            finally
+            {
+                System.Globalization.CultureInfo.CurrentCulture = culture;
+            }
+        }
     }
 }

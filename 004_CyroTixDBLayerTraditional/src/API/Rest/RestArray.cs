@@ -1,4 +1,6 @@
+using System;
 using System.Collections.Generic;
+using System.Globalization;
 using System.Xml;
 using Newtonsoft.Json;
 using Newtonsoft.Json.Linq;
@@ -68,7 +70,8 @@ namespace CyroTix.DBLayer.Traditional.API.Rest
         }
 
         /// <summary>
-        /// Items carry no key attribute, and null entries become empty text.
+        /// Items carry no key attribute, and null entries become empty text. Scalars are written with
+        /// invariant culture, as in RestObject.
         /// </summary>
         public XmlNode ToXmlNode(XmlDocument doc)
         {
@@ -78,7 +81,7 @@ namespace CyroTix.DBLayer.Traditional.API.Rest
                 var valueNode = doc.CreateNode(XmlNodeType.Element, "item", "http://www.vendor-schemas.example/XML/RestObject.xsd");
                 if (valueEntry is RestObject) valueNode.AppendChild((valueEntry as RestObject).ToXmlNode(doc));
                 else if (valueEntry is RestArray) valueNode.AppendChild((valueEntry as RestArray).ToXmlNode(doc));
-                else valueNode.InnerText = (valueEntry ?? "").ToString();
+                else valueNode.InnerText = Convert.ToString(valueEntry, CultureInfo.InvariantCulture);
                 node.AppendChild(valueNode);
             }
             return node;
