@@ -80,5 +80,34 @@ namespace CyroTix.Tests.Part004
             Assert.Equal("null", api.RestToJson(null, null));
             Assert.Null(api.RestArrayAdd(null, null, 1));
         }
+
+        [Fact]
+        public void RestToXml_WritesAnArrayAsXml()
+        {
+            var api = new WaveRestCallApi();
+            var arr = api.RestArray(null, 1, "x");
+
+            var root = System.Xml.Linq.XElement.Parse(api.RestToXml(null, arr));
+
+            Assert.Equal("RObj", root.Name.LocalName);
+            Assert.Equal(new[] { "1", "x" }, root.Elements().Select(e => e.Value));
+        }
+
+        [Fact]
+        public void RestToXml_WritesArrayNumbersInvariantAsObjectsDo()
+        {
+            var culture = System.Globalization.CultureInfo.CurrentCulture;
+            System.Globalization.CultureInfo.CurrentCulture = new System.Globalization.CultureInfo("de-DE");
+            try
+            {
+                var root = System.Xml.Linq.XElement.Parse(new WaveRestCallApi().RestToXml(null, new RestArray { Values = { 1.5 } }));
+
+                Assert.Equal("1.5", root.Elements().Single().Value);
+            }
+            finally
+            {
+                System.Globalization.CultureInfo.CurrentCulture = culture;
+            }
+        }
     }
 }
