@@ -226,6 +226,21 @@ namespace CyroTix.Tests.Part005
         }
 
         [Fact]
+        public void HierarchyOfOneTreeView_SkipsAParentOfAnotherTree()
+        {
+            var proj = NewOther(514, NewField(1000, FieldType.Number));
+            var top = NewOther(512, NewField(1000, FieldType.Number));
+            var child = NewOther(513, NewField(1000, FieldType.Number), NewField(12, FieldType.String));
+            proj.Tags = new DefLib.Core.Db.FieldTags { Tags = new[] { new DefLib.Core.Db.FieldTag("treeviews", "Proj", 0) } };
+            top.Tags = new DefLib.Core.Db.FieldTags { Tags = new[] { new DefLib.Core.Db.FieldTag("treeviews", "Org", 0) } };
+            child.Tags = new DefLib.Core.Db.FieldTags { Tags = new[] { new DefLib.Core.Db.FieldTag("treeviews", "Org", 0) } };
+            child.Fields[1].Tags = new DefLib.Core.Db.FieldTags { Tags = new[] { new DefLib.Core.Db.FieldTag("OrgTree", "514-Proj|512-Org", 0) } };
+            var hira = new HiraStructure(Load(proj, top, child).DefDbWorld);
+
+            Assert.Equal(new[] { 512, 513 }, hira.GetHierarchyOfOneTreeView(513, "Org", false, true));
+        }
+
+        [Fact]
         public void FormatFunction_NamesResultTypeAndFormat()
         {
             var day = FormatFunction.Day.GetFieldTypeAttribute();

@@ -205,9 +205,9 @@ namespace CyroTix.DefLib.Access.Db.Hierarchy
 
             for (int i = 0; i < hira.Parents.Count; i++)
             {
-				// The first parent without this tree stops the scan of all parents after it.
+				// Parents without this tree are skipped; the parents after them are still scanned.
 				if (!hira.Parents[i].FmTrees.ContainsKey(hiraName))
-					return;
+					continue;
 
                 // Inserting at the front puts the upper tables first.
                 parentDefNos.Insert(0, hira.Parents[i].DefDb.TableNo);
