@@ -890,7 +890,7 @@ namespace CyroTix.MultiLang
             {
                 if (this[i] == null)
                 {
-                    this[i] = "";
+                    _langs[i] = "";
                 }
             }
         }

@@ -142,6 +142,14 @@ namespace CyroTix.Tests.Part011
         }
 
         [Fact]
+        public void EmptyIfNull_SetsUnsetLanguagesToEmptyText()
+        {
+            var mls = new MultiLangString();
+            mls.EmptyIfNull();
+            Assert.Equal("", mls[LHLangs.English]);
+        }
+
+        [Fact]
         public void LangEntryString_TakesTheIdBeforeTheHash()
         {
             Assert.Equal(42, MultiLangStringLangId.CreateLangEntryStringFromLangEntry("42#a#b").LangDbEntry);
