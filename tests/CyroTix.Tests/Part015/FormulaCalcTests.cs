@@ -84,6 +84,13 @@ namespace CyroTix.Tests.Part015
         }
 
         [Fact]
+        public void ValueToDecimal_OfPlainText_Fails()
+        {
+            Assert.False(new FormulaCalcResult("Müller").ValueToDecimal(out _));
+            Assert.Equal("ERROR", Calc("Müller", FormulaOperator.Multiply, 3, FormulaInterval.Decimal, FormatFunction.None).Value);
+        }
+
+        [Fact]
         public void Minutes_OnATimeOfDay_WrapAroundMidnight()
         {
             var result = FormulaCalcFunctions.CalcFormulaIntervalMinutes(new FormulaCalcResult(new CyroTix.Toolkit.DB.Intervall(0, 30)), -90);

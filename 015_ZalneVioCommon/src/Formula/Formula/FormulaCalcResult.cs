@@ -331,8 +331,8 @@ namespace ZalneVio.Common.Formula.Formula
                 // culture's decimal separator is.
                 if (decimalDigits.Length < 3)
                 {
-                    // If the integer part does not parse, the result is still reported as success
-                    // with the value 0.
+                    // If the integer part does not parse, the text is no number and the result
+                    // is reported as failure with the value 0.
                     if (decimal.TryParse(decimalDigits[0], out var decRes))
                     {
                         if (decimalDigits.Length == 2 && decimalDigits[1].Length > 0)
@@ -349,10 +349,10 @@ namespace ZalneVio.Common.Formula.Formula
                                     decRes += fraction;
                             }
                         }
-                    }
 
-                    result = decRes;
-                    return true;
+                        result = decRes;
+                        return true;
+                    }
                 }
             }
 
