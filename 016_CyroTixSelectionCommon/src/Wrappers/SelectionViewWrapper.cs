@@ -137,8 +137,8 @@ namespace CyroTix.Selection.Common.Wrappers
                                 }
                             }
 
-                            //only create otrans, if not main (Hira) table:
-                            if (!(Parent is SelectionOverAllObjectsWrapper))
+                            //only create otrans, if not main (Hira) table nor a top-level table without parent:
+                            if (Parent != null && !(Parent is SelectionOverAllObjectsWrapper))
                             {
                                 var world = DefUtils.ViewWorld();
                                 foreach (SelectionViewTrans oTranse in tmpDefView.SelectionView

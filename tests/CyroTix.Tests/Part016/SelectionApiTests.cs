@@ -56,6 +56,28 @@ namespace CyroTix.Tests.Part016
         }
 
         [Fact]
+        public void TopLevelTransaction_ListsItsJoinTablesWithoutAParent()
+        {
+            using (var server = new DemoServer())
+            {
+                var token = server.SignIn();
+                UnityBase.Container.RegisterInstance<IRightsSettingsFactory>(new RightsWithout113());
+                RightsSettings.ClearCache();
+                try
+                {
+                    using (token.Bind())
+                    {
+                        Assert.Empty(new SelectionViewWrapper(112).JoinTables);
+                    }
+                }
+                finally
+                {
+                    RightsSettings.ClearCache();
+                }
+            }
+        }
+
+        [Fact]
         public void DemoSelection_NameInfoAndFavourite()
         {
             using (var server = new DemoServer())
