@@ -21,9 +21,11 @@ namespace CyroTix.Server.Configuration.Lib.Sources
                 orderBy = "";
             }
 
-            // The key ignores arguments, so differing TableNo or TransNo values under one install
-            // and orderBy return the first cached result.
-            var cacheKey = installId + orderBy;
+            // The key holds the TableNo and TransNo arguments that the inner lists read, so each
+            // pair of them gets its own cached list.
+            var tableNoString = arguments.ContainsKey("TableNo") ? arguments["TableNo"] : string.Empty;
+            var transTableNoString = arguments.ContainsKey("TransNo") ? arguments["TransNo"] : string.Empty;
+            var cacheKey = installId + "|" + tableNoString + "|" + transTableNoString + "|" + orderBy;
 
             if (constraints != null)
             {

@@ -191,6 +191,21 @@ namespace CyroTix.Tests.Part017
         }
 
         [Fact]
+        public void TransUTransList_CachesEachTableNoApart()
+        {
+            using (var server = new DemoServer())
+            using (server.SignIn().Bind())
+            {
+                var world = DefLib.Access.Db.DefDbWorld.CreateDefDbWorld();
+                AvailableTables tables = type => type == DefTypes.Trans ? world.Transes.Values : Enumerable.Empty<AccessDefDb>();
+                var install = UniqueInstall();
+
+                Assert.Empty(new TransUTransList().Items(install, "", new Dictionary<string, string> { { "TableNo", "-1" } }, null, tables));
+                Assert.NotEmpty(new TransUTransList().Items(install, "", new Dictionary<string, string>(), null, tables));
+            }
+        }
+
+        [Fact]
         public void IntListConverter_StoresWithBars_AndReadsBarsOrCommas()
         {
             var converter = new IntListConverter();
