@@ -69,5 +69,22 @@ namespace CyroTix.Tests.Part017
                 CultureInfo.CurrentCulture = culture;
             }
         }
+
+        [Fact]
+        public void ClonedDateCellKeepsItsInvariantDefault()
+        {
+            var culture = CultureInfo.CurrentCulture;
+            CultureInfo.CurrentCulture = new CultureInfo("en-GB");
+            try
+            {
+                var cell = new Cell { GlobalDefaultValue = "01/02/2024", SubEditor = new DateEditor() };
+
+                Assert.Equal("01/02/2024", cell.CloneCell(true).GlobalDefaultValue);
+            }
+            finally
+            {
+                CultureInfo.CurrentCulture = culture;
+            }
+        }
     }
 }

@@ -117,8 +117,12 @@ namespace CyroTix.Server.Configuration.Lib.SvoTreeComponents.Model.Designs
       set
       {
         // Goes through GlobalDefaultValue, so UI input in the current culture is turned into
-        // invariant form.
-        GlobalDefaultValue = value;
+        // invariant form. Without a sub-editor there is no shown form to read the value by, so
+        // the stored default is kept (a clone gets it through GlobalDefaultValue).
+        if (SubEditor != null)
+        {
+          GlobalDefaultValue = value;
+        }
       }
     }
 
