@@ -177,6 +177,14 @@ namespace CyroTix.Tests.Part003
         }
 
         [Fact]
+        public void Transform_Oracle_LimitsTopOfAStarSelectByRowNum()
+        {
+            var oracle = new DbLayer.Lib.Layer.DbLayer("part003-tests", DbTypes.Oracle, "db");
+            Assert.Equal("SELECT * FROM T WHERE ROWNUM <= 5", oracle.Transform("SELECT TOP 5 * FROM T"));
+            Assert.Equal("SELECT 1 FROM T WHERE ROWNUM <= 1", oracle.Transform("SELECT TOP 1 1 FROM T"));
+        }
+
+        [Fact]
         public void InsertStmtTransformer_DropsColumnsWithoutDefinition_AndTheirValues()
         {
             var tree = DbTransformChain.GenerateTransInfo("INSERT INTO T (a, #Column(999999, 1)#, b) VALUES (1, 2, 3)", true);

@@ -1096,9 +1096,9 @@ namespace CyroTix.DbLayer.Lib.Transformer.DBTransformer.Oracle
                     //Insert order by
                     var columnNames = selectStmt.GetNodes(NodeIdent.ColumnName);
                     // Only a single referenced column gets the ordered subquery. With several
-                    // columns, the ROWNUM condition is added to the existing WHERE, or a new WHERE
-                    // is created, without any ordering.
-                    if (columnNames.Count == 1)
+                    // columns, or none but a star, the ROWNUM condition is added to the existing
+                    // WHERE, or a new WHERE is created, without any ordering.
+                    if (columnNames.Count == 1 && !columnNames[0].ChildExists(NodeIdent.StarToken))
                     {
                         INode columnNameNode = columnNames[0];
 
@@ -1121,7 +1121,7 @@ namespace CyroTix.DbLayer.Lib.Transformer.DBTransformer.Oracle
                         selectStmt.AddChild(NodeIdent.LessEqualThanToken, "<= ");
                         selectStmt.AddChild(topExpr[1]);
                     }
-                    else if (columnNames.Count > 1)
+                    else
                     {
                         if (selectStmt.ChildExists(NodeIdent.WhereExpr))
                         {
