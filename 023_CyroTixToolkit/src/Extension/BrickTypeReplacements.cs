@@ -202,16 +202,16 @@ namespace CyroTix.Toolkit.Extension
             = new Regex("`[0-9]+", RegexOptions.Compiled);
 
         /// <summary>
-        /// The string overload returns the text's label from the replacement table, else the text
-        /// unchanged, and caches it, so a later Type lookup with the same ToString text gets this
-        /// cached value.
+        /// The string overload returns the text's label from the replacement table and caches it,
+        /// as a later Type lookup with the same ToString text gets the same label. Any other text
+        /// comes back unchanged and is not cached, so the Type lookup still builds its own name.
         /// </summary>
         public static string PrettyPrint(this string text)
         {
             if (string.IsNullOrEmpty(text)) return string.Empty;
 
             if (TypeCache.TryGetValue(text, out var result)) return result;
-            result = Replacements.TryGetValue(text, out var replacement) ? replacement : text;
+            if (!Replacements.TryGetValue(text, out result)) return text;
             TypeCache.Add(text, result);
             return result;
         }

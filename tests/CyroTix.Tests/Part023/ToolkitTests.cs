@@ -68,6 +68,13 @@ namespace CyroTix.Tests.Part023
         }
 
         [Fact]
+        public void PrettyPrint_OfAFullNameText_LeavesTheTypesOwnNameToItsTypeLookup()
+        {
+            Assert.Equal("System.Collections.Generic.List`1[System.Int16]", "System.Collections.Generic.List`1[System.Int16]".PrettyPrint());
+            Assert.Equal("List(Int16)", typeof(System.Collections.Generic.List<short>).PrettyPrint());
+        }
+
+        [Fact]
         public void CommonBaseClass_IsTheMostSpecificShared()
         {
             Assert.Equal(typeof(Stream), ToolkitUtil.GetCommonBaseClass(new[] { typeof(MemoryStream), typeof(FileStream), null }));
