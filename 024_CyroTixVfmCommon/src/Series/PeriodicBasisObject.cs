@@ -37,12 +37,7 @@ namespace CyroTix.Vfm.Common.Series
 				}
 
 				_isSelected = value;
-				// Only a change to true raises PropertyChanged; setting false updates the field
-				// silently.
-				if (_isSelected)
-				{
-					OnPropertyChanged("IsSelected");
-				}
+				OnPropertyChanged("IsSelected");
 			}
 		}
 

@@ -37,6 +37,17 @@ namespace CyroTix.Tests.Part024
         }
 
         [Fact]
+        public void PeriodicBasisObject_TellsOfSelectingAndDeselecting()
+        {
+            var basis = new CyroTix.Vfm.Common.Series.PeriodicBasisObject(true, "Serienbasis");
+            var changes = 0;
+            basis.PropertyChanged += (sender, e) => changes++;
+            basis.IsSelected = true;
+            basis.IsSelected = false;
+            Assert.Equal(2, changes);
+        }
+
+        [Fact]
         public void IsValueCompliant_CurrencyRoundsHalvesAwayFromZero()
         {
             Assert.Equal((true, (object)2.35m), Check(FieldType.Currency, 2.345m));
