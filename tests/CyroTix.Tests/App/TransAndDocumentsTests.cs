@@ -63,6 +63,36 @@ namespace CyroTix.Tests.App
             }
         }
 
+        /// <summary>
+        /// The maintenance records' search, narrowed by the user to one record: after that record's card is saved, the list
+        /// still shows what the search bar holds, not the search the page was opened with.
+        /// </summary>
+        [Fact]
+        public void MaintenanceSearch_NarrowedByTheUser_KeepsItsTextAfterARecordIsSaved()
+        {
+            using (var app = new DemoApp())
+            {
+                app.SignIn();
+                CardTests.OpenCard(app, "G-001");
+                PressFooter(app, "Wartungen");
+                app.WaitFor(l => l == "=== CardTransPage");
+                app.Do("set SearchEntry W-");
+                app.WaitFor(l => l.EndsWith("label: W-001"));
+                app.Do("set SearchEntry W-002");
+                var records = app.WaitFor(l => l.EndsWith("label: W-002") && !app.Lines().Any(m => m.EndsWith("label: W-001")));
+
+                app.Do("tap " + Row(records, "W-002"));
+                var card = app.WaitFor(l => l.EndsWith("entry entry: \"W-002\""));
+                app.Do("set " + DemoApp.No(card, "label: Beschreibung", 1) + " Dichtung neu");
+                app.Do("tap save.png");
+                app.WaitFor(l => l.EndsWith("Wartung - W-002 sind erfolgreich gespeichert."));
+                app.Do("back");
+                records = app.WaitFor(l => l.EndsWith("label: Dichtung neu"));
+                Assert.Contains(records, l => l.Contains("entry SearchEntry: \"W-002\""));
+                Assert.DoesNotContain(records, l => l.EndsWith("label: W-001"));
+            }
+        }
+
         /// <summary>The card's documents; a file the user picks is added and read back.</summary>
         [Fact]
         public void CardDocuments_AreListed_APickedFileIsAddedAndReadBack()

@@ -83,9 +83,8 @@ namespace CyroTix.Mobile.UI.Pages.Search
                 if (searchResultViewModel != null)
                 {
                     searchResultViewModel.UiRefresh();
-                    // The filter is reapplied with the original search query, not the text
-                    // currently in the search bar.
-                    UpdateSearchResult(searchQuery);
+                    // The filter is reapplied with the text currently in the search bar.
+                    UpdateSearchResult(SearchBar.Text);
                 }
             });
             
@@ -99,7 +98,7 @@ namespace CyroTix.Mobile.UI.Pages.Search
                 // finds nothing, so the list stays the same and the alert is still shown.
                 var searchResultViewModel = _allTranseModels.FirstOrDefault(m => m.ModelRecord.Key.UniqueId == deletedModelAdapter.ModelRecord.Key.UniqueId);
                 _allTranseModels.Remove(searchResultViewModel!);
-                UpdateSearchResult(searchQuery);
+                UpdateSearchResult(SearchBar.Text);
                 ContainerPage.ShowAlert(LangHelper.T("3423#Datensatz wurde gelöscht"));
             });
         }

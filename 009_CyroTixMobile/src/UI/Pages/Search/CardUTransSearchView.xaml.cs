@@ -58,10 +58,8 @@ namespace CyroTix.Mobile.UI.Pages.Search
                 if (_m != null)
                 {
                     _m.UiRefresh();
-                    // This filters by the query given to the constructor, not by the text now in
-                    // the search bar, so after a save or delete the list goes back to that first
-                    // query.
-                    UpdateSearchResult(searchQuery);
+                    // The list is filtered anew by the text now in the search bar.
+                    UpdateSearchResult(SearchBar.Text);
                 }
             });
 
@@ -74,7 +72,7 @@ namespace CyroTix.Mobile.UI.Pages.Search
                 // refreshed and the alert is still shown.
                 _allTranseModels.Remove(_m);
 
-                UpdateSearchResult(searchQuery);
+                UpdateSearchResult(SearchBar.Text);
 
                 ContainerPage.ShowAlert(LangHelper.T("3423#Datensatz wurde gelöscht"));
             });
