@@ -184,17 +184,17 @@ namespace CyroTix.Server.DbLayer.Lib.Task
                 var at = insertAtBeginning ?  _taskQueue.FirstKeyOrDefault(1) - 1 : _taskQueue.LastKeyOrDefault(-1) + 1;
                 _taskQueue[at] = task;
                 task.Priority = at;
+
+                // Runners are woken before the row is written, but take the task only once the
+                // write lock is released, so its row is in T_TASK before a runner deletes it. A
+                // failing insert throws after the task is already queued in memory.
+                _taskInQueue.Set();
+
+                var statement = TaskSeralizer.ToStatement(task);
+                var dbPool = DbConnectionPool.Pool(_installId);
+                dbPool.ExecuteNonQuery(statement);
                 return true;
             });
-
-            // Runners are woken before the row is written. A failing insert throws after the task
-            // is already queued in memory.
-            _taskInQueue.Set();
-
-            
-            var statement = TaskSeralizer.ToStatement(task);
-            var dbPool = DbConnectionPool.Pool(_installId);
-            dbPool.ExecuteNonQuery(statement);
         }
 
         public Task First()

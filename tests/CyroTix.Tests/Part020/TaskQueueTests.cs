@@ -1,6 +1,9 @@
 using System;
 using System.Collections.Generic;
+using System.Reflection;
+using System.Threading;
 using CyroTix.Db.Connectionlib.Pool;
+using CyroTix.Db.Connectionlib.RecordSet.DataSet;
 using CyroTix.Db.Connectionlib.SQL;
 using CyroTix.Server.DbLayer.Lib.ApiAdapter;
 using CyroTix.Server.DbLayer.Lib.Task;
@@ -57,6 +60,36 @@ namespace CyroTix.Tests.Part020
                     Assert.True(wait.Wait(TimeSpan.FromSeconds(30)));
                     Assert.True(wait.Result);
                 }
+            }
+        }
+
+        [Fact]
+        public void TasksARunnerTakesAtOnce_LeaveNoRowInTheTable()
+        {
+            using (var server = new DemoServer())
+            using (server.SignIn().Bind())
+            {
+                DbConnectionPool.Pool().ExecuteNonQuery(new Statement("CREATE TABLE T_TASK (ID UNIQUEIDENTIFIER, IDENT NVARCHAR(100), RULEID NVARCHAR(100), " +
+                    "ERRORRULEID NVARCHAR(100), DESCRIPTION NVARCHAR(100), ARG NVARCHAR(MAX), CLIENT INT, PRIORITY INT, RETRYCOUNT INT)"), false);
+                var queue = TaskQueue.Instance();
+                var dequeue = typeof(TaskQueue).GetMethod("DequeueAndProcess", BindingFlags.Instance | BindingFlags.NonPublic);
+                var done = 0;
+                // A runner that is free takes each task as soon as it is queued, runs it and deletes its row.
+                var runner = System.Threading.Tasks.Task.Run(() =>
+                {
+                    while (Volatile.Read(ref done) < 20)
+                        dequeue.Invoke(queue, new object[] { (Action<Task>)(t => Interlocked.Increment(ref done)) });
+                });
+
+                for (var i = 0; i < 20; i++)
+                {
+                    queue.Queue(Task.CreateTask("t" + i, "run", null, 0, 1, "", new Dictionary<string, object>()));
+                    SpinWait.SpinUntil(() => Volatile.Read(ref done) > i);
+                }
+                Assert.True(runner.Wait(TimeSpan.FromSeconds(30)));
+
+                using (var set = DbConnectionPool.Pool().ExecuteQuery<DataSetRecordSet>(new Statement("SELECT COUNT(*) FROM T_TASK"), false, false))
+                    Assert.Equal(0, Convert.ToInt32(set.Val2Str(0, 0)));
             }
         }
     }
