@@ -347,22 +347,22 @@ namespace CyroTix.Server.DbLayer.Lib.ApiAdapter
                 return;
             }
 
-            var tmpSecToken = SecurityToken.FromString(parm.Item1);
-
-            var cachedVfm = VfmFactoryPool.Instance.Get(tmpSecToken.InstallId);
-
-            var resultTuple = cachedVfm.AuthenticateScheduleUser("SYSTEMHEARTBEAT", (short)tmpSecToken.MandantId, null, null, null);
-
-            if (resultTuple == null || resultTuple.Item2 == null)
-            {
-                LogWrapper.Write($"RuleExecuterThread: SYSTEMHEARTBEAT could not be authenticated for install id {tmpSecToken.InstallId} on mandantor {tmpSecToken.MandantId}", LogCategories.Error);
-                return;
-            }
-
-            SecurityToken securityToken = resultTuple.Item2;
-
             try
             {
+                var tmpSecToken = SecurityToken.FromString(parm.Item1);
+
+                var cachedVfm = VfmFactoryPool.Instance.Get(tmpSecToken.InstallId);
+
+                var resultTuple = cachedVfm.AuthenticateScheduleUser("SYSTEMHEARTBEAT", (short)tmpSecToken.MandantId, null, null, null);
+
+                if (resultTuple == null || resultTuple.Item2 == null)
+                {
+                    LogWrapper.Write($"RuleExecuterThread: SYSTEMHEARTBEAT could not be authenticated for install id {tmpSecToken.InstallId} on mandantor {tmpSecToken.MandantId}", LogCategories.Error);
+                    return;
+                }
+
+                SecurityToken securityToken = resultTuple.Item2;
+
                 if (CallableFactory.Call<IRightsApi>().ValidateToken(securityToken.Token))
                 {
                     using (securityToken.Bind())

@@ -1,6 +1,9 @@
 using System;
+using System.Collections.Generic;
 using System.Linq;
+using System.Reflection;
 using CyroTix.Db.Connectionlib.SQL;
+using CyroTix.Framework.Currency;
 using CyroTix.Framework.Session;
 using CyroTix.Server.DbLayer.Api.Lib;
 using CyroTix.Server.DbLayer.Api.Lib.AppCommunication;
@@ -171,6 +174,19 @@ namespace CyroTix.Tests.Part020
 
                 var page = new FilterApi().InternalRetrievePage(Devices, -1, null, null, 1, 0, byCategoryName);
                 Assert.Equal(new[] { "G-002" }, page.Select(r => r.Value<string>(null, FieldId)));
+            }
+        }
+
+        [Fact]
+        public void RuleOnItsOwnThread_ForAnInstallationNotServed_EndsWithoutThrowing()
+        {
+            using (var server = new DemoServer())
+            {
+                var token = new SecurityToken("admin", "NOTSERVED", 1, "de-AT", "DEF", TokenSource.Mobile, TokenType.User, "de", "de-AT",
+                    LHCurrencies.Euro, LHCurrencies.Euro, "12");
+                // The body of the thread that InternalExecuteSimpleRuleAsync starts, run here: what escapes it ends the server.
+                var run = typeof(RecordApi).GetMethod("RuleExecuterThread", BindingFlags.Instance | BindingFlags.NonPublic);
+                run.Invoke(new RecordApi(), new object[] { Tuple.Create(token.Token, "0.Data.Saving", new List<object>()) });
             }
         }
     }
