@@ -176,8 +176,8 @@ namespace CyroTix.Server.DbLayer.Api.Lib.AppCommunication.Serializables.FromServ
             if (TransRecordMainSide != null)
             {
                 // The write goes through the main record, so a value set on the mirror side lands
-                // on the main side. The change range and session passed in are not forwarded.
-                TransRecordMainSide.SetValueImplicit(TransRecordMainSide, values);
+                // on the main side, each field mapped to its main-side field id as in the getters.
+                TransRecordMainSide.SetValueImplicit(changeRange, session, values.Select(v => v == null ? null : new FieldValue(TransRecordMainSide.Key.DefDbTableNo, Utils.MainFieldsFId(v.FId), v.Value)).ToArray());
                 return;
             }
             base.SetValueImplicit(changeRange, session, values);
