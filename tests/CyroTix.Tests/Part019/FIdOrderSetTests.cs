@@ -1,6 +1,11 @@
 using System;
 using System.Collections.Generic;
+using System.Linq;
+using System.Reflection;
+using CyroTix.Db.Connectionlib.Pool;
+using CyroTix.Db.Connectionlib.SQL;
 using CyroTix.DefLib.Access;
+using CyroTix.DefLib.Access.Db;
 using CyroTix.DefLib.Access.Db.Impl;
 using CyroTix.DefLib.Common.Enum;
 using CyroTix.DefLib.Core.Db.Impl;
@@ -10,8 +15,11 @@ using CyroTix.Server.DbLayer.Api.Lib.AppCommunication.Api;
 using CyroTix.Server.DbLayer.Api.Lib.AppCommunication.Enum;
 using CyroTix.Server.DbLayer.Api.Lib.AppCommunication.Serializables;
 using CyroTix.Server.DbLayer.Api.Lib.AppCommunication.Serializables.FromServerOnly;
+using CyroTix.Server.DbLayer.Api.Lib.Util;
+using CyroTix.Server.DbLayer.Lib.ApiAdapter;
 using CyroTix.Tests.Server;
 using Xunit;
+using ZalroNor.Context.Impl;
 
 namespace CyroTix.Tests.Part019
 {
@@ -68,6 +76,35 @@ namespace CyroTix.Tests.Part019
 
                 Assert.Equal(parentGuid, otherSide.ValueType<Guid>(null, mirror.FieldsFId(FKenns.ParentUniqueId), null));
                 Assert.Null(record.ValueType<Guid>(null, main.FieldsFId(FKenns.ParentUniqueId), null));
+            }
+        }
+
+        [Fact]
+        public void ValidityRecordStartingInTheRangeAndEndingAfterIt_IsAmongThoseStartingOrEndingThere()
+        {
+            using (var server = new DemoServer())
+            using (server.SignIn().Bind())
+            try
+            {
+                // The maintenance records (112) get an end date (139) beside their date (138): W-001 runs from 15 March to 30 April 2024.
+                var maintenance = DefUtils.DefDb(112);
+                maintenance.Fields.Add(new Field(maintenance, new CyroTix.DefLib.Core.Db.Field { FId = 139, FieldType = FieldType.Date, ColumnName = "F139",
+                    Name = new MultiLangString("Ende", true) }));
+                typeof(DefDb).GetField("FieldsFIds", BindingFlags.Instance | BindingFlags.NonPublic).SetValue(maintenance, null);
+                DbConnectionPool.Pool().ExecuteNonQuery(new Statement("ALTER TABLE T_TRANS12 ADD F139 DATETIME"), false);
+                DbConnectionPool.Pool().ExecuteNonQuery(new Statement("UPDATE T_TRANS12 SET F139 = '2024-04-30T00:00:00' WHERE F6 = 'W-001'"), false);
+                var device = new FilterApi().InternalRetrieveFirst(110, -1, null, new SqlArgSet { new FIdArg(5, "G-001") });
+
+                var found = new ValidityTransApi().GetAllExistingValidityTransBetween2Dates(null, 112, new DateTime(2024, 3, 1), new DateTime(2024, 3, 31),
+                    true, true, null, device, null, new DictionaryAppContext(), null);
+
+                Assert.Equal(new[] { "W-001" }, found.Select(r => r.Value<string>(null, 6)));
+                Assert.True(new ValidityTransApi().CheckExistingValidityTransBetween2Dates(null, 112, new DateTime(2024, 3, 1), new DateTime(2024, 3, 31),
+                    null, device, null, new DictionaryAppContext(), null));
+            }
+            finally
+            {
+                DefUtils.ClearCache(DemoServer.InstallId);
             }
         }
     }

@@ -79,10 +79,10 @@ namespace CyroTix.Server.DbLayer.Api.Lib.AppCommunication.Api
             argSet.Add(new SqlArg("startDate", startDate.Date));
             argSet.Add(new SqlArg("endDate", endDate.Date));
 
-            // A record matches if it lies wholly inside [startDate, endDate], or if its end date
-            // falls inside that range. Both bounds are inclusive and compared as whole days.
+            // A record matches if its start date or its end date falls inside [startDate, endDate].
+            // Both bounds are inclusive and compared as whole days.
             sqlClause += $" AND (({FilterApiHelper.BuildCompare(defNoTrans, (int)FKenns.TransStartDate, "startDate", ">=")} AND " +
-                                $"{FilterApiHelper.BuildCompare(defNoTrans, (int)FKenns.TransEndDate, "endDate", "<=")} ) " +
+                                $"{FilterApiHelper.BuildCompare(defNoTrans, (int)FKenns.TransStartDate, "endDate", "<=")} ) " +
                          $"OR ( {FilterApiHelper.BuildCompare(defNoTrans, (int)FKenns.TransEndDate, "startDate", ">=")} AND " +
                          $"{FilterApiHelper.BuildCompare(defNoTrans, (int)FKenns.TransEndDate, "endDate", "<=")} )) ";
 
@@ -166,13 +166,13 @@ namespace CyroTix.Server.DbLayer.Api.Lib.AppCommunication.Api
             argSet.Add(new SqlArg("startDate", startDate.Date));
             argSet.Add(new SqlArg("endDate", endDate.Date));
 
-            // When startingOrEnding is true, the range test also accepts records whose end date
+            // When startingOrEnding is true, a record matches if its start date or its end date
             // falls inside the range. When it is false, only records lying wholly inside
             // [startDate, endDate] match.
             if (startingOrEnding)
             {
                 sqlClause += $" AND (({FilterApiHelper.BuildCompare(defNoTrans, (int)FKenns.TransStartDate, "startDate", ">=")} AND " +
-                                    $"{FilterApiHelper.BuildCompare(defNoTrans, (int)FKenns.TransEndDate, "endDate", "<=")} ) " +
+                                    $"{FilterApiHelper.BuildCompare(defNoTrans, (int)FKenns.TransStartDate, "endDate", "<=")} ) " +
                              $"OR ( {FilterApiHelper.BuildCompare(defNoTrans, (int)FKenns.TransEndDate, "startDate", ">=")} AND " +
                              $"{FilterApiHelper.BuildCompare(defNoTrans, (int)FKenns.TransEndDate, "endDate", "<=")} )) ";
             }
