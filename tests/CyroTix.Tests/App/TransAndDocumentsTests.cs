@@ -16,8 +16,8 @@ namespace CyroTix.Tests.App
     public sealed class TransAndDocumentsTests
     {
         /// <summary>
-        /// The device's maintenance records, one changed and one added by their cards' save; the steps performed in
-        /// one, and a step's card with its place among them.
+        /// The device's maintenance records, one changed and one added by their cards' save (the list keeps the search
+        /// the user narrowed it to); the steps performed in one, and a step's card with its place among them.
         /// </summary>
         [Fact]
         public void DeviceCard_ItsMaintenanceRecordsAreChangedAndAdded_AndTheStepsOfOneAreListedAndPaged()
@@ -31,6 +31,8 @@ namespace CyroTix.Tests.App
                 app.Do("set SearchEntry W-");
                 var records = app.WaitFor(l => l.EndsWith("label: W-001"));
                 Assert.Contains(records, l => l.EndsWith("label: W-002"));
+                app.Do("set SearchEntry W-002");
+                records = app.WaitFor(l => l.EndsWith("label: W-002") && !app.Lines().Any(m => m.EndsWith("label: W-001")));
 
                 app.Do("tap " + Row(records, "W-002"));
                 var card = app.WaitFor(l => l.EndsWith("entry entry: \"W-002\""));
@@ -38,6 +40,13 @@ namespace CyroTix.Tests.App
                 app.Do("tap save.png");
                 app.WaitFor(l => l.EndsWith("Wartung - W-002 sind erfolgreich gespeichert."));
                 Assert.Equal(new object[] { "Dichtung neu" }, app.DbRow("SELECT F11 FROM T_TRANS12 WHERE F6 = @p0", "W-002"));
+                // The list is filtered anew by what the search bar holds.
+                app.Do("back");
+                records = app.WaitFor(l => l.EndsWith("label: Dichtung neu"));
+                Assert.Contains(records, l => l.Contains("entry SearchEntry: \"W-002\""));
+                Assert.DoesNotContain(records, l => l.EndsWith("label: W-001"));
+                app.Do("tap " + Row(records, "W-002"));
+                app.WaitFor(l => l.EndsWith("entry entry: \"W-002\""));
                 app.Do("tap new_card.png");
                 card = app.WaitFor(l => l.EndsWith("Wartung - Neu"));
                 app.Do("set " + DemoApp.No(card, "label: Wartungs-Nr.", 1) + " W-003");
@@ -60,36 +69,6 @@ namespace CyroTix.Tests.App
                 var step = app.WaitFor(l => l.EndsWith("entry entry: \"S-01\""));
                 Assert.IsType<CardUTransPage>(app.Page);
                 Assert.Contains(step, l => l.EndsWith("label NavTitleLabel: (1/2) Durchgeführte Schritte - Sichtprüfung"));
-            }
-        }
-
-        /// <summary>
-        /// The maintenance records' search, narrowed by the user to one record: after that record's card is saved, the list
-        /// still shows what the search bar holds, not the search the page was opened with.
-        /// </summary>
-        [Fact]
-        public void MaintenanceSearch_NarrowedByTheUser_KeepsItsTextAfterARecordIsSaved()
-        {
-            using (var app = new DemoApp())
-            {
-                app.SignIn();
-                CardTests.OpenCard(app, "G-001");
-                PressFooter(app, "Wartungen");
-                app.WaitFor(l => l == "=== CardTransPage");
-                app.Do("set SearchEntry W-");
-                app.WaitFor(l => l.EndsWith("label: W-001"));
-                app.Do("set SearchEntry W-002");
-                var records = app.WaitFor(l => l.EndsWith("label: W-002") && !app.Lines().Any(m => m.EndsWith("label: W-001")));
-
-                app.Do("tap " + Row(records, "W-002"));
-                var card = app.WaitFor(l => l.EndsWith("entry entry: \"W-002\""));
-                app.Do("set " + DemoApp.No(card, "label: Beschreibung", 1) + " Dichtung neu");
-                app.Do("tap save.png");
-                app.WaitFor(l => l.EndsWith("Wartung - W-002 sind erfolgreich gespeichert."));
-                app.Do("back");
-                records = app.WaitFor(l => l.EndsWith("label: Dichtung neu"));
-                Assert.Contains(records, l => l.Contains("entry SearchEntry: \"W-002\""));
-                Assert.DoesNotContain(records, l => l.EndsWith("label: W-001"));
             }
         }
 

@@ -32,7 +32,7 @@ namespace CyroTix.Tests.Part016
         }
 
         [Fact]
-        public void Transaction_OffersNoSubTransactionWhoseOwnTableIsNotReadable()
+        public void Transaction_OffersNoSubTransactionWhoseOwnTableIsNotReadable_NorUpperOnesWithoutAParent()
         {
             using (var server = new DemoServer())
             {
@@ -46,27 +46,7 @@ namespace CyroTix.Tests.Part016
                         var trans = new SelectionViewWrapper(112, new SelectionViewWrapper(110));
 
                         Assert.DoesNotContain(trans.JoinTables, t => t.TblNr == 113);
-                    }
-                }
-                finally
-                {
-                    RightsSettings.ClearCache();
-                }
-            }
-        }
-
-        [Fact]
-        public void TopLevelTransaction_ListsItsJoinTablesWithoutAParent()
-        {
-            using (var server = new DemoServer())
-            {
-                var token = server.SignIn();
-                UnityBase.Container.RegisterInstance<IRightsSettingsFactory>(new RightsWithout113());
-                RightsSettings.ClearCache();
-                try
-                {
-                    using (token.Bind())
-                    {
+                        // A transaction shown as top-level table has no parent to offer upper transactions of.
                         Assert.Empty(new SelectionViewWrapper(112).JoinTables);
                     }
                 }
