@@ -68,19 +68,11 @@ namespace CyroTix.Tests.Part001
         /// <summary>
         /// The debugger's side of the calls: reports each halt.
         /// </summary>
-        private sealed class DebuggerClient : IDebuggerCommunicationApi, IClientRemoteCallTable
+        private sealed class DebuggerClient : IDebuggerCommunicationApi
         {
             public readonly List<BreakPointInformationSet> Halts = new List<BreakPointInformationSet>();
             public readonly SemaphoreSlim Halted = new SemaphoreSlim(0);
             public void BreakpointReached(string installid, BreakPointInformationSet infoSet) { lock (Halts) Halts.Add(infoSet); Halted.Release(); }
-            public object GetProxy(Type apiInterface, IProxy proxy) => this;
-            public RemoteApi[] Apis => new RemoteApi[0];
-            public MethodInfo ResolveMethod(uint code) => null;
-            public ushort GetTypeId(uint code) => 0;
-            public ushort GetMethodId(uint code) => 0;
-            public uint GetCode(MethodInfo methodInfo) => uint.MaxValue;
-            public uint GetCode(string typeName, string methodName) => uint.MaxValue;
-            public uint GetCode(ushort typeCode, ushort methodCode) => uint.MaxValue;
             public Dictionary<string, string> GetCurrentClaimedUsers(string installId) => throw new NotSupportedException();
             public void ReleaseClaim(string installId, string claimedUser) => throw new NotSupportedException();
             public DebugStatusInformationSet RequestDirectDebugModusStatusFromServer(string installId) => throw new NotSupportedException();
@@ -103,7 +95,7 @@ namespace CyroTix.Tests.Part001
         {
             var client = new DebuggerClient();
             var container = new UnityContainer();
-            container.RegisterInstance<IClientRemoteCallTable>(client);
+            container.RegisterInstance<IClientRemoteCallTable>(new CyroTix.Tests.Part021.OneProxyTable(client));
             container.RegisterType<ICultureSettings, IgnoreCultureSettings>(new ContainerControlledLifetimeManager());
             UnityBase.Reinit(container);
             var debugger = new AppRuntimeDebugger("inst1", null);

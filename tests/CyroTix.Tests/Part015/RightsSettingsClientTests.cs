@@ -38,18 +38,6 @@ namespace CyroTix.Tests.Part015
             }
         }
 
-        private sealed class StubTable : IServerRemoteCallTable
-        {
-            public RemoteApi[] Apis => new RemoteApi[0];
-            public object GetProxy(Type apiInterface, IProxy proxy) => DispatchProxy.Create<IRightsApi, RightsApiStub>();
-            public MethodInfo ResolveMethod(uint code) => null;
-            public ushort GetTypeId(uint code) => 0;
-            public ushort GetMethodId(uint code) => 0;
-            public uint GetCode(MethodInfo methodInfo) => uint.MaxValue;
-            public uint GetCode(string typeName, string methodName) => uint.MaxValue;
-            public uint GetCode(ushort typeCode, ushort methodCode) => uint.MaxValue;
-        }
-
         private sealed class StubProxyFactory : IProxyFactory
         {
             public object CreateProxy(Type interfaceType, ICommunicationChannel channel, bool nonBlocking)
@@ -60,7 +48,7 @@ namespace CyroTix.Tests.Part015
         public void SessionRights_AreAskedFromTheServerOncePerToken()
         {
             var container = new UnityContainer();
-            container.RegisterInstance<IServerRemoteCallTable>(new StubTable());
+            container.RegisterInstance<IServerRemoteCallTable>(new CyroTix.Tests.Part021.OneProxyTable(DispatchProxy.Create<IRightsApi, RightsApiStub>()));
             container.RegisterInstance<IProxyFactory>(new StubProxyFactory());
             container.RegisterType<IRightsSettingsFactory, RightsSettingsFactoryClient>(new ContainerControlledLifetimeManager());
             UnityBase.Reinit(container);

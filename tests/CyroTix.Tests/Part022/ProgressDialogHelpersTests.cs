@@ -47,26 +47,13 @@ namespace CyroTix.Tests.Part022
 			public object CreateProxy(Type interfaceType, ICommunicationChannel channel, bool nonBlocking) => Ui;
 		}
 
-		private sealed class ClientTable : IClientRemoteCallTable
-		{
-			public Dialog Dialog;
-			public object GetProxy(Type apiInterface, IProxy proxy) => Dialog;
-			public RemoteApi[] Apis => new RemoteApi[0];
-			public MethodInfo ResolveMethod(uint code) => null;
-			public ushort GetTypeId(uint code) => 0;
-			public ushort GetMethodId(uint code) => 0;
-			public uint GetCode(MethodInfo methodInfo) => uint.MaxValue;
-			public uint GetCode(string typeName, string methodName) => uint.MaxValue;
-			public uint GetCode(ushort typeCode, ushort methodCode) => uint.MaxValue;
-		}
-
 		private static readonly FieldInfo CachedFactory = typeof(CallableFactory).GetField("_proxyFactory", BindingFlags.NonPublic | BindingFlags.Static);
 
 		private static void Run(Ui ui, Dialog dialog, Action act)
 		{
 			var container = new UnityContainer();
 			container.RegisterInstance<IProxyFactory>(new Factory { Ui = ui });
-			container.RegisterInstance<IClientRemoteCallTable>(new ClientTable { Dialog = dialog });
+			container.RegisterInstance<IClientRemoteCallTable>(new CyroTix.Tests.Part021.OneProxyTable(dialog));
 			UnityBase.Reinit(container);
 			CachedFactory.SetValue(null, null);
 			try
