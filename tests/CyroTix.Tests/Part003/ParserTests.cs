@@ -125,6 +125,7 @@ namespace CyroTix.Tests.Part003
     public class DbLayerTransformTests
     {
         static readonly DbLayer.Lib.Layer.DbLayer Layer = new DbLayer.Lib.Layer.DbLayer("part003-tests", DbTypes.MsSql, "db");
+        static readonly DbLayer.Lib.Layer.DbLayer OracleLayer = new DbLayer.Lib.Layer.DbLayer("part003-tests", DbTypes.Oracle, "db");
 
         [Fact]
         public void Transform_MarksStringLiteralsUnicode()
@@ -164,24 +165,21 @@ namespace CyroTix.Tests.Part003
         [Fact]
         public void Transform_Oracle_TurnsDateAddIntoDateArithmetic()
         {
-            var oracle = new DbLayer.Lib.Layer.DbLayer("part003-tests", DbTypes.Oracle, "db");
-            Assert.Equal("SELECT TO_CHAR(TO_DATE(F1,'yyyy.MM.dd')+(5))FROM T", oracle.Transform("SELECT DATEADD(day, 5, F1) FROM T"));
-            Assert.Equal("SELECT TO_CHAR(ADD_MONTHS(TO_DATE(F1,'yyyy.MM.dd'),3*12),'yyyy.MM.dd')FROM T", oracle.Transform("SELECT DATEADD(year, 3, F1) FROM T"));
+            Assert.Equal("SELECT TO_CHAR(TO_DATE(F1,'yyyy.MM.dd')+(5))FROM T", OracleLayer.Transform("SELECT DATEADD(day, 5, F1) FROM T"));
+            Assert.Equal("SELECT TO_CHAR(ADD_MONTHS(TO_DATE(F1,'yyyy.MM.dd'),3*12),'yyyy.MM.dd')FROM T", OracleLayer.Transform("SELECT DATEADD(year, 3, F1) FROM T"));
         }
 
         [Fact]
         public void Transform_Oracle_TurnsDateNameOfTheDayIntoExtract()
         {
-            var oracle = new DbLayer.Lib.Layer.DbLayer("part003-tests", DbTypes.Oracle, "db");
-            Assert.Equal("SELECT EXTRACT(DAY FROM TO_DATE(F1,'yyyy.MM.dd'))FROM T", oracle.Transform("SELECT DATENAME(day, F1) FROM T"));
+            Assert.Equal("SELECT EXTRACT(DAY FROM TO_DATE(F1,'yyyy.MM.dd'))FROM T", OracleLayer.Transform("SELECT DATENAME(day, F1) FROM T"));
         }
 
         [Fact]
         public void Transform_Oracle_LimitsTopOfAStarSelectByRowNum()
         {
-            var oracle = new DbLayer.Lib.Layer.DbLayer("part003-tests", DbTypes.Oracle, "db");
-            Assert.Equal("SELECT * FROM T WHERE ROWNUM <= 5", oracle.Transform("SELECT TOP 5 * FROM T"));
-            Assert.Equal("SELECT 1 FROM T WHERE ROWNUM <= 1", oracle.Transform("SELECT TOP 1 1 FROM T"));
+            Assert.Equal("SELECT * FROM T WHERE ROWNUM <= 5", OracleLayer.Transform("SELECT TOP 5 * FROM T"));
+            Assert.Equal("SELECT 1 FROM T WHERE ROWNUM <= 1", OracleLayer.Transform("SELECT TOP 1 1 FROM T"));
         }
 
         [Fact]
