@@ -173,7 +173,7 @@ namespace CyroTix.Tests.Part017
         }
 
         [Fact]
-        public void TransUTransList_LeavesTheCachedTransactionListAsItIs()
+        public void TransUTransList_LeavesTheCachedTransactionListAsItIs_AndCachesEachTableNoApart()
         {
             using (var server = new DemoServer())
             using (server.SignIn().Bind())
@@ -181,27 +181,14 @@ namespace CyroTix.Tests.Part017
                 var world = DefLib.Access.Db.DefDbWorld.CreateDefDbWorld();
                 AvailableTables tables = type => type == DefTypes.Trans ? world.Transes.Values : Enumerable.Empty<AccessDefDb>();
                 var install = UniqueInstall();
+                // A call for another table number caches its own list.
+                Assert.Empty(new TransUTransList().Items(install, "", new Dictionary<string, string> { { "TableNo", "-1" } }, null, tables));
                 var count = new TransList().Items(install, "", new Dictionary<string, string>(), null, tables).Count;
 
                 var combined = new TransUTransList().Items(install, "", new Dictionary<string, string>(), null, tables);
 
                 Assert.True(combined.Count > count);
                 Assert.Equal(count, new TransList().Items(install, "", new Dictionary<string, string>(), null, tables).Count);
-            }
-        }
-
-        [Fact]
-        public void TransUTransList_CachesEachTableNoApart()
-        {
-            using (var server = new DemoServer())
-            using (server.SignIn().Bind())
-            {
-                var world = DefLib.Access.Db.DefDbWorld.CreateDefDbWorld();
-                AvailableTables tables = type => type == DefTypes.Trans ? world.Transes.Values : Enumerable.Empty<AccessDefDb>();
-                var install = UniqueInstall();
-
-                Assert.Empty(new TransUTransList().Items(install, "", new Dictionary<string, string> { { "TableNo", "-1" } }, null, tables));
-                Assert.NotEmpty(new TransUTransList().Items(install, "", new Dictionary<string, string>(), null, tables));
             }
         }
 

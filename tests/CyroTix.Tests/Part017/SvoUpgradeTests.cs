@@ -53,7 +53,7 @@ namespace CyroTix.Tests.Part017
         }
 
         [Fact]
-        public void DateCellShowsItsStoredInvariantDefaultInADayFirstCulture()
+        public void DateCellShowsItsStoredInvariantDefaultInADayFirstCulture_AndItsCloneKeepsIt()
         {
             var culture = CultureInfo.CurrentCulture;
             CultureInfo.CurrentCulture = new CultureInfo("en-GB");
@@ -63,22 +63,7 @@ namespace CyroTix.Tests.Part017
                 var cell = new Cell { GlobalDefaultValue = "01/02/2024", SubEditor = new DateEditor() };
 
                 Assert.Equal("02/01/2024", cell.UiGlobalDefaultValue);
-            }
-            finally
-            {
-                CultureInfo.CurrentCulture = culture;
-            }
-        }
-
-        [Fact]
-        public void ClonedDateCellKeepsItsInvariantDefault()
-        {
-            var culture = CultureInfo.CurrentCulture;
-            CultureInfo.CurrentCulture = new CultureInfo("en-GB");
-            try
-            {
-                var cell = new Cell { GlobalDefaultValue = "01/02/2024", SubEditor = new DateEditor() };
-
+                // A clone keeps the invariant form.
                 Assert.Equal("01/02/2024", cell.CloneCell(true).GlobalDefaultValue);
             }
             finally
