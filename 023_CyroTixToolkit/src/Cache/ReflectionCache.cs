@@ -309,8 +309,14 @@ namespace CyroTix.Toolkit.Cache
             var enumCustomAttributes = new ThreadSafeDictionary<int, object[]>(enumFields);
             Data[tn].EnumCustomAttributes = enumCustomAttributes;
 
-            // Throws KeyNotFoundException when enumValue matches no member of TEnum.
-            return Data[tn].EnumCustomAttributes[enumValue].Where((attr) => attr != null && attr.GetType() == typeof(TAttribute)).Cast<TAttribute>().ToArray();
+            // A value that matches no single member, such as a combination of flags, has no attributes.
+            object[] attributes;
+            if (!Data[tn].EnumCustomAttributes.TryGetValue(enumValue, out attributes))
+            {
+                return new TAttribute[0];
+            }
+
+            return attributes.Where((attr) => attr != null && attr.GetType() == typeof(TAttribute)).Cast<TAttribute>().ToArray();
         }
 
         /// <summary>

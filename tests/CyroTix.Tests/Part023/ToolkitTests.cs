@@ -306,6 +306,20 @@ namespace CyroTix.Tests.Part023
             [Description("text")] public void Run(string value) { }
         }
 
+        [Flags]
+        private enum Marks
+        {
+            [Description("first")] First = 1,
+            [Description("second")] Second = 2
+        }
+
+        [Fact]
+        public void ReflectionCache_GivesAnEnumValueItsMembersAttributes_AndACombinationNone()
+        {
+            Assert.Equal("second", ReflectionCache.ResolveCustomAttributes<DescriptionAttribute, Marks>((int)Marks.Second).Single().Description);
+            Assert.Empty(ReflectionCache.ResolveCustomAttributes<DescriptionAttribute, Marks>((int)(Marks.First | Marks.Second)));
+        }
+
         [Fact]
         public void ReflectionCache_GivesEachOverloadItsOwnAttributes()
         {
