@@ -183,7 +183,7 @@ namespace CyroTix.Toolkit.Extension
 
         /// <summary>
         /// Shared cache across both PrettyPrint overloads, keyed by input string; SortedDictionary
-        /// is not thread-safe, and concurrent calls can corrupt it or hit a duplicate key in Add.
+        /// is not thread-safe, so both overloads look up and add under a lock on it.
         /// </summary>
         public static readonly SortedDictionary<string, string> TypeCache
             = new SortedDictionary<string, string>();
@@ -210,10 +210,13 @@ namespace CyroTix.Toolkit.Extension
         {
             if (string.IsNullOrEmpty(text)) return string.Empty;
 
-            if (TypeCache.TryGetValue(text, out var result)) return result;
-            if (!Replacements.TryGetValue(text, out result)) return text;
-            TypeCache.Add(text, result);
-            return result;
+            lock (TypeCache)
+            {
+                if (TypeCache.TryGetValue(text, out var result)) return result;
+                if (!Replacements.TryGetValue(text, out result)) return text;
+                TypeCache.Add(text, result);
+                return result;
+            }
         }
 
         public static string PrettyPrint(this Type type)
@@ -224,15 +227,18 @@ namespace CyroTix.Toolkit.Extension
                 // List`1[System.String] are cached apart.
                 var typeName = type.ToString();
 
-                if (TypeCache.TryGetValue(typeName, out var value)) return value;
+                lock (TypeCache)
+                {
+                    if (TypeCache.TryGetValue(typeName, out var value)) return value;
 
-                var typeNameResult = DevelopPrettyTypeName(type);
+                    var typeNameResult = DevelopPrettyTypeName(type);
 
-                // Two threads missing the cache for the same type both reach Add and the second
-                // throws; the catch then logs it and returns "".
-                TypeCache.Add(typeName, typeNameResult);
+                    // The lock keeps a second thread that missed the cache for the same type from
+                    // adding it again.
+                    TypeCache.Add(typeName, typeNameResult);
 
-                return typeNameResult;
+                    return typeNameResult;
+                }
             }
             catch (Exception e)
             {

@@ -75,6 +75,29 @@ namespace CyroTix.Tests.Part023
         }
 
         [Fact]
+        public void PrettyPrint_FromSeveralThreadsAtOnce_NamesEveryNewType()
+        {
+            var args = new[] { typeof(int), typeof(long), typeof(string), typeof(bool), typeof(double), typeof(decimal), typeof(Guid), typeof(byte), typeof(char), typeof(short) };
+            var types = args.SelectMany(a => args.Select(b => typeof(Tuple<,,>).MakeGenericType(typeof(Overloads), a, b))).ToArray();
+            var names = new string[8, types.Length];
+            using (var barrier = new Barrier(8))
+            {
+                var threads = Enumerable.Range(0, 8).Select(t => new Thread(() =>
+                {
+                    for (var i = 0; i < types.Length; i++)
+                    {
+                        barrier.SignalAndWait();
+                        names[t, i] = types[i].PrettyPrint();
+                    }
+                })).ToList();
+                threads.ForEach(thread => thread.Start());
+                threads.ForEach(thread => thread.Join());
+            }
+
+            Assert.All(names.Cast<string>(), name => Assert.StartsWith("Tuple(ToolkitTests+Overloads,", name));
+        }
+
+        [Fact]
         public void CommonBaseClass_IsTheMostSpecificShared()
         {
             Assert.Equal(typeof(Stream), ToolkitUtil.GetCommonBaseClass(new[] { typeof(MemoryStream), typeof(FileStream), null }));
