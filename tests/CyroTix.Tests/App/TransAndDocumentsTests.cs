@@ -4,6 +4,7 @@ using System.Linq;
 using System.Text;
 using CyroTix.Mobile.UI.Pages.Card;
 using CyroTix.Mobile.UI.Pages.DMS;
+using Xamarin.Forms;
 using Xunit;
 
 namespace CyroTix.Tests.App
@@ -111,7 +112,10 @@ namespace CyroTix.Tests.App
             }
         }
 
-        /// <summary>A change of version with the new version left empty: the page's check refuses it as an invalid version.</summary>
+        /// <summary>
+        /// A change of version with the new version left empty: the page's check refuses it as an invalid version, and so does
+        /// leaving the field without typing.
+        /// </summary>
         [Fact]
         public void ChangeVersion_LeftEmpty_IsRefusedByThePagesCheck()
         {
@@ -121,6 +125,12 @@ namespace CyroTix.Tests.App
                 app.Do("tap ChangeVersionDocument");
                 app.WaitFor(l => l.EndsWith("entry NewValueEntry: \"\""));
                 app.Do("tap CheckImage");
+                app.WaitFor(l => l.EndsWith("label ValidationLabel: Versionsnummer enthält ungültige Zeichen."));
+                Assert.IsType<DocumentActionsPage>(app.Page);
+
+                var entry = ((DocumentActionsPage)app.Page).View.FindByName<Entry>("NewValueEntry");
+                entry.SetValueFromRenderer(VisualElement.IsFocusedPropertyKey, true);
+                entry.SetValueFromRenderer(VisualElement.IsFocusedPropertyKey, false);
                 app.WaitFor(l => l.EndsWith("label ValidationLabel: Versionsnummer enthält ungültige Zeichen."));
                 Assert.IsType<DocumentActionsPage>(app.Page);
             }

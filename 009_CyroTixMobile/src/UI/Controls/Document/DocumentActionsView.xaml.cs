@@ -289,7 +289,7 @@ namespace CyroTix.Mobile.UI.Controls.Document
             // This runs on every unfocus, whatever the action. It only updates the validation
             // label and border; CheckTapOnTapped repeats the check before accepting.
             System.Text.RegularExpressions.Regex _regex = new Regex(VersionRegex);
-            bool _isValidVersion = _regex.IsMatch(NewValueEntry.Text);
+            bool _isValidVersion = _regex.IsMatch(NewValueEntry.Text ?? "");
 
             if (_isValidVersion == false)
             {
