@@ -255,7 +255,7 @@ namespace CyroTix.Mobile.UI.Controls.Document
             {
                 await AnimationHelper.AnimatePress(sender);
 
-                // Edit and Publish need a target folder. All other actions pick a source file
+                // Checkout and Publish need a target folder. All other actions pick a source file
                 // instead, and its path arrives asynchronously through FileSelectedEventHandeler.
                 if (_action == DocumentAction.Checkout || _action == DocumentAction.Publish)
                 {
