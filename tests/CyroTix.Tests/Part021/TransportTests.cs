@@ -87,9 +87,9 @@ namespace CyroTix.Tests.Part021
         }
 
         /// <summary>
-        /// Serves one request on /Rest/System/Invoke with the given handler (request body, response).
+        /// Serves the given number of requests on /Rest/System/Invoke with the given handler (request body, response).
         /// </summary>
-        private static (HttpListener, Task, string) Serve(Action<Stream, HttpListenerResponse> handler)
+        private static (HttpListener, Task, string) Serve(Action<Stream, HttpListenerResponse> handler, int requests = 1)
         {
             var port = FreePort();
             var listener = new HttpListener();
@@ -97,11 +97,14 @@ namespace CyroTix.Tests.Part021
             listener.Start();
             var task = Task.Run(async () =>
             {
-                var ctx = await listener.GetContextAsync();
-                Assert.Equal("/Rest/System/Invoke", ctx.Request.Url.AbsolutePath);
-                Assert.Equal("POST", ctx.Request.HttpMethod);
-                handler(ctx.Request.InputStream, ctx.Response);
-                ctx.Response.Close();
+                for (var i = 0; i < requests; i++)
+                {
+                    var ctx = await listener.GetContextAsync();
+                    Assert.Equal("/Rest/System/Invoke", ctx.Request.Url.AbsolutePath);
+                    Assert.Equal("POST", ctx.Request.HttpMethod);
+                    handler(ctx.Request.InputStream, ctx.Response);
+                    ctx.Response.Close();
+                }
             });
             return (listener, task, "localhost:" + port);
         }
@@ -121,7 +124,7 @@ namespace CyroTix.Tests.Part021
                 var ret = new TransportReturnMessage(call.Id, call.SecurityUniqueId, null, (int)call.Arguments[0] + (int)call.Arguments[1]);
                 TransportInfoMessage.SerializeInit(response.OutputStream);
                 TransportMessageFactory.WriteToStream(response.OutputStream, ret);
-            });
+            }, 2);
             using (listener)
             {
                 var channel = new HttpBasedCommunicationChannel(server, false);
@@ -129,13 +132,16 @@ namespace CyroTix.Tests.Part021
                 TransportMessage received = null;
                 channel.OnMessageReceived += (m, c) => received = m;
                 var msg = new TransportCallMessage(Guid.NewGuid(), Guid.NewGuid(), null, 5u, new object[] { 2, 3 });
+                var other = new TransportCallMessage(Guid.NewGuid(), Guid.NewGuid(), null, 5u, new object[] { 4, 5 });
 
                 Assert.True(channel.Send(msg) > 0);
+                // Another caller's call on the same channel, which reads its reply first.
+                Assert.True(channel.Send(other) > 0);
                 task.Wait();
 
                 Assert.Equal(channel.Id, seenChannel);
+                Assert.Same(received, channel.ReadUntil(other.Id));
                 var ret = Assert.IsType<TransportReturnMessage>(channel.ReadUntil(msg.Id));
-                Assert.Same(ret, received);
                 ret.DecodeMessage();
                 Assert.Null(ret.Exception);
                 Assert.Equal(5, ret.ReturnValue);

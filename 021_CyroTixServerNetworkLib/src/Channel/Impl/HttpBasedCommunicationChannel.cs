@@ -42,10 +42,11 @@ namespace CyroTix.Server.Network.Lib.Channel.Impl
         public int SenderProcessId { get; set; }
 
         private readonly object _sendLock = new object();
+        private readonly object _readLock = new object();
         private volatile bool _isClosed;
         /// <summary>
         /// Replies collected by InnerSend that ReadUntil consumes. Replies with another Id are
-        /// discarded while searching.
+        /// kept for the callers that wait for them.
         /// </summary>
         private volatile ConcurrentQueue<TransportMessage> _receivedMessageQueue = new ConcurrentQueue<TransportMessage>();
         private readonly bool _useHttps;
@@ -71,12 +72,16 @@ namespace CyroTix.Server.Network.Lib.Channel.Impl
 
         public TransportMessage ReadUntil(Guid msgId)
         {
-            // Never blocks. Replies are enqueued synchronously during Send, so a missing Id
-            // returns null immediately.
-            while (_receivedMessageQueue.Count > 0)
+            // Never waits for the server. Replies are enqueued synchronously during Send, so a
+            // missing Id returns null immediately.
+            lock (_readLock)
             {
-                _receivedMessageQueue.TryDequeue(out var readMsg);
-                if (readMsg != null && readMsg.Id == msgId) return readMsg;
+                for (var count = _receivedMessageQueue.Count; count > 0; count--)
+                {
+                    _receivedMessageQueue.TryDequeue(out var readMsg);
+                    if (readMsg != null && readMsg.Id == msgId) return readMsg;
+                    if (readMsg != null) _receivedMessageQueue.Enqueue(readMsg);
+                }
             }
 
             return null;
