@@ -271,11 +271,14 @@ namespace CyroTix.DefLib.Access
 						}
 
 						// CardRanges is copied with ToList before Clear, so the first range is
-						// kept and re-added as the only range. An object with no card tab or no
-						// range left makes First throw.
-						var cardRange = cardView.CardTabs.First().CardRanges.ToList().First();
-						cardView.CardTabs.First().CardRanges.Clear();
-						cardView.CardTabs.First().CardRanges.Add(cardRange);
+						// kept and re-added as the only range. An object with no card tab left
+						// keeps no tab; a first tab with no range makes First throw.
+						if (cardView.CardTabs.Count > 0)
+						{
+							var cardRange = cardView.CardTabs.First().CardRanges.ToList().First();
+							cardView.CardTabs.First().CardRanges.Clear();
+							cardView.CardTabs.First().CardRanges.Add(cardRange);
+						}
 					}
 
 					//remove all field items of the field view, which are out of date.

@@ -302,11 +302,14 @@ namespace CyroTix.DefLib.Access.View
             {
                 foreach (var tab in cardViewObjCat.CardTabs.Where(tab => tab.CardTabBase.TransTableNo > 0).ToList())
                     cardViewObjCat.CardTabs.Remove(tab);
-                // This needs at least one tab left after the tabs with a TransTableNo are removed,
-                // and that tab needs at least one range. Only its first range survives.
-                var cardrange = cardViewObjCat.CardTabs[0].CardRanges.ToList()[0];
-                cardViewObjCat.CardTabs[0].CardRanges.Clear();
-                cardViewObjCat.CardTabs[0].CardRanges.Add(cardrange);
+                // When a tab is left after the tabs with a TransTableNo are removed, only the first
+                // range of the first tab survives; that tab needs at least one range.
+                if (cardViewObjCat.CardTabs.Count > 0)
+                {
+                    var cardrange = cardViewObjCat.CardTabs[0].CardRanges.ToList()[0];
+                    cardViewObjCat.CardTabs[0].CardRanges.Clear();
+                    cardViewObjCat.CardTabs[0].CardRanges.Add(cardrange);
+                }
             }
             // Catalogus View-ban szereplő mezők eltávolítása
             foreach (var catalogField in defview.CatalogView.CatalogFields

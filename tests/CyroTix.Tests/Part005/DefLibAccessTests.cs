@@ -211,6 +211,27 @@ namespace CyroTix.Tests.Part005
         }
 
         [Fact]
+        public void TrimmedCatalog_WhoseTabsAllShowTransactions_KeepsNoTab()
+        {
+            // Table 65 is kept as a catalog without a licence, so its object view is trimmed.
+            var mandator = new DefDbObjectBase { TableNo = DefLib.Common.Enum.NamedTables.CatMandator, DBTable = "T_MANDANT", Name = new MultiLangString("Mandant", true), Fields = new[] { NewField(1000, FieldType.Number), NewField(11, FieldType.String) } };
+            var view = new DefLib.Core.View.DefView(mandator)
+            {
+                CardView = new DefLib.Core.View.CardView { CardTabs = new List<DefLib.Core.View.CardTab> { new DefLib.Core.View.CardTab { TransTableNo = 70 } } },
+                CatalogView = new DefLib.Core.View.CatalogView(),
+                SelectionView = new DefLib.Core.View.Selection.SelectionView(),
+                OverviewView = new DefLib.Core.View.OverviewView()
+            };
+            var world = new DataWorld(InstallId, name => new List<DefLib.Core.View.DefView> { view }, name => new DefLib.Core.View.Ribbon.Ribbon());
+            world.Add(mandator);
+            world.DbDefsLoaded(false);
+
+            var card = (CardViewObjCat)world["def"].Catalogs(DefLib.Common.Enum.NamedTables.CatMandator).CardView;
+
+            Assert.Empty(card.CardTabs);
+        }
+
+        [Fact]
         public void HierarchyOfOneTreeView_FollowsTheTableAndOrderAskedFor()
         {
             var top = NewOther(510, NewField(1000, FieldType.Number));
