@@ -350,17 +350,17 @@ namespace CyroTix.DefLib.Core
         /// <summary>
         /// Two definitions must not map to the same SQL table name. The comparison is exact and
         /// case-sensitive. A mirror movement is exempt, because it shares the table of the movement
-        /// it mirrors.
+        /// it mirrors; so is that movement towards its mirror.
         /// </summary>
         private static void FixDuplicateDbTableNames(DefDb defDb, DefProblemList problems, Dictionary<int, DefDb> allDefDbs)
         {
-            if (!allDefDbs.Any(d => d.Key != defDb.TableNo && d.Value != null && d.Value.DBTable == defDb.DBTable))
+            if (!allDefDbs.Any(d => d.Key != defDb.TableNo && d.Value != null && d.Value.DBTable == defDb.DBTable && !(d.Value is DefDbTransBase && ((DefDbTransBase) d.Value).MirrorTrans == defDb.TableNo)))
             {
                 return;
             }
 
-            // Only the mirror side is exempt. The movement it mirrors can still be reported as
-            // colliding with the mirror.
+            // The mirror side is exempt. The movement it mirrors is only reported for a table
+            // other than its mirror.
             if (defDb is DefDbTransBase && ((DefDbTransBase) defDb).IsMirrorTrans)
             {
                 return;
@@ -375,7 +375,7 @@ namespace CyroTix.DefLib.Core
                     ProblemType = DefProblem.DefProblemType.Error,
                     Section = DefProblem.ProblemSections.DefDb,
                     TableNo = defDb.TableNo,
-                    TableNo2 = allDefDbs.First(d => d.Key != defDb.TableNo && d.Value.DBTable == defDb.DBTable).Key
+                    TableNo2 = allDefDbs.First(d => d.Key != defDb.TableNo && d.Value != null && d.Value.DBTable == defDb.DBTable && !(d.Value is DefDbTransBase && ((DefDbTransBase) d.Value).MirrorTrans == defDb.TableNo)).Key
                 });
         }
 

@@ -230,6 +230,23 @@ namespace CyroTix.Tests.Part006
         }
 
         [Fact]
+        public void FixDbs_LetsAMovementShareItsTableWithItsMirrorOnly()
+        {
+            var movement = new DefDbTransBase { TableNo = 71, DBTable = "T_BEW", Name = new MultiLangString("Bewegung", true), Fields = new[] { NewField(101, FieldType.String) } };
+            var mirror = new DefDbTransBase { TableNo = 70, DBTable = "T_BEW", MirrorTrans = 71, Name = new MultiLangString("Spiegel", true), Fields = new[] { NewField(101, FieldType.String) } };
+            var other = new DefDbTransBase { TableNo = 72, DBTable = "T_BEW", Name = new MultiLangString("Andere", true), Fields = new[] { NewField(101, FieldType.String) } };
+            var all = new Dictionary<int, DefDb> { { 70, mirror }, { 71, movement } };
+            var problems = new DefProblemList("test");
+
+            Fixes.FixDbs(problems, movement, all);
+            Assert.DoesNotContain(problems, p => p.Message == "Doppelter Sql-Tabellenname ist nicht möglich");
+
+            all.Add(72, other);
+            Fixes.FixDbs(problems, movement, all);
+            Assert.Contains(problems, p => p.Message == "Doppelter Sql-Tabellenname ist nicht möglich" && p.TableNo == 71 && p.TableNo2 == 72);
+        }
+
+        [Fact]
         public void Worlds_ReadNumberedFilesAndWireViewsToTheirTables()
         {
             var dir = System.IO.Path.Combine(System.IO.Path.GetTempPath(), "part006-" + System.Guid.NewGuid());
