@@ -176,10 +176,12 @@ namespace CyroTix.Tests.Part003
         }
 
         [Fact]
-        public void Transform_Oracle_LimitsTopOfAStarSelectByRowNum()
+        public void Transform_Oracle_LimitsByRowNum()
         {
             Assert.Equal("SELECT * FROM T WHERE ROWNUM <= 5", OracleLayer.Transform("SELECT TOP 5 * FROM T"));
             Assert.Equal("SELECT 1 FROM T WHERE ROWNUM <= 1", OracleLayer.Transform("SELECT TOP 1 1 FROM T"));
+            Assert.Equal("SELECT * FROM (SELECT ROWNUM myRowNum, a  FROM (SELECT * FROM T )) WHERE myRowNum BETWEEN 11 AND GREATEST(11, 1) + 10 - 1",
+                OracleLayer.Transform("SELECT a FROM T LIMIT(11,10)"));
         }
 
         [Fact]

@@ -896,11 +896,16 @@ namespace CyroTix.DbLayer.Lib.Transformer.DBTransformer.Oracle
                     transInfo.AddChild(new Node(NodeIdent.WhereToken, "WHERE "));
                     transInfo.AddChild(new Node(NodeIdent.IdentToken, "myRowNum "));
                     transInfo.AddChild(new Node(NodeIdent.BetweenToken, "BETWEEN "));
-                    // The limit node's own children at indices 2 and 4 are reused here as the
-                    // lower and upper bounds of BETWEEN.
+                    // The limit's start (index 2) counts rows from 1, as in the SQL Server paging,
+                    // and is the lower bound; the page ends count (index 4) rows later, a start of
+                    // 0 counting as 1. For example, LIMIT(11,10) gives BETWEEN 11 AND 20.
                     transInfo.AddChild(limitNode[2]);
                     transInfo.AddChild(new Node(NodeIdent.AndToken, " AND "));
+                    transInfo.AddChild(new Node(NodeIdent.IdentToken, "GREATEST("));
+                    transInfo.AddChild(limitNode[2].Clone() as Node);
+                    transInfo.AddChild(new Node(NodeIdent.IdentToken, ", 1) + "));
                     transInfo.AddChild(limitNode[4]);
+                    transInfo.AddChild(new Node(NodeIdent.IdentToken, " - 1"));
 
                     fieldExpr.Type = NodeType.Token;
                     fieldExpr.Value = "* ";
