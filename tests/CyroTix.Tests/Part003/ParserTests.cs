@@ -162,17 +162,14 @@ namespace CyroTix.Tests.Part003
             Assert.Throws<MetaInformationException>(() => Layer.Transform("SELECT #Nope(1)# FROM T"));
         }
 
-        [Fact]
-        public void Transform_Oracle_TurnsDateAddIntoDateArithmetic()
+        [Theory]
+        [InlineData("SELECT DATEADD(day, 5, F1) FROM T", "SELECT TO_CHAR(TO_DATE(F1,'yyyy.MM.dd')+(5))FROM T")]
+        [InlineData("SELECT DATEADD(year, 3, F1) FROM T", "SELECT TO_CHAR(ADD_MONTHS(TO_DATE(F1,'yyyy.MM.dd'),3*12),'yyyy.MM.dd')FROM T")]
+        [InlineData("SELECT DATEDIFF(month, F1, F2) FROM T", "SELECT MONTHS_BETWEEN(TO_DATE(F2,'yyyy.MM.dd'),TO_DATE(F1,'yyyy.MM.dd'))FROM T")]
+        [InlineData("SELECT DATENAME(day, F1) FROM T", "SELECT EXTRACT(DAY FROM TO_DATE(F1,'yyyy.MM.dd'))FROM T")]
+        public void Transform_Oracle_WritesDateFunctionsInOracleForm(string sql, string oracle)
         {
-            Assert.Equal("SELECT TO_CHAR(TO_DATE(F1,'yyyy.MM.dd')+(5))FROM T", OracleLayer.Transform("SELECT DATEADD(day, 5, F1) FROM T"));
-            Assert.Equal("SELECT TO_CHAR(ADD_MONTHS(TO_DATE(F1,'yyyy.MM.dd'),3*12),'yyyy.MM.dd')FROM T", OracleLayer.Transform("SELECT DATEADD(year, 3, F1) FROM T"));
-        }
-
-        [Fact]
-        public void Transform_Oracle_TurnsDateNameOfTheDayIntoExtract()
-        {
-            Assert.Equal("SELECT EXTRACT(DAY FROM TO_DATE(F1,'yyyy.MM.dd'))FROM T", OracleLayer.Transform("SELECT DATENAME(day, F1) FROM T"));
+            Assert.Equal(oracle, OracleLayer.Transform(sql));
         }
 
         [Fact]

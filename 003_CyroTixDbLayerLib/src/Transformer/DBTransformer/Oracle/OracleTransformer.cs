@@ -430,7 +430,7 @@ namespace CyroTix.DbLayer.Lib.Transformer.DBTransformer.Oracle
             {
                 // DATEDIFF arguments sit at index 2 (unit), 4 (start) and 6 (end). The day unit
                 // becomes CEIL(end - start), year becomes EXTRACT(YEAR FROM end) - EXTRACT(YEAR
-                // FROM start), and month becomes MONTHS_BETWEEN(start, end). Any other unit is
+                // FROM start), and month becomes MONTHS_BETWEEN(end, start). Any other unit is
                 // left unchanged.
                 if (CheckDay(dateDiffFunc[2][0].Value))
                 {
@@ -497,9 +497,9 @@ namespace CyroTix.DbLayer.Lib.Transformer.DBTransformer.Oracle
                     var node = new Node(NodeIdent.MonthsBetweenFunction);
                     node.AddChild(NodeIdent.MonthsBetweenToken, "MONTHS_BETWEEN");
                     node.AddChild(NodeIdent.OpeningBracketToken, "(");
-                    node.AddChild(dateDiffFunc[4].Clone() as Node);
-                    node.AddChild(NodeIdent.CommaToken, ",");
                     node.AddChild(dateDiffFunc[6].Clone() as Node);
+                    node.AddChild(NodeIdent.CommaToken, ",");
+                    node.AddChild(dateDiffFunc[4].Clone() as Node);
                     node.AddChild(NodeIdent.ClosingBracketToken, ")");
                     // The node built just above contains only cloned arguments, so this rewrite
                     // touches date format tokens only if those arguments contain any.
