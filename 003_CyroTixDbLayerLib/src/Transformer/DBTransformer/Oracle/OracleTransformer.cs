@@ -1206,11 +1206,11 @@ namespace CyroTix.DbLayer.Lib.Transformer.DBTransformer.Oracle
                 year.Ident = NodeIdent.ExtractFunction;
                 year[0].Ident = NodeIdent.ExtractToken;
                 year[0].Value = "EXTRACT";
-                var node = new Node(NodeIdent.FromToken, "FROM");
+                var node = new Node(NodeIdent.FromToken, " FROM ");
                 // As in TransformMonth, YEAR is inserted second at the same index so it precedes
-                // FROM. The tokens here carry no padding spaces.
+                // FROM: EXTRACT( YEAR  FROM x).
                 year.ChildNodes.Insert(2, node);
-                node = new Node(NodeIdent.YearToken, "YEAR");
+                node = new Node(NodeIdent.YearToken, " YEAR ");
                 year.ChildNodes.Insert(2, node);
             }
         }
