@@ -167,6 +167,8 @@ namespace CyroTix.Tests.Part003
         [InlineData("SELECT DATEADD(year, 3, F1) FROM T", "SELECT TO_CHAR(ADD_MONTHS(TO_DATE(F1,'yyyy.MM.dd'),3*12),'yyyy.MM.dd')FROM T")]
         [InlineData("SELECT DATEDIFF(month, F1, F2) FROM T", "SELECT MONTHS_BETWEEN(TO_DATE(F2,'yyyy.MM.dd'),TO_DATE(F1,'yyyy.MM.dd'))FROM T")]
         [InlineData("SELECT DATENAME(day, F1) FROM T", "SELECT EXTRACT(DAY FROM TO_DATE(F1,'yyyy.MM.dd'))FROM T")]
+        [InlineData("SELECT DATENAME(weekday, F1) FROM T", "SELECT TO_CHAR(TO_DATE(F1,'yyyy.MM.dd'),'DAY')FROM T")]
+        [InlineData("SELECT DATENAME(quarter, F1) FROM T", "SELECT TO_CHAR(TO_DATE(F1,'yyyy.MM.dd'),'Q')FROM T")]
         [InlineData("SELECT YEAR(F1) FROM T", "SELECT EXTRACT( YEAR  FROM F1) FROM T")]
         public void Transform_Oracle_WritesDateFunctionsInOracleForm(string sql, string oracle)
         {

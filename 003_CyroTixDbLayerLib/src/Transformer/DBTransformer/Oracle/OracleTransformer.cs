@@ -543,10 +543,16 @@ namespace CyroTix.DbLayer.Lib.Transformer.DBTransformer.Oracle
                     node.AddChild(NodeIdent.CommaToken, ",");
                     Node node1 = new Node(NodeIdent.FieldExpr);
                     Node node11 = new Node(NodeIdent.Value);
-                    // Month gives the spelled-out name through the 'MONTH' format. Every other
-                    // non-day unit falls back to the 'yyyy' format.
+                    // Month and weekday give the spelled-out names through the 'MONTH' and 'DAY'
+                    // formats; quarter, week (ISO, as in DATEPART), hour and minute give their
+                    // numbers. Year and any other unit fall back to the 'yyyy' format.
                     node11.AddChild(NodeIdent.QuotedStringToken, CheckMonth(dateNameFunc[2][0].Value)
                         ? $"'MONTH'"
+                        : CheckDayOfWeek(dateNameFunc[2][0].Value) ? "'DAY'"
+                        : dateNameFunc[2][0].Ident == NodeIdent.QuarterToken ? "'Q'"
+                        : CheckWeekOfYear(dateNameFunc[2][0].Value) || dateNameFunc[2][0].Ident == NodeIdent.IsoWeekToken ? "'IW'"
+                        : CheckHour(dateNameFunc[2][0].Value) ? "'HH24'"
+                        : CheckMinute(dateNameFunc[2][0].Value) ? "'MI'"
                         : $"'yyyy'");
                     node1.AddChild(node11);
                     node.AddChild(node1);
