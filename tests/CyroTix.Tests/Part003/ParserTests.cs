@@ -180,6 +180,7 @@ namespace CyroTix.Tests.Part003
         {
             Assert.Equal("SELECT * FROM T WHERE ROWNUM <= 5", OracleLayer.Transform("SELECT TOP 5 * FROM T"));
             Assert.Equal("SELECT 1 FROM T WHERE ROWNUM <= 1", OracleLayer.Transform("SELECT TOP 1 1 FROM T"));
+            Assert.Equal("SELECT a, b FROM T WHERE (a = 1 OR b = 2) AND  ROWNUM <= 5", OracleLayer.Transform("SELECT TOP 5 a, b FROM T WHERE a = 1 OR b = 2"));
             Assert.Equal("SELECT * FROM (SELECT ROWNUM myRowNum, a  FROM (SELECT * FROM T )) WHERE myRowNum BETWEEN 11 AND GREATEST(11, 1) + 10 - 1",
                 OracleLayer.Transform("SELECT a FROM T LIMIT(11,10)"));
         }

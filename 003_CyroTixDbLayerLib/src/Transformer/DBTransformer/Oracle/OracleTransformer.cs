@@ -1137,6 +1137,10 @@ namespace CyroTix.DbLayer.Lib.Transformer.DBTransformer.Oracle
                         if (selectStmt.ChildExists(NodeIdent.WhereExpr))
                         {
                             INode whereExpr = selectStmt.GetChild(NodeIdent.WhereExpr);
+                            // The existing condition is bracketed, so an OR in it does not take
+                            // the ROWNUM limit into only its last branch.
+                            whereExpr.ChildNodes.Insert(0, new Node(NodeIdent.OpeningBracketToken, "("));
+                            whereExpr.AddChild(NodeIdent.ClosingBracketToken, ")");
                             whereExpr.AddChild(NodeIdent.AndToken, " AND ");
                             whereExpr.AddChild(NodeIdent.RowNumberToken, " ROWNUM ");
                             whereExpr.AddChild(NodeIdent.LessEqualThanToken, "<= ");
