@@ -162,24 +162,27 @@ namespace CyroTix.Tests.Part003
             Assert.Throws<MetaInformationException>(() => Layer.Transform("SELECT #Nope(1)# FROM T"));
         }
 
-        [Fact]
-        public void Transform_Oracle_TurnsDateAddIntoDateArithmetic()
+        [Theory]
+        [InlineData("SELECT DATEADD(day, 5, F1) FROM T", "SELECT TO_CHAR(TO_DATE(F1,'yyyy.MM.dd')+(5))FROM T")]
+        [InlineData("SELECT DATEADD(year, 3, F1) FROM T", "SELECT TO_CHAR(ADD_MONTHS(TO_DATE(F1,'yyyy.MM.dd'),3*12),'yyyy.MM.dd')FROM T")]
+        [InlineData("SELECT DATEDIFF(month, F1, F2) FROM T", "SELECT MONTHS_BETWEEN(TO_DATE(F2,'yyyy.MM.dd'),TO_DATE(F1,'yyyy.MM.dd'))FROM T")]
+        [InlineData("SELECT DATENAME(day, F1) FROM T", "SELECT EXTRACT(DAY FROM TO_DATE(F1,'yyyy.MM.dd'))FROM T")]
+        [InlineData("SELECT DATENAME(weekday, F1) FROM T", "SELECT TO_CHAR(TO_DATE(F1,'yyyy.MM.dd'),'DAY')FROM T")]
+        [InlineData("SELECT DATENAME(quarter, F1) FROM T", "SELECT TO_CHAR(TO_DATE(F1,'yyyy.MM.dd'),'Q')FROM T")]
+        [InlineData("SELECT YEAR(F1) FROM T", "SELECT EXTRACT( YEAR  FROM F1) FROM T")]
+        public void Transform_Oracle_WritesDateFunctionsInOracleForm(string sql, string oracle)
         {
-            Assert.Equal("SELECT TO_CHAR(TO_DATE(F1,'yyyy.MM.dd')+(5))FROM T", OracleLayer.Transform("SELECT DATEADD(day, 5, F1) FROM T"));
-            Assert.Equal("SELECT TO_CHAR(ADD_MONTHS(TO_DATE(F1,'yyyy.MM.dd'),3*12),'yyyy.MM.dd')FROM T", OracleLayer.Transform("SELECT DATEADD(year, 3, F1) FROM T"));
+            Assert.Equal(oracle, OracleLayer.Transform(sql));
         }
 
         [Fact]
-        public void Transform_Oracle_TurnsDateNameOfTheDayIntoExtract()
-        {
-            Assert.Equal("SELECT EXTRACT(DAY FROM TO_DATE(F1,'yyyy.MM.dd'))FROM T", OracleLayer.Transform("SELECT DATENAME(day, F1) FROM T"));
-        }
-
-        [Fact]
-        public void Transform_Oracle_LimitsTopOfAStarSelectByRowNum()
+        public void Transform_Oracle_LimitsByRowNum()
         {
             Assert.Equal("SELECT * FROM T WHERE ROWNUM <= 5", OracleLayer.Transform("SELECT TOP 5 * FROM T"));
             Assert.Equal("SELECT 1 FROM T WHERE ROWNUM <= 1", OracleLayer.Transform("SELECT TOP 1 1 FROM T"));
+            Assert.Equal("SELECT a, b FROM T WHERE (a = 1 OR b = 2) AND  ROWNUM <= 5", OracleLayer.Transform("SELECT TOP 5 a, b FROM T WHERE a = 1 OR b = 2"));
+            Assert.Equal("SELECT * FROM (SELECT ROWNUM myRowNum, a  FROM (SELECT * FROM T )) WHERE myRowNum BETWEEN 11 AND GREATEST(11, 1) + 10 - 1",
+                OracleLayer.Transform("SELECT a FROM T LIMIT(11,10)"));
         }
 
         [Fact]

@@ -430,7 +430,7 @@ namespace CyroTix.DbLayer.Lib.Transformer.DBTransformer.Oracle
             {
                 // DATEDIFF arguments sit at index 2 (unit), 4 (start) and 6 (end). The day unit
                 // becomes CEIL(end - start), year becomes EXTRACT(YEAR FROM end) - EXTRACT(YEAR
-                // FROM start), and month becomes MONTHS_BETWEEN(start, end). Any other unit is
+                // FROM start), and month becomes MONTHS_BETWEEN(end, start). Any other unit is
                 // left unchanged.
                 if (CheckDay(dateDiffFunc[2][0].Value))
                 {
@@ -497,9 +497,9 @@ namespace CyroTix.DbLayer.Lib.Transformer.DBTransformer.Oracle
                     var node = new Node(NodeIdent.MonthsBetweenFunction);
                     node.AddChild(NodeIdent.MonthsBetweenToken, "MONTHS_BETWEEN");
                     node.AddChild(NodeIdent.OpeningBracketToken, "(");
-                    node.AddChild(dateDiffFunc[4].Clone() as Node);
-                    node.AddChild(NodeIdent.CommaToken, ",");
                     node.AddChild(dateDiffFunc[6].Clone() as Node);
+                    node.AddChild(NodeIdent.CommaToken, ",");
+                    node.AddChild(dateDiffFunc[4].Clone() as Node);
                     node.AddChild(NodeIdent.ClosingBracketToken, ")");
                     // The node built just above contains only cloned arguments, so this rewrite
                     // touches date format tokens only if those arguments contain any.
@@ -543,10 +543,16 @@ namespace CyroTix.DbLayer.Lib.Transformer.DBTransformer.Oracle
                     node.AddChild(NodeIdent.CommaToken, ",");
                     Node node1 = new Node(NodeIdent.FieldExpr);
                     Node node11 = new Node(NodeIdent.Value);
-                    // Month gives the spelled-out name through the 'MONTH' format. Every other
-                    // non-day unit falls back to the 'yyyy' format.
+                    // Month and weekday give the spelled-out names through the 'MONTH' and 'DAY'
+                    // formats; quarter, week (ISO, as in DATEPART), hour and minute give their
+                    // numbers. Year and any other unit fall back to the 'yyyy' format.
                     node11.AddChild(NodeIdent.QuotedStringToken, CheckMonth(dateNameFunc[2][0].Value)
                         ? $"'MONTH'"
+                        : CheckDayOfWeek(dateNameFunc[2][0].Value) ? "'DAY'"
+                        : dateNameFunc[2][0].Ident == NodeIdent.QuarterToken ? "'Q'"
+                        : CheckWeekOfYear(dateNameFunc[2][0].Value) || dateNameFunc[2][0].Ident == NodeIdent.IsoWeekToken ? "'IW'"
+                        : CheckHour(dateNameFunc[2][0].Value) ? "'HH24'"
+                        : CheckMinute(dateNameFunc[2][0].Value) ? "'MI'"
                         : $"'yyyy'");
                     node1.AddChild(node11);
                     node.AddChild(node1);
@@ -896,11 +902,16 @@ namespace CyroTix.DbLayer.Lib.Transformer.DBTransformer.Oracle
                     transInfo.AddChild(new Node(NodeIdent.WhereToken, "WHERE "));
                     transInfo.AddChild(new Node(NodeIdent.IdentToken, "myRowNum "));
                     transInfo.AddChild(new Node(NodeIdent.BetweenToken, "BETWEEN "));
-                    // The limit node's own children at indices 2 and 4 are reused here as the
-                    // lower and upper bounds of BETWEEN.
+                    // The limit's start (index 2) counts rows from 1, as in the SQL Server paging,
+                    // and is the lower bound; the page ends count (index 4) rows later, a start of
+                    // 0 counting as 1. For example, LIMIT(11,10) gives BETWEEN 11 AND 20.
                     transInfo.AddChild(limitNode[2]);
                     transInfo.AddChild(new Node(NodeIdent.AndToken, " AND "));
+                    transInfo.AddChild(new Node(NodeIdent.IdentToken, "GREATEST("));
+                    transInfo.AddChild(limitNode[2].Clone() as Node);
+                    transInfo.AddChild(new Node(NodeIdent.IdentToken, ", 1) + "));
                     transInfo.AddChild(limitNode[4]);
+                    transInfo.AddChild(new Node(NodeIdent.IdentToken, " - 1"));
 
                     fieldExpr.Type = NodeType.Token;
                     fieldExpr.Value = "* ";
@@ -1126,6 +1137,10 @@ namespace CyroTix.DbLayer.Lib.Transformer.DBTransformer.Oracle
                         if (selectStmt.ChildExists(NodeIdent.WhereExpr))
                         {
                             INode whereExpr = selectStmt.GetChild(NodeIdent.WhereExpr);
+                            // The existing condition is bracketed, so an OR in it does not take
+                            // the ROWNUM limit into only its last branch.
+                            whereExpr.ChildNodes.Insert(0, new Node(NodeIdent.OpeningBracketToken, "("));
+                            whereExpr.AddChild(NodeIdent.ClosingBracketToken, ")");
                             whereExpr.AddChild(NodeIdent.AndToken, " AND ");
                             whereExpr.AddChild(NodeIdent.RowNumberToken, " ROWNUM ");
                             whereExpr.AddChild(NodeIdent.LessEqualThanToken, "<= ");
@@ -1201,11 +1216,11 @@ namespace CyroTix.DbLayer.Lib.Transformer.DBTransformer.Oracle
                 year.Ident = NodeIdent.ExtractFunction;
                 year[0].Ident = NodeIdent.ExtractToken;
                 year[0].Value = "EXTRACT";
-                var node = new Node(NodeIdent.FromToken, "FROM");
+                var node = new Node(NodeIdent.FromToken, " FROM ");
                 // As in TransformMonth, YEAR is inserted second at the same index so it precedes
-                // FROM. The tokens here carry no padding spaces.
+                // FROM: EXTRACT( YEAR  FROM x).
                 year.ChildNodes.Insert(2, node);
-                node = new Node(NodeIdent.YearToken, "YEAR");
+                node = new Node(NodeIdent.YearToken, " YEAR ");
                 year.ChildNodes.Insert(2, node);
             }
         }
