@@ -61,6 +61,14 @@ namespace CyroTix.Tests.Part008
             Assert.Equal(new[] { "a\\\\", "b" }, CommonString.SplitWithEscape("a\\\\,b", ',', '\\'));
         }
 
+        [Fact]
+        public void UrlDecode_ReadsWhatTheEncodersWrite()
+        {
+            // A pipe message's rule name is encoded as UTF-8 bytes; a character of two bytes decodes to itself.
+            Assert.Equal("0.Prüfung, ü,", CyroTix.Toolkit.PipeCommunication.PipeUtils.RuleName(CyroTix.Toolkit.PipeCommunication.PipeUtils.EncodeRule("0.Prüfung, ü,", "key", "value")));
+            Assert.Equal("a%2c b,ü", CommonString.UrlDecode(CommonString.UrlEncode("a%2c b,ü")));
+        }
+
         private sealed class ToOneAssembly : TypeMapperAdapter
         {
             protected override string MapType(string name, string assembly)

@@ -348,17 +348,17 @@ namespace CyroTix.Toolkit
             // '+'.
             str = str.Replace('+', ' ');
 
-            var regex = new Regex("(%[0-9a-fA-F][0-9a-fA-F])", RegexOptions.Singleline);
+            var regex = new Regex("(%[0-9a-fA-F][0-9a-fA-F])+", RegexOptions.Singleline);
             MatchCollection matches = regex.Matches(str);
 
             if (matches.Count > 0)
             {
-                foreach (var match in matches)
+                foreach (var match in matches.Cast<Match>().Reverse())
                 {
-                    // Each "%XX" becomes one char with that code, so multi-byte UTF-8 sequences
-                    // decode to separate chars. Replace changes every copy of the match at once,
-                    // and later matches that were already replaced find nothing.
-                    str = str.Replace(match.ToString(), new string(Convert.ToChar(int.Parse(match.ToString().Substring(1), System.Globalization.NumberStyles.HexNumber)), 1));
+                    // Each run of "%XX" is read as UTF-8 bytes, so a character encoded as several
+                    // bytes decodes to itself. Runs are replaced where they stand, from the last
+                    // one on, so a decoded '%' never starts a new escape.
+                    str = str.Remove(match.Index, match.Length).Insert(match.Index, Encoding.UTF8.GetString(match.Value.Split(new[] { '%' }, StringSplitOptions.RemoveEmptyEntries).Select(hex => Convert.ToByte(hex, 16)).ToArray()));
                 }
             }
             return str;
