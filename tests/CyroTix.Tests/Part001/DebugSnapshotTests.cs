@@ -1,8 +1,10 @@
 using System;
 using System.Collections.Generic;
 using System.IO;
+using System.Linq;
 using System.Reflection;
 using System.Threading;
+using System.Threading.Tasks;
 using CyroTix.Framework.Currency;
 using CyroTix.Framework.Logging;
 using CyroTix.Framework.Session;
@@ -63,6 +65,29 @@ namespace CyroTix.Tests.Part001
 
             Assert.Equal(typeof(StringWriter).ToString(), container.SerializeableDebugValue);
             Assert.Equal(42, AppRuntimeDebugger.CheckSerializableAttributAndDebugViewModel(null, null, 42, typeof(int)).SerializeableDebugValue);
+        }
+
+        [Fact]
+        public void BreakpointsSetByCallsAtOnce_AreAllKept()
+        {
+            var debugger = new AppRuntimeDebugger("inst1", null);
+            typeof(AppRuntimeDebugger).GetMethod("SetBreakpointCollection", BindingFlags.NonPublic | BindingFlags.Instance)
+                .Invoke(debugger, new object[] { "dm", new Dictionary<string, List<int>>() });
+            var setBreakPoint = typeof(AppRuntimeDebugger).GetMethod("SetBreakPoint", BindingFlags.NonPublic | BindingFlags.Instance);
+            var start = new Barrier(4);
+            // Four calls at once, each on its own thread, set 20000 breakpoints each.
+            var calls = Enumerable.Range(0, 4).Select(call => Task.Factory.StartNew(() =>
+            {
+                start.SignalAndWait();
+                for (var i = 0; i < 20000; i++)
+                    setBreakPoint.Invoke(debugger, new object[] { "dm", call + "." + i, 1 });
+            }, TaskCreationOptions.LongRunning)).ToArray();
+
+            Task.WaitAll(calls);
+
+            var breakpoints = (Dictionary<string, Dictionary<string, List<int>>>)typeof(AppRuntimeDebugger)
+                .GetField("_breakPointDictionary", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(debugger);
+            Assert.Equal(80000, breakpoints["dm"].Count);
         }
 
         /// <summary>

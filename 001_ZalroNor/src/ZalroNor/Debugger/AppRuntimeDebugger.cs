@@ -154,9 +154,12 @@ namespace ZalroNor.Debugger
 
 				if (isDebugging)
 				{
-					if (!_breakPointDictionary.ContainsKey(dmUserName) || _breakPointDictionary[dmUserName] == null)
+					lock (_breakPointDictionary)
 					{
-						SetBreakpointCollection(dmUserName, new Dictionary<string, List<int>>());
+						if (!_breakPointDictionary.ContainsKey(dmUserName) || _breakPointDictionary[dmUserName] == null)
+						{
+							SetBreakpointCollection(dmUserName, new Dictionary<string, List<int>>());
+						}
 					}
 					if (!WatchedBricksCollection.ContainsKey(dmUserName) || WatchedBricksCollection[dmUserName] == null)
 					{
@@ -185,51 +188,63 @@ namespace ZalroNor.Debugger
 				// lookups with lowercased ids find them.
 				collection = collection.ToDictionary(n => n.Key.ToLowerInvariant(), m => m.Value);
 			}
-			_breakPointDictionary[dmUser] = collection;
+			lock (_breakPointDictionary)
+			{
+				_breakPointDictionary[dmUser] = collection;
+			}
 		}
 
 		internal void SetBreakPoint(string debuggerId, string ruleId, int brickId)
 		{
 			ruleId = ruleId.ToLowerInvariant();
-			if (!_breakPointDictionary[debuggerId].ContainsKey(ruleId))
+			lock (_breakPointDictionary)
 			{
-				_breakPointDictionary[debuggerId].Add(ruleId, new List<int>());
-			}
-			if (!_breakPointDictionary[debuggerId][ruleId].Contains(brickId))
-			{
-				_breakPointDictionary[debuggerId][ruleId].Add(brickId);
+				if (!_breakPointDictionary[debuggerId].ContainsKey(ruleId))
+				{
+					_breakPointDictionary[debuggerId].Add(ruleId, new List<int>());
+				}
+				if (!_breakPointDictionary[debuggerId][ruleId].Contains(brickId))
+				{
+					_breakPointDictionary[debuggerId][ruleId].Add(brickId);
+				}
 			}
 		}
 
 		internal void RemoveBreakPoint(string debuggerId, string ruleId, int brickId)
 		{
 			ruleId = ruleId.ToLowerInvariant();
-			if (!_breakPointDictionary[debuggerId].ContainsKey(ruleId))
+			lock (_breakPointDictionary)
 			{
-				return;
-			}
+				if (!_breakPointDictionary[debuggerId].ContainsKey(ruleId))
+				{
+					return;
+				}
 
-			if (!_breakPointDictionary[debuggerId][ruleId].Contains(brickId))
-			{
-				return;
-			}
+				if (!_breakPointDictionary[debuggerId][ruleId].Contains(brickId))
+				{
+					return;
+				}
 
-			_breakPointDictionary[debuggerId][ruleId].Remove(brickId);
+				_breakPointDictionary[debuggerId][ruleId].Remove(brickId);
+			}
 		}
 
 		internal void ClearAllBreakpoints(string debuggerId, string ruleId)
 		{
-			if (string.IsNullOrEmpty(ruleId))
+			lock (_breakPointDictionary)
 			{
-				// An empty rule id clears all breakpoints of this debugger.
-				Dictionary<string, List<int>> breakpoints;
-				if (_breakPointDictionary.TryGetValue(debuggerId, out breakpoints) && breakpoints != null)
+				if (string.IsNullOrEmpty(ruleId))
 				{
-					breakpoints.Clear();
+					// An empty rule id clears all breakpoints of this debugger.
+					Dictionary<string, List<int>> breakpoints;
+					if (_breakPointDictionary.TryGetValue(debuggerId, out breakpoints) && breakpoints != null)
+					{
+						breakpoints.Clear();
+					}
+					return;
 				}
-				return;
+				_breakPointDictionary[debuggerId].Remove(ruleId.ToLowerInvariant());
 			}
-			_breakPointDictionary[debuggerId].Remove(ruleId.ToLowerInvariant());
 		}
 
 		public void CheckIfHaltExecution(string scriptId, int adapterId, string functionIdentifier, object debugValue, Type givenDebugValueType, IAppContext envParam)
@@ -261,14 +276,18 @@ namespace ZalroNor.Debugger
 
 			// Fast path: with no step state, no breakpoint in this script, no field watch and no
 			// watched brick list, the thread runs on without building any debug data.
-			if (_step == null && _ruleStep == null && _singleUseBreakpoint == null && !_breakPointDictionary[dmUserName].ContainsKey(scriptId) && fwbs == null && WatchedBricksCollection[dmUserName] == null)
+			// The breakpoints are read under the lock that the debugger's calls take to change them.
+			lock (_breakPointDictionary)
 			{
-				return;
-			}
+				if (_step == null && _ruleStep == null && _singleUseBreakpoint == null && !_breakPointDictionary[dmUserName].ContainsKey(scriptId) && fwbs == null && WatchedBricksCollection[dmUserName] == null)
+				{
+					return;
+				}
 
-			if (_breakPointDictionary[dmUserName].ContainsKey(scriptId) && _breakPointDictionary[dmUserName][scriptId].Contains(adapterId))
-			{
-				continueWithoutHalt = false;
+				if (_breakPointDictionary[dmUserName].ContainsKey(scriptId) && _breakPointDictionary[dmUserName][scriptId].Contains(adapterId))
+				{
+					continueWithoutHalt = false;
+				}
 			}
 
 			if (continueWithoutHalt && _step != null)
@@ -1142,9 +1161,13 @@ namespace ZalroNor.Debugger
 
 			var bpc = new Dictionary<string, List<int>>();
 
-			if (_breakPointDictionary.ContainsKey(debuggerName))
+			// A copy is sent, so the debugger's calls can change the breakpoints while the set travels.
+			lock (_breakPointDictionary)
 			{
-				bpc = _breakPointDictionary[debuggerName];
+				if (_breakPointDictionary.ContainsKey(debuggerName))
+				{
+					bpc = _breakPointDictionary[debuggerName]?.ToDictionary(n => n.Key, n => n.Value?.ToList());
+				}
 			}
 
 			var amIdebugging = false;
@@ -1217,9 +1240,12 @@ namespace ZalroNor.Debugger
 
 			RegisteredDebuggers[dmUserName] = InstallId;
 
-			if (!_breakPointDictionary.ContainsKey(dmUserName))
+			lock (_breakPointDictionary)
 			{
-				_breakPointDictionary[dmUserName] = new Dictionary<string, List<int>>();
+				if (!_breakPointDictionary.ContainsKey(dmUserName))
+				{
+					_breakPointDictionary[dmUserName] = new Dictionary<string, List<int>>();
+				}
 			}
 
 			_registeredDebuggersLock.ReleaseLock();
