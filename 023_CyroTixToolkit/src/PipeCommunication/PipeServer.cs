@@ -22,6 +22,8 @@ namespace CyroTix.Toolkit.PipeCommunication
 
         private NamedPipeServerStream _waiter;
 
+        private readonly object _waiterLock = new object();
+
         public event DelegateMessage PipeMessage;
 
         public PipeServer(string pipeName)
@@ -54,9 +56,12 @@ namespace CyroTix.Toolkit.PipeCommunication
         /// </summary>
         public void Stop()
         {
-            var waiter = _waiter;
-            _waiter = null;
-            waiter?.Close();
+            lock (_waiterLock)
+            {
+                var waiter = _waiter;
+                _waiter = null;
+                waiter?.Close();
+            }
         }
 
         private void WaitForConnectionCallBack(IAsyncResult iar)
@@ -88,14 +93,21 @@ namespace CyroTix.Toolkit.PipeCommunication
                 // returns zero bytes.
                 waiter.Close();
 
-                // A fresh server stream is created for the next client; after an exception before
-                // this point the stream is closed and listening starts again below.
-                _waiter = new NamedPipeServerStream(_pipeName, PipeDirection.InOut, 1, PipeTransmissionMode.Byte,
-                    PipeOptions.Asynchronous);
+                // A fresh server stream is created for the next client, unless Stop ran while this
+                // request was answered; after an exception before this point the stream is closed
+                // and listening starts again below.
+                lock (_waiterLock)
+                {
+                    if (!ReferenceEquals(_waiter, waiter))
+                        return;
 
-                LogWrapper.Write( $"[PipeServer.WaitForConnectionCallBack] Reinit Server on {_pipeName}" , LogCategories.Debug);
+                    _waiter = new NamedPipeServerStream(_pipeName, PipeDirection.InOut, 1, PipeTransmissionMode.Byte,
+                        PipeOptions.Asynchronous);
 
-                _waiter.BeginWaitForConnection(WaitForConnectionCallBack, _waiter);
+                    LogWrapper.Write( $"[PipeServer.WaitForConnectionCallBack] Reinit Server on {_pipeName}" , LogCategories.Debug);
+
+                    _waiter.BeginWaitForConnection(WaitForConnectionCallBack, _waiter);
+                }
             }
             catch (ObjectDisposedException)
             {
@@ -107,9 +119,12 @@ namespace CyroTix.Toolkit.PipeCommunication
 
                 var failed = (NamedPipeServerStream) iar.AsyncState;
                 failed.Close();
-                if (ReferenceEquals(_waiter, failed))
+                lock (_waiterLock)
                 {
-                    Start();
+                    if (ReferenceEquals(_waiter, failed))
+                    {
+                        Start();
+                    }
                 }
             }
         }

@@ -299,8 +299,11 @@ namespace CyroTix.Tests.Part023
             server.Start();
             var failed = System.Threading.Tasks.Task.Run(() => new PipeClient().Send(name, "fail"));
             Assert.True(failed.Wait(TimeSpan.FromSeconds(20)));
+            // The client has its answer once the server closes the connection, a moment before the server is done closing.
+            Thread.Sleep(50);
             Assert.Equal(new string('ä', 5000), new PipeClient().Send(name, "long"));
             server.Stop();
+            Thread.Sleep(50);
             Assert.Equal("", new PipeClient().Send(name, "long"));
         }
 
