@@ -354,7 +354,9 @@ namespace CyroTix.DefLib.Core
         /// </summary>
         private static void FixDuplicateDbTableNames(DefDb defDb, DefProblemList problems, Dictionary<int, DefDb> allDefDbs)
         {
-            if (!allDefDbs.Any(d => d.Key != defDb.TableNo && d.Value != null && d.Value.DBTable == defDb.DBTable && !(d.Value is DefDbTransBase && ((DefDbTransBase) d.Value).MirrorTrans == defDb.TableNo)))
+            // Another definition with the same table, other than this movement's own mirror.
+            Func<KeyValuePair<int, DefDb>, bool> sharesTheTable = d => d.Key != defDb.TableNo && d.Value != null && d.Value.DBTable == defDb.DBTable && !(d.Value is DefDbTransBase && ((DefDbTransBase) d.Value).MirrorTrans == defDb.TableNo);
+            if (!allDefDbs.Any(sharesTheTable))
             {
                 return;
             }
@@ -375,7 +377,7 @@ namespace CyroTix.DefLib.Core
                     ProblemType = DefProblem.DefProblemType.Error,
                     Section = DefProblem.ProblemSections.DefDb,
                     TableNo = defDb.TableNo,
-                    TableNo2 = allDefDbs.First(d => d.Key != defDb.TableNo && d.Value != null && d.Value.DBTable == defDb.DBTable && !(d.Value is DefDbTransBase && ((DefDbTransBase) d.Value).MirrorTrans == defDb.TableNo)).Key
+                    TableNo2 = allDefDbs.First(sharesTheTable).Key
                 });
         }
 
