@@ -82,27 +82,17 @@ namespace CyroTix.Tests.Part004
         }
 
         [Fact]
-        public void RestToXml_WritesAnArrayAsXml()
-        {
-            var api = new WaveRestCallApi();
-            var arr = api.RestArray(null, 1, "x");
-
-            var root = System.Xml.Linq.XElement.Parse(api.RestToXml(null, arr));
-
-            Assert.Equal("RObj", root.Name.LocalName);
-            Assert.Equal(new[] { "1", "x" }, root.Elements().Select(e => e.Value));
-        }
-
-        [Fact]
-        public void RestToXml_WritesArrayNumbersInvariantAsObjectsDo()
+        public void RestToXml_WritesAnArrayAsXml_ItsNumbersInvariantAsObjectsDo()
         {
             var culture = System.Globalization.CultureInfo.CurrentCulture;
             System.Globalization.CultureInfo.CurrentCulture = new System.Globalization.CultureInfo("de-DE");
             try
             {
-                var root = System.Xml.Linq.XElement.Parse(new WaveRestCallApi().RestToXml(null, new RestArray { Values = { 1.5 } }));
+                var api = new WaveRestCallApi();
+                var root = System.Xml.Linq.XElement.Parse(api.RestToXml(null, api.RestArray(null, 1.5, "x")));
 
-                Assert.Equal("1.5", root.Elements().Single().Value);
+                Assert.Equal("RObj", root.Name.LocalName);
+                Assert.Equal(new[] { "1.5", "x" }, root.Elements().Select(e => e.Value));
             }
             finally
             {
