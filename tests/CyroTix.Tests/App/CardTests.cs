@@ -1,3 +1,4 @@
+using System;
 using CyroTix.Mobile.UI.Pages.Card;
 using CyroTix.Mobile.UI.Pages.Overview;
 using Xunit;
@@ -140,6 +141,25 @@ namespace CyroTix.Tests.App
                 app.Do("scan G-002");
                 app.WaitFor(l => l.EndsWith("entry entry: \"G-002\""));
                 Assert.IsType<CardObjCatPage>(app.Page);
+            }
+        }
+
+        [Fact]
+        public void Alert_ShownWhileAnEarlierOneIsShown_StaysItsOwnTime()
+        {
+            using (var app = new DemoApp())
+            {
+                app.SignIn();
+                OpenCard(app, "G-001");
+                var page = (CyroTix.Mobile.UI.Pages.NavPage)app.Page;
+
+                page.ShowAlert("erste");
+                CyroTix.MobileHost.MainLoop.Pump(TimeSpan.FromSeconds(0.1));
+                // The UI thread is busy (as with a save) while the first one's 3 seconds end; the second one comes after.
+                System.Threading.Thread.Sleep(3200);
+                page.ShowAlert("zweite");
+                CyroTix.MobileHost.MainLoop.Pump(TimeSpan.FromSeconds(0.5));
+                Assert.Contains(app.Lines(), l => l.EndsWith("label: zweite"));
             }
         }
 

@@ -168,21 +168,29 @@ namespace CyroTix.Mobile.UI.Pages
         }
 
         /// <summary>
+        /// The calls of ShowAlert so far; the view belongs to the last one.
+        /// </summary>
+        private int _alertsShown;
+
+        /// <summary>
         /// Fire-and-forget: the banner fades in, stays for 3 seconds and fades out. Overlapping
-        /// calls share one view, so the later text replaces the earlier one.
+        /// calls share one view, so the later text replaces the earlier one and stays its own
+        /// time: an earlier call neither fades nor hides it.
         /// </summary>
         public async void ShowAlert(string alertMessage)
         {
             try
             {
                 var alert = AlertView;
+                var shown = ++_alertsShown;
                 // This relies on AlertView being the StackLayout built by CreateAlertView, with
                 // the label as its first child.
                 if (((StackLayout)alert).Children[0] is Label label) label.Text = alertMessage;
                 alert.IsVisible = true;
                 await alert.FadeTo(0.9, 250);
                 await Task.Delay(UiConst.MessageDelay);
-                await alert.FadeTo(0, 250);
+                // A fade-out cut short (true) is a later call's fade-in.
+                if (shown != _alertsShown || await alert.FadeTo(0, 250)) return;
                 alert.IsVisible = false;
             }
             catch (Exception exc)
